@@ -1,0 +1,70 @@
+using System;
+using System.Threading.Tasks;
+using VELTETOR.BOMES.Persistent;
+using VELTETOR.BOMES.Persistent.Interoperability;
+using VELTETOR.Enterprise.Xpo;
+using VELTETOR.WebAPI.Exceptions;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using VELTETOR.Enterprise.Xpo.ORM;
+using System.Collections.Generic;
+
+namespace VELTETOR.BOMES.Interoperability.WebApi.Controllers;
+
+[Route("odata/[Controller]")]
+
+public class MetricsController : ControllerBase
+{
+    protected IUnitOfWorkFactory UnitOfWorkFactory { get; }
+
+    public MetricsController(IUnitOfWorkFactory unitOfWorkFactory)
+    {
+        UnitOfWorkFactory = unitOfWorkFactory;
+    }
+
+    [HttpGet("GetIP")]
+    [AllowAnonymous]
+    public IActionResult GetIP()
+    {
+        var ip = HttpContext.Connection.RemoteIpAddress.ToString();
+
+        var anonymouseOrg = new { ip };
+
+        return Ok(anonymouseOrg);
+    }
+
+    [HttpGet("GetResources")]
+    [AllowAnonymous]
+    public List<ResourceDTO> GetResources(string tag)
+    {
+        using var session = UnitOfWorkFactory.CreateSession();
+        var resources = WebApiHelper.GetResources(session, tag);
+
+        return resources;
+    }
+
+    [HttpGet("GetResourceMetrics")]
+    [AllowAnonymous]
+    public List<MetricDTO> GetResourceMetrics(int resourceId, string tag, float? value)
+    {
+        using var session = UnitOfWorkFactory.CreateSession();
+        var resource = session.GetObjectByKey<Resource>(resourceId);
+
+        var metrics = WebApiHelper.GetResourceMetrics(session, resource, tag, value);
+
+        return metrics;
+    }
+
+    [HttpPost("SetMetricValue")]
+    [AllowAnonymous]
+    public async Task<IActionResult> SetMetricValue(
+        int metricId,
+        int value,
+        DateTime? timestamp)
+    {
+        var now = timestamp ?? DateTime.Now;
+        await WebApiHelper.SetMetricValueAsync(UnitOfWorkFactory, metricId, value, now).ConfigureAwait(false);
+
+        return Ok();
+    }
+}

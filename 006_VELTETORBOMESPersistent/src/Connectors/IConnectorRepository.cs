@@ -1,0 +1,5 @@
+namespace VELTETOR.BOMES.Persistent.Connectors;
+public interface IConnectorRepository
+{
+    public ISnap7ConnectorRepository Snap7Repository { get; }
+}

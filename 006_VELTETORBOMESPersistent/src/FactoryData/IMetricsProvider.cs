@@ -1,0 +1,5 @@
+namespace VELTETOR.BOMES.Persistent.FactoryData;
+public interface IMetricsProvider
+{
+    IEnumerable<Metric> Metrics { get; }
+}

@@ -1,0 +1,7 @@
+using System.Threading.Tasks;
+
+namespace VELTETOR.BOMES.Persistent.FactoryData;
+public interface IMonitoringLogger
+{
+    Task LogAsync(MonitoringLogType type, int processingNodeId, string message);
+}

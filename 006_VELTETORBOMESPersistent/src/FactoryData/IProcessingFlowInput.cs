@@ -1,0 +1,5 @@
+namespace VELTETOR.BOMES.Persistent.FactoryData;
+public interface IProcessingFlowInput : IProcessingFlowEnd
+{
+    IProcessingNode InputToNode { get; set; }
+}

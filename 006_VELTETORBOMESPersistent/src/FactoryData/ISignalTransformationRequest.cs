@@ -1,0 +1,6 @@
+namespace VELTETOR.BOMES.Persistent.FactoryData;
+public interface ISignalTransformationRequest
+{
+    DateTime DateFrom { get; }
+    DateTime DateTo { get; }
+}

@@ -1,0 +1,6 @@
+namespace VELTETOR.BOMES.Persistent.FactoryData.Interactions;
+public enum InteractionResult
+{
+    Success,
+    Fail
+}

@@ -1,0 +1,7 @@
+namespace VELTETOR.BOMES.Persistent.FactoryData.Json;
+
+public enum JsonProperty
+{
+    Code,
+    Name,
+}

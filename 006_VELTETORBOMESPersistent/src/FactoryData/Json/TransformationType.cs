@@ -1,0 +1,10 @@
+namespace VELTETOR.BOMES.Persistent.FactoryData.Json;
+
+public enum TransformationType
+{
+    Replace,
+    AppendPrefix,
+    AppendSuffix,
+    TrimStart,
+    TrimEnd,
+}

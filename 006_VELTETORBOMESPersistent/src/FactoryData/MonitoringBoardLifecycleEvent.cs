@@ -1,0 +1,6 @@
+namespace VELTETOR.BOMES.Persistent.FactoryData;
+public enum MonitoringBoardLifecycleEvent
+{
+    Register,
+    Unregister,
+}

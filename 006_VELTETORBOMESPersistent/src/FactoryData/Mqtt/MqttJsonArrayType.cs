@@ -1,0 +1,9 @@
+namespace VELTETOR.BOMES.Persistent.FactoryData.Mqtt;
+
+public enum MqttJsonArrayType
+{
+    None,
+    IndexedArray,
+    Array,
+    MixedArrays,
+}

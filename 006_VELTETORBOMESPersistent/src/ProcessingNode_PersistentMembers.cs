@@ -1,0 +1,6 @@
+namespace VELTETOR.BOMES.Persistent
+{
+    public abstract partial class ProcessingNode
+    {
+    }
+}

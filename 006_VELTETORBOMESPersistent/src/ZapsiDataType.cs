@@ -1,0 +1,15 @@
+using DevExpress.Persistent.Base;
+
+namespace VELTETOR.BOMES.Persistent;
+
+/// <summary>
+/// Byte-backed; stored numbers must stay stable.
+/// </summary>
+public enum ZapsiDataType : byte
+{
+
+    [ImageName("Enum_ZapsiDataType_AnalogFile")]
+    AnalogFile = 0,
+    [ImageName("Enum_ZapsiDataType_DigitalFile")]
+    DigitalFile = 1,
+}

@@ -1,0 +1,10 @@
+namespace VELTETOR.Ecdac;
+
+/// <summary>
+/// Whether a device's communication channel is open or closed.
+/// </summary>
+public enum ChannelState
+{
+    Open,
+    Close
+}

@@ -1,0 +1,14 @@
+using System;
+namespace VELTETOR.Enterprise
+{
+    /// <summary>
+    /// VELTETOR is 0, so a HasFlag test for it is always true; test equality instead.
+    /// </summary>
+    [Flags]
+    public enum AssemblySource
+    {
+        //Default
+        VELTETOR = 0,
+        DevExpress = 1
+    }
+}

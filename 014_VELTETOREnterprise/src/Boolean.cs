@@ -1,0 +1,16 @@
+namespace VELTETOR.Enterprise
+{
+    /// <summary>
+    /// Obdoba <see cref="bool" /> s třemi stavy <see cref="bool" />
+    /// Používá se pro definování stavu s "možná" stavem.
+    /// </summary>
+    public enum Boolean
+    {
+        /// <summary>
+        /// Undefined is 0, so an unset field reads as "unknown", not False.
+        /// </summary>
+        Undefined = 0,
+        True = 1,
+        False = 2
+    }
+}

@@ -1,0 +1,11 @@
+namespace VELTETOR.Enterprise.BusinessModelling.General
+{
+    public interface IObjectUrl
+    {
+        /// <summary>
+        /// Read-only URL of the object.
+        /// </summary>
+        string Url { get; }
+    }
+
+}

@@ -1,0 +1,18 @@
+namespace VELTETOR.Enterprise.BusinessModelling.General
+{
+    /// <summary>
+    /// Druh vypoctu v DB.
+    /// </summary>
+    public enum PersistentCalculationType : byte
+    {
+        /// <summary>
+        /// Není specifikován.
+        /// </summary>
+        Default = 0,
+
+        /// <summary>
+        /// Součet.
+        /// </summary>
+        Sum = 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace VELTETOR.Enterprise.BusinessModelling
+{
+    public enum MailBodyFormat
+    {
+        /// <summary>
+        /// Numbering starts at 1, so 0 is not a defined format.
+        /// </summary>
+        Text = 1,
+        Html = 2
+    }
+}

@@ -1,0 +1,17 @@
+namespace VELTETOR.Enterprise.Scripting
+{
+    /// <summary>
+    /// Target platform for compiled scripts; Itanium and AnyCpu32BitPreferred are distinct values,
+    /// not aliases.
+    /// </summary>
+    public enum ElrivioPlatform
+    {
+        AnyCpu = 0,
+        X86 = 1,
+        X64 = 2,
+        Itanium = 3,
+        AnyCpu32BitPreferred = 4,
+        Arm = 5,
+        Arm64 = 6
+    }
+}

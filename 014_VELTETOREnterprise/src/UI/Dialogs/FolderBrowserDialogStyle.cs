@@ -1,0 +1,11 @@
+namespace VELTETOR.Enterprise.UI.Dialogs
+{
+    /// <summary>
+    /// Layout choice for the folder picker window.
+    /// </summary>
+    public enum FolderBrowserDialogStyle
+    {
+        Compact = 0,
+        Wide = 1
+    }
+}

@@ -1,0 +1,22 @@
+namespace VELTETOR.Enterprise.Validation
+{
+    /// <summary>
+    /// Chooses whether immediate validation checks only changed objects or every object.
+    /// </summary>
+    public enum ImmediateValidationMode
+    {
+        OnlyChangedObjects,
+        AllObjects
+    }
+
+    /// <summary>
+    /// Validation context names; several contexts are joined with SEPARATOR, for example
+    /// "Save;Delete".
+    /// </summary>
+    public static class ValidationContext
+    {
+        public const string SAVE = "Save";
+        public const string DELETE = "Delete";
+        public const string SEPARATOR = ";";
+    }
+}

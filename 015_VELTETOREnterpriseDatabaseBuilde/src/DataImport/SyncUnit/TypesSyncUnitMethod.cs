@@ -1,0 +1,12 @@
+namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.SyncUnit;
+
+/// <summary>
+/// Variants of table synchronisation.
+/// </summary>
+public enum TypesSyncUnitMethod
+{
+    SyncOneTable,
+    SyncBatchTable,
+    SyncBatchTableBatchImport,
+    SyncBatchTableBatchImportCommit
+}

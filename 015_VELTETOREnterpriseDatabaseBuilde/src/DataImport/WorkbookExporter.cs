@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Data;
+using System.Collections.Generic;
+using DevExpress.Data.Mask;
+using DevExpress.Spreadsheet;
+using DevExpress.Xpo.Metadata;
+
+namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport
+{
+    /// <summary>
+    /// Collects the persistent classes to export, ordered so that referenced classes come before
+    /// the classes that reference them.
+    /// </summary>
+    public class WorkbookExporter
+    {
+        public XPDictionary Dictionary { get; }
+        public HashSet<string> ExportedNamespaces { get; } = new HashSet<string>();
+        public HashSet<string> ExcludedNamespaces { get; } = new HashSet<string>();
+        public HashSet<Type> ExcludedTypes { get; } = new HashSet<Type>();
+
+        private HashSet<XPClassInfo> ClassInfoChain { get; } = new HashSet<XPClassInfo>();
+        private HashSet<XPClassInfo> ProcessingQueue { get; } = new HashSet<XPClassInfo>();
+
+        public WorkbookExporter(XPDictionary dictionary)
+        {
+            Dictionary = dictionary;
+            
+            // System info and log classes, with their subclasses, are never exported.
+            ExcludedTypes.Add(typeof(BusinessModelling.BaseSystemInfo));
+            ExcludedTypes.Add(typeof(BusinessModelling.SystemLog));
+        }
+
+        public Workbook Export()
+        {
+            InitClassInfoChain();
+            Workbook workbook = new Workbook();
+            return workbook;
+        }
+
+        public void InitClassInfoChain()
+        {
+            ClassInfoChain.Clear();
+            ProcessingQueue.Clear();
+
+            var classInfos = Dictionary.Classes
+                                       .OfType<XPClassInfo>()
+                                       .Where(i =>
+                                        {
+                                            // Keeps only concrete persistent classes; an empty
+                                            // ExportedNamespaces means every namespace is allowed.
+                                            // Namespace matching is a plain prefix test on the
+                                            // full name.
+                                            if (!i.IsAbstract && i.IsPersistent)
+                                            {
+                                                // has exported types and the class is in one of them
+                                                if (ExportedNamespaces.Count == 0 || ExportedNamespaces.Any(j => i.FullName.StartsWith(j)))
+                                                    // does not contain it in the excluded namespaces
+                                                    if (!ExcludedNamespaces.Any(j => i.FullName.StartsWith(j)))
+                                                        // is not assignable from one of the excluded types
+                                                        return !ExcludedTypes.Any(j => j.IsAssignableFrom(i.ClassType));
+                                            }
+                                            return false;
+                                        })
+                                        .ToArray();
+
+            foreach (var classInfo in classInfos)
+            {
+                RegisterClassInfo(classInfo);
+            }
+        }
+
+        /// <summary>
+        /// Depth-first registration: the ProcessingQueue check stops cycles and duplicates, and a
+        /// class is added to ClassInfoChain only after the classes its associations refer to.
+        /// </summary>
+        private void RegisterClassInfo(XPClassInfo classInfo)
+        {
+            if (!ProcessingQueue.Add(classInfo))
+                return;
+
+            var members = classInfo.Members.Where(i => i.IsPersistent && i.IsAssociation).ToArray();
+            foreach (var member in members)
+            {
+                RegisterClassInfo(member.ReferenceType);
+            }
+
+            ClassInfoChain.Add(classInfo);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using VELTETOR.Enterprise.IO.UriProtocol.Windows;
+
+namespace VELTETOR.Enterprise.IO.UriProtocol
+{
+    /// <summary>
+    /// Handles an application URI that has been parsed.
+    /// </summary>
+    public interface IApplicationUriHandler
+    {
+        void HandleApplicationUri(ApplicationUri applicationUri);
+    }
+}

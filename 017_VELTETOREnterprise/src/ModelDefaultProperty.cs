@@ -1,0 +1,30 @@
+namespace VELTETOR.Enterprise
+{
+    /// <summary>
+    /// The keys are matched as text, and each value equals its constant name. Changing a string
+    /// breaks every lookup that uses it.
+    /// </summary>
+    public static class ModelDefaultProperty
+    {
+        public const string AllowNew = "AllowNew";
+        public const string AllowEdit = "AllowEdit";
+        public const string AllowDelete = "AllowDelete";
+        public const string MinValue = "MinValue";
+        public const string MaxValue = "MaxValue";
+        public const string DisplayFormat = "DisplayFormat";
+        public const string EditMask = "EditMask";
+        public const string EditMaskType = "EditMaskType";
+        public const string IsCloneable = "IsCloneable";
+        public const string NullText = "NullText";
+        public const string PropertyEditorType = "PropertyEditorType";
+        public const string ItemTextVisibility = "ItemTextVisibility";
+    }
+    /// <summary>
+    /// Boolean values as text, in the casing bool.ToString produces.
+    /// </summary>
+    public static class ModelDefaultValue
+    {
+        public const string True = "True";
+        public const string False = "False";
+    }
+}

@@ -1,0 +1,16 @@
+namespace VELTETOR.Enterprise.Persistent.Impl.UI
+{
+    public enum ColumnHeaderContentVisibility
+    {
+        /// <summary>
+        /// The content a column header shows.
+        /// </summary>
+        TextOnly,
+        TextWithImage,
+        ImageOnly,
+        /// <summary>
+        /// Shows neither text nor image.
+        /// </summary>
+        Empty
+    }
+}

@@ -1,0 +1,11 @@
+namespace VELTETOR.Enterprise.Persistent.Impl.UI
+{
+    public enum ColumnHeaderImageVariant
+    {
+        /// <summary>
+        /// Where the header image comes from.
+        /// </summary>
+        BusinessObjectImage,
+        CustomImage
+    }
+}

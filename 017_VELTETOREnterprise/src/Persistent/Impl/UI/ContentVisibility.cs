@@ -1,0 +1,12 @@
+namespace VELTETOR.Enterprise.Persistent.Impl.UI
+{
+    /// <summary>
+    /// The content a tab header shows.
+    /// </summary>
+    public enum ContentVisibility
+    {
+        ImageAndText,
+        TextOnly,
+        ImageOnly
+    }
+}

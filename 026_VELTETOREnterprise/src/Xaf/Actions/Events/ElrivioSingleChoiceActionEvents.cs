@@ -1,0 +1,6 @@
+namespace VELTETOR.Enterprise.Xaf.Actions.Events;
+
+public class ElrivioSingleChoiceActionEvents : ElrivioSingleChoiceActionBaseEvents
+{
+    public Action<SingleChoiceExecuteContext>? Execute { get; set; }
+}

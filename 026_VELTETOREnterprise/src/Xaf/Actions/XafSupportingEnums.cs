@@ -1,0 +1,45 @@
+namespace VELTETOR.Enterprise.Xaf.Actions;
+
+/// <summary>
+/// Passed to every builder's constructor and stored in the general options of the action it builds.
+/// </summary>
+public enum SecurityMode
+{
+    Public,
+    SecuritySystem,
+    SysAdmin,
+}
+
+public enum ActionToolTipAlignment
+{
+    Default,
+    Left,
+    Right
+}
+
+public enum XafActionImageSize : byte
+{
+    Auto,
+    Small,
+    Large
+}
+
+public enum ObjectSpaceCommitMode
+{
+    CommitIncludingParentObjectSpace,
+    CommitOnlyCurrentObjectSpace,
+    CommitIncludingAllParentObjectSpaces,
+
+    /// <summary>
+    /// Object changes will not be committed.
+    /// Useful when committing changes earlier than at action's execution.
+    /// </summary>
+    None
+}
+
+public enum ActionObjectSpaceType : byte
+{
+    Nested,
+    Root,
+    New
+}

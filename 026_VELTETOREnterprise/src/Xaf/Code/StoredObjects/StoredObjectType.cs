@@ -1,0 +1,11 @@
+namespace VELTETOR.Enterprise.Xaf.Code.StoredObjects
+{
+    public enum StoredObjectType
+    {
+        /// <summary>
+        /// Explicit values keep the numbers stable if members are reordered.
+        /// </summary>
+        View = 0,
+        Dashboard = 1
+    }
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using DevExpress.ExpressApp.Utils;
+using DevExpress.Persistent.Validation;
+
+namespace VELTETOR.Enterprise.Xaf.Code;
+
+public static class ValidationImageHelper
+{
+	private static readonly object _lock = new object();
+		
+	private static Dictionary<ValidationResultType, ImageInfo> CachedValidationImages { get; set; }
+
+	public static ImageInfo FindImage(ValidationResultType validationResultType)
+	{
+		// Created lazily and outside the lock; the lock below only covers filling the cache.
+		if (CachedValidationImages == null) CachedValidationImages = new Dictionary<ValidationResultType, ImageInfo>();
+
+		if (!CachedValidationImages.TryGetValue(validationResultType, out ImageInfo image))
+		{
+			lock (_lock)
+			{
+				// Checked again inside the lock so two threads missing the same key load the image
+				// once.
+				if (!CachedValidationImages.TryGetValue(validationResultType, out image))
+				{
+					string imageName = GetValidationImageName(validationResultType);
+					image = ImageLoader.Instance.GetImageInfo(imageName);
+					CachedValidationImages[validationResultType] = image;
+				}
+			}
+		}
+		return image;
+	}
+
+	private static string GetValidationImageName(ValidationResultType resultType)
+	{
+		if (resultType == ValidationResultType.Error) {
+			return "State_Validation_Invalid";
+		}
+		if (resultType == ValidationResultType.Warning) {
+			return "State_Validation_Warning";
+		}
+		if (resultType == ValidationResultType.Information) {
+			return "State_Validation_Information";
+		}
+		// Other result types use their enum name as the image name.
+		return resultType.ToString();
+	}
+}

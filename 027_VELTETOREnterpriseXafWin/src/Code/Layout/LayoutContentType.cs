@@ -1,0 +1,9 @@
+namespace VELTETOR.Enterprise.Xaf.Win.Code.Layout
+{
+	public enum LayoutContentType
+	{
+		Group,
+		TabbedGroup,
+		Property
+	}
+}

@@ -1,0 +1,9 @@
+namespace VELTETOR.Enterprise.Xaf.Win.Controls.Dashboards
+{
+    public enum GaugeColorRangeBarLocation
+    {
+        Default,
+        Edge,
+        Center
+    }
+}

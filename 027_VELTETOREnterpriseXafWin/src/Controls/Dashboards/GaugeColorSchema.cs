@@ -1,0 +1,8 @@
+namespace VELTETOR.Enterprise.Xaf.Win.Controls.Dashboards
+{
+    public enum GaugeColorSchema
+    {
+        Intervals,
+        ActualValue
+    }
+}

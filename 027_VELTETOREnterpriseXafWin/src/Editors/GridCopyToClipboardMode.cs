@@ -1,0 +1,9 @@
+namespace VELTETOR.Enterprise.Xaf.Win.Editors
+{
+    public enum GridCopyToClipboardMode : byte
+    {
+        Cell,
+        Row,
+        RowAndHeader,
+    }
+}

@@ -1,0 +1,10 @@
+namespace VELTETOR.Enterprise.Xaf.Win.Editors.Image.Controls
+{
+    public enum DesignerImageSizeType
+    {
+         Small,
+         Medium,
+         Large,
+         ExtraLarge,
+    }
+}

@@ -1,0 +1,8 @@
+namespace VELTETOR.Enterprise.Xaf.Win.UI
+{
+	public enum NavigationSearchType
+	{
+		Id,
+		IdSuffix
+	}
+	}

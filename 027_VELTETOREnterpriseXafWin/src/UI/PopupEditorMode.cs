@@ -1,0 +1,10 @@
+namespace VELTETOR.Enterprise.Xaf.Win.UI
+{
+
+	public enum PopupEditorMode
+	{
+		Default,
+		Standard,
+		Excel
+	}
+}

@@ -1,0 +1,19 @@
+#nullable enable
+namespace VELTETOR.Enterprise.BusinessModelling.Attributes
+{
+   using DevExpress.Persistent.Base;
+   using System;
+
+   /// <summary>
+   /// Set a type or member to be visible or invisible in a listview in a platform independent control.
+   /// </summary>
+   [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field, Inherited = true)]
+   public sealed class ElrivioVisibleInListViewAttribute : VisibleInListViewAttribute
+   {
+      /// <summary>
+      /// Platform-independent variant. The value is handled entirely by the base DevExpress
+      /// attribute.
+      /// </summary>
+      public ElrivioVisibleInListViewAttribute(bool value) : base(value) { }
+   }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace VELTETOR.Enterprise.BusinessModelling.ObjectLocking
+{
+    /// <summary>
+    /// Objects whose deletion can be blocked, together with the reasons why.
+    /// </summary>
+    public interface IBaseObjectDeleteDisabled
+    {
+        bool IsDeleteDisabled { get; }
+
+        IEnumerable<DeleteDisabledReason> GetDeleteDisabledReasons();
+    }
+}

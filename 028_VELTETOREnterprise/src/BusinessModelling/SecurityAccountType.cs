@@ -1,0 +1,20 @@
+using DevExpress.Persistent.Base;
+
+namespace VELTETOR.Enterprise.BusinessModelling
+{
+    /// <summary>
+    /// Kind of security account, each value with its own image.
+    /// </summary>
+    public enum SecurityAccountType : byte
+    {
+        /// <summary>
+        /// The values are stored as bytes, so keep the numbers fixed.
+        /// </summary>
+        [ImageName("Enum_PermissionAccountType_User")]
+        User = 0,
+        [ImageName("Enum_PermissionAccountType_Administrator")]
+        Administrator = 1,
+        [ImageName("Enum_PermissionAccountType_System")]
+        System = 2,
+    }
+}

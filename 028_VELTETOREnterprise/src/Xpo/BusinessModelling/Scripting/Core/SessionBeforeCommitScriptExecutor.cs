@@ -1,0 +1,13 @@
+using DevExpress.Xpo;
+
+namespace VELTETOR.Enterprise.Xpo.BusinessModelling.Scripting.Core
+{
+	/// <summary>
+	/// Base for generated code run before a session commits.
+	/// </summary>
+	public abstract class SessionBeforeCommitScriptExecutor
+	{
+		public abstract void Execute(IElrivioSession session, SessionManipulationEventArgs e, string scriptCode,
+			string scriptIdentifier);
+	}
+}

@@ -1,0 +1,27 @@
+using VELTETOR.Enterprise.BusinessModelling;
+
+namespace VELTETOR.Enterprise.Xpo.Globalization
+{
+    public class GlobalizationInfo
+    {
+        public ElrivioLanguage RegionalFormat { get; }
+        public ElrivioLanguage Language { get; }
+        public string Currency { get; }
+
+        /// <summary>
+        /// Parameter order is language then regional format, the reverse of property order;
+        /// positional callers must not swap them.
+        /// </summary>
+        public GlobalizationInfo(
+            ElrivioLanguage language,
+            ElrivioLanguage regionalFormat,
+            string currency = null)
+        {
+            RegionalFormat = regionalFormat;
+            Language = language;
+
+            // Currency stays null when omitted.
+            Currency = currency;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace VELTETOR.Enterprise.Xpo
+{
+    /// <summary>
+    /// Kind of main data store; ThreadSafe is listed first and has the value 0.
+    /// </summary>
+    public enum MainDataStore
+    {
+        /// <summary>
+        /// Thread-safe variant of the store.
+        /// </summary>
+        ThreadSafe,
+        Simple,
+    }
+}
