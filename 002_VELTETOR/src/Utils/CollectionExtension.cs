@@ -294,5 +294,12 @@ namespace VELTETOR.Utils
             return dtable;
         }
 
+        /// <summary>
+        /// True when <paramref name="collection"/> is null or has no item.
+        /// </summary>
+        public static bool IsNullOrEmpty<T>([System.Diagnostics.CodeAnalysis.NotNullWhen(false)] this IEnumerable<T>? collection)
+        {
+            return collection == null || !collection.Any();
+        }
     }
 }

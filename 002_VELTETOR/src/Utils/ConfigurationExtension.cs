@@ -257,6 +257,28 @@ namespace VELTETOR.Utils
             return value;
         }
 
+        /// <summary>
+        /// Gets value of given <paramref name="key"/> in given <paramref name="configuration"/> converted to <see cref="int"/>.
+        /// </summary>
+        /// <param name="configuration"></param>
+        /// <param name="key">Key must be defined in the configuration.</param>
+        /// <exception cref="FormatException"></exception>
+        public static int GetInt32(this IConfigurationSection configuration, string key)
+        {
+            return GetValue<int>(GetString(configuration, key));
+        }
+
+        /// <summary>
+        /// Gets value of given <paramref name="key"/> in given <paramref name="configuration"/> converted to <see cref="bool"/>.
+        /// </summary>
+        /// <param name="configuration"></param>
+        /// <param name="key">Key must be defined in the configuration.</param>
+        /// <exception cref="FormatException"></exception>
+        public static bool GetBoolean(this IConfigurationSection configuration, string key)
+        {
+            return GetValue<bool>(GetString(configuration, key));
+        }
+
         private static void ThrowExceptionKeyWasNotFound(IConfigurationSection section, string key)
         {
             string message = null;

@@ -109,7 +109,7 @@ public static partial class ElrivioLoggerExtension
         ILogSink? output = factory.CreateSink(sinkSection);
         if (output != null)
         {
-            _ = builder.AddLogSink(output);
+            builder.AddLogSink(output);
         }
     }
 

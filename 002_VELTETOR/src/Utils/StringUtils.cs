@@ -316,7 +316,7 @@ public static partial class StringUtils
             {
                 if (char.IsLower(str[0]))
                 {
-                    return string.Concat(new string(char.ToUpper(str[0]), 1), str.AsSpan(1));
+                    return string.Concat(new string(char.ToUpper(str[0]), 1), str.Substring(1));
                 }
             }
             else
@@ -326,7 +326,7 @@ public static partial class StringUtils
                     // Whitespace-only input skips this branch and is returned as is. The first
                     // char uses current-culture upper-casing, while the rest is lower-cased
                     // invariantly.
-                    return new string(char.ToUpper(str[0]), 1) + new string(str.AsSpan(1)).ToLowerInvariant();
+                    return new string(char.ToUpper(str[0]), 1) + str.Substring(1).ToLowerInvariant();
                 }
             }
         }
@@ -353,7 +353,7 @@ public static partial class StringUtils
         {
             if (char.IsUpper(str[0]))
             {
-                return string.Concat(new string(char.ToLower(str[0]), 1), str.AsSpan(1));
+                return string.Concat(new string(char.ToLower(str[0]), 1), str.Substring(1));
             }
         }
 
@@ -471,8 +471,13 @@ public static partial class StringUtils
 
             if (Uri.TryCreate(url, UriKind.RelativeOrAbsolute, out var urlUriResult))
             {
+#if NETFRAMEWORK
+                var webServerSocketUri = "ws";
+                var secureWebServerSocketUri = "wss";
+#else
                 var webServerSocketUri = Uri.UriSchemeWs;
                 var secureWebServerSocketUri = Uri.UriSchemeWss;
+#endif
 
                 // Relative URIs parse successfully but are rejected here.
                 if (urlUriResult.IsAbsoluteUri)
@@ -860,16 +865,24 @@ public static partial class StringUtils
         return result;
     }
 
+    #if !NETFRAMEWORK
     [GeneratedRegex(@"\b[\w']*\b")]
+    #endif
     private static partial Regex GetWordsRegex();
 
+    #if !NETFRAMEWORK
     [GeneratedRegex(@"\D")]
+    #endif
     private static partial Regex StringNonNumericRegex();
 
+    #if !NETFRAMEWORK
     [GeneratedRegex("<.*?>")]
+    #endif
     private static partial Regex StripTagsRegex();
 
+    #if !NETFRAMEWORK
     [GeneratedRegex("^[a-zA-Z0-9_]+$")]
+    #endif
     private static partial Regex IsAplhaNumericRegex();
 
     public static string ToSafeReportName(this string text)
@@ -1159,6 +1172,8 @@ public static partial class StringUtils
         return inputString.JoinLines().ClearExtraWhiteSpace();
     }
 
+    #if !NETFRAMEWORK
     [GeneratedRegex(@"\s+")]
+    #endif
     private static partial Regex SafeReportNameRegex();
 }

@@ -567,25 +567,25 @@ public static class TimeSpanUtils
                 if (Math.Abs(timeSpan.Milliseconds) > 500)
                 {
                     return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes,
-                                        timeSpan.Seconds + getValueToAdd(), 0, 0);
+                                        timeSpan.Seconds + getValueToAdd(), 0);
                 }
 
                 if (Math.Abs(timeSpan.Milliseconds) < 500)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, 0);
                 }
 
                 if (midpointRounding == MidpointRounding.AwayFromZero)
                 {
                     return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes,
-                                        timeSpan.Seconds + getValueToAdd(), 0, 0);
+                                        timeSpan.Seconds + getValueToAdd(), 0);
                 }
 
                 // ToEven is applied as plain truncation at the midpoint. The parity of the kept
                 // unit is never checked.
                 if (midpointRounding == MidpointRounding.ToEven)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, 0);
                 }
 
                 // Any other midpoint mode is rejected only when the value is exactly at the
@@ -594,66 +594,66 @@ public static class TimeSpanUtils
             case TimeSpanRoundSegments.Minutes:
                 if (Math.Abs(timeSpan.Seconds) > 30)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes + getValueToAdd(), 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes + getValueToAdd(), 0, 0);
                 }
 
                 if (Math.Abs(timeSpan.Seconds) < 30)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, 0, 0);
                 }
 
                 if (midpointRounding == MidpointRounding.AwayFromZero)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes + getValueToAdd(), 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes + getValueToAdd(), 0, 0);
                 }
 
                 if (midpointRounding == MidpointRounding.ToEven)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, 0, 0);
                 }
 
                 throw new NotSupportedException($"MidpointRounding '{midpointRounding}' is not supported!");
             case TimeSpanRoundSegments.Hours:
                 if (Math.Abs(timeSpan.Minutes) > 30)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours + getValueToAdd(), 0, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours + getValueToAdd(), 0, 0, 0);
                 }
 
                 if (Math.Abs(timeSpan.Minutes) < 30)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, 0, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, 0, 0, 0);
                 }
 
                 if (midpointRounding == MidpointRounding.AwayFromZero)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours + getValueToAdd(), 0, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours + getValueToAdd(), 0, 0, 0);
                 }
 
                 if (midpointRounding == MidpointRounding.ToEven)
                 {
-                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, 0, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, timeSpan.Hours, 0, 0, 0);
                 }
 
                 throw new NotSupportedException($"MidpointRounding '{midpointRounding}' is not supported!");
             case TimeSpanRoundSegments.Days:
                 if (Math.Abs(timeSpan.Hours) > 12)
                 {
-                    return new TimeSpan(timeSpan.Days + getValueToAdd(), 0, 0, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days + getValueToAdd(), 0, 0, 0, 0);
                 }
 
                 if (Math.Abs(timeSpan.Hours) < 12)
                 {
-                    return new TimeSpan(timeSpan.Days, 0, 0, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, 0, 0, 0, 0);
                 }
 
                 if (midpointRounding == MidpointRounding.AwayFromZero)
                 {
-                    return new TimeSpan(timeSpan.Days + getValueToAdd(), 0, 0, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days + getValueToAdd(), 0, 0, 0, 0);
                 }
 
                 if (midpointRounding == MidpointRounding.ToEven)
                 {
-                    return new TimeSpan(timeSpan.Days, 0, 0, 0, 0, 0);
+                    return new TimeSpan(timeSpan.Days, 0, 0, 0, 0);
                 }
 
                 throw new NotSupportedException($"MidpointRounding '{midpointRounding}' is not supported!");

@@ -489,13 +489,13 @@ public partial class ConnectionString
     {
         return xpoProvider.ToLowerInvariant() switch
         {
-            "edfmssqlserver" => DatabaseProviderType.Mssql,
-            "edfinmemorydatastoreprovider" => DatabaseProviderType.InMemory,
-            "edfpostgres" => DatabaseProviderType.Postgres,
-            "edfpostgis" => DatabaseProviderType.Postgres,
-            "edfsqlite" => DatabaseProviderType.Sqlite,
-            "edfspatialite" => DatabaseProviderType.Sqlite,
-            "edforacle" => DatabaseProviderType.Oracle,
+            "elriviomssqlserver" => DatabaseProviderType.Mssql,
+            "elrivioinmemorydatastoreprovider" => DatabaseProviderType.InMemory,
+            "elriviopostgres" => DatabaseProviderType.Postgres,
+            "elriviopostgis" => DatabaseProviderType.Postgres,
+            "elriviosqlite" => DatabaseProviderType.Sqlite,
+            "elriviospatialite" => DatabaseProviderType.Sqlite,
+            "elriviooracle" => DatabaseProviderType.Oracle,
             _ => throw new InvalidOperationException($"Database provider for xpo provider '{xpoProvider}' was not found!")
         };
     }
@@ -672,6 +672,8 @@ public partial class ConnectionString
     /// <summary>
     /// cs-CZ is the culture used for the case-insensitive match.
     /// </summary>
+    #if !NETFRAMEWORK
     [GeneratedRegex("SERVICE_NAME\\s*=\\s*[^)]+", RegexOptions.IgnoreCase, "cs-CZ")]
+    #endif
     private static partial Regex OracleRegex();
 }

@@ -162,7 +162,7 @@ public class ConnectionStringParser
                             }
                         }
 
-                        parts[new string(key).ToLowerInvariant()] = new (new string(value), hasQuotationMarks);
+                        parts[key.ToString().ToLowerInvariant()] = new (value.ToString(), hasQuotationMarks);
                     }
 
                     partStartIndex = i + 1;

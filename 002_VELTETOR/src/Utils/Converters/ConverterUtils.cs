@@ -453,7 +453,12 @@ public static class DefaultConverter
         string valueString = StringUtils.CorrectNumberDecimalSeparator((value as string ?? value.ToString()!).Trim());
 
         // Ignores case and also accepts numeric text and comma-separated flag names.
+#if NETFRAMEWORK
+        try { enumValue = Enum.Parse(enumType, valueString, true); } catch (Exception ex) when (ex is ArgumentException or OverflowException) { enumValue = null; }
+        if(enumValue == null)
+#else
         if(Enum.TryParse(enumType, valueString, true, out enumValue) == false)
+#endif
         {
             // Try to parse combination of flags (ignores case)
             HashSet<string> enumValues = GetCollectionValues(valueString, toLower: false);

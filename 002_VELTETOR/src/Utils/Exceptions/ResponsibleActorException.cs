@@ -13,7 +13,11 @@ namespace VELTETOR.Utils.Exceptions
     /// The default body returns null for implementers without their own Detail. The classes shown
     /// declare Detail and report their own value.
     /// </summary>
+#if NETFRAMEWORK
+    string? Detail { get; }
+#else
     string? Detail { get { return null; } }
+#endif
   }
 
   /// <summary>

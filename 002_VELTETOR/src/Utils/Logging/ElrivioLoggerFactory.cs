@@ -1,5 +1,4 @@
 using VELTETOR.Utils.Configuration;
-using VELTETOR.Utils.Logging.Internal;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Concurrent;

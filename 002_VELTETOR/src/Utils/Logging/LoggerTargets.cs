@@ -1,4 +1,3 @@
-using VELTETOR.Utils.Logging.Internal;
 using Microsoft.Extensions.Logging;
 using System;
 

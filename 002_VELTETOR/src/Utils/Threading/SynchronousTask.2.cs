@@ -27,7 +27,7 @@ internal sealed class SynchronousTask<T> : ISynchronousTask<T>, ISynchronousTask
         // is reached only when that does not happen.
         task.Wait();
 
-        if (task.IsCompletedSuccessfully)
+        if (task.Status == TaskStatus.RanToCompletion)
         {
             return task.Result;
         }

@@ -22,7 +22,7 @@ internal sealed class SynchronousTask : ISynchronousTask
         // status check below.
         task.Wait();
 
-        if (!task.IsCompletedSuccessfully)
+        if (task.Status != TaskStatus.RanToCompletion)
         {
             throw new InvalidOperationException("Unexpected error has occured", task.Exception);
         }

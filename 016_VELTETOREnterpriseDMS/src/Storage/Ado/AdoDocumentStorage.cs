@@ -195,7 +195,7 @@ namespace VELTETOR.Enterprise.DMS.Storage.Ado {
 				}
 			}
 
-			// Here the chunks are copied with range syntax instead of Span slices, because a Span
+			// Here the chunks are copied into arrays instead of kept as Span slices, because a Span
 			// cannot be held across an await.
 			var array = contentHashList as string[] ?? contentHashList.ToArray();
 			var startIndex = 0;
@@ -204,10 +204,10 @@ namespace VELTETOR.Enterprise.DMS.Storage.Ado {
 				while (startIndex < endIndex) {
 					string[] subList = null!;
 					if ((startIndex + chunkSize) > endIndex) {
-						subList = array[startIndex..];
+						subList = array.AsSpan(startIndex).ToArray();
 					}
 					else {
-						subList = array[startIndex..(startIndex + chunkSize)];
+						subList = array.AsSpan(startIndex, chunkSize).ToArray();
 					}
 					string sql = GenerateMarkForRetentionCheckSql(subList.Length);
 					using (var command = CreateCommandWithParameters(ado, sql, subList)) {
@@ -411,7 +411,7 @@ namespace VELTETOR.Enterprise.DMS.Storage.Ado {
 		private Dictionary<object, object> FindDictionaryCore(string sql, IEnumerable<string> parameters) {
 			using var ado = AdoWrapperRepository.Create(ConnectionString);
 			using var command = CreateCommandWithParameters(ado, sql, parameters);
-			return ado.GetDictionary(sql, 0, 1);
+			return command.GetDictionary(0, 1);
 		}
 
 		private async Task<byte[]?> FindBytesCoreAsync(string sql, IEnumerable<string> parameters, CancellationToken cancellationToken = default) {
