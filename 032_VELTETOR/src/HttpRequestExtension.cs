@@ -29,7 +29,7 @@ public static class HttpRequestExtension
         // a repeated header is used.
         StringValues? value = headers.FindValue("WebApi-Agent");
         // A missing header yields null, but a header present with a blank value throws instead.
-        if (value != null)
+        if (value is not null)
         {
             var valueAsString = value.Value.FirstOrDefault();
             if (string.IsNullOrWhiteSpace(valueAsString))

@@ -8,6 +8,8 @@ namespace VELTETOR.WebAPI.Handlers
     [JsonSerializable(typeof(IValidationResultItem))]
     [JsonSerializable(typeof(IValidationResultItem[]))]
     [JsonSerializable(typeof(ProblemDetails))]
+    // The handler puts WebApiException.Errors into ProblemDetails.Extensions["errors"].
+    [JsonSerializable(typeof(List<string>))]
     public partial class JsonWebApiExceptionSerializationContext : JsonSerializerContext
     {
     }
