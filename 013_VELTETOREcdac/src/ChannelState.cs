@@ -6,5 +6,6 @@ namespace VELTETOR.Ecdac;
 public enum ChannelState
 {
     Open,
-    Close
+    Close,
+    Closed = Close
 }

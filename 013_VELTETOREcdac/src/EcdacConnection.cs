@@ -606,6 +606,8 @@ public partial class EcdacConnection : IDisposable
 
                     // zapisu dalsi value z fronty
                     // pokud je nejaka hodnota v rade na zapis
+                    // Under _lock like EnqueueWriteAsync, which enumerates WriteBuffer meanwhile.
+                    lock (_lock)
                     if (WaitingValue == null && WriteBuffer.Count > 0)
                     {
                         // The head is only peeked, so a write for a closed channel stays at the

@@ -23,4 +23,6 @@ public enum LoggingLevel : int
     Info = 4,          // CCX_INFO
     Warning = 5,       // CCX_WARNING
     Error = 6,         // CCX_ERROR
+    Trace = -1,        // ELRIVIO only (file callback)
+    Information = Info,
 }
