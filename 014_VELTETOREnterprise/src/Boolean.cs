@@ -4,7 +4,7 @@ namespace VELTETOR.Enterprise
     /// Obdoba <see cref="bool" /> s třemi stavy <see cref="bool" />
     /// Používá se pro definování stavu s "možná" stavem.
     /// </summary>
-    public enum Boolean
+    public enum ElrivioBoolean
     {
         /// <summary>
         /// Undefined is 0, so an unset field reads as "unknown", not False.

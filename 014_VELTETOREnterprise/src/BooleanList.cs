@@ -10,6 +10,10 @@ namespace VELTETOR.Enterprise
         /// Default is 0, so an unset field means "use the default", not False.
         /// </summary>
         Default = 0,
+        /// <summary>
+        /// Same as Default: no value set.
+        /// </summary>
+        Null = Default,
         True = 1,
         False = 2
     }

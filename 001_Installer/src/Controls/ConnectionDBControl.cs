@@ -127,7 +127,7 @@ namespace Installer.Controls
                             if (decrypted != null)
                             {
                                 PropertiesYaml["ConnectionStringEncryption"] = nameof(VELTETOR.Utils.Security.ConnectionStringEncryptionMode.Password);
-                                _ = YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
+                                YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
                                 ParseAndSetConnectionString(decrypted.Value, providerName);
                                 return;
                             }
@@ -142,7 +142,7 @@ namespace Installer.Controls
                             if (decrypted != null)
                             {
                                 PropertiesYaml["ConnectionStringEncryption"] = nameof(VELTETOR.Utils.Security.ConnectionStringEncryptionMode.Full);
-                                _ = YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
+                                YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
                                 ParseAndSetConnectionString(decrypted.Value, providerName);
                                 return;
                             }
@@ -156,7 +156,7 @@ namespace Installer.Controls
                             if (decrypted != null)
                             {
                                 PropertiesYaml["ConnectionStringEncryption"] = nameof(VELTETOR.Utils.Security.ConnectionStringEncryptionMode.PasswordAndUser);
-                                _ = YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
+                                YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
                                 ParseAndSetConnectionString(decrypted.Value, providerName);
                                 return;
                             }
@@ -171,7 +171,7 @@ namespace Installer.Controls
                             if (decrypted != null)
                             {
                                 PropertiesYaml["ConnectionStringEncryption"] = nameof(VELTETOR.Utils.Security.ConnectionStringEncryptionMode.Password);
-                                _ = YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
+                                YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
                                 ParseAndSetConnectionString(decrypted.Value, providerName);
                                 return;
                             }
@@ -185,7 +185,7 @@ namespace Installer.Controls
                             if (decrypted != null)
                             {
                                 PropertiesYaml["ConnectionStringEncryption"] = nameof(VELTETOR.Utils.Security.ConnectionStringEncryptionMode.Full);
-                                _ = YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
+                                YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
                                 ParseAndSetConnectionString(decrypted.Value, providerName);
                                 return;
                             }
@@ -199,7 +199,7 @@ namespace Installer.Controls
                             if (decrypted != null)
                             {
                                 PropertiesYaml["ConnectionStringEncryption"] = nameof(VELTETOR.Utils.Security.ConnectionStringEncryptionMode.PasswordAndUser);
-                                _ = YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
+                                YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
                                 ParseAndSetConnectionString(decrypted.Value, providerName);
                                 return;
                             }
@@ -287,7 +287,7 @@ namespace Installer.Controls
                 // Kontrola Data Source pro port
                 if (builder.TryGetValue("Data Source", out object? dataSource))
                 {
-                    string[] parts = (dataSource.ToString() ?? string.Empty).Split(CommaSeparator, 2, StringSplitOptions.TrimEntries);
+                    string[] parts = (dataSource.ToString() ?? string.Empty).Split(CommaSeparator, 2).Select(part => part.Trim()).ToArray();
 
                     string server = NetworkHelper.NormalizeHost(parts[0]);
                     tb_dbServer.Text = server;
@@ -751,7 +751,7 @@ namespace Installer.Controls
             _ = GetNormalizedServerName();
             PropertiesYaml["installer-is-localhost-address"] = isLocalhostOnly;
 
-            _ = YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
+            YamlParser.SetYamlValue(PropertiesYaml, DEPLOYMENT_FILE_LOCATION);
         }
 
         /// <summary>

@@ -155,10 +155,10 @@ namespace Installer.Controls
         {
             var installed = RegistryManager.IsClientApplicationInstalled();
 
-            if (installed.IsInstalled)
+            if (installed.isInstall)
             {
                 // When the client is not reported as installed, InstallPath keeps its default ".".
-                InstallPath = installed.InstallPath;
+                InstallPath = installed.installDirectory;
             }
         }
 

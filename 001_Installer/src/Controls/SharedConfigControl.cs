@@ -364,7 +364,7 @@ namespace Installer.Controls
 
                 // The running executable is copied as-is, so the shared copy is this same
                 // installer binary.
-                string currentProcessFileName = Environment.ProcessPath;
+                string currentProcessFileName = Utils.GetInstallerFilePath();
                 string copyProcessPath = Path.Combine(this.tb_SharedDir.Text, "VELTETOR.AppInstaller.Shared.exe");
 
                 string newDeploymentFile = Path.Combine(this.tb_SharedDir.Text, "deploymentShared.yaml");

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Installer.Framework;
 using Installer.Forms;
-using Installer.Framework.Extensions;
 using Installer.Localization;
 
 namespace Installer.Controls

@@ -1,6 +1,5 @@
 using Installer.Framework;
 using Installer.Forms;
-using Installer.Framework.Extensions;
 using Installer.Localization;
 using System;
 using System.Diagnostics;

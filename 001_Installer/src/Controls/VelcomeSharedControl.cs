@@ -156,11 +156,11 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
 
             // reinstace 
             var appDesktopExist = RegistryManager.IsClientApplicationInstalled();
-            if (appDesktopExist.IsInstalled && appDesktopExist.Path == currentAppPath)
+            if (appDesktopExist.isInstall && appDesktopExist.installDirectory == currentAppPath)
             {
                 if (ParentForm is WizardSharedInstalationForm wizzardFrm)
                 {
-                    _ = wizzardFrm.SwitchToPage(typeof(InstalationDesktopControl));
+                    wizzardFrm.SwitchToPage(typeof(InstalationDesktopControl));
                 }
 
             }

@@ -5,6 +5,7 @@ using Installer.Properties;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using PathType = Installer.Framework.PathTools.PathType;
 
 namespace Installer.Controls
 {

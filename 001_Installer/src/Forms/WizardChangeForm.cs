@@ -122,7 +122,7 @@ namespace Installer.Forms
 
                 if (selectedPage != null)
                 {
-                    var pagToNext = selectedPage.GetNextPage(is_next: (true));
+                    var pagToNext = selectedPage.GetNextPage(isNext: (true));
 
                     if (!pagToNext.IsValid)
                     {

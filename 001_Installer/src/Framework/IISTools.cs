@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceProcess;
+using Application = Microsoft.Web.Administration.Application;
 
 namespace Installer.Framework
 {

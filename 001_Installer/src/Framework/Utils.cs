@@ -21,9 +21,9 @@ namespace Installer.Framework
         /// <returns>Cesta k souboru instalačního programu</returns>
         public static string GetInstallerFilePath()
         {
-            // ProcessPath can be null when the host cannot resolve it; "." then stands for the
-            // current directory.
-            return Environment.ProcessPath ?? ".";
+            // The installer's own file: under Mono the process is the runtime, and a host such as
+            // a test runner is another program; "." stands for the current directory.
+            return typeof(Utils).Assembly.Location ?? ".";
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace Installer.Framework
         /// <returns>Cesta k adresáři instalačního programu</returns>
         public static string GetInstallerFolderPath()
         {
-            return Path.GetDirectoryName(Environment.ProcessPath) ?? ".";
+            return Path.GetDirectoryName(typeof(Utils).Assembly.Location) ?? ".";
         }
 
         public static string GetDeploymentYamlFilePath()

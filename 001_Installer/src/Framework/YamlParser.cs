@@ -180,9 +180,9 @@ namespace Installer.Framework
                 foreach (var item in propertyList)
                 {
                     if (item is not Dictionary<object, object> dictionary) continue;
-                    // Updating a value under an existing key does not add or remove keys, so
-                    // changing the dictionary while enumerating its keys does not throw here.
-                    foreach (var key in dictionary.Keys.OfType<string>())
+                    // The keys are copied first: on .NET Framework even updating the value of an
+                    // existing key ends an enumeration of the dictionary's keys.
+                    foreach (var key in dictionary.Keys.OfType<string>().ToList())
                     {
                         if (properties.TryGetValue(key, out var value))
                         {

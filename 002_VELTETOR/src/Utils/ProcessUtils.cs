@@ -32,13 +32,13 @@ public static class ProcessUtils
     /// <summary>
     /// Opens <paramref name="fileName"/> (a file, a folder or a url) with its associated application ("open" verb).
     /// </summary>
-    public static void StartWithShell(this string fileName)
+    public static Process? StartWithShell(this string fileName)
     {
-        StartWithShell(fileName, string.Empty);
+        return StartWithShell(fileName, string.Empty);
     }
 
     /// <inheritdoc cref="StartWithShell(string)"/>
-    public static void StartWithShell(string fileName, string arguments)
+    public static Process? StartWithShell(string fileName, string arguments)
     {
         ElrivioArgumentException.ThrowIfNullOrWhiteSpace(fileName, nameof(fileName));
         var startInfo = new ProcessStartInfo(fileName, arguments ?? string.Empty)
@@ -49,7 +49,7 @@ public static class ProcessUtils
 
         try
         {
-            using Process? process = Process.Start(startInfo);
+            return Process.Start(startInfo);
         }
         catch (Win32Exception ex)
         {
@@ -60,6 +60,7 @@ public static class ProcessUtils
             }
 
             handler(fileName, arguments ?? string.Empty, ex, EventArgs.Empty);
+            return null;
         }
     }
 

@@ -1,6 +1,4 @@
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.Collections;
-using VELTETOR.Enterprise.ExpressionRecognition;
 
 namespace VELTETOR.Enterprise.ServiceModel.ServiceObjectProxy
 {

@@ -11,6 +11,12 @@ namespace VELTETOR.Enterprise.UI.Alert
         Error = 0,
         Warning = 1,
         Information = 2,
-        Success = 3
+        Success = 3,
+        /// <summary>
+        /// Other names callers use for the levels above.
+        /// </summary>
+        Critical = Error,
+        Info = Information,
+        Done = Success
     }
 }

@@ -853,7 +853,9 @@ namespace VELTETOR.Enterprise.Net.AsyncTcp.Server
 				//Ha nincs kilepesi esemeny, akkor ujabb klienst fogadunk.
 				//Megjegyzes: A BeginAcceptTcpClient method kivetelt ad ha bezarjuk
 				//a portot.
-				if (TcpListener != null && ExitEvent != null && !ExitEvent.WaitOne(0))
+				// The field is read, not the ExitEvent property: the property would create a new
+				// unset event after Dispose and re-arm the accept on the stopped listener.
+				if (TcpListener != null && exitEvent != null && !exitEvent.WaitOne(0))
 				{
 					TcpListener.BeginAcceptTcpClient(new AsyncCallback(AcceptTcpClientCallback), null);
 				}
