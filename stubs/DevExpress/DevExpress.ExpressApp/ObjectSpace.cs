@@ -1,0 +1,587 @@
+// Stands in for DevExpress.ExpressApp (XafTypesInfo, IObjectSpace and its companions, BaseObjectSpace, View,
+// NonPersistentObjectSpace), written from this project's callers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using DevExpress.Data.Filtering;
+using DevExpress.Data.Filtering.Helpers;
+using DevExpress.ExpressApp.DC;
+using DevExpress.ExpressApp.Xpo;
+
+namespace DevExpress.ExpressApp
+{
+    /// <summary>The application's types info.</summary>
+    public static class XafTypesInfo
+    {
+        private static readonly object sync = new object();
+        private static TypesInfo instance;
+
+        /// <summary>One <see cref="TypesInfo"/> for the process, with the non-persistent and the XPO entity stores.</summary>
+        public static ITypesInfo Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    lock (sync)
+                    {
+                        if (instance == null)
+                        {
+                            var typesInfo = new TypesInfo();
+                            typesInfo.AddEntityStore(new NonPersistentTypeInfoSource(typesInfo));
+                            instance = typesInfo;
+                            XpoTypesInfoHelper.GetXpoTypeInfoSource();
+                        }
+                    }
+                }
+
+                return instance;
+            }
+        }
+    }
+
+    /// <summary>A unit of work over business objects: what XAF's views and the project's code read, create, change and commit.</summary>
+    public interface IObjectSpace : IDisposable
+    {
+        event EventHandler Disposed;
+
+        bool IsDisposed { get; }
+
+        ITypesInfo TypesInfo { get; }
+
+        bool IsModified { get; }
+
+        object CreateObject(Type type);
+
+        T CreateObject<T>();
+
+        IList GetObjects(Type type, CriteriaOperator criteria);
+
+        IList<T> GetObjects<T>(CriteriaOperator criteria);
+
+        object FindObject(Type type, CriteriaOperator criteria);
+
+        T FindObject<T>(CriteriaOperator criteria);
+
+        object GetObjectByKey(Type type, object key);
+
+        T GetObjectByKey<T>(object key);
+
+        object GetObjectKey(Type type, string objectKeyString);
+
+        object GetObjectByHandle(string handle);
+
+        string GetObjectHandle(object obj);
+
+        object GetKeyValue(object obj);
+
+        string GetKeyValueAsString(object obj);
+
+        /// <summary>The given object as an object of this space (the same record); null when it has none here.</summary>
+        object GetObject(object obj);
+
+        bool Contains(object obj);
+
+        bool IsNewObject(object obj);
+
+        void Delete(object obj);
+
+        void SetModified(object obj);
+
+        void CommitChanges();
+
+        void Rollback();
+
+        void Refresh();
+
+        bool CanInstantiate(Type type);
+
+        bool IsKnownType(Type type);
+
+        IObjectSpace CreateNestedObjectSpace();
+
+        ExpressionEvaluator GetExpressionEvaluator(Type type, CriteriaOperator criteria);
+    }
+
+    /// <summary>An object space working inside another one, whose changes go to the parent on commit.</summary>
+    public interface INestedObjectSpace : IObjectSpace
+    {
+        IObjectSpace ParentObjectSpace { get; }
+    }
+
+    /// <summary>An object that knows the object space it belongs to.</summary>
+    public interface IObjectSpaceLink
+    {
+        IObjectSpace ObjectSpace { get; set; }
+    }
+
+    /// <summary>An object that wants to hear when an object space creates, loads or saves it.</summary>
+    public interface IXafEntityObject
+    {
+        void OnCreated();
+
+        void OnLoaded();
+
+        void OnSaving();
+    }
+
+    /// <summary>A record that stands for a row of a view rather than for a business object of its own.</summary>
+    public interface IObjectRecord
+    {
+    }
+
+    public interface IObjectSpaceFactory
+    {
+        IObjectSpace CreateObjectSpace(Type objectType);
+    }
+
+    /// <summary>A view of business objects; the stand-in holds the object space the view works in.</summary>
+    public abstract class View : IDisposable
+    {
+        protected View(IObjectSpace objectSpace)
+        {
+            ObjectSpace = objectSpace;
+        }
+
+        public IObjectSpace ObjectSpace { get; protected set; }
+
+        public virtual void Dispose()
+        {
+        }
+    }
+
+    /// <summary>
+    /// What the object spaces share: type lookups, handles and keys, the modified objects, additional object spaces,
+    /// reloading and disposal.
+    /// </summary>
+    public abstract class BaseObjectSpace : IObjectSpace
+    {
+        private readonly List<object> modifiedObjects = new List<object>();
+        private bool isModified;
+
+        protected BaseObjectSpace(ITypesInfo typesInfo, IEntityStore entityStore)
+        {
+            TypesInfo = typesInfo ?? XafTypesInfo.Instance;
+            EntityStore = entityStore;
+        }
+
+        public event EventHandler Disposed;
+
+        public event EventHandler Reloading;
+
+        public event EventHandler Committed;
+
+        public event EventHandler RolledBack;
+
+        public ITypesInfo TypesInfo { get; }
+
+        public IEntityStore EntityStore { get; }
+
+        public bool IsDisposed { get; private set; }
+
+        /// <summary>Object spaces disposed, reloaded and committed together with this one.</summary>
+        public IList<IObjectSpace> AdditionalObjectSpaces { get; } = new List<IObjectSpace>();
+
+        public bool AutoDisposeAdditionalObjectSpaces { get; set; }
+
+        public virtual bool IsModified => isModified;
+
+        public IList ModifiedObjects => modifiedObjects.ToList();
+
+        public virtual void SetModified(object obj)
+        {
+            isModified = true;
+            if (obj != null && !modifiedObjects.Contains(obj))
+            {
+                modifiedObjects.Add(obj);
+            }
+        }
+
+        /// <summary>Marks the sender modified; object spaces subscribe it to the PropertyChanged event of objects they track.</summary>
+        protected void Object_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (!IsDisposed)
+            {
+                SetModified(sender);
+            }
+        }
+
+        protected void ClearModified()
+        {
+            isModified = false;
+            modifiedObjects.Clear();
+        }
+
+        public object CreateObject(Type type)
+        {
+            if (type == null)
+            {
+                throw new ArgumentNullException(nameof(type));
+            }
+
+            var result = CreateObjectCore(type);
+            SetModified(result);
+            return result;
+        }
+
+        public T CreateObject<T>() => (T)CreateObject(typeof(T));
+
+        protected abstract object CreateObjectCore(Type type);
+
+        /// <summary>Takes a newly made object into the space: links it, tells it it was created and marks it modified.</summary>
+        protected virtual void AcceptNewObject(object obj)
+        {
+            if (obj is IObjectSpaceLink link)
+            {
+                link.ObjectSpace = this;
+            }
+
+            if (obj is IXafEntityObject entity)
+            {
+                entity.OnCreated();
+            }
+        }
+
+        public abstract IList GetObjects(Type type, CriteriaOperator criteria);
+
+        public IList<T> GetObjects<T>(CriteriaOperator criteria) => GetObjects(typeof(T), criteria).Cast<T>().ToList();
+
+        public abstract object FindObject(Type type, CriteriaOperator criteria);
+
+        public T FindObject<T>(CriteriaOperator criteria) => (T)FindObject(typeof(T), criteria);
+
+        public abstract object GetObjectByKey(Type type, object key);
+
+        public T GetObjectByKey<T>(object key) => (T)GetObjectByKey(typeof(T), key);
+
+        public abstract object GetObject(object obj);
+
+        public abstract bool Contains(object obj);
+
+        public abstract bool IsNewObject(object obj);
+
+        public abstract void Delete(object obj);
+
+        public abstract bool IsKnownType(Type type);
+
+        public virtual bool CanInstantiate(Type type) => type != null && IsKnownType(type) && TypesInfo.CanInstantiate(type);
+
+        public abstract IObjectSpace CreateNestedObjectSpace();
+
+        public virtual ExpressionEvaluator GetExpressionEvaluator(Type type, CriteriaOperator criteria)
+        {
+            return new ExpressionEvaluator(new EvaluatorContextDescriptorDefault(type), criteria, false);
+        }
+
+        /// <summary>The key of the object: the value of its type's key member.</summary>
+        public virtual object GetKeyValue(object obj) => GetKeyValue(TypesInfo, obj);
+
+        public virtual string GetKeyValueAsString(object obj) => GetKeyValueAsString(TypesInfo, obj);
+
+        public static object GetKeyValue(ITypesInfo typesInfo, object obj)
+        {
+            if (obj == null)
+            {
+                return null;
+            }
+
+            var keyMember = (typesInfo ?? XafTypesInfo.Instance).FindTypeInfo(obj.GetType())?.KeyMember;
+            return keyMember?.GetValue(obj);
+        }
+
+        public static string GetKeyValueAsString(ITypesInfo typesInfo, object obj)
+        {
+            var key = GetKeyValue(typesInfo, obj);
+            return key == null ? null : Convert.ToString(key, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Converts a key written as text into a value of the type's key member type.</summary>
+        public virtual object GetObjectKey(Type type, string objectKeyString)
+        {
+            if (objectKeyString == null)
+            {
+                return null;
+            }
+
+            var keyType = TypesInfo.FindTypeInfo(type)?.KeyMember?.MemberType;
+            keyType = keyType == null ? null : Nullable.GetUnderlyingType(keyType) ?? keyType;
+            if (keyType == null || keyType == typeof(string))
+            {
+                return objectKeyString;
+            }
+
+            if (keyType == typeof(Guid))
+            {
+                return Guid.Parse(objectKeyString);
+            }
+
+            if (keyType.IsEnum)
+            {
+                return Enum.Parse(keyType, objectKeyString);
+            }
+
+            return Convert.ChangeType(objectKeyString, keyType, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>A handle "Full.Type.Name(key)" that <see cref="GetObjectByHandle"/> reads back.</summary>
+        public virtual string GetObjectHandle(object obj)
+        {
+            if (obj == null)
+            {
+                return null;
+            }
+
+            return obj.GetType().FullName + "(" + GetKeyValueAsString(obj) + ")";
+        }
+
+        /// <summary>The object a handle "Full.Type.Name(key)" names; null when the handle names none.</summary>
+        public virtual object GetObjectByHandle(string handle)
+        {
+            if (string.IsNullOrWhiteSpace(handle))
+            {
+                return null;
+            }
+
+            var open = handle.IndexOf('(');
+            if (open <= 0 || !handle.EndsWith(")", StringComparison.Ordinal))
+            {
+                throw new ArgumentException($"'{handle}' is no object handle of the form 'Type(key)'.", nameof(handle));
+            }
+
+            var typeName = handle.Substring(0, open);
+            var keyString = handle.Substring(open + 1, handle.Length - open - 2);
+            var typeInfo = TypesInfo.FindTypeInfo(typeName);
+            if (typeInfo == null)
+            {
+                return null;
+            }
+
+            return GetObjectByKey(typeInfo.Type, GetObjectKey(typeInfo.Type, keyString));
+        }
+
+        public void CommitChanges()
+        {
+            foreach (var additional in AdditionalObjectSpaces.ToArray())
+            {
+                if (additional.IsModified)
+                {
+                    additional.CommitChanges();
+                }
+            }
+
+            DoCommit();
+            ClearModified();
+            Committed?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected abstract void DoCommit();
+
+        public void Rollback()
+        {
+            foreach (var additional in AdditionalObjectSpaces.ToArray())
+            {
+                additional.Rollback();
+            }
+
+            DoRollback();
+            ClearModified();
+            RolledBack?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected abstract void DoRollback();
+
+        /// <summary>Drops the changes and reads the objects anew.</summary>
+        public void Refresh() => Reload();
+
+        public void Reload()
+        {
+            Reloading?.Invoke(this, EventArgs.Empty);
+            ReloadCore(() =>
+            {
+                foreach (var additional in AdditionalObjectSpaces.ToArray())
+                {
+                    additional.Refresh();
+                }
+
+                DoReload();
+                ClearModified();
+            }, null);
+        }
+
+        /// <summary>Runs the reload <paramref name="body"/>, then the <paramref name="finalizer"/>.</summary>
+        protected virtual void ReloadCore(Action body, Action finalizer)
+        {
+            try
+            {
+                body?.Invoke();
+            }
+            finally
+            {
+                finalizer?.Invoke();
+            }
+        }
+
+        protected abstract void DoReload();
+
+        public virtual void Dispose()
+        {
+            if (IsDisposed)
+            {
+                return;
+            }
+
+            IsDisposed = true;
+            DisposeCore();
+            if (AutoDisposeAdditionalObjectSpaces)
+            {
+                foreach (var additional in AdditionalObjectSpaces.ToArray())
+                {
+                    additional.Dispose();
+                }
+            }
+
+            AdditionalObjectSpaces.Clear();
+            modifiedObjects.Clear();
+            Disposed?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected virtual void DisposeCore()
+        {
+        }
+    }
+
+    /// <summary>An object space over objects that nothing stores: it keeps the objects it created or was handed.</summary>
+    public class NonPersistentObjectSpace : BaseObjectSpace
+    {
+        private readonly List<object> objects = new List<object>();
+        private readonly List<object> newObjects = new List<object>();
+        private readonly List<object> deletedObjects = new List<object>();
+
+        public NonPersistentObjectSpace(ITypesInfo typesInfo, IEntityStore entityStore)
+            : base(typesInfo, entityStore)
+        {
+        }
+
+        public NonPersistentObjectSpace(ITypesInfo typesInfo)
+            : this(typesInfo, (typesInfo as TypesInfo)?.FindEntityStore(typeof(NonPersistentTypeInfoSource)))
+        {
+        }
+
+        protected override object CreateObjectCore(Type type)
+        {
+            var result = Activator.CreateInstance(type);
+            AcceptNewObject(result);
+            return result;
+        }
+
+        protected override void AcceptNewObject(object obj)
+        {
+            if (obj != null && !objects.Contains(obj))
+            {
+                objects.Add(obj);
+                newObjects.Add(obj);
+            }
+
+            base.AcceptNewObject(obj);
+        }
+
+        /// <summary>The kept objects of the type that fit the criteria.</summary>
+        public override IList GetObjects(Type type, CriteriaOperator criteria)
+        {
+            var evaluator = ReferenceEquals(criteria, null) ? null : GetExpressionEvaluator(type, criteria);
+            return objects.Where(o => type.IsInstanceOfType(o) && !deletedObjects.Contains(o) && (evaluator == null || evaluator.Fit(o))).ToList();
+        }
+
+        public override object FindObject(Type type, CriteriaOperator criteria) => GetObjects(type, criteria).Cast<object>().FirstOrDefault();
+
+        public override object GetObjectByKey(Type type, object key)
+        {
+            return objects.FirstOrDefault(o => type.IsInstanceOfType(o) && !deletedObjects.Contains(o) && Equals(GetKeyValue(o), key));
+        }
+
+        public override object GetObject(object obj)
+        {
+            if (obj == null || objects.Contains(obj))
+            {
+                return obj;
+            }
+
+            var key = GetKeyValue(obj);
+            return key == null ? null : GetObjectByKey(obj.GetType(), key);
+        }
+
+        public override bool Contains(object obj) => obj != null && objects.Contains(obj);
+
+        public override bool IsNewObject(object obj) => obj != null && newObjects.Contains(obj);
+
+        /// <summary>Any class XPO does not store counts as known here.</summary>
+        public override bool IsKnownType(Type type)
+        {
+            var typeInfo = type == null ? null : TypesInfo.FindTypeInfo(type);
+            return typeInfo != null && !typeInfo.IsPersistent && !typeInfo.IsValueType && typeInfo.Type != typeof(string);
+        }
+
+        public override void Delete(object obj)
+        {
+            if (obj is IEnumerable list && !(obj is string))
+            {
+                foreach (var item in list.Cast<object>().ToList())
+                {
+                    Delete(item);
+                }
+
+                return;
+            }
+
+            if (obj != null && !deletedObjects.Contains(obj))
+            {
+                deletedObjects.Add(obj);
+                SetModified(obj);
+            }
+        }
+
+        public override IObjectSpace CreateNestedObjectSpace()
+        {
+            throw new NotSupportedException("A non-persistent object space has no nested object spaces.");
+        }
+
+        /// <summary>Tells the changed objects they are being saved; deleted objects leave the space.</summary>
+        protected override void DoCommit()
+        {
+            foreach (var entity in ModifiedObjects.OfType<IXafEntityObject>().Where(o => !deletedObjects.Contains(o)))
+            {
+                entity.OnSaving();
+            }
+
+            foreach (var deleted in deletedObjects)
+            {
+                objects.Remove(deleted);
+            }
+
+            deletedObjects.Clear();
+            newObjects.Clear();
+        }
+
+        /// <summary>New objects leave the space and deleted ones come back.</summary>
+        protected override void DoRollback()
+        {
+            foreach (var created in newObjects)
+            {
+                objects.Remove(created);
+            }
+
+            newObjects.Clear();
+            deletedObjects.Clear();
+        }
+
+        protected override void DoReload()
+        {
+            objects.Clear();
+            newObjects.Clear();
+            deletedObjects.Clear();
+        }
+    }
+}

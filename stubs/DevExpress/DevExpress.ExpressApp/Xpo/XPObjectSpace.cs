@@ -1,0 +1,301 @@
+// Stands in for DevExpress.ExpressApp.Xpo.XPObjectSpace (the XAF object space over an XPO unit of work), written from
+// this project's callers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using DevExpress.Data.Filtering;
+using DevExpress.Data.Filtering.Helpers;
+using DevExpress.ExpressApp.DC;
+using DevExpress.Xpo;
+using DevExpress.Xpo.Helpers;
+using DevExpress.Xpo.Metadata;
+
+namespace DevExpress.ExpressApp.Xpo
+{
+    /// <summary>Creates the unit of work an <see cref="XPObjectSpace"/> works in.</summary>
+    public delegate UnitOfWork CreateUnitOfWorkHandler();
+
+    /// <summary>
+    /// An object space over an XPO unit of work: objects are created, read, changed and deleted in <see cref="Session"/>
+    /// and <see cref="BaseObjectSpace.CommitChanges"/> commits it; the unit of work is disposed with the space.
+    /// </summary>
+    public class XPObjectSpace : BaseObjectSpace, ISessionProvider
+    {
+        private readonly CreateUnitOfWorkHandler createUnitOfWorkDelegate;
+        private UnitOfWork session;
+
+        public XPObjectSpace(ITypesInfo typesInfo, XpoTypeInfoSource xpoTypeInfoSource, CreateUnitOfWorkHandler createUnitOfWorkDelegate)
+            : this(typesInfo, xpoTypeInfoSource, 0, createUnitOfWorkDelegate)
+        {
+        }
+
+        public XPObjectSpace(ITypesInfo typesInfo, XpoTypeInfoSource xpoTypeInfoSource, ushort hostParametersMaxNumber, CreateUnitOfWorkHandler createUnitOfWorkDelegate)
+            : base(typesInfo, xpoTypeInfoSource)
+        {
+            XpoTypeInfoSource = xpoTypeInfoSource;
+            HostParametersMaxNumber = hostParametersMaxNumber;
+            this.createUnitOfWorkDelegate = createUnitOfWorkDelegate;
+            SetSession(RecreateUnitOfWork());
+        }
+
+        public XPObjectSpace(ITypesInfo typesInfo, XpoTypeInfoSource xpoTypeInfoSource, ushort hostParametersMaxNumber, UnitOfWork session)
+            : base(typesInfo, xpoTypeInfoSource)
+        {
+            XpoTypeInfoSource = xpoTypeInfoSource;
+            HostParametersMaxNumber = hostParametersMaxNumber;
+            SetSession(session);
+        }
+
+        public XpoTypeInfoSource XpoTypeInfoSource { get; }
+
+        /// <summary>How many parameters one query may take; 0 for no limit.</summary>
+        public ushort HostParametersMaxNumber { get; }
+
+        /// <summary>The unit of work of the space.</summary>
+        public UnitOfWork Session => session;
+
+        Session ISessionProvider.Session => session;
+
+        /// <summary>A new unit of work from the handler given to the constructor; null without one.</summary>
+        protected virtual UnitOfWork RecreateUnitOfWork() => createUnitOfWorkDelegate?.Invoke();
+
+        /// <summary>Puts the space onto another unit of work; changes of its objects mark the space modified.</summary>
+        protected virtual void SetSession(UnitOfWork newSession)
+        {
+            if (session != null)
+            {
+                session.ObjectChanged -= Session_ObjectChanged;
+            }
+
+            session = newSession;
+            if (session != null)
+            {
+                session.ObjectChanged += Session_ObjectChanged;
+            }
+        }
+
+        private void Session_ObjectChanged(object sender, ObjectChangeEventArgs e)
+        {
+            if (!IsDisposed && e.Object != null)
+            {
+                SetModified(e.Object);
+            }
+        }
+
+        private UnitOfWork ActiveSession => session ?? throw new InvalidOperationException("The object space has no unit of work.");
+
+        private XPClassInfo FindClassInfo(Type type) => type == null ? null : ActiveSession.Dictionary.QueryClassInfo(type);
+
+        /// <summary>Types XPO describes in the space's dictionary.</summary>
+        public override bool IsKnownType(Type type) => FindClassInfo(type) != null;
+
+        public override bool CanInstantiate(Type type)
+        {
+            var classInfo = FindClassInfo(type);
+            return classInfo != null && classInfo.IsPersistent && !type.IsAbstract && TypesInfo.CanInstantiate(type);
+        }
+
+        protected override object CreateObjectCore(Type type)
+        {
+            var classInfo = FindClassInfo(type);
+            if (classInfo == null)
+            {
+                throw new InvalidOperationException($"The type '{type.FullName}' is no XPO class the object space knows.");
+            }
+
+            var result = classInfo.CreateNewObject(ActiveSession);
+            AcceptNewObject(result);
+            return result;
+        }
+
+        public override IList GetObjects(Type type, CriteriaOperator criteria) => CreateCollection(type, criteria, null, false);
+
+        /// <summary>The objects of the type that fit the criteria: as stored, or with the space's changes when <paramref name="inTransaction"/>.</summary>
+        protected virtual IList CreateCollection(Type objectType, CriteriaOperator criteria, IList<SortProperty> sorting, bool inTransaction)
+        {
+            var classInfo = FindClassInfo(objectType) ?? throw new InvalidOperationException($"The type '{objectType.FullName}' is no XPO class the object space knows.");
+            ICollection found;
+            if (inTransaction)
+            {
+                found = ActiveSession.GetObjectsInTransaction(classInfo, criteria, false);
+            }
+            else
+            {
+                SortingCollection sortingCollection = null;
+                if (sorting != null && sorting.Count > 0)
+                {
+                    sortingCollection = new SortingCollection();
+                    sortingCollection.AddRange(sorting);
+                }
+
+                found = ActiveSession.GetObjects(classInfo, criteria, sortingCollection, 0, 0, false, false);
+            }
+
+            var result = new List<object>(found.Count);
+            foreach (var item in found)
+            {
+                result.Add(item);
+            }
+
+            return result;
+        }
+
+        public override object FindObject(Type type, CriteriaOperator criteria) => FindObject(type, criteria, false);
+
+        public object FindObject(Type type, CriteriaOperator criteria, bool inTransaction)
+        {
+            var behavior = inTransaction ? PersistentCriteriaEvaluationBehavior.InTransaction : PersistentCriteriaEvaluationBehavior.BeforeTransaction;
+            return ActiveSession.FindObject(behavior, type, criteria);
+        }
+
+        public override object GetObjectByKey(Type type, object key)
+        {
+            if (key == null)
+            {
+                return null;
+            }
+
+            return ActiveSession.GetObjectByKey(type, key);
+        }
+
+        public override object GetKeyValue(object obj)
+        {
+            if (obj != null && FindClassInfo(obj.GetType()) is XPClassInfo classInfo)
+            {
+                return classInfo.GetId(obj);
+            }
+
+            return base.GetKeyValue(obj);
+        }
+
+        public override bool IsNewObject(object obj) => obj != null && IsNewObjectCore(obj);
+
+        protected virtual bool IsNewObjectCore(object obj) => ActiveSession.IsNewObject(obj);
+
+        /// <summary>Whether the object belongs to the space's unit of work.</summary>
+        public override bool Contains(object obj)
+        {
+            return obj is ISessionProvider provider && ReferenceEquals(provider.Session, session);
+        }
+
+        /// <summary>The same record as an object of this space's unit of work; null when it has none.</summary>
+        public override object GetObject(object obj)
+        {
+            if (obj == null || Contains(obj))
+            {
+                return obj;
+            }
+
+            var classInfo = FindClassInfo(obj.GetType());
+            if (classInfo == null)
+            {
+                return obj;
+            }
+
+            return GetObjectInCurrentSession(obj, classInfo);
+        }
+
+        protected virtual object GetObjectInCurrentSession(object obj, XPClassInfo classInfo)
+        {
+            var result = GetObjectInCurrentSessionFromNestedSession(obj);
+            if (result != null)
+            {
+                return result;
+            }
+
+            var owner = (obj as ISessionProvider)?.Session;
+            if (owner != null && owner.IsNewObject(obj))
+            {
+                return null;
+            }
+
+            var key = classInfo.GetId(obj);
+            return key == null ? null : ActiveSession.GetObjectByKey(classInfo, key);
+        }
+
+        /// <summary>The parent object of an object of a nested unit of work working inside this space's unit of work.</summary>
+        protected object GetObjectInCurrentSessionFromNestedSession(object obj)
+        {
+            if ((obj as ISessionProvider)?.Session is NestedUnitOfWork nested && ReferenceEquals(nested.Parent, session))
+            {
+                return nested.GetParentObject(obj);
+            }
+
+            return null;
+        }
+
+        public override void Delete(object obj)
+        {
+            if (obj == null)
+            {
+                return;
+            }
+
+            if (obj is IEnumerable list && !(obj is string))
+            {
+                foreach (var item in list.Cast<object>().ToList())
+                {
+                    Delete(item);
+                }
+
+                return;
+            }
+
+            ActiveSession.Delete(obj);
+            SetModified(obj);
+        }
+
+        /// <summary>The criteria of the objects in the member's collection: those whose associated reference is the object.</summary>
+        protected virtual CriteriaOperator GetAssociatedCollectionCriteriaCore(object obj, IMemberInfo memberInfo)
+        {
+            var associated = memberInfo?.AssociatedMemberInfo;
+            if (obj == null || associated == null || associated.IsList)
+            {
+                return null;
+            }
+
+            return new BinaryOperator(new OperandProperty(associated.Name), new OperandValue(obj), BinaryOperatorType.Equal);
+        }
+
+        /// <summary>An evaluator that reads the objects' members (and collections) through the space's session.</summary>
+        public override ExpressionEvaluator GetExpressionEvaluator(Type type, CriteriaOperator criteria)
+        {
+            return new ExpressionEvaluator(new XpoEvaluatorContextDescriptor(ActiveSession), criteria, false);
+        }
+
+        /// <summary>A space over a nested unit of work of this one's, committing into it.</summary>
+        public override IObjectSpace CreateNestedObjectSpace()
+        {
+            return new XPObjectSpace(TypesInfo, XpoTypeInfoSource, HostParametersMaxNumber, ActiveSession.BeginNestedUnitOfWork());
+        }
+
+        /// <summary>Checks before a commit whether others changed the objects; XPO's own optimistic locking does that here.</summary>
+        protected virtual void CheckLocking()
+        {
+        }
+
+        protected override void DoCommit()
+        {
+            CheckLocking();
+            ActiveSession.CommitChanges();
+        }
+
+        protected override void DoRollback()
+        {
+            ActiveSession.DropChanges();
+        }
+
+        protected override void DoReload()
+        {
+            ActiveSession.DropChanges();
+        }
+
+        protected override void DisposeCore()
+        {
+            var current = session;
+            SetSession(null);
+            current?.Dispose();
+        }
+    }
+}

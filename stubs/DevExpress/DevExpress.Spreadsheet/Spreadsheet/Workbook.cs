@@ -1,0 +1,446 @@
+// Stands in for DevExpress.Spreadsheet (the workbook API: worksheets, cells, ranges, rows, columns and styles) and
+// DevExpress.Office.DocumentUnit, written from this project's callers. It hands the work on to ClosedXML: a Workbook
+// wraps a ClosedXML workbook, which reads and writes the xlsx files.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using ClosedXML.Excel;
+
+namespace DevExpress.Office
+{
+    /// <summary>The unit sizes (column widths) are given in.</summary>
+    public enum DocumentUnit
+    {
+        /// <summary>1/300 inch.</summary>
+        Document,
+        Inch,
+        Millimeter,
+        Centimeter,
+        Point
+    }
+}
+
+namespace DevExpress.Spreadsheet
+{
+    public enum DocumentFormat
+    {
+        Xlsx
+    }
+
+    public enum BuiltInStyleId
+    {
+        Output,
+        Explanatory
+    }
+
+    /// <summary>A named cell style.</summary>
+    public class Style
+    {
+        internal Style(string name, Action<IXLStyle> apply)
+        {
+            Name = name;
+            Apply = apply;
+        }
+
+        public string Name { get; }
+
+        internal Action<IXLStyle> Apply { get; }
+    }
+
+    public class StyleCollection
+    {
+        private readonly Dictionary<BuiltInStyleId, Style> builtIn = new Dictionary<BuiltInStyleId, Style>
+        {
+            [BuiltInStyleId.Output] = new Style("Output", s =>
+            {
+                s.Font.Bold = true;
+                s.Font.FontColor = XLColor.FromArgb(0x3F, 0x3F, 0x3F);
+                s.Fill.PatternType = XLFillPatternValues.Solid;
+                s.Fill.BackgroundColor = XLColor.FromArgb(0xF2, 0xF2, 0xF2);
+                s.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                s.Border.OutsideBorderColor = XLColor.FromArgb(0x3F, 0x3F, 0x3F);
+            }),
+            [BuiltInStyleId.Explanatory] = new Style("Explanatory Text", s =>
+            {
+                s.Font.Italic = true;
+                s.Font.FontColor = XLColor.FromArgb(0x7F, 0x7F, 0x7F);
+            }),
+        };
+
+        public Style this[BuiltInStyleId id] => builtIn[id];
+    }
+
+    /// <summary>A cell value: text, a number, a boolean, a date or nothing.</summary>
+    public class CellValue
+    {
+        private readonly object value;
+
+        private CellValue(object value)
+        {
+            this.value = value;
+        }
+
+        public static readonly CellValue Empty = new CellValue(null);
+
+        /// <summary>The text of a text value; null for other values.</summary>
+        public string TextValue => value as string;
+
+        public static implicit operator CellValue(string text) => text == null ? Empty : new CellValue(text);
+
+        internal static CellValue FromXL(XLCellValue xlValue)
+        {
+            switch (xlValue.Type)
+            {
+                case XLDataType.Text:
+                    return new CellValue(xlValue.GetText());
+                case XLDataType.Number:
+                    return new CellValue(xlValue.GetNumber());
+                case XLDataType.Boolean:
+                    return new CellValue(xlValue.GetBoolean());
+                case XLDataType.DateTime:
+                    return new CellValue(xlValue.GetDateTime());
+                case XLDataType.TimeSpan:
+                    return new CellValue(xlValue.GetTimeSpan());
+                default:
+                    return Empty;
+            }
+        }
+
+        internal XLCellValue ToXL()
+        {
+            switch (value)
+            {
+                case string text:
+                    return text;
+                case double number:
+                    return number;
+                case bool boolean:
+                    return boolean;
+                case DateTime dateTime:
+                    return dateTime;
+                case TimeSpan timeSpan:
+                    return timeSpan;
+                default:
+                    return Blank.Value;
+            }
+        }
+
+        /// <summary>The value as text; numbers and dates in the invariant culture; empty for no value.</summary>
+        public override string ToString()
+        {
+            switch (value)
+            {
+                case null:
+                    return string.Empty;
+                case double number:
+                    return number.ToString("R", CultureInfo.InvariantCulture);
+                case IFormattable formattable:
+                    return formattable.ToString(null, CultureInfo.InvariantCulture);
+                default:
+                    return value.ToString();
+            }
+        }
+    }
+
+    public class Cell
+    {
+        private readonly IXLCell cell;
+
+        internal Cell(IXLCell cell)
+        {
+            this.cell = cell;
+        }
+
+        public CellValue Value
+        {
+            get => CellValue.FromXL(cell.Value);
+            set => cell.Value = (value ?? CellValue.Empty).ToXL();
+        }
+
+        public Style Style
+        {
+            set => value?.Apply(cell.Style);
+        }
+    }
+
+    /// <summary>A block of cells; cells are addressed relative to its top left cell, also beyond its bounds.</summary>
+    public class CellRange
+    {
+        private readonly IXLWorksheet worksheet;
+        private readonly int firstRow;
+        private readonly int firstColumn;
+
+        internal CellRange(IXLWorksheet worksheet, int firstRow, int firstColumn, int rowCount, int columnCount)
+        {
+            this.worksheet = worksheet;
+            this.firstRow = firstRow;
+            this.firstColumn = firstColumn;
+            RowCount = rowCount;
+            ColumnCount = columnCount;
+        }
+
+        public int RowCount { get; }
+
+        public int ColumnCount { get; }
+
+        public Cell this[int rowOffset, int columnOffset] => new Cell(worksheet.Cell(firstRow + rowOffset, firstColumn + columnOffset));
+    }
+
+    public class Protection
+    {
+        private readonly Func<IXLStyle> style;
+
+        internal Protection(Func<IXLStyle> style)
+        {
+            this.style = style;
+        }
+
+        public bool Locked
+        {
+            get => style().Protection.Locked;
+            set => style().Protection.Locked = value;
+        }
+    }
+
+    public class SpreadsheetFont
+    {
+        private readonly Func<IXLStyle> style;
+
+        internal SpreadsheetFont(Func<IXLStyle> style)
+        {
+            this.style = style;
+        }
+
+        public bool Bold
+        {
+            get => style().Font.Bold;
+            set => style().Font.Bold = value;
+        }
+    }
+
+    public class Column
+    {
+        private readonly Worksheet worksheet;
+        private readonly IXLColumn column;
+
+        internal Column(Worksheet worksheet, IXLColumn column)
+        {
+            this.worksheet = worksheet;
+            this.column = column;
+            Protection = new Protection(() => column.Style);
+        }
+
+        /// <summary>The width in the workbook's <see cref="Workbook.Unit"/>.</summary>
+        public double Width
+        {
+            get => worksheet.Workbook.CharactersToUnit(column.Width);
+            set => column.Width = worksheet.Workbook.UnitToCharacters(value);
+        }
+
+        public Protection Protection { get; }
+    }
+
+    public class Row
+    {
+        private readonly IXLRow row;
+
+        internal Row(IXLRow row)
+        {
+            this.row = row;
+            Protection = new Protection(() => row.Style);
+            Font = new SpreadsheetFont(() => row.Style);
+        }
+
+        public Protection Protection { get; }
+
+        public SpreadsheetFont Font { get; }
+
+        public Style Style
+        {
+            set => value?.Apply(row.Style);
+        }
+    }
+
+    public class ColumnCollection
+    {
+        private readonly Worksheet worksheet;
+
+        internal ColumnCollection(Worksheet worksheet)
+        {
+            this.worksheet = worksheet;
+        }
+
+        public Column this[int index] => new Column(worksheet, worksheet.XLWorksheet.Column(index + 1));
+    }
+
+    public class RowCollection
+    {
+        private readonly Worksheet worksheet;
+
+        internal RowCollection(Worksheet worksheet)
+        {
+            this.worksheet = worksheet;
+        }
+
+        public Row this[int index] => new Row(worksheet.XLWorksheet.Row(index + 1));
+    }
+
+    public class Worksheet
+    {
+        private int frozenRows;
+        private int frozenColumns;
+
+        internal Worksheet(Workbook workbook, IXLWorksheet worksheet)
+        {
+            Workbook = workbook;
+            XLWorksheet = worksheet;
+            Columns = new ColumnCollection(this);
+            Rows = new RowCollection(this);
+        }
+
+        internal Workbook Workbook { get; }
+
+        internal IXLWorksheet XLWorksheet { get; }
+
+        public string Name
+        {
+            get => XLWorksheet.Name;
+            set => XLWorksheet.Name = value;
+        }
+
+        public ColumnCollection Columns { get; }
+
+        public RowCollection Rows { get; }
+
+        /// <summary>A cell by its A1 reference.</summary>
+        public Cell this[string reference] => new Cell(XLWorksheet.Cell(reference));
+
+        /// <summary>A cell by zero-based row and column.</summary>
+        public Cell this[int rowIndex, int columnIndex] => new Cell(XLWorksheet.Cell(rowIndex + 1, columnIndex + 1));
+
+        /// <summary>The block from the first to the last used cell; the first cell alone for an empty sheet.</summary>
+        public CellRange GetUsedRange()
+        {
+            var used = XLWorksheet.RangeUsed();
+            if (used == null)
+            {
+                return new CellRange(XLWorksheet, 1, 1, 1, 1);
+            }
+
+            var first = used.FirstCell().Address;
+            return new CellRange(XLWorksheet, first.RowNumber, first.ColumnNumber, used.RowCount(), used.ColumnCount());
+        }
+
+        /// <summary>Keeps the rows up to and including <paramref name="rowOffset"/> in view.</summary>
+        public void FreezeRows(int rowOffset)
+        {
+            frozenRows = rowOffset + 1;
+            XLWorksheet.SheetView.Freeze(frozenRows, frozenColumns);
+        }
+
+        /// <summary>Keeps the columns up to and including <paramref name="columnOffset"/> in view.</summary>
+        public void FreezeColumns(int columnOffset)
+        {
+            frozenColumns = columnOffset + 1;
+            XLWorksheet.SheetView.Freeze(frozenRows, frozenColumns);
+        }
+    }
+
+    public class WorksheetCollection : IEnumerable<Worksheet>
+    {
+        private readonly Workbook workbook;
+
+        internal WorksheetCollection(Workbook workbook)
+        {
+            this.workbook = workbook;
+        }
+
+        public int Count => workbook.XLWorkbook.Worksheets.Count;
+
+        public Worksheet this[int index] => new Worksheet(workbook, workbook.XLWorkbook.Worksheet(index + 1));
+
+        /// <summary>Adds a sheet at the end, named "SheetN" by the first free number.</summary>
+        public Worksheet Add()
+        {
+            var number = Count + 1;
+            while (workbook.XLWorkbook.Worksheets.Contains("Sheet" + number.ToString(CultureInfo.InvariantCulture)))
+            {
+                number++;
+            }
+
+            return new Worksheet(workbook, workbook.XLWorkbook.AddWorksheet("Sheet" + number.ToString(CultureInfo.InvariantCulture)));
+        }
+
+        public IEnumerator<Worksheet> GetEnumerator() => workbook.XLWorkbook.Worksheets.Select(w => new Worksheet(workbook, w)).ToList().GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>A workbook; a new one has one empty sheet.</summary>
+    public class Workbook : IDisposable
+    {
+        public Workbook()
+        {
+            XLWorkbook = new XLWorkbook();
+            XLWorkbook.AddWorksheet("Sheet1");
+            Worksheets = new WorksheetCollection(this);
+        }
+
+        internal XLWorkbook XLWorkbook { get; private set; }
+
+        public WorksheetCollection Worksheets { get; }
+
+        public StyleCollection Styles { get; } = new StyleCollection();
+
+        /// <summary>The unit of sizes such as column widths.</summary>
+        public Office.DocumentUnit Unit { get; set; } = Office.DocumentUnit.Document;
+
+        /// <summary>Replaces the content with the document read from the stream.</summary>
+        public void LoadDocument(Stream stream, DocumentFormat format)
+        {
+            if (stream == null)
+            {
+                throw new ArgumentNullException(nameof(stream));
+            }
+
+            var loaded = new XLWorkbook(stream);
+            XLWorkbook.Dispose();
+            XLWorkbook = loaded;
+        }
+
+        public void SaveDocument(string fileName, DocumentFormat format)
+        {
+            XLWorkbook.SaveAs(fileName);
+        }
+
+        // Column widths are kept in characters of the default font (about 7 pixels plus 5 pixels of padding at 96 dpi).
+        private double UnitToPixels(double value)
+        {
+            switch (Unit)
+            {
+                case Office.DocumentUnit.Inch:
+                    return value * 96;
+                case Office.DocumentUnit.Millimeter:
+                    return value * 96 / 25.4;
+                case Office.DocumentUnit.Centimeter:
+                    return value * 96 / 2.54;
+                case Office.DocumentUnit.Point:
+                    return value * 96 / 72;
+                default:
+                    return value * 96 / 300;
+            }
+        }
+
+        internal double UnitToCharacters(double value) => Math.Max(0, (UnitToPixels(value) - 5) / 7);
+
+        internal double CharactersToUnit(double characters) => (characters * 7 + 5) / UnitToPixels(1);
+
+        public void Dispose()
+        {
+            XLWorkbook?.Dispose();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using DevExpress.Xpo.Metadata;
+
+namespace VELTETOR.Xpo.Tests;
+
+/// <summary>
+/// A model type as 028's BusinessModelType gives it: stored by its key.
+/// </summary>
+internal sealed class TestModelType(int key) : IModelType
+{
+    public int Key { get; } = key;
+
+    public XPClassInfo ClassInfo => null;
+}
