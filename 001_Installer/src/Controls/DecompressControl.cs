@@ -19,9 +19,12 @@ namespace Installer.Controls
     /// </summary>
     public partial class DecompressControl : UserControl, IWizardControl
     {
+        private readonly WizardTaskPage taskPage;
+
         public DecompressControl()
         {
             InitializeComponent();
+            taskPage = new WizardTaskPage(this, () => WizardFrame.Of(ParentForm as DecompressForm), btnDecompress, null, lblOK, lblError, richTextBoxLog);
         }
 
         /// <summary>
@@ -29,24 +32,19 @@ namespace Installer.Controls
         /// </summary>
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public bool IsCorrectDecompress { get; set; }
+        public bool IsCorrectDecompress { get => taskPage.Done; set => taskPage.Done = value; }
 
         public void PageInit()
         {
             ResourceHelper.ApplyCurrentLanguageResources(this);
 
-            if (ParentForm is DecompressForm form)
-            {
-                form.NextButton.Enabled = IsCorrectDecompress;
-                form.ProgressBar.Visible = false;
-            }
+            WizardFrame.Of(ParentForm as DecompressForm)?.ShowPage(IsCorrectDecompress);
 
             lblError.Visible = false;
             lblOK.Visible = IsCorrectDecompress;
             btnDecompress.Enabled = !IsCorrectDecompress;
 
-            string rtfText = LocalizationResource.ResourceManager.GetString("DecompressControl_lblWelcomeText_RTF", LocalizationResource.Culture) ?? string.Empty;
-            lblWelcomeText.Rtf = rtfText.Replace("{0}", SettingInstaller.AppName ?? SettingResource.AppName);
+            WizardTaskPage.SetWelcomeText(lblWelcomeText, "DecompressControl_lblWelcomeText_RTF", SettingInstaller.AppName ?? SettingResource.AppName);
         }
 
         /// <summary>
@@ -67,7 +65,7 @@ namespace Installer.Controls
 
         private async void BtnDecompress_Click(object sender, EventArgs e)
         {
-            if (ParentForm is not DecompressForm form)
+            if (WizardFrame.Of(ParentForm as DecompressForm) is not { } form)
             {
                 return;
             }
@@ -88,7 +86,7 @@ namespace Installer.Controls
                 SettingInstaller.Init(null);
                 if (!RegistryManager.CheckRuntimeInstallation(RegistryManager.DotNetRuntime.NETCoreApp, SettingInstaller.NetVersion))
                 {
-                    UpdateLog(string.Format(LocalizationResource.DecompressControl_Log_NoNETSupportInstalled, SettingInstaller.NetVersion), LogMessageType.Warning);
+                    taskPage.Log(string.Format(LocalizationResource.DecompressControl_Log_NoNETSupportInstalled, SettingInstaller.NetVersion), LogMessageType.Warning);
                 }
 
                 IsCorrectDecompress = true;
@@ -99,16 +97,13 @@ namespace Installer.Controls
             {
                 lblError.Text = ex is InstallerException ? ex.Message : string.Format(LocalizationResource.DecompressErr, ex.Message);
                 lblError.Visible = true;
-                UpdateLog(lblError.Text, LogMessageType.Error);
+                taskPage.Log(lblError.Text, LogMessageType.Error);
             }
             finally
             {
                 Cursor = Cursors.Default;
                 btnDecompress.Enabled = !IsCorrectDecompress;
-                form.NextButton.Enabled = IsCorrectDecompress;
-                form.CloseButton.Enabled = true;
-                form.ProgressBar.Visible = false;
-                form.ProgressBar.Style = ProgressBarStyle.Marquee;
+                form.EndTask(IsCorrectDecompress);
             }
         }
 
@@ -138,10 +133,10 @@ namespace Installer.Controls
                     {
                         Directory.CreateDirectory(Path.GetDirectoryName(target)!);
                         entry.ExtractToFile(target, true);
-                        UpdateLog(entry.FullName);
+                        taskPage.Log(entry.FullName);
                     }
 
-                    UpdateProgressBar(++done * 100 / archive.Entries.Count);
+                    taskPage.SetProgress(++done * 100 / archive.Entries.Count);
                 }
             }
             catch (Exception ex)
@@ -150,25 +145,6 @@ namespace Installer.Controls
             }
 
             return LocalizationResource.DecompressFinished;
-        }
-
-        private void UpdateProgressBar(int progress)
-        {
-            if (InvokeRequired)
-            {
-                Invoke(new Action<int>(UpdateProgressBar), progress);
-                return;
-            }
-
-            if (ParentForm is DecompressForm form)
-            {
-                form.ProgressBar.Value = progress;
-            }
-        }
-
-        private void UpdateLog(string message, LogMessageType messageType = LogMessageType.Info)
-        {
-            richTextBoxLog.UpdateLog(message, messageType);
         }
 
         private void BtnLanguageCs_Click(object sender, EventArgs e)

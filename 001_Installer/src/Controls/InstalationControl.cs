@@ -19,11 +19,12 @@ namespace Installer.Controls
     {
         private readonly string DEPLOYMENT_FILE_LOCATION = Utils.GetDeploymentYamlFilePath();
 
-        private CancellationTokenSource canceltoken = new();
+        private readonly WizardTaskPage taskPage;
 
         public InstalationControl()
         {
             InitializeComponent();
+            taskPage = new WizardTaskPage(this, () => WizardFrame.Of(ParentForm as WizardInstalationForm), btnInstall, btnCancel, lblOK, lblError, richTextBoxLog);
             // The CheckedChanged handler shows the log.
             checkBox1.Checked = true;
         }
@@ -33,27 +34,11 @@ namespace Installer.Controls
         /// </summary>
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public bool IsCorrectInstall { get; private set; }
+        public bool IsCorrectInstall { get => taskPage.Done; private set => taskPage.Done = value; }
 
         public void PageInit()
         {
-            ResourceHelper.ApplyCurrentLanguageResources(this);
-
-            if (ParentForm is WizardInstalationForm form)
-            {
-                form.PreviousButton.Enabled = !IsCorrectInstall;
-                form.NextButton.Enabled = IsCorrectInstall;
-                form.ProgressBar.Visible = false;
-            }
-
-            lblError.Text = string.Empty;
-            lblError.Visible = false;
-            lblOK.Visible = IsCorrectInstall;
-            btnInstall.Enabled = !IsCorrectInstall;
-            btnCancel.Visible = false;
-
-            string rtfText = LocalizationResource.ResourceManager.GetString("InstalationControl_lblWelcomeText_RTF", LocalizationResource.Culture) ?? string.Empty;
-            lblWelcomeText.Rtf = rtfText.Replace("{0}", SettingInstaller.AppName ?? "");
+            taskPage.PageInit(lblWelcomeText, "InstalationControl_lblWelcomeText_RTF");
         }
 
         /// <summary>
@@ -71,72 +56,33 @@ namespace Installer.Controls
 
         private async void BtnInstall_Click(object sender, EventArgs e)
         {
-            if (ParentForm is not WizardInstalationForm wizardForm)
-            {
-                return;
-            }
-
-            Cursor = Cursors.WaitCursor;
-            wizardForm.PreviousButton.Enabled = false;
-            wizardForm.NextButton.Enabled = false;
-            wizardForm.CloseButton.Enabled = false;
-            wizardForm.ProgressBar.Visible = true;
-            wizardForm.ProgressBar.Style = ProgressBarStyle.Blocks;
-            btnInstall.Enabled = false;
-            btnCancel.Visible = true;
-            richTextBoxLog.Clear();
-            lblError.Visible = false;
-            lblOK.Visible = false;
-            canceltoken = new CancellationTokenSource();
-
-            try
-            {
-                string result = await RunInstallAsync(canceltoken.Token).ConfigureAwait(true);
-                IsCorrectInstall = true;
-                lblOK.Text = result;
-                lblOK.Visible = true;
-            }
-            catch (Exception ex)
-            {
-                OnTaskFailed(ex);
-            }
-            finally
-            {
-                Cursor = Cursors.Default;
-                wizardForm.PreviousButton.Enabled = !IsCorrectInstall;
-                wizardForm.NextButton.Enabled = IsCorrectInstall;
-                wizardForm.CloseButton.Enabled = true;
-                wizardForm.ProgressBar.Visible = false;
-                wizardForm.ProgressBar.Style = ProgressBarStyle.Marquee;
-                btnInstall.Enabled = !IsCorrectInstall;
-                btnCancel.Visible = false;
-            }
+            await taskPage.RunAsync(RunInstallAsync, LocalizationResource.InstallationCanceledByUser).ConfigureAwait(true);
         }
 
         private Task<string> RunInstallAsync(CancellationToken cancellationToken)
         {
             return Task.Run(() =>
             {
-                UpdateProgressBar(2);
-                UpdateLog(LocalizationResource.StartingInstallation);
+                taskPage.SetProgress(2);
+                taskPage.Log(LocalizationResource.StartingInstallation);
 
                 Dictionary<string, object> settings = YamlParser.GetYamlValue(DEPLOYMENT_FILE_LOCATION);
-                string installPath = settings.TryGetValue("installer-BaseDir", out object? baseDir) ? baseDir?.ToString() ?? string.Empty : string.Empty;
+                string installPath = WizardTaskPage.GetSetting(settings, "installer-BaseDir", string.Empty);
                 if (string.IsNullOrWhiteSpace(installPath))
                 {
                     throw new InstallerException(LocalizationResource.PathTools_PathCannotBeNullOrEmpty);
                 }
 
-                ProcessInstaller.CopyApplications(settings, UpdateLogInfo);
+                ProcessInstaller.CopyApplications(settings, taskPage.LogInfo);
                 cancellationToken.ThrowIfCancellationRequested();
-                UpdateProgressBar(90);
+                taskPage.SetProgress(90);
 
-                UpdateLog(LocalizationResource.CopyingUninstallFiles);
-                ProcessInstaller.CopyUninstallFiles(installPath, UpdateLogInfo);
-                UpdateProgressBar(95);
+                taskPage.Log(LocalizationResource.CopyingUninstallFiles);
+                ProcessInstaller.CopyUninstallFiles(installPath, taskPage.LogInfo);
+                taskPage.SetProgress(95);
 
-                RegistryManager.AddToInstalledPrograms(installPath, settings.TryGetValue("language", out object? language) ? language?.ToString() ?? "cs" : "cs");
-                UpdateProgressBar(100);
+                RegistryManager.AddToInstalledPrograms(installPath, WizardTaskPage.GetSetting(settings, "language", "cs"));
+                taskPage.SetProgress(100);
 
                 return LocalizationResource.InstallationSuccessfullyCompleted;
             }, cancellationToken);
@@ -144,68 +90,18 @@ namespace Installer.Controls
 
         private void BtnCancel_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show(LocalizationResource.ConfirmCancelInstallation, LocalizationResource.CancelConfirmationTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-            {
-                // Copying stops before the installation is recorded.
-                canceltoken.Cancel();
-                UpdateLog(LocalizationResource.InstallationCancelled);
-            }
-        }
-
-        private void OnTaskFailed(Exception ex)
-        {
-            if (ex is InstallerException)
-            {
-                lblError.Text = ex.Message;
-            }
-            else if (ex is OperationCanceledException)
-            {
-                lblError.Text = LocalizationResource.InstallationCanceledByUser;
-            }
-            else
-            {
-                lblError.Text = string.Format(LocalizationResource.UnexpectedErrorOccurred, ex.Message);
-            }
-
-            UpdateLog(lblError.Text, LogMessageType.Error);
-            lblError.Visible = true;
-        }
-
-        private void UpdateProgressBar(int progress)
-        {
-            if (InvokeRequired)
-            {
-                Invoke(new Action<int>(UpdateProgressBar), progress);
-                return;
-            }
-
-            if (ParentForm is WizardInstalationForm wizardForm)
-            {
-                wizardForm.ProgressBar.Value = progress;
-            }
-        }
-
-        private void UpdateLog(string message, LogMessageType messageType = LogMessageType.Info)
-        {
-            richTextBoxLog.UpdateLog(message, messageType);
-        }
-
-        private void UpdateLogInfo(string message)
-        {
-            UpdateLog(message, LogMessageType.Info);
+            // Copying stops before the installation is recorded.
+            taskPage.ConfirmCancel(LocalizationResource.ConfirmCancelInstallation, LocalizationResource.InstallationCancelled);
         }
 
         private void CheckBox1_CheckedChanged(object sender, EventArgs e)
         {
-            richTextBoxLog.Visible = checkBox1.Checked;
+            taskPage.ShowLog(checkBox1.Checked);
         }
 
         private void BtnCopyLogText_Click(object sender, EventArgs e)
         {
-            if (!string.IsNullOrEmpty(richTextBoxLog.Text))
-            {
-                Clipboard.SetText(richTextBoxLog.Text);
-            }
+            taskPage.CopyLog();
         }
 
         protected override void Dispose(bool disposing)
@@ -215,7 +111,7 @@ namespace Installer.Controls
                 components.Dispose();
             }
 
-            canceltoken.Dispose();
+            taskPage?.Dispose();
             base.Dispose(disposing);
         }
     }

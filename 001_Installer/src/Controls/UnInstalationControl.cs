@@ -21,7 +21,7 @@ namespace Installer.Controls
     {
         private readonly string DEPLOYMENT_FILE_LOCATION = Utils.GetDeploymentYamlFilePath();
 
-        private CancellationTokenSource canceltoken = new();
+        private readonly WizardTaskPage taskPage;
 
         /// <summary>
         /// Folder of the removed installation, kept for the last step at Finish.
@@ -31,6 +31,7 @@ namespace Installer.Controls
         public UnInstalationControl()
         {
             InitializeComponent();
+            taskPage = new WizardTaskPage(this, () => WizardFrame.Of(ParentForm as WizardChangeForm), btnUninstall, btnCancel, lblOK, lblError, richTextBoxLog);
             checkBox1.Checked = true;
         }
 
@@ -39,28 +40,11 @@ namespace Installer.Controls
         /// </summary>
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public bool IsCorrectUnInstall { get; set; }
+        public bool IsCorrectUnInstall { get => taskPage.Done; set => taskPage.Done = value; }
 
         public void PageInit()
         {
-            ResourceHelper.ApplyCurrentLanguageResources(this);
-
-            if (ParentForm is WizardChangeForm form)
-            {
-                form.PreviousButton.Visible = true;
-                form.PreviousButton.Enabled = !IsCorrectUnInstall;
-                form.NextButton.Enabled = IsCorrectUnInstall;
-                form.ProgressBar.Visible = false;
-            }
-
-            lblError.Text = string.Empty;
-            lblError.Visible = false;
-            lblOK.Visible = IsCorrectUnInstall;
-            btnUninstall.Enabled = !IsCorrectUnInstall;
-            btnCancel.Visible = false;
-
-            string rtfText = LocalizationResource.ResourceManager.GetString("UnInstalationControl_lblWelcomeText_RTF", LocalizationResource.Culture) ?? string.Empty;
-            lblWelcomeText.Rtf = rtfText.Replace("{0}", SettingInstaller.AppName ?? "");
+            taskPage.PageInit(lblWelcomeText, "UnInstalationControl_lblWelcomeText_RTF", showPrevious: true);
         }
 
         /// <summary>
@@ -87,57 +71,21 @@ namespace Installer.Controls
             return new PagNextResult(true, typeof(VelcomeChangeControl));
         }
 
+        /// <summary>
+        /// A failed step is logged where it fails, so the error shown at the end is not logged
+        /// again.
+        /// </summary>
         private async void BtnUninstall_Click(object sender, EventArgs e)
         {
-            if (ParentForm is not WizardChangeForm wizardForm)
-            {
-                return;
-            }
-
-            Cursor = Cursors.WaitCursor;
-            wizardForm.PreviousButton.Enabled = false;
-            wizardForm.NextButton.Enabled = false;
-            wizardForm.CloseButton.Enabled = false;
-            wizardForm.ProgressBar.Visible = true;
-            wizardForm.ProgressBar.Style = ProgressBarStyle.Blocks;
-            btnUninstall.Enabled = false;
-            btnCancel.Visible = true;
-            richTextBoxLog.Clear();
-            lblError.Visible = false;
-            lblOK.Visible = false;
-            canceltoken = new CancellationTokenSource();
-
-            try
-            {
-                string result = await RunUnInstallAsync(canceltoken.Token).ConfigureAwait(true);
-                IsCorrectUnInstall = true;
-                lblOK.Text = result;
-                lblOK.Visible = true;
-                wizardForm.NextButton.Text = LocalizationResource.FinishInstallControl_FinishButton;
-            }
-            catch (Exception ex)
-            {
-                OnTaskFailed(ex);
-            }
-            finally
-            {
-                Cursor = Cursors.Default;
-                wizardForm.PreviousButton.Enabled = !IsCorrectUnInstall;
-                wizardForm.NextButton.Enabled = IsCorrectUnInstall;
-                wizardForm.CloseButton.Enabled = true;
-                wizardForm.ProgressBar.Visible = false;
-                wizardForm.ProgressBar.Style = ProgressBarStyle.Marquee;
-                btnUninstall.Enabled = !IsCorrectUnInstall;
-                btnCancel.Visible = false;
-            }
+            await taskPage.RunAsync(RunUnInstallAsync, LocalizationResource.UninstallationCancelledByUser, logError: false, finishText: LocalizationResource.FinishInstallControl_FinishButton).ConfigureAwait(true);
         }
 
         private Task<string> RunUnInstallAsync(CancellationToken cancellationToken)
         {
             return Task.Run(() =>
             {
-                UpdateProgressBar(2);
-                UpdateLog(LocalizationResource.UninstallationStarting);
+                taskPage.SetProgress(2);
+                taskPage.Log(LocalizationResource.UninstallationStarting);
 
                 bool isInstalled;
                 (isInstalled, installPath) = RegistryManager.IsApplicationInstalled();
@@ -146,24 +94,24 @@ namespace Installer.Controls
                     throw new InstallerException(LocalizationResource.RegistryNotFound);
                 }
 
-                Utils.KillDesktopApp(UpdateLogInfo);
+                Utils.KillDesktopApp(taskPage.LogInfo);
                 Dictionary<string, object> settings = YamlParser.GetYamlValue(DEPLOYMENT_FILE_LOCATION);
                 RemoveIISApplications(settings);
                 cancellationToken.ThrowIfCancellationRequested();
-                UpdateProgressBar(20);
+                taskPage.SetProgress(20);
 
                 var errors = new List<string>();
-                UpdateLog(LocalizationResource.UninstallRemovingInstallDirectory);
+                taskPage.Log(LocalizationResource.UninstallRemovingInstallDirectory);
                 RunStep(LocalizationResource.UninstallInstallDirRemovalError, errors, () => RemoveFolders(settings));
-                UpdateProgressBar(80);
+                taskPage.SetProgress(80);
 
-                UpdateLog(LocalizationResource.UninstallRemovingRegistry);
+                taskPage.Log(LocalizationResource.UninstallRemovingRegistry);
                 RunStep(LocalizationResource.UninstallRegistryRemovalError, errors, RegistryManager.RemoveDesktopRegistryEntries);
-                UpdateProgressBar(90);
+                taskPage.SetProgress(90);
 
-                UpdateLog(LocalizationResource.UninstallRemovingShortcuts);
+                taskPage.Log(LocalizationResource.UninstallRemovingShortcuts);
                 RunStep(LocalizationResource.UninstallShortcutsRemovalError, errors, ProcessInstaller.RemoveShortcuts);
-                UpdateProgressBar(100);
+                taskPage.SetProgress(100);
 
                 if (errors.Count > 0)
                 {
@@ -184,7 +132,7 @@ namespace Installer.Controls
             {
                 string message = string.Format(errorFormat, ex.Message);
                 errors.Add(message);
-                UpdateLog(message, LogMessageType.Error);
+                taskPage.Log(message, LogMessageType.Error);
             }
         }
 
@@ -201,20 +149,20 @@ namespace Installer.Controls
                 return;
             }
 
-            string siteName = settings.TryGetValue("IIS-site-name", out object? site) ? site?.ToString() ?? string.Empty : string.Empty;
+            string siteName = WizardTaskPage.GetSetting(settings, "IIS-site-name", string.Empty);
             if (webApiEnabled && settings.TryGetValue("IIS-app-name", out object? appName))
             {
-                IISTools.DeleteApplication(siteName, appName?.ToString() ?? string.Empty, UpdateLogInfo);
+                IISTools.DeleteApplication(siteName, appName?.ToString() ?? string.Empty, taskPage.LogInfo);
             }
 
             if (portalEnabled && settings.TryGetValue("portal-ISS-app-name", out object? portalAppName))
             {
-                IISTools.DeleteApplication(siteName, portalAppName?.ToString() ?? string.Empty, UpdateLogInfo);
+                IISTools.DeleteApplication(siteName, portalAppName?.ToString() ?? string.Empty, taskPage.LogInfo);
             }
 
             if (settings.TryGetValue("IIS-app-pool", out object? pool))
             {
-                IISTools.DeleteApplicationPool(pool?.ToString() ?? string.Empty, UpdateLogInfo);
+                IISTools.DeleteApplicationPool(pool?.ToString() ?? string.Empty, taskPage.LogInfo);
             }
         }
 
@@ -228,13 +176,13 @@ namespace Installer.Controls
             foreach (string folder in ProcessInstaller.GetApplicationFolders(settings)
                 .Where(f => Directory.Exists(f) && !Path.GetFullPath(f).StartsWith(root, StringComparison.OrdinalIgnoreCase)))
             {
-                PathTools.DeleteDirectoryContents(folder, UpdateLogInfo);
+                PathTools.DeleteDirectoryContents(folder, taskPage.LogInfo);
                 Directory.Delete(folder, true);
             }
 
             if (IsRunningFromInstallation())
             {
-                PathTools.DeleteDirectoryContents(installPath, UpdateLogInfo);
+                PathTools.DeleteDirectoryContents(installPath, taskPage.LogInfo);
             }
             else if (Directory.Exists(installPath))
             {
@@ -250,66 +198,17 @@ namespace Installer.Controls
 
         private void BtnCancel_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show(LocalizationResource.UninstallCancelConfirmation, LocalizationResource.CancelConfirmationTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-            {
-                canceltoken.Cancel();
-                UpdateLog(LocalizationResource.UninstallationCancelledByUser);
-            }
-        }
-
-        private void OnTaskFailed(Exception ex)
-        {
-            if (ex is InstallerException)
-            {
-                lblError.Text = ex.Message;
-            }
-            else if (ex is OperationCanceledException)
-            {
-                lblError.Text = LocalizationResource.UninstallationCancelledByUser;
-            }
-            else
-            {
-                lblError.Text = string.Format(LocalizationResource.UnexpectedErrorOccurred, ex.Message);
-            }
-
-            lblError.Visible = true;
-        }
-
-        private void UpdateProgressBar(int progress)
-        {
-            if (InvokeRequired)
-            {
-                Invoke(new Action<int>(UpdateProgressBar), progress);
-                return;
-            }
-
-            if (ParentForm is WizardChangeForm wizardForm)
-            {
-                wizardForm.ProgressBar.Value = progress;
-            }
-        }
-
-        private void UpdateLog(string message, LogMessageType messageType = LogMessageType.Info)
-        {
-            richTextBoxLog.UpdateLog(message, messageType);
-        }
-
-        private void UpdateLogInfo(string message)
-        {
-            UpdateLog(message, LogMessageType.Info);
+            taskPage.ConfirmCancel(LocalizationResource.UninstallCancelConfirmation, LocalizationResource.UninstallationCancelledByUser);
         }
 
         private void CheckBox1_CheckedChanged(object sender, EventArgs e)
         {
-            richTextBoxLog.Visible = checkBox1.Checked;
+            taskPage.ShowLog(checkBox1.Checked);
         }
 
         private void BtnCopyLogText_Click(object sender, EventArgs e)
         {
-            if (!string.IsNullOrEmpty(richTextBoxLog.Text))
-            {
-                Clipboard.SetText(richTextBoxLog.Text);
-            }
+            taskPage.CopyLog();
         }
 
         protected override void Dispose(bool disposing)
@@ -319,7 +218,7 @@ namespace Installer.Controls
                 components.Dispose();
             }
 
-            canceltoken.Dispose();
+            taskPage?.Dispose();
             base.Dispose(disposing);
         }
     }

@@ -19,11 +19,12 @@ namespace Installer.Controls
     {
         private readonly string DEPLOYMENT_FILE_LOCATION = Utils.GetDeploymentYamlFilePath();
 
-        private CancellationTokenSource canceltoken = new();
+        private readonly WizardTaskPage taskPage;
 
         public UpgradeControl()
         {
             InitializeComponent();
+            taskPage = new WizardTaskPage(this, () => WizardFrame.Of(ParentForm as WizardChangeForm), btnUpdate, btnCancel, lblOK, lblError, richTextBoxLog);
             checkBox1.Checked = true;
         }
 
@@ -32,28 +33,11 @@ namespace Installer.Controls
         /// </summary>
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public bool IsCorrectUpgrade { get; set; }
+        public bool IsCorrectUpgrade { get => taskPage.Done; set => taskPage.Done = value; }
 
         public void PageInit()
         {
-            ResourceHelper.ApplyCurrentLanguageResources(this);
-
-            if (ParentForm is WizardChangeForm form)
-            {
-                form.PreviousButton.Visible = true;
-                form.PreviousButton.Enabled = !IsCorrectUpgrade;
-                form.NextButton.Enabled = IsCorrectUpgrade;
-                form.ProgressBar.Visible = false;
-            }
-
-            lblError.Text = string.Empty;
-            lblError.Visible = false;
-            lblOK.Visible = IsCorrectUpgrade;
-            btnUpdate.Enabled = !IsCorrectUpgrade;
-            btnCancel.Visible = false;
-
-            string rtfText = LocalizationResource.ResourceManager.GetString("UpgradeControl_lblWelcomeText_RTF", LocalizationResource.Culture) ?? string.Empty;
-            lblWelcomeText.Rtf = rtfText.Replace("{0}", SettingInstaller.AppName ?? "");
+            taskPage.PageInit(lblWelcomeText, "UpgradeControl_lblWelcomeText_RTF", showPrevious: true);
         }
 
         /// <summary>
@@ -77,55 +61,15 @@ namespace Installer.Controls
 
         private async void BtnUpdate_Click(object sender, EventArgs e)
         {
-            if (ParentForm is not WizardChangeForm wizardForm)
-            {
-                return;
-            }
-
-            Cursor = Cursors.WaitCursor;
-            wizardForm.PreviousButton.Enabled = false;
-            wizardForm.NextButton.Enabled = false;
-            wizardForm.CloseButton.Enabled = false;
-            wizardForm.ProgressBar.Visible = true;
-            wizardForm.ProgressBar.Style = ProgressBarStyle.Blocks;
-            btnUpdate.Enabled = false;
-            btnCancel.Visible = true;
-            richTextBoxLog.Clear();
-            lblError.Visible = false;
-            lblOK.Visible = false;
-            canceltoken = new CancellationTokenSource();
-
-            try
-            {
-                string result = await RunUpgradeAsync(canceltoken.Token).ConfigureAwait(true);
-                IsCorrectUpgrade = true;
-                lblOK.Text = result;
-                lblOK.Visible = true;
-                wizardForm.NextButton.Text = LocalizationResource.FinishInstallControl_FinishButton;
-            }
-            catch (Exception ex)
-            {
-                OnTaskFailed(ex);
-            }
-            finally
-            {
-                Cursor = Cursors.Default;
-                wizardForm.PreviousButton.Enabled = !IsCorrectUpgrade;
-                wizardForm.NextButton.Enabled = IsCorrectUpgrade;
-                wizardForm.CloseButton.Enabled = true;
-                wizardForm.ProgressBar.Visible = false;
-                wizardForm.ProgressBar.Style = ProgressBarStyle.Marquee;
-                btnUpdate.Enabled = !IsCorrectUpgrade;
-                btnCancel.Visible = false;
-            }
+            await taskPage.RunAsync(RunUpgradeAsync, LocalizationResource.InstallationCanceledByUser, finishText: LocalizationResource.FinishInstallControl_FinishButton).ConfigureAwait(true);
         }
 
         private Task<string> RunUpgradeAsync(CancellationToken cancellationToken)
         {
             return Task.Run(() =>
             {
-                UpdateProgressBar(2);
-                UpdateLog(LocalizationResource.UpdateInitiating);
+                taskPage.SetProgress(2);
+                taskPage.Log(LocalizationResource.UpdateInitiating);
 
                 var (isInstalled, installPath) = RegistryManager.IsApplicationInstalled();
                 if (!isInstalled)
@@ -134,20 +78,20 @@ namespace Installer.Controls
                 }
 
                 // The running client would lock its files.
-                Utils.KillDesktopApp(UpdateLogInfo);
+                Utils.KillDesktopApp(taskPage.LogInfo);
                 Dictionary<string, object> settings = YamlParser.GetYamlValue(DEPLOYMENT_FILE_LOCATION);
 
-                UpdateLog(LocalizationResource.UpdatingFiles);
-                ProcessInstaller.CopyApplications(settings, UpdateLogInfo);
+                taskPage.Log(LocalizationResource.UpdatingFiles);
+                ProcessInstaller.CopyApplications(settings, taskPage.LogInfo);
                 cancellationToken.ThrowIfCancellationRequested();
-                UpdateProgressBar(90);
+                taskPage.SetProgress(90);
 
-                UpdateLog(LocalizationResource.CopyingUninstallFiles);
-                ProcessInstaller.CopyUninstallFiles(installPath, UpdateLogInfo);
+                taskPage.Log(LocalizationResource.CopyingUninstallFiles);
+                ProcessInstaller.CopyUninstallFiles(installPath, taskPage.LogInfo);
 
-                UpdateLog(LocalizationResource.UpdatingRegistry);
-                RegistryManager.AddToInstalledPrograms(installPath, settings.TryGetValue("language", out object? language) ? language?.ToString() ?? "cs" : "cs");
-                UpdateProgressBar(100);
+                taskPage.Log(LocalizationResource.UpdatingRegistry);
+                RegistryManager.AddToInstalledPrograms(installPath, WizardTaskPage.GetSetting(settings, "language", "cs"));
+                taskPage.SetProgress(100);
 
                 return LocalizationResource.UpdateSuccessfullyCompleted;
             }, cancellationToken);
@@ -155,67 +99,17 @@ namespace Installer.Controls
 
         private void BtnCancel_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show(LocalizationResource.UpdateCancelConfirmation, LocalizationResource.CancelConfirmationTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-            {
-                canceltoken.Cancel();
-                UpdateLog(LocalizationResource.InstallationCancelled);
-            }
-        }
-
-        private void OnTaskFailed(Exception ex)
-        {
-            if (ex is InstallerException)
-            {
-                lblError.Text = ex.Message;
-            }
-            else if (ex is OperationCanceledException)
-            {
-                lblError.Text = LocalizationResource.InstallationCanceledByUser;
-            }
-            else
-            {
-                lblError.Text = string.Format(LocalizationResource.UnexpectedErrorOccurred, ex.Message);
-            }
-
-            UpdateLog(lblError.Text, LogMessageType.Error);
-            lblError.Visible = true;
-        }
-
-        private void UpdateProgressBar(int progress)
-        {
-            if (InvokeRequired)
-            {
-                Invoke(new Action<int>(UpdateProgressBar), progress);
-                return;
-            }
-
-            if (ParentForm is WizardChangeForm wizardForm)
-            {
-                wizardForm.ProgressBar.Value = progress;
-            }
-        }
-
-        private void UpdateLog(string message, LogMessageType messageType = LogMessageType.Info)
-        {
-            richTextBoxLog.UpdateLog(message, messageType);
-        }
-
-        private void UpdateLogInfo(string message)
-        {
-            UpdateLog(message, LogMessageType.Info);
+            taskPage.ConfirmCancel(LocalizationResource.UpdateCancelConfirmation, LocalizationResource.InstallationCancelled);
         }
 
         private void CheckBox1_CheckedChanged(object sender, EventArgs e)
         {
-            richTextBoxLog.Visible = checkBox1.Checked;
+            taskPage.ShowLog(checkBox1.Checked);
         }
 
         private void BtnCopyLogText_Click(object sender, EventArgs e)
         {
-            if (!string.IsNullOrEmpty(richTextBoxLog.Text))
-            {
-                Clipboard.SetText(richTextBoxLog.Text);
-            }
+            taskPage.CopyLog();
         }
 
         protected override void Dispose(bool disposing)
@@ -225,7 +119,7 @@ namespace Installer.Controls
                 components.Dispose();
             }
 
-            canceltoken.Dispose();
+            taskPage?.Dispose();
             base.Dispose(disposing);
         }
     }
