@@ -160,6 +160,7 @@ namespace DevExpress.ExpressApp
     public abstract class BaseObjectSpace : IObjectSpace
     {
         private readonly List<object> modifiedObjects = new List<object>();
+        private readonly HashSet<object> modifiedSet = new HashSet<object>(ReferenceComparer.Instance);
         private bool isModified;
 
         protected BaseObjectSpace(ITypesInfo typesInfo, IEntityStore entityStore)
@@ -194,7 +195,7 @@ namespace DevExpress.ExpressApp
         public virtual void SetModified(object obj)
         {
             isModified = true;
-            if (obj != null && !modifiedObjects.Contains(obj))
+            if (obj != null && modifiedSet.Add(obj))
             {
                 modifiedObjects.Add(obj);
             }
@@ -213,6 +214,7 @@ namespace DevExpress.ExpressApp
         {
             isModified = false;
             modifiedObjects.Clear();
+            modifiedSet.Clear();
         }
 
         public object CreateObject(Type type)
@@ -445,11 +447,21 @@ namespace DevExpress.ExpressApp
 
             AdditionalObjectSpaces.Clear();
             modifiedObjects.Clear();
+            modifiedSet.Clear();
             Disposed?.Invoke(this, EventArgs.Empty);
         }
 
         protected virtual void DisposeCore()
         {
+        }
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public static readonly ReferenceComparer Instance = new ReferenceComparer();
+
+            public new bool Equals(object x, object y) => ReferenceEquals(x, y);
+
+            public int GetHashCode(object obj) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
         }
     }
 

@@ -377,6 +377,20 @@ namespace DevExpress.Xpo
         }
     }
 
+    /// <summary>
+    /// Base of the link records of a many-to-many association. The in-memory store keeps many-to-many links in the
+    /// collections of both ends, so no such record is ever built; callers test classes against this type to skip
+    /// link tables when they walk the dictionary.
+    /// </summary>
+    [NonPersistent]
+    [MemberDesignTimeVisibility(false)]
+    public abstract class IntermediateObject : XPBaseObject
+    {
+        protected IntermediateObject(Session session) : base(session)
+        {
+        }
+    }
+
     /// <summary>A record naming a persistent class; the ObjectType column of typed records refers to it.</summary>
     [OptimisticLocking(false)]
     [DeferredDeletion(false)]

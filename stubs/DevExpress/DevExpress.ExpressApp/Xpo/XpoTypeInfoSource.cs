@@ -1,25 +1,12 @@
-// Stands in for DevExpress.ExpressApp.DC.Xpo / DevExpress.ExpressApp.Xpo (XafReflectionDictionary, XpoTypeInfoSource,
-// XpoTypesInfoHelper: the XPO side of the XAF types info), written from this project's callers.
-// The project swaps the dictionary of an XpoTypeInfoSource by reflection (private fields "entityDictionary" and
-// "dcEntityStoreImpl", whose object has a public Reset(XPDictionary)), so those fields are kept under these names.
+// Stands in for DevExpress.ExpressApp.Xpo (XpoTypeInfoSource, XpoTypesInfoHelper: the XPO side of the XAF types info),
+// written from this project's callers. The project swaps the dictionary of an XpoTypeInfoSource by reflection
+// (private fields "entityDictionary" and "dcEntityStoreImpl", whose object has a public Reset(XPDictionary)), so those
+// fields are kept under these names.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using DevExpress.ExpressApp.DC;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
-
-namespace DevExpress.ExpressApp.DC.Xpo
-{
-    /// <summary>The reflection dictionary XAF applications use for their XPO classes.</summary>
-    public class XafReflectionDictionary : ReflectionDictionary
-    {
-        public XafReflectionDictionary()
-            : base()
-        {
-        }
-    }
-}
 
 namespace DevExpress.ExpressApp.Xpo
 {
