@@ -22,7 +22,7 @@ using IObjectSpaceLink = DevExpress.ExpressApp.IObjectSpaceLink;
 /// </summary>
 [DomainComponent]
 public abstract class BaseNonPersistentClass : ElrivioNotifyPropertyChangedObject, 
-    IXafEntityObject, IGuidIdentifiedObject, IObjectChanged, IChangedProperties, IElrivioNonPersistentObject
+    IXafEntityObject, IGuidIdentifiedObject, IObjectChanged, IChangedProperties, IElrivioNonPersistentObject, IObjectSpaceLink
 {
     private IElrivioObjectSpace objectSpace;
     private IElrivioSession elrivioSession;

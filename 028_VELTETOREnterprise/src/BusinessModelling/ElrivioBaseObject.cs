@@ -15,7 +15,6 @@ using VELTETOR.Enterprise.BusinessModelling.Interoperability;
 using VELTETOR.Enterprise.BusinessModelling.ObjectLocking;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.BusinessModelling.Base;
-using VELTETOR.Utils.Extensions;
 using VELTETOR.Utils.Metadata;
 
 /// <summary>
@@ -272,7 +271,7 @@ public abstract class ElrivioBaseObject :
                         parentWithTags.Tags.IsChanged)
                     {
                         // merge modified tags to parent
-                        myself.Tags.LoadFrom(parentWithTags.Tags, includeModified: true);
+                        myself.Tags.LoadFrom(parentWithTags.Tags, clear: true);
                     }
                 }
             }
@@ -387,7 +386,7 @@ public abstract class ElrivioBaseObject :
                     parentWithTags.Tags.IsChanged)
                 {
                     // merge modified tags to parent
-                    myself.Tags.SaveTo(parentWithTags.Tags, includeModified: true);
+                    myself.Tags.SaveTo(parentWithTags.Tags, clear: true);
                 }
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 
-using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.Xpo;
 
 namespace VELTETOR.Enterprise.BusinessModelling

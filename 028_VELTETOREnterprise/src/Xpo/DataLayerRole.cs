@@ -16,5 +16,9 @@ namespace VELTETOR.Enterprise.Xpo
         /// K tomu to asi ješte není uživatelské rozhraní.
         /// </summary>
         Secondary = 1,
+        /// <summary>
+        /// The application's own (server) data layer: the primary one, which registers the model types.
+        /// </summary>
+        Server = Primary,
     }
 }

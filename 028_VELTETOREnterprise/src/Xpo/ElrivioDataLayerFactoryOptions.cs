@@ -6,14 +6,12 @@ using DevExpress.Xpo.DB.Helpers;
 using DevExpress.Xpo.Metadata;
 using DevExpress.Xpo.Metadata.Helpers;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.BusinessModelling.Aspects;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Data;
 using VELTETOR.Data.Db;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Configuration;
-using VELTETOR.Utils.Xpo;
 using VELTETOR.Utils.IO;
 
 namespace VELTETOR.Enterprise.Xpo;

@@ -164,12 +164,12 @@ public class ElrivioMemberInfo : IMemberInfo
         IsEmpty = true;
     }
 
-    internal ElrivioMemberInfo(ElrivioTypeInfo typeInfo, IMemberInfo member, bool isPathMember)
+    internal ElrivioMemberInfo(ElrivioTypeInfo typeInfo, IMemberInfo member, bool isPath)
     {
         ElrivioArgumentException.ThrowIfNull(typeInfo);
         ElrivioArgumentException.ThrowIfNull(member);
 
-        IsPathMember = isPathMember;
+        IsPathMember = isPath;
         // Owner is resolved from the member's own declaring type, not from the typeInfo argument.
         // For an inherited member it can therefore differ from the type being built.
         Owner = XpoCache.FindTypeInfo(member.Owner.Type);
@@ -380,6 +380,11 @@ public class ElrivioMemberInfo : IMemberInfo
     }
 
     internal void UpdatePropertyChangeName(string propertyName) => PropertyChangeName = propertyName;
+
+    /// <summary>
+    /// Links the XPO member for members that no model property has linked already.
+    /// </summary>
+    internal void UpdateXPMemberInfoIfMissing(XPMemberInfo memberInfo) => XPMemberInfo ??= memberInfo;
 
     /// <summary>
     /// This must run after InitializeAssociatedMemberInfoAndLastMember, because LastMember is

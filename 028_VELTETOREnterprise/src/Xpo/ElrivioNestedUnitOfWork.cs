@@ -29,7 +29,7 @@ namespace VELTETOR.Enterprise.Xpo;
 /// A nested unit of work that copies its user, flags, change counter and script state from the
 /// parent and hands unlocked objects and the counter back on commit.
 /// </summary>
-internal sealed class ElrivioNestedUnitOfWork : NestedUnitOfWork, IElrivioNestedUnitOfWork, IElrivioUnitOfWork, IElrivioSession, ICurrentUserImpersonation, IElrivioDataAccesorInternal
+internal sealed partial class ElrivioNestedUnitOfWork : NestedUnitOfWork, IElrivioNestedUnitOfWork, IElrivioUnitOfWork, IElrivioSession, ICurrentUserImpersonation, IElrivioDataAccesorInternal, IElrivioUnitOfWorkExecution
 {
     public bool IsNested => true;
 
@@ -298,7 +298,7 @@ internal sealed class ElrivioNestedUnitOfWork : NestedUnitOfWork, IElrivioNested
         return ((IElrivioSession)this).GetChangedObjects();
     }
 
-    IEnumerable<T?> IElrivioUnitOfWork.GetChangedObjects<T>()
+    IEnumerable<T?> IElrivioUnitOfWork.GetChangedObjects<T>() where T : class
     {
         return ((IElrivioSession)this).GetChangedObjects<T>();
     }
@@ -494,7 +494,7 @@ internal sealed class ElrivioNestedUnitOfWork : NestedUnitOfWork, IElrivioNested
     /// <summary>
     /// Forwarded to the XPO implementation, so nested-session lookup rules apply unchanged.
     /// </summary>
-    ClassType? IElrivioDataAccessor.GetObjectByKey<ClassType>(object id, bool alwaysGetFromDataStore)
+    ClassType? IElrivioDataAccessor.GetObjectByKey<ClassType>(object id, bool alwaysGetFromDataStore) where ClassType : default
     {
         return base.GetObjectByKey<ClassType>(id, alwaysGetFromDataStore);
     }
@@ -504,7 +504,7 @@ internal sealed class ElrivioNestedUnitOfWork : NestedUnitOfWork, IElrivioNested
         return base.GetObjectByKey(type, id, alwaysGetFromDataStore);
     }
 
-    Task<ClassType?> IElrivioDataAccessor.GetObjectByKeyAsync<ClassType>(object id, bool alwaysGetFromDataStore, CancellationToken cancellationToken)
+    Task<ClassType?> IElrivioDataAccessor.GetObjectByKeyAsync<ClassType>(object id, bool alwaysGetFromDataStore, CancellationToken cancellationToken) where ClassType : default
     {
         return base.GetObjectByKeyAsync<ClassType>(id, alwaysGetFromDataStore, cancellationToken);
     }

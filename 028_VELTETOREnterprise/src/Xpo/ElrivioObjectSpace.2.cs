@@ -9,7 +9,6 @@ using DevExpress.ExpressApp.Xpo;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using DevExpress.ExpressApp.ReportsV2;
-using VELTETOR.Utils.Util;
 using DevExpress.Data.Filtering;
 
 namespace VELTETOR.Enterprise.Xpo
@@ -17,7 +16,7 @@ namespace VELTETOR.Enterprise.Xpo
     /// <summary>
     /// Represents an object from which contains custom Elrivio extensions.
     /// </summary>
-    public interface IElrivioObjectSpace : IObjectSpace, IElrivioDataAccessor, IElrivioSessionProvider
+    public interface IElrivioObjectSpace : IObjectSpace, IElrivioDataAccessor, IElrivioSessionProvider, IElrivioDataAccesorInternal, IElrivioUnitOfWorkProvider
     {
         /// <summary>
         /// Event Occures on the parent when it's childrens is disposed - nested object space is disposed.

@@ -14,19 +14,14 @@ using DevExpress.Xpo.Metadata;
 using VELTETOR.Data;
 using VELTETOR.Utils.Configuration;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.BusinessModelling.Localization;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.Xpo.DMS;
-using VELTETOR.Enterprise.Xpo.Interfaces;
 using VELTETOR.Enterprise.Xpo.Localization;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Security;
 using VELTETOR.Utils;
 using VELTETOR.Enterprise.Xpo.Services;
-using VELTETOR.Utils.Reflection;
 using VELTETOR.Utils.Security;
-using VELTETOR.Xpo.Core;
 using DevExpress.Xpo.DB;
 using DevExpress.Xpo.DB.Exceptions;
 using Microsoft.Extensions.Logging;
@@ -45,6 +40,16 @@ namespace VELTETOR.Enterprise.Xpo
         /// <summary>
         /// Default members delegate to DataLayerFactory, so implementers need only supply that.
         /// </summary>
+#if NETFRAMEWORK
+        // .NET Framework has no default interface members: ElrivioUnitOfWorkFactory implements these.
+        ISequenceGenerator SequenceGenerator { get; }
+
+        Type UserType { get; }
+
+        Type RoleType { get; }
+
+        Type ReportType { get; }
+#else
         ISequenceGenerator SequenceGenerator { get => DataLayerFactory.SequenceGenerator; }
 
         Type UserType
@@ -60,6 +65,7 @@ namespace VELTETOR.Enterprise.Xpo
         {
             get => DataLayerFactory.ReportType;
         }
+#endif
 
         XpoModelDictionary XpoDictionary { get; }
 
@@ -95,6 +101,11 @@ namespace VELTETOR.Enterprise.Xpo
         /// <summary>
         /// Default implementation forwards to the Scripting property.
         /// </summary>
+#if NETFRAMEWORK
+        void EnableScripting(bool throwExpcetionOnCompilationError = false, bool recreateCache = false);
+
+        void DisableScripting(bool clearCache = false);
+#else
         void EnableScripting(bool throwExpcetionOnCompilationError = false, bool recreateCache = false)
         {
             Scripting.Enable(throwExpcetionOnCompilationError, recreateCache);
@@ -104,6 +115,7 @@ namespace VELTETOR.Enterprise.Xpo
         {
             Scripting.Disable(clearCache);
         }
+#endif
 
         IElrivioDataLayerFactory DataLayerFactory { get; }
 
@@ -124,10 +136,14 @@ namespace VELTETOR.Enterprise.Xpo
         /// <summary>
         /// Default implementation delegates to the data layer factory.
         /// </summary>
+#if NETFRAMEWORK
+        ICriteriaOperatorPatcher CreateCriteriaPatcher(IElrivioSecurityUser currentUser);
+#else
         ICriteriaOperatorPatcher CreateCriteriaPatcher(IElrivioSecurityUser currentUser)
         {
             return DataLayerFactory.CreateCriteriaPatcher(currentUser);
         }
+#endif
     }
 
     [Experimental("ESENT001")]

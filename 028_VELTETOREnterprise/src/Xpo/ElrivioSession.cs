@@ -4,12 +4,10 @@ using DevExpress.ExpressApp.Xpo;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.BusinessModelling.Logging;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Xpo.Cache;
 using VELTETOR.Enterprise.Xpo.Security;
-using VELTETOR.Enterprise.Xpo.XPIdentity;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Metadata;
 using System;
@@ -28,7 +26,7 @@ namespace VELTETOR.Enterprise.Xpo
     /// <remarks>The ElrivioSession class is designed for read-only access and observation of object changes within
     /// an VELTETOR application session. It enables notification of object modifications, calculated property updates, and
     /// supports impersonation for security purposes. Nested unit of work creation is not supported.</remarks>
-    internal sealed class ElrivioSession : Session, IElrivioSession, ICurrentUserImpersonation, IElrivioDataAccesorInternal
+    internal sealed partial class ElrivioSession : Session, IElrivioSession, ICurrentUserImpersonation, IElrivioDataAccesorInternal
     {
         #region Events for notification of observers
         public event EventHandler<ElrivioObjectChangeArgs> ElrivioObjectChanged;

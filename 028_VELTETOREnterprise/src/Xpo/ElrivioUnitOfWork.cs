@@ -31,7 +31,7 @@ namespace VELTETOR.Enterprise.Xpo {
     /// always reports no nested unit. Most features are delegated to the Extender created in the
     /// constructor.
     /// </summary>
-    sealed class ElrivioUnitOfWork : UnitOfWork, IElrivioUnitOfWork, IElrivioUnitOfWorkExecution, ICurrentUserImpersonation, IElrivioDataAccesorInternal {        
+    sealed partial class ElrivioUnitOfWork : UnitOfWork, IElrivioUnitOfWork, IElrivioUnitOfWorkExecution, ICurrentUserImpersonation, IElrivioDataAccesorInternal {        
         public bool IsCreatedFromTheXafApplication { get; internal set; } 
 
         [EditorBrowsable(EditorBrowsableState.Never)]

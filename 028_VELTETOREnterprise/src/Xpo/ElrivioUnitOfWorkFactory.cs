@@ -15,7 +15,6 @@ using DevExpress.Xpo.Helpers;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
-using VELTETOR.Enterprise.BusinessModelling.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Security;
 using VELTETOR.Enterprise.Xpo.Services;
@@ -31,7 +30,7 @@ namespace VELTETOR.Enterprise.Xpo;
 /// Tracks every session and object space it creates so they can be disposed together with the
 /// factory, and holds the current user that each new session or unit of work is created for.
 /// </summary>
-public abstract class ElrivioUnitOfWorkFactory : IUnitOfWorkFactory, IElrivioObjectSpaceFactory, ICurrentUserProvider, ICurrentUserImpersonation
+public abstract partial class ElrivioUnitOfWorkFactory : IUnitOfWorkFactory, IElrivioObjectSpaceFactory, ICurrentUserProvider, ICurrentUserImpersonation
 {
 	private readonly object _lock = new();
 	private readonly HashSet<ElrivioObjectSpace> _objectSpaces = new(10);

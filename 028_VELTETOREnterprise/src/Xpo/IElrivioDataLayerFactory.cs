@@ -10,7 +10,6 @@ using VELTETOR.Enterprise.Xpo.DB;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Configuration;
 using VELTETOR.Utils.Logging;
-using VELTETOR.Utils.Util;
 using VELTETOR.Enterprise.Xpo.Model;
 
 namespace VELTETOR.Enterprise.Xpo

@@ -24,12 +24,17 @@ public interface IElrivioSession : IElrivioDataAccessor, ICustomMetadataProvider
     /// <summary>
     /// Gets the current connection string associated with the current data store.
     /// </summary>
+#if NETFRAMEWORK
+    // .NET Framework has no default interface members: the sessions implement it (from the factory).
+    ConnectionString ConnectionString { get; }
+#else
     public ConnectionString ConnectionString
     {
         // Default interface member; implementers inherit it, so the value always comes from the
         // factory, not from the session itself.
         get => UnitOfWorkFactory.ConnectionString;
     }
+#endif
 
     /// <summary>
     /// Indicates whether the session is a nested unit of work.
@@ -60,6 +65,9 @@ public interface IElrivioSession : IElrivioDataAccessor, ICustomMetadataProvider
     /// Returns the <see cref="ICriteriaOperatorPatcher"/> instance for the current <see cref="ICurrentUserProvider"/> instance.
     /// </summary>
     /// <returns></returns>
+#if NETFRAMEWORK
+    ICriteriaOperatorPatcher CreateCriteriaPatcher();
+#else
     public ICriteriaOperatorPatcher CreateCriteriaPatcher()
     {
         // The patcher is built for the user resolved through security on every call, so an
@@ -67,6 +75,7 @@ public interface IElrivioSession : IElrivioDataAccessor, ICustomMetadataProvider
         return
             UnitOfWorkFactory.CreateCriteriaPatcher(this.GetCurrentUserFromSecurity());
     }
+#endif
 
     /// <summary>
     /// Gets the <see cref="IUnitOfWorkFactory"/> instance.
@@ -198,23 +207,31 @@ public interface IElrivioSession : IElrivioDataAccessor, ICustomMetadataProvider
     /// </summary>
     /// <param name="throwExpcetionOnCompilationError"></param>
     /// <param name="recreateCache"> If set to true, the script cache is recreated. </param>
+#if NETFRAMEWORK
+    void EnableScripting(bool throwExpcetionOnCompilationError = false, bool recreateCache = false);
+#else
     public void EnableScripting(bool throwExpcetionOnCompilationError = false, bool recreateCache = false)
     {
         // Both flags pass straight through to the scripting instance; with the defaults a
         // compilation error does not throw and the existing cache is kept.
         Scripting.Enable(throwExpcetionOnCompilationError, recreateCache);
     }
+#endif
 
     /// <summary>
     /// Disables the Scripting instance. Script code will not be compiled after disable.
     /// </summary>
     /// <param name="clearCache"> If set to true, the script cache is cleared. </param>
+#if NETFRAMEWORK
+    void DisableScripting(bool clearCache = false);
+#else
     public void DisableScripting(bool clearCache = false)
     {
         // Only the flag decides whether cached scripts are dropped; with the default false they
         // stay available for a later enable.
         Scripting.Disable(clearCache);
     }
+#endif
     /// <summary>
     /// Creates a nested unit of work based upon the session at the time of the unit of work's start.
     /// </summary>

@@ -15,7 +15,7 @@ namespace VELTETOR.Enterprise.Xpo
     /// <summary>
     /// Represents an object from which contains custom Elrivio extensions.
     /// </summary>
-    public interface IElrivioUnitOfWork : IElrivioSession
+    public interface IElrivioUnitOfWork : IElrivioSession, IElrivioUnitOfWorkProvider
 	{
         /// <summary>
         /// Raised around validation; AfterValidation follows BeforeValidation.

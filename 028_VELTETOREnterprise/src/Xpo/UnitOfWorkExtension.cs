@@ -9,7 +9,6 @@ using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.PersistentPropertyCalculations;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
-using VELTETOR.Enterprise.Xpo.Tenant;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Metadata;
 using VELTETOR.Utils.Security;
@@ -235,7 +234,7 @@ namespace VELTETOR.Enterprise.Xpo
                     foreach (var persistentObject in persistentObjectCollection)
                     {
                         // and for an object with the locking we call checking method
-                        if (persistentObject is BusinessModelling.ObjectLocking.IBaseObjectLocking baseObjectLocking)
+                        if (persistentObject is Enterprise.BusinessModelling.ObjectLocking.IBaseObjectLocking baseObjectLocking)
                         {
                             // Called with false for every lockable object being saved; its
                             // behaviour on a locked object is defined by the implementation.
@@ -292,13 +291,13 @@ namespace VELTETOR.Enterprise.Xpo
     {
         public static string BuildConfigurationHash { get; set; }
 
-        public static Dictionary<Type, Dictionary<string, BusinessModelling.General.ExtenderDescriptor>> Extenders { get; private set; }
+        public static Dictionary<Type, Dictionary<string, Enterprise.BusinessModelling.General.ExtenderDescriptor>> Extenders { get; private set; }
 
-        public static void InitializeExtenders(Dictionary<Type, Dictionary<string, BusinessModelling.General.ExtenderDescriptor>> extenders)
+        public static void InitializeExtenders(Dictionary<Type, Dictionary<string, Enterprise.BusinessModelling.General.ExtenderDescriptor>> extenders)
         {
             // A null argument yields an empty dictionary so readers never see null after
             // initialisation.
-            Extenders = extenders ?? new Dictionary<Type, Dictionary<string, BusinessModelling.General.ExtenderDescriptor>> ();
+            Extenders = extenders ?? new Dictionary<Type, Dictionary<string, Enterprise.BusinessModelling.General.ExtenderDescriptor>> ();
         }
 
         //defaultni datum pro nullable DateTime, pouziva se pro nullable System.DateTime s hodnotou null 

@@ -5,7 +5,6 @@ using VELTETOR.Enterprise.Xpo.Localization;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Configuration;
 using VELTETOR.Utils.Exceptions;
-using VELTETOR.Utils.Xpo;
 using Microsoft.Extensions.Configuration;
 using DevExpress.Data.Filtering;
 

@@ -13,6 +13,11 @@ namespace VELTETOR.Enterprise.BusinessModelling.General
         /// <summary>
         /// Součet.
         /// </summary>
-        Sum = 1
+        Sum = 1,
+
+        /// <summary>
+        /// Součet (the name the calculated summaries use).
+        /// </summary>
+        Summary = Sum
     }
 }

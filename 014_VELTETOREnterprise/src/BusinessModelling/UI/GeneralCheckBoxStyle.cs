@@ -37,6 +37,14 @@ namespace VELTETOR.Enterprise.BusinessModelling.UI
         SvgHeart2 = 12,
         SvgThumb1 = 13,
         SvgToggle1 = 14,
-        SvgLock1 = 15
+        SvgLock1 = 15,
+
+        /// <summary>
+        /// Editor kinds that callers choose (not check-box glyphs), numbered after the SVG styles.
+        /// </summary>
+        NullableCheckBox = 16,
+        CheckEdit = 17,
+        Switch = 18,
+        CheckBoxWithInlineCaption = 19
     }
 }

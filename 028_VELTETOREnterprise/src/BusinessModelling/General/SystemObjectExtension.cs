@@ -32,7 +32,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.General
                         {
                             // Update stamps and members marked to skip this validation may still
                             // change.
-                            if (store.GetChangedProperties().Any(x => x.PropertyName != nameof(obj.DateUpdate) && x.PropertyName != nameof(obj.ObjectLastUpdateAuthor) && x.MemberInfo.IgnoreSystemObjectValidation == false))
+                            if (store.GetChangedProperties().Any(x => x.PropertyName != "DateUpdate" && x.PropertyName != "ObjectLastUpdateAuthor" && x.MemberInfo.IgnoreSystemObjectValidation == false))
                             {
                                 result = false;
 

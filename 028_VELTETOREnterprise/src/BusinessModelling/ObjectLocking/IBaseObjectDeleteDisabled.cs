@@ -5,7 +5,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.ObjectLocking
     /// <summary>
     /// Objects whose deletion can be blocked, together with the reasons why.
     /// </summary>
-    public interface IBaseObjectDeleteDisabled
+    public interface IBaseObjectDeleteDisabled : IGuidIdentifiedObject
     {
         bool IsDeleteDisabled { get; }
 

@@ -34,5 +34,17 @@ namespace VELTETOR.Enterprise.BusinessModelling.Scripting
         /// </summary>
         Enabled = 0,
         ExcludeQuartzJobs = 1,
+        /// <summary>
+        /// Only scripts that are switched on.
+        /// </summary>
+        OnlyEnabled = 2,
+        /// <summary>
+        /// Leaves out the scripts run by page events.
+        /// </summary>
+        ExcludePageEvents = 4,
+        /// <summary>
+        /// The scripts of the shared (static) scripting context: enabled ones without page events.
+        /// </summary>
+        Static = OnlyEnabled | ExcludePageEvents,
     }
 }

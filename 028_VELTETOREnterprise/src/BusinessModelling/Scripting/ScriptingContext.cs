@@ -315,6 +315,10 @@ namespace VELTETOR.Enterprise.BusinessModelling.Scripting
             HashSet<string> usings = new HashSet<string>(20)
             {
                 "VELTETOR.Enterprise",
+                // The generated executors name ElrivioBaseObject and SessionManipulationEventArgs
+                // without a namespace.
+                "VELTETOR.Enterprise.BusinessModelling",
+                "DevExpress.Xpo",
                 "VELTETOR.Enterprise.Xpo",
                 "System.Reflection",
                 "VELTETOR.Utils",

@@ -25,6 +25,16 @@ namespace VELTETOR.Enterprise.BusinessModelling.Security
         ElrivioRegionalFormat RegionalFormat { get; }
         string Name { get; }
 
+#if NETFRAMEWORK
+        // .NET Framework has no default interface members: implementers supply these.
+        bool ResetLayoutOnStartup { get; }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        UserImpersonation GetCurrentImpersonation();
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        void SetCurrentUserImpersonation(UserImpersonation impersonation);
+#else
         /// <summary>
         /// Default implementation, so no layout reset at startup unless an implementer overrides
         /// it.
@@ -42,5 +52,6 @@ namespace VELTETOR.Enterprise.BusinessModelling.Security
         {
 
         }
+#endif
     }
 }

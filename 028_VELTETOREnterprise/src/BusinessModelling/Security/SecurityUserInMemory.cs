@@ -7,7 +7,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.Security
     /// Plain in-memory account with settable members and no persistence. Every value is whatever
     /// the creator assigns.
     /// </summary>
-    public class SecurityUserInMemory : IElrivioSecurityUser
+    public partial class SecurityUserInMemory : IElrivioSecurityUser
     {
 
         #region IElrivioSecurityUser

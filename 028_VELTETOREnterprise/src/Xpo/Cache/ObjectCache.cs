@@ -5,9 +5,7 @@ using System.Runtime.CompilerServices;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.BaseCodeBase;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.Base.Builder;
 namespace VELTETOR.Enterprise.Xpo.Cache;
 
 public class ObjectCache

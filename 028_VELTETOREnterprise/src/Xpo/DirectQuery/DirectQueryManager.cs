@@ -1,5 +1,5 @@
 using VELTETOR.Data;
-using VELTETOR.Enterprise.Base;
+using VELTETOR.Enterprise.Xpo.DB.ConnectionProviders;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Configuration;
 

@@ -1,5 +1,4 @@
 using VELTETOR.Data;
-using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Utils;
 using System.Data;

@@ -18,7 +18,7 @@ public class ExportDataRow
 
 	#region Constructor
 
-	public ExportDataRow(OptimizedExportSettings settings, Func<string, object> getGroupValueDelegate, Func<string, object> getRowValueDelegate)
+	public ExportDataRow(OptimizedExportSettings settings, Func<string, object> getGroupValueDelegate, Func<string, object> getRowValueDelegate = null)
 	{
 		int i = 0;
 		if (getGroupValueDelegate != null)

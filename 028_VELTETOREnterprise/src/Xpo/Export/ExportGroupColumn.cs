@@ -1,7 +1,6 @@
 namespace VELTETOR.Enterprise.Xpo.Export
 {
 	using System;
-	using VELTETOR.Enterprise.Xpo.Extensions;
 	using VELTETOR.Utils;
 
 	/// <summary>

@@ -1,4 +1,3 @@
-using VELTETOR.Enterprise.Xpo.FunctionOperators.AnyCollection;
 
 namespace VELTETOR.Enterprise.Xpo.FunctionOperators
 {

@@ -47,7 +47,8 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
         {
             double? result = null;
 
-            if (!this.IsNullOperand(operand.ToString()))
+            // In memory an open bound arrives as null rather than as the text "null".
+            if (operand != null && !this.IsNullOperand(operand.ToString()))
             {
                 result = Convert.ToDouble(operand);
             }

@@ -2,7 +2,6 @@ using System.Collections.Frozen;
 using System.ComponentModel;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.Database;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Utils;
 

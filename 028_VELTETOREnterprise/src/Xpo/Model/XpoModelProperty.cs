@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Reflection;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.Database;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Utils;

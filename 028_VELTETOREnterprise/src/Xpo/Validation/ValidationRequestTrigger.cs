@@ -13,6 +13,16 @@ namespace VELTETOR.Enterprise.Xpo.Validation
         /// <summary>
         /// Initiated by Custom Validation.
         /// </summary>
-        Custom
+        Custom,
+
+        /// <summary>
+        /// Initiated by the user.
+        /// </summary>
+        Manual,
+
+        /// <summary>
+        /// Initiated right before the transaction is committed.
+        /// </summary>
+        BeforeTransactionCommit
     }
 }

@@ -503,7 +503,7 @@ namespace DevExpress.Xpo.Metadata
         public override string ToString() => FullName;
     }
 
-    /// <summary>Class metadata read from a CLR type by reflection: public instance properties become members.</summary>
+    /// <summary>Class metadata read from a CLR type by reflection: public instance properties and [Persistent] fields become members.</summary>
     public class ReflectionClassInfo : XPClassInfo
     {
         private readonly Type classType;
@@ -531,6 +531,15 @@ namespace DevExpress.Xpo.Metadata
                     }
 
                     AddMember(new ReflectionMemberInfo(this, property));
+                }
+
+                // Fields marked [Persistent] are stored members of their own, named as the field.
+                foreach (var field in classType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsDefined(typeof(PersistentAttribute), true) && FindMember(field.Name) == null)
+                    {
+                        AddMember(new ReflectionFieldMemberInfo(this, field));
+                    }
                 }
             }
 

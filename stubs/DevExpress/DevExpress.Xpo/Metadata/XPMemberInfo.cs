@@ -343,6 +343,31 @@ namespace DevExpress.Xpo.Metadata
         }
     }
 
+    /// <summary>
+    /// A persistent field: a field of the class marked [Persistent], stored as a member named as the field
+    /// (its column is the name the attribute gives). Values are read and written straight in the field.
+    /// </summary>
+    public class ReflectionFieldMemberInfo : XPMemberInfo
+    {
+        private readonly FieldInfo fieldInfo;
+
+        public ReflectionFieldMemberInfo(XPClassInfo owner, FieldInfo field)
+            : base(owner, field.Name, field.FieldType, field.GetCustomAttributes(true).OfType<Attribute>())
+        {
+            this.fieldInfo = field;
+        }
+
+        public FieldInfo FieldInfo => fieldInfo;
+
+        public override bool IsPublic => fieldInfo.IsPublic;
+
+        public override bool IsReadOnly => fieldInfo.IsInitOnly;
+
+        public override object GetValue(object theObject) => fieldInfo.GetValue(theObject);
+
+        public override void SetValue(object theObject, object theValue) => fieldInfo.SetValue(theObject, theValue);
+    }
+
     /// <summary>A member with no property behind it; its value is kept with the object.</summary>
     public class XPCustomMemberInfo : XPMemberInfo
     {

@@ -258,7 +258,9 @@ namespace DevExpress.Xpo
 
         private List<ViewRecord> LoadRecords()
         {
-            var grouped = Properties.Any(p => p.Group);
+            // A top-level aggregate such as Sum(1) or Count() makes the view aggregate as well: without group
+            // columns all matching objects form one group, so the view has exactly one record (as SQL without GROUP BY).
+            var grouped = Properties.Any(p => p.Group || TopLevelAggregateFinder.Contains(p.Property));
             var objects = Session.QueryObjects(ObjectClassInfo, criteria, grouped ? null : Sorting, 0, 0, SelectDeleted, false, false, null);
             var evaluators = Properties.Select(p => Session.CreateEvaluator(p.Property, ObjectClassInfo)).ToArray();
             List<ViewRecord> result;
@@ -267,9 +269,11 @@ namespace DevExpress.Xpo
                 var groupIndexes = Properties.Select((p, i) => (p, i)).Where(x => x.p.Group).Select(x => x.i).ToArray();
                 var comparer = new KeyComparer(Session.CaseSensitive);
                 result = new List<ViewRecord>();
-                foreach (var group in objects.GroupBy(o => groupIndexes.Select(i => evaluators[i].Evaluate(o)).ToArray(), comparer))
+                var groups = groupIndexes.Length == 0
+                    ? new[] { objects }
+                    : objects.GroupBy(o => groupIndexes.Select(i => evaluators[i].Evaluate(o)).ToArray(), comparer).Select(g => g.ToList());
+                foreach (var members in groups)
                 {
-                    var members = group.ToList();
                     if (!ReferenceEquals(groupCriteria, null) && !IsTrue(Session.CreateEvaluator(groupCriteria, ObjectClassInfo).EvaluateOnObjects(members)))
                     {
                         continue;
@@ -396,6 +400,29 @@ namespace DevExpress.Xpo
         public void Dispose()
         {
             records = null;
+        }
+    }
+
+    /// <summary>Finds a top-level aggregate (<c>Count()</c>, <c>Sum(1)</c>) in a view property; those over a collection do not count.</summary>
+    internal sealed class TopLevelAggregateFinder : DevExpress.Data.Filtering.Helpers.ClientCriteriaVisitorBase
+    {
+        private bool found;
+
+        public static bool Contains(CriteriaOperator property)
+        {
+            var finder = new TopLevelAggregateFinder();
+            finder.Process(property);
+            return finder.found;
+        }
+
+        protected override CriteriaOperator Visit(AggregateOperand theOperand)
+        {
+            if (theOperand.IsTopLevel)
+            {
+                found = true;
+            }
+
+            return theOperand;
         }
     }
 }

@@ -37,6 +37,8 @@ public partial class ElrivioInMemoryDataStoreProvider
 	/// <summary>
 	/// The greedy group captures up to the last semicolon in the string.
 	/// </summary>
+#if !NETFRAMEWORK
 	[GeneratedRegex("Data Source=(?<fileName>.*);", RegexOptions.IgnoreCase, "cs-CZ")]
+#endif
 	private static partial Regex GetDataSourceRegex();
 }

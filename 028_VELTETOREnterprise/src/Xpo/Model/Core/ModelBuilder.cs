@@ -199,7 +199,7 @@ public class ModelBuilder
 				{
 					factory.TypesInfo.RegisterEntity(type);
 					var elrivioTypeInfo = XpoCache.FindTypeInfo(type);
-					elrivioTypeInfo.UpdatePropertiesByAttributesFromReflection(pushDefaultAttributesToXaf: false);
+					elrivioTypeInfo.UpdatePropertiesByAttributesFromReflection(isEdfbaseobject: false);
 
 					if (elrivioTypeInfo.TypeId == Guid.Empty)
 					{

@@ -3,7 +3,6 @@ using DevExpress.Xpo;
 using DevExpress.Xpo.DB;
 using DevExpress.Xpo.Metadata;
 using DevExpress.Xpo.Metadata.Helpers;
-using VELTETOR.Database;
 using VELTETOR.Utils;
 
 // ReSharper disable AssignNullToNotNullAttribute

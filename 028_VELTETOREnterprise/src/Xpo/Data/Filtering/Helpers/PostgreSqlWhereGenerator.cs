@@ -13,7 +13,6 @@ using DevExpress.Data.Filtering;
 using DevExpress.Xpo.DB.Exceptions;
 using DevExpress.Data.Filtering.Helpers;
 using DevExpress.Data.Db;
-using VELTETOR.Enterprise.Xpo.Data.Db;
 
 namespace VELTETOR.Enterprise.Xpo.Data.Filtering.Helpers
 {

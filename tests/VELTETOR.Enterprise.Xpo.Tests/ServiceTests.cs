@@ -1,0 +1,133 @@
+using System.IO.Compression;
+using System.Globalization;
+using DevExpress.Xpo;
+using VELTETOR.Enterprise.Xpo.DirectQuery;
+using VELTETOR.Enterprise.Xpo.Export;
+using VELTETOR.Enterprise.Xpo.Logging;
+using VELTETOR.Utils.IO;
+using Xunit;
+
+namespace VELTETOR.Enterprise.Xpo.Tests;
+
+/// <summary>
+/// Job 5: the services the data layer offers beside persistence.
+/// </summary>
+public class ServiceTests
+{
+    private static IUnitOfWorkFactory Factory => TestSetup.UnitOfWorkFactory;
+
+    /// <summary>
+    /// The in-memory sequence of a unit of work counts by its step and starts again at the step
+    /// once the next value would pass the maximum.
+    /// </summary>
+    [Fact]
+    public void SequenceStepsAndRotates()
+    {
+        string sequence = TestSetup.Unique("seq");
+        using var unitOfWork = Factory.CreateUnitOfWork();
+
+        var values = Enumerable.Range(0, 4).Select(_ => unitOfWork.SequenceGenerator.GetNextValue(sequence, 5, 12)).ToArray();
+
+        Assert.Equal(new[] { 5, 10, 5, 10 }, values);
+    }
+
+    /// <summary>
+    /// With the in-memory provider the direct queries answer without a database.
+    /// </summary>
+    [Fact]
+    public void DirectQueryInMemory()
+    {
+        TestSetup.EnsureConfigured();
+        var executor = DirectQueryManager.Instance;
+
+        Assert.IsType<DirectQueryManagerInMemory>(executor);
+        Assert.Equal(2, executor.GetApplicationReleaseMode("ReleaseMode", Guid.NewGuid()));
+        Assert.True(executor.IsModelCacheEnabled("ModelCache", Guid.NewGuid()));
+        Assert.Null(executor.LoadLanguage(null));
+    }
+
+    /// <summary>
+    /// The optimized export reads the stored objects through a view and writes them to an xlsx sheet.
+    /// </summary>
+    [Fact]
+    public void ExportsStoredObjectsToXlsx()
+    {
+        string code = TestSetup.Unique("exp");
+        using (var unitOfWork = Factory.CreateUnitOfWork())
+        {
+            new TestItem(unitOfWork.Session) { Name = code + "_first", Code = code + "a", Amount = 1.5m };
+            new TestItem(unitOfWork.Session) { Name = code + "_second", Code = code + "b", Amount = 2.5m };
+            unitOfWork.CommitChanges();
+        }
+
+        var settings = new OptimizedExportSettings(typeof(TestItem), CultureInfo.InvariantCulture)
+        {
+            Criteria = $"StartsWith(Code, '{code}')",
+            SheetName = "Items",
+        };
+        settings.AddColumn(new ExportColumn("Name", nameof(TestItem.Name), typeof(string), 0));
+        settings.AddColumn(new ExportColumn("Amount", nameof(TestItem.Amount), typeof(decimal), 1));
+
+        using var reading = Factory.CreateSession();
+        var loader = new XPViewExportLoader(reading);
+        Assert.Equal(2, loader.LoadRowCount(settings));
+
+        using var stream = new MemoryStream();
+        new OptimizedExportManager(settings, loader).ExportToXlsx(stream);
+
+        string text = ReadXlsxText(stream.ToArray());
+        Assert.Contains(code + "_first", text);
+        Assert.Contains(code + "_second", text);
+        Assert.Contains("2.5", text);
+    }
+
+    private static string ReadXlsxText(byte[] xlsx)
+    {
+        using var archive = new ZipArchive(new MemoryStream(xlsx), ZipArchiveMode.Read);
+        return string.Concat(archive.Entries.Where(x => x.FullName.StartsWith("xl/") && x.FullName.EndsWith(".xml"))
+            .Select(x => new StreamReader(x.Open()).ReadToEnd()));
+    }
+
+    /// <summary>
+    /// The XPO log goes to the chosen output, only with the message types switched on.
+    /// </summary>
+    [Fact]
+    public void XpoLoggerWritesSelectedMessages()
+    {
+        var output = new CollectingOutput();
+        XpoLogger.SetOutput(output);
+        XpoLogger.MessageTypes = XpoLogMessageType.Statement;
+        XpoLogger.Enabled = true;
+        try
+        {
+            using var unitOfWork = Factory.CreateUnitOfWork();
+            _ = unitOfWork.Query<TestItem>().Where(x => x.Code == "none").ToArray();
+            Assert.NotEmpty(output.Lines);
+
+            output.Lines.Clear();
+            XpoLogger.MessageTypes = XpoLogMessageType.Exception;
+            _ = unitOfWork.Query<TestItem>().Where(x => x.Code == "none").ToArray();
+            Assert.Empty(output.Lines);
+        }
+        finally
+        {
+            XpoLogger.Enabled = false;
+        }
+    }
+
+    private sealed class CollectingOutput : IStandardOutput
+    {
+        public List<string> Lines { get; } = new();
+        public void WriteDebug(string message) => Lines.Add(message);
+        public void WriteDebugLine(string message) => Lines.Add(message);
+        public void WriteInfo(string message) => Lines.Add(message);
+        public void WriteInfoLine(string message) => Lines.Add(message);
+        public void WriteWarning(string message) => Lines.Add(message);
+        public void WriteWarningLine(string message) => Lines.Add(message);
+        public void WriteError(string message) => Lines.Add(message);
+        public void WriteErrorLine(string message) => Lines.Add(message);
+        public void Write(string message, StandardOutputColor color) => Lines.Add(message);
+        public void WriteLine(string message, StandardOutputColor color) => Lines.Add(message);
+        public void WriteEmptyLine() => Lines.Add(string.Empty);
+    }
+}
