@@ -1,6 +1,7 @@
 using DevExpress.Spreadsheet;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Utils;
+using VELTETOR.Utils.Enums;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -155,7 +156,7 @@ namespace VELTETOR.Enterprise.Xpo.Globalization.Data
                         if(idOriginalColumn < 0)
                         {
                             path = path != null ? $" Path: {path}" : null;
-                            throw new InvalidOperationException($"Worksheet '{worksheet.Name}' does not have a {"IdOriginal"} column!{path}");
+                            throw new InvalidOperationException($"Worksheet '{worksheet.Name}' does not have a {nameof(ElrivioType.IdOriginal)} column!{path}");
                         }
 
                         // Rows with no non-blank localizable values are skipped silently. A row
@@ -185,7 +186,7 @@ namespace VELTETOR.Enterprise.Xpo.Globalization.Data
                             {
                                 if (string.IsNullOrWhiteSpace(typeObj.IdOriginal))
                                 {
-                                    throw new InvalidOperationException($"Row does not have a value in the {"IdOriginal"} column! Workshet name: {worksheet.Name}, Row Index: {r + 1}");
+                                    throw new InvalidOperationException($"Row does not have a value in the {nameof(ElrivioType.IdOriginal)} column! Workshet name: {worksheet.Name}, Row Index: {r + 1}");
                                 }
                                 type.ObjectsToLocalize[typeObj.IdOriginal] = typeObj;
                             }
@@ -438,7 +439,7 @@ namespace VELTETOR.Enterprise.Xpo.Globalization.Data
                             }
                             wsh.Name = typeName;
                             wsh["A1"].Value = "Property";
-                            wsh["B1"].Value = "IdOriginal";
+                            wsh["B1"].Value = nameof(ElrivioType.IdOriginal);
                             wsh["C1"].Value = "EN";
                             foreach (var language in languages)
                             {
