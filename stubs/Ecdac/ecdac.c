@@ -96,7 +96,6 @@ typedef struct link
     int openChannel;
     uint32_t t1, t2, t3;
     uint16_t k, w;
-    int isUnit; /* created by add104Unit together with its one device */
 } link_t;
 
 typedef struct device
@@ -609,38 +608,6 @@ EXPORT int32_t deleteDevice(uint32_t deviceHandle)
     int ok = remove_device(deviceHandle);
     add_log(&log, logging, LOG_INFO, "Device %u deleted", deviceHandle);
     unlock_and_log(&log);
-    return ok;
-}
-
-EXPORT uint32_t add104Unit(uint32_t connectionHandle, const EndPoint *remoteAddress1, const EndPoint *remoteAddress2,
-                           uint32_t t1, uint32_t t2, uint32_t t3, uint16_t k, uint16_t w, uint16_t address,
-                           uint32_t confirmTimeout, uint32_t testInterval)
-{
-    pending_log_t log = {0};
-    pthread_mutex_lock(&lock);
-    connection_t *connection = find_connection(connectionHandle);
-    link_t *link = connection ? new_link(connection, remoteAddress1, remoteAddress2, 1, t1, t2, t3, k, w) : NULL;
-    device_t *device = link ? new_device(link, 31, address, confirmTimeout, testInterval) : NULL;
-    if (link)
-        link->isUnit = 1;
-    if (link && !device)
-        remove_link(link->handle);
-    if (device)
-        add_log(&log, connection->loggingEnabled, LOG_INFO, "IEC104 unit %u (%s, ASDU %u) added", device->handle,
-                link->remoteAddress, address);
-    unlock_and_log(&log);
-    return device ? device->handle : 0;
-}
-
-EXPORT int32_t delete104Unit(uint32_t unitHandle)
-{
-    pthread_mutex_lock(&lock);
-    device_t *device = find_device(unitHandle);
-    link_t *link = device ? find_link(device->link) : NULL;
-    int ok = 0;
-    if (link && link->isUnit)
-        ok = remove_link(link->handle);
-    pthread_mutex_unlock(&lock);
     return ok;
 }
 

@@ -7,13 +7,13 @@ using System.Net;
 namespace Microsoft.Web.Administration;
 
 /// <summary>Running state of an IIS object.</summary>
-public enum ObjectState { Starting, Started, Stopping, Stopped, Unknown }
+public enum ObjectState { Started, Stopped }
 
 /// <summary>Identity an application pool's worker process runs as.</summary>
-public enum ProcessModelIdentityType { LocalSystem, LocalService, NetworkService, SpecificUser, ApplicationPoolIdentity }
+public enum ProcessModelIdentityType { ApplicationPoolIdentity }
 
 /// <summary>Request pipeline mode of an application pool.</summary>
-public enum ManagedPipelineMode { Integrated, Classic }
+public enum ManagedPipelineMode { Integrated }
 
 /// <summary>
 /// Opens the IIS configuration of this machine. All instances share one configuration for the
@@ -45,8 +45,6 @@ public abstract class NamedCollection<T> : IEnumerable<T>
     protected abstract string KeyOf(T item);
 
     public T? this[string name] => Items.FirstOrDefault(i => string.Equals(KeyOf(i), name, StringComparison.OrdinalIgnoreCase));
-
-    public int Count => Items.Count;
 
     public void Remove(T item) => Items.Remove(item);
 
@@ -99,7 +97,7 @@ public sealed class SiteCollection : NamedCollection<Site>
     public Site Add(string name, string bindingProtocol, string bindingInformation, string physicalPath)
     {
         var site = new Site(name);
-        site.Bindings.Add(new Binding(bindingProtocol, bindingInformation));
+        site.Bindings.Add(new Binding(bindingInformation));
         site.Applications.Add("/", physicalPath);
         Items.Add(site);
         return site;
@@ -126,10 +124,8 @@ public sealed class ApplicationDefaults
 
 public sealed class Binding
 {
-    internal Binding(string protocol, string bindingInformation)
+    internal Binding(string bindingInformation)
     {
-        Protocol = protocol;
-        BindingInformation = bindingInformation;
         // "*:8080:" -> any address, port 8080
         string[] parts = bindingInformation.Split(':');
         if (parts.Length > 1 && int.TryParse(parts[1], out int port))
@@ -138,10 +134,6 @@ public sealed class Binding
             EndPoint = new IPEndPoint(address, port);
         }
     }
-
-    public string Protocol { get; }
-
-    public string BindingInformation { get; }
 
     public IPEndPoint? EndPoint { get; }
 }

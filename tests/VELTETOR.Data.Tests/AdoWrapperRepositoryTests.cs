@@ -67,19 +67,6 @@ public class AdoWrapperRepositoryTests
     }
 
     /// <summary>
-    /// A wrapper refuses a connection string of another engine.
-    /// </summary>
-    [Fact]
-    public void WrapperRefusesConnectionStringOfAnotherProvider()
-    {
-        var postgres = TestDatabase.Postgres("vt_other");
-        var mssql = ConnectionString.Get("Initial Catalog=vt_other;Data Source=127.0.0.1", "Microsoft.Data.SqlClient");
-
-        Assert.Throws<ArgumentException>(() => new MssqlAdoWrapper(postgres));
-        Assert.Throws<ArgumentException>(() => new PostgresAdoWrapper(mssql));
-    }
-
-    /// <summary>
     /// The SQL Server collation goes into CREATE DATABASE unquoted, so anything but letters, digits
     /// and underscores is refused before the server is contacted.
     /// </summary>

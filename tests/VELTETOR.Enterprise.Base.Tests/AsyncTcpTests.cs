@@ -60,7 +60,7 @@ public class AsyncTcpTests
         var connected = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         var reply = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
         client.AsyncConnected += (_, _) => connected.TrySetResult(true);
-        client.AsyncDataReceived += (_, e) => reply.TrySetResult(e.DataAsString);
+        client.AsyncDataReceived += (_, e) => reply.TrySetResult(Encoding.UTF8.GetString(e.Data));
         client.AsyncConnect();
         await connected.Task.WaitAsync(TimeSpan.FromSeconds(10));
 

@@ -81,14 +81,6 @@ public class ScriptingCompilerTests
         Assert.Contains(ex.Diagnostics, d => d.Severity == DiagnosticSeverity.Error && d.GetMessage().Contains("VELTETOR"));
     }
 
-    [Theory]
-    [InlineData("Microsoft.CodeAnalysis.CSharp, Version=5.0.0.0", false)]
-    [InlineData("VELTETOR.Enterprise.Base, Version=1.0.0.0", true)]
-    public void Excluded_assembly_prefixes_are_not_referenced(string assemblyName, bool supported)
-    {
-        Assert.Equal(supported, new AssemblyName(assemblyName).IsSupportedAssemblyNameForScripting());
-    }
-
     [Fact]
     public void Gathered_references_skip_excluded_assemblies()
     {

@@ -36,15 +36,7 @@ namespace Installer.Controls
 
         public void PageInit()
         {
-            ResourceHelper.ApplyCurrentLanguageResources(this);
-
-            WizardFrame.Of(ParentForm as DecompressForm)?.ShowPage(IsCorrectDecompress);
-
-            lblError.Visible = false;
-            lblOK.Visible = IsCorrectDecompress;
-            btnDecompress.Enabled = !IsCorrectDecompress;
-
-            WizardTaskPage.SetWelcomeText(lblWelcomeText, "DecompressControl_lblWelcomeText_RTF", SettingInstaller.AppName ?? SettingResource.AppName);
+            taskPage.PageInit(lblWelcomeText, "DecompressControl_lblWelcomeText_RTF");
         }
 
         /// <summary>
@@ -65,20 +57,8 @@ namespace Installer.Controls
 
         private async void BtnDecompress_Click(object sender, EventArgs e)
         {
-            if (WizardFrame.Of(ParentForm as DecompressForm) is not { } form)
-            {
-                return;
-            }
-
-            Cursor = Cursors.WaitCursor;
-            btnDecompress.Enabled = false;
-            form.CloseButton.Enabled = false;
-            form.ProgressBar.Visible = true;
-            form.ProgressBar.Style = ProgressBarStyle.Blocks;
-            lblError.Visible = false;
-            richTextBoxLog.Clear();
-
-            try
+            // Nothing cancels the unpacking, so there is no cancelled text.
+            await taskPage.RunAsync(async _ =>
             {
                 string result = await Task.Run(() => Decompress(GetPackageArchivePath())).ConfigureAwait(true);
 
@@ -89,22 +69,8 @@ namespace Installer.Controls
                     taskPage.Log(string.Format(LocalizationResource.DecompressControl_Log_NoNETSupportInstalled, SettingInstaller.NetVersion), LogMessageType.Warning);
                 }
 
-                IsCorrectDecompress = true;
-                lblOK.Text = result;
-                lblOK.Visible = true;
-            }
-            catch (Exception ex)
-            {
-                lblError.Text = ex is InstallerException ? ex.Message : string.Format(LocalizationResource.DecompressErr, ex.Message);
-                lblError.Visible = true;
-                taskPage.Log(lblError.Text, LogMessageType.Error);
-            }
-            finally
-            {
-                Cursor = Cursors.Default;
-                btnDecompress.Enabled = !IsCorrectDecompress;
-                form.EndTask(IsCorrectDecompress);
-            }
+                return result;
+            }, string.Empty, errorFormat: LocalizationResource.DecompressErr).ConfigureAwait(true);
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Installer.Controls
         /// </summary>
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public bool IsCorrectInstall { get => taskPage.Done; private set => taskPage.Done = value; }
+        public bool IsCorrectInstall => taskPage.Done;
 
         public void PageInit()
         {

@@ -132,15 +132,6 @@ namespace Installer.Controls
         public bool Done { get; set; }
 
         /// <summary>
-        /// The page's welcome text: the RTF resource with the application's name in place of {0}.
-        /// </summary>
-        public static void SetWelcomeText(RichTextBox welcomeText, string resourceKey, string appName)
-        {
-            string rtfText = LocalizationResource.ResourceManager.GetString(resourceKey, LocalizationResource.Culture) ?? string.Empty;
-            welcomeText.Rtf = rtfText.Replace("{0}", appName);
-        }
-
-        /// <summary>
         /// A deployment setting as text, or the fallback when it is missing.
         /// </summary>
         public static string GetSetting(Dictionary<string, object> settings, string key, string fallback)
@@ -165,16 +156,19 @@ namespace Installer.Controls
                 cancelButton.Visible = false;
             }
 
-            SetWelcomeText(welcomeText, welcomeResourceKey, SettingInstaller.AppName ?? "");
+            // Before the package is unpacked there are no settings yet: the built-in name is shown.
+            string rtfText = LocalizationResource.ResourceManager.GetString(welcomeResourceKey, LocalizationResource.Culture) ?? string.Empty;
+            welcomeText.Rtf = rtfText.Replace("{0}", SettingInstaller.AppName ?? SettingResource.AppName);
         }
 
         /// <summary>
         /// Runs the task with the wizard locked and shows its result or failure. A cancelled task
         /// reports <paramref name="canceledText"/>; other failures are logged too when
         /// <paramref name="logError"/> is set. After success Next gets <paramref name="finishText"/>
-        /// when one is given. Only for pages with a cancel button.
+        /// when one is given. An unexpected failure is shown with <paramref name="errorFormat"/>
+        /// (default: the general unexpected-error text).
         /// </summary>
-        public async Task RunAsync(Func<CancellationToken, Task<string>> run, string canceledText, bool logError = true, string? finishText = null)
+        public async Task RunAsync(Func<CancellationToken, Task<string>> run, string canceledText, bool logError = true, string? finishText = null, string? errorFormat = null)
         {
             if (frame() is not { } wizardForm)
             {
@@ -184,7 +178,10 @@ namespace Installer.Controls
             page.Cursor = Cursors.WaitCursor;
             wizardForm.BeginTask();
             runButton.Enabled = false;
-            cancelButton!.Visible = true;
+            if (cancelButton != null)
+            {
+                cancelButton.Visible = true;
+            }
             log.Clear();
             lblError.Visible = false;
             lblOK.Visible = false;
@@ -203,14 +200,17 @@ namespace Installer.Controls
             }
             catch (Exception ex)
             {
-                ShowError(ex, canceledText, logError);
+                ShowError(ex, canceledText, logError, errorFormat);
             }
             finally
             {
                 page.Cursor = Cursors.Default;
                 wizardForm.EndTask(Done);
                 runButton.Enabled = !Done;
-                cancelButton.Visible = false;
+                if (cancelButton != null)
+                {
+                    cancelButton.Visible = false;
+                }
             }
         }
 
@@ -226,7 +226,7 @@ namespace Installer.Controls
             }
         }
 
-        private void ShowError(Exception ex, string canceledText, bool logError)
+        private void ShowError(Exception ex, string canceledText, bool logError, string? errorFormat)
         {
             if (ex is InstallerException)
             {
@@ -238,7 +238,7 @@ namespace Installer.Controls
             }
             else
             {
-                lblError.Text = string.Format(LocalizationResource.UnexpectedErrorOccurred, ex.Message);
+                lblError.Text = string.Format(errorFormat ?? LocalizationResource.UnexpectedErrorOccurred, ex.Message);
             }
 
             if (logError)

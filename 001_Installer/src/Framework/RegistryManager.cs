@@ -187,7 +187,7 @@ namespace Installer.Framework
             }
 
             using RegistryKey key = Registry.LocalMachine.CreateSubKey(ApplicationKeyPath);
-            key.SetValue("DisplayName", SettingInstaller.AppName ?? SettingResource.AppName);
+            key.SetValue("DisplayName", SettingInstaller.AppName);
             key.SetValue("DisplayVersion", Utils.GetInstallerVersion().ToString());
             key.SetValue("Publisher", Publisher);
             key.SetValue("InstallLocation", fullPath);

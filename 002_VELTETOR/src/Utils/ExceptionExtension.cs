@@ -13,7 +13,6 @@ public static class ExceptionExtension
     /// </summary>
     public static string ToFullString(this Exception exception)
     {
-        ElrivioArgumentException.ThrowIfNull(exception, nameof(exception));
         var builder = new StringBuilder();
         Append(builder, exception, 0);
         return builder.ToString().TrimEnd();

@@ -40,7 +40,6 @@ public static class ProcessUtils
     /// <inheritdoc cref="StartWithShell(string)"/>
     public static Process? StartWithShell(string fileName, string arguments)
     {
-        ElrivioArgumentException.ThrowIfNullOrWhiteSpace(fileName, nameof(fileName));
         var startInfo = new ProcessStartInfo(fileName, arguments ?? string.Empty)
         {
             UseShellExecute = true,
@@ -70,7 +69,6 @@ public static class ProcessUtils
     /// </summary>
     public static void OpenUrl(string url, bool useBrowserProtocol)
     {
-        ElrivioArgumentException.ThrowIfNullOrWhiteSpace(url, nameof(url));
         url = url.Trim();
         if (useBrowserProtocol && !Uri.TryCreate(url, UriKind.Absolute, out _))
         {

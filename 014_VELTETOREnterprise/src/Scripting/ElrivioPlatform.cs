@@ -8,7 +8,7 @@ namespace VELTETOR.Enterprise.Scripting
     {
         AnyCpu = 0,
         X86 = 1,
-        X64 = 2,
+        x64 = 2,
         Itanium = 3,
         AnyCpu32BitPreferred = 4,
         Arm = 5,

@@ -30,8 +30,6 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 		internal List<Action> RelatedRegistrationActions { get; }
 		internal List<Action> AfterCalculatedActions { get; }
 		internal CalculatedProperty(PersistentPropertyCalculator calculator, string propertyName) {
-			ElrivioArgumentException.ThrowIfNull(calculator, nameof(calculator));
-			ElrivioArgumentException.ThrowIfNullOrWhiteSpace(propertyName, nameof(propertyName));
 			this.Calculator = calculator;
 			this.PropertyName = propertyName;
 			this.RelatedRegistrationActions = new List<Action>();

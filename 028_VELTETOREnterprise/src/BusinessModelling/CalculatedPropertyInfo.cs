@@ -30,8 +30,6 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 		/// </summary>
 		public ElrivioMemberInfo PersistentMemberInfo { get; }
 		internal CalculatedPropertyInfo(XpoModelProperty property) {
-			ElrivioArgumentException.ThrowIfNull(property, nameof(property));
-			ElrivioArgumentException.ThrowIfNull(property.MemberInfo, nameof(property) + "." + nameof(property.MemberInfo));
 			this.OwnerMemberInfo = property.MemberInfo;
 			this.PersistentMemberInfo = property.MemberInfo.FieldMember ?? property.MemberInfo;
 		}

@@ -74,8 +74,6 @@ namespace DevExpress.ExpressApp
 
         object GetObjectByHandle(string handle);
 
-        string GetObjectHandle(object obj);
-
         object GetKeyValue(object obj);
 
         string GetKeyValueAsString(object obj);
@@ -174,8 +172,6 @@ namespace DevExpress.ExpressApp
         public event EventHandler Reloading;
 
         public event EventHandler Committed;
-
-        public event EventHandler RolledBack;
 
         public ITypesInfo TypesInfo { get; }
 
@@ -328,17 +324,6 @@ namespace DevExpress.ExpressApp
             return Convert.ChangeType(objectKeyString, keyType, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>A handle "Full.Type.Name(key)" that <see cref="GetObjectByHandle"/> reads back.</summary>
-        public virtual string GetObjectHandle(object obj)
-        {
-            if (obj == null)
-            {
-                return null;
-            }
-
-            return obj.GetType().FullName + "(" + GetKeyValueAsString(obj) + ")";
-        }
-
         /// <summary>The object a handle "Full.Type.Name(key)" names; null when the handle names none.</summary>
         public virtual object GetObjectByHandle(string handle)
         {
@@ -390,7 +375,6 @@ namespace DevExpress.ExpressApp
 
             DoRollback();
             ClearModified();
-            RolledBack?.Invoke(this, EventArgs.Empty);
         }
 
         protected abstract void DoRollback();

@@ -17,14 +17,12 @@ namespace VELTETOR.Utils.ApplicationBuilder
         /// <inheritdoc />
         public void SetupCreateApplicationFunction(Func<object> createApplication)
         {
-            ElrivioArgumentException.ThrowIfNull(createApplication, nameof(createApplication));
             _createApplication = createApplication;
         }
 
         /// <inheritdoc />
         public void RegisterBuildStep(Action step)
         {
-            ElrivioArgumentException.ThrowIfNull(step, nameof(step));
             _buildSteps.Add(_ => step());
         }
 
@@ -33,14 +31,12 @@ namespace VELTETOR.Utils.ApplicationBuilder
         /// </summary>
         public void RegisterBuildStep(Action<TApplication> step)
         {
-            ElrivioArgumentException.ThrowIfNull(step, nameof(step));
             _buildSteps.Add(step);
         }
 
         /// <inheritdoc />
         public void RegisterPrebuildStep(Action step)
         {
-            ElrivioArgumentException.ThrowIfNull(step, nameof(step));
             _prebuildSteps.Add(step);
         }
 

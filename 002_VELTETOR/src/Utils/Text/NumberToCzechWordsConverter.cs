@@ -37,48 +37,7 @@ public static class NumberToCzechWordsConverter
 
     public static string Convert(decimal number)
     {
-        var words = new List<string>();
-        if (number < 0)
-        {
-            words.Add("mínus");
-            number = -number;
-        }
-
-        decimal integerPart = decimal.Truncate(number);
-        words.Add(ConvertInteger(integerPart));
-
-        string fraction = NumberToEnglishWordsConverter.GetFractionDigits(number - integerPart);
-        if (fraction.Length > 0)
-        {
-            words.Add("celá");
-            words.AddRange(fraction.Select(digit => Units[digit - '0']));
-        }
-
-        return string.Join(" ", words);
-    }
-
-    private static string ConvertInteger(decimal number)
-    {
-        if (number == 0)
-        {
-            return Units[0];
-        }
-
-        var groups = new List<string>();
-        int scale = 0;
-        while (number > 0)
-        {
-            int group = (int)(number % 1000);
-            if (group != 0)
-            {
-                groups.Insert(0, ConvertScaledGroup(group, scale));
-            }
-
-            number = decimal.Truncate(number / 1000);
-            scale++;
-        }
-
-        return string.Join(" ", groups);
+        return NumberToEnglishWordsConverter.Convert(number, "mínus", "celá", Units, ConvertScaledGroup);
     }
 
     private static string ConvertScaledGroup(int group, int scale)

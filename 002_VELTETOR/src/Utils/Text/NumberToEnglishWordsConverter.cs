@@ -24,31 +24,41 @@ public static class NumberToEnglishWordsConverter
 
     public static string Convert(decimal number)
     {
+        return Convert(number, "minus", "point", Units, ConvertScaledGroup);
+    }
+
+    /// <summary>
+    /// Writes the sign word, the integer part by groups of thousands (<paramref name="convertScaledGroup"/> gets a
+    /// group and its power of thousand), then <paramref name="point"/> and the fraction digits in <paramref name="units"/>.
+    /// Shared by the Czech and English converters.
+    /// </summary>
+    internal static string Convert(decimal number, string minus, string point, string[] units, Func<int, int, string> convertScaledGroup)
+    {
         var words = new List<string>();
         if (number < 0)
         {
-            words.Add("minus");
+            words.Add(minus);
             number = -number;
         }
 
         decimal integerPart = decimal.Truncate(number);
-        words.Add(ConvertInteger(integerPart));
+        words.Add(ConvertInteger(integerPart, units[0], convertScaledGroup));
 
         string fraction = GetFractionDigits(number - integerPart);
         if (fraction.Length > 0)
         {
-            words.Add("point");
-            words.AddRange(fraction.Select(digit => Units[digit - '0']));
+            words.Add(point);
+            words.AddRange(fraction.Select(digit => units[digit - '0']));
         }
 
         return string.Join(" ", words);
     }
 
-    private static string ConvertInteger(decimal number)
+    private static string ConvertInteger(decimal number, string zero, Func<int, int, string> convertScaledGroup)
     {
         if (number == 0)
         {
-            return Units[0];
+            return zero;
         }
 
         var groups = new List<string>();
@@ -58,8 +68,7 @@ public static class NumberToEnglishWordsConverter
             int group = (int)(number % 1000);
             if (group != 0)
             {
-                string groupWords = ConvertGroup(group);
-                groups.Insert(0, scale == 0 ? groupWords : $"{groupWords} {Scales[scale]}");
+                groups.Insert(0, convertScaledGroup(group, scale));
             }
 
             number = decimal.Truncate(number / 1000);
@@ -67,6 +76,12 @@ public static class NumberToEnglishWordsConverter
         }
 
         return string.Join(" ", groups);
+    }
+
+    private static string ConvertScaledGroup(int group, int scale)
+    {
+        string groupWords = ConvertGroup(group);
+        return scale == 0 ? groupWords : $"{groupWords} {Scales[scale]}";
     }
 
     private static string ConvertGroup(int number)

@@ -25,8 +25,6 @@ public static class PrintDataExtensions
 
     public static void Print(this DataTable table)
     {
-        ElrivioArgumentException.ThrowIfNull(table, nameof(table));
-
         var columns = table.Columns.Cast<DataColumn>().ToArray();
         var rows = table.Rows.Cast<DataRow>().Select(row => columns.Select(column => row.IsNull(column) ? string.Empty : row[column].ToString() ?? string.Empty).ToArray()).ToArray();
         var widths = columns.Select((column, i) => rows.Select(row => row[i].Length).Prepend(column.ColumnName.Length).Max()).ToArray();

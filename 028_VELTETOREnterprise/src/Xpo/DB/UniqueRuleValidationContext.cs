@@ -39,9 +39,6 @@ namespace VELTETOR.Enterprise.Xpo.DB
 
         public UniqueRuleValidationContext(ValidationContextIdentifier contextIdentifier, ValidationUniqueRule rule)
         {
-            ElrivioArgumentException.ThrowIfNull(contextIdentifier, nameof(contextIdentifier));
-            ElrivioArgumentException.ThrowIfNull(rule, nameof(rule));
-
             ContextIdentifier = contextIdentifier;
             Rule = rule;
         }

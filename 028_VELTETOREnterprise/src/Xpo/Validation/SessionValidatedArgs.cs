@@ -39,7 +39,7 @@ namespace VELTETOR.Enterprise.Xpo.Validation
         /// </summary>
         public void RegisterAction(Action action)
         {
-            _registeredActions.Add(action ?? throw new ArgumentNullException(nameof(action)));
+            _registeredActions.Add(action);
         }
 
         /// <summary>

@@ -26,8 +26,6 @@ namespace VELTETOR.Enterprise.Xpo.Validation
             ResultType = resultType;
         }
 
-        public IReadOnlyCollection<string> Contexts => _contexts;
-
         public ValidationResultType ResultType { get; }
 
         /// <summary>
@@ -43,8 +41,6 @@ namespace VELTETOR.Enterprise.Xpo.Validation
 
             return GetSeverity(ResultType) >= GetSeverity(requested.ResultType) && _contexts.Overlaps(requested._contexts);
         }
-
-        public override string ToString() => string.Join(";", _contexts);
 
         private static int GetSeverity(ValidationResultType resultType)
         {

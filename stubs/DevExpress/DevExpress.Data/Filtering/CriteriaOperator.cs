@@ -100,35 +100,6 @@ namespace DevExpress.Data.Filtering
                 customFunctions[customFunction.Name] = customFunction;
         }
 
-        /// <summary>Registers several custom functions.</summary>
-        public static void RegisterCustomFunctions(IEnumerable<ICustomFunctionOperator> customFunctions)
-        {
-            foreach (var function in customFunctions)
-                RegisterCustomFunction(function);
-        }
-
-        /// <summary>Removes the function registered under this name; false if none was.</summary>
-        public static bool UnregisterCustomFunction(string functionName)
-        {
-            if (functionName == null)
-                return false;
-            lock (customFunctionsLock)
-                return customFunctions.Remove(functionName);
-        }
-
-        /// <summary>Removes this function if it is the one registered under its name.</summary>
-        public static bool UnregisterCustomFunction(ICustomFunctionOperator customFunction)
-        {
-            if (customFunction == null)
-                return false;
-            lock (customFunctionsLock)
-            {
-                if (customFunctions.TryGetValue(customFunction.Name, out var registered) && ReferenceEquals(registered, customFunction))
-                    return customFunctions.Remove(customFunction.Name);
-                return false;
-            }
-        }
-
         /// <summary>
         /// The function registered under this name (ignoring case). When none is registered the
         /// <see cref="QueryCustomFunctions"/> handlers are asked; null if they offer none either.
@@ -150,27 +121,7 @@ namespace DevExpress.Data.Filtering
             return args.GetCustomFunctions().FirstOrDefault(f => string.Equals(f.Name, functionName, StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>All registered custom functions, together with those the <see cref="QueryCustomFunctions"/> handlers add.</summary>
-        public static ICustomFunctionOperator[] GetCustomFunctions()
-        {
-            List<ICustomFunctionOperator> result;
-            lock (customFunctionsLock)
-                result = customFunctions.Values.ToList();
-            var handler = QueryCustomFunctions;
-            if (handler != null)
-            {
-                var args = new CustomFunctionEventArgs(null);
-                handler(null, args);
-                foreach (var function in args.GetCustomFunctions())
-                {
-                    if (!result.Any(f => string.Equals(f.Name, function.Name, StringComparison.OrdinalIgnoreCase)))
-                        result.Add(function);
-                }
-            }
-            return result.ToArray();
-        }
-
-        /// <summary>Raised when a custom function is looked up that is not registered, or when all functions are listed.</summary>
+        /// <summary>Raised when a custom function is looked up that is not registered.</summary>
         public static event EventHandler<CustomFunctionEventArgs> QueryCustomFunctions;
 
         #endregion

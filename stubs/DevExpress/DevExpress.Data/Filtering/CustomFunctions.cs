@@ -54,14 +54,12 @@ namespace DevExpress.Data.Filtering
     }
 
     /// <summary>
-    /// Arguments of <see cref="CriteriaOperator.QueryCustomFunctions"/>: <see cref="Name"/> is the function looked up
-    /// (null when all functions are listed); handlers offer functions with <see cref="Add"/>.
+    /// Arguments of <see cref="CriteriaOperator.QueryCustomFunctions"/>: <see cref="Name"/> is the function looked up;
+    /// handlers offer functions with <see cref="Add"/>.
     /// </summary>
     public class CustomFunctionEventArgs : EventArgs
     {
         readonly List<ICustomFunctionOperator> functions = new List<ICustomFunctionOperator>();
-
-        public CustomFunctionEventArgs() { }
 
         public CustomFunctionEventArgs(string name)
         {

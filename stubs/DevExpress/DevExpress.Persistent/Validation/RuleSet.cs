@@ -44,7 +44,7 @@ namespace DevExpress.Persistent.Validation
         private readonly object sync = new object();
         private readonly Dictionary<Type, IRule[]> declaredRules = new Dictionary<Type, IRule[]>();
 
-        /// <summary>Raised for every rule a <see cref="ValidateTarget"/> checks, before the rule's own check.</summary>
+        /// <summary>Raised for every rule that is checked, before the rule's own check.</summary>
         public static event EventHandler<CustomValidateRuleEventArgs> CustomValidateRule;
 
         /// <summary>Whether rules on collection aggregates are checked for objects of a nested object space too.</summary>
@@ -151,100 +151,6 @@ namespace DevExpress.Persistent.Validation
                     yield return attribute.CreateRule(type, field.Name);
                 }
             }
-        }
-
-        /// <summary>
-        /// Checks the target against its rules of the given contexts: rules whose target criteria it fits and, for
-        /// rules that skip empty values, whose members are not empty. <see cref="CustomValidateRule"/> handlers may check
-        /// a rule instead of the rule itself.
-        /// </summary>
-        public RuleSetValidationResult ValidateTarget(IObjectSpace targetObjectSpace, object target, ContextIdentifiers contextIDs)
-        {
-            var result = new RuleSetValidationResult();
-            if (target == null)
-            {
-                return result;
-            }
-
-            var contexts = contextIDs ?? new ContextIdentifiers(string.Empty);
-            foreach (var rule in GetRules(new[] { target.GetType() }))
-            {
-                var properties = rule.Properties;
-                var contextId = contexts.FirstOrDefault(c => properties.TargetContextIDs == null || properties.TargetContextIDs.Contains(c.Id));
-                if (contextId == null || properties.TargetType == null || !properties.TargetType.IsInstanceOfType(target))
-                {
-                    continue;
-                }
-
-                RuleValidationResult ruleResult;
-                if (!IsTargetAccepted(targetObjectSpace, rule, target))
-                {
-                    ruleResult = new RuleValidationResult(rule, target, ValidationState.Skipped, string.Empty);
-                }
-                else
-                {
-                    var args = new CustomValidateRuleEventArgs(rule, target, targetObjectSpace);
-                    CustomValidateRule?.Invoke(this, args);
-                    ruleResult = args.RuleValidationResult ?? ValidateRule(targetObjectSpace, rule, target);
-                }
-
-                result.AddResult(new RuleSetValidationResultItem(target, contextId.Id, rule, ruleResult));
-            }
-
-            return result;
-        }
-
-        private static RuleValidationResult ValidateRule(IObjectSpace objectSpace, IRule rule, object target)
-        {
-            var link = rule as IObjectSpaceLink;
-            if (link != null)
-            {
-                link.ObjectSpace = objectSpace;
-            }
-
-            try
-            {
-                return rule.Validate(target);
-            }
-            finally
-            {
-                if (link != null)
-                {
-                    link.ObjectSpace = null;
-                }
-            }
-        }
-
-        private static bool IsTargetAccepted(IObjectSpace objectSpace, IRule rule, object target)
-        {
-            var properties = rule.Properties;
-            if (!string.IsNullOrWhiteSpace(properties.TargetCriteria))
-            {
-                var wrapper = new Base.CriteriaWrapper(properties.TargetType, properties.TargetCriteria);
-                wrapper.UpdateParametersValues(target);
-                var evaluator = objectSpace != null
-                    ? objectSpace.GetExpressionEvaluator(properties.TargetType, wrapper.CriteriaOperator)
-                    : new DevExpress.Data.Filtering.Helpers.ExpressionEvaluator(new DevExpress.Data.Filtering.Helpers.EvaluatorContextDescriptorDefault(properties.TargetType), wrapper.CriteriaOperator, false);
-                if (!evaluator.Fit(target))
-                {
-                    return false;
-                }
-            }
-
-            if (properties.SkipNullOrEmptyValues)
-            {
-                var typeInfo = XafTypesInfo.Instance.FindTypeInfo(target.GetType());
-                foreach (var name in rule.UsedProperties)
-                {
-                    var member = typeInfo.FindMember(name);
-                    if (member != null && IsEmptyValue(target, name, member.GetValue(target)))
-                    {
-                        return false;
-                    }
-                }
-            }
-
-            return true;
         }
     }
 

@@ -38,31 +38,11 @@ namespace DevExpress.Xpo.DB.Exceptions
         public string Parameters { get; }
     }
 
-    /// <summary>The schema of the store lacks a table or column and the store may not create it.</summary>
-    public class SchemaCorrectionNeededException : Exception
-    {
-        public SchemaCorrectionNeededException(string sql) : base("The database schema does not match the persistent classes: " + sql)
-        {
-            Sql = sql;
-        }
-
-        public string Sql { get; }
-    }
-
     /// <summary>No provider is registered for the XpoProvider a connection string names.</summary>
     public class CannotFindAppropriateConnectionProviderException : Exception
     {
         public CannotFindAppropriateConnectionProviderException(string connectionString)
             : base("No connection provider is registered for the connection string (XpoProvider): " + connectionString)
-        {
-        }
-    }
-
-    /// <summary>The database could not be opened.</summary>
-    public class UnableToOpenDatabaseException : Exception
-    {
-        public UnableToOpenDatabaseException(string connectionString, Exception innerException)
-            : base("Unable to open the database: " + innerException?.Message, innerException)
         {
         }
     }

@@ -31,8 +31,6 @@ namespace DevExpress.Xpo.DB
         string ComposeSafeTableName(string tableName);
         string ComposeSafeSchemaName(string tableName);
         string ComposeSafeColumnName(string columnName);
-        bool BraceJoin { get; }
-        bool SupportNamedParameters { get; }
     }
 
     /// <summary>
@@ -48,13 +46,9 @@ namespace DevExpress.Xpo.DB
             public ReformatReadValueArgs(Type targetType)
             {
                 TargetType = targetType;
-                TargetTypeCode = targetType == null ? TypeCode.Object : Type.GetTypeCode(Nullable.GetUnderlyingType(targetType) ?? targetType);
             }
 
             public Type TargetType { get; }
-            public TypeCode TargetTypeCode { get; }
-            public Type DbType { get; set; }
-            public TypeCode DbTypeCode { get; set; }
         }
 
         protected ConnectionProviderSql(IDbConnection connection, AutoCreateOption autoCreateOption) : base(autoCreateOption)
@@ -65,10 +59,6 @@ namespace DevExpress.Xpo.DB
         public IDbConnection Connection { get; }
 
         public int CommandTimeout { get; set; } = 300;
-
-        public virtual bool BraceJoin => true;
-
-        public virtual bool SupportNamedParameters => true;
 
         public virtual int MaxIdentifierLength => 128;
 
@@ -293,8 +283,7 @@ namespace DevExpress.Xpo.DB
                         {
                             var value = reader.GetValue(i);
                             var target = targets != null && i < targets.Count && targets[i] is QueryOperand operand ? DBColumn.GetType(operand.ColumnType) : null;
-                            var args = new ReformatReadValueArgs(target) { DbType = reader.GetFieldType(i) };
-                            args.DbTypeCode = args.DbType == null ? TypeCode.Object : Type.GetTypeCode(args.DbType);
+                            var args = new ReformatReadValueArgs(target);
                             values[i] = ReformatReadValue(value is DBNull ? null : value, args);
                         }
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
 
 namespace DevExpress.Xpo.DB
 {
@@ -16,12 +14,6 @@ namespace DevExpress.Xpo.DB
         UpdateSchemaResult UpdateSchema(bool dontCreateIfFirstTableNotExist, params DBTable[] tables);
         SelectedData SelectData(params SelectStatement[] selects);
         ModificationResult ModifyData(params ModificationStatement[] dmlStatements);
-    }
-
-    public interface IDataStoreAsync : IDataStore
-    {
-        Task<SelectedData> SelectDataAsync(CancellationToken cancellationToken, params SelectStatement[] selects);
-        Task<ModificationResult> ModifyDataAsync(CancellationToken cancellationToken, params ModificationStatement[] dmlStatements);
     }
 
     /// <summary>Test support: empties the store while keeping the store object (and its tables) in place.</summary>
@@ -75,7 +67,7 @@ namespace DevExpress.Xpo.DB
     public delegate IDataStore DataStoreCreationFromStringDelegate(string connectionString, AutoCreateOption autoCreateOption, out IDisposable[] objectsToDisposeOnDisconnect);
 
     /// <summary>Base of data stores; also the registry of the provider names connection strings may name.</summary>
-    public abstract class DataStoreBase : IDataStore, IDataStoreAsync
+    public abstract class DataStoreBase : IDataStore
     {
         private static readonly object registrySync = new object();
         private static readonly Dictionary<string, DataStoreCreationFromStringDelegate> providers = new Dictionary<string, DataStoreCreationFromStringDelegate>(StringComparer.OrdinalIgnoreCase);
@@ -99,18 +91,6 @@ namespace DevExpress.Xpo.DB
         public abstract UpdateSchemaResult UpdateSchema(bool dontCreateIfFirstTableNotExist, params DBTable[] tables);
         public abstract SelectedData SelectData(params SelectStatement[] selects);
         public abstract ModificationResult ModifyData(params ModificationStatement[] dmlStatements);
-
-        public virtual Task<SelectedData> SelectDataAsync(CancellationToken cancellationToken, params SelectStatement[] selects)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            return Task.FromResult(SelectData(selects));
-        }
-
-        public virtual Task<ModificationResult> ModifyDataAsync(CancellationToken cancellationToken, params ModificationStatement[] dmlStatements)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            return Task.FromResult(ModifyData(dmlStatements));
-        }
 
         /// <summary>Registers the function that creates stores for connection strings naming <paramref name="providerKey"/>.</summary>
         public static void RegisterDataStoreProvider(string providerKey, DataStoreCreationFromStringDelegate createProviderDelegate)
@@ -138,14 +118,6 @@ namespace DevExpress.Xpo.DB
                 {
                     return factories.ToArray();
                 }
-            }
-        }
-
-        public static string[] GetRegisteredProviderKeys()
-        {
-            lock (registrySync)
-            {
-                return providers.Keys.ToArray();
             }
         }
 
@@ -232,7 +204,6 @@ namespace DevExpress.Xpo.DB
         public abstract bool IsFilebased { get; }
         public abstract bool IsServerbased { get; }
         public abstract bool MeanSchemaGeneration { get; }
-        public virtual bool SupportStoredProcedures => false;
 
         public const string ServerParamID = "Server";
         public const string DatabaseParamID = "Database";

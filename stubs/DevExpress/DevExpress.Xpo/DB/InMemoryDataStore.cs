@@ -106,15 +106,6 @@ namespace DevExpress.Xpo.DB
 
         private MemTable FindTable(string name) => name != null && tables.TryGetValue(name, out var table) ? table : null;
 
-        /// <summary>Names of the tables held.</summary>
-        public string[] GetStorageTablesList()
-        {
-            lock (sync)
-            {
-                return tables.Keys.ToArray();
-            }
-        }
-
         #endregion
 
         #region select

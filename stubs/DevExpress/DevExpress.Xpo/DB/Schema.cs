@@ -164,35 +164,7 @@ namespace DevExpress.Xpo.DB
         public bool IsUnique { get; set; }
     }
 
-    /// <summary>The primary key of a table.</summary>
-    public class DBPrimaryKey : DBIndex
-    {
-        public DBPrimaryKey() { }
-
-        public DBPrimaryKey(ICollection<string> columns) : base(columns, true) { }
-
-        public DBPrimaryKey(string name, ICollection<string> columns) : base(name, columns, true) { }
-    }
-
-    /// <summary>A foreign key from columns of a table to the primary key of another.</summary>
-    public class DBForeignKey : DBIndex
-    {
-        public DBForeignKey() { }
-
-        public DBForeignKey(ICollection<string> columns, string primaryKeyTable, ICollection<string> primaryKeyTableKeyColumns) : base(columns, false)
-        {
-            PrimaryKeyTable = primaryKeyTable;
-            if (primaryKeyTableKeyColumns != null)
-            {
-                PrimaryKeyTableKeyColumns.AddRange(primaryKeyTableKeyColumns.ToArray());
-            }
-        }
-
-        public string PrimaryKeyTable { get; set; }
-        public StringCollection PrimaryKeyTableKeyColumns { get; } = new StringCollection();
-    }
-
-    /// <summary>A table: its columns, key and indexes.</summary>
+    /// <summary>A table: its columns and indexes.</summary>
     public class DBTable
     {
         public DBTable() { }
@@ -204,16 +176,11 @@ namespace DevExpress.Xpo.DB
 
         public string Name { get; set; }
         public List<DBColumn> Columns { get; } = new List<DBColumn>();
-        public DBPrimaryKey PrimaryKey { get; set; }
         public List<DBIndex> Indexes { get; } = new List<DBIndex>();
-        public List<DBForeignKey> ForeignKeys { get; } = new List<DBForeignKey>();
-        public bool IsView { get; set; }
 
         public void AddColumn(DBColumn column) => Columns.Add(column);
 
         public void AddIndex(DBIndex index) => Indexes.Add(index);
-
-        public void AddForeignKey(DBForeignKey foreignKey) => ForeignKeys.Add(foreignKey);
 
         public DBColumn GetColumn(string columnName) => Columns.FirstOrDefault(c => string.Equals(c.Name, columnName, StringComparison.OrdinalIgnoreCase));
 

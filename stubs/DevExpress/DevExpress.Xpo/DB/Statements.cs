@@ -81,8 +81,6 @@ namespace DevExpress.Xpo.DB
 
         public int Tag { get; set; }
 
-        public DBColumnType DBType { get; set; }
-
         public int Size { get; set; }
     }
 

@@ -191,10 +191,6 @@ namespace DevExpress.Xpo.Metadata
 
         public ICollection PersistentProperties => Members.Where(m => m.IsPersistent).ToArray();
 
-        public ICollection CollectionProperties => Members.Where(m => m.IsCollection).ToArray();
-
-        public ICollection AssociationListProperties => Members.Where(m => m.IsAssociationList).ToArray();
-
         public ICollection ObjectProperties => Members.Where(m => m.IsPersistent && m.ReferenceType != null && !m.IsKey).ToArray();
 
         /// <summary>The member with the given name, declared here or in a base class; null if there is none.</summary>
@@ -220,17 +216,6 @@ namespace DevExpress.Xpo.Metadata
         public XPMemberInfo GetMember(string memberName)
         {
             return FindMember(memberName) ?? throw new Exceptions.PropertyMissingException(FullName, memberName);
-        }
-
-        public XPMemberInfo GetPersistentMember(string memberName)
-        {
-            var member = GetMember(memberName);
-            if (!member.IsPersistent)
-            {
-                throw new InvalidOperationException($"The member '{FullName}.{memberName}' is not persistent.");
-            }
-
-            return member;
         }
 
         /// <summary>Adds a member with no property behind it; its value is kept with each object.</summary>
@@ -305,14 +290,9 @@ namespace DevExpress.Xpo.Metadata
 
         public XPMemberInfo OptimisticLockField => IdClass?.QueryOwnMember(OptimisticLockingField.StaticName);
 
-        public XPMemberInfo OptimisticLockFieldInDataLayer => OptimisticLockField;
-
         public XPMemberInfo GCRecordMember => IdClass?.QueryOwnMember(GCRecordField.StaticName);
 
         public XPMemberInfo ObjectTypeMember => IdClass?.QueryOwnMember(ObjectTypeField.StaticName);
-
-        /// <summary>True when the records of the hierarchy carry the ObjectType column naming their class.</summary>
-        public bool IsTypedObject => ObjectTypeMember != null;
 
         /// <summary>Adds the service members the root of a persistent hierarchy carries.</summary>
         protected void AddServiceMembers()
@@ -432,7 +412,6 @@ namespace DevExpress.Xpo.Metadata
                 var keyColumn = new DBColumn(key.MappingField, true, key.MappingFieldDBTypeName, key.MappingFieldSize, DBColumn.GetColumnType(key.StorageType));
                 keyColumn.IsIdentity = PersistentBaseClass == null && key.IsAutoGenerate && DBColumn.IsIdentityType(key.StorageType);
                 table.AddColumn(keyColumn);
-                table.PrimaryKey = new DBPrimaryKey(new[] { key.MappingField });
             }
 
             foreach (var classInfo in Dictionary.Classes.OfType<XPClassInfo>().Where(c => ReferenceEquals(c.TableOwner, this)).OrderBy(c => ReferenceEquals(c, this) ? 0 : 1))

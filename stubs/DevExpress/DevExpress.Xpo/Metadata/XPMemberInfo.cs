@@ -270,9 +270,6 @@ namespace DevExpress.Xpo.Metadata
 
         public abstract void SetValue(object theObject, object theValue);
 
-        /// <summary>Value as stored: converted by the member's converter; references as the key of the referenced object.</summary>
-        public object GetStoredValue(object theObject) => ConvertToStorage(GetValue(theObject));
-
         internal object ConvertToStorage(object value)
         {
             var converter = Converter;

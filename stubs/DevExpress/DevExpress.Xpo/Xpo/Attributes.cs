@@ -79,8 +79,6 @@ namespace DevExpress.Xpo
 
         public string Name { get; set; }
         public Type ElementType { get; set; }
-        public string ElementTypeName { get; set; }
-        public bool UseAssociationNameAsIntermediateTableName { get; set; }
     }
 
     /// <summary>Marks the objects of a reference or collection as parts of the owner: they are deleted with it.</summary>

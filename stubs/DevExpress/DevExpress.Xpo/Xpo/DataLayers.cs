@@ -22,9 +22,7 @@ namespace DevExpress.Xpo
 
     public interface IDataLayerAsync : IDataLayer
     {
-        Task<SelectedData> SelectDataAsync(CancellationToken cancellationToken, params SelectStatement[] selects);
         Task<ModificationResult> ModifyDataAsync(CancellationToken cancellationToken, params ModificationStatement[] dmlStatements);
-        Task<UpdateSchemaResult> UpdateSchemaAsync(CancellationToken cancellationToken, bool dontCreateIfFirstTableNotExist, params XPClassInfo[] types);
     }
 
     /// <summary>Common part of the data layers: the dictionary, the store and the tables already made sure of.</summary>
@@ -118,22 +116,10 @@ namespace DevExpress.Xpo
 
         public virtual ModificationResult ModifyData(params ModificationStatement[] dmlStatements) => Run(() => ConnectionProvider.ModifyData(dmlStatements));
 
-        public Task<SelectedData> SelectDataAsync(CancellationToken cancellationToken, params SelectStatement[] selects)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            return Task.FromResult(SelectData(selects));
-        }
-
         public Task<ModificationResult> ModifyDataAsync(CancellationToken cancellationToken, params ModificationStatement[] dmlStatements)
         {
             cancellationToken.ThrowIfCancellationRequested();
             return Task.FromResult(ModifyData(dmlStatements));
-        }
-
-        public Task<UpdateSchemaResult> UpdateSchemaAsync(CancellationToken cancellationToken, bool dontCreateIfFirstTableNotExist, params XPClassInfo[] types)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            return Task.FromResult(UpdateSchema(dontCreateIfFirstTableNotExist, types));
         }
 
         /// <summary>Passes direct SQL to the store when it takes it; the in-memory store does not.</summary>

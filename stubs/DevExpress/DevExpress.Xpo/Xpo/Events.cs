@@ -62,19 +62,6 @@ namespace DevExpress.Xpo
         public object Object { get; }
     }
 
-    public delegate void ObjectsManipulationEventHandler(object sender, ObjectsManipulationEventArgs e);
-
-    /// <summary>A session saves or deletes a set of objects.</summary>
-    public class ObjectsManipulationEventArgs : SessionManipulationEventArgs
-    {
-        public ObjectsManipulationEventArgs(Session session, System.Collections.ICollection objects) : base(session)
-        {
-            Objects = objects;
-        }
-
-        public System.Collections.ICollection Objects { get; }
-    }
-
     /// <summary>A component asks for the session it should work in.</summary>
     public class ResolveSessionEventArgs : EventArgs
     {

@@ -71,11 +71,6 @@ namespace DevExpress.Xpo
         [NonPersistent]
         public bool IsLoading => loadingCount > 0;
 
-        /// <summary>True while the session saves the object.</summary>
-        [Browsable(false)]
-        [NonPersistent]
-        public bool IsSaving => session.IsSavingObject(this);
-
         /// <summary>True when the object is deleted in its session or marked deleted in the store.</summary>
         [Browsable(false)]
         [NonPersistent]
@@ -204,8 +199,6 @@ namespace DevExpress.Xpo
 
         /// <summary>Value of the named member (property, dynamic or service member).</summary>
         public object GetMemberValue(string propertyName) => ClassInfo.GetMember(propertyName).GetValue(this);
-
-        public void SetMemberValue(string propertyName, object newValue) => ClassInfo.GetMember(propertyName).SetValue(this, newValue);
 
         internal object GetCustomMemberValue(XPMemberInfo member)
         {
@@ -432,10 +425,6 @@ namespace DevExpress.Xpo
             get => assemblyName;
             set => SetPropertyValue(nameof(AssemblyName), ref assemblyName, value);
         }
-
-        /// <summary>The class the record names, when it is known to the session's dictionary.</summary>
-        [NonPersistent]
-        public XPClassInfo TypeClassInfo => Session.Dictionary.QueryClassInfo(AssemblyName, TypeName);
 
         public override string ToString() => TypeName;
     }

@@ -83,7 +83,6 @@ namespace DevExpress.Xpo
             }
 
             var persistent = theObject as PersistentBase;
-            RaiseObjectEvent(ObjectDeleting, theObject);
             (theObject as IXPObject)?.OnDeleting();
             objectsToSave.Remove(theObject);
             objectsToDelete.Add(theObject);
@@ -93,7 +92,6 @@ namespace DevExpress.Xpo
             }
 
             (theObject as IXPObject)?.OnDeleted();
-            RaiseObjectEvent(ObjectDeleted, theObject);
 
             if (!InTransaction && !committing)
             {
@@ -197,9 +195,7 @@ namespace DevExpress.Xpo
                 throw new InvalidOperationException("A transaction is already running.");
             }
 
-            BeforeBeginTransaction?.Invoke(this, new SessionManipulationEventArgs(this));
             explicitTransaction = true;
-            AfterBeginTransaction?.Invoke(this, new SessionManipulationEventArgs(this));
         }
 
         /// <summary>Writes the objects to save and to delete (for a nested unit of work: into its parent session).</summary>
@@ -208,13 +204,6 @@ namespace DevExpress.Xpo
             ThrowIfDisposed();
             CommitTransactionCore();
             explicitTransaction = false;
-        }
-
-        public Task CommitTransactionAsync(CancellationToken cancellationToken = default)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            CommitTransaction();
-            return Task.CompletedTask;
         }
 
         protected virtual void OnBeforeCommitTransaction()
@@ -229,27 +218,11 @@ namespace DevExpress.Xpo
 
         protected virtual void OnBeforeFlushChanges()
         {
-            BeforeFlushChanges?.Invoke(this, new SessionManipulationEventArgs(this));
-        }
-
-        protected virtual void OnAfterFlushChanges()
-        {
-            AfterFlushChanges?.Invoke(this, new SessionManipulationEventArgs(this));
-        }
-
-        protected virtual void OnBeforeRollbackTransaction()
-        {
-            BeforeRollbackTransaction?.Invoke(this, new SessionManipulationEventArgs(this));
-        }
-
-        protected virtual void OnAfterRollbackTransaction()
-        {
-            AfterRollbackTransaction?.Invoke(this, new SessionManipulationEventArgs(this));
         }
 
         /// <summary>
-        /// The commit: BeforeCommitTransaction, BeforeFlushChanges, OnSaving of every object to save (objects that
-        /// become "to save" meanwhile are included), writing, AfterFlushChanges, OnSaved, AfterCommitTransaction.
+        /// The commit: BeforeCommitTransaction, OnBeforeFlushChanges, OnSaving of every object to save (objects that
+        /// become "to save" meanwhile are included), writing, OnSaved, AfterCommitTransaction.
         /// If writing fails, nothing is written and the objects stay to be saved.
         /// </summary>
         internal void CommitTransactionCore()
@@ -276,8 +249,6 @@ namespace DevExpress.Xpo
                         if (processed.Add(obj) && !objectsToDelete.Contains(obj))
                         {
                             again = true;
-                            savingNow.Add(obj);
-                            RaiseObjectEvent(ObjectSaving, obj);
                             (obj as IXPObject)?.OnSaving();
                         }
                     }
@@ -298,19 +269,15 @@ namespace DevExpress.Xpo
                     objectsToDelete.Remove(obj);
                     objectsToSave.Remove(obj);
                 }
-
-                OnAfterFlushChanges();
             }
             finally
             {
                 committing = false;
-                savingNow.Clear();
             }
 
             foreach (var obj in saved)
             {
                 (obj as IXPObject)?.OnSaved();
-                RaiseObjectEvent(ObjectSaved, obj);
             }
 
             OnAfterCommitTransaction();
@@ -320,7 +287,6 @@ namespace DevExpress.Xpo
         public virtual void RollbackTransaction()
         {
             ThrowIfDisposed();
-            OnBeforeRollbackTransaction();
             var changed = objectsToSave.ToList();
             var deleted = objectsToDelete.ToList();
             objectsToSave.Clear();
@@ -342,14 +308,6 @@ namespace DevExpress.Xpo
             }
 
             explicitTransaction = false;
-            OnAfterRollbackTransaction();
-        }
-
-        public Task RollbackTransactionAsync(CancellationToken cancellationToken = default)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            RollbackTransaction();
-            return Task.CompletedTask;
         }
 
         /// <summary>The members written on insert or update of the object: its persistent members.</summary>

@@ -199,7 +199,6 @@ namespace DevExpress.Xpo
             {
                 if (!reload)
                 {
-                    RaiseObjectEvent(ObjectLoading, obj);
                     ((IXPObject)obj).OnLoading();
                 }
 

@@ -222,18 +222,6 @@ namespace DevExpress.Xpo
             return (T)FindObject(criteriaEvaluationBehavior, GetClassInfo(typeof(T)), criteria, selectDeleted);
         }
 
-        public Task<object> FindObjectAsync(Type classType, CriteriaOperator criteria, bool selectDeleted = false, CancellationToken cancellationToken = default)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            return Task.FromResult(FindObject(classType, criteria, selectDeleted));
-        }
-
-        public Task<T> FindObjectAsync<T>(CriteriaOperator criteria, bool selectDeleted = false, CancellationToken cancellationToken = default)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            return Task.FromResult(FindObject<T>(criteria, selectDeleted));
-        }
-
         #endregion
 
         #region GetObjectByKey
@@ -372,13 +360,6 @@ namespace DevExpress.Xpo
         {
             cancellationToken.ThrowIfCancellationRequested();
             return Task.FromResult(Evaluate(objectType, expression, criteria));
-        }
-
-        /// <summary>Computes an aggregate over the objects of this session's current state (new objects included, deleted ones not).</summary>
-        public object EvaluateInTransaction(XPClassInfo classInfo, CriteriaOperator expression, CriteriaOperator criteria)
-        {
-            var objects = QueryObjects(classInfo, criteria, null, 0, 0, false, false, true, null);
-            return CreateEvaluator(expression, classInfo).EvaluateOnObjects(objects);
         }
 
         #endregion

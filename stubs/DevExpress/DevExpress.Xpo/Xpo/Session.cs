@@ -34,7 +34,6 @@ namespace DevExpress.Xpo
         private readonly HashSet<object> newObjects = new HashSet<object>(RefComparer.Instance);
         private readonly OrderedObjectSet objectsToSave = new OrderedObjectSet();
         private readonly OrderedObjectSet objectsToDelete = new OrderedObjectSet();
-        private readonly HashSet<object> savingNow = new HashSet<object>(RefComparer.Instance);
         private bool explicitTransaction;
         private bool committing;
         private bool disposed;
@@ -91,19 +90,7 @@ namespace DevExpress.Xpo
 
         public event SessionManipulationEventHandler BeforeCommitTransaction;
         public event SessionManipulationEventHandler AfterCommitTransaction;
-        public event SessionManipulationEventHandler BeforeRollbackTransaction;
-        public event SessionManipulationEventHandler AfterRollbackTransaction;
-        public event SessionManipulationEventHandler BeforeBeginTransaction;
-        public event SessionManipulationEventHandler AfterBeginTransaction;
-        public event SessionManipulationEventHandler BeforeFlushChanges;
-        public event SessionManipulationEventHandler AfterFlushChanges;
         public event SessionManipulationEventHandler BeforeDisconnect;
-        public event SessionManipulationEventHandler AfterDisconnect;
-        public event ObjectManipulationEventHandler ObjectSaving;
-        public event ObjectManipulationEventHandler ObjectSaved;
-        public event ObjectManipulationEventHandler ObjectDeleting;
-        public event ObjectManipulationEventHandler ObjectDeleted;
-        public event ObjectManipulationEventHandler ObjectLoading;
         public event ObjectManipulationEventHandler ObjectLoaded;
         public event ObjectChangeEventHandler ObjectChanged;
 
@@ -311,8 +298,6 @@ namespace DevExpress.Xpo
             return false;
         }
 
-        internal bool IsSavingObject(object theObject) => savingNow.Contains(theObject);
-
         public ICollection GetObjectsToSave() => GetObjectsToSave(false);
 
         public ICollection GetObjectsToSave(bool includeParent)
@@ -435,8 +420,6 @@ namespace DevExpress.Xpo
                     {
                         item?.Dispose();
                     }
-
-                    AfterDisconnect?.Invoke(this, new SessionManipulationEventArgs(this));
                 }
             }
 

@@ -48,18 +48,6 @@ namespace DevExpress.Xpo
         {
             RollbackTransaction();
         }
-
-        /// <summary>Reads the stored values of the changed objects again.</summary>
-        public void ReloadChangedObjects()
-        {
-            foreach (var obj in GetObjectsToSave().Cast<object>().ToList())
-            {
-                if (!IsNewObject(obj))
-                {
-                    Reload(obj);
-                }
-            }
-        }
     }
 
     /// <summary>
@@ -149,8 +137,6 @@ namespace DevExpress.Xpo
         }
 
         public T GetParentObject<T>(T obj) => (T)GetParentObject((object)obj);
-
-        public object[] GetParentObjects(object[] objects) => objects?.Select(GetParentObject).ToArray();
 
         internal override bool IsNewInParent(object theObject)
         {

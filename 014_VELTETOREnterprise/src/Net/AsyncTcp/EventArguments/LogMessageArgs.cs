@@ -47,19 +47,5 @@ namespace VELTETOR.Enterprise.Net.AsyncTcp.EventArguments
         public LogMessageArgs(LogType logType, Exception? exception, string? customMessage, params object[] customMessageArgs)
             : this(logType, exception, customMessage != null && customMessageArgs != null && customMessageArgs.Length > 0 ? string.Format(customMessage, customMessageArgs) : customMessage)
         {
-        }
-
-        /// <summary>
-        /// The text of the entry: the custom message, else the exception's message.
-        /// </summary>
-        public string Message
-        {
-            get { return CustomMessage ?? Exception?.Message ?? string.Empty; }
-        }
-
-        public override string ToString()
-        {
-            return $"{LogType}: {Message}";
-        }
-    }
+        }    }
 }

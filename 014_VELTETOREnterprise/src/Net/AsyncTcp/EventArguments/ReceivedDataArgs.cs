@@ -33,13 +33,5 @@ namespace VELTETOR.Enterprise.Net.AsyncTcp.EventArguments
             Data = data?.ToArray() ?? Array.Empty<byte>();
             Encoding = encoding ?? Encoding.Default;
         }
-
-        /// <summary>
-        /// The received bytes as text in <see cref="Encoding"/>.
-        /// </summary>
-        public string DataAsString
-        {
-            get { return Encoding.GetString(Data); }
-        }
     }
 }

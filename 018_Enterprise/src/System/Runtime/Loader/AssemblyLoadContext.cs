@@ -13,17 +13,11 @@ namespace System.Runtime.Loader
     /// </summary>
     public class AssemblyLoadContext
     {
-        public string? Name { get; }
-
         /// <summary>
-        /// Kept as given; assemblies are never collected on .NET Framework.
+        /// The name and isCollectible are not used: assemblies are never collected on .NET Framework.
         /// </summary>
-        public bool IsCollectible { get; }
-
         public AssemblyLoadContext(string? name, bool isCollectible = false)
         {
-            Name = name;
-            IsCollectible = isCollectible;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace VELTETOR.Enterprise.Scripting
         /// context, or into the default context when none is given.
         /// </summary>
         /// <exception cref="System.InvalidOperationException"/>
-        Assembly CompileAssembly(string assemblyCode, string assemblyName = "ScriptingCompilation", AssemblyLoadContext context = null, Assembly entryAssembly = null, ElrivioPlatform platform = ElrivioPlatform.X64);
+        Assembly CompileAssembly(string assemblyCode, string assemblyName = "ScriptingCompilation", AssemblyLoadContext context = null, Assembly entryAssembly = null, ElrivioPlatform platform = ElrivioPlatform.x64);
 
         /// <summary>
         /// Gathers and keeps the references of the entry assembly, so later compilations skip the

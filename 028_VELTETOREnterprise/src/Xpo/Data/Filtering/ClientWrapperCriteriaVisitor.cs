@@ -97,17 +97,7 @@ namespace VELTETOR.Enterprise.Xpo.Data.Filtering
 
             var context = _contexts.Peek();
             string name = theOperand.CollectionProperty.PropertyName;
-            _contexts.Push((member.ListElementTypeInfo, Combine(context.Path, name), Combine(context.PathWithCollection, "[" + name + "]")));
-            try
-            {
-                Process(theOperand.Condition);
-                Process(theOperand.AggregatedExpression);
-            }
-            finally
-            {
-                _contexts.Pop();
-            }
-
+            ProcessWithin((member.ListElementTypeInfo, Combine(context.Path, name), Combine(context.PathWithCollection, "[" + name + "]")), theOperand.Condition, theOperand.AggregatedExpression);
             return theOperand;
         }
 
@@ -120,18 +110,25 @@ namespace VELTETOR.Enterprise.Xpo.Data.Filtering
                 return theOperand;
             }
 
-            _contexts.Push((joinedType, null, null));
+            ProcessWithin((joinedType, null, null), theOperand.Condition, theOperand.AggregatedExpression);
+            return theOperand;
+        }
+
+        /// <summary>
+        /// Checks the condition and the aggregated expression against the given type context.
+        /// </summary>
+        private void ProcessWithin((ElrivioTypeInfo TypeInfo, string Path, string PathWithCollection) context, CriteriaOperator condition, CriteriaOperator aggregatedExpression)
+        {
+            _contexts.Push(context);
             try
             {
-                Process(theOperand.Condition);
-                Process(theOperand.AggregatedExpression);
+                Process(condition);
+                Process(aggregatedExpression);
             }
             finally
             {
                 _contexts.Pop();
             }
-
-            return theOperand;
         }
 
         /// <summary>

@@ -36,8 +36,6 @@ namespace VELTETOR.Data.Sqlite
 
     protected override bool DatabaseExistsCore() => File.Exists(ConnectionString.Database);
 
-    protected override Task<bool> DatabaseExistsCoreAsync(System.Threading.CancellationToken cancellationToken) => Task.FromResult(DatabaseExistsCore());
-
     /// <summary>
     /// Opening a connection in the default ReadWriteCreate mode creates the file.
     /// </summary>

@@ -11,7 +11,7 @@ namespace VELTETOR.Xpo.Db
     {
         public ProviderCreatedEventArgs(ConnectionProviderSql provider)
         {
-            Provider = provider ?? throw new ArgumentNullException(nameof(provider));
+            Provider = provider;
         }
 
         /// <summary>

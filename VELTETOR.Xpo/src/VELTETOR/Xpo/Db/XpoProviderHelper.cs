@@ -24,9 +24,6 @@ namespace VELTETOR.Xpo.Db
         /// </summary>
         public static void FillSqlDataFromConnectionString(ConnectionProviderSql provider, string connectionString)
         {
-            if (provider == null)
-                throw new ArgumentNullException(nameof(provider));
-
             if (string.IsNullOrEmpty(connectionString))
                 return;
 

@@ -96,7 +96,7 @@ namespace VELTETOR.Enterprise.Scripting.Compiler
         /// <param name="context"><see cref="AssemblyLoadContext"/> to compile the scripts in.</param>
         /// <param name="entryAssembly">The <see cref="Assembly"/> whose referenced assemblies are used for the compilation</param>
         /// <exception cref="InvalidOperationException"/>
-        public Assembly CompileAssembly(string assemblyCode, string assemblyName = "ScriptingCompilation", AssemblyLoadContext context = null, Assembly entryAssembly = null, ElrivioPlatform platform = ElrivioPlatform.X64)
+        public Assembly CompileAssembly(string assemblyCode, string assemblyName = "ScriptingCompilation", AssemblyLoadContext context = null, Assembly entryAssembly = null, ElrivioPlatform platform = ElrivioPlatform.x64)
         {
             try
             {
@@ -137,7 +137,7 @@ namespace VELTETOR.Enterprise.Scripting.Compiler
         /// <exception cref="ElrivioArgumentException"/>
         /// <exception cref="InvalidOperationException"/>
         /// <exception cref="CompilationErrorException"/>
-        public Assembly CompileAssembly(string assemblyCode, string assemblyName = "ScriptingCompilation", AssemblyLoadContext context = null, Assembly entryAssembly = null, IEnumerable<MetadataReference> manualReferences = null, ElrivioPlatform platform = ElrivioPlatform.X64)
+        public Assembly CompileAssembly(string assemblyCode, string assemblyName = "ScriptingCompilation", AssemblyLoadContext context = null, Assembly entryAssembly = null, IEnumerable<MetadataReference> manualReferences = null, ElrivioPlatform platform = ElrivioPlatform.x64)
         {
             ElrivioArgumentException.ThrowIfNullOrWhiteSpace(assemblyCode, nameof(assemblyCode));
             ElrivioArgumentException.ThrowIfNullOrWhiteSpace(assemblyName, nameof(assemblyName));
@@ -147,7 +147,7 @@ namespace VELTETOR.Enterprise.Scripting.Compiler
             return LoadAssembly(compilation, context);
         }
 
-        private CSharpCompilation CreateCompilation(string code, string assemblyName, Assembly entryAssembly, IEnumerable<MetadataReference> manualReferences = null, ElrivioPlatform platform = ElrivioPlatform.X64)
+        private CSharpCompilation CreateCompilation(string code, string assemblyName, Assembly entryAssembly, IEnumerable<MetadataReference> manualReferences = null, ElrivioPlatform platform = ElrivioPlatform.x64)
         {
             var syntaxTree = CSharpSyntaxTree.ParseText(code);
             // Scripts compile as a release-mode library with unsafe code disallowed and unchecked
