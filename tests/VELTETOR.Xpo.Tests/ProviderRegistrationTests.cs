@@ -60,7 +60,8 @@ public class ProviderRegistrationTests
         {
             var store = XpoDefault.GetConnectionProvider(connectionString, AutoCreateOption.SchemaAlreadyExists, out disposables);
 
-            Assert.Contains(store, created);
+            lock (created)
+                Assert.Contains(store, created);
             Assert.Equal(17, ((ConnectionProviderSql)store).CommandTimeout);
             return store;
         }
