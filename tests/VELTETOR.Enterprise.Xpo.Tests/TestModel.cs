@@ -186,4 +186,7 @@ public sealed class TestUnitOfWorkFactory : ElrivioUnitOfWorkFactory
         => CurrentUser = new SecurityUserInMemory { Id = 3, Guid = Guid.NewGuid(), UserName = username, Name = username, IsActive = true };
 
     public override void LogoutUser() => CurrentUser = null;
+
+    /// <summary>The test host keeps no business model types (017 registers their repository), so none are cleared.</summary>
+    protected override void OnAfterSchemaUpdateComplete() { }
 }

@@ -91,7 +91,7 @@ public class PostgresDatabaseTests
             var indexes = ((SelectedData)provider.Do(CommandChannelHelper.Command_ExecuteQuerySQL,
                     CommandChannelHelper.PrepareQuery("select indexname, indexdef from pg_indexes where tablename = @p0 order by indexname", ["@p0"], CommandChannelHelper.PrepareParameters(["Item"]))))
                 .ResultSet[0].Rows.ToDictionary(r => (string)r.Values[0], r => (string)r.Values[1]);
-            Assert.Equal(new[] { "iName_Item", "iName_Item_UL" }, indexes.Keys);
+            Assert.Equal(new[] { "PK_Item", "iName_Item", "iName_Item_UL" }, indexes.Keys);
             Assert.DoesNotContain("UNIQUE", indexes["iName_Item"]);
             Assert.Contains("CREATE UNIQUE INDEX", indexes["iName_Item_UL"]);
             Assert.Contains("normalize_ci_ai", indexes["iName_Item_UL"]);

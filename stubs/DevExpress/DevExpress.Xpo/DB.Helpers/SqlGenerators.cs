@@ -118,7 +118,25 @@ namespace DevExpress.Xpo.DB.Helpers
             return Formatter.FormatFunction(ProcessParameter, theOperator.OperatorType, operands);
         }
 
-        public virtual string Visit(AggregateOperand theOperand) => throw new NotSupportedException("Collection aggregates have no SQL form in this generator.");
+        /// <summary>Aggregates over the selected rows (Count(), Sum([X]) ...), as grouped selects read them.</summary>
+        public virtual string Visit(AggregateOperand theOperand)
+        {
+            if (!theOperand.IsTopLevel || !ReferenceEquals(theOperand.Condition, null))
+            {
+                throw new NotSupportedException("Collection aggregates have no SQL form in this generator.");
+            }
+
+            var operand = Process(theOperand.AggregatedExpression) ?? "*";
+            switch (theOperand.AggregateType)
+            {
+                case Aggregate.Count: return "count(" + operand + ")";
+                case Aggregate.Sum: return "sum(" + operand + ")";
+                case Aggregate.Min: return "min(" + operand + ")";
+                case Aggregate.Max: return "max(" + operand + ")";
+                case Aggregate.Avg: return "avg(" + operand + ")";
+                default: throw new NotSupportedException("The aggregate " + theOperand.AggregateType + " has no SQL form in this generator.");
+            }
+        }
 
         public virtual string Visit(JoinOperand theOperand) => throw new NotSupportedException("Free joins have no SQL form in this generator.");
     }
@@ -152,6 +170,49 @@ namespace DevExpress.Xpo.DB.Helpers
                     .Append(" on ").Append(Process(node.Condition) ?? "(1=1)");
                 AppendJoins(from, node.SubNodes);
             }
+        }
+    }
+
+    /// <summary>
+    /// Writes the SQL of an insert, update or delete: the columns of the statement's table (without alias), the
+    /// values as parameters, the condition through the formatter.
+    /// </summary>
+    public class ModificationSqlGenerator : BaseSqlGenerator
+    {
+        public ModificationSqlGenerator(ISqlGeneratorFormatter formatter) : base(formatter)
+        {
+        }
+
+        public override string Visit(OperandProperty theOperand)
+        {
+            return Formatter.FormatColumn(Formatter.ComposeSafeColumnName(theOperand is QueryOperand column ? column.ColumnName : theOperand.PropertyName));
+        }
+
+        public virtual Query GenerateSql(ModificationStatement statement)
+        {
+            var table = Formatter.FormatTable(Formatter.ComposeSafeSchemaName(statement.Table.Name), Formatter.ComposeSafeTableName(statement.Table.Name));
+            var columns = statement.Operands.Select(Process).ToList();
+            // a value may be an expression over the row's columns
+            var values = statement.Parameters.Select(p => p?.Value is CriteriaOperator expression && !(expression is OperandValue) ? Process(expression) : Process(p ?? new OperandValue(null))).ToList();
+            var where = Process(statement.Condition);
+            where = where == null ? string.Empty : " where " + where;
+            string sql;
+            switch (statement)
+            {
+                case InsertStatement _:
+                    sql = columns.Count == 0 ? $"insert into {table} default values" : $"insert into {table}({string.Join(",", columns)}) values({string.Join(",", values)})";
+                    break;
+                case UpdateStatement _:
+                    sql = $"update {table} set {string.Join(",", columns.Select((c, i) => c + "=" + values[i]))}{where}";
+                    break;
+                case DeleteStatement _:
+                    sql = $"delete from {table}{where}";
+                    break;
+                default:
+                    throw new NotSupportedException("Unknown modification statement: " + statement.GetType().FullName);
+            }
+
+            return new Query(sql, QueryParameters, QueryParameterNames);
         }
     }
 

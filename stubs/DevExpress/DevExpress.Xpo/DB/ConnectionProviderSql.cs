@@ -34,9 +34,10 @@ namespace DevExpress.Xpo.DB
     }
 
     /// <summary>
-    /// Base of the SQL providers: holds the ADO.NET connection, formats SQL for its dialect and runs SQL text
-    /// (schema changes, direct queries, generated selects). Objects are not written through SQL here; sessions
-    /// work over the in-memory store.
+    /// Base of the SQL providers: holds the ADO.NET connection and stores objects through SQL that it writes with
+    /// its own formatting members (which the dialects and the project's providers override): tables and columns
+    /// from the schema, selects with joins, grouping and paging, inserts, updates and deletes with values as
+    /// parameters; it also runs direct SQL.
     /// </summary>
     public abstract class ConnectionProviderSql : DataStoreBase, ISqlGeneratorFormatter, ICommandChannel, IDisposable
     {
@@ -57,6 +58,9 @@ namespace DevExpress.Xpo.DB
         }
 
         public IDbConnection Connection { get; }
+
+        /// <summary>The transaction of the running <see cref="ModifyData"/>; commands run in it.</summary>
+        private IDbTransaction transaction;
 
         public int CommandTimeout { get; set; } = 300;
 
@@ -197,10 +201,23 @@ namespace DevExpress.Xpo.DB
             return result;
         }
 
+        /// <summary>Creates the table with its columns and its primary key (the key columns).</summary>
         public virtual void CreateTable(DBTable table)
         {
             var columns = string.Join(", ", table.Columns.Select(c => FormatColumnSafe(c.Name) + " " + GetSqlCreateColumnFullAttributes(table, c, true)));
+            var key = table.Columns.Where(c => c.IsKey).Select(c => FormatColumnSafe(c.Name)).ToList();
+            if (key.Count > 0)
+            {
+                columns += $", constraint {FormatConstraintSafe("PK_" + table.Name)} primary key ({string.Join(", ", key)})";
+            }
+
             ExecuteSqlSchemaUpdate("Table", table.Name, string.Empty, $"create table {FormatTableSafe(table)} ({columns})");
+        }
+
+        /// <summary>Adds a column to a table that exists.</summary>
+        public virtual void CreateColumn(DBTable table, DBColumn column)
+        {
+            ExecuteSqlSchemaUpdate("Column", column.Name, table.Name, $"alter table {FormatTableSafe(table)} add {FormatColumnSafe(column.Name)} {GetSqlCreateColumnFullAttributes(table, column, false)}");
         }
 
         public virtual void CreateIndex(DBTable table, DBIndex index)
@@ -223,15 +240,59 @@ namespace DevExpress.Xpo.DB
             ExecSql(new Query(alterDatabaseSql));
         }
 
-        /// <summary>Creates the tables (and their indexes) that the database does not have yet.</summary>
+        /// <summary>
+        /// Creates the tables (with their indexes) that the database does not have yet and adds the columns missing
+        /// from tables it has, with the indexes over those columns; nothing is changed or dropped. Without an
+        /// option that allows creating, the schema is taken as it is.
+        /// </summary>
         public override UpdateSchemaResult UpdateSchema(bool dontCreateIfFirstTableNotExist, params DBTable[] tables)
         {
-            if (AutoCreateOption == AutoCreateOption.SchemaAlreadyExists || AutoCreateOption == AutoCreateOption.None)
+            if (AutoCreateOption == AutoCreateOption.SchemaAlreadyExists || AutoCreateOption == AutoCreateOption.None || tables == null || tables.Length == 0)
             {
                 return UpdateSchemaResult.SchemaExists;
             }
 
-            throw new NotSupportedException($"{GetType().Name} does not create tables for persistent classes in this build; sessions run over the in-memory data store.");
+            var existing = GetStorageColumns();
+            if (dontCreateIfFirstTableNotExist && !existing.ContainsKey(ComposeSafeTableName(tables[0].Name)))
+            {
+                return UpdateSchemaResult.FirstTableNotExists;
+            }
+
+            foreach (var table in tables)
+            {
+                if (!existing.TryGetValue(ComposeSafeTableName(table.Name), out var columns))
+                {
+                    CreateTable(table);
+                    table.Indexes.ForEach(index => CreateIndex(table, index));
+                    existing[ComposeSafeTableName(table.Name)] = new HashSet<string>(table.Columns.Select(c => ComposeSafeColumnName(c.Name)), StringComparer.OrdinalIgnoreCase);
+                    continue;
+                }
+
+                var added = table.Columns.Where(c => columns.Add(ComposeSafeColumnName(c.Name))).ToList();
+                added.ForEach(column => CreateColumn(table, column));
+                table.Indexes.Where(index => added.Any(c => index.Columns.Contains(c.Name))).ToList().ForEach(index => CreateIndex(table, index));
+            }
+
+            return UpdateSchemaResult.SchemaExists;
+        }
+
+        /// <summary>The column names of the tables in the default schema (<see cref="ObjectsOwner"/>), by table name.</summary>
+        protected virtual Dictionary<string, HashSet<string>> GetStorageColumns()
+        {
+            var query = new Query("select table_name, column_name from information_schema.columns where table_schema = @p0", new QueryParameterCollection(new OperandValue(ObjectsOwner)), new List<string> { "@p0" });
+            var result = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
+            foreach (var row in SelectData(query, null, false).Rows)
+            {
+                var table = Convert.ToString(row.Values[0], CultureInfo.InvariantCulture);
+                if (!result.TryGetValue(table, out var columns))
+                {
+                    result[table] = columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                }
+
+                columns.Add(Convert.ToString(row.Values[1], CultureInfo.InvariantCulture));
+            }
+
+            return result;
         }
 
         #endregion
@@ -243,6 +304,20 @@ namespace DevExpress.Xpo.DB
             return new SelectedData(selects.Select(ProcessSelectData).ToArray());
         }
 
+        /// <summary>Whether the criteria has an SQL form in this provider's dialect (custom functions may have none).</summary>
+        internal bool CanFormat(CriteriaOperator criteria)
+        {
+            try
+            {
+                new SelectSqlGenerator(this).Process(criteria);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         /// <summary>Generates the SQL of a select and runs it.</summary>
         protected virtual SelectStatementResult ProcessSelectData(SelectStatement selects)
         {
@@ -250,10 +325,60 @@ namespace DevExpress.Xpo.DB
             return SelectData(query, selects.Operands, false);
         }
 
+        /// <summary>
+        /// Runs the statements in one transaction, rolled back when one fails: inserts read back the identity the
+        /// database gives, and a statement that expects a count of changed rows fails on another (the optimistic
+        /// lock check).
+        /// </summary>
         public override ModificationResult ModifyData(params ModificationStatement[] dmlStatements)
         {
-            throw new NotSupportedException($"{GetType().Name} does not write persistent objects in this build; sessions run over the in-memory data store.");
+            var identities = new List<ParameterValue>();
+            OpenConnection();
+            transaction = Connection.BeginTransaction();
+            try
+            {
+                foreach (var statement in dmlStatements ?? Array.Empty<ModificationStatement>())
+                {
+                    var query = new ModificationSqlGenerator(this).GenerateSql(statement);
+                    if (statement is InsertStatement insert && insert.IdentityParameter != null)
+                    {
+                        var identity = ExecScalar(new Query(FormatInsertIdentity(query.Sql, FormatColumnSafe(insert.IdentityColumn)), query.Parameters, query.ParametersNames));
+                        insert.IdentityParameter.Value = ReformatReadValue(identity, new ReformatReadValueArgs(DBColumn.GetType(insert.IdentityColumnType)));
+                        identities.Add(new ParameterValue(insert.IdentityParameter.Tag) { Value = insert.IdentityParameter.Value });
+                        InMemoryDataStore.CheckRecordsAffected(statement, 1);
+                    }
+                    else
+                    {
+                        InMemoryDataStore.CheckRecordsAffected(statement, ExecSql(query));
+                    }
+                }
+
+                transaction.Commit();
+            }
+            catch
+            {
+                try
+                {
+                    transaction.Rollback();
+                }
+                catch (Exception)
+                {
+                    // the connection may be gone with the failure; the first exception tells why
+                }
+
+                throw;
+            }
+            finally
+            {
+                transaction.Dispose();
+                transaction = null;
+            }
+
+            return new ModificationResult(identities);
         }
+
+        /// <summary>The SQL of an insert that returns the identity the database gives to <paramref name="identityColumn"/>.</summary>
+        protected virtual string FormatInsertIdentity(string insertSql, string identityColumn) => insertSql + " returning " + identityColumn;
 
         /// <summary>Runs a select query and reads its rows; values go through <see cref="ReformatReadValue"/>.</summary>
         protected SelectStatementResult SelectData(Query query, CriteriaOperatorCollection targets, bool includeMetadata)
@@ -320,12 +445,21 @@ namespace DevExpress.Xpo.DB
                 return DBNull.Value;
             }
 
-            if (clientValue is Enum)
+            switch (clientValue)
             {
-                return Convert.ChangeType(clientValue, Enum.GetUnderlyingType(clientValue.GetType()), CultureInfo.InvariantCulture);
+                case Enum _:
+                    return Convert.ChangeType(clientValue, Enum.GetUnderlyingType(clientValue.GetType()), CultureInfo.InvariantCulture);
+                case TimeSpan span:
+                    // stored as seconds, as the TimeSpan columns are numbers
+                    return span.TotalSeconds;
+                case DateTime dateTime:
+                    // stored as given: the columns hold no time zone
+                    return DateTime.SpecifyKind(dateTime, DateTimeKind.Unspecified);
+                case char c:
+                    return c.ToString();
+                default:
+                    return clientValue;
             }
-
-            return clientValue;
         }
 
         /// <summary>Prepares a command before it runs (parameters types, timeouts).</summary>
@@ -344,6 +478,7 @@ namespace DevExpress.Xpo.DB
             var command = Connection.CreateCommand();
             command.CommandText = query.Sql;
             command.CommandTimeout = CommandTimeout;
+            command.Transaction = transaction;
             for (var i = 0; i < query.Parameters.Count; i++)
             {
                 var parameter = command.CreateParameter();
@@ -358,6 +493,14 @@ namespace DevExpress.Xpo.DB
             return command;
         }
 
+        private void OpenConnection()
+        {
+            if (Connection.State != ConnectionState.Open)
+            {
+                Connection.Open();
+            }
+        }
+
         private T Execute<T>(Query query, Func<IDbCommand, T> action)
         {
             LogManager.Log(LogMessageType.DbCommand, query.Sql);
@@ -365,17 +508,13 @@ namespace DevExpress.Xpo.DB
             {
                 try
                 {
-                    if (Connection.State != ConnectionState.Open)
-                    {
-                        Connection.Open();
-                    }
-
+                    OpenConnection();
                     using (var command = CreateCommand(query))
                     {
                         return action(command);
                     }
                 }
-                catch (Exception e) when (attempt == 0 && IsConnectionBroken(e))
+                catch (Exception e) when (attempt == 0 && transaction == null && IsConnectionBroken(e))
                 {
                     try
                     {

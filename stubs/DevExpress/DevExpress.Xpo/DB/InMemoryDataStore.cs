@@ -443,7 +443,7 @@ namespace DevExpress.Xpo.DB
             return table.Rows.Where(r => evaluator.Fit(new RowContext(table, r))).ToList();
         }
 
-        private static void CheckRecordsAffected(ModificationStatement statement, int actual)
+        internal static void CheckRecordsAffected(ModificationStatement statement, int actual)
         {
             // A delete that removed rows is accepted: generated deletes over class hierarchies carry the count of
             // the whole hierarchy on the statement of every table.

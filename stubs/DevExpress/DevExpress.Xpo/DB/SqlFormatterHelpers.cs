@@ -28,6 +28,7 @@ namespace DevExpress.Xpo.DB
                 case BinaryOperatorType.Less: op = "<"; break;
                 case BinaryOperatorType.LessOrEqual: op = "<="; break;
                 case BinaryOperatorType.GreaterOrEqual: op = ">="; break;
+                case BinaryOperatorType.Like: op = "like"; break;
                 case BinaryOperatorType.BitwiseAnd: op = "&"; break;
                 case BinaryOperatorType.BitwiseOr: op = "|"; break;
                 case BinaryOperatorType.BitwiseXor: op = "^"; break;

@@ -86,6 +86,8 @@ namespace DevExpress.Xpo.DB
             return column.IsIdentity && column.ColumnType != DBColumnType.Guid ? result.Replace(" NOT NULL", " IDENTITY NOT NULL") : result;
         }
 
+        protected override string FormatInsertIdentity(string insertSql, string identityColumn) => insertSql + ";select scope_identity()";
+
         public static string GetConnectionString(string server, string userId, string password, string database)
         {
             return $"{XpoProviderTypeParameterName}={XpoProviderTypeString};data source={server};user id={userId};password={password};initial catalog={database};Persist Security Info=true";
@@ -127,6 +129,12 @@ namespace DevExpress.Xpo.DB
         }
 
         protected override string FormatFunctionCore(FunctionOperatorType operatorType, string[] operands) => PostgreSqlFormatterHelper.FormatFunction(operatorType, operands);
+
+        /// <summary>Moments with an offset go as UTC, the only offset PostgreSQL's client takes for timestamptz.</summary>
+        protected override object ConvertToDbParameter(object clientValue, TypeCode clientValueTypeCode)
+        {
+            return clientValue is DateTimeOffset moment ? moment.ToUniversalTime() : base.ConvertToDbParameter(clientValue, clientValueTypeCode);
+        }
 
         public override string GetParameterName(OperandValue parameter, int index, ref bool createParameter)
         {

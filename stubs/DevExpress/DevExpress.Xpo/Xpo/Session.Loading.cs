@@ -38,9 +38,9 @@ namespace DevExpress.Xpo
             return dictionary.Classes.OfType<XPClassInfo>().Where(c => c.IsPersistent && ReferenceEquals(c.IdClass, root)).ToList();
         }
 
-        private static SelectStatement SelectAll(DBTable table, CriteriaOperator condition)
+        private static SelectStatement SelectAll(DBTable table, CriteriaOperator condition, SelectStatement select = null)
         {
-            var select = new SelectStatement(table, "N0") { Condition = condition };
+            select ??= new SelectStatement(table, "N0") { Condition = condition };
             foreach (var column in table.Columns)
             {
                 select.Operands.Add(new QueryOperand(column.Name, "N0", column.ColumnType));
@@ -59,9 +59,9 @@ namespace DevExpress.Xpo
             public object Get(object[] row, string column) => Columns.TryGetValue(column, out var i) ? row[i] : null;
         }
 
-        private TableRows ReadTable(DBTable table, string keyColumn, XPClassInfo keyOwner, CriteriaOperator condition)
+        private TableRows ReadTable(DBTable table, string keyColumn, XPClassInfo keyOwner, CriteriaOperator condition, SelectStatement select = null)
         {
-            var result = dataLayer.SelectData(SelectAll(table, condition)).ResultSet[0];
+            var result = dataLayer.SelectData(SelectAll(table, condition, select)).ResultSet[0];
             var rows = new TableRows
             {
                 Table = table,
@@ -85,9 +85,9 @@ namespace DevExpress.Xpo
         }
 
         /// <summary>Reads the records of the class (and of the classes below it) and returns their objects in this session.</summary>
-        internal List<object> LoadStoredObjects(XPClassInfo classInfo, bool selectDeleted, bool force)
+        internal List<object> LoadStoredObjects(XPClassInfo classInfo, bool selectDeleted, bool force, CriteriaOperator criteria = null)
         {
-            return LoadStored(classInfo, null, selectDeleted, force);
+            return LoadStored(classInfo, null, selectDeleted, force, criteria);
         }
 
         internal object LoadStoredObjectByKey(XPClassInfo classInfo, object key, bool selectDeleted)
@@ -102,7 +102,8 @@ namespace DevExpress.Xpo
             return LoadStored(root, condition, selectDeleted, false).FirstOrDefault();
         }
 
-        private List<object> LoadStored(XPClassInfo classInfo, CriteriaOperator rootCondition, bool selectDeleted, bool force)
+        /// <summary>The stored objects; a SQL store reads only the rows that can fit <paramref name="criteria"/>.</summary>
+        private List<object> LoadStored(XPClassInfo classInfo, CriteriaOperator rootCondition, bool selectDeleted, bool force, CriteriaOperator criteria = null)
         {
             ThrowIfDisposed();
             var result = new List<object>();
@@ -115,7 +116,8 @@ namespace DevExpress.Xpo
             var hierarchy = HierarchyOf(classInfo).ToArray();
             EnsureSchema(hierarchy);
             var keyColumn = root.KeyProperty.MappingField;
-            var rootRows = ReadTable(root.Table, keyColumn, root, rootCondition);
+            var select = DB.Helpers.ObjectQueryTranslator.Prepare(this, classInfo, criteria, selectDeleted);
+            var rootRows = ReadTable(root.Table, keyColumn, root, rootCondition, select);
             var otherTables = new Dictionary<string, TableRows>(StringComparer.OrdinalIgnoreCase);
             TableRows RowsOf(XPClassInfo owner)
             {
@@ -127,7 +129,7 @@ namespace DevExpress.Xpo
                 if (!otherTables.TryGetValue(owner.TableName, out var rows))
                 {
                     CriteriaOperator condition = null;
-                    if (!ReferenceEquals(rootCondition, null))
+                    if (!ReferenceEquals(rootCondition, null) || select != null)
                     {
                         condition = new InOperator(new QueryOperand(keyColumn, "N0"), rootRows.ByKey.Keys.Select(k => new OperandValue(k)));
                     }
@@ -379,7 +381,7 @@ namespace DevExpress.Xpo
         {
             var typeClass = XPObjectTypeClassInfo;
             EnsureSchema(typeClass);
-            var condition = new BinaryOperator(new QueryOperand(nameof(XPObjectType.TypeName), "N0"), new OperandValue(classInfo.FullName), BinaryOperatorType.Equal);
+            var condition = new BinaryOperator(new QueryOperand(nameof(XPObjectType.TypeName), "N0", DBColumnType.String), new OperandValue(classInfo.FullName), BinaryOperatorType.Equal);
             var rows = ReadTable(typeClass.Table, typeClass.KeyProperty.MappingField, typeClass, condition);
             if (rows.Rows.Count > 0)
             {

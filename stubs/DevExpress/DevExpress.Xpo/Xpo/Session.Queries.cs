@@ -29,12 +29,15 @@ namespace DevExpress.Xpo
         /// Candidates of a query: what the layer below holds; in transaction mode also the objects created here and
         /// without the objects deleted here.
         /// </summary>
-        internal List<object> GetCandidates(XPClassInfo classInfo, bool selectDeleted, bool force, bool inTransaction)
+        internal List<object> GetCandidates(XPClassInfo classInfo, bool selectDeleted, bool force, bool inTransaction, CriteriaOperator storeCriteria = null)
         {
             ThrowIfDisposed();
             var result = new List<object>();
             var seen = new HashSet<object>(RefComparer.Instance);
-            foreach (var obj in GetSourceObjects(classInfo, selectDeleted, force))
+            // with criteria a SQL store reads only the rows that can fit; the objects changed here are added, as their rows may not fit
+            var source = ReferenceEquals(storeCriteria, null) ? GetSourceObjects(classInfo, selectDeleted, force)
+                : LoadStoredObjects(classInfo, selectDeleted, force, storeCriteria).Concat(objectsToSave.Where(o => !newObjects.Contains(o)).ToList());
+            foreach (var obj in source)
             {
                 if (obj != null && seen.Add(obj) && GetClassInfo(obj).IsAssignableTo(classInfo))
                 {
@@ -64,7 +67,7 @@ namespace DevExpress.Xpo
         /// <summary>Objects of the class that fit the criteria, sorted and cut as asked.</summary>
         internal List<object> QueryObjects(XPClassInfo classInfo, CriteriaOperator criteria, SortingCollection sorting, int skip, int top, bool selectDeleted, bool force, bool inTransaction, Func<object, bool> predicate)
         {
-            IEnumerable<object> objects = GetCandidates(classInfo, selectDeleted, force, inTransaction);
+            IEnumerable<object> objects = GetCandidates(classInfo, selectDeleted, force, inTransaction, ParentSession == null && !IsEmptyCriteria(criteria) ? criteria : null);
             if (predicate != null)
             {
                 objects = objects.Where(predicate);

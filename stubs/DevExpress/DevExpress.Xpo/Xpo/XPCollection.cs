@@ -146,7 +146,9 @@ namespace DevExpress.Xpo
                 return null;
             }
 
-            var query = new ObjectsQuery(ObjectClassInfo, criteria, Sorting, SkipReturnedObjects, TopReturnedObjects, new CollectionCriteriaPatcher(SelectDeleted), false)
+            // the owner test as criteria too, so that a SQL store reads only the owner's objects
+            var ownerCriteria = IsOneToManyAssociation ? new BinaryOperator(new OperandProperty(associatedReference.Name), new OperandValue(Owner), BinaryOperatorType.Equal) : null;
+            var query = new ObjectsQuery(ObjectClassInfo, CriteriaOperator.And(criteria, ownerCriteria), Sorting, SkipReturnedObjects, TopReturnedObjects, new CollectionCriteriaPatcher(SelectDeleted), false)
             {
                 InTransaction = CriteriaEvaluationBehavior == PersistentCriteriaEvaluationBehavior.InTransaction
             };

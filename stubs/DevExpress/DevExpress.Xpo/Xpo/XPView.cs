@@ -261,10 +261,16 @@ namespace DevExpress.Xpo
             // A top-level aggregate such as Sum(1) or Count() makes the view aggregate as well: without group
             // columns all matching objects form one group, so the view has exactly one record (as SQL without GROUP BY).
             var grouped = Properties.Any(p => p.Group || TopLevelAggregateFinder.Contains(p.Property));
-            var objects = Session.QueryObjects(ObjectClassInfo, criteria, grouped ? null : Sorting, 0, 0, SelectDeleted, false, false, null);
+            // a SQL store groups in its select; other stores (and views it cannot write) are grouped here
+            var sqlGroups = grouped ? DB.Helpers.ObjectQueryTranslator.SelectGroups(Session, ObjectClassInfo, Properties, criteria, groupCriteria, SelectDeleted) : null;
+            var objects = sqlGroups != null ? new List<object>() : Session.QueryObjects(ObjectClassInfo, criteria, grouped ? null : Sorting, 0, 0, SelectDeleted, false, false, null);
             var evaluators = Properties.Select(p => Session.CreateEvaluator(p.Property, ObjectClassInfo)).ToArray();
             List<ViewRecord> result;
-            if (grouped)
+            if (sqlGroups != null)
+            {
+                result = sqlGroups.Select(values => new ViewRecord(this, values, null)).ToList();
+            }
+            else if (grouped)
             {
                 var groupIndexes = Properties.Select((p, i) => (p, i)).Where(x => x.p.Group).Select(x => x.i).ToArray();
                 var comparer = new KeyComparer(Session.CaseSensitive);
