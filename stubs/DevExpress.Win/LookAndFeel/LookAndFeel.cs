@@ -1,0 +1,42 @@
+// Stands in for DevExpress.LookAndFeel (the skin choice of a control or of the whole application), written from this
+// project's callers: it keeps the chosen style and skin name and tells when they change.
+using System;
+using System.Drawing;
+
+namespace DevExpress.LookAndFeel
+{
+    public enum LookAndFeelStyle { Flat, UltraFlat, Style3D, Office2003, WindowsXP, Skin }
+
+    public class UserLookAndFeel
+    {
+        public static UserLookAndFeel Default { get; } = new UserLookAndFeel();
+
+        LookAndFeelStyle style = LookAndFeelStyle.Skin;
+        string skinName = "Basic";
+
+        public LookAndFeelStyle Style { get => style; set { style = value; OnStyleChanged(); } }
+        public bool UseDefaultLookAndFeel { get; set; } = true;
+        public bool UseWindowsXPTheme { get; set; }
+        public bool CompactUIModeForced { get; set; }
+        public string ActiveSkinName => UseDefaultLookAndFeel && this != Default ? Default.ActiveSkinName : skinName;
+        public UserLookAndFeel ActiveLookAndFeel => UseDefaultLookAndFeel && this != Default ? Default : this;
+
+        public void SetSkinStyle(string name) { skinName = name; style = LookAndFeelStyle.Skin; OnStyleChanged(); }
+
+        public void Assign(UserLookAndFeel source)
+        {
+            style = source.style; skinName = source.skinName; UseDefaultLookAndFeel = source.UseDefaultLookAndFeel;
+            OnStyleChanged();
+        }
+
+        void OnStyleChanged() => StyleChanged?.Invoke(this, EventArgs.Empty);
+
+        public event EventHandler StyleChanged;
+    }
+
+    public static class LookAndFeelHelper
+    {
+        /// <summary>The colour the skin gives a system colour; with no skin engine, the colour itself.</summary>
+        public static Color GetSystemColor(UserLookAndFeel lookAndFeel, Color color) => color;
+    }
+}

@@ -1,0 +1,125 @@
+// Stands in for DevExpress.XtraBars.Ribbon (the ribbon control, its pages, groups and status bar, and the ribbon
+// form), written from this project's callers: pages and groups hold item links; no ribbon painting.
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace DevExpress.XtraBars.Ribbon
+{
+    public class RibbonControl : Control, ISupportInitialize
+    {
+        public RibbonControl() { Manager = new RibbonBarManager(this); }
+        public RibbonBarManager Manager { get; }
+        public BarItems Items => Manager.Items;
+        public RibbonPageCollection Pages { get; } = new RibbonPageCollection();
+        public RibbonStatusBar StatusBar { get; set; }
+        public object ApplicationButtonDropDownControl { get; set; }
+        public bool AutoHideEmptyItems { get; set; }
+        public BarAndDockingController Controller { get; set; }
+        public BarItem ExpandCollapseItem { get; } = new BarButtonItem();
+        public BarItem SearchEditItem { get; } = new BarEditItem();
+        public int MaxItemId { get; set; }
+        public RibbonControlStyle RibbonStyle { get; set; }
+        public RibbonMdiMergeStyle MdiMergeStyle { get; set; }
+        public RibbonItemPanelStyle ItemPanelStyle { get; set; }
+        public DevExpress.Utils.ImageOptions ApplicationButtonImageOptions { get; } = new DevExpress.Utils.ImageOptions();
+        public DevExpress.Utils.ImageOptions HeaderAreaImageOptions { get; } = new DevExpress.Utils.ImageOptions();
+        public Collection<RibbonPageCategory> PageCategories { get; } = new Collection<RibbonPageCategory>();
+
+        /// <summary>Shows a message bar under the ribbon; this stand-in raises its Showing event and keeps it as the current message.</summary>
+        public void ShowMessage(RibbonMessageArgs args) { args.OnShowing(this); CurrentMessage = args; }
+        public RibbonMessageArgs CurrentMessage { get; private set; }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class RibbonBarManager : BarManager
+    {
+        public RibbonBarManager(RibbonControl ribbon) { Ribbon = ribbon; }
+        public RibbonControl Ribbon { get; }
+    }
+
+    public class RibbonForm : DevExpress.XtraEditors.XtraForm
+    {
+        public RibbonControl Ribbon { get; set; }
+        public RibbonStatusBar StatusBar { get; set; }
+        public ApplicationMenu ApplicationMenu { get; set; }
+    }
+
+    public class RibbonPage : Component
+    {
+        public RibbonPage() { }
+        public RibbonPage(string text) { Text = text; }
+        public string Text { get; set; }
+        public string Name { get; set; }
+        public int MergeOrder { get; set; }
+        public RibbonControl Ribbon { get; internal set; }
+        public RibbonPageGroupCollection Groups { get; } = new RibbonPageGroupCollection();
+    }
+
+    public class RibbonPageCategory : Component
+    {
+        public string Text { get; set; }
+        public string Name { get; set; }
+        public int MergeOrder { get; set; }
+        public RibbonPageCollection Pages { get; } = new RibbonPageCollection();
+    }
+
+    public class RibbonPageCollection : Collection<RibbonPage> { }
+
+    public class RibbonPageGroup : Component
+    {
+        public RibbonPageGroup() { }
+        public RibbonPageGroup(string text) { Text = text; }
+        public string Text { get; set; }
+        public string Name { get; set; }
+        public int MergeOrder { get; set; }
+        public bool AllowMinimize { get; set; } = true;
+        public bool AllowTextClipping { get; set; } = true;
+        public bool ShowCaptionButton { get; set; } = true;
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+    }
+
+    public class RibbonPageGroupCollection : Collection<RibbonPageGroup>
+    {
+        public RibbonPageGroup GetGroupByName(string name) => this.FirstOrDefault(g => g.Name == name);
+    }
+
+    public class RibbonStatusBar : Control
+    {
+        public RibbonControl Ribbon { get; set; }
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+    }
+
+    public class ApplicationMenu : PopupMenu
+    {
+        public ApplicationMenu(IContainer container) : base(container) { }
+        public MenuDrawMode MenuDrawMode { get; set; }
+    }
+
+    public class RibbonMessageArgs : EventArgs
+    {
+        public string Text { get; set; }
+        public string Caption { get; set; }
+        public System.Drawing.Color Color { get; set; }
+        public MessageBoxIcon Icon { get; set; }
+        public DevExpress.Utils.ImageOptions ImageOptions { get; } = new DevExpress.Utils.ImageOptions();
+        public event EventHandler Showing;
+        internal void OnShowing(object sender) => Showing?.Invoke(sender, EventArgs.Empty);
+    }
+
+    public class SkinPaletteRibbonGalleryBarItem : BarItem { }
+
+    public enum RibbonControlStyle { Default, Office2007, Office2010, Office2013, Office2019, Office2022, OfficeUniversal }
+    public enum RibbonMdiMergeStyle { Default, OnlyWhenMaximized, Always, Never }
+}
+
+namespace DevExpress.XtraBars.Ribbon
+{
+    public enum RibbonItemPanelStyle { Default, Classic, Flat, ColoredBorder }
+    public enum DefaultRibbonControlStyle { Default, Office2019, Office2022, OfficeUniversal }
+}

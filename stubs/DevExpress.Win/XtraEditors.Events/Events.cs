@@ -1,0 +1,15 @@
+// Stands in for DevExpress.XtraEditors.Events (the context-menu event arguments of the diagram and editors), written
+// from this project's callers.
+using System;
+using System.Drawing;
+
+namespace DevExpress.XtraEditors.Events
+{
+    public class PopupMenuShowingEventArgs : EventArgs
+    {
+        public PopupMenuShowingEventArgs(DevExpress.Utils.Menu.DXPopupMenu menu, Point point) { Menu = menu; Point = point; }
+        public DevExpress.Utils.Menu.DXPopupMenu Menu { get; }
+        public Point Point { get; }
+        public bool Allow { get; set; } = true;
+    }
+}

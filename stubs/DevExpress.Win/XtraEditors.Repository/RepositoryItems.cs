@@ -1,0 +1,221 @@
+// Stands in for DevExpress.XtraEditors.Repository (the settings objects behind each editor, also used as in-place
+// editors of grid cells), written from this project's callers: plain components holding what they set and raising
+// the editor events they pass on.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Mask;
+
+namespace DevExpress.XtraEditors.Repository
+{
+    public class RepositoryItem : Component
+    {
+        bool readOnly;
+        int updateLevel;
+
+        public BaseEdit OwnerEdit { get; internal set; }
+        public string Name { get; set; }
+        public bool ReadOnly { get => readOnly; set { readOnly = value; OnPropertiesChanged(); } }
+        public bool AllowFocused { get; set; } = true;
+        public string NullText { get; set; }
+        public FormatInfo DisplayFormat { get; } = new FormatInfo();
+        public FormatInfo EditFormat { get; } = new FormatInfo();
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceReadOnly { get; } = new AppearanceObject();
+        public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
+        public virtual string EditorTypeName => GetType().Name.Replace("RepositoryItem", "");
+
+        public void BeginUpdate() => updateLevel++;
+        public void EndUpdate() { if (--updateLevel == 0) OnPropertiesChanged(); }
+
+        protected virtual void OnPropertiesChanged() { if (updateLevel == 0) PropertiesChanged?.Invoke(this, EventArgs.Empty); }
+
+        /// <summary>Creates the editor these settings belong to, with a copy of them.</summary>
+        public virtual BaseEdit CreateEditor()
+        {
+            var edit = (BaseEdit)Activator.CreateInstance(EditorTypeFor(GetType()));
+            edit.Properties.Assign(this);
+            return edit;
+        }
+
+        static Type EditorTypeFor(Type itemType)
+        {
+            foreach (var info in DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors)
+                if (info.PropertiesType == itemType) return info.EditorType;
+            return itemType.BaseType != null && typeof(RepositoryItem).IsAssignableFrom(itemType.BaseType) && itemType.BaseType != typeof(RepositoryItem)
+                ? EditorTypeFor(itemType.BaseType) : typeof(TextEdit);
+        }
+
+        public virtual void Assign(RepositoryItem item)
+        {
+            readOnly = item.readOnly; NullText = item.NullText;
+            DisplayFormat.FormatString = item.DisplayFormat.FormatString; DisplayFormat.FormatType = item.DisplayFormat.FormatType;
+        }
+
+        /// <summary>The text shown for a value: the display format applied, then the CustomDisplayText handlers.</summary>
+        public virtual string GetDisplayText(object editValue)
+        {
+            var text = DisplayFormat.GetDisplayText(editValue);
+            var args = new CustomDisplayTextEventArgs(editValue, text);
+            CustomDisplayText?.Invoke(this, args);
+            return args.DisplayText;
+        }
+
+        internal void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);
+        internal void RaiseEditValueChanging(object sender, ChangingEventArgs e) => EditValueChanging?.Invoke(sender, e);
+
+        public event EventHandler PropertiesChanged;
+        public event CustomDisplayTextEventHandler CustomDisplayText;
+        public event EventHandler EditValueChanged;
+        public event ChangingEventHandler EditValueChanging;
+        public event ConvertEditValueEventHandler ParseEditValue;
+        public event CancelEventHandler Validating;
+        public event EventHandler Enter;
+        public event EventHandler Leave;
+        public event MouseEventHandler MouseUp;
+    }
+
+    public class RepositoryItemTextEdit : RepositoryItem
+    {
+        public int MaxLength { get; set; }
+        public bool AllowMouseWheel { get; set; } = true;
+        public string NullValuePrompt { get; set; }
+        public Color NullValuePromptForeColor { get; set; }
+        public DevExpress.XtraEditors.ShowNullValuePromptOptions ShowNullValuePrompt { get; set; }
+        public bool ShowNullValuePromptWhenFocused { get; set; }
+        public bool NullValuePromptShowForEmptyValue { get; set; }
+        public bool UseMaskAsDisplayFormat { get; set; }
+        public MaskProperties Mask { get; } = new MaskProperties();
+        public MaskSettings MaskSettings { get; } = new MaskSettings();
+        public ImageOptions ContextImageOptions { get; } = new ImageOptions();
+        public BorderStyles BorderStyle { get; set; }
+        public Padding Padding { get; set; }
+        public event EventHandler<DevExpress.XtraEditors.Controls.BeforeShowMenuEventArgs> BeforeShowMenu;
+    }
+
+    public class RepositoryItemButtonEdit : RepositoryItemTextEdit
+    {
+        public EditorButtonCollection Buttons { get; } = new EditorButtonCollection();
+        public TextEditStyles TextEditStyle { get; set; }
+        public int ActionButtonIndex { get; set; }
+        public event ButtonPressedEventHandler ButtonClick;
+        internal void RaiseButtonClick(object sender, EditorButton button) => ButtonClick?.Invoke(sender, new ButtonPressedEventArgs(button));
+    }
+
+    public class RepositoryItemPopupBase : RepositoryItemButtonEdit { }
+
+    public class RepositoryItemMemoEdit : RepositoryItemTextEdit
+    {
+        public bool AcceptsTab { get; set; }
+        public ScrollBars ScrollBars { get; set; }
+        public DefaultBoolean UseAdvancedMode { get; set; }
+        public bool WordWrap { get; set; } = true;
+    }
+
+    public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
+    {
+        public decimal Increment { get; set; } = 1m;
+        public decimal MinValue { get; set; }
+        public decimal MaxValue { get; set; }
+    }
+
+    public class RepositoryItemTimeSpanEdit : RepositoryItemButtonEdit { }
+    public class RepositoryItemDateEdit : RepositoryItemPopupBase { }
+
+    public class RepositoryItemComboBox : RepositoryItemPopupBase
+    {
+        public ComboBoxItemCollection Items { get; } = new ComboBoxItemCollection();
+        public int DropDownRows { get; set; } = 7;
+    }
+
+    public class RepositoryItemImageComboBox : RepositoryItemComboBox
+    {
+        public new ImageComboBoxItemCollection Items { get; } = new ImageComboBoxItemCollection();
+        public object SmallImages { get; set; }
+    }
+
+    public class RepositoryItemPopupContainerEdit : RepositoryItemPopupBase { }
+
+    public class RepositoryItemCheckedComboBoxEdit : RepositoryItemPopupContainerEdit
+    {
+        public CheckedListBoxItemCollection Items { get; } = new CheckedListBoxItemCollection();
+    }
+
+    public class RepositoryItemLookUpEditBase : RepositoryItemPopupBase
+    {
+        object dataSource;
+        public object DataSource { get => dataSource; set { dataSource = value; OnDataSourceChanged(); } }
+        public string DisplayMember { get; set; }
+        public string ValueMember { get; set; }
+        protected virtual void OnDataSourceChanged() { }
+        protected virtual void RaiseBeforePopup(EventArgs e) { }
+    }
+
+    public class RepositoryItemLookUpEdit : RepositoryItemLookUpEditBase { }
+
+    public class RepositoryItemGridLookUpEditBase : RepositoryItemLookUpEditBase
+    {
+        public DevExpress.XtraGrid.Views.Grid.GridView PopupView { get; set; }
+    }
+
+    public class RepositoryItemSearchLookUpEdit : RepositoryItemGridLookUpEditBase { }
+
+    public class RepositoryItemHyperLinkEdit : RepositoryItemButtonEdit
+    {
+        public bool SingleClick { get; set; }
+        public event OpenLinkEventHandler OpenLink;
+        internal void RaiseOpenLink(object sender, OpenLinkEventArgs e) => OpenLink?.Invoke(sender, e);
+    }
+
+    public class RepositoryItemCheckEdit : RepositoryItem
+    {
+        public string Caption { get; set; }
+    }
+
+    public class RepositoryItemPictureEdit : RepositoryItem
+    {
+        public ContentAlignment PictureAlignment { get; set; }
+        public PictureSizeMode SizeMode { get; set; }
+        public Size SvgImageSize { get; set; }
+        public BorderStyles BorderStyle { get; set; }
+        public ContextMenuStrip ContextMenuStrip { get; set; }
+        public CameraMenuItemVisibility ShowCameraMenuItem { get; set; }
+        public bool ShowMenu { get; set; } = true;
+        public string OpenFileDialogFilter { get; set; }
+        public string SaveFileDialogFilter { get; set; }
+        public int SaveFileDialogFilterIndex { get; set; }
+    }
+
+    public class RepositoryItemProgressBar : RepositoryItem
+    {
+        public int Minimum { get; set; }
+        public int Maximum { get; set; } = 100;
+        public bool PercentView { get; set; }
+        public bool ShowTitle { get; set; }
+        public ProgressViewStyle ProgressViewStyle { get; set; }
+    }
+
+    public class RepositoryItemTokenEdit : RepositoryItem
+    {
+        public TokenEditMode EditMode { get; set; }
+        public TokenEditValueType EditValueType { get; set; }
+        public TokenEditTokenCollection Tokens { get; } = new TokenEditTokenCollection();
+        public List<string> Separators { get; } = new List<string>();
+        public bool Editable { get; set; } = true;
+        public int MaxTokenCount { get; set; }
+        public DefaultBoolean ShowDropDownOnClick { get; set; }
+        public DefaultBoolean ClearCheckStatesOnLostFocus { get; set; }
+        public bool ShowRemoveTokenButtons { get; set; } = true;
+        public event EventHandler<TokenEditValidateTokenEventArgs> ValidateToken;
+    }
+
+    public class ComboBoxItemCollection : Collection<object>
+    {
+        public void AddRange(object[] items) { foreach (var item in items) Add(item); }
+    }
+}

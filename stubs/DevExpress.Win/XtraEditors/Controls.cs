@@ -1,0 +1,282 @@
+// Stands in for the DevExpress.XtraEditors controls (editors, buttons, labels, panels, forms) as plain WinForms
+// controls, written from this project's callers: the members they use, no skinning or painting.
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
+
+namespace DevExpress.XtraEditors
+{
+    /// <summary>What gives editors and buttons a common look (a layout control does).</summary>
+    public interface IStyleController { }
+
+    public class BaseControl : Control, ISupportInitialize
+    {
+        public virtual void BeginInit() { }
+        public virtual void EndInit() { }
+        public string ToolTip { get; set; }
+        public string ToolTipTitle { get; set; }
+        public DevExpress.Utils.ToolTipIconType ToolTipIconType { get; set; }
+        public DevExpress.Utils.SuperToolTip SuperTip { get; set; }
+        public IStyleController StyleController { get; set; }
+        public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
+        public bool IsDesignMode => DesignMode;
+        public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
+        public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
+    }
+
+    public class BaseStyleControl : BaseControl { }
+
+    /// <summary>An editor: the value lives in <see cref="EditValue"/>; its settings in <see cref="Properties"/>.</summary>
+    public class BaseEdit : BaseControl
+    {
+        object editValue;
+        RepositoryItem properties;
+
+        public BaseEdit() { properties = CreateRepositoryItemCore(); properties.OwnerEdit = this; }
+
+        public virtual string EditorTypeName => GetType().Name;
+
+        protected virtual RepositoryItem CreateRepositoryItemCore() => new RepositoryItem();
+        public RepositoryItem Properties => properties;
+
+        public virtual object EditValue
+        {
+            get => editValue;
+            set
+            {
+                if (Equals(editValue, value)) return;
+                var args = new ChangingEventArgs(editValue, value);
+                EditValueChanging?.Invoke(this, args);
+                Properties.RaiseEditValueChanging(this, args);
+                if (args.Cancel) return;
+                editValue = value;
+                OnEditValueChanged();
+            }
+        }
+
+        protected virtual void OnEditValueChanged() { EditValueChanged?.Invoke(this, EventArgs.Empty); Properties.RaiseEditValueChanged(this); }
+
+        public event ChangingEventHandler EditValueChanging;
+        public event EventHandler EditValueChanged;
+
+        public bool ReadOnly { get => Properties.ReadOnly; set => Properties.ReadOnly = value; }
+        public string ErrorText { get; set; }
+        public DevExpress.Utils.ImageOptions ErrorImageOptions { get; } = new DevExpress.Utils.ImageOptions();
+        public virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo GetViewInfo() => EditViewInfo;
+        protected virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo EditViewInfo { get; } = new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo();
+        public event EventHandler PropertiesChanged { add => Properties.PropertiesChanged += value; remove => Properties.PropertiesChanged -= value; }
+        public event CustomDisplayTextEventHandler CustomDisplayText { add => Properties.CustomDisplayText += value; remove => Properties.CustomDisplayText -= value; }
+    }
+
+    public class TextEdit : BaseEdit
+    {
+        public int SelectionStart { get; set; }
+        public int SelectionLength { get; set; }
+        public void SelectAll() { SelectionStart = 0; SelectionLength = Text.Length; }
+        public event EventHandler<TextEditCustomHighlightTextEventArgs> CustomHighlightText;
+        public new RepositoryItemTextEdit Properties => (RepositoryItemTextEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemTextEdit();
+
+        public override string Text { get => EditValue?.ToString() ?? ""; set => EditValue = value; }
+        protected override void OnEditValueChanged() { base.OnEditValueChanged(); OnTextChanged(EventArgs.Empty); }
+    }
+
+    public class ButtonEdit : TextEdit
+    {
+        public new RepositoryItemButtonEdit Properties => (RepositoryItemButtonEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemButtonEdit();
+        public event ButtonPressedEventHandler ButtonClick { add => Properties.ButtonClick += value; remove => Properties.ButtonClick -= value; }
+    }
+
+    public class PopupBaseEdit : ButtonEdit { }
+
+    public class MemoEdit : TextEdit
+    {
+        public new RepositoryItemMemoEdit Properties => (RepositoryItemMemoEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemMemoEdit();
+    }
+
+    public class SpinEdit : ButtonEdit
+    {
+        public new RepositoryItemSpinEdit Properties => (RepositoryItemSpinEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemSpinEdit();
+        public decimal Value { get => Convert.ToDecimal(EditValue ?? 0m); set => EditValue = value; }
+    }
+
+    public class TimeSpanEdit : ButtonEdit
+    {
+        public new RepositoryItemTimeSpanEdit Properties => (RepositoryItemTimeSpanEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemTimeSpanEdit();
+    }
+
+    public class DateEdit : PopupBaseEdit
+    {
+        public new RepositoryItemDateEdit Properties => (RepositoryItemDateEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemDateEdit();
+    }
+
+    public class ComboBoxEdit : PopupBaseEdit
+    {
+        public new RepositoryItemComboBox Properties => (RepositoryItemComboBox)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemComboBox();
+        public object SelectedItem { get => EditValue; set => EditValue = value; }
+    }
+
+    public class ImageComboBoxEdit : ComboBoxEdit
+    {
+        public new RepositoryItemImageComboBox Properties => (RepositoryItemImageComboBox)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemImageComboBox();
+    }
+
+    public class PopupContainerEdit : PopupBaseEdit { }
+
+    public class CheckedComboBoxEdit : PopupContainerEdit
+    {
+        public new RepositoryItemCheckedComboBoxEdit Properties => (RepositoryItemCheckedComboBoxEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemCheckedComboBoxEdit();
+    }
+
+    public class LookUpEditBase : PopupBaseEdit { }
+
+    public class LookUpEdit : LookUpEditBase
+    {
+        public new RepositoryItemLookUpEdit Properties => (RepositoryItemLookUpEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemLookUpEdit();
+    }
+
+    public class GridLookUpEditBase : LookUpEditBase { }
+
+    public class SearchLookUpEdit : GridLookUpEditBase
+    {
+        public new RepositoryItemSearchLookUpEdit Properties => (RepositoryItemSearchLookUpEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemSearchLookUpEdit();
+        public void Clear() => EditValue = null;
+    }
+
+    public class HyperLinkEdit : ButtonEdit
+    {
+        public new RepositoryItemHyperLinkEdit Properties => (RepositoryItemHyperLinkEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemHyperLinkEdit();
+        public event OpenLinkEventHandler OpenLink { add => Properties.OpenLink += value; remove => Properties.OpenLink -= value; }
+        protected virtual void CheckMouseCursorShape(System.Drawing.Point pt) { }
+    }
+
+    public class CheckEdit : BaseEdit
+    {
+        public new RepositoryItemCheckEdit Properties => (RepositoryItemCheckEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemCheckEdit();
+        public bool Checked { get => EditValue is bool b && b; set => EditValue = value; }
+        public event EventHandler CheckedChanged { add => EditValueChanged += value; remove => EditValueChanged -= value; }
+    }
+
+    public class PictureEdit : BaseEdit, IPictureMenu
+    {
+        DevExpress.XtraEditors.Controls.PictureEditCommandProvider commandProvider;
+        protected DevExpress.XtraEditors.Controls.PictureEditCommandProvider CommandProvider => commandProvider ?? (commandProvider = CreateCommandProvider());
+        public new RepositoryItemPictureEdit Properties => (RepositoryItemPictureEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemPictureEdit();
+        public System.Drawing.Image Image { get => EditValue as System.Drawing.Image; set => EditValue = value; }
+        public DevExpress.Utils.Svg.SvgImage SvgImage { get => EditValue as DevExpress.Utils.Svg.SvgImage; set => EditValue = value; }
+        public System.Drawing.Size SvgImageSize { get; set; }
+        public BorderStyles BorderStyle { get; set; }
+        public Form FindTopLevelForm() => FindForm();
+        protected virtual void OnDialogClosedCore() { }
+        protected virtual DevExpress.XtraEditors.Controls.PictureMenu Menu => null;
+        protected virtual DevExpress.XtraEditors.Controls.PictureEditCommandProvider CreateCommandProvider() => new DevExpress.XtraEditors.Controls.PictureEditCommandProvider(this);
+        protected virtual void OnEditValueChanging(ChangingEventArgs e) { }
+    }
+
+    public class ColorEdit : PopupBaseEdit { }
+
+    public class ColorPickEdit : ColorEdit { }
+
+    public class ProgressBarControl : BaseEdit
+    {
+        public new RepositoryItemProgressBar Properties => (RepositoryItemProgressBar)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemProgressBar();
+    }
+
+    public class MRUEdit : ComboBoxEdit { }
+
+    public class SearchControl : MRUEdit { }
+
+    public class BaseButton : BaseStyleControl
+    {
+        public SimpleButtonImageOptions ImageOptions { get; } = new SimpleButtonImageOptions();
+        public PaintStyles PaintStyle { get; set; }
+        public bool AllowFocus { get; set; } = true;
+        public DevExpress.Utils.DefaultBoolean ShowFocusRectangle { get; set; }
+    }
+
+    public class SimpleButtonImageOptions : DevExpress.Utils.ImageOptions
+    {
+        public ImageLocation Location { get; set; }
+        public ImageAlignToText ImageToTextAlignment { get; set; }
+    }
+
+    public class SimpleButton : BaseButton { }
+
+    public class DropDownButton : SimpleButton { }
+
+    public class CheckButton : SimpleButton { }
+
+    public class LabelControl : BaseStyleControl
+    {
+        public bool AllowHtmlString { get; set; }
+        public LabelAutoSizeMode AutoSizeMode { get; set; }
+        public object HtmlImages { get; set; }
+        public LineLocation LineLocation { get; set; }
+        public bool LineVisible { get; set; }
+        public string PlainText => System.Text.RegularExpressions.Regex.Replace(Text ?? "", "<[^>]*>", "");
+        public event EventHandler<DevExpress.Utils.HyperlinkClickEventArgs> HyperlinkClick;
+    }
+
+    public enum LineLocation { Default, Top, Bottom, Left, Right, Center }
+
+    public class HyperlinkLabelControl : LabelControl { }
+
+    public class PanelControl : Panel, ISupportInitialize
+    {
+        public new BorderStyles BorderStyle { get; set; }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class GroupControl : PanelControl { }
+
+    public class SidePanel : Panel { }
+
+    public class XtraForm : Form
+    {
+        public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
+        public DevExpress.Utils.ImageOptions IconOptions { get; } = new DevExpress.Utils.ImageOptions();
+        protected virtual FormShowMode ShowMode => FormShowMode.Default;
+    }
+
+    public class XtraUserControl : UserControl
+    {
+        public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
+        public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
+    }
+
+    public class XtraScrollableControl : ScrollableControl { }
+
+    public class FilterControl : Control
+    {
+        public event EventHandler<DevExpress.XtraEditors.Filtering.CustomValueEditorArgs> CustomValueEditor;
+        public event EventHandler<DevExpress.XtraEditors.Filtering.PopupMenuShowingEventArgs> PopupMenuShowing;
+    }
+
+    public class HtmlContentControl : Control { }
+
+    public class XtraTabbedMdiManager : Component { }
+}
+
+namespace DevExpress.XtraEditors
+{
+    public class TileItemElement { }
+    public class TileItemElementCollection : System.Collections.ObjectModel.Collection<TileItemElement> { }
+    public enum TileItemContentAlignment { Default, TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, Manual }
+}

@@ -1,0 +1,338 @@
+// Stands in for DevExpress.XtraGrid and its views (GridControl showing a list through a GridView, columns, the view
+// events and option enums), written from this project's callers. The grid is a plain WinForms control holding its
+// data source and views; a view reads its rows from the grid's data source (a list); no drawing engine.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.Data;
+using DevExpress.Data.Filtering;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+
+namespace DevExpress.XtraGrid
+{
+    public class GridControl : Control, ISupportInitialize
+    {
+        public const int InvalidRowHandle = int.MinValue;
+        public const int AutoFilterRowHandle = -2147483646;
+        public const int NewItemRowHandle = -2147483647;
+
+        object dataSource;
+        BaseView mainView;
+
+        public GridControl() { ViewCollection = new ViewRepositoryCollection(); }
+
+        public object DataSource
+        {
+            get => dataSource;
+            set { dataSource = value; DataSourceChanged?.Invoke(this, EventArgs.Empty); (mainView as ColumnView)?.RefreshData(); }
+        }
+
+        public BaseView MainView
+        {
+            get => mainView;
+            set { mainView = value; if (value != null) { value.GridControl = this; if (!ViewCollection.Contains(value)) ViewCollection.Add(value); } }
+        }
+
+        public BaseView DefaultView => MainView;
+        public BaseView FocusedView => MainView;
+        public ViewRepositoryCollection ViewCollection { get; }
+        public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
+        public ToolTipController ToolTipController { get; set; }
+        public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
+        public bool UseEmbeddedNavigator { get; set; }
+        public ControlNavigator EmbeddedNavigator { get; } = new ControlNavigator();
+
+        public void RefreshDataSource() => (mainView as ColumnView)?.RefreshData();
+        public void ExportToText(Stream stream) => Export(stream, "\t", false);
+        public void ExportToHtml(Stream stream) => Export(stream, null, true);
+        public void ExportToPdf(Stream stream) => Export(stream, "\t", false);
+
+        /// <summary>Writes the visible columns of the main view's rows as text (tab separated) or as an HTML table.</summary>
+        void Export(Stream stream, string separator, bool html)
+        {
+            var view = mainView as ColumnView;
+            if (view == null) return;
+            var columns = view.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ToList();
+            var writer = new StreamWriter(stream);
+            if (html) writer.Write("<table><tr>" + string.Concat(columns.Select(c => "<th>" + System.Net.WebUtility.HtmlEncode(c.GetCaption()) + "</th>")) + "</tr>");
+            else writer.WriteLine(string.Join(separator, columns.Select(c => c.GetCaption())));
+            for (int i = 0; i < view.RowCount; i++)
+            {
+                var cells = columns.Select(c => c.DisplayFormat.GetDisplayText(view.GetRowCellValue(i, c)));
+                if (html) writer.Write("<tr>" + string.Concat(cells.Select(t => "<td>" + System.Net.WebUtility.HtmlEncode(t) + "</td>")) + "</tr>");
+                else writer.WriteLine(string.Join(separator, cells));
+            }
+            if (html) writer.Write("</table>");
+            writer.Flush();
+        }
+
+        public void BeginInit() { }
+        public void EndInit() { }
+        protected virtual void RegisterAvailableViewsCore(DevExpress.XtraGrid.Registrator.InfoCollection collection) { }
+
+        public event EventHandler DataSourceChanged;
+        public event KeyEventHandler ProcessGridKey;
+    }
+
+    public class ViewRepositoryCollection : Collection<BaseView> { }
+
+    public class RepositoryItemCollection : Collection<RepositoryItem>
+    {
+        /// <summary>Creates a repository item of a registered editor kind and adds it.</summary>
+        public RepositoryItem Add(string editorName)
+        {
+            var info = DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors.Contains(editorName)
+                ? DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors[editorName] : null;
+            if (info == null) return null;
+            var item = (RepositoryItem)Activator.CreateInstance(info.PropertiesType);
+            Add(item);
+            return item;
+        }
+    }
+
+    public class ControlNavigator
+    {
+        public NavigatorButtons Buttons { get; } = new NavigatorButtons();
+    }
+
+    public class NavigatorButtons
+    {
+        public NavigatorButton Append { get; } = new NavigatorButton();
+        public NavigatorButton CancelEdit { get; } = new NavigatorButton();
+        public NavigatorButton Edit { get; } = new NavigatorButton();
+        public NavigatorButton EndEdit { get; } = new NavigatorButton();
+        public NavigatorButton Remove { get; } = new NavigatorButton();
+    }
+
+    public class NavigatorButton
+    {
+        public bool Visible { get; set; } = true;
+    }
+
+    public enum ColumnFilterMode { Value, DisplayText }
+    public enum ColumnSortMode { Default, Value, DisplayText, Custom }
+}
+
+namespace DevExpress.XtraGrid.Views.Base
+{
+    public class BaseView : Component, ISupportInitialize
+    {
+        public GridControl GridControl { get; set; }
+        public string Name { get; set; }
+        public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
+        public ViewPrintOptionsBase OptionsPrint { get; } = new ViewPrintOptionsBase();
+        public virtual object GetViewInfo() => null;
+        public void BeginInit() { }
+        public void EndInit() { }
+        public virtual void BeginUpdate() { }
+        public virtual void EndUpdate() { }
+
+        public event KeyEventHandler KeyDown;
+        public event KeyEventHandler KeyUp;
+        public event MouseEventHandler MouseDown;
+        public event MouseEventHandler MouseMove;
+        public event MouseEventHandler MouseUp;
+        public event MouseEventHandler MouseWheel;
+        public event EventHandler DoubleClick;
+    }
+
+    public class ViewPrintOptionsBase
+    {
+        public bool ShowPrintExportProgress { get; set; }
+    }
+
+    /// <summary>A view over the grid's data source: rows are the list items, a row handle is the item index.</summary>
+    public class ColumnView : BaseView
+    {
+        readonly List<int> selectedRows = new List<int>();
+        int focusedRowHandle = GridControl.InvalidRowHandle;
+
+        public ColumnView() { Columns = new GridColumnCollection(this); }
+        public GridColumnCollection Columns { get; }
+        public IEnumerable<GridColumn> VisibleColumns => Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex);
+        public IEnumerable<GridColumn> SortedColumns => Columns.Where(c => c.SortOrder != ColumnSortOrder.None).OrderBy(c => c.SortIndex);
+        public string ActiveFilterString { get => ActiveFilterCriteria?.ToString() ?? ""; set => ActiveFilterCriteria = CriteriaOperator.Parse(value); }
+        public CriteriaOperator ActiveFilterCriteria { get; set; }
+        public bool ActiveFilterEnabled { get; set; } = true;
+        public GridColumn FocusedColumn { get; set; }
+
+        IList Rows => GridControl?.DataSource as IList ?? (GridControl?.DataSource as IListSource)?.GetList();
+        public int RowCount => Rows?.Count ?? 0;
+
+        public int FocusedRowHandle
+        {
+            get => focusedRowHandle;
+            set
+            {
+                if (focusedRowHandle == value) return;
+                var previous = focusedRowHandle;
+                focusedRowHandle = value;
+                FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(previous, value));
+                FocusedRowObjectChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public object GetRow(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount ? Rows[rowHandle] : null;
+        public object GetFocusedRow() => GetRow(FocusedRowHandle);
+        public int GetRowHandle(int dataSourceIndex) => dataSourceIndex;
+        public object GetRowCellValue(int rowHandle, GridColumn column) => column?.GetValue(GetRow(rowHandle));
+        public object GetRowCellValue(int rowHandle, string fieldName) => GetRowCellValue(rowHandle, Columns.ColumnByFieldName(fieldName) ?? new GridColumn { FieldName = fieldName });
+        public int[] GetSelectedRows() => selectedRows.Count > 0 ? selectedRows.ToArray() : (FocusedRowHandle >= 0 ? new[] { FocusedRowHandle } : new int[0]);
+        public void SelectRow(int rowHandle) { if (!selectedRows.Contains(rowHandle)) { selectedRows.Add(rowHandle); OnSelectionChanged(); } }
+        public void UnselectRow(int rowHandle) { if (selectedRows.Remove(rowHandle)) OnSelectionChanged(); }
+        public void ClearSelection() { selectedRows.Clear(); OnSelectionChanged(); }
+        public void SelectAll() { selectedRows.Clear(); selectedRows.AddRange(Enumerable.Range(0, RowCount)); OnSelectionChanged(); }
+        public void BeginSelection() { }
+        public void EndSelection() { }
+        public void ClearSorting() { foreach (var c in Columns) c.SortOrder = ColumnSortOrder.None; }
+        public void RefreshData() { if (FocusedRowHandle >= RowCount) FocusedRowHandle = RowCount - 1; }
+        public virtual void ApplyFindFilter(string text) { }
+        protected virtual object GetGroupRowValue(int rowHandle, GridColumn column) => GetRowCellValue(rowHandle, column);
+        void OnSelectionChanged() { }
+
+        public event FocusedRowChangedEventHandler FocusedRowChanged;
+        public event EventHandler FocusedRowObjectChanged;
+        public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+        public event EventHandler<ValidateRowEventArgs> ValidateRow;
+        public event CancelEventHandler ShowingEditor;
+    }
+
+    public class FocusedRowChangedEventArgs : EventArgs
+    {
+        public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle) { PrevFocusedRowHandle = prevFocusedRowHandle; FocusedRowHandle = focusedRowHandle; }
+        public int PrevFocusedRowHandle { get; }
+        public int FocusedRowHandle { get; }
+    }
+
+    public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
+
+    public class FocusedColumnChangedEventArgs : EventArgs
+    {
+        public GridColumn FocusedColumn { get; set; }
+        public GridColumn PrevFocusedColumn { get; set; }
+    }
+
+    public delegate void FocusedColumnChangedEventHandler(object sender, FocusedColumnChangedEventArgs e);
+
+    public class CustomColumnDisplayTextEventArgs : EventArgs
+    {
+        public GridColumn Column { get; set; }
+        public object Value { get; set; }
+        public string DisplayText { get; set; }
+        public bool IsForGroupRow { get; set; }
+    }
+
+    public delegate void CustomColumnDisplayTextEventHandler(object sender, CustomColumnDisplayTextEventArgs e);
+
+    public class CustomColumnDataEventArgs : EventArgs
+    {
+        public GridColumn Column { get; set; }
+        public object Row { get; set; }
+        public object Value { get; set; }
+        public bool IsGetData { get; set; }
+    }
+
+    public class ValidateRowEventArgs : EventArgs
+    {
+        public object Row { get; set; }
+        public int RowHandle { get; set; }
+        public bool Valid { get; set; } = true;
+        public string ErrorText { get; set; }
+    }
+
+    public enum ShowFilterPanelMode { Default, ShowAlways, Never }
+}
+
+namespace DevExpress.XtraGrid.Columns
+{
+    public class GridColumn : Component
+    {
+        bool visible;
+        public ColumnView View { get; internal set; }
+        public string Name { get; set; }
+        public string FieldName { get; set; }
+        public string Caption { get; set; }
+        public string ToolTip { get; set; }
+        public bool Visible { get => visible; set { visible = value; if (value && VisibleIndex < 0) VisibleIndex = View?.Columns.Count(c => c.Visible && c != this) ?? 0; if (!value) VisibleIndex = -1; } }
+        public int VisibleIndex { get; set; } = -1;
+        public int Width { get; set; } = 75;
+        public int MinWidth { get; set; }
+        public int MaxWidth { get; set; }
+        public int GroupIndex { get; set; } = -1;
+        public int SortIndex { get; set; } = -1;
+        public ColumnSortOrder SortOrder { get; set; }
+        public ColumnSortMode SortMode { get; set; }
+        public ColumnFilterMode FilterMode { get; set; }
+        public FixedStyle Fixed { get; set; }
+        public RepositoryItem ColumnEdit { get; set; }
+        public FormatInfo DisplayFormat { get; } = new FormatInfo();
+        public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
+        public ImageOptions ImageOptions { get; } = new ImageOptions();
+        public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
+        public OptionsColumnFilter OptionsFilter { get; } = new OptionsColumnFilter();
+        public GridColumnSummaryItemCollection Summary { get; } = new GridColumnSummaryItemCollection();
+        public Type UnboundDataType { get; set; }
+        public string UnboundExpression { get; set; }
+        public Type ColumnType => UnboundDataType ?? typeof(object);
+        public string GetCaption() => string.IsNullOrEmpty(Caption) ? FieldName : Caption;
+
+        /// <summary>The value of the column's field (a property path) in a row object.</summary>
+        internal object GetValue(object row)
+        {
+            object value = row;
+            foreach (var part in (FieldName ?? "").Split('.'))
+            {
+                if (value == null || part.Length == 0) return value;
+                value = TypeDescriptor.GetProperties(value)[part]?.GetValue(value);
+            }
+            return value;
+        }
+    }
+
+    public class OptionsColumn
+    {
+        public DefaultBoolean AllowGroup { get; set; }
+        public DefaultBoolean AllowSort { get; set; }
+        public bool ReadOnly { get; set; }
+        public bool ShowInCustomizationForm { get; set; } = true;
+    }
+
+    public class OptionsColumnFilter
+    {
+        public bool AllowAutoFilter { get; set; } = true;
+        public bool AllowFilter { get; set; } = true;
+        public AutoFilterCondition AutoFilterCondition { get; set; }
+        public DefaultBoolean ImmediateUpdatePopupDateFilterOnCheck { get; set; }
+        public DefaultBoolean ImmediateUpdatePopupExcelFilter { get; set; }
+    }
+
+    public class GridColumnCollection : Collection<GridColumn>
+    {
+        readonly ColumnView view;
+        public GridColumnCollection(ColumnView view) { this.view = view; }
+        protected override void InsertItem(int index, GridColumn item) { item.View = view; base.InsertItem(index, item); }
+        public void AddRange(GridColumn[] columns) { foreach (var c in columns) Add(c); }
+        public GridColumn AddField(string fieldName) { var c = new GridColumn { FieldName = fieldName, Name = "col" + fieldName }; Add(c); return c; }
+        public GridColumn ColumnByFieldName(string fieldName) => this.FirstOrDefault(c => c.FieldName == fieldName);
+    }
+
+    public class GridColumnSummaryItem
+    {
+        public string FieldName { get; set; }
+        public IFormatProvider Format { get; set; }
+    }
+
+    public class GridColumnSummaryItemCollection : ObservableCollection<GridColumnSummaryItem> { }
+
+    public enum FixedStyle { None, Left, Right }
+    public enum AutoFilterCondition { Default, Like, Equals, Contains, BeginsWith }
+}

@@ -1,0 +1,191 @@
+// Stands in for the WinForms part of DevExpress.XtraScheduler (the scheduler control, its views and options, its
+// mouse handling services, and the time scales of the timeline and range control), written from this project's
+// callers: plain objects holding what the callers set; no scheduling engine or drawing.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+using DevExpress.Utils;
+
+namespace DevExpress.XtraScheduler
+{
+    /// <summary>The scheduler control; it keeps its views and options and the services it is given.</summary>
+    public class SchedulerControl : Control
+    {
+        readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
+        public SchedulerDataStorage DataStorage { get; set; }
+        public TimelineView TimelineView { get; } = new TimelineView();
+        public SchedulerViewBase AgendaView { get; } = new SchedulerViewBase();
+        public SchedulerViewBase DayView { get; } = new SchedulerViewBase();
+        public SchedulerViewBase FullWeekView { get; } = new SchedulerViewBase();
+        public SchedulerViewBase GanttView { get; } = new SchedulerViewBase();
+        public SchedulerViewBase MonthView { get; } = new SchedulerViewBase();
+        public SchedulerViewBase WeekView { get; } = new SchedulerViewBase();
+        public SchedulerViewBase WorkWeekView { get; } = new SchedulerViewBase();
+        public SchedulerViewBase YearView { get; } = new SchedulerViewBase();
+        public SchedulerOptionsView OptionsView { get; } = new SchedulerOptionsView();
+        public SchedulerAppearance Appearance { get; } = new SchedulerAppearance();
+        public DateNavigationBar DateNavigationBar { get; } = new DateNavigationBar();
+        public SchedulerGroupType GroupType { get; set; }
+        public DefaultBoolean UseDirectXPaint { get; set; }
+
+        public void AddService(Type serviceType, object service) => services[serviceType] = service;
+        public void RemoveService(Type serviceType) => services.Remove(serviceType);
+        public new object GetService(Type serviceType) => services.TryGetValue(serviceType, out var s) ? s : base.GetService(serviceType);
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+        public void RefreshData() => Invalidate();
+        public event EventHandler<AppointmentViewInfoCustomizingEventArgs> AppointmentViewInfoCustomizing;
+    }
+
+    public class SchedulerViewBase
+    {
+        public bool Enabled { get; set; } = true;
+    }
+
+    public class TimelineView : SchedulerViewBase
+    {
+        public List<TimeScale> Scales { get; } = new List<TimeScale>();
+        public int ResourceHeight { get; set; }
+        public CellsAutoHeightOptions CellsAutoHeightOptions { get; } = new CellsAutoHeightOptions();
+        public AppointmentDisplayOptions AppointmentDisplayOptions { get; } = new AppointmentDisplayOptions();
+        public SelectionBarOptions SelectionBar { get; } = new SelectionBarOptions();
+    }
+
+    public class CellsAutoHeightOptions
+    {
+        public SchedulerCellAutoHeightMode AutoHeightMode { get; set; }
+    }
+
+    public class AppointmentDisplayOptions
+    {
+        public AppointmentSnapToCellsMode SnapToCellsMode { get; set; }
+    }
+
+    public class SelectionBarOptions
+    {
+        public bool Visible { get; set; } = true;
+    }
+
+    public class SchedulerOptionsView
+    {
+        public bool ShowOnlyResourceAppointments { get; set; }
+        public bool ColorizeResources { get; set; } = true;
+        public ResourceHeadersOptions ResourceHeaders { get; } = new ResourceHeadersOptions();
+    }
+
+    public class ResourceHeadersOptions
+    {
+        public bool RotateCaption { get; set; } = true;
+    }
+
+    public class SchedulerAppearance
+    {
+        public AppearanceObject ResourceHeaderCaption { get; } = new AppearanceObject();
+    }
+
+    public class DateNavigationBar
+    {
+        public bool ShowTodayButton { get; set; }
+        public bool ShowViewSelectorButton { get; set; } = true;
+    }
+
+    public class SchedulerDataStorage : Component { }
+
+    public class AppointmentViewInfoCustomizingEventArgs : EventArgs { }
+
+    /// <summary>A scale of the timeline or range control: its caption format, width and whether it is shown.</summary>
+    public class TimeScale
+    {
+        public bool Enabled { get; set; } = true;
+        public bool Visible { get; set; } = true;
+        public int Width { get; set; }
+        public string DisplayFormat { get; set; }
+    }
+
+    public class TimeScaleFixedInterval : TimeScale { }
+    public class TimeScale15Minutes : TimeScaleFixedInterval { }
+    public class TimeScaleHour : TimeScaleFixedInterval { }
+    public class TimeScaleDay : TimeScaleFixedInterval { }
+
+    public class TimeScaleWeek : TimeScale
+    {
+        public DayOfWeek FirstDayOfWeek { get; private set; } = DayOfWeek.Monday;
+        protected void SetFirstDayOfWeek(DayOfWeek firstDayOfWeek) => FirstDayOfWeek = firstDayOfWeek;
+    }
+
+    public class TimeScaleMonth : TimeScale { }
+    public class TimeScaleQuarter : TimeScale { }
+    public class TimeScaleYear : TimeScale { }
+
+    public class TimeInterval
+    {
+        public TimeInterval(DateTime start, DateTime end) { Start = start; End = end; }
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
+        public TimeSpan Duration => End - Start;
+    }
+
+    public class TimeIntervalEventArgs : EventArgs
+    {
+        public TimeIntervalEventArgs(TimeInterval interval) { Interval = interval; }
+        public TimeInterval Interval { get; }
+    }
+
+    public enum SchedulerGroupType { None, Date, Resource }
+    public enum AppointmentSnapToCellsMode { Auto, Always, Never, Disabled }
+    public enum SchedulerCellAutoHeightMode { None, Limited, FitResourceContents }
+    public enum RangeControlDataDisplayType { Auto, Thumbnail, Number }
+}
+
+namespace DevExpress.XtraScheduler.Native
+{
+    /// <summary>The scheduler's mouse handling; scrolling and zooming by the wheel.</summary>
+    public class WinFormsSchedulerMouseHandler
+    {
+        public WinFormsSchedulerMouseHandler(SchedulerControl control) { Control = control; }
+        protected SchedulerControl Control { get; }
+        public bool IsControlPressed => (System.Windows.Forms.Control.ModifierKeys & Keys.Control) != 0;
+        public void Initialize() { }
+        public void SwitchToDefaultState() { }
+        protected void PerformWheelScroll(DevExpress.Portable.Input.PortableMouseEventArgs e) { }
+        protected void PerformWheelZoom(DevExpress.Portable.Input.PortableMouseEventArgs e) { }
+        protected void ScrollResourceBackward(DevExpress.Portable.Input.PortableMouseEventArgs e) { }
+        protected void ScrollResourceForward(DevExpress.Portable.Input.PortableMouseEventArgs e) { }
+    }
+}
+
+namespace DevExpress.Portable.Input
+{
+    public class PortableMouseEventArgs : EventArgs
+    {
+        public PortableMouseEventArgs(int x, int y, int delta) { X = x; Y = y; Delta = delta; }
+        public int X { get; }
+        public int Y { get; }
+        public int Delta { get; }
+    }
+}
+
+namespace DevExpress.Services
+{
+    public interface IMouseHandlerService
+    {
+        void OnMouseWheel(DevExpress.Portable.Input.PortableMouseEventArgs e);
+    }
+
+    /// <summary>Hands every call on to the wrapped service.</summary>
+    public class MouseHandlerServiceWrapper : IMouseHandlerService
+    {
+        readonly IMouseHandlerService service;
+        public MouseHandlerServiceWrapper(IMouseHandlerService service) { this.service = service; }
+        public virtual void OnMouseWheel(DevExpress.Portable.Input.PortableMouseEventArgs e) => service?.OnMouseWheel(e);
+    }
+}
+
+namespace DevExpress.Utils.KeyboardHandler
+{
+    public static class KeyboardHandler
+    {
+        public static bool IsShiftPressed => (System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0;
+    }
+}
