@@ -55,8 +55,19 @@ namespace DevExpress.DashboardWin
     }
 
     public class DashboardItemMouseActionEventArgs : EventArgs { }
-    public class DashboardDesignerShownEventArgs : EventArgs { }
-    public class CustomDashboardItemControlCreatingEventArgs : EventArgs { }
+    public class DashboardDesignerShownEventArgs : EventArgs
+    {
+        public DashboardDesignerShownEventArgs(DashboardDesigner dashboardDesigner) { DashboardDesigner = dashboardDesigner; }
+        public DashboardDesigner DashboardDesigner { get; }
+    }
+
+    public class CustomDashboardItemControlCreatingEventArgs : EventArgs
+    {
+        public CustomDashboardItemControlCreatingEventArgs(string dashboardItemName, Type metadataType) { DashboardItemName = dashboardItemName; MetadataType = metadataType; }
+        public string DashboardItemName { get; }
+        public Type MetadataType { get; }
+        public CustomControlProviderBase CustomControlProvider { get; set; }
+    }
 
     [Flags]
     public enum DashboardDesignerDataSourceType { None = 0, Sql = 1, Object = 2, Olap = 4, Excel = 8, EF = 16, Extract = 32, XPObject = 64, Federation = 128, Json = 256, MongoDB = 512 }
@@ -95,6 +106,9 @@ namespace DevExpress.DashboardWin.Localization
 
 namespace DevExpress.XtraCharts
 {
-    public class ChartControl : Control { }
+    public class ChartControl : Control
+    {
+        public ChartAnimationMode AnimationStartMode { get; set; }
+    }
     public enum ChartAnimationMode { OnLoad, OnDataChanged, Disabled }
 }

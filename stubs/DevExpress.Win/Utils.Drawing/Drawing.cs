@@ -10,6 +10,9 @@ namespace DevExpress.Utils.Drawing
         public Graphics Graphics { get; }
         public void DrawRectangle(Pen pen, Rectangle rectangle) => Graphics?.DrawRectangle(pen, rectangle);
         public Brush GetSolidBrush(Color color) => new SolidBrush(color);
+        public Pen GetPen(Color color, int width) => new Pen(color, width);
+        public void DrawImage(Image image, RectangleF rectangle) => Graphics?.DrawImage(image, rectangle);
+        public void DrawString(string text, Font font, Color color, RectangleF rectangle, StringFormat format) { using (var b = new SolidBrush(color)) Graphics?.DrawString(text, font, b, rectangle, format); }
         public void FillRectangle(Brush brush, RectangleF rectangle) => Graphics?.FillRectangle(brush, rectangle);
         public void FillRectangle(Color color, RectangleF rectangle) { using (var b = new SolidBrush(color)) FillRectangle(b, rectangle); }
         public void DrawRectangle(Pen pen, RectangleF rectangle) => Graphics?.DrawRectangle(pen, rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);

@@ -13,6 +13,7 @@ namespace DevExpress.Utils
     {
         public List<BaseToolTipItem> Items { get; } = new List<BaseToolTipItem>();
         public DefaultBoolean AllowHtmlText { get; set; }
+        public int MaxWidth { get; set; }
 
         /// <summary>Replaces the items by the title, contents and footer of <paramref name="args"/>.</summary>
         public void Setup(SuperToolTipSetupArgs args)
@@ -229,6 +230,9 @@ namespace DevExpress.Utils
         public System.Drawing.Image Image { get; set; }
         public DevExpress.Utils.Svg.SvgImage SvgImage { get; set; }
         public System.Drawing.Size SvgImageSize { get; set; }
+        public bool HasImage => Image != null;
+        public bool HasSvgImage => SvgImage != null;
+        public System.Drawing.StringAlignment Alignment { get; set; }
     }
 
     public enum FormatType { None, Numeric, DateTime, Custom }
@@ -245,5 +249,22 @@ namespace DevExpress.Utils
             if (string.IsNullOrEmpty(FormatString) || FormatType == FormatType.None) return value.ToString();
             try { return string.Format("{0:" + FormatString + "}", value); } catch (FormatException) { return value.ToString(); }
         }
+    }
+}
+
+namespace DevExpress.Utils.Html
+{
+    public class DxHtmlElementMouseEventArgs : EventArgs
+    {
+        public DxHtmlElementMouseEventArgs(System.Windows.Forms.MouseEventArgs mouseArgs, DxHtmlHitInfo hitInfo) { MouseArgs = mouseArgs; HitInfo = hitInfo; }
+        public System.Windows.Forms.MouseEventArgs MouseArgs { get; }
+        public DxHtmlHitInfo HitInfo { get; }
+        public bool CancelBubble { get; set; }
+    }
+
+    public class DxHtmlHitInfo
+    {
+        public string Href { get; set; }
+        public bool InLink => !string.IsNullOrEmpty(Href);
     }
 }

@@ -23,7 +23,7 @@ namespace DevExpress.XtraBars.Alerter
         {
             var form = new AlertForm(this, info) { Owner = owner, ShowInTaskbar = false, FormBorderStyle = FormBorderStyle.FixedToolWindow, Text = info.Caption, StartPosition = FormStartPosition.Manual, Size = new System.Drawing.Size(320, 120) };
             form.Controls.Add(new Label { Dock = DockStyle.Fill, Text = info.Text });
-            foreach (var button in Buttons) form.Buttons.Add(button);
+            foreach (var button in Buttons) { button.Owner = form; form.Buttons.Add(button); }
             if (owner != null) form.Location = new System.Drawing.Point(owner.Right - form.Width - 10, owner.Bottom - form.Height - 10);
             BeforeFormShow?.Invoke(this, new AlertFormEventArgs(form));
             form.Click += (s, e) => AlertClick?.Invoke(this, new AlertClickEventArgs(info));
@@ -58,6 +58,7 @@ namespace DevExpress.XtraBars.Alerter
 
     public class AlertButton
     {
+        public Control Owner { get; internal set; }
         public string Name { get; set; }
         public string Hint { get; set; }
         public DevExpress.Utils.ImageOptions ImageOptions { get; } = new DevExpress.Utils.ImageOptions();

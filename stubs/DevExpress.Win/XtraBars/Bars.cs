@@ -72,6 +72,8 @@ namespace DevExpress.XtraBars
     {
         public bool AllowLinkLighting { get; set; } = true;
         public bool ScaleEditors { get; set; }
+        public int DefaultGlyphSize { get; set; } = 16;
+        public int DefaultLargeGlyphSize { get; set; } = 32;
     }
 
     public class BarItem : Component

@@ -99,7 +99,11 @@ namespace DevExpress.XtraBars.Docking2010.Views
         public event DocumentEventHandler DocumentRemoved;
     }
 
-    public class BaseDocumentCollection : Collection<BaseDocument> { }
+    public class BaseDocumentCollection : Collection<BaseDocument>
+    {
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+    }
 
     /// <summary>Activates and closes the documents of a view; a closed document's form is closed.</summary>
     public class BaseViewController

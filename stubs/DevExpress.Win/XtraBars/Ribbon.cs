@@ -31,6 +31,7 @@ namespace DevExpress.XtraBars.Ribbon
         /// <summary>Shows a message bar under the ribbon; this stand-in raises its Showing event and keeps it as the current message.</summary>
         public void ShowMessage(RibbonMessageArgs args) { args.OnShowing(this); CurrentMessage = args; }
         public RibbonMessageArgs CurrentMessage { get; private set; }
+        public RibbonMessages Messages { get; } = new RibbonMessages();
         public void BeginInit() { }
         public void EndInit() { }
     }
@@ -85,6 +86,7 @@ namespace DevExpress.XtraBars.Ribbon
     public class RibbonPageGroupCollection : Collection<RibbonPageGroup>
     {
         public RibbonPageGroup GetGroupByName(string name) => this.FirstOrDefault(g => g.Name == name);
+        public RibbonPageGroup GetGroupByText(string text) => this.FirstOrDefault(g => g.Text == text);
     }
 
     public class RibbonStatusBar : Control
@@ -99,6 +101,18 @@ namespace DevExpress.XtraBars.Ribbon
     {
         public ApplicationMenu(IContainer container) : base(container) { }
         public MenuDrawMode MenuDrawMode { get; set; }
+    }
+
+    /// <summary>The message bars shown by ShowMessage, by their arguments.</summary>
+    public class RibbonMessages
+    {
+        readonly System.Collections.Generic.Dictionary<RibbonMessageArgs, RibbonMessage> messages = new System.Collections.Generic.Dictionary<RibbonMessageArgs, RibbonMessage>();
+        public RibbonMessage this[RibbonMessageArgs args] { get { if (!messages.TryGetValue(args, out var m)) messages[args] = m = new RibbonMessage(); return m; } }
+    }
+
+    public class RibbonMessage
+    {
+        public bool ShowCloseItem { get; set; } = true;
     }
 
     public class RibbonMessageArgs : EventArgs

@@ -2,6 +2,7 @@
 // editors), written from this project's callers.
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
 using DevExpress.Utils;
@@ -79,7 +80,11 @@ namespace DevExpress.XtraEditors.Controls
 
     public delegate void OpenLinkEventHandler(object sender, OpenLinkEventArgs e);
 
-    public class BeforeShowMenuEventArgs : EventArgs { }
+    public class BeforeShowMenuEventArgs : EventArgs
+    {
+        public BeforeShowMenuEventArgs(DevExpress.Utils.Menu.DXPopupMenu menu) { Menu = menu; }
+        public DevExpress.Utils.Menu.DXPopupMenu Menu { get; }
+    }
 
     public class ImageComboBoxItem
     {
@@ -92,6 +97,7 @@ namespace DevExpress.XtraEditors.Controls
 
     public class ImageComboBoxItemCollection : Collection<ImageComboBoxItem>
     {
+        public ImageComboBoxItem GetItem(object value) => this.FirstOrDefault(i => Equals(i.Value, value));
         public void AddRange(ImageComboBoxItem[] items) { foreach (var i in items) Add(i); }
     }
 
@@ -101,10 +107,34 @@ namespace DevExpress.XtraEditors.Controls
         public CheckedListBoxItem(object value, string description) { Value = value; Description = description; }
         public object Value { get; set; }
         public string Description { get; set; }
+        public object Tag { get; set; }
         public System.Windows.Forms.CheckState CheckState { get; set; }
     }
 
     public class CheckedListBoxItemCollection : Collection<CheckedListBoxItem> { }
+
+    public class ComboBoxItem
+    {
+        public ComboBoxItem(object value) { Value = value; }
+        public object Value { get; set; }
+        public override string ToString() => Value?.ToString() ?? "";
+    }
+
+    /// <summary>The editors' built-in texts, by id.</summary>
+    public class Localizer
+    {
+        public static Localizer Active { get; set; } = new Localizer();
+        public virtual string GetLocalizedString(StringId id) => id switch
+        {
+            StringId.PictureEditOpenFileFilter => "Image files|*.bmp;*.gif;*.jpg;*.jpeg;*.png;*.svg|All files|*.*",
+            StringId.PictureEditSaveFileFilter => "PNG|*.png|SVG|*.svg|All files|*.*",
+            StringId.PictureEditOpenFileError => "The file is not an image.",
+            StringId.PictureEditOpenFileErrorCaption => "Open error",
+            _ => id.ToString()
+        };
+    }
+
+    public enum StringId { PictureEditOpenFileFilter, PictureEditSaveFileFilter, PictureEditOpenFileError, PictureEditOpenFileErrorCaption }
 
     public enum BorderStyles { Default, NoBorder, Simple }
     public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
@@ -132,6 +162,18 @@ namespace DevExpress.XtraEditors.Controls
         readonly IPictureMenu owner;
         public PictureEditCommandProvider(IPictureMenu owner) { this.owner = owner; }
 
+        public string ImageLocation { get; set; }
+        public void Copy()
+        {
+            var value = (owner as BaseEdit)?.EditValue;
+            if (value is Image image) System.Windows.Forms.Clipboard.SetImage(image);
+            else if (value is DevExpress.Utils.Svg.SvgImage svg) System.Windows.Forms.Clipboard.SetText(svg.SvgText);
+        }
+        public void Paste()
+        {
+            if (ClipboardSvgImage is DevExpress.Utils.Svg.SvgImage svg) PasteSvgImage(svg);
+            else if (ClipboardImage is Image image) PasteImage(image);
+        }
         protected virtual void PasteImage(Image im) => SetValue(im);
         protected virtual void PasteImage(Image im, string openFile) => SetValue(im);
         protected virtual void PasteSvgImage(DevExpress.Utils.Svg.SvgImage image) => SetValue(image);

@@ -10,8 +10,12 @@ namespace DevExpress.XtraEditors.Drawing
     public class HyperLinkEditPainter : ButtonEditPainter { }
     public class PictureEditPainter : BaseEditPainter { }
     public class ImageComboBoxEditPainter : ButtonEditPainter { }
-    public class EditorButtonObjectInfoArgs : ObjectInfoArgs { }
+    public class EditorButtonObjectInfoArgs : ObjectInfoArgs
+    {
+        public bool AllowHtmlDraw { get; set; }
+    }
     public class EditorButtonPainter : ObjectPainter { }
+    public class FilterPanelInfoArgsBase : ObjectInfoArgs { }
     public class SkinEditorButtonPainter : EditorButtonPainter
     {
         public SkinEditorButtonPainter(DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel) { }

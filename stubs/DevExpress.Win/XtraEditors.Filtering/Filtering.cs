@@ -3,6 +3,48 @@ using System;
 
 namespace DevExpress.XtraEditors.Filtering
 {
-    public class CustomValueEditorArgs : EventArgs { }
-    public class PopupMenuShowingEventArgs : EventArgs { }
+    public class CustomValueEditorArgs : EventArgs
+    {
+        public CustomValueEditorArgs(Type propertyType) { PropertyType = propertyType; }
+        public Type PropertyType { get; }
+        public DevExpress.XtraEditors.Repository.RepositoryItem RepositoryItem { get; set; }
+    }
+
+    /// <summary>The node of a condition in the filter editor.</summary>
+    public class ClauseNode { }
+    public class ClauseNodeEx : ClauseNode { }
+
+    public class PopupMenuShowingEventArgs : System.ComponentModel.CancelEventArgs
+    {
+        public PopupMenuShowingEventArgs(DevExpress.Utils.Menu.DXPopupMenu menu, FilterControlMenuType menuType, ClauseNode currentNode) { Menu = menu; MenuType = menuType; CurrentNode = currentNode; }
+        public DevExpress.Utils.Menu.DXPopupMenu Menu { get; }
+        public DevExpress.Utils.Menu.DXPopupMenu PopupMenu => Menu;
+        public FilterControlMenuType MenuType { get; }
+        public ClauseNode CurrentNode { get; }
+    }
+
+    public enum FilterControlMenuType { Group, Clause, Column, Value }
+}
+
+namespace DevExpress.XtraEditors.Filtering.Controls
+{
+    /// <summary>The checked list of values in the Excel-style filter popup.</summary>
+    public class FilterValuesControl : System.Windows.Forms.Control
+    {
+        public System.Collections.Generic.List<DevExpress.XtraEditors.Controls.CheckedListBoxItem> Items { get; } = new System.Collections.Generic.List<DevExpress.XtraEditors.Controls.CheckedListBoxItem>();
+        public void SetItemChecked(int index, bool value) => Items[index].CheckState = value ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked;
+        public event EventHandler ResetItemsCheck;
+    }
+}
+
+namespace DevExpress.Utils.Filtering.Internal
+{
+    public class ExcelFilterDataItem
+    {
+        public ExcelFilterDataItem(object value, string text) { Value = value; Text = text; }
+        public object Value { get; }
+        public string Text { get; }
+    }
+
+    public enum CustomUIFilterType { None, Equals, NullOrBlankValues }
 }

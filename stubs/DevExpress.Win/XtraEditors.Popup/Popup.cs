@@ -7,5 +7,14 @@ namespace DevExpress.XtraEditors.Popup
     public class PopupBaseForm : Form { }
     public class PopupLookUpEditForm : PopupBaseForm { }
     public class PopupSearchLookUpEditForm : PopupBaseForm { }
-    public class SearchEditLookUpPopup : UserControl { }
+
+}
+
+namespace DevExpress.XtraGrid.Editors
+{
+    /// <summary>The search panel and grid inside the search lookup's drop-down.</summary>
+    public class SearchEditLookUpPopup : System.Windows.Forms.UserControl
+    {
+        public DevExpress.XtraEditors.TextEdit FindTextBox { get; } = new DevExpress.XtraEditors.TextEdit();
+    }
 }

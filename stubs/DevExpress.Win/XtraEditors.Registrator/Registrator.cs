@@ -14,7 +14,7 @@ namespace DevExpress.XtraEditors.Registrator
         public string RegisterMethodName { get; }
     }
 
-    public enum EditImageIndexes { TextEdit, LookUpEdit = 4, PictureEdit, ValueEditorDateTime = 26 }
+    public enum EditImageIndexes { TextEdit, ImageComboBoxEdit = 3, LookUpEdit = 4, PictureEdit, ValueEditorDateTime = 26 }
 
     public class EditorClassInfo
     {

@@ -29,6 +29,7 @@ namespace DevExpress.XtraEditors.Repository
         public AppearanceObject AppearanceReadOnly { get; } = new AppearanceObject();
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public virtual string EditorTypeName => GetType().Name.Replace("RepositoryItem", "");
+        public virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo() => new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo { Item = this };
 
         public void BeginUpdate() => updateLevel++;
         public void EndUpdate() { if (--updateLevel == 0) OnPropertiesChanged(); }
@@ -117,6 +118,11 @@ namespace DevExpress.XtraEditors.Repository
         public bool WordWrap { get; set; } = true;
     }
 
+    public class RepositoryItemColorEdit : RepositoryItemPopupBase
+    {
+        public System.Drawing.Color AutomaticColor { get; set; }
+    }
+
     public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
     {
         public decimal Increment { get; set; } = 1m;
@@ -131,6 +137,9 @@ namespace DevExpress.XtraEditors.Repository
     {
         public ComboBoxItemCollection Items { get; } = new ComboBoxItemCollection();
         public int DropDownRows { get; set; } = 7;
+        public object Client { get; set; }
+        public bool ShowClearButton { get; set; } = true;
+        public bool ShowSearchButton { get; set; } = true;
     }
 
     public class RepositoryItemImageComboBox : RepositoryItemComboBox

@@ -10,6 +10,9 @@ namespace DevExpress.XtraEditors.TableLayout
     public class TableRowDefinition
     {
         public TableDefinitionLength Length { get; set; }
+        public int PaddingTop { get; set; }
+        public int PaddingBottom { get; set; }
+        public bool AutoHeight { get; set; }
     }
 
     public struct TableDefinitionLength

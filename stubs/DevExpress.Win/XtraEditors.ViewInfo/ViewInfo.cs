@@ -5,6 +5,8 @@ namespace DevExpress.XtraEditors.ViewInfo
     public class BaseEditViewInfo : System.IDisposable
     {
         public virtual object EditValue { get; set; }
+        public string ErrorIconText { get; set; }
+        public DevExpress.XtraEditors.Repository.RepositoryItem Item { get; set; }
         public virtual System.Windows.Forms.Padding ContextImagePadding => System.Windows.Forms.Padding.Empty;
         protected virtual System.Windows.Forms.Padding MaskBoxPadding => System.Windows.Forms.Padding.Empty;
         protected virtual void OnEditValueChanged() { }

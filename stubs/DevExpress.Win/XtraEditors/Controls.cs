@@ -90,7 +90,20 @@ namespace DevExpress.XtraEditors
         public event ButtonPressedEventHandler ButtonClick { add => Properties.ButtonClick += value; remove => Properties.ButtonClick -= value; }
     }
 
-    public class PopupBaseEdit : ButtonEdit { }
+    public class PopupBaseEdit : ButtonEdit
+    {
+        public virtual void ShowPopup()
+        {
+            var args = new CancelEventArgs();
+            OnQueryPopUp(args);
+            if (!args.Cancel) Popup?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected virtual void OnQueryPopUp(CancelEventArgs e) => QueryPopUp?.Invoke(this, e);
+        public event EventHandler Popup;
+        public event CancelEventHandler QueryPopUp;
+        public event EventHandler SelectedValueChanged { add => EditValueChanged += value; remove => EditValueChanged -= value; }
+    }
 
     public class MemoEdit : TextEdit
     {
@@ -188,7 +201,12 @@ namespace DevExpress.XtraEditors
         protected virtual void OnEditValueChanging(ChangingEventArgs e) { }
     }
 
-    public class ColorEdit : PopupBaseEdit { }
+    public class ColorEdit : PopupBaseEdit
+    {
+        public new RepositoryItemColorEdit Properties => (RepositoryItemColorEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemColorEdit();
+        public System.Drawing.Color Color { get => EditValue is System.Drawing.Color c ? c : System.Drawing.Color.Empty; set => EditValue = value; }
+    }
 
     public class ColorPickEdit : ColorEdit { }
 
@@ -200,7 +218,11 @@ namespace DevExpress.XtraEditors
 
     public class MRUEdit : ComboBoxEdit { }
 
-    public class SearchControl : MRUEdit { }
+    public class SearchControl : MRUEdit
+    {
+        public object Client { get => Properties.Client; set => Properties.Client = value; }
+        public event EventHandler<QueryIsSearchColumnEventArgs> QueryIsSearchColumn;
+    }
 
     public class BaseButton : BaseStyleControl
     {
@@ -214,13 +236,23 @@ namespace DevExpress.XtraEditors
     {
         public ImageLocation Location { get; set; }
         public ImageAlignToText ImageToTextAlignment { get; set; }
+        public int ImageToTextIndent { get; set; }
     }
 
     public class SimpleButton : BaseButton { }
 
-    public class DropDownButton : SimpleButton { }
+    public class DropDownButton : SimpleButton
+    {
+        public object DropDownControl { get; set; }
+        public DropDownArrowStyle DropDownArrowStyle { get; set; }
+    }
 
-    public class CheckButton : SimpleButton { }
+    public class CheckButton : SimpleButton
+    {
+        bool isChecked;
+        public bool Checked { get => isChecked; set { if (isChecked == value) return; isChecked = value; CheckedChanged?.Invoke(this, EventArgs.Empty); } }
+        public event EventHandler CheckedChanged;
+    }
 
     public class LabelControl : BaseStyleControl
     {
@@ -263,20 +295,78 @@ namespace DevExpress.XtraEditors
 
     public class XtraScrollableControl : ScrollableControl { }
 
+    public class FilterControlEventArgs : EventArgs
+    {
+        public FilterControlEventArgs(FilterControl filterControl) { FilterControl = filterControl; }
+        public FilterControl FilterControl { get; }
+        public FilterControl FilterEditor => FilterControl;
+    }
+
+    public delegate void FilterControlEventHandler(object sender, FilterControlEventArgs e);
+
     public class FilterControl : Control
     {
         public event EventHandler<DevExpress.XtraEditors.Filtering.CustomValueEditorArgs> CustomValueEditor;
         public event EventHandler<DevExpress.XtraEditors.Filtering.PopupMenuShowingEventArgs> PopupMenuShowing;
     }
 
-    public class HtmlContentControl : Control { }
+    public class HtmlContentControl : Control
+    {
+        public event EventHandler<DevExpress.Utils.Html.DxHtmlElementMouseEventArgs> ElementMouseDown;
+    }
 
     public class XtraTabbedMdiManager : Component { }
 }
 
 namespace DevExpress.XtraEditors
 {
-    public class TileItemElement { }
-    public class TileItemElementCollection : System.Collections.ObjectModel.Collection<TileItemElement> { }
+    /// <summary>One element (text or image) of a tile, placed in a cell of the tile's table.</summary>
+    public class TileItemElement
+    {
+        public string Text { get; set; }
+        public bool TextVisible { get; set; } = true;
+        public bool ImageVisible { get; set; } = true;
+        public bool AnimateTransition { get; set; }
+        public int ColumnIndex { get; set; }
+        public int RowIndex { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public int MaxLineCount { get; set; }
+        public TileItemContentAlignment TextAlignment { get; set; }
+        public TileItemContentAlignment ImageAlignment { get; set; }
+        public TileItemElementImageBorderMode ImageBorder { get; set; }
+        public TileControlImageToTextAlignment ImageToTextAlignment { get; set; }
+        public DevExpress.Utils.ImageOptions ImageOptions { get; } = new DevExpress.Utils.ImageOptions();
+        public TileItemAppearances Appearance { get; } = new TileItemAppearances();
+
+        protected virtual TileItemElement CreateTileItemElement() => new TileItemElement();
+
+        public virtual void Assign(TileItemElement src) => AssignWithoutDefault(src, true, true);
+
+        public virtual void AssignWithoutDefault(TileItemElement src, bool assignText, bool assignImage)
+        {
+            if (assignText) { Text = src.Text; TextVisible = src.TextVisible; TextAlignment = src.TextAlignment; MaxLineCount = src.MaxLineCount; }
+            if (assignImage) { ImageVisible = src.ImageVisible; ImageAlignment = src.ImageAlignment; ImageBorder = src.ImageBorder; ImageToTextAlignment = src.ImageToTextAlignment; ImageOptions.Assign(src.ImageOptions); }
+            ColumnIndex = src.ColumnIndex; RowIndex = src.RowIndex; Width = src.Width; Height = src.Height; AnimateTransition = src.AnimateTransition;
+        }
+
+        /// <summary>A copy of this element, of the same class.</summary>
+        public TileItemElement Clone() { var copy = CreateTileItemElement(); copy.Assign(this); return copy; }
+    }
+
+    public class TileItemAppearances
+    {
+        public DevExpress.Utils.AppearanceObject Normal { get; } = new DevExpress.Utils.AppearanceObject();
+    }
+
+    public class TileItemElementCollection : System.Collections.ObjectModel.Collection<TileItemElement>
+    {
+        public TileItemElementCollection() { }
+        public TileItemElementCollection(object owner) { Owner = owner; }
+        public object Owner { get; }
+    }
+
+    public enum TileItemElementImageBorderMode { None, Stretch }
+    public enum TileControlImageToTextAlignment { None, Left, Right, Top, Bottom }
     public enum TileItemContentAlignment { Default, TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, Manual }
 }

@@ -28,15 +28,17 @@ namespace DevExpress.XtraEditors
         public string Caption { get; set; }
         public DialogResult[] Buttons { get; set; }
         public int DefaultButtonIndex { get; set; }
+        public event EventHandler Showing;
+        internal void OnShowing(object sender) => Showing?.Invoke(sender, EventArgs.Empty);
     }
 
     /// <summary>Shows a control in a modal dialog with the asked buttons.</summary>
     public static class XtraDialog
     {
-        public static DialogResult Show(XtraDialogArgs args) => ShowCore(args.Owner, args.Content, args.Caption, args.Buttons ?? new[] { DialogResult.OK, DialogResult.Cancel });
-        public static DialogResult Show(Control content, string caption) => ShowCore(null, content, caption, new[] { DialogResult.OK, DialogResult.Cancel });
+        public static DialogResult Show(XtraDialogArgs args) => ShowCore(args, args.Owner, args.Content, args.Caption, args.Buttons ?? new[] { DialogResult.OK, DialogResult.Cancel });
+        public static DialogResult Show(Control content, string caption) => ShowCore(null, null, content, caption, new[] { DialogResult.OK, DialogResult.Cancel });
 
-        static DialogResult ShowCore(IWin32Window owner, Control content, string caption, DialogResult[] buttons)
+        static DialogResult ShowCore(XtraDialogArgs args, IWin32Window owner, Control content, string caption, DialogResult[] buttons)
         {
             using (var form = new XtraForm { Text = caption, StartPosition = FormStartPosition.CenterParent, FormBorderStyle = FormBorderStyle.Sizable })
             {
@@ -52,6 +54,7 @@ namespace DevExpress.XtraEditors
                 form.Controls.Add(content);
                 form.Controls.Add(panel);
                 form.ClientSize = new Size(System.Math.Max(300, content.Width), content.Height + 40);
+                args?.OnShowing(form);
                 var result2 = owner != null ? form.ShowDialog(owner) : form.ShowDialog();
                 form.Controls.Remove(content);
                 return result2;
@@ -72,9 +75,10 @@ namespace DevExpress.XtraEditors
         public string Caption { get; set; }
         public object DefaultResponse { get; set; }
         public BaseEdit Editor { get; set; }
+        public int DefaultButtonIndex { get; set; }
     }
 
-    public enum MessageBeepSound { None, Asterisk, Beep, Exclamation, Hand, Question }
+    public enum MessageBeepSound { Default, None, Asterisk, Beep, Exclamation, Hand, Question }
 
     /// <summary>Asks the user for one value in a modal dialog; returns null when cancelled.</summary>
     public static class XtraInputBox
@@ -104,6 +108,8 @@ namespace DevExpress.XtraEditors
         public string Title { get => dialog.Title; set => dialog.Title = value; }
         public string InitialDirectory { get => dialog.InitialDirectory; set => dialog.InitialDirectory = value; }
         public bool Multiselect { get => dialog.Multiselect; set => dialog.Multiselect = value; }
+        public int FilterIndex { get => dialog.FilterIndex; set => dialog.FilterIndex = value; }
+        public bool RestoreDirectory { get => dialog.RestoreDirectory; set => dialog.RestoreDirectory = value; }
         public DialogResult ShowDialog() => dialog.ShowDialog();
         protected override void Dispose(bool disposing) { if (disposing) dialog.Dispose(); base.Dispose(disposing); }
     }
@@ -115,6 +121,7 @@ namespace DevExpress.XtraEditors
         public string FileName { get => dialog.FileName; set => dialog.FileName = value; }
         public string Title { get => dialog.Title; set => dialog.Title = value; }
         public string DefaultExt { get => dialog.DefaultExt; set => dialog.DefaultExt = value; }
+        public int FilterIndex { get => dialog.FilterIndex; set => dialog.FilterIndex = value; }
         public DialogResult ShowDialog() => dialog.ShowDialog();
         protected override void Dispose(bool disposing) { if (disposing) dialog.Dispose(); base.Dispose(disposing); }
     }

@@ -11,6 +11,8 @@ namespace DevExpress.XtraEditors
     {
         public new RepositoryItemTokenEdit Properties => (RepositoryItemTokenEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemTokenEdit();
+        public event EventHandler<TokenEditCustomDrawTokenBackgroundEventArgs> CustomDrawTokenBackground;
+        public event EventHandler SelectedItemsChanged { add => EditValueChanged += value; remove => EditValueChanged -= value; }
     }
 
     public class TokenEditToken
@@ -30,16 +32,41 @@ namespace DevExpress.XtraEditors
         public bool IsValid { get; set; }
     }
 
-    public class TokenEditCustomDrawTokenBackgroundEventArgs : EventArgs { }
+    public class TokenEditCustomDrawTokenBackgroundEventArgs : EventArgs
+    {
+        public DevExpress.Utils.Drawing.GraphicsCache Cache { get; set; }
+        public Rectangle Bounds { get; set; }
+        public TokenEditTokenInfo Info { get; set; }
+        public void DefaultDraw() { }
+    }
+
+    public class TokenEditTokenInfo
+    {
+        public TokenEditToken Token { get; set; }
+    }
 
     public enum TokenEditMode { Default, Manual, TokenList }
     public enum TokenEditValueType { Default, String, List }
 
+    /// <summary>Selects a range of its client's scale; the selection raises RangeChanged.</summary>
     public class RangeControl : BaseControl
     {
-        public RangeControlRange SelectedRange { get; set; }
+        RangeControlRange selectedRange;
+        public RangeControlRange SelectedRange
+        {
+            get => selectedRange;
+            set { selectedRange = value; RangeChanged?.Invoke(this, new RangeControlRangeEventArgs { Range = value }); }
+        }
         public object Client { get; set; }
         public RangeControlSelectionType SelectionType { get; set; }
+        public bool AllowAnimation { get; set; }
+        public bool AllowPanMode { get; set; }
+        public bool AllowSelection { get; set; } = true;
+        public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
+        public DevExpress.Utils.DefaultBoolean UseDirectXPaint { get; set; }
+        public double VisibleRangeMaximumScaleFactor { get; set; } = 1;
+        public void CenterRangeInViewPort(bool animated) { }
+        protected void UpdateRealRange() => Invalidate();
         public event RangeChangedEventHandler RangeChanged;
     }
 
@@ -62,31 +89,24 @@ namespace DevExpress.XtraEditors
     {
         public RangeControlHitInfo(Point hitPoint) { HitPoint = hitPoint; }
         public Point HitPoint { get; }
-    }
-
-    public class RangeControlRulerHeaderHitInfo : RangeControlHitInfo
-    {
-        public RangeControlRulerHeaderHitInfo(Point hitPoint) : base(hitPoint) { }
-        public ScaleBasedRangeControlHitTest HitTest { get; set; }
-    }
-
-    public class ScaleBasedRangeControlClient { }
-
-    public class ScaleBasedRangeControlViewInfo
-    {
-        public ScaleBasedRangeControlViewInfo(ScaleBasedRangeControlClient client, RangeControl rangeControl) { Client = client; RangeControl = rangeControl; }
-        public ScaleBasedRangeControlClient Client { get; }
-        public RangeControl RangeControl { get; }
+        public bool AllowSelection { get; set; } = true;
     }
 
     public enum RangeControlSelectionType { Flag, Thumb, ThumbAndFlag }
-    public enum ScaleBasedRangeControlHitTest { None, Ruler, Scale }
 
+    /// <summary>Lets a handler colour ranges of an editor's text; the ranges are kept.</summary>
     public class TextEditCustomHighlightTextEventArgs : EventArgs
     {
         public TextEditCustomHighlightTextEventArgs(string text) { Text = text; }
         public string Text { get; }
+        public System.Collections.Generic.List<Tuple<int, int, System.Drawing.Color>> Ranges { get; } = new System.Collections.Generic.List<Tuple<int, int, System.Drawing.Color>>();
+        public void HighlightRange(int start, int length, System.Drawing.Color foreColor) => Ranges.Add(Tuple.Create(start, length, foreColor));
     }
 
-    public class QueryIsSearchColumnEventArgs : EventArgs { }
+    public class QueryIsSearchColumnEventArgs : EventArgs
+    {
+        public QueryIsSearchColumnEventArgs(string fieldName) { FieldName = fieldName; IsSearchColumn = true; }
+        public string FieldName { get; }
+        public bool IsSearchColumn { get; set; }
+    }
 }

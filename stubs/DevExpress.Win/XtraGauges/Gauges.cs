@@ -29,6 +29,8 @@ namespace DevExpress.XtraGauges.Win.Gauges.Circular
         public BaseShapeAppearance AppearanceMajorTickmark { get; } = new BaseShapeAppearance();
         public BaseTextAppearance AppearanceTickmarkText { get; } = new BaseTextAppearance();
         public List<ArcScaleRange> Ranges { get; } = new List<ArcScaleRange>();
+        public float MinValue { get; set; }
+        public float MaxValue { get; set; } = 100;
         public ArcScaleRange CreateRange() => new ArcScaleRange();
     }
 
@@ -64,6 +66,7 @@ namespace DevExpress.XtraGauges.Core.Model
     public class BaseShapeAppearance
     {
         public BrushObject ContentBrush { get; set; }
+        public BrushObject BorderBrush { get; set; }
     }
 
     public class BaseTextAppearance

@@ -49,6 +49,7 @@ namespace DevExpress.XtraGrid
         public ToolTipController ToolTipController { get; set; }
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public bool UseEmbeddedNavigator { get; set; }
+        public bool IsInitialized => IsHandleCreated;
         public ControlNavigator EmbeddedNavigator { get; } = new ControlNavigator();
 
         public void RefreshDataSource() => (mainView as ColumnView)?.RefreshData();
@@ -83,10 +84,14 @@ namespace DevExpress.XtraGrid
         public event KeyEventHandler ProcessGridKey;
     }
 
-    public class ViewRepositoryCollection : Collection<BaseView> { }
+    public class ViewRepositoryCollection : Collection<BaseView>
+    {
+        public void AddRange(BaseView[] views) { foreach (var v in views) Add(v); }
+    }
 
     public class RepositoryItemCollection : Collection<RepositoryItem>
     {
+        public void AddRange(RepositoryItem[] items) { foreach (var i in items) Add(i); }
         /// <summary>Creates a repository item of a registered editor kind and adds it.</summary>
         public RepositoryItem Add(string editorName)
         {
@@ -101,6 +106,7 @@ namespace DevExpress.XtraGrid
 
     public class ControlNavigator
     {
+        public Padding Margin { get; set; }
         public NavigatorButtons Buttons { get; } = new NavigatorButtons();
     }
 
@@ -131,6 +137,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
         public ViewPrintOptionsBase OptionsPrint { get; } = new ViewPrintOptionsBase();
         public virtual object GetViewInfo() => null;
+        public virtual object CalcHitInfo(Point point) => null;
         public void BeginInit() { }
         public void EndInit() { }
         public virtual void BeginUpdate() { }
@@ -184,6 +191,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public object GetRow(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount ? Rows[rowHandle] : null;
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
         public int GetRowHandle(int dataSourceIndex) => dataSourceIndex;
+        public GridState State { get; internal set; }
         public object GetRowCellValue(int rowHandle, GridColumn column) => column?.GetValue(GetRow(rowHandle));
         public object GetRowCellValue(int rowHandle, string fieldName) => GetRowCellValue(rowHandle, Columns.ColumnByFieldName(fieldName) ?? new GridColumn { FieldName = fieldName });
         public int[] GetSelectedRows() => selectedRows.Count > 0 ? selectedRows.ToArray() : (FocusedRowHandle >= 0 ? new[] { FocusedRowHandle } : new int[0]);
@@ -204,6 +212,8 @@ namespace DevExpress.XtraGrid.Views.Base
         public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
         public event EventHandler<ValidateRowEventArgs> ValidateRow;
         public event CancelEventHandler ShowingEditor;
+        public event DevExpress.XtraEditors.FilterControlEventHandler FilterEditorCreated;
+        protected virtual void OnFilterEditorCreated(DevExpress.XtraEditors.FilterControlEventArgs e) => FilterEditorCreated?.Invoke(this, e);
     }
 
     public class FocusedRowChangedEventArgs : EventArgs
@@ -250,6 +260,7 @@ namespace DevExpress.XtraGrid.Views.Base
     }
 
     public enum ShowFilterPanelMode { Default, ShowAlways, Never }
+    public enum GridState { Normal, Editing, Customization }
 }
 
 namespace DevExpress.XtraGrid.Columns
@@ -323,6 +334,7 @@ namespace DevExpress.XtraGrid.Columns
         public void AddRange(GridColumn[] columns) { foreach (var c in columns) Add(c); }
         public GridColumn AddField(string fieldName) { var c = new GridColumn { FieldName = fieldName, Name = "col" + fieldName }; Add(c); return c; }
         public GridColumn ColumnByFieldName(string fieldName) => this.FirstOrDefault(c => c.FieldName == fieldName);
+        public GridColumn this[string fieldName] => ColumnByFieldName(fieldName);
     }
 
     public class GridColumnSummaryItem

@@ -38,6 +38,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public int PreviewLineCount { get; set; }
         public int TopRowIndex { get; set; }
         public int LeftCoord { get; set; }
+        public new DevExpress.XtraGrid.Views.Grid.ViewInfo.GridHitInfo CalcHitInfo(Point point) => new GridHitInfo { HitPoint = point };
         public virtual int GroupCount => Columns.Count(c => c.GroupIndex >= 0);
         public bool IsFindPanelVisible { get; private set; }
         public virtual bool Editable => OptionsBehavior.Editable;
@@ -46,7 +47,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public bool IsFilterRow(int rowHandle) => rowHandle == GridControl.AutoFilterRowHandle;
         public bool IsNewItemRow(int rowHandle) => rowHandle == GridControl.NewItemRowHandle;
-        public GridHitInfo CalcHitInfo(Point point) => new GridHitInfo { HitPoint = point };
         public GridHitInfo CalcHitInfo(int x, int y) => CalcHitInfo(new Point(x, y));
         public override object GetViewInfo() => viewInfo ?? (viewInfo = CreateViewInfoCore());
         object viewInfo;
@@ -239,6 +239,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class CustomDrawEventArgs : EventArgs
     {
+        public DrawAppearance Appearance { get; } = new DrawAppearance();
         public DevExpress.Utils.Drawing.GraphicsCache Cache { get; set; }
         public Rectangle Bounds { get; set; }
         public bool Handled { get; set; }
@@ -247,11 +248,62 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public delegate void CustomDrawEventHandler(object sender, CustomDrawEventArgs e);
 
-    public class FilterPopupExcelEventArgs : EventArgs { }
-    public class FilterPopupExcelDataEventArgs : EventArgs { }
-    public class FilterPopupExcelCustomizeTemplateEventArgs : EventArgs { }
-    public class FilterPopupExcelQueryFilterCriteriaEventArgs : EventArgs { }
-    public class FilterPopupExcelParseFilterCriteriaEventArgs : EventArgs { }
+    public class DrawAppearance : AppearanceObject
+    {
+        public void DrawString(DevExpress.Utils.Drawing.GraphicsCache cache, string text, Rectangle bounds, Brush brush, StringFormat format) =>
+            cache?.Graphics?.DrawString(text, Font, brush, bounds, format);
+    }
+
+    public class FilterPopupExcelEventArgs : EventArgs
+    {
+        public FilterPopupExcelEventArgs(GridColumn column) { Column = column; }
+        public GridColumn Column { get; }
+        public DevExpress.Utils.Filtering.Internal.CustomUIFilterType DefaultFilterType { get; set; }
+        public bool ShowFiltersTab { get; set; } = true;
+    }
+
+    /// <summary>The values the Excel-style filter offers for a column; handlers may replace them.</summary>
+    public class FilterPopupExcelDataEventArgs : EventArgs
+    {
+        readonly List<DevExpress.Utils.Filtering.Internal.ExcelFilterDataItem> items;
+        public FilterPopupExcelDataEventArgs(GridColumn column, IEnumerable<DevExpress.Utils.Filtering.Internal.ExcelFilterDataItem> items) { Column = column; this.items = items.ToList(); }
+        public GridColumn Column { get; }
+        public IEnumerable<DevExpress.Utils.Filtering.Internal.ExcelFilterDataItem> DataItems => items;
+        public object[] Values => items.Select(i => i.Value).ToArray();
+        public void ClearData() => items.Clear();
+        public void AddData(object value, string text, bool isChecked) => items.Add(new DevExpress.Utils.Filtering.Internal.ExcelFilterDataItem(value, text));
+        public void ChangeText(object value, string text)
+        {
+            var index = items.FindIndex(i => Equals(i.Value, value));
+            if (index >= 0) items[index] = new DevExpress.Utils.Filtering.Internal.ExcelFilterDataItem(value, text);
+        }
+    }
+
+    public class FilterPopupExcelCustomizeTemplateEventArgs : EventArgs
+    {
+        public FilterPopupExcelCustomizeTemplateEventArgs(GridColumn column, Control template) { Column = column; Template = template; }
+        public GridColumn Column { get; }
+        public Control Template { get; }
+    }
+
+    public class FilterPopupExcelQueryFilterCriteriaEventArgs : EventArgs
+    {
+        public FilterPopupExcelQueryFilterCriteriaEventArgs(GridColumn column, string path, object value) { Column = column; Path = path; Value = value; }
+        public GridColumn Column { get; }
+        public string Path { get; }
+        public object Value { get; }
+        public DevExpress.Data.Filtering.CriteriaOperator FilterCriteria { get; set; }
+    }
+
+    public class FilterPopupExcelParseFilterCriteriaEventArgs : EventArgs
+    {
+        public FilterPopupExcelParseFilterCriteriaEventArgs(GridColumn column, DevExpress.Data.Filtering.CriteriaOperator filterCriteria) { Column = column; FilterCriteria = filterCriteria; }
+        public GridColumn Column { get; }
+        public DevExpress.Data.Filtering.CriteriaOperator FilterCriteria { get; }
+        public object[] ParsedValues { get; private set; }
+        public void SetValue(object value) => ParsedValues = new[] { value };
+        public void SetValues(System.Collections.IEnumerable values) => ParsedValues = values.Cast<object>().ToArray();
+    }
 
     public enum GridMenuType { User, Summary, Column, Group, Row, HeaderArea }
     public enum DrawFocusRectStyle { None, RowFullFocus }
@@ -261,7 +313,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 namespace DevExpress.XtraGrid.Views.Grid.Customization
 {
-    public class CustomizationForm : DevExpress.XtraEditors.XtraForm { }
+    public class CustomizationForm : DevExpress.XtraEditors.XtraForm
+    {
+        public CustomCustomizationListBox ActiveListBox { get; } = new CustomCustomizationListBox();
+    }
+
+    public class CustomCustomizationListBox : ListBox
+    {
+        public DevExpress.XtraGrid.Views.Base.ColumnView View { get; set; }
+    }
 }
 
 namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
@@ -302,11 +362,6 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public Rectangle Bounds { get; set; }
     }
 
-    public class GridFilterPanelInfoArgs : DevExpress.Utils.Drawing.ObjectInfoArgs
-    {
-        public Rectangle ActiveButtonBounds { get; set; }
-    }
-
     public enum GridHitTest { None, RowCell, FilterPanelCloseButton }
 }
 
@@ -327,6 +382,7 @@ namespace DevExpress.XtraGrid.Views.Grid.Drawing
     public class IndicatorObjectInfoArgs : DevExpress.Utils.Drawing.ObjectInfoArgs
     {
         public int ImageIndex { get; set; } = -1;
+        public object ImageCollection { get; set; }
     }
 }
 
@@ -427,15 +483,15 @@ namespace DevExpress.XtraGrid.Localization
 
 namespace DevExpress.XtraGrid.Drawing
 {
+    public class GridFilterPanelInfoArgs : DevExpress.XtraEditors.Drawing.FilterPanelInfoArgsBase
+    {
+        public Rectangle ActiveButtonBounds { get; set; }
+    }
+
     public class SkinGridFilterPanelPainter : DevExpress.Utils.Drawing.ObjectPainter
     {
-        protected virtual Rectangle CalcVisualBounds(DevExpress.Utils.Drawing.FilterPanelInfoArgsBase e, Rectangle client) => client;
+        protected virtual Rectangle CalcVisualBounds(DevExpress.XtraEditors.Drawing.FilterPanelInfoArgsBase e, Rectangle client) => client;
     }
-}
-
-namespace DevExpress.Utils.Drawing
-{
-    public class FilterPanelInfoArgsBase : ObjectInfoArgs { }
 }
 
 namespace DevExpress.XtraGrid.Views.WinExplorer
@@ -452,7 +508,7 @@ namespace DevExpress.XtraGrid.Views.WinExplorer
         public object MediumImages { get; set; }
         public object LargeImages { get; set; }
         public object ExtraLargeImages { get; set; }
-        public DevExpress.XtraGrid.Views.WinExplorer.ViewInfo.WinExplorerViewHitInfo CalcHitInfo(Point point) => new DevExpress.XtraGrid.Views.WinExplorer.ViewInfo.WinExplorerViewHitInfo();
+        public new DevExpress.XtraGrid.Views.WinExplorer.ViewInfo.WinExplorerViewHitInfo CalcHitInfo(Point point) => new DevExpress.XtraGrid.Views.WinExplorer.ViewInfo.WinExplorerViewHitInfo();
         public void ExpandAllGroups() { }
         protected virtual DevExpress.XtraGrid.Views.Base.Handler.BaseViewHandler CreateHandler() => new DevExpress.XtraGrid.Views.WinExplorer.Handler.WinExplorerViewHandler(this);
 
@@ -469,6 +525,7 @@ namespace DevExpress.XtraGrid.Views.WinExplorer
         public GridColumn MediumImageIndexColumn { get; set; }
         public GridColumn LargeImageIndexColumn { get; set; }
         public GridColumn ExtraLargeImageIndexColumn { get; set; }
+        public GridColumn LargeImageColumn { get; set; }
     }
 
     public class WinExplorerViewOptionsView
@@ -479,6 +536,7 @@ namespace DevExpress.XtraGrid.Views.WinExplorer
     public class WinExplorerViewOptionsBehavior
     {
         public bool ReadOnly { get; set; }
+        public bool Editable { get; set; } = true;
     }
 
     public class WinExplorerViewOptionsSelection

@@ -75,7 +75,10 @@ namespace DevExpress.XtraPivotGrid
         public FormatInfo GrandTotalCellFormat { get; } = new FormatInfo();
     }
 
-    public class PivotGridFieldCollection : Collection<PivotGridField> { }
+    public class PivotGridFieldCollection : Collection<PivotGridField>
+    {
+        public PivotGridField Add(string fieldName, PivotArea area) { var f = new PivotGridField { FieldName = fieldName, Caption = fieldName, Area = area }; Add(f); return f; }
+    }
 
     public class PivotAreaChangingEventArgs : EventArgs
     {

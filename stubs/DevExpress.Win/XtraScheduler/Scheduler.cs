@@ -189,3 +189,53 @@ namespace DevExpress.Utils.KeyboardHandler
         public static bool IsShiftPressed => (System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0;
     }
 }
+
+namespace DevExpress.XtraScheduler
+{
+    /// <summary>The range control client that shows time scales; it keeps its options.</summary>
+    public class ScaleBasedRangeControlClient : IDisposable, System.ComponentModel.ISupportInitialize
+    {
+        public ScaleBasedRangeControlClient(DevExpress.XtraEditors.RangeControl rangeControl) { RangeControl = rangeControl; }
+        protected DevExpress.XtraEditors.RangeControl RangeControl { get; }
+        public ScaleBasedRangeControlClientOptions Options { get; } = new ScaleBasedRangeControlClientOptions();
+        protected virtual DevExpress.XtraScheduler.Drawing.ScaleBasedRangeControlViewInfo CreateViewInfo(DevExpress.XtraEditors.RangeControl rangeControl) => new DevExpress.XtraScheduler.Drawing.ScaleBasedRangeControlViewInfo(this, rangeControl);
+        protected virtual void OnRangeChangedCore(object rangeMinimum, object rangeMaximum) { }
+        public void BeginInit() { }
+        public void EndInit() { }
+        public void Dispose() { }
+    }
+
+    public class ScaleBasedRangeControlClientOptions
+    {
+        public bool AutoFormatScaleCaptions { get; set; } = true;
+        public RangeControlDataDisplayType DataDisplayType { get; set; }
+        public int MinIntervalWidth { get; set; }
+        public int MaxIntervalWidth { get; set; }
+        public DateTime RangeMinimum { get; set; }
+        public DateTime RangeMaximum { get; set; }
+        public List<TimeScale> Scales { get; } = new List<TimeScale>();
+    }
+}
+
+namespace DevExpress.XtraScheduler.Drawing
+{
+    public class ScaleBasedRangeControlViewInfo
+    {
+        public ScaleBasedRangeControlViewInfo(ScaleBasedRangeControlClient client, DevExpress.XtraEditors.RangeControl rangeControl) { Client = client; RangeControl = rangeControl; }
+        public ScaleBasedRangeControlClient Client { get; }
+        public DevExpress.XtraEditors.RangeControl RangeControl { get; }
+        public DevExpress.XtraEditors.RangeControlHitInfo HotInfo { get; protected set; }
+        protected virtual void OnHotInfoChanged(DevExpress.XtraEditors.RangeControlHitInfo prevInfo) { }
+        protected RangeControlRulerHeaderHitInfo CalculateRulerHeaderHitInfo(System.Drawing.Point point) => new RangeControlRulerHeaderHitInfo(point);
+        protected TimeInterval CalculateHitInterval(DevExpress.XtraEditors.RangeControlHitInfo hitInfo) => (hitInfo as RangeControlRulerHeaderHitInfo)?.Interval;
+    }
+
+    public class RangeControlRulerHeaderHitInfo : DevExpress.XtraEditors.RangeControlHitInfo
+    {
+        public RangeControlRulerHeaderHitInfo(System.Drawing.Point hitPoint) : base(hitPoint) { }
+        public ScaleBasedRangeControlHitTest HitTest { get; set; }
+        public TimeInterval Interval { get; set; }
+    }
+
+    public enum ScaleBasedRangeControlHitTest { None, Ruler, Scale }
+}

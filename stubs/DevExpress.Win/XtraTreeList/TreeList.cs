@@ -86,7 +86,7 @@ namespace DevExpress.XtraTreeList
 
         internal void RaiseAfterCheckNode(TreeListNode node) => AfterCheckNode?.Invoke(this, new NodeEventArgs(node));
         internal bool RaiseBeforeCollapse(TreeListNode node) { var args = new BeforeCollapseEventArgs(node); BeforeCollapse?.Invoke(this, args); return args.CanCollapse; }
-        protected virtual void OnFilterEditorCreated(FilterControlEventArgs e) => FilterEditorCreated?.Invoke(this, e);
+        protected virtual void OnFilterEditorCreated(DevExpress.XtraEditors.FilterControlEventArgs e) => FilterEditorCreated?.Invoke(this, e);
 
         public void BeginInit() { }
         public void EndInit() { }
@@ -102,7 +102,7 @@ namespace DevExpress.XtraTreeList
         public event ValidateNodeEventHandler ValidateNode;
         public event EventHandler DataSourceChanged;
         public event EventHandler SelectionChanged;
-        public event FilterControlEventHandler FilterEditorCreated;
+        public event DevExpress.XtraEditors.FilterControlEventHandler FilterEditorCreated;
         public event PopupMenuShowingEventHandler PopupMenuShowing;
     }
 
@@ -113,6 +113,7 @@ namespace DevExpress.XtraTreeList
         public TreeListNode Node { get; set; }
         public TreeListColumn Column { get; set; }
         public HitInfoType HitInfoType { get; set; }
+        public TreeListHitInfo HitTest => this;
     }
 
     public class TreeListOptionsBehavior
@@ -147,6 +148,8 @@ namespace DevExpress.XtraTreeList
     public class TreeListOptionsView
     {
         public bool ShowIndicator { get; set; } = true;
+        public bool ShowAutoFilterRow { get; set; }
+        public bool ShowFirstLines { get; set; } = true;
         public bool ShowColumns { get; set; } = true;
         public bool ShowHorzLines { get; set; } = true;
         public bool ShowVertLines { get; set; } = true;
@@ -189,8 +192,13 @@ namespace DevExpress.XtraTreeList
     public class CustomDrawNodeButtonEventArgs : NodeEventArgs
     {
         public CustomDrawNodeButtonEventArgs(TreeListNode node) : base(node) { }
-        public DevExpress.Utils.Drawing.ObjectInfoArgs Info { get; } = new DevExpress.Utils.Drawing.ObjectInfoArgs();
+        public OpenCloseButtonInfoArgs Info { get; } = new OpenCloseButtonInfoArgs();
         public bool Handled { get; set; }
+    }
+
+    public class OpenCloseButtonInfoArgs : DevExpress.Utils.Drawing.ObjectInfoArgs
+    {
+        public bool Opened { get; set; }
     }
 
     public class CustomDrawNodeCellEventArgs : NodeEventArgs
@@ -212,12 +220,6 @@ namespace DevExpress.XtraTreeList
         public string ErrorText { get; set; }
     }
 
-    public class FilterControlEventArgs : EventArgs
-    {
-        public FilterControlEventArgs(DevExpress.XtraEditors.FilterControl filterControl) { FilterControl = filterControl; }
-        public DevExpress.XtraEditors.FilterControl FilterControl { get; }
-    }
-
     public class PopupMenuShowingEventArgs : EventArgs
     {
         public DevExpress.Utils.Menu.DXPopupMenu Menu { get; set; }
@@ -234,7 +236,6 @@ namespace DevExpress.XtraTreeList
     public delegate void CustomDrawNodeCellEventHandler(object sender, CustomDrawNodeCellEventArgs e);
     public delegate void CustomDrawNodeCheckBoxEventHandler(object sender, CustomDrawNodeCheckBoxEventArgs e);
     public delegate void ValidateNodeEventHandler(object sender, ValidateNodeEventArgs e);
-    public delegate void FilterControlEventHandler(object sender, FilterControlEventArgs e);
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
 
     public enum HitInfoType { None, Empty, Column, Row, Cell, SelectImage, StateImage, Button, NodeCheckBox, RowIndent, RowIndicator }
@@ -257,6 +258,7 @@ namespace DevExpress.XtraTreeList.Columns
         public int SortIndex { get; set; } = -1;
         public SortOrder SortOrder { get; set; }
         public int AbsoluteIndex { get; internal set; }
+        public DevExpress.XtraEditors.Repository.RepositoryItem ColumnEdit { get; set; }
         public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
     }
 
@@ -264,6 +266,7 @@ namespace DevExpress.XtraTreeList.Columns
     {
         public bool AllowSort { get; set; } = true;
         public bool AllowEdit { get; set; } = true;
+        public bool ShowInCustomizationForm { get; set; } = true;
     }
 
     public class TreeListColumnCollection : Collection<TreeListColumn>
