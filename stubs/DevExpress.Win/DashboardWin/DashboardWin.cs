@@ -10,6 +10,8 @@ namespace DevExpress.DashboardWin
 {
     public class DashboardViewer : Control
     {
+        public bool UseNeutralFilterMode { get; set; }
+        public event EventHandler<DashboardItemControlEventArgs> DashboardItemControlCreated;
         public event EventHandler<DashboardItemControlEventArgs> DashboardItemControlUpdated;
         public event EventHandler<DashboardItemMouseActionEventArgs> DashboardItemDoubleClick;
         public event EventHandler<CustomDashboardItemControlCreatingEventArgs> CustomDashboardItemControlCreating;
@@ -19,7 +21,6 @@ namespace DevExpress.DashboardWin
     {
         public bool AllowInspectAggregatedData { get; set; }
         public bool AllowInspectRawData { get; set; }
-        public bool UseNeutralFilterMode { get; set; }
         public object MenuManager { get; set; }
         public DataSourceWizardSettings DataSourceWizard { get; } = new DataSourceWizardSettings();
         public void CreateCustomItemBars() { }

@@ -260,6 +260,7 @@ namespace DevExpress.Utils.Html
         public System.Windows.Forms.MouseEventArgs MouseArgs { get; }
         public DxHtmlHitInfo HitInfo { get; }
         public bool CancelBubble { get; set; }
+        public bool SuppressOwnerEvent { get; set; }
     }
 
     public class DxHtmlHitInfo

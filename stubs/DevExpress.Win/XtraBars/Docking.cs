@@ -56,10 +56,16 @@ namespace DevExpress.XtraBars.Docking2010
         public void AddRange(BaseView[] views) { foreach (var v in views) Add(v); }
     }
 
+    /// <summary>A form that hosts the documents of a document manager.</summary>
     public interface IDocumentsHostWindow
     {
         DocumentManager DocumentManager { get; }
         bool DestroyOnRemovingChildren { get; }
+        void Show();
+        void Hide();
+        void Close();
+        event CancelEventHandler Closing;
+        event EventHandler Closed;
     }
 
     public class ViewEventArgs : EventArgs

@@ -32,6 +32,9 @@ namespace DevExpress.XtraBars.Ribbon
         public void ShowMessage(RibbonMessageArgs args) { args.OnShowing(this); CurrentMessage = args; }
         public RibbonMessageArgs CurrentMessage { get; private set; }
         public RibbonMessages Messages { get; } = new RibbonMessages();
+        public RibbonPage SelectedPage { get; set; }
+        public string ApplicationCaption { get; set; }
+        public string ApplicationDocumentCaption { get; set; }
         public void BeginInit() { }
         public void EndInit() { }
     }
@@ -40,6 +43,9 @@ namespace DevExpress.XtraBars.Ribbon
     {
         public RibbonBarManager(RibbonControl ribbon) { Ribbon = ribbon; }
         public RibbonControl Ribbon { get; }
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+        public void ForceLinkCreate() { }
     }
 
     public class RibbonForm : DevExpress.XtraEditors.XtraForm
@@ -68,7 +74,10 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonPageCollection Pages { get; } = new RibbonPageCollection();
     }
 
-    public class RibbonPageCollection : Collection<RibbonPage> { }
+    public class RibbonPageCollection : Collection<RibbonPage>
+    {
+        public RibbonPage GetPageByName(string name) => this.FirstOrDefault(p => p.Name == name);
+    }
 
     public class RibbonPageGroup : Component
     {

@@ -167,7 +167,10 @@ namespace DevExpress.XtraEditors.Controls
         {
             var value = (owner as BaseEdit)?.EditValue;
             if (value is Image image) System.Windows.Forms.Clipboard.SetImage(image);
-            else if (value is DevExpress.Utils.Svg.SvgImage svg) System.Windows.Forms.Clipboard.SetText(svg.SvgText);
+            else if (value is DevExpress.Utils.Svg.SvgImage svg)
+            {
+                using (var stream = new System.IO.MemoryStream()) { svg.Save(stream); System.Windows.Forms.Clipboard.SetText(System.Text.Encoding.UTF8.GetString(stream.ToArray())); }
+            }
         }
         public void Paste()
         {

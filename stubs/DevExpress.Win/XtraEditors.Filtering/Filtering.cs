@@ -24,6 +24,16 @@ namespace DevExpress.XtraEditors.Filtering
     }
 
     public enum FilterControlMenuType { Group, Clause, Column, Value }
+
+    /// <summary>The columns the filter editor offers.</summary>
+    public class FilterColumnCollection : System.Collections.ObjectModel.Collection<FilterColumn> { }
+
+    public class FilterColumn
+    {
+        public string ColumnCaption { get; set; }
+        public string FieldName { get; set; }
+        public Type ColumnType { get; set; }
+    }
 }
 
 namespace DevExpress.XtraEditors.Filtering.Controls

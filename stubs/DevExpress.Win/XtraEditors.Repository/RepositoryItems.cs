@@ -29,7 +29,7 @@ namespace DevExpress.XtraEditors.Repository
         public AppearanceObject AppearanceReadOnly { get; } = new AppearanceObject();
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public virtual string EditorTypeName => GetType().Name.Replace("RepositoryItem", "");
-        public virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo() => new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo { Item = this };
+        public virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo() => new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo(this);
 
         public void BeginUpdate() => updateLevel++;
         public void EndUpdate() { if (--updateLevel == 0) OnPropertiesChanged(); }
@@ -97,6 +97,8 @@ namespace DevExpress.XtraEditors.Repository
         public BorderStyles BorderStyle { get; set; }
         public Padding Padding { get; set; }
         public event EventHandler<DevExpress.XtraEditors.Controls.BeforeShowMenuEventArgs> BeforeShowMenu;
+        public event EventHandler<DevExpress.XtraEditors.TextEditCustomHighlightTextEventArgs> CustomHighlightText;
+        public Padding TextPadding { get; set; }
     }
 
     public class RepositoryItemButtonEdit : RepositoryItemTextEdit
@@ -105,6 +107,7 @@ namespace DevExpress.XtraEditors.Repository
         public TextEditStyles TextEditStyle { get; set; }
         public int ActionButtonIndex { get; set; }
         public event ButtonPressedEventHandler ButtonClick;
+        public event ButtonPressedEventHandler ButtonPressed;
         internal void RaiseButtonClick(object sender, EditorButton button) => ButtonClick?.Invoke(sender, new ButtonPressedEventArgs(button));
     }
 
@@ -131,7 +134,13 @@ namespace DevExpress.XtraEditors.Repository
     }
 
     public class RepositoryItemTimeSpanEdit : RepositoryItemButtonEdit { }
-    public class RepositoryItemDateEdit : RepositoryItemPopupBase { }
+    public class RepositoryItemDateEdit : RepositoryItemPopupBase
+    {
+        public CalendarView CalendarView { get; set; }
+        public bool ShowToday { get; set; } = true;
+        public DefaultBoolean VistaDisplayMode { get; set; }
+        public DefaultBoolean VistaEditTime { get; set; }
+    }
 
     public class RepositoryItemComboBox : RepositoryItemPopupBase
     {
@@ -144,7 +153,8 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemImageComboBox : RepositoryItemComboBox
     {
-        public new ImageComboBoxItemCollection Items { get; } = new ImageComboBoxItemCollection();
+        readonly ImageComboBoxItemCollection imageItems = new ImageComboBoxItemCollection();
+        public new virtual ImageComboBoxItemCollection Items => imageItems;
         public object SmallImages { get; set; }
     }
 
@@ -157,6 +167,7 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemLookUpEditBase : RepositoryItemPopupBase
     {
+        public object Helper { get; set; }
         object dataSource;
         public object DataSource { get => dataSource; set { dataSource = value; OnDataSourceChanged(); } }
         public string DisplayMember { get; set; }
@@ -184,7 +195,17 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItemCheckEdit : RepositoryItem
     {
         public string Caption { get; set; }
+        public bool AllowGrayed { get; set; }
+        public AppearanceObject AppearanceDisabled { get; } = new AppearanceObject();
+        public CheckBoxOptions CheckBoxOptions { get; } = new CheckBoxOptions();
     }
+
+    public class CheckBoxOptions
+    {
+        public CheckBoxStyle Style { get; set; }
+    }
+
+    public enum CalendarView { Default, Classic, Vista, TouchUI }
 
     public class RepositoryItemPictureEdit : RepositoryItem
     {

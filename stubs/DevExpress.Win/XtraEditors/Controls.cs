@@ -56,16 +56,22 @@ namespace DevExpress.XtraEditors
             }
         }
 
-        protected virtual void OnEditValueChanged() { EditValueChanged?.Invoke(this, EventArgs.Empty); Properties.RaiseEditValueChanged(this); }
+        protected virtual void OnEditValueChanged() { if (lockEditValueChanged > 0) return; EditValueChanged?.Invoke(this, EventArgs.Empty); Properties.RaiseEditValueChanged(this); }
 
         public event ChangingEventHandler EditValueChanging;
         public event EventHandler EditValueChanged;
 
         public bool ReadOnly { get => Properties.ReadOnly; set => Properties.ReadOnly = value; }
+        public BorderStyles BorderStyle { get; set; }
+        int lockEditValueChanged;
+        protected void LockEditValueChanged() => lockEditValueChanged++;
+        protected void UnLockEditValueChanged() => lockEditValueChanged--;
         public string ErrorText { get; set; }
         public DevExpress.Utils.ImageOptions ErrorImageOptions { get; } = new DevExpress.Utils.ImageOptions();
         public virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo GetViewInfo() => EditViewInfo;
-        protected virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo EditViewInfo { get; } = new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo();
+        DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo viewInfo;
+        protected virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo EditViewInfo => viewInfo ?? (viewInfo = Properties.CreateViewInfo());
+        protected DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo ViewInfo => EditViewInfo;
         public event EventHandler PropertiesChanged { add => Properties.PropertiesChanged += value; remove => Properties.PropertiesChanged -= value; }
         public event CustomDisplayTextEventHandler CustomDisplayText { add => Properties.CustomDisplayText += value; remove => Properties.CustomDisplayText -= value; }
     }
@@ -76,6 +82,7 @@ namespace DevExpress.XtraEditors
         public int SelectionLength { get; set; }
         public void SelectAll() { SelectionStart = 0; SelectionLength = Text.Length; }
         public event EventHandler<TextEditCustomHighlightTextEventArgs> CustomHighlightText;
+        protected virtual object ExtractParsedValue(ConvertEditValueEventArgs e) => e.Value;
         public new RepositoryItemTextEdit Properties => (RepositoryItemTextEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemTextEdit();
 
@@ -88,6 +95,7 @@ namespace DevExpress.XtraEditors
         public new RepositoryItemButtonEdit Properties => (RepositoryItemButtonEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemButtonEdit();
         public event ButtonPressedEventHandler ButtonClick { add => Properties.ButtonClick += value; remove => Properties.ButtonClick -= value; }
+        public event ButtonPressedEventHandler ButtonPressed { add => Properties.ButtonPressed += value; remove => Properties.ButtonPressed -= value; }
     }
 
     public class PopupBaseEdit : ButtonEdit
@@ -151,7 +159,12 @@ namespace DevExpress.XtraEditors
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemCheckedComboBoxEdit();
     }
 
-    public class LookUpEditBase : PopupBaseEdit { }
+    public class LookUpEditBase : PopupBaseEdit
+    {
+        public DevExpress.XtraEditors.Popup.PopupBaseForm PopupForm { get; private set; }
+        protected virtual DevExpress.XtraEditors.Popup.PopupBaseForm CreatePopupForm() => PopupForm = new DevExpress.XtraEditors.Popup.PopupLookUpEditForm();
+        protected virtual System.Drawing.Size CalcPopupFormSize() => PopupForm?.Size ?? new System.Drawing.Size(Width, 200);
+    }
 
     public class LookUpEdit : LookUpEditBase
     {
@@ -193,7 +206,6 @@ namespace DevExpress.XtraEditors
         public System.Drawing.Image Image { get => EditValue as System.Drawing.Image; set => EditValue = value; }
         public DevExpress.Utils.Svg.SvgImage SvgImage { get => EditValue as DevExpress.Utils.Svg.SvgImage; set => EditValue = value; }
         public System.Drawing.Size SvgImageSize { get; set; }
-        public BorderStyles BorderStyle { get; set; }
         public Form FindTopLevelForm() => FindForm();
         protected virtual void OnDialogClosedCore() { }
         protected virtual DevExpress.XtraEditors.Controls.PictureMenu Menu => null;

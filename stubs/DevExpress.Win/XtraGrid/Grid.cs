@@ -198,7 +198,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public void SelectRow(int rowHandle) { if (!selectedRows.Contains(rowHandle)) { selectedRows.Add(rowHandle); OnSelectionChanged(); } }
         public void UnselectRow(int rowHandle) { if (selectedRows.Remove(rowHandle)) OnSelectionChanged(); }
         public void ClearSelection() { selectedRows.Clear(); OnSelectionChanged(); }
-        public void SelectAll() { selectedRows.Clear(); selectedRows.AddRange(Enumerable.Range(0, RowCount)); OnSelectionChanged(); }
+        public virtual void SelectAll() { selectedRows.Clear(); selectedRows.AddRange(Enumerable.Range(0, RowCount)); OnSelectionChanged(); }
         public void BeginSelection() { }
         public void EndSelection() { }
         public void ClearSorting() { foreach (var c in Columns) c.SortOrder = ColumnSortOrder.None; }
@@ -261,6 +261,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public enum ShowFilterPanelMode { Default, ShowAlways, Never }
     public enum GridState { Normal, Editing, Customization }
+    public enum DataControllerType { Regular, Server }
 }
 
 namespace DevExpress.XtraGrid.Columns
@@ -295,6 +296,8 @@ namespace DevExpress.XtraGrid.Columns
         public string UnboundExpression { get; set; }
         public Type ColumnType => UnboundDataType ?? typeof(object);
         public string GetCaption() => string.IsNullOrEmpty(Caption) ? FieldName : Caption;
+        public RepositoryItem RealColumnEdit => ColumnEdit ?? new DevExpress.XtraEditors.Repository.RepositoryItemTextEdit();
+        public int GetBestWidth() => Math.Max(MinWidth, TextRenderer.MeasureText(GetCaption() ?? "", Control.DefaultFont).Width + 20);
 
         /// <summary>The value of the column's field (a property path) in a row object.</summary>
         internal object GetValue(object row)
@@ -335,6 +338,7 @@ namespace DevExpress.XtraGrid.Columns
         public GridColumn AddField(string fieldName) { var c = new GridColumn { FieldName = fieldName, Name = "col" + fieldName }; Add(c); return c; }
         public GridColumn ColumnByFieldName(string fieldName) => this.FirstOrDefault(c => c.FieldName == fieldName);
         public GridColumn this[string fieldName] => ColumnByFieldName(fieldName);
+        public GridColumn ColumnByName(string name) => this.FirstOrDefault(c => c.Name == name);
     }
 
     public class GridColumnSummaryItem

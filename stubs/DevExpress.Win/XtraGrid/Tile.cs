@@ -113,6 +113,7 @@ namespace DevExpress.XtraGrid.Views.Tile
         public string Caption { get; set; }
         public object GroupValue { get; set; }
         public bool AllowItemDrag { get; set; } = true;
+        public List<KanbanGroup> DropTargetGroups { get; } = new List<KanbanGroup>();
         public KanbanGroupFooterButton FooterButton { get; } = new KanbanGroupFooterButton();
     }
 

@@ -66,6 +66,21 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
 
         public void ShowFilterEditor(GridColumn defaultColumn) { }
+        public virtual bool IsShowFilterPanel => OptionsView.ShowFilterPanelMode != DevExpress.XtraGrid.Views.Base.ShowFilterPanelMode.Never && ActiveFilterCriteria is object;
+        public int GetVisibleRowHandle(int rowVisibleIndex) => rowVisibleIndex;
+        public bool IsDataRow(int rowHandle) => rowHandle >= 0;
+        public bool IsGroupRow(int rowHandle) => rowHandle < 0 && rowHandle != GridControl.InvalidRowHandle && !IsFilterRow(rowHandle) && !IsNewItemRow(rowHandle);
+        public void RefreshRow(int rowHandle) => GridControl?.Invalidate();
+        protected DevExpress.XtraGrid.Views.Base.DataControllerType requireDataControllerType;
+        protected virtual ToolTipControlInfo GetToolTipObjectInfoCore(DevExpress.Utils.Drawing.GraphicsCache cache, Point p) => null;
+        protected virtual DevExpress.XtraEditors.Filtering.FilterColumnCollection CreateFilterColumnCollection() => new DevExpress.XtraEditors.Filtering.FilterColumnCollection();
+        protected virtual void OnColumnVisibleIndexChangedEx(GridColumn column) => ColumnPositionChanged?.Invoke(column, EventArgs.Empty);
+        protected virtual void OnColumnDeleted(GridColumn column) { }
+        protected virtual void UpdateEditorProperties(DevExpress.XtraEditors.BaseEdit editor) { }
+        protected virtual void OnActiveFilterChanged(object sender, EventArgs e) { }
+        protected virtual void OnActiveFilterCriteriaChanged() { }
+        protected virtual void OnActiveFilterEnabledChanged() { }
+        public event EventHandler StartGrouping;
 
         public event PopupMenuShowingEventHandler PopupMenuShowing;
         public event RowCellClickEventHandler RowCellClick;
@@ -189,6 +204,8 @@ namespace DevExpress.XtraGrid.Views.Grid
     public class GridOptionsFilter
     {
         public bool AllowFilterEditor { get; set; } = true;
+        public bool AllowMRUFilterList { get; set; } = true;
+        public DefaultBoolean ShowCustomFunctions { get; set; }
     }
 
     public class PopupMenuShowingEventArgs : EventArgs
@@ -486,6 +503,7 @@ namespace DevExpress.XtraGrid.Drawing
     public class GridFilterPanelInfoArgs : DevExpress.XtraEditors.Drawing.FilterPanelInfoArgsBase
     {
         public Rectangle ActiveButtonBounds { get; set; }
+        public bool ShowCloseButton { get; set; }
     }
 
     public class SkinGridFilterPanelPainter : DevExpress.Utils.Drawing.ObjectPainter

@@ -81,6 +81,8 @@ namespace DevExpress.XtraLayout
         public HorzAlignment ContentHorzAlignment { get; set; }
         public VertAlignment ContentVertAlignment { get; set; }
         public TextAlignModeItem TextAlignMode { get; set; }
+        public bool AllowHtmlStringInCaption { get; set; }
+        public event EventHandler<QueryControlEventArgs> QueryControl;
 
         internal override void SetOwner(LayoutControl owner) { base.SetOwner(owner); AddControl(); }
         void AddControl() { if (control != null && Owner != null && !Owner.Controls.Contains(control)) Owner.Controls.Add(control); }
@@ -168,6 +170,11 @@ namespace DevExpress.XtraLayout
 
         public void AddRange(BaseLayoutItem[] items) { foreach (var i in items) Add(i); }
         public LayoutControlItem AddItem() { var item = new LayoutControlItem(); Add(item); return item; }
+    }
+
+    public class QueryControlEventArgs : EventArgs
+    {
+        public Control Control { get; set; }
     }
 
     public class LayoutTabPageChangedEventArgs : EventArgs

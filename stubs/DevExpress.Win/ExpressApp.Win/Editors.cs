@@ -1,0 +1,349 @@
+// Stands in for DevExpress.ExpressApp.Win.Editors (XAF's WinForms property editors, their repository items and
+// in-place editors, and the grid list editor), written from this project's callers: property editors create DevExpress
+// editor controls and move values between them and the edited object through the XAF core's read/write cycle.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.ExpressApp.DC;
+using DevExpress.ExpressApp.Editors;
+using DevExpress.ExpressApp.Model;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Grid;
+
+namespace DevExpress.ExpressApp.Win.Editors
+{
+    /// <summary>A property editor whose control is a WinForms control bound through ControlBindingProperty.</summary>
+    public abstract class WinPropertyEditor : PropertyEditor
+    {
+        protected WinPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        public new Control Control => (Control)base.Control;
+        public string ControlBindingProperty { get; protected set; }
+        protected override void OnControlCreated() => base.OnControlCreated();
+    }
+
+    /// <summary>A property editor over a DevExpress editor configured by a repository item.</summary>
+    public abstract class DXPropertyEditor : WinPropertyEditor, IInplaceEditSupport
+    {
+        protected DXPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { ControlBindingProperty = "EditValue"; }
+        public new BaseEdit Control => (BaseEdit)base.Control;
+
+        protected virtual RepositoryItem CreateRepositoryItem() => new RepositoryItemTextEdit();
+
+        protected virtual void SetupRepositoryItem(RepositoryItem item)
+        {
+            if (item is RepositoryItemTextEdit text && MemberInfo?.Size > 0) text.MaxLength = MemberInfo.Size;
+            if (!string.IsNullOrEmpty(DisplayFormat)) item.DisplayFormat.FormatString = DisplayFormat;
+            SetRepositoryItemReadOnly(item, !AllowEdit);
+        }
+
+        protected virtual void SetRepositoryItemReadOnly(RepositoryItem item, bool readOnly) => item.ReadOnly = readOnly;
+
+        protected override object CreateControlCore()
+        {
+            var item = CreateRepositoryItem();
+            SetupRepositoryItem(item);
+            var edit = item.CreateEditor();
+            edit.EditValueChanged += (s, e) => OnControlValueChanged();
+            return edit;
+        }
+
+        protected override object GetControlValueCore() => Control?.EditValue;
+
+        protected override void ReadValueCore()
+        {
+            if (Control != null) Control.EditValue = PropertyValue;
+        }
+
+        protected override void OnAllowEditChanged()
+        {
+            base.OnAllowEditChanged();
+            if (Control != null) SetRepositoryItemReadOnly(Control.Properties, !AllowEdit);
+        }
+
+        /// <summary>The repository item used when the property is edited in a grid cell.</summary>
+        public RepositoryItem CreateRepositoryItemForInplaceEdit()
+        {
+            var item = CreateRepositoryItem();
+            SetupRepositoryItem(item);
+            return item;
+        }
+
+        RepositoryItem IInplaceEditSupport.CreateRepositoryItem() => CreateRepositoryItemForInplaceEdit();
+    }
+
+    /// <summary>What can give a repository item for editing in a grid cell.</summary>
+    public interface IInplaceEditSupport
+    {
+        RepositoryItem CreateRepositoryItem();
+    }
+
+    /// <summary>An in-place editor of a grid cell that knows its grid.</summary>
+    public interface IGridInplaceEdit
+    {
+        GridControl GridEditingObject { get; set; }
+    }
+
+    public class StringPropertyEditor : DXPropertyEditor
+    {
+        public StringPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        public new StringEdit Control => (StringEdit)base.Control;
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemStringEdit();
+        protected override object CreateControlCore() => base.CreateControlCore();
+    }
+
+    public class DefaultPropertyEditor : StringPropertyEditor
+    {
+        public DefaultPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+    }
+
+    public class IntegerPropertyEditor : DXPropertyEditor
+    {
+        public IntegerPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemIntegerEdit();
+    }
+
+    public class LongPropertyEditor : IntegerPropertyEditor
+    {
+        public LongPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+    }
+
+    public class BytePropertyEditor : IntegerPropertyEditor
+    {
+        public BytePropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+    }
+
+    public class DecimalPropertyEditor : DXPropertyEditor
+    {
+        public DecimalPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemDecimalEdit();
+    }
+
+    public class DoublePropertyEditor : DXPropertyEditor
+    {
+        public DoublePropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemDoubleEdit();
+    }
+
+    public class FloatPropertyEditor : DoublePropertyEditor
+    {
+        public FloatPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+    }
+
+    public class DatePropertyEditor : DXPropertyEditor
+    {
+        public DatePropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemDateTimeEdit();
+    }
+
+    public class TimeSpanPropertyEditor : DXPropertyEditor
+    {
+        public TimeSpanPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemTimeSpanEdit();
+    }
+
+    public class BooleanPropertyEditor : DXPropertyEditor
+    {
+        public BooleanPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemBooleanEdit();
+        protected override void SetupRepositoryItem(RepositoryItem item) { base.SetupRepositoryItem(item); InitializeAppearance(item); }
+        protected virtual void InitializeAppearance(RepositoryItem item) { }
+    }
+
+    public class EnumPropertyEditor : DXPropertyEditor
+    {
+        public EnumPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemEnumEdit(MemberInfo?.MemberType);
+    }
+
+    public class TypePropertyEditor : DXPropertyEditor
+    {
+        public TypePropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+
+        /// <summary>The types offered: the persistent business classes that pass IsSuitableType.</summary>
+        protected override RepositoryItem CreateRepositoryItem()
+        {
+            var item = new RepositoryItemComboBox();
+            foreach (var type in DevExpress.ExpressApp.XafTypesInfo.Instance.PersistentTypes.Select(t => t.Type).Where(t => t != null && IsSuitableType(t)).OrderBy(t => t.FullName))
+                item.Items.Add(type);
+            return item;
+        }
+
+        protected virtual bool IsSuitableType(Type type) => true;
+    }
+
+    public class ObjectPropertyEditor : DXPropertyEditor
+    {
+        public ObjectPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemObjectEdit();
+    }
+
+    public class LookupPropertyEditor : DXPropertyEditor
+    {
+        public LookupPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        public new LookupEdit Control => (LookupEdit)base.Control;
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookupEdit();
+
+        protected override object CreateControlCore()
+        {
+            var control = base.CreateControlCore();
+            if (control is LookupEdit edit) edit.QueryPopUp += (s, e) => OnQueryPopUp(e);
+            return control;
+        }
+
+        protected virtual void OnQueryPopUp(System.ComponentModel.CancelEventArgs e) { }
+    }
+
+    public class ImagePropertyEditor : DXPropertyEditor
+    {
+        public ImagePropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemPictureEdit();
+
+        /// <summary>A transparent bitmap of the given size, shown where there is no image.</summary>
+        public static System.Drawing.Image GetTransparentImage(int width, int height) => new System.Drawing.Bitmap(Math.Max(1, width), Math.Max(1, height));
+    }
+
+    public class PopupCriteriaPropertyEditor : DXPropertyEditor
+    {
+        public PopupCriteriaPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemPopupCriteriaEdit();
+    }
+
+    public class StringEdit : ButtonEdit
+    {
+        public new RepositoryItemStringEdit Properties => (RepositoryItemStringEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemStringEdit();
+    }
+
+    public class RepositoryItemStringEdit : RepositoryItemButtonEdit
+    {
+        /// <summary>Sets the input mask of the editor.</summary>
+        public void Init(string editMask, EditMaskType editMaskType)
+        {
+            Mask.EditMask = editMask;
+            Mask.MaskType = string.IsNullOrEmpty(editMask) ? DevExpress.XtraEditors.Mask.MaskType.None : editMaskType == EditMaskType.RegEx ? DevExpress.XtraEditors.Mask.MaskType.RegEx : DevExpress.XtraEditors.Mask.MaskType.Simple;
+        }
+    }
+
+    public class EnumEdit : ImageComboBoxEdit
+    {
+        readonly Type enumType;
+        public EnumEdit(Type type) { enumType = type; }
+        public new RepositoryItemEnumEdit Properties => (RepositoryItemEnumEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemEnumEdit(enumType);
+    }
+
+    /// <summary>A combo box of the values of an enumeration.</summary>
+    public class RepositoryItemEnumEdit : RepositoryItemImageComboBox
+    {
+        public RepositoryItemEnumEdit() { }
+        public RepositoryItemEnumEdit(Type type) { SetupEnum(type); }
+        public Type EnumType { get; private set; }
+
+        public void SetupEnum(Type type)
+        {
+            EnumType = Nullable.GetUnderlyingType(type) ?? type;
+            Items.Clear();
+            if (EnumType != null && EnumType.IsEnum)
+                foreach (var value in Enum.GetValues(EnumType)) Items.Add(new ImageComboBoxItem(value.ToString(), value, -1));
+        }
+    }
+
+    public class BooleanEdit : CheckEdit { }
+
+    public class RepositoryItemBooleanEdit : RepositoryItemCheckEdit { }
+
+    public class RepositoryItemBoolComboBoxEdit : RepositoryItemImageComboBox
+    {
+        public DevExpress.Utils.HorzAlignment GlyphAlignment { get; set; }
+        public object LargeImages { get; set; }
+    }
+
+    public class DateTimeEdit : DateEdit
+    {
+        public new RepositoryItemDateTimeEdit Properties => (RepositoryItemDateTimeEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemDateTimeEdit();
+    }
+
+    public class RepositoryItemDateTimeEdit : RepositoryItemDateEdit
+    {
+        public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
+    }
+
+    public class IntegerEdit : SpinEdit { }
+
+    public class RepositoryItemIntegerEdit : RepositoryItemSpinEdit { }
+    public class RepositoryItemDecimalEdit : RepositoryItemSpinEdit
+    {
+        public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
+    }
+
+    public class RepositoryItemDoubleEdit : RepositoryItemSpinEdit
+    {
+        public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
+    }
+
+    /// <summary>The lookup editor of XAF: a popup listing the objects of the edited reference's type.</summary>
+    public class LookupEdit : LookUpEditBase
+    {
+        public Frame Frame { get; set; }
+        public new RepositoryItemLookupEdit Properties => (RepositoryItemLookupEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemLookupEdit();
+    }
+
+    public class RepositoryItemLookupEdit : RepositoryItemLookUpEditBase
+    {
+        protected virtual RepositoryItem CreateRepositoryItem() => new RepositoryItemLookupEdit();
+    }
+
+    /// <summary>The drop-down of the lookup editor, showing a list view of the objects to choose from.</summary>
+    public class LookupEditPopupForm : DevExpress.XtraEditors.Popup.PopupBaseForm
+    {
+        public LookupEditPopupForm(LookupEdit ownerEdit) { OwnerEdit = ownerEdit; }
+        public LookupEdit OwnerEdit { get; }
+        public ListView ListView { get; set; }
+        public System.Drawing.Size CalcFormSize(System.Drawing.Size contentSize) => new System.Drawing.Size(Math.Max(contentSize.Width, OwnerEdit?.Width ?? 0), contentSize.Height + 4);
+    }
+
+    /// <summary>Shows a referenced object; its button opens the object.</summary>
+    public class ObjectEdit : ButtonEdit
+    {
+        public new RepositoryItemObjectEdit Properties => (RepositoryItemObjectEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemObjectEdit();
+        protected virtual void ShowObject() { }
+    }
+
+    public class RepositoryItemObjectEdit : RepositoryItemButtonEdit { }
+
+    public class XafPictureEdit : PictureEdit { }
+
+    public class PopupCriteriaEdit : PopupContainerEdit
+    {
+        public object GridEditingObject { get; set; }
+        public event EventHandler ShowPopupWindow;
+        public new RepositoryItemPopupCriteriaEdit Properties => (RepositoryItemPopupCriteriaEdit)base.Properties;
+        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemPopupCriteriaEdit();
+    }
+
+    public class RepositoryItemPopupCriteriaEdit : RepositoryItemPopupContainerEdit
+    {
+        public object Helper { get; private set; }
+        public XafApplication Application { get; private set; }
+        public void Init(object helper, XafApplication application) { Helper = helper; Application = application; }
+    }
+
+    public class RepositoryItemRtfEditEx : RepositoryItemMemoEdit { }
+
+    /// <summary>A static text item of a detail view shown by a label.</summary>
+    public class StaticTextViewItem : StaticText
+    {
+        public StaticTextViewItem(IModelStaticText model, Type objectType) : base(model, objectType) { }
+        public LabelControl Label => Control as LabelControl;
+        protected override object CreateControlCore() => new LabelControl { Text = Text };
+    }
+}

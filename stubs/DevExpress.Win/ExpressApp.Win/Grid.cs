@@ -1,0 +1,148 @@
+// Stands in for XAF's WinForms grid list editor (DevExpress.ExpressApp.Win.Editors: GridListEditor over a GridControl
+// and XafGridView, its column wrappers and model synchronizers), written from this project's callers: the editor
+// builds a grid whose view shows the list view's collection, with a column per model column.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using DevExpress.ExpressApp.DC;
+using DevExpress.ExpressApp.Editors;
+using DevExpress.ExpressApp.Model;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+
+namespace DevExpress.ExpressApp.Win.Editors
+{
+    public class XafGridView : GridView
+    {
+        public XafGridView() { }
+        public XafGridView(GridControl grid) { GridControl = grid; }
+    }
+
+    /// <summary>A list editor that shows its columns in a grid-like control.</summary>
+    public abstract class WinColumnsListEditor : ColumnsListEditor
+    {
+        protected WinColumnsListEditor(IModelListView model) : base(model) { }
+        public GridControl Grid { get; private set; }
+        public ColumnView GridView => Grid?.MainView as ColumnView;
+
+        protected virtual ColumnView CreateGridViewCore() => new XafGridView();
+
+        /// <summary>Creates the grid with its view and a column per visible model column; the rows are the list's objects.</summary>
+        protected override object CreateControlsCore()
+        {
+            Grid = new GridControl();
+            var view = CreateGridViewCore() ?? new XafGridView();
+            Grid.MainView = view;
+            if (Model?.Columns != null)
+                foreach (var column in Model.Columns.Where(c => c.Index == null || c.Index >= 0)) AddColumn(column);
+            Grid.DataSource = List;
+            return Grid;
+        }
+
+        protected override ColumnWrapper AddColumnCore(IModelColumn columnInfo)
+        {
+            var column = new GridColumn { FieldName = columnInfo.PropertyName, Caption = columnInfo.Caption, Visible = true };
+            (GridView as ColumnView)?.Columns.Add(column);
+            var wrapper = new XafGridColumnWrapper(column);
+            ColumnCreated?.Invoke(this, new ColumnCreatedEventArgs(column, columnInfo));
+            ColumnAdded?.Invoke(this, EventArgs.Empty);
+            return wrapper;
+        }
+
+        public override IList GetSelectedObjects() => GridView == null ? new object[0] : GridView.GetSelectedRows().Select(GridView.GetRow).Where(o => o != null).ToList();
+
+        public override object FocusedObject
+        {
+            get => GridView?.GetFocusedRow();
+            set { if (GridView != null && List != null) GridView.FocusedRowHandle = List.IndexOf(value); }
+        }
+
+        public int GetIndexByObject(object obj) => List?.IndexOf(obj) ?? -1;
+        public string Filter { get => GridView?.ActiveFilterString; set { if (GridView != null) GridView.ActiveFilterString = value; } }
+        public void BeginUpdate() => GridView?.BeginUpdate();
+        public void EndUpdate() => GridView?.EndUpdate();
+
+        public event EventHandler<ColumnCreatedEventArgs> ColumnCreated;
+        public event EventHandler ColumnAdded;
+    }
+
+    public class GridListEditor : WinColumnsListEditor
+    {
+        public GridListEditor(IModelListView model) : base(model) { }
+        public new XafGridView GridView => base.GridView as XafGridView;
+    }
+
+    public class ColumnCreatedEventArgs : EventArgs
+    {
+        public ColumnCreatedEventArgs(GridColumn column, IModelColumn columnInfo) { Column = column; ColumnInfo = columnInfo; }
+        public GridColumn Column { get; }
+        public IModelColumn ColumnInfo { get; }
+    }
+
+    /// <summary>A grid column seen as a list editor column.</summary>
+    public class XafGridColumnWrapper : ColumnWrapper
+    {
+        public XafGridColumnWrapper(GridColumn column) { Column = column; }
+        public GridColumn Column { get; }
+        public override string PropertyName => Column.FieldName;
+        public override string Caption { get => Column.Caption; set => Column.Caption = value; }
+        public override string ToolTip { get => Column.ToolTip; set => Column.ToolTip = value; }
+        public object GridColumnInfo { get; set; }
+    }
+
+    public class GridColumnModelSynchronizerParameters
+    {
+        public GridColumnModelSynchronizerParameters(GridListEditor listEditor, IModelListView model) { ListEditor = listEditor; Model = model; }
+        public GridListEditor ListEditor { get; }
+        public IModelListView Model { get; }
+    }
+
+    /// <summary>Writes the model's column settings to the grid columns and reads them back.</summary>
+    public class GridColumnModelSynchronizer : ModelSynchronizer
+    {
+        readonly GridColumnModelSynchronizerParameters parameters;
+        public GridColumnModelSynchronizer(GridColumnModelSynchronizerParameters parameters) : base(parameters.ListEditor, parameters.Model) { this.parameters = parameters; }
+        protected virtual ModelSynchronizer CreateModelSynchronizer(GridColumn column) => null;
+        protected override void ApplyModelCore()
+        {
+            foreach (var column in parameters.ListEditor.GridView?.Columns.ToList() ?? new List<GridColumn>()) CreateModelSynchronizer(column)?.ApplyModel();
+        }
+        public override void SynchronizeModel() { }
+    }
+
+    public class ColumnWrapperModelSynchronizer : ModelSynchronizer<XafGridColumnWrapper, IModelColumn>
+    {
+        public ColumnWrapperModelSynchronizer(XafGridColumnWrapper gridColumn, IModelColumn model, CollectionSourceDataAccessMode viewDataAccessMode, bool isProtectedContentColumn)
+            : base(gridColumn, model) { }
+        protected override void ApplyModelCore()
+        {
+            Control.Caption = Model.Caption;
+            Control.Column.Visible = Model.Index == null || Model.Index >= 0;
+            if (Model.Index >= 0) Control.Column.VisibleIndex = Model.Index.Value;
+            if (Model.Width > 0) Control.Column.Width = Model.Width;
+        }
+        public override void SynchronizeModel()
+        {
+            Model.Width = Control.Column.Width;
+            Model.Index = Control.Column.Visible ? Control.Column.VisibleIndex : -1;
+        }
+    }
+
+    /// <summary>Lets the user add and remove grid columns from the model's members.</summary>
+    public class GridListEditorColumnChooserExtender : IDisposable
+    {
+        public GridListEditorColumnChooserExtender(IModelListView listViewModel, GridListEditor listEditor, ITypeInfo objectTypeInfo, GridView gridView)
+        {
+            ListViewModel = listViewModel; ListEditor = listEditor; ObjectTypeInfo = objectTypeInfo; GridView = gridView;
+        }
+        public IModelListView ListViewModel { get; }
+        public GridListEditor ListEditor { get; }
+        public ITypeInfo ObjectTypeInfo { get; }
+        public GridView GridView { get; }
+        protected virtual void DisposeCore() { }
+        public void Dispose() => DisposeCore();
+    }
+}

@@ -1,0 +1,68 @@
+// Stands in for DevExpress.ExpressApp.Win.Layout (XAF's WinForms detail view layout: the layout manager building a
+// layout control from the model's layout nodes, its items and groups, and the list/detail split container), written
+// from this project's callers.
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.ExpressApp.Layout;
+using DevExpress.ExpressApp.Model;
+using DevExpress.XtraLayout;
+
+namespace DevExpress.ExpressApp.Win.Layout
+{
+    public class XafLayoutControl : LayoutControl { }
+
+    public class XafLayoutControlItem : LayoutControlItem
+    {
+        public IModelViewLayoutElement Model { get; set; }
+    }
+
+    public class XafLayoutControlGroup : LayoutControlGroup
+    {
+        public IModelViewLayoutElement Model { get; set; }
+    }
+
+    /// <summary>Builds the layout control of a detail view: a group per layout group node and an item per view item.</summary>
+    public class WinLayoutManager : LayoutManager
+    {
+        public new XafLayoutControl Container => (XafLayoutControl)base.Container;
+
+        protected override object CreateContainerCore() => new XafLayoutControl { Dock = DockStyle.Fill };
+
+        /// <summary>Adds an item holding a view item's control and tells ItemCreated about it.</summary>
+        public XafLayoutControlItem AddItem(IModelViewLayoutElement model, Control control)
+        {
+            var item = new XafLayoutControlItem { Model = model, Name = model?.Id, Text = model?.Id, Control = control, AllowHtmlStringInCaption = htmlFormatting };
+            Container.Root.Items.Add(item);
+            ItemCreated?.Invoke(this, new ItemCreatedEventArgs(model, item, null));
+            return item;
+        }
+
+        bool htmlFormatting;
+        public void SetHtmlFormattingEnabled(bool enabled) => htmlFormatting = enabled;
+        public event EventHandler<ItemCreatedEventArgs> ItemCreated;
+    }
+
+    public class ItemCreatedEventArgs : EventArgs
+    {
+        public ItemCreatedEventArgs(IModelViewLayoutElement modelLayoutElement, BaseLayoutItem item, DevExpress.ExpressApp.Editors.ViewItem viewItem) { ModelLayoutElement = modelLayoutElement; Item = item; ViewItem = viewItem; }
+        public IModelViewLayoutElement ModelLayoutElement { get; }
+        public BaseLayoutItem Item { get; }
+        public DevExpress.ExpressApp.Editors.ViewItem ViewItem { get; }
+    }
+
+    /// <summary>Holds a list view and, beside it, the detail view of its current object.</summary>
+    public class SplitContainer : SplitContainerControl { }
+
+    public class SplitContainerControl : System.Windows.Forms.SplitContainer { }
+
+    public interface IModelWinLayoutGroup : IModelLayoutGroup
+    {
+        TextAlignModeGroup TextAlignMode { get; set; }
+    }
+
+    public interface IModelWinLayoutItem : IModelLayoutViewItem
+    {
+        TextAlignModeItem TextAlignMode { get; set; }
+    }
+}

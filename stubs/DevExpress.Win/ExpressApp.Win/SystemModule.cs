@@ -1,0 +1,195 @@
+// Stands in for DevExpress.ExpressApp.Win.SystemModule (XAF's WinForms system module and its controllers: saving,
+// new objects, export, printing, skins, model editing, diagnostics, window templates) and its model options, written
+// from this project's callers.
+using System;
+using System.Collections.Generic;
+using DevExpress.ExpressApp.Actions;
+using DevExpress.ExpressApp.Model;
+using DevExpress.ExpressApp.SystemModule;
+
+namespace DevExpress.ExpressApp.Win.SystemModule
+{
+    public sealed class SystemWindowsFormsModule : ModuleBase { }
+
+    public interface IModelOptionsWin : IModelOptions
+    {
+        UIType UIType { get; set; }
+        IModelOptionsRibbon RibbonOptions { get; }
+    }
+
+    public interface IModelOptionsRibbon : IModelNode { }
+
+    public interface IModelFormState : IModelNode
+    {
+        System.Windows.Forms.FormWindowState State { get; set; }
+        int X { get; set; }
+        int Y { get; set; }
+        int Width { get; set; }
+        int Height { get; set; }
+    }
+
+    public class WinModificationsController : ModificationsController { }
+
+    public class WinNewObjectViewController : NewObjectViewController
+    {
+        protected bool IsLookupPopupFrame => Frame?.Template is DevExpress.ExpressApp.Win.Templates.ILookupPopupFrameTemplate;
+    }
+
+    public class WinExportController : ExportController { }
+
+    /// <summary>Prints the current view; the actions are created here and executed by the application's printing.</summary>
+    public class PrintingController : ViewController
+    {
+        public PrintingController()
+        {
+            PrintAction = new SimpleAction(this, "Print", PredefinedCategory.Print);
+            PrintPreviewAction = new SimpleAction(this, "PrintPreview", PredefinedCategory.Print);
+            PageSetupAction = new SimpleAction(this, "PageSetup", PredefinedCategory.Print);
+        }
+        public SimpleAction PrintAction { get; }
+        public SimpleAction PrintPreviewAction { get; }
+        public SimpleAction PageSetupAction { get; }
+    }
+
+    public class LockController : ViewController
+    {
+        public event EventHandler<CustomProcessSimultaneousModificationsExceptionEventArgs> CustomProcessSimultaneousModificationsException;
+    }
+
+    public class CustomProcessSimultaneousModificationsExceptionEventArgs : System.ComponentModel.HandledEventArgs
+    {
+        public CustomProcessSimultaneousModificationsExceptionEventArgs(Exception exception) { Exception = exception; }
+        public Exception Exception { get; }
+    }
+    public class ChooseSkinController : WindowController { }
+    public class ConfigureSkinController : WindowController { }
+    public class ToolbarVisibilityController : ViewController { }
+
+    /// <summary>Shows diagnostic information about the current window and view.</summary>
+    public class DiagnosticInfoController : WindowController
+    {
+        public DiagnosticInfoController() { DiagnosticInfo = new SingleChoiceAction(this, "DiagnosticInfo", PredefinedCategory.Tools); }
+        public SingleChoiceAction DiagnosticInfo { get; }
+    }
+
+    public class EditModelController : WindowController
+    {
+        public EditModelController() { EditModelAction = new SimpleAction(this, "EditModel", PredefinedCategory.Tools); }
+        public SimpleAction EditModelAction { get; }
+        protected virtual void EditModel() { }
+    }
+
+    public class ViewInModelController : ViewController
+    {
+        public ViewInModelController() { ViewInModelAction = new SimpleAction(this, "ViewInModel", PredefinedCategory.Tools); }
+        public SimpleAction ViewInModelAction { get; }
+    }
+
+    public class NestedViewInModelController : ViewInModelController { }
+    public class WindowTemplateController : WindowController { }
+    public class ListViewFocusedElementToClipboardController : ViewController { }
+    public class GridEditorColumnChooserController : ViewController
+    {
+        protected virtual DevExpress.ExpressApp.Win.Editors.GridListEditorColumnChooserExtender CreateColumnChooserExtenderCore() => null;
+    }
+    public class ActionsInfoController : WindowController { }
+    public class ViewInfoController : WindowController { }
+}
+
+namespace DevExpress.ExpressApp.Win.Localization
+{
+    public class XtraEditorsLocalizer { }
+    public class GridControlLocalizer { }
+    public class TreeListControlLocalizer { }
+    public class PreviewControlLocalizer { }
+    public class LayoutControlLocalizer { }
+    public class NavBarControlLocalizer { }
+    public class BarControlLocalizer { }
+    public class DocumentManagerControlLocalizer { }
+    public class DockManagerLocalizer { }
+    public class RichEditControlLocalizer { }
+    public class VerticalGridControlLocalizer { }
+    public class LargeStringEditFindFormLocalizer { }
+}
+
+namespace DevExpress.ExpressApp.Win.Templates
+{
+    public class MainFormTemplateLocalizer { }
+    public class DetailViewFormTemplateLocalizer { }
+    public class MainFormV2TemplateLocalizer { }
+    public class DetailFormV2TemplateLocalizer { }
+    public class MainRibbonFormV2TemplateLocalizer { }
+    public class DetailRibbonFormV2TemplateLocalizer { }
+    public class NestedFrameTemplateLocalizer { }
+    public class NestedFrameTemplateV2Localizer { }
+    public class LookupControlTemplateLocalizer { }
+    public class PopupFormTemplateLocalizer { }
+}
+
+namespace DevExpress.ExpressApp.ReportsV2.Win
+{
+    public sealed class ReportsWindowsFormsModuleV2 : ModuleBase { }
+
+    /// <summary>Shows report previews and designers.</summary>
+    public class WinReportServiceController : ReportServiceController
+    {
+        protected virtual void OnCustomizePrintTool(CustomizePrintToolEventArgs e) => CustomizePrintTool?.Invoke(this, e);
+        protected virtual void OnDesignFormCreated(DevExpress.XtraReports.UserDesigner.IDesignForm designForm, DevExpress.XtraReports.UI.XtraReport report) { }
+        public event EventHandler<CustomizePrintToolEventArgs> CustomizePrintTool;
+    }
+
+    public class CustomizePrintToolEventArgs : EventArgs
+    {
+        public CustomizePrintToolEventArgs(object printTool) { PrintTool = printTool; }
+        public object PrintTool { get; }
+    }
+
+    public class WinReportsController : ViewController
+    {
+        public WinReportsController() { ExecuteReportAction = new DevExpress.ExpressApp.Actions.SingleChoiceAction(this, "ExecuteReport", DevExpress.ExpressApp.SystemModule.PredefinedCategory.Tools); }
+        public DevExpress.ExpressApp.Actions.SingleChoiceAction ExecuteReportAction { get; }
+    }
+}
+
+namespace DevExpress.ExpressApp.Dashboards.Win
+{
+    public sealed class DashboardsWindowsFormsModule : ModuleBase
+    {
+        public DevExpress.XtraBars.Ribbon.RibbonControlStyle? DesignerFormStyle { get; set; }
+    }
+
+    /// <summary>The view item showing a dashboard in a DashboardViewer.</summary>
+    public class WinDashboardViewerViewItem : DevExpress.ExpressApp.Editors.ViewItem
+    {
+        public WinDashboardViewerViewItem(string id) : base(id) { }
+        public DevExpress.DashboardWin.DashboardViewer Viewer { get; } = new DevExpress.DashboardWin.DashboardViewer();
+        protected override object CreateControlCore() => Viewer;
+    }
+
+    public class WinEditDashboardController : ViewController
+    {
+        public WinEditDashboardController() { ShowDesignerAction = new DevExpress.ExpressApp.Actions.SimpleAction(this, "ShowDashboardDesigner", DevExpress.ExpressApp.SystemModule.PredefinedCategory.Tools); }
+        public DevExpress.ExpressApp.Actions.SimpleAction ShowDesignerAction { get; }
+    }
+    public class WinShowDashboardDesignerController : ViewController { }
+}
+
+namespace DevExpress.ExpressApp.PivotGrid.Win
+{
+    public sealed class PivotGridWindowsFormsModule : ModuleBase { }
+
+    /// <summary>A list editor showing the list in a pivot grid.</summary>
+    public class PivotGridListEditor : DevExpress.ExpressApp.Editors.ColumnsListEditor
+    {
+        public PivotGridListEditor(IModelListView model) : base(model) { }
+        public DevExpress.XtraPivotGrid.PivotGridControl PivotGridControl { get; private set; }
+        protected override object CreateControlsCore() { PivotGridControl = new DevExpress.XtraPivotGrid.PivotGridControl { DataSource = List }; return PivotGridControl; }
+        public override System.Collections.IList GetSelectedObjects() => new object[0];
+        public override object FocusedObject { get; set; }
+        protected override DevExpress.ExpressApp.Editors.ColumnWrapper AddColumnCore(IModelColumn columnInfo)
+        {
+            PivotGridControl?.Fields.Add(columnInfo.PropertyName, DevExpress.XtraPivotGrid.PivotArea.FilterArea);
+            return null;
+        }
+    }
+}

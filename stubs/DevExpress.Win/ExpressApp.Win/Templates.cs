@@ -1,0 +1,290 @@
+// Stands in for DevExpress.ExpressApp.Win.Templates and its sub-namespaces (XAF's WinForms window templates: the
+// template factory, lookup, popup and nested frame templates, the ribbon and bar managers of templates, action control
+// containers, the view site and model synchronization components, and the holder interfaces a form implements),
+// written from this project's callers. Templates are plain forms and user controls.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.ExpressApp.Model;
+using DevExpress.ExpressApp.Templates;
+using DevExpress.ExpressApp.Templates.ActionControls;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Docking;
+using DevExpress.XtraBars.Ribbon;
+
+namespace DevExpress.ExpressApp.Win
+{
+    public enum UIType { SingleWindowSDI, MultipleWindowSDI, StandardMDI, TabbedMDI }
+}
+
+namespace DevExpress.ExpressApp.Win.Templates
+{
+    /// <summary>A form whose settings (bounds, state) live in the application model.</summary>
+    public interface ISupportStoreSettings
+    {
+        void SetSettings(IModelTemplate settings);
+        void ReloadSettings();
+        void SaveSettings();
+        event EventHandler SettingsReloaded;
+    }
+
+    public interface IXafDocumentsHostWindow : DevExpress.XtraBars.Docking2010.IDocumentsHostWindow
+    {
+        UIType UIType { get; set; }
+    }
+
+    public interface IDockManagerHolder
+    {
+        DockManager DockManager { get; }
+    }
+
+    public interface IContextMenuHolder
+    {
+        PopupMenu ContextMenu { get; }
+    }
+
+    public interface ISidePanelHolder
+    {
+        DevExpress.XtraEditors.SidePanel SidePanel { get; }
+    }
+
+    public interface ILookupPopupFrameTemplate : IFrameTemplate { }
+
+    /// <summary>Creates the template of a window by its context; each kind has its own factory method.</summary>
+    public abstract class FrameTemplateFactoryBase
+    {
+        public IFrameTemplate CreateTemplate(TemplateContext context) => CreateTemplateCore(context);
+
+        protected virtual IFrameTemplate CreateTemplateCore(TemplateContext context)
+        {
+            if (context == TemplateContext.ApplicationWindow) return CreateApplicationWindowTemplate();
+            if (context == TemplateContext.View) return CreateViewTemplate();
+            if (context == TemplateContext.PopupWindow) return CreatePopupWindowTemplate();
+            if (context == TemplateContext.LookupWindow) return CreateLookupWindowTemplate();
+            if (context == TemplateContext.LookupControl) return CreateLookupControlTemplate();
+            if (context == TemplateContext.NestedFrame) return CreateNestedFrameTemplate();
+            if (context == TemplateContext.LogonWindow) return CreateLogonTemplate();
+            return CreateViewTemplate();
+        }
+
+        protected abstract IFrameTemplate CreateApplicationWindowTemplate();
+        protected abstract IFrameTemplate CreateViewTemplate();
+        protected virtual IFrameTemplate CreatePopupWindowTemplate() => new PopupForm();
+        protected virtual IFrameTemplate CreateLookupWindowTemplate() => new LookupForm();
+        protected virtual IFrameTemplate CreateLookupControlTemplate() => new LookupControlTemplate();
+        protected virtual IFrameTemplate CreateNestedFrameTemplate() => new NestedFrameTemplate();
+        protected virtual IFrameTemplate CreateLogonTemplate() => new PopupForm();
+    }
+
+    public class DefaultLightStyleFrameTemplateFactory : FrameTemplateFactoryBase
+    {
+        protected override IFrameTemplate CreateApplicationWindowTemplate() => new DevExpress.ExpressApp.Win.Templates.Ribbon.DetailRibbonForm();
+        protected override IFrameTemplate CreateViewTemplate() => new DevExpress.ExpressApp.Win.Templates.Ribbon.DetailRibbonForm();
+    }
+
+    /// <summary>A form template showing one view.</summary>
+    public class XafFormTemplate : DevExpress.XtraEditors.XtraForm, IFrameTemplate, IWindowTemplate, IViewSiteTemplate
+    {
+        readonly Panel viewSite = new Panel { Dock = DockStyle.Fill };
+        public XafFormTemplate() { Controls.Add(viewSite); }
+        public object ViewSiteControl => viewSite;
+        public IActionContainer DefaultContainer => null;
+        public ICollection<IActionContainer> GetContainers() => new List<IActionContainer>();
+
+        public virtual void SetView(View view)
+        {
+            viewSite.Controls.Clear();
+            if (view?.Control is Control control) { control.Dock = DockStyle.Fill; viewSite.Controls.Add(control); }
+        }
+
+        public void SetCaption(string caption) => Text = caption;
+        public void SetStatus(ICollection<string> statusMessages) { }
+        public bool IsSizeable { get => FormBorderStyle == FormBorderStyle.Sizable; set => FormBorderStyle = value ? FormBorderStyle.Sizable : FormBorderStyle.FixedDialog; }
+    }
+
+    public class PopupForm : XafFormTemplate { }
+    public class LookupForm : PopupForm, ILookupPopupFrameTemplate { }
+
+    public class LookupControlTemplate : UserControl, ILookupPopupFrameTemplate
+    {
+        public IActionContainer DefaultContainer => null;
+        public ICollection<IActionContainer> GetContainers() => new List<IActionContainer>();
+        public void SetView(View view) { Controls.Clear(); if (view?.Control is Control c) { c.Dock = DockStyle.Fill; Controls.Add(c); } }
+    }
+
+    public class NestedFrameTemplate : UserControl, IFrameTemplate
+    {
+        public IActionContainer DefaultContainer => null;
+        public ICollection<IActionContainer> GetContainers() => new List<IActionContainer>();
+        public void SetView(View view) { Controls.Clear(); if (view?.Control is Control c) { c.Dock = DockStyle.Fill; Controls.Add(c); } }
+    }
+
+    /// <summary>Places the view's control into the form's view site.</summary>
+    public class ViewSiteManager : Component
+    {
+        public ViewSiteManager() { }
+        public ViewSiteManager(IContainer container) { container?.Add(this); }
+        public Control ViewSiteControl { get; set; }
+        public View View { get; private set; }
+
+        /// <summary>Shows the view's control in the view site.</summary>
+        public void SetView(View view)
+        {
+            View = view;
+            if (ViewSiteControl == null) return;
+            ViewSiteControl.Controls.Clear();
+            if (view?.Control is Control control) { control.Dock = DockStyle.Fill; ViewSiteControl.Controls.Add(control); }
+        }
+    }
+
+    /// <summary>Applies the model to the components it holds and saves their state back.</summary>
+    public class ModelSynchronizationManager : Component
+    {
+        public ModelSynchronizationManager() { }
+        public ModelSynchronizationManager(IContainer container) { container?.Add(this); }
+        public List<IModelSynchronizable> ModelSynchronizableComponents { get; } = new List<IModelSynchronizable>();
+        public void ApplyModel() { foreach (var c in ModelSynchronizableComponents) c.ApplyModel(); }
+        public void SynchronizeModel() { foreach (var c in ModelSynchronizableComponents) c.SynchronizeModel(); }
+    }
+
+    /// <summary>Where form state is stored: a settings node of the model.</summary>
+    public abstract class SettingsStorage
+    {
+        public abstract string LoadOption(string optionPath, string optionName);
+        public abstract void SaveOption(string optionPath, string optionName, string optionValue);
+    }
+
+    public class SettingsStorageOnModel : SettingsStorage
+    {
+        readonly IModelNode model;
+        public SettingsStorageOnModel(IModelNode model) { this.model = model; }
+        public override string LoadOption(string optionPath, string optionName) => Find(optionName)?.GetValue(model)?.ToString();
+        public override void SaveOption(string optionPath, string optionName, string optionValue) => Find(optionName)?.SetValue(model, optionValue);
+
+        /// <summary>The string property of the model node's interfaces with the option's name.</summary>
+        System.Reflection.PropertyInfo Find(string name) =>
+            model?.GetType().GetInterfaces().Select(i => i.GetProperty(name)).FirstOrDefault(p => p != null && p.PropertyType == typeof(string));
+    }
+
+    public static class FormStateAndBoundsManager
+    {
+        public static SizeSavingMode SizeSavingMode { get; set; }
+    }
+
+    public enum SizeSavingMode { Size, ClientSize }
+
+    /// <summary>Reads a template's model nodes: its form state and navigation settings.</summary>
+    public class TemplatesHelper
+    {
+        public TemplatesHelper(IModelTemplate templateInfo) { TemplateInfo = templateInfo; }
+        public IModelTemplate TemplateInfo { get; }
+        public DevExpress.ExpressApp.Win.SystemModule.IModelFormState GetFormStateNode() => TemplateInfo as DevExpress.ExpressApp.Win.SystemModule.IModelFormState;
+        public IModelNode GetNavBarCustomizationNode() => TemplateInfo;
+        public void SetRibbonSettings(RibbonControl ribbon) { }
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Templates.Utils
+{
+    /// <summary>Shows the window's status messages in a status bar item.</summary>
+    public class StatusMessagesHelper
+    {
+        readonly BarStaticItem item;
+        public StatusMessagesHelper(BarStaticItem item) { this.item = item; }
+        public void SetMessages(ICollection<string> messages) { if (item != null) item.Caption = string.Join("  ", messages ?? new string[0]); }
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Templates.Bars
+{
+    public class XafBarManagerV2 : BarManager
+    {
+        public XafBarManagerV2() { }
+        public XafBarManagerV2(IContainer container) : base(container) { }
+        public List<IActionControlContainer> ActionContainers { get; } = new List<IActionControlContainer>();
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+        public void ForceInitialize() { }
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Templates.Ribbon
+{
+    /// <summary>A ribbon that holds XAF action containers.</summary>
+    public class XafRibbonControlV2 : RibbonControl
+    {
+        public List<IActionControlContainer> ActionContainers { get; } = new List<IActionControlContainer>();
+        public IEnumerable<IActionControl> ActionControls => ActionContainers.SelectMany(c => c is DevExpress.ExpressApp.Win.Templates.ActionControls.BarLinkActionControlContainer b ? b.ActionControls : c is DevExpress.ExpressApp.Win.Templates.ActionControls.RibbonGroupActionControlContainer r ? r.ActionControls : new List<IActionControl>());
+    }
+
+    public class DetailRibbonForm : DevExpress.ExpressApp.Win.Templates.XafFormTemplate
+    {
+        public XafRibbonControlV2 Ribbon { get; } = new XafRibbonControlV2();
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Templates.ActionControls
+{
+    /// <summary>An action container shown as the item links of a bar item.</summary>
+    public class BarLinkActionControlContainer : IActionControlContainer
+    {
+        public BarLinkActionControlContainer() { }
+        public BarLinkActionControlContainer(string actionCategory, BarLinkContainerItem barContainerItem) { ActionCategory = actionCategory; BarContainerItem = barContainerItem; }
+        public string ActionCategory { get; set; }
+        public BarLinkContainerItem BarContainerItem { get; set; }
+        public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
+    }
+
+    /// <summary>An action container shown as a ribbon page group.</summary>
+    public class RibbonGroupActionControlContainer : IActionControlContainer
+    {
+        public RibbonGroupActionControlContainer(string actionCategory, RibbonPageGroup group) { ActionCategory = actionCategory; Group = group; }
+        public string ActionCategory { get; set; }
+        public RibbonPageGroup Group { get; }
+        public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
+    }
+
+    public class BarConfigureSkinActionControl : IActionControl
+    {
+        public BarConfigureSkinActionControl(string actionId, BarItem barItem) { ActionId = actionId; BarItem = barItem; }
+        public string ActionId { get; }
+        public BarItem BarItem { get; }
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Templates.Navigation
+{
+    /// <summary>The navigation of the main form shown in a side panel.</summary>
+    public class SidePanelActionControlContainer : Component, ISupportInitialize, IActionControlContainer, IModelSynchronizable
+    {
+        public string ActionCategory { get; set; }
+        public object BarSubItemNavigationPane { get; set; }
+        public object MenuManager { get; set; }
+        public DevExpress.ExpressApp.Templates.ActionContainers.NavigationStyle NavigationStyle { get; set; }
+        public DevExpress.XtraEditors.SidePanel SidePanel { get; set; }
+        public IModelNode Model { get; set; }
+        public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
+        public void ApplyModel() { }
+        public void SynchronizeModel() { }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Controls
+{
+    public interface IBarManagerHolder
+    {
+        BarManager BarManager { get; }
+        event EventHandler BarManagerChanged;
+    }
+
+    public class XafNavBarControl : DevExpress.XtraNavBar.NavBarControl
+    {
+        public event EventHandler ActiveGroupChanged;
+    }
+
+    public class XafAccordionControl : DevExpress.XtraBars.Navigation.AccordionControl { }
+}
