@@ -104,6 +104,10 @@ namespace DevExpress.ExpressApp.Win.Editors
     public class GridColumnModelSynchronizer : ModelSynchronizer
     {
         readonly GridColumnModelSynchronizerParameters parameters;
+        protected IModelListView Model => parameters.Model;
+        protected CollectionSourceDataAccessMode DataAccessMode => parameters.Model?.DataAccessMode ?? CollectionSourceDataAccessMode.Client;
+        protected bool IsProtectedContentColumn => false;
+        protected XafGridColumnWrapper CreateColumnWrapper(GridColumn column) => new XafGridColumnWrapper(column);
         public GridColumnModelSynchronizer(GridColumnModelSynchronizerParameters parameters) : base(parameters.ListEditor, parameters.Model) { this.parameters = parameters; }
         protected virtual ModelSynchronizer CreateModelSynchronizer(GridColumn column) => null;
         protected override void ApplyModelCore()
@@ -131,6 +135,18 @@ namespace DevExpress.ExpressApp.Win.Editors
         }
     }
 
+    public class ModelBrowserCreatedEventArgs : EventArgs
+    {
+        public ModelBrowserCreatedEventArgs(ModelBrowser modelBrowser) { ModelBrowser = modelBrowser; }
+        public ModelBrowser ModelBrowser { get; }
+    }
+
+    /// <summary>The tree of the model's members the column chooser offers.</summary>
+    public class ModelBrowser
+    {
+        public DevExpress.XtraTreeList.TreeList FieldsTreeList { get; } = new DevExpress.XtraTreeList.TreeList();
+    }
+
     /// <summary>Lets the user add and remove grid columns from the model's members.</summary>
     public class GridListEditorColumnChooserExtender : IDisposable
     {
@@ -143,6 +159,7 @@ namespace DevExpress.ExpressApp.Win.Editors
         public ITypeInfo ObjectTypeInfo { get; }
         public GridView GridView { get; }
         protected virtual void DisposeCore() { }
+        public event EventHandler<ModelBrowserCreatedEventArgs> ModelBrowserCreated;
         public void Dispose() => DisposeCore();
     }
 }

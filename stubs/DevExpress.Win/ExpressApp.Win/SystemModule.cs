@@ -6,10 +6,17 @@ using System.Collections.Generic;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.SystemModule;
+using DevExpress.XtraBars.Docking;
 
 namespace DevExpress.ExpressApp.Win.SystemModule
 {
     public sealed class SystemWindowsFormsModule : ModuleBase { }
+
+    public interface IDockManagerHolder
+    {
+        DockManager DockManager { get; }
+    }
+
 
     public interface IModelOptionsWin : IModelOptions
     {
@@ -32,7 +39,7 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 
     public class WinNewObjectViewController : NewObjectViewController
     {
-        protected bool IsLookupPopupFrame => Frame?.Template is DevExpress.ExpressApp.Win.Templates.ILookupPopupFrameTemplate;
+        protected bool IsLookupPopupFrame => Frame?.Template is DevExpress.ExpressApp.Templates.ILookupPopupFrameTemplate;
     }
 
     public class WinExportController : ExportController { }

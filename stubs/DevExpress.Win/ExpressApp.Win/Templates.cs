@@ -21,23 +21,9 @@ namespace DevExpress.ExpressApp.Win
 
 namespace DevExpress.ExpressApp.Win.Templates
 {
-    /// <summary>A form whose settings (bounds, state) live in the application model.</summary>
-    public interface ISupportStoreSettings
-    {
-        void SetSettings(IModelTemplate settings);
-        void ReloadSettings();
-        void SaveSettings();
-        event EventHandler SettingsReloaded;
-    }
-
     public interface IXafDocumentsHostWindow : DevExpress.XtraBars.Docking2010.IDocumentsHostWindow
     {
         UIType UIType { get; set; }
-    }
-
-    public interface IDockManagerHolder
-    {
-        DockManager DockManager { get; }
     }
 
     public interface IContextMenuHolder
@@ -50,7 +36,6 @@ namespace DevExpress.ExpressApp.Win.Templates
         DevExpress.XtraEditors.SidePanel SidePanel { get; }
     }
 
-    public interface ILookupPopupFrameTemplate : IFrameTemplate { }
 
     /// <summary>Creates the template of a window by its context; each kind has its own factory method.</summary>
     public abstract class FrameTemplateFactoryBase
@@ -149,6 +134,20 @@ namespace DevExpress.ExpressApp.Win.Templates
         public void SynchronizeModel() { foreach (var c in ModelSynchronizableComponents) c.SynchronizeModel(); }
     }
 
+
+    /// <summary>Reads a template's model nodes: its form state and navigation settings.</summary>
+    public class TemplatesHelper
+    {
+        public TemplatesHelper(IModelTemplate templateInfo) { TemplateInfo = templateInfo; }
+        public IModelTemplate TemplateInfo { get; }
+        public DevExpress.ExpressApp.Win.SystemModule.IModelFormState GetFormStateNode() => TemplateInfo as DevExpress.ExpressApp.Win.SystemModule.IModelFormState;
+        public IModelNode GetNavBarCustomizationNode() => TemplateInfo;
+        public void SetRibbonSettings(RibbonControl ribbon) { }
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Core
+{
     /// <summary>Where form state is stored: a settings node of the model.</summary>
     public abstract class SettingsStorage
     {
@@ -174,16 +173,6 @@ namespace DevExpress.ExpressApp.Win.Templates
     }
 
     public enum SizeSavingMode { Size, ClientSize }
-
-    /// <summary>Reads a template's model nodes: its form state and navigation settings.</summary>
-    public class TemplatesHelper
-    {
-        public TemplatesHelper(IModelTemplate templateInfo) { TemplateInfo = templateInfo; }
-        public IModelTemplate TemplateInfo { get; }
-        public DevExpress.ExpressApp.Win.SystemModule.IModelFormState GetFormStateNode() => TemplateInfo as DevExpress.ExpressApp.Win.SystemModule.IModelFormState;
-        public IModelNode GetNavBarCustomizationNode() => TemplateInfo;
-        public void SetRibbonSettings(RibbonControl ribbon) { }
-    }
 }
 
 namespace DevExpress.ExpressApp.Win.Templates.Utils
@@ -216,7 +205,7 @@ namespace DevExpress.ExpressApp.Win.Templates.Ribbon
     public class XafRibbonControlV2 : RibbonControl
     {
         public List<IActionControlContainer> ActionContainers { get; } = new List<IActionControlContainer>();
-        public IEnumerable<IActionControl> ActionControls => ActionContainers.SelectMany(c => c is DevExpress.ExpressApp.Win.Templates.ActionControls.BarLinkActionControlContainer b ? b.ActionControls : c is DevExpress.ExpressApp.Win.Templates.ActionControls.RibbonGroupActionControlContainer r ? r.ActionControls : new List<IActionControl>());
+        public IEnumerable<IActionControl> ActionControls => ActionContainers.SelectMany(c => c is DevExpress.ExpressApp.Win.Templates.Bars.ActionControls.BarLinkActionControlContainer b ? b.ActionControls : c is DevExpress.ExpressApp.Win.Templates.Ribbon.ActionControls.RibbonGroupActionControlContainer r ? r.ActionControls : new List<IActionControl>());
     }
 
     public class DetailRibbonForm : DevExpress.ExpressApp.Win.Templates.XafFormTemplate
@@ -225,7 +214,7 @@ namespace DevExpress.ExpressApp.Win.Templates.Ribbon
     }
 }
 
-namespace DevExpress.ExpressApp.Win.Templates.ActionControls
+namespace DevExpress.ExpressApp.Win.Templates.Bars.ActionControls
 {
     /// <summary>An action container shown as the item links of a bar item.</summary>
     public class BarLinkActionControlContainer : IActionControlContainer
@@ -237,6 +226,16 @@ namespace DevExpress.ExpressApp.Win.Templates.ActionControls
         public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
     }
 
+    public class BarConfigureSkinActionControl : IActionControl
+    {
+        public BarConfigureSkinActionControl(string actionId, BarItem barItem) { ActionId = actionId; BarItem = barItem; }
+        public string ActionId { get; }
+        public BarItem BarItem { get; }
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Templates.Ribbon.ActionControls
+{
     /// <summary>An action container shown as a ribbon page group.</summary>
     public class RibbonGroupActionControlContainer : IActionControlContainer
     {
@@ -244,13 +243,6 @@ namespace DevExpress.ExpressApp.Win.Templates.ActionControls
         public string ActionCategory { get; set; }
         public RibbonPageGroup Group { get; }
         public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
-    }
-
-    public class BarConfigureSkinActionControl : IActionControl
-    {
-        public BarConfigureSkinActionControl(string actionId, BarItem barItem) { ActionId = actionId; BarItem = barItem; }
-        public string ActionId { get; }
-        public BarItem BarItem { get; }
     }
 }
 
@@ -271,6 +263,13 @@ namespace DevExpress.ExpressApp.Win.Templates.Navigation
         public void BeginInit() { }
         public void EndInit() { }
     }
+
+    public class XafNavBarControl : DevExpress.XtraNavBar.NavBarControl
+    {
+        public event EventHandler ActiveGroupChanged;
+    }
+
+    public class XafAccordionControl : DevExpress.XtraBars.Navigation.AccordionControl { }
 }
 
 namespace DevExpress.ExpressApp.Win.Controls
@@ -281,10 +280,4 @@ namespace DevExpress.ExpressApp.Win.Controls
         event EventHandler BarManagerChanged;
     }
 
-    public class XafNavBarControl : DevExpress.XtraNavBar.NavBarControl
-    {
-        public event EventHandler ActiveGroupChanged;
-    }
-
-    public class XafAccordionControl : DevExpress.XtraBars.Navigation.AccordionControl { }
 }

@@ -156,3 +156,17 @@ namespace DevExpress.ExpressApp.Win
         }
     }
 }
+
+namespace DevExpress.ExpressApp.Win.Utils
+{
+    public static class ImageOptionsHelper
+    {
+        /// <summary>Puts the named image of the application's image loader into the options (an SVG image or a bitmap).</summary>
+        public static void AssignImage(DevExpress.Utils.ImageOptions options, string imageName)
+        {
+            var info = DevExpress.ExpressApp.Utils.ImageLoader.Instance.GetImageInfo(imageName);
+            if (info.IsSvgImage) options.SvgImage = info.CreateSvgImage();
+            else if (!info.IsEmpty) options.Image = new System.Drawing.Bitmap(new System.IO.MemoryStream(info.ImageBytes));
+        }
+    }
+}

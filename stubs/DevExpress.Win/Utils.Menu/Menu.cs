@@ -43,7 +43,8 @@ namespace DevExpress.Utils.Menu
     public class DXPopupMenu : DXSubMenuItem, IDisposable
     {
         public DXPopupMenu() { }
-        public DXPopupMenu(System.Windows.Forms.Control owner, DevExpress.Utils.DPI.ScaleHelper scaleHelper) { }
+        public DXPopupMenu(System.Windows.Forms.Control owner, DevExpress.Utils.DPI.ScaleHelper scaleHelper) { ScaleDPI = scaleHelper ?? new DevExpress.Utils.DPI.ScaleHelper(); }
+        protected DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
         public MenuViewType MenuViewType { get; set; }
         public event EventHandler BeforePopup;
         public event DXMenuItemEventHandler ItemClick;
@@ -74,6 +75,12 @@ namespace DevExpress.Utils.Menu
     }
 
     public delegate void DXMenuItemEventHandler(object sender, DXMenuItemEventArgs e);
+
+    public static class MenuManagerHelper
+    {
+        /// <summary>Shows a popup menu over a control at a point of it.</summary>
+        public static void ShowMenu(DXPopupMenu menu, DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel, object menuManager, System.Windows.Forms.Control control, Point position) => menu?.ShowPopup(control, position);
+    }
 
     public class DXMenuItemEventArgs : EventArgs
     {

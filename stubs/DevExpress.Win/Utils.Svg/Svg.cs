@@ -22,6 +22,11 @@ namespace DevExpress.Utils.Svg
         public Color GetColor(Color color) => Colors.Find(c => c.Name == color.Name)?.Value ?? color;
     }
 
+    public static class SvgSerializer
+    {
+        public static void SaveSvgImageToXML(System.IO.Stream stream, SvgImage image) => image?.Save(stream);
+    }
+
     public class SvgBitmap
     {
         public SvgBitmap(SvgImage image) { SvgImage = image; }

@@ -169,6 +169,12 @@ namespace DevExpress.Utils
         public void Reset() { font = null; FontSizeDelta = 0; FontStyleDelta = FontStyle.Regular; BackColor = ForeColor = BorderColor = Color.Empty; }
     }
 
+    /// <summary>The context buttons of an editor; with no buttons drawn, no mouse event is theirs.</summary>
+    public class ContextButtonsHandler
+    {
+        public bool OnMouseUp(System.Windows.Forms.MouseEventArgs e) => false;
+    }
+
     public class AppearanceObjectCollection
     {
         public AppearanceObject Text { get; } = new AppearanceObject();

@@ -97,6 +97,18 @@ namespace DevExpress.XtraDiagram
         public event EventHandler<DevExpress.XtraEditors.Events.PopupMenuShowingEventArgs> PopupMenuShowing;
     }
 
+    public abstract class DiagramCommandsBase
+    {
+        public static DiagramCommand CutCommand { get; } = new DiagramCommand(nameof(CutCommand));
+        public static DiagramCommand PasteCommand { get; } = new DiagramCommand(nameof(PasteCommand));
+    }
+
+    public class DiagramCommand
+    {
+        public DiagramCommand(string name) { Name = name; }
+        public string Name { get; }
+    }
+
     public class DiagramRoot
     {
         readonly DiagramControl owner;

@@ -143,6 +143,7 @@ namespace DevExpress.XtraEditors.Controls
     public enum ProgressViewStyle { Solid, Broken }
     public enum PictureSizeMode { Clip, Stretch, Zoom, StretchHorizontal, StretchVertical, Squeeze }
     public enum CheckBoxStyle { Default, Standard }
+    public enum PictureStoreMode { Default, Image, ByteArray }
     public enum EditValueChangedFiringMode { Default, Buffered }
 }
 

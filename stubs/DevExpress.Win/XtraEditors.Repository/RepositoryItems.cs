@@ -75,6 +75,8 @@ namespace DevExpress.XtraEditors.Repository
         public event EventHandler EditValueChanged;
         public event ChangingEventHandler EditValueChanging;
         public event ConvertEditValueEventHandler ParseEditValue;
+        public event ConvertEditValueEventHandler FormatEditValue;
+        public DefaultBoolean AllowHtmlDraw { get; set; }
         public event CancelEventHandler Validating;
         public event EventHandler Enter;
         public event EventHandler Leave;
@@ -183,7 +185,14 @@ namespace DevExpress.XtraEditors.Repository
         public DevExpress.XtraGrid.Views.Grid.GridView PopupView { get; set; }
     }
 
-    public class RepositoryItemSearchLookUpEdit : RepositoryItemGridLookUpEditBase { }
+    public class RepositoryItemSearchLookUpEdit : RepositoryItemGridLookUpEditBase
+    {
+        public ShowDropDown ShowDropDown { get; set; }
+        public bool ImmediatePopup { get; set; }
+        public bool ShowClearButton { get; set; } = true;
+    }
+
+    public enum ShowDropDown { Never, SingleClick, DoubleClick }
 
     public class RepositoryItemHyperLinkEdit : RepositoryItemButtonEdit
     {
@@ -217,6 +226,7 @@ namespace DevExpress.XtraEditors.Repository
         public CameraMenuItemVisibility ShowCameraMenuItem { get; set; }
         public bool ShowMenu { get; set; } = true;
         public string OpenFileDialogFilter { get; set; }
+        public PictureStoreMode PictureStoreMode { get; set; }
         public string SaveFileDialogFilter { get; set; }
         public int SaveFileDialogFilterIndex { get; set; }
     }

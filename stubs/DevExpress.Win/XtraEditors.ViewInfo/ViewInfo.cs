@@ -11,6 +11,7 @@ namespace DevExpress.XtraEditors.ViewInfo
         public RepositoryItem Item { get; }
         public virtual object EditValue { get; set; }
         public string ErrorIconText { get; set; }
+        public DevExpress.Utils.DefaultBoolean AllowHtmlDraw { get; set; }
         public virtual Padding ContextImagePadding => Padding.Empty;
         protected virtual Padding MaskBoxPadding => Padding.Empty;
         protected virtual void OnEditValueChanged() { }

@@ -22,6 +22,7 @@ namespace DevExpress.XtraEditors
         public IStyleController StyleController { get; set; }
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public bool IsDesignMode => DesignMode;
+        public bool IsDisposing => Disposing;
         public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
         public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
     }
@@ -63,6 +64,10 @@ namespace DevExpress.XtraEditors
 
         public bool ReadOnly { get => Properties.ReadOnly; set => Properties.ReadOnly = value; }
         public BorderStyles BorderStyle { get; set; }
+        public object MenuManager { get; set; }
+        public void BeginUpdate() => Properties.BeginUpdate();
+        public void EndUpdate() => Properties.EndUpdate();
+        public event ConvertEditValueEventHandler FormatEditValue { add => Properties.FormatEditValue += value; remove => Properties.FormatEditValue -= value; }
         int lockEditValueChanged;
         protected void LockEditValueChanged() => lockEditValueChanged++;
         protected void UnLockEditValueChanged() => lockEditValueChanged--;
@@ -199,6 +204,7 @@ namespace DevExpress.XtraEditors
 
     public class PictureEdit : BaseEdit, IPictureMenu
     {
+        protected DevExpress.Utils.ContextButtonsHandler ContextButtonsHandler { get; } = new DevExpress.Utils.ContextButtonsHandler();
         DevExpress.XtraEditors.Controls.PictureEditCommandProvider commandProvider;
         protected DevExpress.XtraEditors.Controls.PictureEditCommandProvider CommandProvider => commandProvider ?? (commandProvider = CreateCommandProvider());
         public new RepositoryItemPictureEdit Properties => (RepositoryItemPictureEdit)base.Properties;
@@ -294,6 +300,8 @@ namespace DevExpress.XtraEditors
 
     public class XtraForm : Form
     {
+        public bool IsActive => ActiveForm == this;
+        public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public DevExpress.Utils.ImageOptions IconOptions { get; } = new DevExpress.Utils.ImageOptions();
         protected virtual FormShowMode ShowMode => FormShowMode.Default;

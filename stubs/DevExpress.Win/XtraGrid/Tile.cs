@@ -26,6 +26,8 @@ namespace DevExpress.XtraGrid.Views.Tile
         public TileViewOptionsKanban OptionsKanban { get; } = new TileViewOptionsKanban();
         public TileViewOptionsDragDrop OptionsDragDrop { get; } = new TileViewOptionsDragDrop();
         public TileViewOptionsBehavior OptionsBehavior { get; } = new TileViewOptionsBehavior();
+        public TileViewOptionsSelection OptionsSelection { get; } = new TileViewOptionsSelection();
+        public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
         public TileColumnCollection TileColumns { get; } = new TileColumnCollection();
         public TileRowCollection TileRows { get; } = new TileRowCollection();
         public List<TableSpan> TileSpans { get; } = new List<TableSpan>();
@@ -89,6 +91,11 @@ namespace DevExpress.XtraGrid.Views.Tile
     public class TileViewOptionsDragDrop
     {
         public bool AllowDrag { get; set; }
+    }
+
+    public class TileViewOptionsSelection
+    {
+        public bool MultiSelect { get; set; }
     }
 
     public class TileViewOptionsBehavior

@@ -68,6 +68,20 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void ShowFilterEditor(GridColumn defaultColumn) { }
         public virtual bool IsShowFilterPanel => OptionsView.ShowFilterPanelMode != DevExpress.XtraGrid.Views.Base.ShowFilterPanelMode.Never && ActiveFilterCriteria is object;
         public int GetVisibleRowHandle(int rowVisibleIndex) => rowVisibleIndex;
+        public DevExpress.XtraEditors.BaseEdit ActiveEditor { get; protected set; }
+        public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
+        public string GetFocusedDisplayText() => FocusedColumn?.DisplayFormat.GetDisplayText(GetRowCellValue(FocusedRowHandle, FocusedColumn)) ?? "";
+        protected object GetHintObjectInfo() => null;
+
+        /// <summary>Copies the selected rows' visible cells to the clipboard as tab-separated text.</summary>
+        public void CopyToClipboard()
+        {
+            var columns = VisibleColumns.ToList();
+            var lines = GetSelectedRows().Select(r => string.Join("\t", columns.Select(c => c.DisplayFormat.GetDisplayText(GetRowCellValue(r, c)))));
+            var text = string.Join(Environment.NewLine, lines);
+            if (OptionsClipboard.CopyColumnHeaders == DefaultBoolean.True) text = string.Join("\t", columns.Select(c => c.GetCaption())) + Environment.NewLine + text;
+            if (text.Length > 0) Clipboard.SetText(text);
+        }
         public bool IsDataRow(int rowHandle) => rowHandle >= 0;
         public bool IsGroupRow(int rowHandle) => rowHandle < 0 && rowHandle != GridControl.InvalidRowHandle && !IsFilterRow(rowHandle) && !IsNewItemRow(rowHandle);
         public void RefreshRow(int rowHandle) => GridControl?.Invalidate();
@@ -330,7 +344,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 namespace DevExpress.XtraGrid.Views.Grid.Customization
 {
-    public class CustomizationForm : DevExpress.XtraEditors.XtraForm
+    public class CustomizationForm : DevExpress.XtraEditors.Customization.CustomizationFormBase
     {
         public CustomCustomizationListBox ActiveListBox { get; } = new CustomCustomizationListBox();
     }
@@ -594,6 +608,7 @@ namespace DevExpress.XtraGrid.Views.WinExplorer.Handler
     public class WinExplorerViewHandler : DevExpress.XtraGrid.Views.Base.Handler.BaseViewHandler
     {
         public WinExplorerViewHandler(WinExplorerView view) : base(view) { }
+        protected WinExplorerView WinExplorerView => (WinExplorerView)View;
     }
 }
 

@@ -155,7 +155,7 @@ namespace DevExpress.XtraTreeList
         public bool ShowVertLines { get; set; } = true;
         public DefaultNodeCheckBoxStyle CheckBoxStyle { get; set; }
         public RowImagesShowMode RowImagesShowMode { get; set; }
-        public DevExpress.XtraGrid.Views.Grid.DrawFocusRectStyle FocusRectStyle { get; set; }
+        public DrawFocusRectStyle FocusRectStyle { get; set; }
     }
 
     public class NodeEventArgs : EventArgs
@@ -240,6 +240,7 @@ namespace DevExpress.XtraTreeList
 
     public enum HitInfoType { None, Empty, Column, Row, Cell, SelectImage, StateImage, Button, NodeCheckBox, RowIndent, RowIndicator }
     public enum TreeListMultiSelectMode { RowSelect, CellSelect }
+    public enum DrawFocusRectStyle { None, CellFocus, RowFocus, RowFullFocus }
     public enum RowImagesShowMode { Default, InIndent, InCell }
     public enum DefaultNodeCheckBoxStyle { Default, Check, Radio }
 }
