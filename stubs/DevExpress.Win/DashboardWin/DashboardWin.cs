@@ -74,7 +74,7 @@ namespace DevExpress.DashboardWin
     public enum DashboardDesignerDataSourceType { None = 0, Sql = 1, Object = 2, Olap = 4, Excel = 8, EF = 16, Extract = 32, XPObject = 64, Federation = 128, Json = 256, MongoDB = 512 }
 
     public enum DashboardBarItemCategory { None, GaugesTools }
-    public enum DashboardRibbonPage { Home, Design, Data }
+    public enum DashboardRibbonPage { Home, Design }
 
     public static class DashboardRibbonControlExtensions
     {
@@ -111,5 +111,5 @@ namespace DevExpress.XtraCharts
     {
         public ChartAnimationMode AnimationStartMode { get; set; }
     }
-    public enum ChartAnimationMode { OnLoad, OnDataChanged, Disabled }
+    public enum ChartAnimationMode { OnLoad, OnDataChanged }
 }

@@ -86,7 +86,7 @@ namespace DevExpress.ExpressApp.Win.Editors
     /// <summary>An in-place editor of a grid cell that knows its grid.</summary>
     public interface IGridInplaceEdit
     {
-        GridControl GridEditingObject { get; set; }
+        object GridEditingObject { get; set; }
     }
 
     public class StringPropertyEditor : DXPropertyEditor
@@ -105,6 +105,7 @@ namespace DevExpress.ExpressApp.Win.Editors
     public class IntegerPropertyEditor : DXPropertyEditor
     {
         public IntegerPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        public new IntegerEdit Control => (IntegerEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemIntegerEdit();
     }
 
@@ -121,12 +122,14 @@ namespace DevExpress.ExpressApp.Win.Editors
     public class DecimalPropertyEditor : DXPropertyEditor
     {
         public DecimalPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        public new SpinEdit Control => (SpinEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemDecimalEdit();
     }
 
     public class DoublePropertyEditor : DXPropertyEditor
     {
         public DoublePropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        public new SpinEdit Control => (SpinEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemDoubleEdit();
     }
 
@@ -180,6 +183,7 @@ namespace DevExpress.ExpressApp.Win.Editors
     public class ObjectPropertyEditor : DXPropertyEditor
     {
         public ObjectPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+        public new ObjectEdit Control => (ObjectEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemObjectEdit();
     }
 
@@ -243,6 +247,7 @@ namespace DevExpress.ExpressApp.Win.Editors
     {
         public RepositoryItemEnumEdit() { }
         public RepositoryItemEnumEdit(Type type) { SetupEnum(type); }
+        public override BaseEdit CreateEditor() { var edit = new EnumEdit(EnumType); edit.Properties.Assign(this); return edit; }
         public Type EnumType { get; private set; }
 
         public void SetupEnum(Type type)
@@ -260,6 +265,7 @@ namespace DevExpress.ExpressApp.Win.Editors
 
     public class RepositoryItemBoolComboBoxEdit : RepositoryItemImageComboBox
     {
+        public override string EditorTypeName => nameof(ImageComboBoxEdit);
         public DevExpress.Utils.HorzAlignment GlyphAlignment { get; set; }
         public object LargeImages { get; set; }
     }
@@ -277,14 +283,19 @@ namespace DevExpress.ExpressApp.Win.Editors
 
     public class IntegerEdit : SpinEdit { }
 
-    public class RepositoryItemIntegerEdit : RepositoryItemSpinEdit { }
+    public class RepositoryItemIntegerEdit : RepositoryItemSpinEdit
+    {
+        public override string EditorTypeName => nameof(IntegerEdit);
+    }
     public class RepositoryItemDecimalEdit : RepositoryItemSpinEdit
     {
+        public override string EditorTypeName => nameof(SpinEdit);
         public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
     }
 
     public class RepositoryItemDoubleEdit : RepositoryItemSpinEdit
     {
+        public override string EditorTypeName => nameof(SpinEdit);
         public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
     }
 
@@ -337,7 +348,10 @@ namespace DevExpress.ExpressApp.Win.Editors
         public void Init(object helper, XafApplication application) { Helper = helper; Application = application; }
     }
 
-    public class RepositoryItemRtfEditEx : RepositoryItemMemoEdit { }
+    public class RepositoryItemRtfEditEx : RepositoryItemMemoEdit
+    {
+        public override string EditorTypeName => nameof(MemoEdit);
+    }
 
     /// <summary>A static text item of a detail view shown by a label.</summary>
     public class StaticTextViewItem : StaticText

@@ -96,7 +96,7 @@ namespace DevExpress.ExpressApp.Win.Editors
     public class GridColumnModelSynchronizerParameters
     {
         public GridColumnModelSynchronizerParameters(GridListEditor listEditor, IModelListView model) { ListEditor = listEditor; Model = model; }
-        public GridListEditor ListEditor { get; }
+        public WinColumnsListEditor ListEditor { get; }
         public IModelListView Model { get; }
     }
 
@@ -150,12 +150,12 @@ namespace DevExpress.ExpressApp.Win.Editors
     /// <summary>Lets the user add and remove grid columns from the model's members.</summary>
     public class GridListEditorColumnChooserExtender : IDisposable
     {
-        public GridListEditorColumnChooserExtender(IModelListView listViewModel, GridListEditor listEditor, ITypeInfo objectTypeInfo, GridView gridView)
+        public GridListEditorColumnChooserExtender(IModelListView listViewModel, WinColumnsListEditor listEditor, ITypeInfo objectTypeInfo, GridView gridView)
         {
             ListViewModel = listViewModel; ListEditor = listEditor; ObjectTypeInfo = objectTypeInfo; GridView = gridView;
         }
         public IModelListView ListViewModel { get; }
-        public GridListEditor ListEditor { get; }
+        public WinColumnsListEditor ListEditor { get; }
         public ITypeInfo ObjectTypeInfo { get; }
         public GridView GridView { get; }
         protected virtual void DisposeCore() { }

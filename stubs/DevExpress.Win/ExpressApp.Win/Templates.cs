@@ -16,7 +16,7 @@ using DevExpress.XtraBars.Ribbon;
 
 namespace DevExpress.ExpressApp.Win
 {
-    public enum UIType { SingleWindowSDI, MultipleWindowSDI, StandardMDI, TabbedMDI }
+    public enum UIType { SingleWindowSDI, StandardMDI, TabbedMDI }
 }
 
 namespace DevExpress.ExpressApp.Win.Templates
@@ -180,8 +180,8 @@ namespace DevExpress.ExpressApp.Win.Templates.Utils
     /// <summary>Shows the window's status messages in a status bar item.</summary>
     public class StatusMessagesHelper
     {
-        readonly BarStaticItem item;
-        public StatusMessagesHelper(BarStaticItem item) { this.item = item; }
+        readonly BarItem item;
+        public StatusMessagesHelper(BarItem item) { this.item = item; }
         public void SetMessages(ICollection<string> messages) { if (item != null) item.Caption = string.Join("  ", messages ?? new string[0]); }
     }
 }
@@ -226,11 +226,13 @@ namespace DevExpress.ExpressApp.Win.Templates.Bars.ActionControls
         public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
     }
 
-    public class BarConfigureSkinActionControl : IActionControl
+    public class BarConfigureSkinActionControl : IActionControl, ISupportInitialize
     {
-        public BarConfigureSkinActionControl(string actionId, BarItem barItem) { ActionId = actionId; BarItem = barItem; }
-        public string ActionId { get; }
-        public BarItem BarItem { get; }
+        public string ActionId { get; set; }
+        public BarItem BarItem { get; set; }
+        public BarItem SkinPaletteBarItem { get; set; }
+        public void BeginInit() { }
+        public void EndInit() { }
     }
 }
 

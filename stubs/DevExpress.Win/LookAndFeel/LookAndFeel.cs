@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace DevExpress.LookAndFeel
 {
-    public enum LookAndFeelStyle { Flat, UltraFlat, Style3D, Office2003, WindowsXP, Skin }
+    public enum LookAndFeelStyle { Flat, Skin }
 
     public class UserLookAndFeel
     {
@@ -20,8 +20,6 @@ namespace DevExpress.LookAndFeel
         public bool CompactUIModeForced { get; set; }
         public string ActiveSkinName => UseDefaultLookAndFeel && this != Default ? Default.ActiveSkinName : skinName;
         public UserLookAndFeel ActiveLookAndFeel => UseDefaultLookAndFeel && this != Default ? Default : this;
-
-        public void SetSkinStyle(string name) { skinName = name; style = LookAndFeelStyle.Skin; OnStyleChanged(); }
 
         public void Assign(UserLookAndFeel source)
         {

@@ -32,5 +32,5 @@ namespace DevExpress.Utils.Drawing
     }
 
     [System.Flags]
-    public enum ObjectState { Normal = 0, Hot = 1, Pressed = 2, Disabled = 4, Selected = 8 }
+    public enum ObjectState { Normal = 0, Hot = 1, Disabled = 4 }
 }

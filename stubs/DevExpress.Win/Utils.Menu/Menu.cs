@@ -11,6 +11,7 @@ namespace DevExpress.Utils.Menu
         public DXMenuItem() { }
         public DXMenuItem(string caption) { Caption = caption; }
         public DXMenuItem(string caption, EventHandler click) : this(caption) { Click += click; }
+        public DXMenuItem(string caption, EventHandler click, DevExpress.Utils.Svg.SvgImage image) : this(caption, click) { ImageOptions.SvgImage = image; }
         public string Caption { get; set; }
         public object Tag { get; set; }
         public bool Enabled { get; set; } = true;
@@ -88,5 +89,5 @@ namespace DevExpress.Utils.Menu
         public DXMenuItem Item { get; }
     }
 
-    public enum MenuViewType { Default, Menu, RibbonMiniToolbar }
+    public enum MenuViewType { Default }
 }

@@ -151,6 +151,7 @@ namespace DevExpress.Utils
         public PointFloat(PointF point) : this(point.X, point.Y) { }
         public float X { get; set; }
         public float Y { get; set; }
+        public static implicit operator PointF(PointFloat point) => new PointF(point.X, point.Y);
     }
 
     /// <summary>Fonts and colours of a visual element; a value set is marked used in <see cref="Options"/>.</summary>
@@ -213,16 +214,16 @@ namespace DevExpress.Utils
         public DevExpress.Utils.Svg.SvgImage this[int index] => images[index].Value;
     }
 
-    public enum EditorShowMode { Default, MouseDown, MouseUp, Click }
-    public enum HorzAlignment { Default, Near, Center, Far }
-    public enum VertAlignment { Default, Top, Center, Bottom }
+    public enum EditorShowMode { Default, MouseDown }
+    public enum HorzAlignment { Default, Near, Center }
+    public enum VertAlignment { Default, Top, Center }
     public enum WordWrap { Default, Wrap, NoWrap }
-    public enum Trimming { Default, None, Character, Word, EllipsisCharacter, EllipsisWord, EllipsisPath }
+    public enum Trimming { Default, EllipsisCharacter }
     public enum GroupStyle { Default, Title, Light }
     public enum ImageContentAnimationType { None, Slide }
-    public enum ToolTipIconType { None, Application, Error, Information, Warning }
-    public enum ToolTipType { Default, Standard, SuperTip }
-    public enum ToolTipAnchor { Default, Object, Cursor }
+    public enum ToolTipIconType { None, Application, Error }
+    public enum ToolTipType { Default, SuperTip }
+    public enum ToolTipAnchor { Default, Cursor }
     public enum ToolTipImageAlignment { Default, Left, Right }
 }
 
@@ -241,7 +242,7 @@ namespace DevExpress.Utils
         public System.Drawing.StringAlignment Alignment { get; set; }
     }
 
-    public enum FormatType { None, Numeric, DateTime, Custom }
+    public enum FormatType { None, Custom }
 
     /// <summary>How a value is shown as text: a .NET format string applied as the format type says.</summary>
     public class FormatInfo

@@ -106,5 +106,5 @@ namespace DevExpress.XtraBars.Alerter
     public delegate void AlertButtonClickEventHandler(object sender, AlertButtonClickEventArgs e);
     public delegate void AlertFormEventHandler(object sender, AlertFormEventArgs e);
     public delegate void AlertFormClosingEventHandler(object sender, AlertFormClosingEventArgs e);
-    public enum AlertFormImagePosition { Left, Top }
+    public enum AlertFormImagePosition { Left }
 }

@@ -180,6 +180,14 @@ namespace DevExpress.XtraBars
 
     public class BarItemLinkCollection : System.Collections.ObjectModel.ObservableCollection<BarItemLink>
     {
+        public BarItemLink Insert(int index, BarItem item)
+        {
+            var link = item is BarSubItem sub ? new BarSubItemLink(sub) : new BarItemLink(item);
+            Insert(index, link);
+            item.Links.Add(link);
+            return link;
+        }
+
         public BarItemLink Add(BarItem item)
         {
             var link = item is BarSubItem sub ? new BarSubItemLink(sub) : new BarItemLink(item);
@@ -246,10 +254,10 @@ namespace DevExpress.XtraBars
         public bool IsExist => Key != Keys.None;
     }
 
-    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime, OnlyIcon }
+    public enum BarItemVisibility { Always, Never, OnlyIcon }
     public enum BarItemLinkAlignment { Default, Left, Right }
-    public enum BarMenuMerge { Add, Replace, MergeItems, Remove }
-    public enum BarItemEventFireMode { Default, Immediate, Postponed }
-    public enum MenuDrawMode { Default, LargeImagesText, SmallImagesText, LargeImagesTextDescription }
-    public enum BarStaticItemSize { None, Content, Spring }
+    public enum BarMenuMerge { Add, MergeItems }
+    public enum BarItemEventFireMode { Default, Immediate }
+    public enum MenuDrawMode { Default, LargeImagesText }
+    public enum BarStaticItemSize { None, Spring }
 }

@@ -96,7 +96,6 @@ namespace DevExpress.XtraBars.Docking2010.Views
 
         internal void OnDocumentActivated(BaseDocument document) { ActiveDocument = document; DocumentActivated?.Invoke(this, new DocumentEventArgs(document)); }
         internal void OnDocumentDeactivated(BaseDocument document) => DocumentDeactivated?.Invoke(this, new DocumentEventArgs(document));
-        internal void OnDocumentAdded(BaseDocument document) => DocumentAdded?.Invoke(this, new DocumentEventArgs(document));
         internal void OnDocumentRemoved(BaseDocument document) => DocumentRemoved?.Invoke(this, new DocumentEventArgs(document));
 
         public event DocumentEventHandler DocumentActivated;
@@ -153,8 +152,8 @@ namespace DevExpress.XtraBars.Docking2010.Views
         public BaseDocument Document { get; }
     }
 
-    public enum FloatingDocumentContainer { Default, SingleDocument, DocumentsHost }
-    public enum PropertiesRestoreMode { All, ControlsOnly, None }
+    public enum FloatingDocumentContainer { Default, DocumentsHost }
+    public enum PropertiesRestoreMode { All, ControlsOnly }
 }
 
 namespace DevExpress.XtraBars.Docking2010.Views.Tabbed

@@ -137,12 +137,12 @@ namespace DevExpress.XtraBars.Ribbon
 
     public class SkinPaletteRibbonGalleryBarItem : BarItem { }
 
-    public enum RibbonControlStyle { Default, Office2007, Office2010, Office2013, Office2019, Office2022, OfficeUniversal }
+    public enum RibbonControlStyle { Default, Office2022 }
     public enum RibbonMdiMergeStyle { Default, OnlyWhenMaximized, Always, Never }
 }
 
 namespace DevExpress.XtraBars.Ribbon
 {
-    public enum RibbonItemPanelStyle { Default, Classic, Flat, ColoredBorder }
-    public enum DefaultRibbonControlStyle { Default, Office2019, Office2022, OfficeUniversal }
+    public enum RibbonItemPanelStyle { Default, Flat, ColoredBorder }
+    public enum DefaultRibbonControlStyle { Default, Office2019 }
 }

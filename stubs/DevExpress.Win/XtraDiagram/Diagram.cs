@@ -191,24 +191,17 @@ namespace DevExpress.XtraDiagram
         public bool? AllowRotateItems { get; set; }
     }
 
-    /// <summary>Commands of the diagram; handlers registered here replace the built-in ones.</summary>
+    /// <summary>Commands of the diagram; there are no built-in command handlers here to replace.</summary>
     public class DiagramCommands
     {
-        readonly Dictionary<DiagramCommand, Func<object, DiagramControl, bool>> canExecute = new Dictionary<DiagramCommand, Func<object, DiagramControl, bool>>();
-
         public void RegisterHandlers(Action<DiagramCommandHandlerRegistrator> register, bool updateCommands) => register(new DiagramCommandHandlerRegistrator(this));
-
-        public bool CanExecute(DiagramCommand command, DiagramControl diagram, object parameter) => !canExecute.TryGetValue(command, out var f) || f(parameter, diagram);
 
         public class DiagramCommandHandlerRegistrator
         {
             readonly DiagramCommands owner;
             internal DiagramCommandHandlerRegistrator(DiagramCommands owner) { this.owner = owner; }
 
-            public void RegisterHandlerCore(DiagramCommand command, Action<object, DiagramControl, Func<object>, Action> execute, Func<object, DiagramControl, Func<bool>, bool> canExecute)
-            {
-                owner.canExecute[command] = (parameter, diagram) => canExecute(parameter, diagram, () => true);
-            }
+            public void RegisterHandlerCore(DiagramCommand command, Action<object, DiagramControl, Func<object>, Action> execute, Func<object, DiagramControl, Func<bool>, bool> canExecute) { }
         }
     }
 
@@ -421,7 +414,7 @@ namespace DevExpress.XtraDiagram
         public RectangleF TotalBounds { get; }
     }
 
-    public enum DiagramDrawingContext { Default, Toolbox, DragPreview, ExportToImage, Print }
+    public enum DiagramDrawingContext { Default }
 
     public static class DiagramCursors
     {

@@ -34,7 +34,7 @@ namespace DevExpress.XtraEditors.Controls
         public void AddRange(EditorButton[] buttons) { foreach (var b in buttons) Add(b); }
     }
 
-    public enum ButtonPredefines { Ellipsis, Close, OK, Plus, Delete, Search, Clear, Glyph, Combo, DropDown }
+    public enum ButtonPredefines { Ellipsis, Close, Plus, Delete, Glyph, Combo }
 
     public class ButtonPressedEventArgs : EventArgs
     {
@@ -136,15 +136,15 @@ namespace DevExpress.XtraEditors.Controls
 
     public enum StringId { PictureEditOpenFileFilter, PictureEditSaveFileFilter, PictureEditOpenFileError, PictureEditOpenFileErrorCaption }
 
-    public enum BorderStyles { Default, NoBorder, Simple }
+    public enum BorderStyles { Default, NoBorder }
     public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
     public enum PaintStyles { Default, Light }
-    public enum CameraMenuItemVisibility { Auto, Always, Never }
-    public enum ProgressViewStyle { Solid, Broken }
-    public enum PictureSizeMode { Clip, Stretch, Zoom, StretchHorizontal, StretchVertical, Squeeze }
+    public enum CameraMenuItemVisibility { Auto }
+    public enum ProgressViewStyle { Solid }
+    public enum PictureSizeMode { Clip, Stretch, Zoom, Squeeze }
     public enum CheckBoxStyle { Default, Standard }
-    public enum PictureStoreMode { Default, Image, ByteArray }
-    public enum EditValueChangedFiringMode { Default, Buffered }
+    public enum PictureStoreMode { Default, ByteArray }
+    public enum EditValueChangedFiringMode { Default }
 }
 
 namespace DevExpress.XtraEditors.Controls

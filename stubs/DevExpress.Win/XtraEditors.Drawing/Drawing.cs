@@ -12,6 +12,8 @@ namespace DevExpress.XtraEditors.Drawing
     public class ImageComboBoxEditPainter : ButtonEditPainter { }
     public class EditorButtonObjectInfoArgs : ObjectInfoArgs
     {
+        public EditorButtonObjectInfoArgs(DevExpress.XtraEditors.Controls.EditorButton button) { Button = button; }
+        public DevExpress.XtraEditors.Controls.EditorButton Button { get; }
         public bool AllowHtmlDraw { get; set; }
     }
     public class EditorButtonPainter : ObjectPainter { }

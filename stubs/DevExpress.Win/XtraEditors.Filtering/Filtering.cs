@@ -23,14 +23,13 @@ namespace DevExpress.XtraEditors.Filtering
         public ClauseNode CurrentNode { get; }
     }
 
-    public enum FilterControlMenuType { Group, Clause, Column, Value }
+    public enum FilterControlMenuType { Group, Value }
 
     /// <summary>The columns the filter editor offers.</summary>
     public class FilterColumnCollection : System.Collections.ObjectModel.Collection<FilterColumn> { }
 
     public class FilterColumn
     {
-        public string ColumnCaption { get; set; }
         public string FieldName { get; set; }
         public Type ColumnType { get; set; }
     }
@@ -56,5 +55,5 @@ namespace DevExpress.Utils.Filtering.Internal
         public string Text { get; }
     }
 
-    public enum CustomUIFilterType { None, Equals, NullOrBlankValues }
+    public enum CustomUIFilterType { None, NullOrBlankValues }
 }

@@ -18,5 +18,5 @@ namespace DevExpress.XtraEditors.Mask
         public object Get(string name) => values.TryGetValue(name, out var v) ? v : null;
     }
 
-    public enum MaskType { None, DateTime, Numeric, RegEx, Simple }
+    public enum MaskType { None, RegEx, Simple }
 }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
@@ -36,20 +37,21 @@ namespace DevExpress.XtraEditors.Repository
 
         protected virtual void OnPropertiesChanged() { if (updateLevel == 0) PropertiesChanged?.Invoke(this, EventArgs.Empty); }
 
-        /// <summary>Creates the editor these settings belong to, with a copy of them.</summary>
+        /// <summary>Creates the editor registered under EditorTypeName (or the stand-in's editor class of that name),
+        /// with a copy of these settings.</summary>
         public virtual BaseEdit CreateEditor()
         {
-            var edit = (BaseEdit)Activator.CreateInstance(EditorTypeFor(GetType()));
+            var edit = (BaseEdit)Activator.CreateInstance(EditorType(EditorTypeName));
             edit.Properties.Assign(this);
             return edit;
         }
 
-        static Type EditorTypeFor(Type itemType)
+        static Type EditorType(string name)
         {
-            foreach (var info in DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors)
-                if (info.PropertiesType == itemType) return info.EditorType;
-            return itemType.BaseType != null && typeof(RepositoryItem).IsAssignableFrom(itemType.BaseType) && itemType.BaseType != typeof(RepositoryItem)
-                ? EditorTypeFor(itemType.BaseType) : typeof(TextEdit);
+            var editors = DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors;
+            if (name != null && editors.Contains(name)) return editors[name].EditorType;
+            return typeof(BaseEdit).Assembly.GetTypes().FirstOrDefault(t => typeof(BaseEdit).IsAssignableFrom(t) && !t.IsAbstract
+                && (t.Name == name || t.Name == name + "Edit") && t.GetConstructor(Type.EmptyTypes) != null) ?? typeof(TextEdit);
         }
 
         public virtual void Assign(RepositoryItem item)
@@ -192,13 +194,12 @@ namespace DevExpress.XtraEditors.Repository
         public bool ShowClearButton { get; set; } = true;
     }
 
-    public enum ShowDropDown { Never, SingleClick, DoubleClick }
+    public enum ShowDropDown { Never, SingleClick }
 
     public class RepositoryItemHyperLinkEdit : RepositoryItemButtonEdit
     {
         public bool SingleClick { get; set; }
         public event OpenLinkEventHandler OpenLink;
-        internal void RaiseOpenLink(object sender, OpenLinkEventArgs e) => OpenLink?.Invoke(sender, e);
     }
 
     public class RepositoryItemCheckEdit : RepositoryItem
@@ -214,7 +215,7 @@ namespace DevExpress.XtraEditors.Repository
         public CheckBoxStyle Style { get; set; }
     }
 
-    public enum CalendarView { Default, Classic, Vista, TouchUI }
+    public enum CalendarView { Default, Vista }
 
     public class RepositoryItemPictureEdit : RepositoryItem
     {
@@ -233,6 +234,7 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemProgressBar : RepositoryItem
     {
+        public override string EditorTypeName => nameof(ProgressBarControl);
         public int Minimum { get; set; }
         public int Maximum { get; set; } = 100;
         public bool PercentView { get; set; }

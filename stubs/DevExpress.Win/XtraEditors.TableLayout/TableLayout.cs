@@ -30,5 +30,5 @@ namespace DevExpress.XtraEditors.TableLayout
         public int ColumnSpan { get; set; }
     }
 
-    public enum TableDefinitionLengthType { Pixel, Star }
+    public enum TableDefinitionLengthType { Pixel }
 }

@@ -283,7 +283,7 @@ namespace DevExpress.XtraEditors
         public event EventHandler<DevExpress.Utils.HyperlinkClickEventArgs> HyperlinkClick;
     }
 
-    public enum LineLocation { Default, Top, Bottom, Left, Right, Center }
+    public enum LineLocation { Default, Bottom }
 
     public class HyperlinkLabelControl : LabelControl { }
 
@@ -387,6 +387,6 @@ namespace DevExpress.XtraEditors
     }
 
     public enum TileItemElementImageBorderMode { None, Stretch }
-    public enum TileControlImageToTextAlignment { None, Left, Right, Top, Bottom }
-    public enum TileItemContentAlignment { Default, TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, Manual }
+    public enum TileControlImageToTextAlignment { None, Left }
+    public enum TileItemContentAlignment { Default, MiddleLeft }
 }

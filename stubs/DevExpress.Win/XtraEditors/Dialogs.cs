@@ -78,7 +78,7 @@ namespace DevExpress.XtraEditors
         public int DefaultButtonIndex { get; set; }
     }
 
-    public enum MessageBeepSound { Default, None, Asterisk, Beep, Exclamation, Hand, Question }
+    public enum MessageBeepSound { Default }
 
     /// <summary>Asks the user for one value in a modal dialog; returns null when cancelled.</summary>
     public static class XtraInputBox
@@ -145,12 +145,12 @@ namespace DevExpress.XtraEditors
     }
 
     [System.Flags]
-    public enum ShowNullValuePromptOptions { Default = 0, EmptyValue = 1, EditorFocused = 2, EditorReadOnly = 4, EditValueChanged = 8, FocusOut = 16 }
-    public enum ScrollUIMode { Default, Desktop, Touch, Fluent }
+    public enum ShowNullValuePromptOptions { Default = 0, EmptyValue = 1, EditValueChanged = 8, FocusOut = 16 }
+    public enum ScrollUIMode { Default, Desktop }
     public enum SettingsCompatibilityMode { Latest }
     public enum FormShowMode { Default, AfterInitialization }
-    public enum DropDownArrowStyle { Default, Hide, Show, SplitButton }
-    public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
-    public enum ImageLocation { Default, BeforeText, AfterText, TopCenter, TopLeft, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomCenter, BottomLeft, BottomRight }
-    public enum ImageAlignToText { None, LeftCenter, RightCenter, TopCenter, BottomCenter }
+    public enum DropDownArrowStyle { Default, Hide, SplitButton }
+    public enum LabelAutoSizeMode { Default, Vertical }
+    public enum ImageLocation { Default, BeforeText, MiddleCenter }
+    public enum ImageAlignToText { None, RightCenter }
 }

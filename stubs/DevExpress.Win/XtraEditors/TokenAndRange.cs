@@ -46,7 +46,7 @@ namespace DevExpress.XtraEditors
     }
 
     public enum TokenEditMode { Default, Manual, TokenList }
-    public enum TokenEditValueType { Default, String, List }
+    public enum TokenEditValueType { Default }
 
     /// <summary>Selects a range of its client's scale; the selection raises RangeChanged.</summary>
     public class RangeControl : BaseControl
@@ -92,7 +92,7 @@ namespace DevExpress.XtraEditors
         public bool AllowSelection { get; set; } = true;
     }
 
-    public enum RangeControlSelectionType { Flag, Thumb, ThumbAndFlag }
+    public enum RangeControlSelectionType { Flag, Thumb }
 
     /// <summary>Lets a handler colour ranges of an editor's text; the ranges are kept.</summary>
     public class TextEditCustomHighlightTextEventArgs : EventArgs

@@ -125,7 +125,7 @@ namespace DevExpress.XtraGrid
     }
 
     public enum ColumnFilterMode { Value, DisplayText }
-    public enum ColumnSortMode { Default, Value, DisplayText, Custom }
+    public enum ColumnSortMode { Default, Value }
 }
 
 namespace DevExpress.XtraGrid.Views.Base
@@ -228,7 +228,6 @@ namespace DevExpress.XtraGrid.Views.Base
     public class FocusedColumnChangedEventArgs : EventArgs
     {
         public GridColumn FocusedColumn { get; set; }
-        public GridColumn PrevFocusedColumn { get; set; }
     }
 
     public delegate void FocusedColumnChangedEventHandler(object sender, FocusedColumnChangedEventArgs e);
@@ -248,7 +247,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public GridColumn Column { get; set; }
         public object Row { get; set; }
         public object Value { get; set; }
-        public bool IsGetData { get; set; }
     }
 
     public class ValidateRowEventArgs : EventArgs
@@ -259,8 +257,8 @@ namespace DevExpress.XtraGrid.Views.Base
         public string ErrorText { get; set; }
     }
 
-    public enum ShowFilterPanelMode { Default, ShowAlways, Never }
-    public enum GridState { Normal, Editing, Customization }
+    public enum ShowFilterPanelMode { Default, Never }
+    public enum GridState { Normal, Customization }
     public enum DataControllerType { Regular, Server }
 }
 
@@ -350,5 +348,5 @@ namespace DevExpress.XtraGrid.Columns
     public class GridColumnSummaryItemCollection : ObservableCollection<GridColumnSummaryItem> { }
 
     public enum FixedStyle { None, Left, Right }
-    public enum AutoFilterCondition { Default, Like, Equals, Contains, BeginsWith }
+    public enum AutoFilterCondition { Default, Contains }
 }

@@ -20,6 +20,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 {
     public class GridView : ColumnView
     {
+        public GridView() { }
+        public GridView(GridControl ownerGrid) { GridControl = ownerGrid; }
         public GridViewAppearances Appearance { get; } = new GridViewAppearances();
         public GridOptionsView OptionsView { get; } = new GridOptionsView();
         public GridOptionsBehavior OptionsBehavior { get; } = new GridOptionsBehavior();
@@ -120,7 +122,6 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
         public AppearanceObject HeaderPanel { get; } = new AppearanceObject();
         public AppearanceObject Row { get; } = new AppearanceObject();
-        public AppearanceObject FocusedRow { get; } = new AppearanceObject();
         public AppearanceObject Empty { get; } = new AppearanceObject();
     }
 
@@ -135,7 +136,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool ShowVertLines { get; set; } = true;
         public bool ColumnAutoWidth { get; set; } = true;
         public bool AutoCalcPreviewLineCount { get; set; }
-        public bool ShowFooter { get; set; }
         public NewItemRowPosition NewItemRowPosition { get; set; }
         public DevExpress.XtraGrid.Views.Base.ShowFilterPanelMode ShowFilterPanelMode { get; set; }
     }
@@ -336,10 +336,10 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void SetValues(System.Collections.IEnumerable values) => ParsedValues = values.Cast<object>().ToArray();
     }
 
-    public enum GridMenuType { User, Summary, Column, Group, Row, HeaderArea }
+    public enum GridMenuType { User, Summary, Column, Group, Row }
     public enum DrawFocusRectStyle { None, RowFullFocus }
     public enum GridMultiSelectMode { RowSelect, CellSelect }
-    public enum NewItemRowPosition { None, Top, Bottom }
+    public enum NewItemRowPosition { None }
 }
 
 namespace DevExpress.XtraGrid.Views.Grid.Customization
@@ -407,7 +407,7 @@ namespace DevExpress.XtraGrid.Views.Grid.Drawing
     public class GridSkinElementsPainter : GridElementsPainter
     {
         public GridSkinElementsPainter(BaseView view) : base(view) { }
-        protected virtual DevExpress.Utils.Drawing.ObjectPainter CreateFilterPanelPainter() => new DevExpress.XtraGrid.Drawing.SkinGridFilterPanelPainter();
+        protected virtual DevExpress.Utils.Drawing.ObjectPainter CreateFilterPanelPainter() => new DevExpress.XtraGrid.Drawing.SkinGridFilterPanelPainter(View);
     }
 
     public class IndicatorObjectInfoArgs : DevExpress.Utils.Drawing.ObjectInfoArgs
@@ -522,6 +522,8 @@ namespace DevExpress.XtraGrid.Drawing
 
     public class SkinGridFilterPanelPainter : DevExpress.Utils.Drawing.ObjectPainter
     {
+        public SkinGridFilterPanelPainter(object provider) { Provider = provider; }
+        public object Provider { get; }
         protected virtual Rectangle CalcVisualBounds(DevExpress.XtraEditors.Drawing.FilterPanelInfoArgsBase e, Rectangle client) => client;
     }
 }
@@ -530,6 +532,8 @@ namespace DevExpress.XtraGrid.Views.WinExplorer
 {
     public class WinExplorerView : ColumnView
     {
+        public WinExplorerView() { }
+        public WinExplorerView(GridControl ownerGrid) { GridControl = ownerGrid; }
         public WinExplorerViewColumns ColumnSet { get; } = new WinExplorerViewColumns();
         public WinExplorerViewOptionsView OptionsView { get; } = new WinExplorerViewOptionsView();
         public WinExplorerViewOptionsBehavior OptionsBehavior { get; } = new WinExplorerViewOptionsBehavior();
@@ -607,7 +611,7 @@ namespace DevExpress.XtraGrid.Views.WinExplorer.Handler
 {
     public class WinExplorerViewHandler : DevExpress.XtraGrid.Views.Base.Handler.BaseViewHandler
     {
-        public WinExplorerViewHandler(WinExplorerView view) : base(view) { }
+        public WinExplorerViewHandler(BaseView view) : base(view) { }
         protected WinExplorerView WinExplorerView => (WinExplorerView)View;
     }
 }
@@ -628,5 +632,5 @@ namespace DevExpress.XtraGrid.Views.WinExplorer.ViewInfo
         public string Text { get; }
     }
 
-    public enum WinExplorerViewHitTest { None, Item }
+    public enum WinExplorerViewHitTest { None }
 }

@@ -124,7 +124,6 @@ namespace DevExpress.XtraLayout
     public class LayoutControlGroup : LayoutGroup
     {
         public LayoutControlItem AddItem() => AddItem(new LayoutControlItem());
-        public LayoutControlGroup AddGroup() => AddItem(new LayoutControlGroup());
     }
 
     public class TabbedGroup : BaseLayoutItem
@@ -194,9 +193,9 @@ namespace DevExpress.XtraLayout
     public delegate void LayoutTabPageChangedEventHandler(object sender, LayoutTabPageChangedEventArgs e);
     public delegate void LayoutTabPageChangingEventHandler(object sender, LayoutTabPageChangingEventArgs e);
     public delegate void LayoutGroupEventHandler(object sender, LayoutGroupEventArgs e);
-    public enum SizeConstraintsType { Default, SupportHorzAlignment, Custom }
+    public enum SizeConstraintsType { Default, Custom }
     public enum TextAlignModeItem { UseParentOptions, AutoSize, CustomSize, AutoSizeInLayoutControl }
-    public enum TextAlignModeGroup { UseParentOptions, AlignLocal, AlignWithChildren, AutoSize, CustomSize }
+    public enum TextAlignModeGroup { UseParentOptions, AlignLocal, AutoSize }
 }
 
 namespace DevExpress.XtraLayout.HitInfo
@@ -210,9 +209,9 @@ namespace DevExpress.XtraLayout.HitInfo
 
 namespace DevExpress.XtraLayout.Utils
 {
-    public enum LayoutVisibility { Always, Never, OnlyInCustomization, OnlyInRuntime }
-    public enum InsertType { Left, Right, Top, Bottom }
-    public enum Locations { Default, Top, Bottom, Left, Right }
+    public enum LayoutVisibility { Always, Never }
+    public enum InsertType { Left }
+    public enum Locations { Default, Top, Left, Right }
 
     public struct Padding
     {

@@ -29,16 +29,6 @@ namespace DevExpress.XtraPivotGrid
 
         internal void OnPrefilterChanged() => ActiveFilterCriteriaChanged?.Invoke(this, EventArgs.Empty);
 
-        /// <summary>Moves a field to another area, unless a FieldAreaChanging handler refuses.</summary>
-        public bool SetFieldArea(PivotGridField field, PivotArea area)
-        {
-            var args = new PivotAreaChangingEventArgs(field, area);
-            FieldAreaChanging?.Invoke(this, args);
-            if (!args.Allow) return false;
-            field.Area = area;
-            return true;
-        }
-
         public event EventHandler ActiveFilterCriteriaChanged;
         public event PivotAreaChangingEventHandler FieldAreaChanging;
         public event PopupMenuShowingEventHandler PopupMenuShowing;
@@ -101,6 +91,6 @@ namespace DevExpress.XtraPivotGrid
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
 
     public enum PivotArea { RowArea, ColumnArea, FilterArea, DataArea }
-    public enum PivotGridMenuType { Header, HeaderArea, FieldValue, Cell }
-    public enum AllowHideFieldsType { Never, Always, WhenCustomizationFormVisible }
+    public enum PivotGridMenuType { Header, HeaderArea }
+    public enum AllowHideFieldsType { Never, Always }
 }

@@ -27,5 +27,5 @@ namespace DevExpress.DataAccess.UI.Wizard
 {
     /// <summary>The kinds of data source the data source wizard offers (flags).</summary>
     [System.Flags]
-    public enum WizardDataSourceType { None = 0, Sql = 1, Entity = 2, Object = 4, Excel = 8, Federation = 16, Json = 32, XPObject = 64, MongoDB = 128 }
+    public enum WizardDataSourceType { None = 0 }
 }

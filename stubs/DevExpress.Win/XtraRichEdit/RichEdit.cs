@@ -42,8 +42,8 @@ namespace DevExpress.XtraRichEdit
         public System.Drawing.Color BackColor { get; set; }
     }
 
-    public enum DocumentCapability { Default, Disabled, Enabled, Hidden }
-    public enum RichEditViewType { PrintLayout, Draft, Simple }
+    public enum DocumentCapability { Default, Hidden }
+    public enum RichEditViewType { PrintLayout, Simple }
 }
 
 namespace DevExpress.XtraRichEdit.API.Native

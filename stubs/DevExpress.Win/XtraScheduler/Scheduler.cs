@@ -132,10 +132,10 @@ namespace DevExpress.XtraScheduler
         public TimeInterval Interval { get; }
     }
 
-    public enum SchedulerGroupType { None, Date, Resource }
-    public enum AppointmentSnapToCellsMode { Auto, Always, Never, Disabled }
-    public enum SchedulerCellAutoHeightMode { None, Limited, FitResourceContents }
-    public enum RangeControlDataDisplayType { Auto, Thumbnail, Number }
+    public enum SchedulerGroupType { None, Resource }
+    public enum AppointmentSnapToCellsMode { Auto, Never }
+    public enum SchedulerCellAutoHeightMode { None, FitResourceContents }
+    public enum RangeControlDataDisplayType { Auto, Number }
 }
 
 namespace DevExpress.XtraScheduler.Native
@@ -237,5 +237,5 @@ namespace DevExpress.XtraScheduler.Drawing
         public TimeInterval Interval { get; set; }
     }
 
-    public enum ScaleBasedRangeControlHitTest { None, Ruler, Scale }
+    public enum ScaleBasedRangeControlHitTest { None, Ruler }
 }

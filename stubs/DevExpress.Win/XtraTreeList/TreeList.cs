@@ -27,7 +27,7 @@ namespace DevExpress.XtraTreeList
         public object StateImageList { get; set; }
         public TreeListMultiSelection Selection { get; } = new TreeListMultiSelection();
         public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
-        public Form CustomizationForm { get; private set; }
+        public DevExpress.XtraEditors.Customization.CustomizationFormBase CustomizationForm { get; private set; }
         public TreeListOptionsBehavior OptionsBehavior { get; } = new TreeListOptionsBehavior();
         public TreeListOptionsFilter OptionsFilter { get; } = new TreeListOptionsFilter();
         public TreeListOptionsFind OptionsFind { get; } = new TreeListOptionsFind();
@@ -150,7 +150,6 @@ namespace DevExpress.XtraTreeList
         public bool ShowIndicator { get; set; } = true;
         public bool ShowAutoFilterRow { get; set; }
         public bool ShowFirstLines { get; set; } = true;
-        public bool ShowColumns { get; set; } = true;
         public bool ShowHorzLines { get; set; } = true;
         public bool ShowVertLines { get; set; } = true;
         public DefaultNodeCheckBoxStyle CheckBoxStyle { get; set; }
@@ -239,10 +238,10 @@ namespace DevExpress.XtraTreeList
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
 
     public enum HitInfoType { None, Empty, Column, Row, Cell, SelectImage, StateImage, Button, NodeCheckBox, RowIndent, RowIndicator }
-    public enum TreeListMultiSelectMode { RowSelect, CellSelect }
-    public enum DrawFocusRectStyle { None, CellFocus, RowFocus, RowFullFocus }
-    public enum RowImagesShowMode { Default, InIndent, InCell }
-    public enum DefaultNodeCheckBoxStyle { Default, Check, Radio }
+    public enum TreeListMultiSelectMode { RowSelect }
+    public enum DrawFocusRectStyle { None, RowFullFocus }
+    public enum RowImagesShowMode { Default, InCell }
+    public enum DefaultNodeCheckBoxStyle { Default, Check }
 }
 
 namespace DevExpress.XtraTreeList.Columns

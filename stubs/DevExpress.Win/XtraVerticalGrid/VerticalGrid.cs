@@ -82,9 +82,9 @@ namespace DevExpress.XtraVerticalGrid
         public PropertyDescriptorCollection Properties { get; set; }
     }
 
-    public enum FindPanelVisibility { Default, Always, Never }
-    public enum FindMode { Default, Always, FindClick }
-    public enum HitInfoTypeEnum { None, Row, RecordCellButton }
+    public enum FindPanelVisibility { Default, Always }
+    public enum FindMode { Default, Always }
+    public enum HitInfoTypeEnum { None, RecordCellButton }
     public enum MultiSelectMode { RowSelect, CellSelect }
 }
 
