@@ -92,7 +92,7 @@ namespace DevExpress.ExpressApp.Win.Editors
     public class StringPropertyEditor : DXPropertyEditor
     {
         public StringPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
-        public new StringEdit Control => (StringEdit)base.Control;
+        public new TextEdit Control => (TextEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemStringEdit();
         protected override object CreateControlCore() => base.CreateControlCore();
     }

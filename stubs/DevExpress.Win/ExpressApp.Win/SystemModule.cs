@@ -72,13 +72,6 @@ namespace DevExpress.ExpressApp.Win.SystemModule
     public class ConfigureSkinController : WindowController { }
     public class ToolbarVisibilityController : ViewController { }
 
-    /// <summary>Shows diagnostic information about the current window and view.</summary>
-    public class DiagnosticInfoController : WindowController
-    {
-        public DiagnosticInfoController() { DiagnosticInfo = new SingleChoiceAction(this, "DiagnosticInfo", PredefinedCategory.Tools); }
-        public SingleChoiceAction DiagnosticInfo { get; }
-    }
-
     public class EditModelController : WindowController
     {
         public EditModelController() { EditModelAction = new SimpleAction(this, "EditModel", PredefinedCategory.Tools); }

@@ -153,6 +153,7 @@ namespace DevExpress.ExpressApp.Win.Core
     {
         public abstract string LoadOption(string optionPath, string optionName);
         public abstract void SaveOption(string optionPath, string optionName, string optionValue);
+        public int LoadIntOption(string optionPath, string optionName, int defaultValue) => int.TryParse(LoadOption(optionPath, optionName), out var v) ? v : defaultValue;
     }
 
     public class SettingsStorageOnModel : SettingsStorage
@@ -217,8 +218,10 @@ namespace DevExpress.ExpressApp.Win.Templates.Ribbon
 namespace DevExpress.ExpressApp.Win.Templates.Bars.ActionControls
 {
     /// <summary>An action container shown as the item links of a bar item.</summary>
-    public class BarLinkActionControlContainer : IActionControlContainer
+    public class BarLinkActionControlContainer : IActionControlContainer, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
         public BarLinkActionControlContainer() { }
         public BarLinkActionControlContainer(string actionCategory, BarLinkContainerItem barContainerItem) { ActionCategory = actionCategory; BarContainerItem = barContainerItem; }
         public string ActionCategory { get; set; }
@@ -254,7 +257,7 @@ namespace DevExpress.ExpressApp.Win.Templates.Navigation
     public class SidePanelActionControlContainer : Component, ISupportInitialize, IActionControlContainer, IModelSynchronizable
     {
         public string ActionCategory { get; set; }
-        public object BarSubItemNavigationPane { get; set; }
+        public BarSubItem BarSubItemNavigationPane { get; set; }
         public object MenuManager { get; set; }
         public DevExpress.ExpressApp.Templates.ActionContainers.NavigationStyle NavigationStyle { get; set; }
         public DevExpress.XtraEditors.SidePanel SidePanel { get; set; }
@@ -269,6 +272,13 @@ namespace DevExpress.ExpressApp.Win.Templates.Navigation
     public class XafNavBarControl : DevExpress.XtraNavBar.NavBarControl
     {
         public event EventHandler ActiveGroupChanged;
+        public NavBarNavigationControl ActionControl { get; set; }
+    }
+
+    /// <summary>The action control a nav bar navigation shows its items through.</summary>
+    public class NavBarNavigationControl
+    {
+        public DevExpress.ExpressApp.Templates.ActionContainers.NavigationStyle NavigationStyle { get; set; }
     }
 
     public class XafAccordionControl : DevExpress.XtraBars.Navigation.AccordionControl { }

@@ -8,6 +8,8 @@ namespace DevExpress.XtraBars.Navigation
     public class AccordionControl : Control
     {
         public AccordionControlElementCollection Elements { get; } = new AccordionControlElementCollection();
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
     }
 
     public class AccordionControlElement

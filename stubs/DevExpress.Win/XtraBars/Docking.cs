@@ -15,6 +15,7 @@ namespace DevExpress.XtraBars.Docking
         public DockManager(IContainer container) { container?.Add(this); }
         public BarAndDockingController Controller { get; set; }
         public ContainerControl Form { get; set; }
+        public Docking2010.DocumentManager DocumentManager { get; set; }
         public Collection<string> TopZIndexControls { get; } = new StringCollection();
         public void BeginInit() { }
         public void EndInit() { }

@@ -20,6 +20,7 @@ namespace DevExpress.XtraEditors.Repository
         int updateLevel;
 
         public BaseEdit OwnerEdit { get; internal set; }
+        public virtual object Clone() { var c = (RepositoryItem)MemberwiseClone(); c.OwnerEdit = null; return c; }
         public string Name { get; set; }
         public bool ReadOnly { get => readOnly; set { readOnly = value; OnPropertiesChanged(); } }
         public bool AllowFocused { get; set; } = true;

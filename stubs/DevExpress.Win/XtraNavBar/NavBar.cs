@@ -9,6 +9,7 @@ namespace DevExpress.XtraNavBar
     public class NavBarControl : Control
     {
         public NavBarGroupCollection Groups { get; } = new NavBarGroupCollection();
+        public NavBarGroup ActiveGroup { get; set; }
     }
 
     public class NavBarGroup : Component

@@ -92,7 +92,10 @@ namespace DevExpress.XtraScheduler
 
     public class SchedulerDataStorage : Component { }
 
-    public class AppointmentViewInfoCustomizingEventArgs : EventArgs { }
+    public class AppointmentViewInfoCustomizingEventArgs : EventArgs
+    {
+        public DevExpress.XtraScheduler.Drawing.AppointmentViewInfo ViewInfo { get; set; }
+    }
 
     /// <summary>A scale of the timeline or range control: its caption format, width and whether it is shown.</summary>
     public class TimeScale
@@ -238,4 +241,10 @@ namespace DevExpress.XtraScheduler.Drawing
     }
 
     public enum ScaleBasedRangeControlHitTest { None, Ruler }
+
+    /// <summary>How an appointment is drawn (its Appointment waits for the non-UI scheduler core).</summary>
+    public class AppointmentViewInfo
+    {
+        public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
+    }
 }
