@@ -9,6 +9,8 @@ namespace VELTETOR.Enterprise
     {
         //Default
         VELTETOR = 0,
-        DevExpress = 1
+        DevExpress = 1,
+        // The project's own assemblies that hold the task-server jobs and notification handlers
+        Notifications = 2
     }
 }

@@ -25,7 +25,6 @@ using VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.StoredComponents;
 using VELTETOR.Enterprise.Xpo.Globalization.Data;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Configuration;
-using VELTETOR.Utils.Extensions;
 using VELTETOR.Utils.IO;
 using VELTETOR.Utils.Logging;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.Base;
@@ -36,7 +35,6 @@ using VELTETOR.Enterprise.BusinessModelling.Organization;
 using VELTETOR.Enterprise.Persistent.Impl.Security.ModelSerializer;
 using Microsoft.Extensions.Logging;
 using VELTETOR.Enterprise.Logging;
-using DevExpress.Data.Utils;
 
 namespace VELTETOR.Enterprise.DatabaseBuilder.Impl;
 
@@ -336,7 +334,7 @@ public class ElrivioDataBuilder
 				return null;
 			}
 
-			string conStr = connectionString.GetMasterConnectionString();
+			ConnectionString conStr = connectionString.GetMasterConnectionString();
 
 			return AdoWrapperRepository.Create(conStr);
 		}

@@ -1,8 +1,6 @@
 using System;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.Base.Security;
 using VELTETOR.Utils;
-using VELTETOR.Utils.Localization;
 using VELTETOR.Utils.Security;
 using VELTETOR.Enterprise.Xpo.DB;
 using VELTETOR.Enterprise.Xpo;

@@ -1,5 +1,4 @@
 using DevExpress.ExpressApp;
-using VELTETOR.Enterprise.Validation.BusinessRules;
 using VELTETOR.Enterprise.Validation.Results;
 using VELTETOR.Utils;
 using System;
@@ -19,7 +18,7 @@ namespace VELTETOR.Enterprise
 		{
 			string errorText = null;
 
-			var invalidResults = results?.Where(x => x.Result != ApplicationValidationResultType.Valid).ToArray();
+			var invalidResults = results?.Where(x => x.Result != ValidationResult.Valid).ToArray();
 			if (invalidResults != null && invalidResults.Any())
 			{
 				StringBuilder stringBuilder = new StringBuilder();
@@ -49,7 +48,7 @@ namespace VELTETOR.Enterprise
 			string errorText = null;
 
 			// Only results ranked above Valid produce text; null and valid results give null.
-			if (result != null && result.Result > ApplicationValidationResultType.Valid)
+			if (result != null && result.Result > ValidationResult.Valid)
 			{
 				errorText = result.ToPlainText(true);
 			}

@@ -6,7 +6,6 @@ using VELTETOR.Utils;
 using VELTETOR.Utils.Metadata;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
-using VELTETOR.Utils.Extensions;
 
 namespace VELTETOR.Enterprise;
 
@@ -18,8 +17,8 @@ public static class IHierarchySupportedExtension
 {
     public const char SEPARATOR_CHAR = '/';
     public const string SEPARATOR_STRING = "/";
-    public const string CALCULATING_HIERARCHICAL_GUID = $"IHierarchySupported." + nameof(CalculatingHierarchicalGuid);
-    public const string CALCULATING_FULL_HIERARCHY = $"IHierarchySupported." + nameof(CalculatingFullHierarchy);
+    public const string CALCULATING_HIERARCHICAL_GUID = "IHierarchySupported.CalculatingHierarchicalGuid";
+    public const string CALCULATING_FULL_HIERARCHY = "IHierarchySupported.CalculatingFullHierarchy";
 
     private static void RegisterTreeReferenceManager<T, TreeReferenceType>(IElrivioSession session, string parentPropertyName)
         where T : ElrivioBaseObject, IHierarchySupported

@@ -18,6 +18,7 @@ namespace VELTETOR.Enterprise
         public const string NullText = "NullText";
         public const string PropertyEditorType = "PropertyEditorType";
         public const string ItemTextVisibility = "ItemTextVisibility";
+        public const string IsVisibleInDashboards = "IsVisibleInDashboards";
     }
     /// <summary>
     /// Boolean values as text, in the casing bool.ToString produces.
@@ -26,5 +27,10 @@ namespace VELTETOR.Enterprise
     {
         public const string True = "True";
         public const string False = "False";
+
+        /// <summary>
+        /// Edit mask of nullable numeric members: none, so the editor accepts an empty value.
+        /// </summary>
+        public const string NullableNumericInputEditMask = "";
     }
 }

@@ -17,6 +17,6 @@ public static class ModelUiExtension
         SvgImageColor.Green => "#039C23",
         SvgImageColor.Red => "#D11C1C",
         SvgImageColor.Yellow => "#FFB115",
-        _ => throw VELTETOR.Utils.ElrivioNotSupportedException.Create(hexColor)
+        _ => throw ElrivioNotSupportedException.Create(hexColor)
     };
 }

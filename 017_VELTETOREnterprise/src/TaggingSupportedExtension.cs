@@ -5,7 +5,11 @@ using System;
 
 namespace VELTETOR.Enterprise;
 
-public static class TaggingSupportedExtension
+/// <summary>
+/// The tagging members that need this library's TagService; the tag collection members are in
+/// 028's TaggingSupportedExtension.
+/// </summary>
+public static class TaggingSupportedImplExtension
 {
     /// <summary>
     /// Platí pro typy tagů, které se budou vytvářet automaticky

@@ -103,7 +103,7 @@ namespace VELTETOR.Enterprise
                 if (currentObject == null && throwExceptionIfObjectByDataViewRecordCantBeFound) {                                       
                   // The key goes into the message only when the type has a key member and the
                   // record holds that column; otherwise the message shows an empty key.
-                  string keyMemberName = ((XpoDataViewRecord) obj).ObjectType.FindTypeInfo().Source.KeyMember?.Name;
+                  string keyMemberName = XpoCache.FindTypeInfo(((XpoDataViewRecord) obj).ObjectType).Source.KeyMember?.Name;
                   object key = keyMemberName != null && ((XpoDataViewRecord) obj).ContainsMember(keyMemberName)
                     ? ((XpoDataViewRecord) obj)[keyMemberName]
                     : null;
@@ -452,7 +452,7 @@ namespace VELTETOR.Enterprise
         public static void InitAggregatedCollection(this ListPropertyEditor listPropertyEditor) {
 					ElrivioArgumentException.ThrowIfNull(listPropertyEditor, nameof(listPropertyEditor));
 
-            ElrivioMemberInfo memberInfo = listPropertyEditor.MemberInfo?.ToElrivioMemberInfo(throwExceptionIfUnknown: true);
+            ElrivioMemberInfo memberInfo = listPropertyEditor.MemberInfo?.ToElrivioMemberInfo(true);
             // Members without either server criteria attribute are skipped, so no handlers are
             // attached to them; unknown members throw during the conversion.
             if (memberInfo != null && (memberInfo.XPServerCollectionSourceCriteriaAttribute != null || memberInfo.XPServerCollectionSourceCriteriaPropertyAttribute != null)) {
@@ -535,7 +535,7 @@ namespace VELTETOR.Enterprise
                     listPropertyEditor.ListView.AllowNew["XPServerCriteriaCollection"] = false;
                     listPropertyEditor.ListView.AllowEdit["XPServerCriteriaCollection"] = false;
 
-                    ElrivioMemberInfo memberInfo = listPropertyEditor.MemberInfo.ToElrivioMemberInfo(throwExceptionIfUnknown: true);
+                    ElrivioMemberInfo memberInfo = listPropertyEditor.MemberInfo.ToElrivioMemberInfo(true);
 
                     String key = null;
                     CriteriaOperator criteria = null;

@@ -9,6 +9,7 @@ using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Exceptions;
 using VELTETOR.Utils.Logging;
+using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;

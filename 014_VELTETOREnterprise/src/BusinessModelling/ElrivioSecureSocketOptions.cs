@@ -18,6 +18,10 @@ namespace VELTETOR.Enterprise.BusinessModelling
         //
         // Summary:
         //     The connection should use the STARTTLS command if the protocol supports it.
-        StartTls = 2
+        StartTls = 2,
+        //
+        // Summary:
+        //     The connection should use STARTTLS when the server offers it, else stay unsecured.
+        StartTlsWhenAvailable = 3
     }
 }

@@ -52,5 +52,10 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// Textovy CSV format.
         /// </summary>
         Csv = 0x100, //256
+        /// <summary>
+        /// Other names of the HTML and TXT formats.
+        /// </summary>
+        Html = Htm,
+        Text = Txt,
     }
 }

@@ -3,7 +3,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
     /// <summary>
     /// Object placed in a tree, with its calculated position in the hierarchy.
     /// </summary>
-    public interface IHierarchicalObject
+    public interface IHierarchicalObject : IGuidIdentifiedObject
     {
         /// <summary>
         /// Path of names from the root to this object.

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Data;
 using System.Collections.Generic;
-using DevExpress.Data.Mask;
 using DevExpress.Spreadsheet;
 using DevExpress.Xpo.Metadata;
 

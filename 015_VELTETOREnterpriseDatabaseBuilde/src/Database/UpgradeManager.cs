@@ -136,9 +136,9 @@ public class UpgradeManager
     private List<IUpdateScript> GetCSharpScripts(Assembly assembly)
     {
         var result = new List<IUpdateScript>();
-        // Every class implementing IUpdateScript is instantiated, abstract ones included, and each
-        // needs a public parameterless constructor.
-        var types = assembly.GetTypes().Where(x => x.IsClass && typeof(IUpdateScript).IsAssignableFrom(x));
+        // Every concrete class implementing IUpdateScript is instantiated, and each needs a public
+        // parameterless constructor.
+        var types = assembly.GetTypes().Where(x => x.IsClass && !x.IsAbstract && typeof(IUpdateScript).IsAssignableFrom(x));
         foreach (var type in types)
         {
             var script = Activator.CreateInstance(type!) as IUpdateScript;

@@ -27,7 +27,6 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
 using DevExpress.ExpressApp.Security;
-using VELTETOR.Enterprise.Xpo.ModuleCoreObjects;
 using DevExpress.ExpressApp.Editors;
 
 
@@ -389,7 +388,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
             entity.ModelSource(XpoModelSource.Both);
 
-            entity.Property<DateTime>(PropertyName.ApiToken.DateOfLastUse)
+            entity.Property<DateTime>(DateOfLastUsePropertyName)
                 .MemberType(ElrivioMemberType.Normal)
                 .Getter(x => x.DateOfLastUse)
                 .Setter((obj, value) => obj.DateOfLastUse = value)
@@ -397,7 +396,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .IsAuditable(false)
                 .IsNotifiable(false);
 
-            entity.Property<string>(PropertyName.ApiToken.HashedValue)
+            entity.Property<string>(HashedValuePropertyName)
                 .MemberType(ElrivioMemberType.Normal)
                 .Getter(x => x.HashedValue)
                 .Setter((obj, value) => obj.HashedValue = value)
@@ -405,7 +404,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .IsAuditable(false)
                 .IsNotifiable(false);
 
-            entity.Property<int>(PropertyName.ApiToken.Id)
+            entity.Property<int>(IdPropertyName)
                 .MemberType(ElrivioMemberType.Normal)
                 .Getter(x => x.Id)
                 .Setter((obj, value) => obj.Id = value)
@@ -413,7 +412,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .IsAuditable(false)
                 .IsNotifiable(false);
 
-            entity.Property<string>(PropertyName.ApiToken.Issuer)
+            entity.Property<string>(IssuerPropertyName)
                 .MemberType(ElrivioMemberType.Normal)
                 .Getter(x => x.Issuer)
                 .Setter((obj, value) => obj.Issuer = value)
@@ -421,7 +420,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .IsAuditable(false)
                 .IsNotifiable(false);
 
-            entity.Property<string>(PropertyName.ApiToken.Name)
+            entity.Property<string>(NamePropertyName)
                 .MemberType(ElrivioMemberType.Normal)
                 .Getter(x => x.Name)
                 .Setter((obj, value) => obj.Name = value)
@@ -430,7 +429,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .IsAuditable(false)
                 .IsNotifiable(false);
 
-            entity.Property<PermissionPolicyUser>(PropertyName.ApiToken.ApiTokenOwner)
+            entity.Property<PermissionPolicyUser>(ApiTokenOwnerPropertyName)
                 .MemberType(ElrivioMemberType.Normal)
                 .Association("ApiTokens-ApiTokenOwner", AssociationType.Default)
                 .Getter(x => x.ApiTokenOwner)

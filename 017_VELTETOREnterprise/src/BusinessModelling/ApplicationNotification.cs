@@ -3,17 +3,14 @@ using System.ComponentModel;
 using System.Linq;
 
 using DevExpress.ExpressApp;
-using DevExpress.ExpressApp.CloneObject;
 using DevExpress.ExpressApp.ConditionalAppearance;
 using DevExpress.ExpressApp.DC;
-using DevExpress.ExpressApp.ExpressionEditor;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Editors;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
 using DevExpress.Persistent.Base;
-using DevExpress.Persistent.BaseImpl;
 using DevExpress.Persistent.Validation;
 
 using VELTETOR.Enterprise.BusinessModelling;

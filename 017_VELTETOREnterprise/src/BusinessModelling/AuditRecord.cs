@@ -314,10 +314,10 @@ namespace VELTETOR.Enterprise.BusinessModelling
                     }
                     // The name is everything after the first pipe, so any further pipes stay in
                     // the name.
-                    name = new string(value.AsSpan(indexOfSeparator + 1));
+                    name = value.Substring(indexOfSeparator + 1);
                 } else if (indexOfSeparator == 0)
                 {
-                    name = new string(value.AsSpan(1));
+                    name = value.Substring(1);
                 }
             }
             return (index, name);

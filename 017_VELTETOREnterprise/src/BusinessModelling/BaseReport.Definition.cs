@@ -1,6 +1,5 @@
 using System;
 using DevExpress.Xpo;
-using VELTETOR.Enterprise.BusinessModelling.BaseImpl;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;

@@ -4,16 +4,12 @@ using DevExpress.Xpo;
 using System;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.Auditing;
-using VELTETOR.Enterprise.BusinessModelling.BaseImpl;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.BusinessModelling.SequentialGuids;
 using VELTETOR.Enterprise.BusinessModelling.Tags;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Scripting;
 using VELTETOR.Utils;
-using VELTETOR.Enterprise.BusinessModelling.General.CommonParameters;
 using DevExpress.ExpressApp.ReportsV2;
 
 namespace VELTETOR.Enterprise.BusinessModelling

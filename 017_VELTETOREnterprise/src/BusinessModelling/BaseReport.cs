@@ -12,7 +12,6 @@ using System.Linq;
 using System.Xml.Linq;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.BaseImpl;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.BusinessModelling.Tags;
@@ -24,8 +23,6 @@ using VELTETOR.Enterprise.Xpo.Validation.Rules;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
 using DevExpress.XtraReports.UI;
-using VELTETOR.Enterprise.BusinessModelling.General.CommonParameters;
-using DevExpress.XtraReports.Localization;
 
 namespace VELTETOR.Enterprise.BusinessModelling
 {
@@ -156,7 +153,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         {
             // Administrators and account types ranked above them return false. Every other user
             // returns true, including when no permission-policy user is found.
-            if ((this.ElrivioSession.GetCurrentUserFromSecurity() as IElrivioPermissionPolicyUser) is IElrivioPermissionPolicyUser user && (int)user.AccountType >= (int)ElrivioAccountType.Administrator)
+            if ((this.ElrivioSession.GetCurrentUserFromSecurity() as IElrivioPermissionPolicyUser) is IElrivioPermissionPolicyUser user && (int)user.AccountType >= (int)SecurityAccountType.Administrator)
             {
                 return false;
             }

@@ -1,7 +1,6 @@
 using System;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
-using DevExpress.Xpo.Model;
 using DevExpress.Data.Filtering;
 using System.ComponentModel;
 using System.Linq;

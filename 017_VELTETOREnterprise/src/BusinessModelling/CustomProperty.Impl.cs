@@ -1,6 +1,5 @@
 #pragma warning disable CA1303, CA1812, CS0618
 
-using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.BusinessModelling.UI;
@@ -10,7 +9,6 @@ using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
 using VELTETOR.Utils.Metadata;
-using VELTETOR.Utils.Metadata.Providers;
 
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;

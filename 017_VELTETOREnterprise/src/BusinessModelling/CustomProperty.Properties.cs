@@ -130,8 +130,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		[ValueConverter(typeof(GeneralDateTimeConverter))]
 		private DateTime dateInsert;
 
-		[ModelDefault(ElrivioModelDefaultNames.DisplayFormat, ElrivioFormat.CustomDateTime.GeneralDateTimeFormat)]
-		[ModelDefault(ElrivioModelDefaultNames.EditMask, ElrivioFormat.CustomDateTime.GeneralDateTimeFormat)]
+		[ModelDefault(ModelDefaultProperty.DisplayFormat, ElrivioFormat.CustomDateTime.GeneralDateTimeFormat)]
+		[ModelDefault(ModelDefaultProperty.EditMask, ElrivioFormat.CustomDateTime.GeneralDateTimeFormat)]
 		[ElrivioVisibleInDetailView(false)]
 		[ElrivioVisibleInListView(false)]
 		[ElrivioVisibleInLookupListView(false)]
@@ -150,8 +150,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		[ValueConverter(typeof(GeneralDateTimeConverter))]
 		private DateTime dateUpdate;
 
-		[ModelDefault(ElrivioModelDefaultNames.DisplayFormat, ElrivioFormat.CustomDateTime.GeneralDateTimeFormat)]
-		[ModelDefault(ElrivioModelDefaultNames.EditMask, ElrivioFormat.CustomDateTime.GeneralDateTimeFormat)]
+		[ModelDefault(ModelDefaultProperty.DisplayFormat, ElrivioFormat.CustomDateTime.GeneralDateTimeFormat)]
+		[ModelDefault(ModelDefaultProperty.EditMask, ElrivioFormat.CustomDateTime.GeneralDateTimeFormat)]
 		[ElrivioVisibleInDetailView(false)]
 		[ElrivioVisibleInListView(false)]
 		[ElrivioVisibleInLookupListView(false)]
@@ -286,8 +286,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		[ElrivioVisibleInListView(false)]
 		[ElrivioVisibleInLookupListView(false)]
 		[Key(autoGenerate: true)]
-		[ModelDefault(ElrivioModelDefaultNames.DisplayFormat, "#,0.##")]
-		[ModelDefault(ElrivioModelDefaultNames.EditMask, "")]
+		[ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##")]
+		[ModelDefault(ModelDefaultProperty.EditMask, "")]
 		public int Id
 		{
 			get => id;
@@ -309,7 +309,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		[ElrivioVisibleInListView(false)]
 		[ElrivioVisibleInLookupListView(false)]
 		[IndexedAttribute("GCRecord", Unique = true)]
-		[ModelDefault(ElrivioModelDefaultNames.AllowEdit, ElrivioModelDefaultValues.False)]
+		[ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
 		[NonCloneable]
 		[Size(IdOriginalPropertySize)]
 		[LocalizableData(false)]
@@ -352,7 +352,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		[ElrivioVisibleInLookupListView(false)]
 		[IgnoreSystemObjectValidation]
 		[LockingDisabled]
-		[ModelDefault(ElrivioModelDefaultNames.AllowEdit, ElrivioModelDefaultValues.False)]
+		[ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
 		[NonCloneable]
 		[Size(ObjectLastUpdateAuthorNamePropertySize)]
 		public string ObjectLastUpdateAuthorName
@@ -372,9 +372,9 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		[ElrivioVisibleInDetailView(false)]
 		[ElrivioVisibleInListView(false)]
 		[ElrivioVisibleInLookupListView(false)]
-		[ModelDefault(ElrivioModelDefaultNames.AllowEdit, ElrivioModelDefaultValues.False)]
-		[ModelDefault(ElrivioModelDefaultNames.DisplayFormat, "#,0.##")]
-		[ModelDefault(ElrivioModelDefaultNames.EditMask, "")]
+		[ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
+		[ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##")]
+		[ModelDefault(ModelDefaultProperty.EditMask, "")]
 		[NonCloneable]
 		public int? ObjectOwnerId
 		{
@@ -395,7 +395,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		[ElrivioVisibleInDetailView(false)]
 		[ElrivioVisibleInListView(false)]
 		[ElrivioVisibleInLookupListView(false)]
-		[ModelDefault(ElrivioModelDefaultNames.AllowEdit, ElrivioModelDefaultValues.False)]
+		[ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
 		[NonCloneable]
 		[Size(ObjectOwnerNamePropertySize)]
 		public string ObjectOwnerName
@@ -494,7 +494,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		[Browsable(false)]
 		[PersistentAlias(nameof(calculatedPredefinedValues))]
 		public string? CalculatedPredefinedValues
-			=> this.GetCalculatedPropertyValue(ref calculatedPredefinedValues);
+			=> this.GetCalculatedPropertyValue(CalculatedPredefinedValuesPropertyName, ref calculatedPredefinedValues);
 
 		#endregion CalculatedPredefinedValues
 

@@ -10,7 +10,6 @@ using VELTETOR.Enterprise.Xpo.Validation.Rules;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
 using VELTETOR.Utils.Metadata;
-using VELTETOR.Utils.Metadata.Providers;
 
 using DevExpress.Data.Filtering;
 using DevExpress.ExpressApp.Model;
@@ -165,7 +164,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 					}
 					else
 					{
-						return JsonValue.Create(DefaultValue!.ConvertToTypeFromNotNull<int>());
+						return JsonValue.Create(DefaultConverter.ConvertToTypeFromNotNull<int>(DefaultValue!));
 					}
 				}
 				else if (DataType == CustomPropertyDataType.Double)
@@ -176,7 +175,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 					}
 					else
 					{
-						return JsonValue.Create(DefaultValue!.ConvertToTypeFromNotNull<double>());
+						return JsonValue.Create(DefaultConverter.ConvertToTypeFromNotNull<double>(DefaultValue!));
 					}
 				}
 				else if (DataType == CustomPropertyDataType.String)
@@ -207,7 +206,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
 						if (obj is not null)
 						{
-							obj.ConvertToTypeFromNotNull<DateTime>();
+							DefaultConverter.ConvertToTypeFromNotNull<DateTime>(obj);
 							return JsonValue.Create("DT_Criteria|" + DefaultValue);
 						}
 					}
@@ -226,7 +225,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 					{
 						// Last fallback. If this conversion throws, the outer catch reports the
 						// value as unparsable.
-						return JsonValue.Create(DefaultValue!.ConvertToTypeFromNotNull<DateTime>());
+						return JsonValue.Create(DefaultConverter.ConvertToTypeFromNotNull<DateTime>(DefaultValue!));
 					}
 				}
 			}

@@ -5,15 +5,9 @@ using DevExpress.Persistent.Base;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.Domain;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.BusinessModelling.Identity;
-using VELTETOR.Enterprise.BusinessModelling.Interfaces;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.AuditTrail;
-using VELTETOR.Enterprise.Xpo.AuditTrail.Attributes;
-using VELTETOR.Enterprise.Xpo.DataManagement;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
@@ -21,8 +15,6 @@ using VELTETOR.Utils;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using IIdOriginalSupported = VELTETOR.Enterprise.BusinessModelling.Interfaces.IIdOriginalSupported;
-using IObjectOwnerAndLastAuthor = VELTETOR.Enterprise.BusinessModelling.Interfaces.IObjectOwnerAndLastAuthor;
 
 namespace VELTETOR.Enterprise.BusinessModelling
 {
@@ -363,7 +355,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public override void InitializePersistentPropertyCalculations(CalculatedProperty property)
         {
             bool handled = true;
-            switch (property.Name)
+            switch (property.PropertyName)
             {
                 default:
                     handled = false;
@@ -393,44 +385,44 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 // The timestamps and the owner/editor fields are excluded from auditing and
                 // notification. Otherwise every save would log its own bookkeeping changes.
-                EntityPropertyBuilder<DateTime> propertyBuilder = entityBuilder.Property<DateTime>(DateInsertPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.DateInsert).ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+                PropertyBuilder<CustomPropertyCategory, DateTime> propertyBuilder = entityBuilder.Property<DateTime>(DateInsertPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.DateInsert).ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             }
             {
-                EntityPropertyBuilder<DateTime> propertyBuilder = entityBuilder.Property<DateTime>(DateUpdatePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.DateUpdate).ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+                PropertyBuilder<CustomPropertyCategory, DateTime> propertyBuilder = entityBuilder.Property<DateTime>(DateUpdatePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.DateUpdate).ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             }
             {
-                EntityPropertyBuilder<string> propertyBuilder = entityBuilder.Property<string>(DescriptionPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.Description).Setter((obj, value) => obj.Description = value).Size(DescriptionPropertySize).IsAuditable(true).IsNotifiable(true);
+                PropertyBuilder<CustomPropertyCategory, string> propertyBuilder = entityBuilder.Property<string>(DescriptionPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.Description).Setter((obj, value) => obj.Description = value).Size(DescriptionPropertySize).IsAuditable(true).IsNotifiable(true);
             }
             {
                 // The Guid is audited but not notified, and it is non-cloneable, so a cloned
                 // record keeps the Guid it was given at construction.
-                EntityPropertyBuilder<Guid> propertyBuilder = entityBuilder.Property<Guid>(GuidPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.Guid).Setter((obj, value) => obj.Guid = value).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
+                PropertyBuilder<CustomPropertyCategory, Guid> propertyBuilder = entityBuilder.Property<Guid>(GuidPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.Guid).Setter((obj, value) => obj.Guid = value).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
             }
             {
                 // The key is mapped to smallint, so ids are limited to the range -32768..32767,
                 // even though the CLR property is an int.
-                EntityPropertyBuilder<int> propertyBuilder = entityBuilder.Property<int>(IdPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.Id).Setter((obj, value) => obj.Id = value).Key(true).IsAuditable(false).IsNotifiable(false).DbType("smallint");
+                PropertyBuilder<CustomPropertyCategory, int> propertyBuilder = entityBuilder.Property<int>(IdPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.Id).Setter((obj, value) => obj.Id = value).Key(true).IsAuditable(false).IsNotifiable(false).DbType("smallint");
             }
             {
-                EntityPropertyBuilder<string> propertyBuilder = entityBuilder.Property<string>(IdOriginalPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.IdOriginal).Setter((obj, value) => obj.IdOriginal = value).Size(IdOriginalPropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
+                PropertyBuilder<CustomPropertyCategory, string> propertyBuilder = entityBuilder.Property<string>(IdOriginalPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.IdOriginal).Setter((obj, value) => obj.IdOriginal = value).Size(IdOriginalPropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
             }
             {
-                EntityPropertyBuilder<string> propertyBuilder = entityBuilder.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.Name).Setter((obj, value) => obj.Name = value).Size(NamePropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
+                PropertyBuilder<CustomPropertyCategory, string> propertyBuilder = entityBuilder.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.Name).Setter((obj, value) => obj.Name = value).Size(NamePropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
             }
             {
-                EntityPropertyBuilder<string> propertyBuilder = entityBuilder.Property<string>(ObjectLastUpdateAuthorNamePropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.ObjectLastUpdateAuthorName).Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value).Size(ObjectLastUpdateAuthorNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+                PropertyBuilder<CustomPropertyCategory, string> propertyBuilder = entityBuilder.Property<string>(ObjectLastUpdateAuthorNamePropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.ObjectLastUpdateAuthorName).Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value).Size(ObjectLastUpdateAuthorNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             }
             {
-                EntityPropertyBuilder<Nullable<int>> propertyBuilder = entityBuilder.Property<Nullable<int>>(ObjectOwnerIdPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.ObjectOwnerId).Setter((obj, value) => obj.ObjectOwnerId = value).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+                PropertyBuilder<CustomPropertyCategory, Nullable<int>> propertyBuilder = entityBuilder.Property<Nullable<int>>(ObjectOwnerIdPropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.ObjectOwnerId).Setter((obj, value) => obj.ObjectOwnerId = value).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             }
             {
-                EntityPropertyBuilder<string> propertyBuilder = entityBuilder.Property<string>(ObjectOwnerNamePropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.ObjectOwnerName).Setter((obj, value) => obj.ObjectOwnerName = value).Size(ObjectOwnerNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+                PropertyBuilder<CustomPropertyCategory, string> propertyBuilder = entityBuilder.Property<string>(ObjectOwnerNamePropertyName).MemberType(ElrivioMemberType.Attribute).Getter(x => x.ObjectOwnerName).Setter((obj, value) => obj.ObjectOwnerName = value).Size(ObjectOwnerNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             }
             {
                 // This is the one side of the "CustomProperties-CustomPropertyCategory"
                 // association. The name must match the association attribute on the
                 // CustomProperties property and on CustomProperty.
-                EntityPropertyBuilder<XPCollection<CustomProperty>> propertyBuilder = entityBuilder.Property<XPCollection<CustomProperty>>(CustomPropertiesPropertyName).Association("CustomProperties-CustomPropertyCategory", AssociationType.List).Getter(x => x.CustomProperties);
+                PropertyBuilder<CustomPropertyCategory, XPCollection<CustomProperty>> propertyBuilder = entityBuilder.Property<XPCollection<CustomProperty>>(CustomPropertiesPropertyName).Association("CustomProperties-CustomPropertyCategory", AssociationType.List).Getter(x => x.CustomProperties);
             }
         }
         #endregion Generated Code

@@ -25,5 +25,13 @@ namespace VELTETOR.Enterprise.BusinessModelling
         Double = 3,
         [ImageName("Enum_CustomPropertyDataType_DateTime")]
         DateTime = 4,
+        /// <summary>
+        /// Other names of the values above.
+        /// </summary>
+        Text = String,
+        NumberInteger = Integer,
+        NumberDouble = Double,
+        Amount = Double,
+        Date = DateTime,
     }
 }

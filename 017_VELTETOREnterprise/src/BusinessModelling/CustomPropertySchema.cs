@@ -1,7 +1,6 @@
 using DevExpress.Data.Filtering;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.ConditionalAppearance;
-using DevExpress.ExpressApp.DataAnnotations;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Utils;
 using DevExpress.Persistent.Base;
@@ -9,10 +8,7 @@ using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.CustomProperties;
-using VELTETOR.Enterprise.BusinessModelling.Filter;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.BusinessModelling.Notifications;
-using VELTETOR.Enterprise.BusinessModelling.Providers;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.BusinessModelling.Tags;
 using VELTETOR.Enterprise.Persistent.Impl.Localization;
@@ -264,6 +260,60 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public LoadCustomPropertySchemaResult LoadSchema(CustomPropertySchema sourceSchema)
         {
             return LoadSchema(new CustomPropertySchema[] { sourceSchema });
+        }
+
+        // Copies the custom properties of the source schemas, with their predefined items, into
+        // this schema. A property is skipped when its schema supports a type this schema's type
+        // does not derive from (its expressions name members this type may lack), or when this
+        // schema already has a property with its code.
+        public LoadCustomPropertySchemaResult LoadSchema(CustomPropertySchema[] sourceSchemas)
+        {
+            var result = new LoadCustomPropertySchemaResult();
+            var targetType = SupportedObjectType?.SystemType;
+            foreach (var sourceSchema in sourceSchemas)
+            {
+                var sourceType = sourceSchema.SupportedObjectType?.SystemType;
+                foreach (var source in sourceSchema.CustomProperties.ToArray())
+                {
+                    if ((sourceType != null && (targetType == null || !sourceType.IsAssignableFrom(targetType)))
+                        || CustomProperties.Any(x => x.Code == source.Code))
+                    {
+                        result.SkippedProperties.Add(source);
+                        continue;
+                    }
+
+                    var copy = new CustomProperty(Session)
+                    {
+                        AllowOnlyPredefinedItems = source.AllowOnlyPredefinedItems,
+                        Code = source.Code,
+                        CronExpression = source.CronExpression,
+                        CustomPropertyCategory = source.CustomPropertyCategory,
+                        DataType = source.DataType,
+                        DefaultValue = source.DefaultValue,
+                        Description = source.Description,
+                        DisplayFormat = source.DisplayFormat,
+                        EditMask = source.EditMask,
+                        Expression = source.Expression,
+                        Name = source.Name,
+                        PropertyType = source.PropertyType,
+                        ReadOnly = source.ReadOnly,
+                        TargetCriteria = source.TargetCriteria,
+                        WriteLastCalculationDate = source.WriteLastCalculationDate,
+                        CustomPropertySchema = this
+                    };
+                    foreach (var item in source.CustomPropertyItems)
+                    {
+                        _ = new CustomPropertyItem(Session)
+                        {
+                            Name = item.Name,
+                            Description = item.Description,
+                            CustomProperty = copy
+                        };
+                    }
+                }
+            }
+
+            return result;
         }
 
         #endregion

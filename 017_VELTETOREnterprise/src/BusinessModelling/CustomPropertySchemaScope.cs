@@ -19,5 +19,10 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// </summary>
         [ImageName("Enum_CustomPropertySchemaScope_Shared")]
         Shared = 1,
+        /// <summary>
+        /// Other names of Exclusive: a schema linked to its one owner (a record or a single property).
+        /// </summary>
+        Linked = Exclusive,
+        PropertyScope = Exclusive,
     }
 }

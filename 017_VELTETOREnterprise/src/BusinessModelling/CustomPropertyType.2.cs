@@ -25,5 +25,13 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// </summary>
         [ImageName("Enum_CustomPropertyType_Expression")]
         Expression = 2,
+        /// <summary>
+        /// Other names: a standard (or object) property holds direct input, a calculated one is
+        /// calculated into the json, and a path property is evaluated on each access.
+        /// </summary>
+        Standard = Json,
+        Object = Json,
+        Calculated = CalculatedJson,
+        Path = Expression,
     }
 }

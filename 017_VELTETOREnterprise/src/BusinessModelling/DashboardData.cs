@@ -37,7 +37,7 @@ namespace VELTETOR.Enterprise.BusinessModelling;
 	DevExpress.ExpressApp.ConditionalAppearance.AppearanceItemType.LayoutItem, Visibility = DevExpress.ExpressApp.Editors.ViewItemVisibility.Show,
 	Criteria = "VisibilityMode != 2", 
 	TargetItems = "SharedVisibility")]
-[DisplayName("Dashboard")]
+[System.ComponentModel.DisplayName("Dashboard")]
 [ImageName("BO_DashboardData")]
 [XafDefaultProperty(nameof(Name))]
 [DeferredDeletion(true)]

@@ -6,7 +6,6 @@ namespace VELTETOR.Enterprise.BusinessModelling
     using VELTETOR.Enterprise.BusinessModelling.Attributes;
     using VELTETOR.Enterprise.BusinessModelling.General;
     using VELTETOR.Enterprise.Xpo;
-    using VELTETOR.Enterprise.Xpo.Expressions;
     using VELTETOR.Enterprise.Xpo.Model;
     using VELTETOR.Enterprise.Xpo.Model.Core;
     using VELTETOR.Utils.Metadata;

@@ -222,7 +222,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                                 document.DateUpdate.ToString());
                 sb.Append('\n');
                 sb.AppendFormat(LocalizationResource.VELTETOR_ELRIVIO_BusinessModelling_DocumentManagementV2_Document_GetFormattedTooltip_FileType,
-                                document.FileType.FindTranslation());
+                                XpoCache.FindTranslation(document.FileType));
                 // Size zero or less is taken as unknown and is not shown.
                 if (document.Size > 0)
                 {

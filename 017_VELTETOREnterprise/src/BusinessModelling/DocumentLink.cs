@@ -16,12 +16,10 @@ using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Compatibility;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
-using VELTETOR.Utils.Reflection;
 
 namespace VELTETOR.Enterprise.BusinessModelling
 {

@@ -8,7 +8,6 @@ namespace VELTETOR.Enterprise.BusinessModelling
     using DevExpress.Xpo;
     using DevExpress.Xpo.DB;
     using DevExpress.Xpo.Metadata;
-    using VELTETOR.Enterprise.BusinessModelling.Localization;
     using VELTETOR.Enterprise.Xpo;
     using VELTETOR.Enterprise.Xpo.Model;
     using VELTETOR.Enterprise.Xpo.Model.Core;

@@ -192,8 +192,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region DateInsert
 
-        [ModelDefault(nameof(FormattingAttribute.DisplayFormat), "G")]
-        [ModelDefault(nameof(FormattingAttribute.EditMask), "G")]
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "G")]
+        [ModelDefault(ModelDefaultProperty.EditMask, "G")]
         [NonCloneable]
         [PersistentAlias(nameof(dateInsert))]
         [ReadOnlyPersistentProperty]
@@ -212,8 +212,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region DateUpdate
 
-        [ModelDefault(nameof(FormattingAttribute.DisplayFormat), "G")]
-        [ModelDefault(nameof(FormattingAttribute.EditMask), "G")]
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "G")]
+        [ModelDefault(ModelDefaultProperty.EditMask, "G")]
         [IgnoreSystemObjectValidation]
         [LockingDisabled]
         [NonCloneable]
@@ -284,8 +284,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ElrivioVisibleInLookupListView(false)]
         [ElrivioVisibleInListView(false)]
         [Key(true)]
-        [ModelDefault(nameof(FormattingAttribute.DisplayFormat), "#,0.##")]
-        [ModelDefault(nameof(FormattingAttribute.EditMask), "")]
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##")]
+        [ModelDefault(ModelDefaultProperty.EditMask, "")]
         public int Id
         {
             get
@@ -405,8 +405,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
         #region ObjectOwnerId
 
         [ModelDefault("AllowEdit", "False")]
-        [ModelDefault(nameof(FormattingAttribute.DisplayFormat), "#,0.##")]
-        [ModelDefault(nameof(FormattingAttribute.EditMask), "")]
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##")]
+        [ModelDefault(ModelDefaultProperty.EditMask, "")]
         [NonCloneable]
         [ElrivioVisibleInDetailView(false)]
         [ElrivioVisibleInLookupListView(false)]

@@ -18,7 +18,7 @@ public static class ElrivioVisibilityHelper
         }
         
         // Admin and every account type ranked above it see all documents.
-        if (user.AccountType >= AccountType.Admin)
+        if (user.AccountType >= SecurityAccountType.Admin)
         {
             return CriteriaOperator.Parse("True");
         }
@@ -33,8 +33,8 @@ public static class ElrivioVisibilityHelper
         }
         
         CriteriaOperator isOwnerCriteria = new BinaryOperator(propertyPath + "ObjectOwner.Id", user.Id, BinaryOperatorType.Equal);
-        CriteriaOperator isPublicCriteria = new BinaryOperator(propertyPath + "VisibilityMode", (byte)ElrivioDocFileVisibilityModeEnum.Public, BinaryOperatorType.Equal);
-        CriteriaOperator isSelectedCriteria = new BinaryOperator(propertyPath + "VisibilityMode", (byte)ElrivioDocFileVisibilityModeEnum.Selected, BinaryOperatorType.Equal);
+        CriteriaOperator isPublicCriteria = new BinaryOperator(propertyPath + "VisibilityMode", (byte)ElrivioVisibilityMode.Public, BinaryOperatorType.Equal);
+        CriteriaOperator isSelectedCriteria = new BinaryOperator(propertyPath + "VisibilityMode", (byte)ElrivioVisibilityMode.Shared, BinaryOperatorType.Equal);
         // Matches when any visibility link names the user directly, or names a role that has a
         // user-to-role link for this user; links without a role skip the role check.
         CriteriaOperator isSelectedAndSelectedCriteria = CriteriaOperator.Parse(

@@ -6,7 +6,7 @@ namespace VELTETOR.Enterprise.BusinessModelling;
 /// </summary>
 public interface ICommentsSupported : IPersistentPropertyCalculatorOwner, IGuidIdentifiedEditableObject, IGuidIdentifiedObject
 {
-    [Aggregated, Association(nameof(Comment.PersistentObject), typeof(Comment))]
+    [Aggregated, Association("PersistentObject", typeof(Comment))]
     IEnumerable<Comment> Comments { get; }
 
     /// <summary>

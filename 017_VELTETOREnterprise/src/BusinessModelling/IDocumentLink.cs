@@ -9,7 +9,7 @@ public interface IDocumentLink : IDocumentProvider
     string GetOwnerPropertyName();
     IDocumentsSupported GetOwner();
 
-    [Size(Document.AnnotationSizeDefinition)]
+    [Size(DocumentLink.AnnotationPropertySize)]
     string Annotation { get; set; }
 
     /// <summary>

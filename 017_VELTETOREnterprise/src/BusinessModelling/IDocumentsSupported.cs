@@ -7,7 +7,7 @@ public interface IDocumentsSupported : IGuidIdentifiedObject, IPersistentPropert
 {
     bool HasDocuments { get; }
 
-    [Association(nameof(DocumentLink.Owner), typeof(DocumentLink))]
+    [Association("Owner", typeof(DocumentLink))]
     [Aggregated]
     IEnumerable<DocumentLink> DocumentLinks { get; }
 

@@ -4,7 +4,7 @@ namespace VELTETOR.Enterprise.BusinessModelling;
 /// Tree node whose full path, short path, hierarchical id and level are calculated values refreshed
 /// when everything is saved.
 /// </summary>
-public interface IHierarchySupported : ITreeNode, IPersistentPropertyCalculatorOwner, IHierarchySupportedProvider
+public interface IHierarchySupported : ITreeNode, IPersistentPropertyCalculatorOwner, IHierarchySupportedProvider, IHierarchicalObject
 {
     /// <summary>
     /// These members hide the ITreeNode ones so they use the hierarchy types.

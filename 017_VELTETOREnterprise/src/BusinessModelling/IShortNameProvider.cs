@@ -4,18 +4,14 @@ using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using VELTETOR.Enterprise.BusinessModelling.NotificationManagement;
 using VELTETOR.Enterprise.BusinessModelling.UI;
-using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication;
 using VELTETOR.Enterprise.Persistent.Impl.Security;
-using DevExpress.ExpressApp.Security.ClientServer;
 using System.Security.Cryptography.X509Certificates;
 using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling;
 using DevExpress.ExpressApp;
-using VELTETOR.Enterprise.BusinessModelling.SecurityModelSerializer;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Xpo.Metadata;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.BusinessModelling.Notifications;
 
 namespace VELTETOR.Enterprise.BusinessModelling
 {

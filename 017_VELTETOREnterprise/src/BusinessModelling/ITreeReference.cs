@@ -2,8 +2,6 @@ using DevExpress.ExpressApp.Utils;
 using DevExpress.Xpo.Metadata;
 using DevExpress.Xpo.Metadata.Helpers;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.BusinessModelling.Xpo;
-using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling.Hierarchy;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils.Metadata;
 

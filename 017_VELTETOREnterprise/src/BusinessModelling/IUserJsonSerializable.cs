@@ -9,7 +9,12 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// <summary>
         /// Provides the opportunity to extend the default model.
         /// </summary>
+#if NETFRAMEWORK
+        // .NET Framework has no default interface members: implementers supply it.
+        BusinessModelType? TargetType { get; }
+#else
         public BusinessModelType? TargetType => null;
+#endif
 
 
         public void UpdateByJsonObject(JsonObject jsonObject);

@@ -8,7 +8,6 @@ using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.UI;
-using VELTETOR.Enterprise.BusinessModelling.Xpo;
 using DevExpress.Xpo.Metadata.Helpers;
 using DevExpress.ExpressApp.Security;
 using DevExpress.Xpo.Metadata;

@@ -2,7 +2,7 @@ using VELTETOR.Enterprise.Xpo;
 
 namespace VELTETOR.Enterprise.BusinessModelling;
 
-public interface IWorkflowSupported : IWorkflowObjectProvider
+public interface IWorkflowSupported : IWorkflowObjectProvider, IInt32IdentifiedObject, IDateCreated
 {
     public DateTime LastTransitionDate { get; set; }
     public double LastTransitionDuration { get; }
@@ -11,6 +11,12 @@ public interface IWorkflowSupported : IWorkflowObjectProvider
 
     public WorkflowStatus CurrentWorkflowStatus { get; set; }
 
+#if NETFRAMEWORK
+    // .NET Framework has no default interface members: implementers supply these.
+    void BeforeWorkflowTransition(WorkflowTransition workflowTransition);
+    void AfterWorkflowTransition(WorkflowTransition workflowTransition);
+    Workflow? FindSpecializedWorkflowForCurrentObject();
+#else
     /// <summary>
     /// Both hooks are empty by default, so implementers override only the side of a transition they
     /// need.
@@ -22,4 +28,5 @@ public interface IWorkflowSupported : IWorkflowObjectProvider
     /// Null means no specialized workflow applies to this object.
     /// </summary>
     public Workflow? FindSpecializedWorkflowForCurrentObject() => null;
+#endif
 }

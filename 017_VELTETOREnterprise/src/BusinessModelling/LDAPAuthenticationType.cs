@@ -32,6 +32,16 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ImageName("Enum_LDAPAuthenticationType_External")]
         External,
         [ImageName("Enum_LDAPAuthenticationType_Kerberos")]
-        Kerberos
+        Kerberos,
+
+        /// <summary>
+        /// No type chosen: anonymous binding, the zero default.
+        /// </summary>
+        Unspecified = Anonymous,
+
+        /// <summary>
+        /// Binding with user name and password, meant for an ldaps:// (SSL) host.
+        /// </summary>
+        SchemedSslOnly = Basic
     }
 }

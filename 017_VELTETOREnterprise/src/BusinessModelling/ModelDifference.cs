@@ -16,7 +16,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Helpers;
 using VELTETOR.Enterprise.Xpo.Metadata;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;

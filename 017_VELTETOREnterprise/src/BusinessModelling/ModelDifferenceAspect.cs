@@ -3,7 +3,6 @@ namespace VELTETOR.Enterprise.BusinessModelling {
     using VELTETOR.Enterprise.BusinessModelling.General;
     using VELTETOR.Enterprise.BusinessModelling.Security;
     using VELTETOR.Enterprise.Xpo;
-    using VELTETOR.Enterprise.Xpo.Extensions;
     using VELTETOR.Enterprise.Xpo.Model;
     using VELTETOR.Enterprise.Xpo.Model.Core;
     using VELTETOR.Enterprise.Xpo.ValueConverters;

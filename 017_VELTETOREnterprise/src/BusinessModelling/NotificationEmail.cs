@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using DevExpress.Persistent.Base;
-using DevExpress.Persistent.BaseImpl;
 using DevExpress.Xpo;
 using DevExpress.ExpressApp.Model;
 using DevExpress.Persistent.Validation;

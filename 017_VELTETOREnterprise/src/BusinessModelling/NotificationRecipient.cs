@@ -7,7 +7,6 @@ using DevExpress.Persistent.Base;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Criteria;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;

@@ -505,7 +505,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             // the NotificationTemplate side, or the link will not pair up.
             entityBuilder.Property<XPCollection<NotificationTemplate>>(NotificationTemplatesPropertyName)
                 .Association("NotificationTemplates-NotificationTemplateHeader",
-                    Core.AssociationType.DictionaryOneToMany).Getter(x => x.NotificationTemplates);
+                    AssociationType.DictionaryOneToMany).Getter(x => x.NotificationTemplates);
         }
 
         #endregion

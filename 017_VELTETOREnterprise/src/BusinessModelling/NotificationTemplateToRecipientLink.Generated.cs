@@ -196,7 +196,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 // Only property changes with a template as old value are handled here; a null old
                 // value (first assignment) has no list to refresh.
                 case NotificationTemplatePropertyName
-                    when memberInfo is ElrivioPropertyInfo && oldValue is NotificationTemplate oldRefObject:
+                    when memberInfo.IsProperty && oldValue is NotificationTemplate oldRefObject:
                 {
                     if (oldRefObject is IPersistentPropertyCalculatorOwner o)
                     {
@@ -208,7 +208,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
             // Runs after the switch rather than inside it, so a change from one template to
             // another refreshes both; a null new value registers nothing.
-            if (propertyName == NotificationTemplatePropertyName && memberInfo is ElrivioPropertyInfo && newValue is NotificationTemplate refObject)
+            if (propertyName == NotificationTemplatePropertyName && memberInfo.IsProperty && newValue is NotificationTemplate refObject)
             {
                 if (refObject is IPersistentPropertyCalculatorOwner o)
                 {

@@ -90,7 +90,7 @@ public abstract class PermissionPolicyRole :
 
     public SecurityPermissionPolicy GetDevExpressPermissionPolicy()
     {
-        return PermissionPolicy;
+        return (SecurityPermissionPolicy)PermissionPolicy;
     }
 
     public void SetDevExpressPermissionPolicy(SecurityPermissionPolicy policy)

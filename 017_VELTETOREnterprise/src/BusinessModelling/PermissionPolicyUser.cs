@@ -22,13 +22,10 @@ using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.BusinessModelling.Security.Dummy;
-using VELTETOR.Enterprise.BusinessModelling.Types;
 using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling.Security;
 using XpoEx = VELTETOR.Enterprise.Xpo.Model;
 using BM = VELTETOR.Enterprise.BusinessModelling;
 using ElrivioSec = VELTETOR.Enterprise.Security;
-using VELTETOR.Enterprise.BusinessModelling.Attributes.Validation;
-using VELTETOR.Enterprise.DomainComponents;
 #region using Localization
 using VELTETOR.Enterprise.Persistent.Impl.Localization;
 #endregion
@@ -37,15 +34,10 @@ using VELTETOR.Utils.Exceptions;
 using VELTETOR.Utils.Metadata;
 using VELTETOR.Utils;
 using ElrivioXpoVC = VELTETOR.Enterprise.Xpo.ValueConverters;
-using VELTETOR.Enterprise.BusinessModelling.Types.Enums;
-using VELTETOR.Enterprise.BusinessModelling.Types.UserAccessRights;
-using VELTETOR.Enterprise.BusinessModelling.Types.ActiveDirectory;
-using VELTETOR.Utils.Objects;
 using BmSec = VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Persistent.Impl.Security;
 using DevExpress.ExpressApp.Utils;
 using System.Drawing;
-using VELTETOR.Utils.Drawing;
 namespace VELTETOR.Enterprise.BusinessModelling
 {
 	#region Core metadata
@@ -55,7 +47,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 	[AppearanceRule("ChangePasswordOnFirstLogon_Disabled", DevExpress.ExpressApp.ConditionalAppearance.AppearanceItemType.ViewItem, TargetItems = "ChangePasswordOnFirstLogon", Context = "Any", Criteria = @"IsLDAPUser=True", Enabled = DevExpress.Utils.DefaultBoolean.False)]
 	[DevExpress.ExpressApp.Model.ModelDefault("IsVisibleInDashboards", "True")]
 	#endregion Core metadata
-	public abstract class PermissionPolicyUser : ElrivioBaseObject, IElrivioPermissionPolicyUser, IElrivioSecurityUser, ISecurityUser, IAuthenticationActiveDirectoryUser, IAuthenticationStandardUser,
+	public abstract partial class PermissionPolicyUser : ElrivioBaseObject, IElrivioPermissionPolicyUser, IElrivioSecurityUser, ISecurityUser, IAuthenticationActiveDirectoryUser, IAuthenticationStandardUser,
 		ISystemObject, IIdOriginalSupported, INamedObject, ISecurityUserWithRoles, DevExpress.Persistent.Base.IPermissionPolicyUser, BmSec.IUserWithActionPermissions,
 		IElrivioUser, IAuditingSupported, IGuidIdentifiedObject, IDateInsertUpdate, IIntIdentifiedObject, INotificationSupported, IObjectOwnerAndLastAuthor
 	{

@@ -14,7 +14,6 @@ using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.BusinessModelling.SystemMaintenance;
 using VELTETOR.Enterprise.Persistent.Impl.Localization;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Filtering.BusinessObjectExplorer;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
@@ -433,7 +432,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// @generated
         /// </remarks>
         [EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
-        [TimeSpanEditorOptions(maxTotalValue: 24, timeSpanUnit: TimeSpanUnit.Hour, maximum: "10000000d", resultHeaderText: "0h", inputMask: "d|h|m", resultFormatString: "0h", openRecordsInCollectionValueMode: false)]
+        [TimeSpanEditorOptions(numberOfHoursInOneDay: 24, timeSpanUnit: TimeSpanUnit.Hour, maxValue: "10000000d", minValue: "0h", inputFormat: "d|h|m", emptyNotNullValue: "0h", useCeilingToFullDayForTimeEditor: false)]
         public double? ReindexingTimeout
         {
             get

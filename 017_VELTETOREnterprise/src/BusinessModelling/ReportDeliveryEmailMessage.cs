@@ -11,12 +11,10 @@ using System;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Xpo.Metadata.Helpers;
 using System.ComponentModel;
-using DevExpress.Persistent.BaseImpl;
 using DevExpress.Xpo.DB;
 using System.Runtime.CompilerServices;
 using VELTETOR.Utils.Metadata;
 using VELTETOR.Utils;
-using VELTETOR.Utils.Serialization;
 
 namespace VELTETOR.Enterprise.BusinessModelling;
 #pragma warning disable CS0067

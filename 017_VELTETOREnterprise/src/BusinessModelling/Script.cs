@@ -32,7 +32,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
     [AppearanceRule(@"CA_Cron_PRoperties_Visibility", AppearanceItemType.ViewItem, TargetItems = "CronExpression, CronDescription", Context = @"DetailView", Criteria = "ScriptEvent <> 200", Visibility = ViewItemVisibility.Show)]
     [AppearanceRule(@"ObjectType Visibility", AppearanceItemType.ViewItem, TargetItems = "ObjectType", Context = @"DetailView", Criteria = "IsObjectTypeVisible=False", Visibility = ViewItemVisibility.Show)]
     [DeferredDeletion(true)]
-    public sealed class Script: ElrivioBaseObject, IScript
+    public sealed class Script: ElrivioBaseObject, IScript, IScriptProvider
     {
         public const string CodePropertyName = "Code";
         public const int CodePropertySize = 255;

@@ -79,7 +79,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [RuleUniqueValue("VR_ScriptComponent_Code_unique", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "unique", CustomMessageTemplate = "")]
         [RuleRequiredField("VR_ScriptComponent_Code_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
         [NonCloneable]
-        [Indexed(nameof(ElrivioGCRecordObject.GCRecord), Unique = true)]
+        [Indexed(nameof(GCRecord), Unique = true)]
         [Size(CodePropertySize)]
         [LocalizableData(false)]
         public string Code
@@ -105,7 +105,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ElrivioVisibleInDetailView(false)]
         [ElrivioVisibleInLookupListView(false)]
         [NonCloneable]
-        [Indexed(nameof(ElrivioGCRecordObject.GCRecord), Unique = true)]
+        [Indexed(nameof(GCRecord), Unique = true)]
         public Guid Guid
         {
             get => guid;
@@ -134,7 +134,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [LocalizableData(false)]
         [NonCloneable]
         [Size(IdOriginalPropertySize)]
-        [Indexed(nameof(ElrivioGCRecordObject.GCRecord), Unique = true)]
+        [Indexed(nameof(GCRecord), Unique = true)]
         public string IdOriginal
         {
             get => idOriginal;

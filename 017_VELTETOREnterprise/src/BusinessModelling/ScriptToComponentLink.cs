@@ -5,7 +5,6 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.ConditionalAppearance;
 using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Model;
-using DevExpress.ExpressApp.Model.Core;
 using DevExpress.ExpressApp.Utils;
 using DevExpress.Persistent.Base;
 using DevExpress.Xpo;
@@ -14,13 +13,11 @@ using VELTETOR.Enterprise.DMS;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using DevExpress.Persistent.Validation;
-using VELTETOR.Utils.DeepEqual;
 using VELTETOR.Enterprise.Xpo;
 using DevExpress.ExpressApp.ReportsV2;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using DevExpress.Data.Filtering;
-using DevExpress.ExpressApp.Model.DomainLogics;
 namespace VELTETOR.Enterprise.BusinessModelling {
     [DeferredDeletion(false)]
     [OptimisticLocking(false)]

@@ -17,6 +17,12 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ImageName("Enum_StoredViewType_View")]
         View = 1,
         [ImageName("Enum_StoredViewType_DataSet")]
-        DataSet = 2
+        DataSet = 2,
+
+        /// <summary>
+        /// Other names: the view layout alone (its header), and a list view with its data set.
+        /// </summary>
+        Header = View,
+        ListView = ViewAndDataSet
     }
 }

@@ -8,12 +8,9 @@ using VELTETOR.Enterprise.Xpo.Model.Core;
 using DevExpress.ExpressApp.DC;
 using VELTETOR.Enterprise.Xpo.Base;
 using DevExpress.ExpressApp.Model;
-using VELTETOR.Enterprise.Base.General;
-using VELTETOR.Enterprise.Base.Services;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
-using VELTETOR.Enterprise.BusinessModelling.Base;
 
 
 namespace VELTETOR.Enterprise.BusinessModelling {
@@ -361,7 +358,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
                 .Size(SectionPropertySize)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            e.Property<VELTETOR.Enterprise.Base.General.SystemLogLevel>(LevelPropertyName)
+            e.Property<SystemLogLevel>(LevelPropertyName)
                 .MemberType(ElrivioMemberType.Regular)
                 .Getter(x => x.Level)
                 .Setter((obj, value) => obj.Level = value)

@@ -19,9 +19,9 @@ public sealed partial class Tag
     [ReadOnlyPersistentProperty]
     [ModelDefault("DisplayFormat", "G")]
     [ModelDefault("EditMask", "G")]
-    [ElrivioVisibleInDetailView(isVisible: false)]
-    [ElrivioVisibleInListView(isVisible: false)]
-    [ElrivioVisibleInLookupListView(isVisible: false)]
+    [ElrivioVisibleInDetailView(visible: false)]
+    [ElrivioVisibleInListView(visible: false)]
+    [ElrivioVisibleInLookupListView(visible: false)]
     public DateTime DateInsert => dateInsert;
 
     #endregion
@@ -35,9 +35,9 @@ public sealed partial class Tag
     [IgnoreSystemObjectValidation]
     [ModelDefault("DisplayFormat", "G")]
     [ModelDefault("EditMask", "G")]
-    [ElrivioVisibleInDetailView(isVisible: false)]
-    [ElrivioVisibleInListView(isVisible: false)]
-    [ElrivioVisibleInLookupListView(isVisible: false)]
+    [ElrivioVisibleInDetailView(visible: false)]
+    [ElrivioVisibleInListView(visible: false)]
+    [ElrivioVisibleInLookupListView(visible: false)]
     [LockingDisabled]
     public DateTime DateUpdate => dateUpdate;
 

@@ -32,9 +32,9 @@ public sealed partial class Tag
 
     /// <summary>Gets or sets the Guid value.</summary>
     [NonCloneable]
-    [ElrivioVisibleInDetailView(isVisible: false)]
-    [ElrivioVisibleInListView(isVisible: false)]
-    [ElrivioVisibleInLookupListView(isVisible: false)]
+    [ElrivioVisibleInDetailView(visible: false)]
+    [ElrivioVisibleInListView(visible: false)]
+    [ElrivioVisibleInLookupListView(visible: false)]
     [Indexed(Unique = true)]
     public Guid Guid
     {
@@ -51,9 +51,9 @@ public sealed partial class Tag
     [Key(autoGenerate: true)]
     [ModelDefault("DisplayFormat", "#,0.##")]
     [ModelDefault("EditMask", "")]
-    [ElrivioVisibleInDetailView(isVisible: false)]
-    [ElrivioVisibleInListView(isVisible: false)]
-    [ElrivioVisibleInLookupListView(isVisible: false)]
+    [ElrivioVisibleInDetailView(visible: false)]
+    [ElrivioVisibleInListView(visible: false)]
+    [ElrivioVisibleInLookupListView(visible: false)]
     public int Id
     {
         get => id;

@@ -15,15 +15,11 @@ namespace VELTETOR.Enterprise.BusinessModelling {
     using DevExpress.Persistent.Validation;
     using VELTETOR.Enterprise.BusinessModelling.Attributes;
     using VELTETOR.Enterprise.BusinessModelling.General;
-    using VELTETOR.Enterprise.BusinessModelling.General.Interfaces;
     using VELTETOR.Enterprise.BusinessModelling.Security;
     using VELTETOR.Enterprise.Xpo;
     using VELTETOR.Utils;
     using VELTETOR.Utils.Metadata;
-    using VELTETOR.Utils.Xml;
-    using VELTETOR.Enterprise.Xpo.ModelDeltaCreation;
     using VELTETOR.Enterprise.DMS;
-    using VELTETOR.DMS;
     using VELTETOR.Enterprise.Xpo.Model;
     using VELTETOR.Enterprise.Xpo.Model.Core;
 
@@ -184,7 +180,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInDetailViewAttribute(false)]
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInListViewAttribute(false)]
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInLookupListViewAttribute(false)]
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.LockingDisabledAttribute()]
         [global::DevExpress.Persistent.Base.NonCloneableAttribute()]
         [global::DevExpress.Xpo.PersistentAliasAttribute("dateUpdate")]
@@ -197,7 +193,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             }
         }
 
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         [global::DevExpress.Xpo.SizeAttribute(2000)]
         public String Description {
             get {
@@ -211,7 +207,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         }
 
         [global::DevExpress.Persistent.Base.ImmediatePostDataAttribute()]
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         public Boolean ExecuteOnStartup {
             get {
                 return this.executeOnStartup;
@@ -270,7 +266,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         }
 
         [global::DevExpress.Persistent.Base.ImmediatePostDataAttribute()]
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         public Boolean IsEnabled {
             get {
                 return this.isEnabled;
@@ -281,7 +277,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         }
 
         [global::DevExpress.Persistent.Base.ImmediatePostDataAttribute()]
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         public Boolean IsScheduledBySystem {
             get {
                 return this.isScheduledBySystem;
@@ -339,7 +335,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInDetailViewAttribute(false)]
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInListViewAttribute(false)]
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInLookupListViewAttribute(false)]
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.LockingDisabledAttribute()]
         [global::DevExpress.Persistent.Base.NonCloneableAttribute()]
         [global::DevExpress.Xpo.SizeAttribute(100)]
@@ -383,7 +379,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             }
         }
 
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         [global::DevExpress.Xpo.SizeAttribute(2000)]
         [global::VELTETOR.Enterprise.BusinessModelling.Attributes.LocalizableDataAttribute(false)]
         public String Parameters {
@@ -396,7 +392,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         }
 
         [global::DevExpress.Persistent.Base.ImmediatePostDataAttribute()]
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         public Boolean StatisticsEnabled {
             get {
                 return this.statisticsEnabled;
@@ -410,7 +406,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         /// The [TaskJobCategory]
         /// </summary>
         [global::DevExpress.Persistent.Base.ImmediatePostDataAttribute()]
-        [global::VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidationAttribute()]
+        [global::VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidationAttribute()]
         [global::DevExpress.Xpo.AssociationAttribute("TaskJobs-Category")]
         public TaskJobCategory Category {
             get {

@@ -78,7 +78,7 @@ public sealed class TaskJobExecution : ElrivioBaseObject, IInt64IdentifiedObject
     private double? duration;
     [System.ComponentModel.Browsable(false)]
     [DevExpress.Persistent.Base.EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
-    [VELTETOR.Enterprise.BusinessModelling.Attributes.TimeSpanEditorOptions(unit: VELTETOR.Utils.Converters.TimeSpanUnit.Second, maxValue: "10000000d", chunkLevels: "0h", unitsAllowed: "d|h|m", minutesDefaultUnit: "0s", minutesStepping: false)]
+    [VELTETOR.Enterprise.BusinessModelling.Attributes.TimeSpanEditorOptions(timeSpanUnit: VELTETOR.Utils.Converters.TimeSpanUnit.Second, maxValue: "10000000d", minValue: "0h", inputFormat: "d|h|m", emptyNotNullValue: "0s", useCeilingToFullDayForTimeEditor: false)]
     public double? Duration
     {
         get => duration;
@@ -188,7 +188,7 @@ public sealed class TaskJobExecution : ElrivioBaseObject, IInt64IdentifiedObject
     /// </summary>
     private double? startDelay;
     [DevExpress.Persistent.Base.EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
-    [VELTETOR.Enterprise.BusinessModelling.Attributes.TimeSpanEditorOptions(unit: VELTETOR.Utils.Converters.TimeSpanUnit.Second, maxValue: "10000000d", chunkLevels: "0h", unitsAllowed: "d|h|m", minutesDefaultUnit: "0s", minutesStepping: false)]
+    [VELTETOR.Enterprise.BusinessModelling.Attributes.TimeSpanEditorOptions(timeSpanUnit: VELTETOR.Utils.Converters.TimeSpanUnit.Second, maxValue: "10000000d", minValue: "0h", inputFormat: "d|h|m", emptyNotNullValue: "0s", useCeilingToFullDayForTimeEditor: false)]
     public double? StartDelay
     {
         get => startDelay;
@@ -251,7 +251,7 @@ public sealed class TaskJobExecution : ElrivioBaseObject, IInt64IdentifiedObject
     public const string DurationAliasAliasExpressionInMemory = "IsNull([Duration], ToDouble(DateDiffSecond(IsNull(ToUtc([EndDate]), Now()), [StartDate])))";
     [DevExpress.Xpo.PersistentAlias(DurationAliasAliasExpression)]
     [DevExpress.Persistent.Base.EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
-    [VELTETOR.Enterprise.BusinessModelling.Attributes.TimeSpanEditorOptions(unit: VELTETOR.Utils.Converters.TimeSpanUnit.Second, maxValue: "10000000d", chunkLevels: "0h", unitsAllowed: "d|h|m", minutesDefaultUnit: "0s", minutesStepping: false)]
+    [VELTETOR.Enterprise.BusinessModelling.Attributes.TimeSpanEditorOptions(timeSpanUnit: VELTETOR.Utils.Converters.TimeSpanUnit.Second, maxValue: "10000000d", minValue: "0h", inputFormat: "d|h|m", emptyNotNullValue: "0s", useCeilingToFullDayForTimeEditor: false)]
     public double DurationAlias
     {
         // Evaluates the in-memory expression on the loaded object instead of reading a field, so

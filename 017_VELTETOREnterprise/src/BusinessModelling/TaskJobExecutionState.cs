@@ -19,6 +19,14 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// The last member, so it sorts after every known outcome.
         /// </summary>
         [ImageName("Enum_TaskJobExecutionState_Undefined")]
-        Undefined = 3
+        Undefined = 3,
+
+        /// <summary>
+        /// Other names the task server writes: a run without exception, a run with one, and a run
+        /// left open when the server stopped (its outcome is unknown).
+        /// </summary>
+        Success = Completed,
+        Error = Failed,
+        ServerStopped = Undefined
     }
 }

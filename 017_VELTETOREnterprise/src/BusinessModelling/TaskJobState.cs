@@ -17,6 +17,16 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ImageName("Enum_TaskJobState_Idle")]
         Idle = 1,
         [ImageName("Enum_TaskJobState_Running")]
-        Running = 2
+        Running = 2,
+
+        /// <summary>
+        /// The last run failed; the job stays scheduled for its next execution.
+        /// </summary>
+        Error = 3,
+
+        /// <summary>
+        /// The task server stopped: the job has no next execution.
+        /// </summary>
+        Stopped = NotScheduled
     }
 }

@@ -361,7 +361,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         #region [RepeatInterval]
 
         [EditorAlias( "ELRIVIO DoubleAsJiraTimeSpanPropertyEditor" )]
-        [TimeSpanEditorOptions( defaultNumberOfCalendarUnits: 24, delimiter: "d|h|m", timeSpanUnit: TimeSpanUnit.Ticks, minimum: @"10000000d", defaultTimeSpan:@"0h" )]
+        [TimeSpanEditorOptions( numberOfHoursInOneDay: 24, inputFormat: "d|h|m", timeSpanUnit: TimeSpanUnit.Ticks, maxValue: @"10000000d", minValue:@"0h" )]
         public double RepeatInterval
         {
             get

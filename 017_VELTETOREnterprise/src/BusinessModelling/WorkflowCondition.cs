@@ -20,7 +20,6 @@ using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Enterprise.Xpo.Validation;
 using VELTETOR.Enterprise.Xpo.Validation.Rules;
 using VELTETOR.Utils;
-using VELTETOR.Utils.DependencyInjection;
 using VELTETOR.Enterprise.DMS;
 // ReSharper restore RedundantUsingDirective
 #pragma warning disable IDE1006 // Benennungsstile

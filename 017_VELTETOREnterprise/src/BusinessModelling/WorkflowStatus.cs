@@ -25,7 +25,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 {
     [AppearanceRule("WorkflowStatus_Disable_Workflow_Edit", TargetItems = "Workflow", Criteria = "IsWorkflowEditDisabled = True", Enabled = DefaultBoolean.True)]
     [DeferredDeletion(true)]
-    [ModelDefault(ElrivioAttributeNames.IsVisibleInDashboards, ElrivioAttributeValues.True)]
+    [ModelDefault(ModelDefaultProperty.IsVisibleInDashboards, ModelDefaultValue.True)]
     public sealed class WorkflowStatus : ElrivioBaseObject, IControlImageSupported, IInt32ApplicationObject, ITaggingSupported, IWorkflowModule
     {
         public WorkflowStatus(Session session) : base(session) { }
@@ -83,7 +83,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region Member: DateInsert
 
-        [ModelDefault(ElrivioAttributeNames.DisplayFormat, "G"), ModelDefault(ElrivioAttributeNames.EditMask, "G")]
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "G"), ModelDefault(ModelDefaultProperty.EditMask, "G")]
         [ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
         [NonCloneable, PersistentAlias(nameof(dateInsert)), ReadOnlyPersistentProperty]
         public DateTime DateInsert => dateInsert;
@@ -94,7 +94,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region Member: DateUpdate
 
-        [ModelDefault(ElrivioAttributeNames.DisplayFormat, "G"), ModelDefault(ElrivioAttributeNames.EditMask, "G")]
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "G"), ModelDefault(ModelDefaultProperty.EditMask, "G")]
         [ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
         [IgnoreSystemObjectValidation, LockingDisabled]
         [NonCloneable, PersistentAlias(nameof(dateUpdate)), ReadOnlyPersistentProperty]
@@ -143,7 +143,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         #region Member: Id
 
         [Key(true), ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
-        [ModelDefault(ElrivioAttributeNames.DisplayFormat, "#,0.##"), ModelDefault(ElrivioAttributeNames.EditMask, ElrivioAttributeValues.NullableNumericInputEditMask)]
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##"), ModelDefault(ModelDefaultProperty.EditMask, ModelDefaultValue.NullableNumericInputEditMask)]
         public int Id
         {
             get
@@ -164,7 +164,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         [ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
         [Indexed(nameof(GCRecord), Unique = true), LocalizableData(false), NonCloneable, Size(IdOriginalPropertySize)]
-        [ModelDefault(ElrivioAttributeNames.AllowEdit, ElrivioAttributeValues.False)] // It must not be ReadOnlyPersistentProperty, because it is written in the "OnSavingInternal".
+        [ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)] // It must not be ReadOnlyPersistentProperty, because it is written in the "OnSavingInternal".
         public string IdOriginal
         {
             get { return idOriginal; }
@@ -223,7 +223,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         #region Member: ObjectLastUpdateAuthorName
 
         [Size(ObjectLastUpdateAuthorNamePropertySize), NonCloneable]
-        [ModelDefault(ElrivioAttributeNames.AllowEdit, ElrivioAttributeValues.False)]
+        [ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
         [ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
         [IgnoreSystemObjectValidation, LockingDisabled]
         public string ObjectLastUpdateAuthorName
@@ -240,8 +240,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
         #region Member: ObjectOwnerId
 
         [ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
-        [ModelDefault(ElrivioAttributeNames.AllowEdit, ElrivioAttributeValues.False), NonCloneable]
-        [ModelDefault(ElrivioAttributeNames.DisplayFormat, "#,0.##"), ModelDefault(ElrivioAttributeNames.EditMask, ElrivioAttributeValues.NullableNumericInputEditMask)]
+        [ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False), NonCloneable]
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##"), ModelDefault(ModelDefaultProperty.EditMask, ModelDefaultValue.NullableNumericInputEditMask)]
         public int? ObjectOwnerId
         {
             get
@@ -261,7 +261,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         #region Member: ObjectOwnerName
 
         [ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
-        [ModelDefault(ElrivioAttributeNames.AllowEdit, ElrivioAttributeValues.False), NonCloneable, Size(ObjectOwnerNamePropertySize)]
+        [ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False), NonCloneable, Size(ObjectOwnerNamePropertySize)]
         public string ObjectOwnerName
         {
             get { return objectOwnerName; }
@@ -375,7 +375,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// <summary>
         /// Aggregated means these records belong to this status and are deleted along with it.
         /// </summary>
-        [Association("InputTransitionRecords-TargetStatus"), Aggregated, ModelDefault(ElrivioAttributeNames.AllowEdit, ElrivioAttributeValues.False)]
+        [Association("InputTransitionRecords-TargetStatus"), Aggregated, ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
         public XPCollection<WorkflowTransitionRecord> InputTransitionRecords => GetCollection<WorkflowTransitionRecord>(InputTransitionRecordsPropertyName);
         public const string InputTransitionRecordsPropertyName = nameof(InputTransitionRecords);
 
@@ -391,7 +391,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region Collection: OutputTransitionRecords
 
-        [Association("OutputTransitionRecords-SourceStatus"), Aggregated, ModelDefault(ElrivioAttributeNames.AllowEdit, ElrivioAttributeValues.False)]
+        [Association("OutputTransitionRecords-SourceStatus"), Aggregated, ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
         public XPCollection<WorkflowTransitionRecord> OutputTransitionRecords => GetCollection<WorkflowTransitionRecord>(OutputTransitionRecordsPropertyName);
         public const string OutputTransitionRecordsPropertyName = nameof(OutputTransitionRecords);
 
@@ -458,7 +458,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region Collection: WorkflowStatusOverviews
 
-        [Association("WorkflowStatusOverviews-WorkflowStatus"), Aggregated, ModelDefault(ElrivioAttributeNames.AllowEdit, ElrivioAttributeValues.False)]
+        [Association("WorkflowStatusOverviews-WorkflowStatus"), Aggregated, ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
         public XPCollection<WorkflowStatusOverview> WorkflowStatusOverviews => GetCollection<WorkflowStatusOverview>(WorkflowStatusOverviewsPropertyName);
         public const string WorkflowStatusOverviewsPropertyName = nameof(WorkflowStatusOverviews);
 
@@ -614,7 +614,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region Member: Tags
 
-        [PersistentAlias(nameof(Tags)), ModelDefault(ElrivioAttributeNames.IsVisibleInDashboards, ElrivioAttributeValues.False), PersistentAliasEvaluationVary]
+        [PersistentAlias(nameof(Tags)), ModelDefault(ModelDefaultProperty.IsVisibleInDashboards, ModelDefaultValue.False), PersistentAliasEvaluationVary]
         public TagCollection TagCollection
         {
             // The wrapper is created once, on first access. Its callback writes edits back into

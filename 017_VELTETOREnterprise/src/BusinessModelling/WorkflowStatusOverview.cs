@@ -1,23 +1,18 @@
 using System;
 using System.ComponentModel;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Common;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Utils;
-using VELTETOR.Utils.Extensions;
 using DevExpress.ExpressApp.Model;
 using System.Linq;
-using DevExpress.Persistent.BaseImpl;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 using DevExpress.Persistent.Base;
 using VELTETOR.Utils.Converters;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.BusinessModelling.Metadata.Settings;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.Modules.Settings;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 
@@ -74,13 +69,13 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// </summary>
         [EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
         [TimeSpanEditorOptions(
-            width: 24, 
+            numberOfHoursInOneDay: 24, 
             timeSpanUnit: TimeSpanUnit.H, 
-            timeSpanMaximumValueAsTicks: "10000000d", 
-            timeSpanDefaultValue: "0h", 
-            timeSpanValueMask: "d|h|m", 
-            timeSpanCurrentDurationText: "0h",
-            allowTimeIncrase: false)]
+            maxValue: "10000000d", 
+            minValue: "0h", 
+            inputFormat: "d|h|m", 
+            emptyNotNullValue: "0h",
+            useCeilingToFullDayForTimeEditor: false)]
         public double Duration
         {
             get
@@ -164,7 +159,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         ModelDefault("AllowEdit", "False"), 
         Indexed(Unique = true), 
         Size(255), 
-        LocalizableData(localizable: false)]
+        LocalizableData(false)]
         public string IdOriginal
         {
             get

@@ -10,8 +10,6 @@ using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.BusinessModelling.Tags;
-using VELTETOR.Enterprise.DMS.Archiving;
-using VELTETOR.Enterprise.Guards;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
@@ -284,10 +282,9 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 				TargetStatus = null;
 				return;
 			}
-			// Looks the status up with inTransaction: false, so a WorkflowStatus that is only
-			// created in the current uncommitted transaction may not be found and the setter
-			// throws; setting null clears TargetStatus without a lookup.
-			TargetStatus = ElrivioSession.GetObjectByKey<WorkflowStatus>(value.Value, inTransaction: false)
+			// An unknown key makes the setter throw; setting null clears TargetStatus without a
+			// lookup.
+			TargetStatus = ElrivioSession.GetObjectByKey<WorkflowStatus>(value.Value, false)
 				?? throw new InvalidOperationException($"The record of type 'WorkflowStatus' with the key '{value}' was not found!");
 		}
 	}
@@ -325,7 +322,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 			// Same lookup rule as TargetStatusRefId: an unknown key throws
 			// InvalidOperationException instead of leaving Workflow unchanged, and null clears the
 			// reference.
-			this.Workflow = ElrivioSession.GetObjectByKey<Workflow>(value.Value, inTransaction: false)
+			this.Workflow = ElrivioSession.GetObjectByKey<Workflow>(value.Value, false)
 				?? throw new InvalidOperationException($"The record of type 'Workflow' with the key '{value}' was not found!");
 		}
 	}

@@ -1,18 +1,13 @@
 #pragma warning disable IDE0005 // Nicht erforderliche using-Anweisungen entfernen
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Model;
-using DevExpress.ExpressApp.PivotGrid;
 using DevExpress.Persistent.Base;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.PersistentMetaData;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Attributes;
-using VELTETOR.Enterprise.Xpo.CoreSpecific;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Utils;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
@@ -42,8 +37,8 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         private DateTime dateUpdate;
         public const string DateUpdatePropertyName = "DateUpdate";
 
-        [ModelDefault(ModelConstants.DisplayFormat, "G"),
-        ModelDefault(ModelConstants.EditMask, "G"),
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "G"),
+        ModelDefault(ModelDefaultProperty.EditMask, "G"),
         ElrivioVisibleInDetailView(false),
         ElrivioVisibleInListView(false),
         ElrivioVisibleInLookupListView(false),
@@ -52,8 +47,8 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         ReadOnlyPersistentProperty]
         public DateTime DateInsert => dateInsert;
 
-        [ModelDefault(ModelConstants.DisplayFormat, "G"),
-        ModelDefault(ModelConstants.EditMask, "G"),
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "G"),
+        ModelDefault(ModelDefaultProperty.EditMask, "G"),
         ElrivioVisibleInDetailView(false),
         ElrivioVisibleInListView(false),
         ElrivioVisibleInLookupListView(false),
@@ -67,8 +62,8 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         private DateTime from;
         public const string FromPropertyName = "From";
 
-        [ModelDefault(ModelConstants.DisplayFormat, "G"),
-        ModelDefault(ModelConstants.EditMask, "G"),
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "G"),
+        ModelDefault(ModelDefaultProperty.EditMask, "G"),
         ValueConverter(typeof(GeneralDateTimeConverter))]
         public DateTime From {
             get {
@@ -106,8 +101,8 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         ElrivioVisibleInDetailView(false),
         ElrivioVisibleInListView(false),
         ElrivioVisibleInLookupListView(false),
-        ModelDefault(ModelConstants.DisplayFormat, "#,0.##"),
-        ModelDefault(ModelConstants.EditMask, "")]
+        ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##"),
+        ModelDefault(ModelDefaultProperty.EditMask, "")]
         public int Id {
             get {
                 return id;
@@ -123,7 +118,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         ElrivioVisibleInListView(false),
         ElrivioVisibleInLookupListView(false),
         LocalizableData(false),
-        ModelDefault(ModelConstants.AllowEdit, ModelConstants.False),
+        ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False),
         NonCloneable,
         Size(IdOriginalPropertySize),
         Indexed(Unique = true)]
@@ -148,7 +143,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         ElrivioVisibleInListView(false),
         ElrivioVisibleInLookupListView(false),
         IgnoreSystemObjectValidation,
-        ModelDefault(ModelConstants.AllowEdit, ModelConstants.False),
+        ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False),
         NonCloneable,
         Size(ObjectLastUpdateAuthorNamePropertySize)]
         public string ObjectLastUpdateAuthorName {
@@ -172,9 +167,9 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         ElrivioVisibleInDetailView(false),
         ElrivioVisibleInListView(false),
         ElrivioVisibleInLookupListView(false),
-        ModelDefault(ModelConstants.AllowEdit, ModelConstants.False),
-        ModelDefault(ModelConstants.DisplayFormat, "#,0.##"),
-        ModelDefault(ModelConstants.EditMask, ""),
+        ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False),
+        ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##"),
+        ModelDefault(ModelDefaultProperty.EditMask, ""),
         NonCloneable]
         public int? ObjectOwnerId {
             get { 
@@ -189,7 +184,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         ElrivioVisibleInDetailView(false),
         ElrivioVisibleInListView(false),
         ElrivioVisibleInLookupListView(false),
-        ModelDefault(ModelConstants.AllowEdit, ModelConstants.False),
+        ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False),
         NonCloneable,
         Size(ObjectOwnerNamePropertySize)]
         public string ObjectOwnerName {
@@ -213,8 +208,8 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         ElrivioVisibleInListView(false),
         ElrivioVisibleInLookupListView(false),
         Indexed(Unique = false),
-        ModelDefault(ModelConstants.DisplayFormat, "#,0.##"),
-        ModelDefault(ModelConstants.EditMask, "")]
+        ModelDefault(ModelDefaultProperty.DisplayFormat, "#,0.##"),
+        ModelDefault(ModelDefaultProperty.EditMask, "")]
         public int OwnerId {
             get {
                 return ownerId;
@@ -243,8 +238,8 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         private DateTime to;
         public const string ToPropertyName = "To";
 
-        [ModelDefault(ModelConstants.DisplayFormat, "G"),
-        ModelDefault(ModelConstants.EditMask, "G"),
+        [ModelDefault(ModelDefaultProperty.DisplayFormat, "G"),
+        ModelDefault(ModelDefaultProperty.EditMask, "G"),
         ValueConverter(typeof(GeneralDateTimeConverter))]
         public DateTime To {
             get {
@@ -294,7 +289,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 
         [Association("OutputTransitionRecords-SourceStatus"),
         ImmediatePostData,
-        ModelDefault(ModelConstants.AllowEdit, ModelConstants.False)]
+        ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
         public WorkflowStatus SourceStatus {
             get {
                 return sourceStatus;
@@ -336,7 +331,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 
         [Association("InputTransitionRecords-TargetStatus"),
         ImmediatePostData,
-        ModelDefault(ModelConstants.AllowEdit, ModelConstants.False)]
+        ModelDefault(ModelDefaultProperty.AllowEdit, ModelDefaultValue.False)]
         public WorkflowStatus TargetStatus {
             get {
                 return targetStatus;

@@ -121,8 +121,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         if (currentTransition is not null)
         {
-          // With ignoreException false, the lookup of the current user is allowed to throw.
-          currentTransition.User = ElrivioSecuritySystemImpl.GetCurrentUserFromDatabase(obj.ElrivioSession, ignoreException: false);
+          // The lookup of the current user is allowed to throw.
+          currentTransition.User = ElrivioSecuritySystemImpl.GetCurrentUserFromDatabase(obj.ElrivioSession, throwExceptionIfUserNotFound: true);
 
           currentTransition.TargetStatus = obj.CurrentWorkflowStatus;
           currentTransition.OwnerId = obj.Id;
@@ -287,7 +287,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
     /// default workflow for current type or not valid parent type (influenced by metadata cache). 
     /// In the case the method will throw an exception configuration is defined some wrong way.
     /// </summary>
-    public static Workflow GetDefaultWorkflow<T>(T obj)
+    public static Workflow GetDefaultWorkflow<T>(this T obj)
       where T : IWorkflowSupported
     {
       // Check if any specialized workflow exists
@@ -315,7 +315,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
     /// Get workflow status for current object.
     /// When object does not use workflow, but belongs to a workflow, the default workflow's initial is set.
     /// </summary>
-    public static WorkflowStatus GetCurrentWorkflowStatus<T>(T obj)
+    public static WorkflowStatus GetCurrentWorkflowStatus<T>(this T obj)
       where T : IWorkflowSupported
     {
       // A deleted status counts as missing, so the record gets the default workflow's default

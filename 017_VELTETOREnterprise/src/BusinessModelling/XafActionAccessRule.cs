@@ -17,7 +17,6 @@ using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.Validation;
 using VELTETOR.Enterprise.Xpo.Validation.Rules;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
-using VELTETOR.Enterprise.XtraScheduler.BusinessModelling;
 using VELTETOR.Utils;
 using System;
 using System.ComponentModel;

@@ -11,15 +11,12 @@ using DevExpress.Xpo.Metadata;
 using DevExpress.Xpo.Metadata.Helpers;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.Code;
 using VELTETOR.Enterprise.BusinessModelling.DMS;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.BusinessModelling.NonPersistent;
 using VELTETOR.Enterprise.BusinessModelling.Organization;
-using VELTETOR.Enterprise.BusinessModelling.SystemManagement;
 using VELTETOR.Enterprise.BusinessModelling.Tags;
-using VELTETOR.Enterprise.General.Trace;
 using VELTETOR.Enterprise.Persistent.Impl.UI.StoredObjectsInMemory;
 using VELTETOR.Enterprise.Validation.Dashboards;
 using VELTETOR.Enterprise.Validation.PersistentAliases;
@@ -698,11 +695,11 @@ namespace VELTETOR.Enterprise.Validation
                         {
                             if (string.IsNullOrWhiteSpace(xpoDataSource.OriginalType))
                             {
-                                result.AddNullPropertyError(nameof(xpoDataSource.EntityType));
+                                result.AddNullPropertyError("EntityType");
                             }
                             else if (xpoDataSource.Type == null)
                             {
-                                result.AddTypeNotFoundError(xpoDataSource.OriginalType, nameof(xpoDataSource.EntityType));
+                                result.AddTypeNotFoundError(xpoDataSource.OriginalType, "EntityType");
                             }
                             else
                             {
@@ -1569,7 +1566,7 @@ namespace VELTETOR.Enterprise.Validation
                                                 {
                                                     var dtObjectRaw = (DateTime)propertyValueFromObject;
 
-                                                    propertyValueFromObject = dtObjectRaw.FloorToSecond();
+                                                    propertyValueFromObject = DateTimeUtils.FloorToSecond(dtObjectRaw);
 
                                                     // An in-memory UTC value against an Unspecified
                                                     // database value converts the database side with
@@ -1577,11 +1574,11 @@ namespace VELTETOR.Enterprise.Validation
                                                     // same kind.
                                                     if (dtObjectRaw.Kind == DateTimeKind.Utc && dtDatabaseRaw.Kind == DateTimeKind.Unspecified)
                                                     {
-                                                        propertyValueFromDatabase = dtDatabaseRaw.FloorToSecond().ToUniversalTime();
+                                                        propertyValueFromDatabase = DateTimeUtils.FloorToSecond(dtDatabaseRaw).ToUniversalTime();
                                                     }
                                                     else
                                                     {
-                                                        propertyValueFromDatabase = dtDatabaseRaw.FloorToSecond();
+                                                        propertyValueFromDatabase = DateTimeUtils.FloorToSecond(dtDatabaseRaw);
                                                     }
                                                 }
                                             }

@@ -27,7 +27,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 		/// </summary>
 		public Func<object> UpdateAction { get; set; }
 		public bool MetadataLoaded { get; private set; }
-		internal List<Action> RelatedRegistrationActions { get; }
+		public List<Action> RelatedRegistrationActions { get; }
 		internal List<Action> AfterCalculatedActions { get; }
 		internal CalculatedProperty(PersistentPropertyCalculator calculator, string propertyName) {
 			this.Calculator = calculator;

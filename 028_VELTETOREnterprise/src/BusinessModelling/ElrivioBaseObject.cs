@@ -36,6 +36,11 @@ public abstract class ElrivioBaseObject :
     public const string GCRecordPropertyName = "GCRecord";
 
     /// <summary>
+    /// The GCRecord column by the name subclasses pair with their unique indexes (nameof(GCRecord)).
+    /// </summary>
+    protected const string GCRecord = GCRecordPropertyName;
+
+    /// <summary>
     /// It will be set automatically in the AfterConstruction method and methods OnLoading and OnLoaded.
     /// </summary>
     [NonCloneable]
@@ -83,6 +88,22 @@ public abstract class ElrivioBaseObject :
             }
             return this.persistentPropertyCalculator;
         }
+    }
+
+    /// <summary>
+    /// The calculated value of a persistent property, as <see cref="PersistentPropertyCalculatorOwnerExtensions.GetCalculatedPropertyValue{T}"/>.
+    /// </summary>
+    protected T GetCalculatedPropertyValue<T>(string propertyName, ref T fieldValue)
+    {
+        return PersistentPropertyCalculatorOwnerExtensions.GetCalculatedPropertyValue(this, propertyName, ref fieldValue);
+    }
+
+    /// <summary>
+    /// Asks for a recalculation of a persistent property, as <see cref="PersistentPropertyCalculatorOwnerExtensions.RegisterPropertyUpdateRequest"/>.
+    /// </summary>
+    protected void RegisterPropertyUpdateRequest(string propertyName)
+    {
+        PersistentPropertyCalculatorOwnerExtensions.RegisterPropertyUpdateRequest(this, propertyName);
     }
 
     /// <summary>
@@ -396,6 +417,20 @@ public abstract class ElrivioBaseObject :
             // has no pending changes.
             this.IsNewObject = false; // if it was stored
             this.Changes.ResetChangedProperties();
+        }
+    }
+
+    /// <summary>
+    /// Hands the saved event of a tag owner on: saved in a nested unit of work, its changed tags
+    /// are merged into the parent copy, so the outer save registers them for tag handling.
+    /// </summary>
+    protected void HandleOnSavedEvent()
+    {
+        if (this is ITaggingSupported myself && myself.Tags.IsChanged &&
+            this.ElrivioUnitOfWork.IsNestedUnitOfWork(out IElrivioNestedUnitOfWork elrivioNestedUnitOfWork) &&
+            elrivioNestedUnitOfWork.GetParentObject<ElrivioBaseObject>(this) is ITaggingSupported parentWithTags)
+        {
+            myself.Tags.SaveTo(parentWithTags.Tags, clear: true);
         }
     }
 

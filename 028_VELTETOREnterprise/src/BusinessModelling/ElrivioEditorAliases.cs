@@ -38,6 +38,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const string ImagePropertyEditor = "ELRIVIO ImagePropertyEditor";
         public const string SvgImagePropertyEditor = "ELRIVIO SvgImagePropertyEditor";
         public const string CustomPropertiesEditor = "ELRIVIO CustomPropertiesEditor";
+        public const string StringPropertyEditor = "ELRIVIO StringPropertyEditor";
+        public const string CriteriaPropertyEditor = "ELRIVIO CriteriaPropertyEditor";
         public const string XafActionPropertyEditor = "ELRIVIO XafActionPropertyEditor";
         public const string ImageNamePropertyEditor = "ELRIVIO ImageNamePropertyEditor";
     }

@@ -6,7 +6,11 @@ namespace VELTETOR.Enterprise.BusinessModelling
 	public enum ElrivioLanguage : byte
 	{ 
 		English,
-		Czech
+		Czech,
+		/// <summary>
+		/// Language-code name of English.
+		/// </summary>
+		EN = English
 	}
 
 	/// <summary>

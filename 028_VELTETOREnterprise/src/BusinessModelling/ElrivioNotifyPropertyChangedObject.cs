@@ -39,6 +39,14 @@ public abstract class ElrivioNotifyPropertyChangedObject : INotifyPropertyChange
     }
 
     /// <summary>
+    /// A change of the property whose old and new values are not known.
+    /// </summary>
+    protected void OnChanged(string propertyName)
+    {
+        OnChanged(propertyName, null, null);
+    }
+
+    /// <summary>
     /// Hook that runs before listeners are told of the change.
     /// </summary>
     protected virtual void OnChangedBegin(string propertyName, object? oldValue, object? newValue)

@@ -12,6 +12,10 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// <summary>
         /// Prvek bude obsahovat hodnotu null
         /// </summary>
-        Store
+        Store,
+        /// <summary>
+        /// Výchozí chování: prvek nebude obsahovat hodnotu null
+        /// </summary>
+        Default = Remove
     }
 }

@@ -49,5 +49,17 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// Script event pro výpočty v Quartz jobech
         /// </summary>
         QuartzJob = 200,
+        /// <summary>
+        /// Skript stránky (pohledu) aplikace; načítání s ScriptFilter.ExcludePageEvents je vynechá
+        /// </summary>
+        PageEvent = 300,
+
+        /// <summary>
+        /// Other names of the events that have no target object: the session events and the job.
+        /// </summary>
+        OnQueueUnitOfWork = SessionBeforeCommitTransaction,
+        OnAfterInitialize = SessionAfterCommitTransaction,
+        OnProcess = QuartzJob,
+        Job = QuartzJob,
     }
 }

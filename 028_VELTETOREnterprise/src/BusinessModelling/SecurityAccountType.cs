@@ -16,5 +16,27 @@ namespace VELTETOR.Enterprise.BusinessModelling
         Administrator = 1,
         [ImageName("Enum_PermissionAccountType_System")]
         System = 2,
+
+        /// <summary>
+        /// Test account: workflow transitions skip its role check. No account type calculation
+        /// assigns it.
+        /// </summary>
+        TestUser = 3,
+
+        /// <summary>
+        /// Other names of the values above.
+        /// </summary>
+        Users = User,
+        DefaultUser = User,
+        Admin = Administrator,
+        AdministratorAccount = Administrator,
+        SystemAccount = System,
+        SystemUser = System,
+        SystemAdministrator = System,
+        Droide = System,
+        Service = System,
+        ServiceAccount = System,
+        Administrative = System,
+        AppInternalAccount = System,
     }
 }

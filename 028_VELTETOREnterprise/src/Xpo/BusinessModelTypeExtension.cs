@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using DevExpress.ExpressApp.DC;
 
 namespace VELTETOR.Enterprise.Xpo
@@ -31,6 +33,47 @@ namespace VELTETOR.Enterprise.Xpo
         public static string GetFullName(this BusinessModelType modelType)
         {
             return modelType?.SystemType?.FullName;
+        }
+
+        /// <summary>
+        /// Short name of the type behind the business model type; null like <see cref="GetFullName"/>.
+        /// </summary>
+        public static string GetName(this BusinessModelType modelType)
+        {
+            return modelType?.SystemType?.Name;
+        }
+
+        /// <summary>
+        /// The type behind the business model type; null for an invalid type and for null.
+        /// </summary>
+        public static Type GetSystemType(this BusinessModelType modelType)
+        {
+            return modelType?.SystemType;
+        }
+
+        /// <summary>
+        /// The type itself, then each base type that is a business model type, nearest first.
+        /// </summary>
+        public static IEnumerable<BusinessModelType> GetAllParents(this BusinessModelType modelType)
+        {
+            for (var type = modelType.SystemType; type != null; type = type.BaseType)
+            {
+                var parent = type == modelType.SystemType ? modelType : BusinessModelType.Get(type, throwExceptionIfNotFound: false);
+                if (parent != null)
+                {
+                    yield return parent;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The business model types derived from this one, with or without the type itself.
+        /// </summary>
+        public static IEnumerable<BusinessModelType> GetAllChildren(this BusinessModelType modelType, bool includeSelf)
+        {
+            var systemType = modelType.SystemType;
+            return BusinessModelType.GetAll().Where(x => x.SystemType != null && systemType != null
+                && (x.SystemType.IsSubclassOf(systemType) || (includeSelf && x.SystemType == systemType)));
         }
 
         /// <summary>

@@ -12,6 +12,22 @@ namespace VELTETOR.Enterprise.Xpo
         /// <summary>
         /// Odhlasí aktuálního uživatele, pokud je přihášen jiný uživatel
         /// </summary>
-        LogoutCurrentUser
+        LogoutCurrentUser,
+        /// <summary>
+        /// Jiný název pro <see cref="LogoutCurrentUser"/>: odhlásí dříve přihlášeného uživatele
+        /// </summary>
+        LogoutPreviousUser = LogoutCurrentUser,
+        /// <summary>
+        /// Ponechá přihlášeného jiného uživatele
+        /// </summary>
+        DoNothing,
+        /// <summary>
+        /// Odhlásí ostatní instance stejného uživatele
+        /// </summary>
+        LogoutOtherInstancesOfSameUser,
+        /// <summary>
+        /// Označí transakci jako chybnou a uzavře session
+        /// </summary>
+        MarkTransactionAsWrongAndCloseSession
     }
 }

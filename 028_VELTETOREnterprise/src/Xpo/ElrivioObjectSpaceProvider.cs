@@ -29,7 +29,7 @@ using ISequenceGenerator = VELTETOR.Enterprise.Xpo.DB.ISequenceGenerator;
 
 namespace VELTETOR.Enterprise.Xpo
 {
-    public interface IUnitOfWorkFactory : ISessionFactory, IDisposable, IElrivioObjectSpaceFactory
+    public interface IUnitOfWorkFactory : ISessionFactory, IDisposable, IElrivioObjectSpaceFactory, ICurrentUserProvider
     {
         event EventHandler<CustomizeUnitOfWorkEventArgs> CustomizeUnitOfWork;
 

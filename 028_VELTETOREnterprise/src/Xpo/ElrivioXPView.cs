@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
@@ -63,6 +64,17 @@ namespace VELTETOR.Enterprise.Xpo
         public ElrivioXPView(IElrivioSession session, XPClassInfo info, CriteriaOperatorCollection properties, CriteriaOperator criteria, CriteriaOperator groupCriteria)
             : base(session == null ? null : session.Session, info, properties, criteria, groupCriteria)
         {
+        }
+
+        /// <summary>
+        /// The query the view runs in the session's class metadata, written in criteria language
+        /// for logs: the selected properties, the class's table and the filter.
+        /// </summary>
+        public string GetSelectStatement(IElrivioSession session)
+        {
+            var classInfo = session.Session.GetClassInfo(ObjectType);
+            var properties = string.Join(", ", Properties.Select(x => $"{x.Property} AS {x.Name}"));
+            return $"SELECT {properties} FROM {classInfo.TableName} WHERE {Criteria}";
         }
     }
 }

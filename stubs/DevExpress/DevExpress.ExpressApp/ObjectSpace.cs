@@ -1,5 +1,5 @@
-// Stands in for DevExpress.ExpressApp (XafTypesInfo, IObjectSpace and its companions, BaseObjectSpace, View,
-// NonPersistentObjectSpace), written from this project's callers.
+// Stands in for DevExpress.ExpressApp (XafTypesInfo, IObjectSpace and its companions, BaseObjectSpace,
+// NonPersistentObjectSpace, NonPersistentObjectSpaceProvider, IModelDifference), written from this project's callers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,11 +48,17 @@ namespace DevExpress.ExpressApp
     {
         event EventHandler Disposed;
 
+        /// <summary>Raised after the object space has read its objects again.</summary>
+        event EventHandler Reloaded;
+
         bool IsDisposed { get; }
 
         ITypesInfo TypesInfo { get; }
 
         bool IsModified { get; }
+
+        /// <summary>What the object space belongs to (a view, say); null when nothing owns it.</summary>
+        object Owner { get; set; }
 
         object CreateObject(Type type);
 
@@ -61,6 +67,8 @@ namespace DevExpress.ExpressApp
         IList GetObjects(Type type, CriteriaOperator criteria);
 
         IList<T> GetObjects<T>(CriteriaOperator criteria);
+
+        IList<T> GetObjects<T>();
 
         object FindObject(Type type, CriteriaOperator criteria);
 
@@ -80,6 +88,8 @@ namespace DevExpress.ExpressApp
 
         /// <summary>The given object as an object of this space (the same record); null when it has none here.</summary>
         object GetObject(object obj);
+
+        T GetObject<T>(T obj);
 
         bool Contains(object obj);
 
@@ -136,21 +146,6 @@ namespace DevExpress.ExpressApp
         IObjectSpace CreateObjectSpace(Type objectType);
     }
 
-    /// <summary>A view of business objects; the stand-in holds the object space the view works in.</summary>
-    public abstract class View : IDisposable
-    {
-        protected View(IObjectSpace objectSpace)
-        {
-            ObjectSpace = objectSpace;
-        }
-
-        public IObjectSpace ObjectSpace { get; protected set; }
-
-        public virtual void Dispose()
-        {
-        }
-    }
-
     /// <summary>
     /// What the object spaces share: type lookups, handles and keys, the modified objects, additional object spaces,
     /// reloading and disposal.
@@ -171,6 +166,8 @@ namespace DevExpress.ExpressApp
 
         public event EventHandler Reloading;
 
+        public event EventHandler Reloaded;
+
         public event EventHandler Committed;
 
         public ITypesInfo TypesInfo { get; }
@@ -183,6 +180,8 @@ namespace DevExpress.ExpressApp
         public IList<IObjectSpace> AdditionalObjectSpaces { get; } = new List<IObjectSpace>();
 
         public bool AutoDisposeAdditionalObjectSpaces { get; set; }
+
+        public object Owner { get; set; }
 
         public virtual bool IsModified => isModified;
 
@@ -247,6 +246,8 @@ namespace DevExpress.ExpressApp
 
         public IList<T> GetObjects<T>(CriteriaOperator criteria) => GetObjects(typeof(T), criteria).Cast<T>().ToList();
 
+        public IList<T> GetObjects<T>() => GetObjects<T>(null);
+
         public abstract object FindObject(Type type, CriteriaOperator criteria);
 
         public T FindObject<T>(CriteriaOperator criteria) => (T)FindObject(typeof(T), criteria);
@@ -254,6 +255,8 @@ namespace DevExpress.ExpressApp
         public abstract object GetObjectByKey(Type type, object key);
 
         public T GetObjectByKey<T>(object key) => (T)GetObjectByKey(typeof(T), key);
+
+        public T GetObject<T>(T obj) => (T)GetObject((object)obj);
 
         public abstract object GetObject(object obj);
 
@@ -395,6 +398,7 @@ namespace DevExpress.ExpressApp
                 DoReload();
                 ClearModified();
             }, null);
+            Reloaded?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Runs the reload <paramref name="body"/>, then the <paramref name="finalizer"/>.</summary>
@@ -579,5 +583,50 @@ namespace DevExpress.ExpressApp
             newObjects.Clear();
             deletedObjects.Clear();
         }
+    }
+}
+
+namespace DevExpress.ExpressApp
+{
+    /// <summary>Creates object spaces of non-persistent objects.</summary>
+    public class NonPersistentObjectSpaceProvider : IObjectSpaceProvider
+    {
+        public NonPersistentObjectSpaceProvider(ITypesInfo typesInfo, NonPersistentTypeInfoSource typeInfoSource)
+        {
+            TypesInfo = typesInfo ?? XafTypesInfo.Instance;
+            TypeInfoSource = typeInfoSource;
+        }
+
+        public ITypesInfo TypesInfo { get; }
+
+        public NonPersistentTypeInfoSource TypeInfoSource { get; }
+
+        public string ConnectionString => null;
+
+        public Type ModuleInfoType => null;
+
+        public virtual IObjectSpace CreateObjectSpace() => new NonPersistentObjectSpace(TypesInfo);
+
+        public IObjectSpace CreateUpdatingObjectSpace(bool allowUpdateSchema) => CreateObjectSpace();
+
+        /// <summary>Non-persistent objects have no schema.</summary>
+        public void UpdateSchema()
+        {
+        }
+    }
+}
+
+namespace DevExpress.ExpressApp
+{
+    /// <summary>The stored differences of a user's application model, by context.</summary>
+    public interface IModelDifference
+    {
+        IList<IModelDifferenceAspect> Aspects { get; }
+    }
+
+    /// <summary>The model differences of one language (aspect) as XML.</summary>
+    public interface IModelDifferenceAspect
+    {
+        IModelDifference Owner { get; set; }
     }
 }

@@ -332,7 +332,7 @@ public static class DefaultConverter
     /// first through the converter's expression parser, and every failure except overflow is
     /// swallowed so that the plain number and TimeSpan.Parse fallbacks below get a chance.
     /// </summary>
-    public static TimeSpan? GetTimeSpanFromNotNulLValue(object objValue, TimeSpanConverter converter)
+    public static TimeSpan? GetTimeSpanFromNotNulLValue(this object objValue, TimeSpanConverter converter)
     {
         TimeSpan? result = null;
         if (objValue is TimeSpan value)
@@ -560,6 +560,18 @@ public class TimeSpanConverter
             case TimeSpanUnit.Hours:
                 TimeSpanFromDoubleFunction = TimeSpan.FromHours;
                 DoubleFromTimeSpanFunction = x => x.TotalHours;
+                break;
+            case TimeSpanUnit.Day:
+                TimeSpanFromDoubleFunction = TimeSpan.FromDays;
+                DoubleFromTimeSpanFunction = x => x.TotalDays;
+                break;
+            case TimeSpanUnit.Milisecond:
+                TimeSpanFromDoubleFunction = TimeSpan.FromMilliseconds;
+                DoubleFromTimeSpanFunction = x => x.TotalMilliseconds;
+                break;
+            case TimeSpanUnit.Ticks:
+                TimeSpanFromDoubleFunction = x => TimeSpan.FromTicks((long)x);
+                DoubleFromTimeSpanFunction = x => x.Ticks;
                 break;
             // The unit fixes both conversion functions, so an unsupported unit is refused here
             // instead of failing on the first conversion.

@@ -1,9 +1,8 @@
 namespace VELTETOR.Utils.Converters;
 
 /// <summary>
-/// Unit of the plain number that a <see cref="TimeSpanConverter"/> converts from and to. The converter
-/// (and TimeSpanEditorOptionsAttribute) support <see cref="Seconds"/>, <see cref="Minutes"/> and
-/// <see cref="Hours"/> (values 0-2); the other spellings share their values.
+/// Unit of the plain number that a <see cref="TimeSpanConverter"/> converts from and to; the other
+/// spellings share the values of <see cref="Seconds"/> and <see cref="Hours"/>.
 /// </summary>
 public enum TimeSpanUnit
 {

@@ -50,9 +50,8 @@ namespace VELTETOR.Enterprise.BusinessModelling.Attributes
             {
                 throw new ArgumentOutOfRangeException($"Parameter '{nameof(numberOfHoursInOneDay)}' must be within range 1-24. Parameter value: {numberOfHoursInOneDay}");
             }
-            // Only underlying values 0–2 are accepted. Adding a member to TimeSpanUnit requires
-            // widening this check.
-            if ((int)timeSpanUnit < 0 || (int)timeSpanUnit > 2)
+            // Only the units TimeSpanUnit defines are accepted.
+            if (!Enum.IsDefined(typeof(TimeSpanUnit), timeSpanUnit))
             {
                 throw new ArgumentException($"TimeSpan unit '{timeSpanUnit}' is not supported!");
             }

@@ -10,6 +10,16 @@ namespace VELTETOR.Enterprise.BusinessModelling.CodeManagement
         Html,
         CSharp,
         NotificationSystem,
-        JavaScript
+        JavaScript,
+
+        /// <summary>
+        /// Other names: Liquid notification templates and custom permission texts use the
+        /// notification syntax (with its NotificationLink snippets).
+        /// </summary>
+        Liquid = NotificationSystem,
+        CustomPermissions = NotificationSystem,
+        Csharp = CSharp,
+        CSharpScript = CSharp,
+        Text = PlainText
     }
 }

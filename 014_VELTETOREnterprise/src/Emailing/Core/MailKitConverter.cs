@@ -138,6 +138,8 @@ namespace VELTETOR.Enterprise.Emailing.Core
                     return SecureSocketOptions.SslOnConnect;
                 case ElrivioSecureSocketOptions.StartTls:
                     return SecureSocketOptions.StartTls;
+                case ElrivioSecureSocketOptions.StartTlsWhenAvailable:
+                    return SecureSocketOptions.StartTlsWhenAvailable;
                 default:
                     throw ElrivioNotSupportedException.Create(options);
             }

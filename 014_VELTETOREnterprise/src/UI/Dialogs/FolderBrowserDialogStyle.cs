@@ -6,6 +6,10 @@ namespace VELTETOR.Enterprise.UI.Dialogs
     public enum FolderBrowserDialogStyle
     {
         Compact = 0,
-        Wide = 1
+        Wide = 1,
+        /// <summary>
+        /// The default style is the compact one.
+        /// </summary>
+        Default = Compact
     }
 }

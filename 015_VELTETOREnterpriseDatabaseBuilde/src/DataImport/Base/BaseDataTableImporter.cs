@@ -15,7 +15,6 @@ using System.Text.Json.Nodes;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.DMS;
-using VELTETOR.Enterprise.DatabaseBuilder.Impl.System.ImportObjectsToDB;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.Logging;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.Metadata;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.Parameters;

@@ -19,5 +19,9 @@ public enum TypeLogLevel
     /// <summary>
     ///     <para>Error log level (logger logs only error)</para>
     /// </summary>
-    OnlyErrorLog
+    OnlyErrorLog,
+    /// <summary>
+    ///     <para>Debug log level (logger logs all messages types and the begin and end of each import)</para>
+    /// </summary>
+    DEBUG
 }

@@ -50,7 +50,7 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.Metadata
 
             // Uses the member named by ImportPropertyAttribute if present, otherwise IdOriginal.
             // The constructor throws if that member does not exist.
-            string propertyName = (elrivioTypeInfo.FindAttribute<ImportPropertyAttribute>()?.PropertyName) ?? nameof(ElrivioBaseObject.IdOriginal);
+            string propertyName = (elrivioTypeInfo.FindAttribute<ImportPropertyAttribute>()?.PropertyName) ?? nameof(IIdOriginalSupported.IdOriginal);
             ImportMember = elrivioTypeInfo.FindMember(propertyName);
 
             if (ImportMember == null)

@@ -16,6 +16,11 @@ public enum SystemObjectImportMode
     /// <summary>
     ///     <para>All objects are imported</para>
     /// </summary>
-    AllObjects
+    AllObjects,
 
+    // Other spellings of the members above; they share their values.
+    SYSTEM_OBJECTS = SystemObjects,
+    AllOrganisationObjects = SystemObjects,
+    USER_OBJECTS = UserObjects,
+    ALL = AllObjects,
 }

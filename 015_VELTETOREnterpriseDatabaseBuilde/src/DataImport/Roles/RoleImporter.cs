@@ -19,7 +19,7 @@ public class RoleImporter
     //--------------------------------
     // public methods
     //--------------------------------
-    public void Import(IElrivioSession session, IDataImportSource source, Parameters.SystemObjectImportMode importMode = Parameters.SystemObjectImportMode.AllObjects)
+    public void Import(IElrivioSession session, Parameters.IDataImportSource source, Parameters.SystemObjectImportMode importMode = Parameters.SystemObjectImportMode.AllObjects)
     {
         // The import mode selects which roles are updated; AllObjects and any other value update
         // all roles.

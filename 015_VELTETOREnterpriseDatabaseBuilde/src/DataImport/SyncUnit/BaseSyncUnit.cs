@@ -5,7 +5,6 @@ using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils.Logging;
-using VELTETOR.Utils.Xpo.Ado;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections;

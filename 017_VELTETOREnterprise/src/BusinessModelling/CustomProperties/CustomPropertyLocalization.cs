@@ -11,7 +11,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.CustomProperties
 
         public static string WITHOUT_CATEGORY => LocalizationResource.WithoutCategory;
 
-        public static string GetGroupCaption(BusinessModelling.CustomProperties.CustomProperty customProperty)
+        public static string GetGroupCaption(BusinessModelling.CustomProperty customProperty)
         {
             // Falls back to the localized WITHOUT_CATEGORY text when the category or its name is
             // missing or blank.

@@ -43,7 +43,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.CustomProperties
                     // Only Calculated properties whose schema has a supported object type are
                     // read. Ids that do not exist or do not qualify are silently ignored.
                     foreach (var obj in await session.Query<CustomProperty>()
-                                       .Where(x => propertyIds.Contains(x.Id) && x.PropertyType == (int)CustomPropertyType.Calculated && x.CustomPropertySchema.SupportedObjectType != null)
+                                       .Where(x => propertyIds.Contains(x.Id) && x.PropertyType == CustomPropertyType.Calculated && x.CustomPropertySchema.SupportedObjectType != null)
                                        .Select(
                                            x => new
                                            {

@@ -2,12 +2,8 @@ using DevExpress.Persistent.Base;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
-using VELTETOR.Enterprise.BusinessModelling.DomainComponents.AccountManagement;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.BusinessModelling.Validation;
-using VELTETOR.Enterprise.DMS.Attributes;
 using VELTETOR.Enterprise.Persistent.Impl.AccountManagement.LDAP;
-using VELTETOR.Enterprise.Persistent.Types;
 using VELTETOR.Enterprise.Xpo;
 using System;
 using System.ComponentModel;
@@ -26,7 +22,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents
     /// Must be not persistent.
     /// </summary>
     [DomainComponent]
-    [ModelDefault("AllowNew", bool.FalseString)]
+    [ModelDefault("AllowNew", ModelDefaultValue.False)]
     [TypeId("270f6682-b274-418d-87a8-6d00de229d49")]
     public class LDAPUser : BaseNonPersistentClass
     {

@@ -64,7 +64,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.Hierarchy
                 {
                     // Prefetch runs over the whole queue each pass, so newly queued children are
                     // loaded together.
-                    uow.PreFetch(itemsToUpdate, nameof(IHierarchySupported.AllParentReferences));
+                    uow.PreFetch(itemsToUpdate, "AllParentReferences");
 
                     var treeNode = itemsToUpdate.Dequeue();
                     // A node reached twice is processed only once; the assert flags that case in
@@ -88,7 +88,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.Hierarchy
             var allParents = treeNode.GetAllParents(false).OfType<TreeNodeType>().ToArray();
 
             // Make sure the object is prefetched
-            uow.PreFetch(allParents, nameof(IHierarchySupported.AllParentReferences));
+            uow.PreFetch(allParents, "AllParentReferences");
 
             var treeReferencesToDelete = treeNode.GetAllParentTreeReferences().ToArray();
             if (treeReferencesToDelete.Length > 0)

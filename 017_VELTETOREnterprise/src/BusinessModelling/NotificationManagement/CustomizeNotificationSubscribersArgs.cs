@@ -25,7 +25,7 @@ public class CustomizeNotificationSubscribersArgs : EventArgs
         Subscribers = new Dictionary<string, CheckObjectModificator>();
     }
 
-    public void AddSubscriber(string identifier, string caption, string description)
+    public void AddSubscriber(string identifier, string caption, string? description = null)
     {
         UpdateSubscriber(identifier, caption, description);
     }

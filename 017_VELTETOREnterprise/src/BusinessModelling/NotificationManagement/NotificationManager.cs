@@ -5,7 +5,6 @@ using DevExpress.Xpo.Metadata.Helpers;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.BusinessModelling.Logging;
 using VELTETOR.Enterprise.BusinessModelling.NotificationManagement;
 using VELTETOR.Enterprise.BusinessModelling.NotificationManagement.Caching;
 using VELTETOR.Enterprise.BusinessModelling.NotificationManagement.Rendering;
@@ -1422,7 +1421,7 @@ public class NotificationManager : INotificationService
 
     if (changes != null && changes.CountFromAllSessions > 0)
     {
-      IPropertyChange[] changedPropeties = changes.GetChangedPropertiesIncludingNestedSessions();
+      IPropertyChange[] changedPropeties = changes.GetChangedPropertiesIncludingNestedSessions().ToArray();
       foreach (var prop in changedPropeties)
       {
         if (!allowSendingNotification)
@@ -1452,7 +1451,7 @@ public class NotificationManager : INotificationService
 
               if (changesEx != null && changesEx.CountFromAllSessions > 0)
               {
-                IPropertyChange[] changedPropeties = changesEx.GetChangedPropertiesIncludingNestedSessions();
+                IPropertyChange[] changedPropeties = changesEx.GetChangedPropertiesIncludingNestedSessions().ToArray();
                 foreach (var prop in changedPropeties)
                 {
                   if (!allowSendingNotification)

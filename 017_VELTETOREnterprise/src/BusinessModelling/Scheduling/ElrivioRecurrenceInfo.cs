@@ -85,10 +85,10 @@ public abstract class ElrivioRecurrenceInfo
         {
             ElrivioRecurrenceType.Daily => new ElrivioDailyRecurrenceInfo(options),
             ElrivioRecurrenceType.Weekly => new ElrivioWeeklyRecurrenceInfo(options),
-            ElrivioRecurrenceType.Monthly => options.WeekOfMonth == WeekOfMonth.None
+            ElrivioRecurrenceType.Monthly => options.WeekOfMonth == ElrivioWeekOfMonth.None
                 ? new ElrivioMonthlyBasicRecurrenceInfo(options)
                 : new ElrivioMonthlyAdvancedRecurrenceInfo(options),
-            ElrivioRecurrenceType.Yearly => options.WeekOfMonth == WeekOfMonth.None
+            ElrivioRecurrenceType.Yearly => options.WeekOfMonth == ElrivioWeekOfMonth.None
                 ? new ElrivioYearlyBasicRecurrenceInfo(options)
                 : new ElrivioYearlyAdvancedRecurrenceInfo(options),
             _ => throw ElrivioNotSupportedException.Create(options.RecurrenceType)

@@ -20,7 +20,7 @@ public class ScriptLoader : IScriptLoader
         {
             if (filter.Value.HasFlag(ScriptFilter.ExcludePageEvents))
             {
-                query = query.Where(x => x.ScriptEvent != Enterprise.Xpo.ElrivioScriptEvent.PageEvent);
+                query = query.Where(x => x.ScriptEvent != ScriptEvent.PageEvent);
             }
 
             if (filter.Value.HasFlag(ScriptFilter.OnlyEnabled))

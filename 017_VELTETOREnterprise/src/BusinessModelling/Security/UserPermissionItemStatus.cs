@@ -19,5 +19,12 @@ namespace VELTETOR.Enterprise.BusinessModelling.Security
         True = 1,  
         [ImageName("Enum_UserPermissionItemStatus_False")]
         False = 2,
+
+        /// <summary>
+        /// Other names of the values above.
+        /// </summary>
+        None = NotAplicable,
+        Allow = True,
+        Deny = False,
     } 
 }

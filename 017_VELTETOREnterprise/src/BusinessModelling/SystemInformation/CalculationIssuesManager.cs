@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using DevExpress.Xpo;
 using Microsoft.Extensions.Logging;
-using VELTETOR.Enterprise.BusinessModelling.Exceptions;
 using VELTETOR.Enterprise.BusinessModelling.PersistentPropertyCalculations.Validation;
 using VELTETOR.Enterprise.Logging;
 using VELTETOR.Enterprise.Xpo;
@@ -44,7 +43,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.SystemInformation
 			await session.Session.DeleteAsync(deleteIssues, cancellationToken);
 
 			CalculatedPropertyValidator validator = new CalculatedPropertyValidator();
-			List<InvalidCalculationTable> results = validator.ValidateAllTables(session);
+			List<InvalidCalculationTable> results = validator.ValidateAllTables(session).ToList();
 			var issues = new List<CalculatedPropertyIssue>();
 
 			// Each invalid row becomes one issue. For example, 2 tables with 3 and 0 bad rows give

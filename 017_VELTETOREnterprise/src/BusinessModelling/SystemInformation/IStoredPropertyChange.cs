@@ -1,7 +1,6 @@
 using System;
 using DevExpress.Xpo;
 using DevExpress.ExpressApp;
-using VELTETOR.Enterprise.BusinessModelling.SystemInformation.TrackedObjects;
 
 namespace VELTETOR.Enterprise.BusinessModelling.SystemInformation
 {

@@ -5,8 +5,6 @@ using DevExpress.Xpo;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Xpo.Metadata;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.BusinessModelling.ProcessControl;
-using VELTETOR.Enterprise.Exceptions;
 using VELTETOR.Enterprise.Persistent.Impl.Localization;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;

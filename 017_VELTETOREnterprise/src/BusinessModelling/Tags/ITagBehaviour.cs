@@ -2,7 +2,6 @@ using DevExpress.ExpressApp.Utils;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
-using VELTETOR.Utils.Extensions;
 using DevExpress.Data.Filtering;
 
 namespace VELTETOR.Enterprise.BusinessModelling.Tags

@@ -1,4 +1,3 @@
-using VELTETOR.Enterprise.IO.UriProtocol.Windows;
 
 namespace VELTETOR.Enterprise.IO.UriProtocol
 {

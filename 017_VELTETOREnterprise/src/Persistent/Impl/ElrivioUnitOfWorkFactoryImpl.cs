@@ -7,7 +7,6 @@ using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Logging;
 using VELTETOR.Enterprise.Persistent.Impl.FunctionOperators;
 using VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication;
-using VELTETOR.Enterprise.Persistent.Impl.Services;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.DB;
 using VELTETOR.Enterprise.Xpo.Model;

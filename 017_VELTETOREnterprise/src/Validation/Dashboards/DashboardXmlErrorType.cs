@@ -14,6 +14,10 @@ namespace VELTETOR.Enterprise.Validation.Dashboards
         TypeNotFound,
         PropertyNotFound,
         InvalidCriteria,
-        MissingDataSource
+        MissingDataSource,
+        /// <summary>
+        /// Another name of MissingNode: a required node (property) is missing.
+        /// </summary>
+        MissingProperty = MissingNode
     }
 }

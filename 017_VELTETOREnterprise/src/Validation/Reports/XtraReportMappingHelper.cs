@@ -8,7 +8,6 @@ using DevExpress.Data;
 using DevExpress.Data.Browsing;
 using DevExpress.Data.Filtering;
 using DevExpress.Persistent.Base.ReportsV2;
-using DevExpress.XtraReports.Expressions;
 using DevExpress.XtraReports.Native;
 using DevExpress.XtraReports.Native.Data;
 using DevExpress.XtraReports.Parameters;
@@ -18,6 +17,7 @@ using VELTETOR.Enterprise.Validation.Results;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Data.Filtering;
 using VELTETOR.Utils;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 // ReSharper disable MemberCanBePrivate.Global
 // ReSharper disable PropertyCanBeMadeInitOnly.Global
 namespace VELTETOR.Enterprise.Validation.Reports;

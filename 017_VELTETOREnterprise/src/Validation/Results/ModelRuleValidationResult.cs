@@ -1,7 +1,6 @@
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.DC;
 using DevExpress.ExpressApp.Model;
-using DevExpress.ExpressApp.Model.Core;
 using DevExpress.Xpo.DB.Helpers;
 using VELTETOR.Enterprise.Validation.Errors;
 using VELTETOR.Utils;

@@ -14,6 +14,6 @@ namespace VELTETOR.Enterprise.BusinessModelling.Attributes
       /// Platform-independent variant. The value is handled entirely by the base DevExpress
       /// attribute.
       /// </summary>
-      public ElrivioVisibleInListViewAttribute(bool value) : base(value) { }
+      public ElrivioVisibleInListViewAttribute(bool visible) : base(visible) { }
    }
 }

@@ -12,5 +12,20 @@ namespace VELTETOR.Enterprise.BusinessModelling.Attributes
         ListView = 2,
         LookupListView = 4,
         All = ListView | LookupListView | DetailView,
+
+        /// <summary>
+        /// Every object view (detail, list and lookup list).
+        /// </summary>
+        AllViewTypes = All,
+        ObjectView = All,
+
+        /// <summary>
+        /// Flags of non-persistent dialogs that name no view type; they remove no view.
+        /// </summary>
+        New = 8,
+        Delete = 16,
+        ShowInDashboard = 32,
+        AssignNewModelImplicitly = 64,
+        WhenCalledSynchronously = 128,
     }
 }

@@ -26,6 +26,10 @@ namespace VELTETOR.Enterprise.Xpo.Validation
         /// <summary>
         /// Source is a type at a particular path.
         /// </summary>
-        Type = 3
+        Type = 3,
+        /// <summary>
+        /// Source is the target type named by the property's CriteriaOptions.
+        /// </summary>
+        TargetTypeProperty = CriteriaOptions
     }
 }

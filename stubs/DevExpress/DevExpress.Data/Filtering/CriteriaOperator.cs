@@ -14,6 +14,9 @@ namespace DevExpress.Data.Filtering
     [Serializable]
     public abstract class CriteriaOperator
     {
+        /// <summary>A number as a constant operand.</summary>
+        public static implicit operator CriteriaOperator(int value) => new OperandValue(value);
+
         #region Visiting
 
         /// <summary>Dispatches to the visitor method for this node type.</summary>

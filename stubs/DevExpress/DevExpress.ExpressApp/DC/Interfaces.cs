@@ -1,5 +1,5 @@
 // Stands in for DevExpress.ExpressApp.DC (the XAF types info interfaces IBaseInfo, ITypeInfo, IMemberInfo, ITypesInfo,
-// IAssemblyInfo, IEntityStore), written from this project's callers.
+// IAssemblyInfo, IEntityStore, and IsAttributeDefined), written from this project's callers.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -150,5 +150,12 @@ namespace DevExpress.ExpressApp.DC
         void RegisterEntity(Type type);
 
         IEnumerable<Type> RegisteredEntities { get; }
+    }
+
+    public static class BaseInfoExtensions
+    {
+        /// <summary>Whether the type or member has the attribute (with <paramref name="recursive"/> false: declares it itself).</summary>
+        public static bool IsAttributeDefined<T>(this IBaseInfo info, bool recursive) where T : Attribute =>
+            info != null && info.FindAttribute<T>(recursive) != null;
     }
 }

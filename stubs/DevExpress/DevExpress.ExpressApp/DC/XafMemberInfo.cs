@@ -207,7 +207,8 @@ namespace DevExpress.ExpressApp.DC
         {
             get
             {
-                var displayName = FindAttribute<DisplayNameAttribute>()?.DisplayName;
+                var displayName = FindAttribute<System.ComponentModel.DisplayNameAttribute>()?.DisplayName
+                    ?? FindAttribute<DevExpress.Xpo.DisplayNameAttribute>()?.DisplayName;
                 return string.IsNullOrEmpty(displayName) ? SplitName(Name) : displayName;
             }
         }

@@ -1,5 +1,6 @@
 // Stands in for DevExpress.ExpressApp.Localization (the texts of the framework's exceptions), written from this
 // project's callers.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -14,7 +15,7 @@ namespace DevExpress.ExpressApp.Localization
     /// <summary>The messages of the framework's exceptions (in English), with {0}-style places for their arguments.</summary>
     public class SystemExceptionResourceLocalizer
     {
-        internal static readonly IReadOnlyDictionary<ExceptionId, string> Messages = new Dictionary<ExceptionId, string>
+        protected internal virtual IReadOnlyDictionary<Enum, string> Texts { get; } = new Dictionary<Enum, string>
         {
             [ExceptionId.UnableToConductValidationWithRuleSetBecauseOfNonexistentPropert] =
                 "Unable to conduct validation with the '{0}' rule: the '{1}' property does not exist in the '{2}' type.",
@@ -23,12 +24,14 @@ namespace DevExpress.ExpressApp.Localization
 
     /// <summary>Formats an exception message of the localizer <typeparamref name="TLocalizer"/>.</summary>
     public static class ExceptionLocalizerTemplate<TLocalizer, TExceptionId>
-        where TLocalizer : SystemExceptionResourceLocalizer
-        where TExceptionId : struct
+        where TLocalizer : SystemExceptionResourceLocalizer, new()
+        where TExceptionId : struct, Enum
     {
+        private static readonly TLocalizer Localizer = new TLocalizer();
+
         public static string GetExceptionMessage(TExceptionId exceptionId, params object[] args)
         {
-            var template = exceptionId is ExceptionId id && SystemExceptionResourceLocalizer.Messages.TryGetValue(id, out var text)
+            var template = Localizer.Texts.TryGetValue(exceptionId, out var text)
                 ? text
                 : exceptionId.ToString();
             return args == null || args.Length == 0 ? template : string.Format(CultureInfo.CurrentCulture, template, args);

@@ -32,9 +32,26 @@ namespace DevExpress.ExpressApp.ReportsV2
         XtraReport Report { get; }
     }
 
+    /// <summary>Stored report data that a designer's changes are written back to.</summary>
+    public interface IReportDataV2Writable : IReportDataV2
+    {
+        void SetContent(byte[] content);
+
+        void SetPredefinedReportType(Type reportType);
+    }
+
+    /// <summary>A report shown among the reports of the objects of its data type.</summary>
+    public interface IInplaceReportV2 : IReportDataV2
+    {
+        string DataTypeName { get; }
+    }
+
     public interface IReportStorage
     {
         XtraReport LoadReport(IReportDataV2 reportData);
+
+        /// <summary>The handle a report of the report data is later found by.</summary>
+        string CreateReportHandle(IReportDataV2 reportData, IObjectSpace objectSpace);
     }
 
     /// <summary>
@@ -59,6 +76,20 @@ namespace DevExpress.ExpressApp.ReportsV2
             report.LoadLayoutData(reportData.Content);
             return report;
         }
+
+        /// <summary>Writes the report's layout to the report data.</summary>
+        public virtual void SaveReport(IReportDataV2Writable reportData, XtraReport report)
+        {
+            if (reportData == null)
+            {
+                throw new ArgumentNullException(nameof(reportData));
+            }
+
+            reportData.SetContent(report.GetLayoutData());
+        }
+
+        /// <summary>The report data's handle; it does not depend on the object space the report data was read in.</summary>
+        public virtual string CreateReportHandle(IReportDataV2 reportData, IObjectSpace objectSpace) => GetReportContainerHandle(reportData);
 
         /// <summary>"Full.Type.Name(key)", the key being the report data's key member value.</summary>
         public virtual string GetReportContainerHandle(IReportDataV2 reportData)

@@ -1,5 +1,7 @@
-// Stands in for DevExpress.ExpressApp.SystemModule (the XAF system module's UI-neutral types), written from this
-// project's callers.
+// Stands in for DevExpress.ExpressApp.SystemModule (the XAF system module's UI-neutral types: ModificationsHandlingMode,
+// DialogController, CustomFunctionOperatorHelper), written from this project's callers.
+using DevExpress.Data.Filtering;
+
 namespace DevExpress.ExpressApp.SystemModule
 {
     /// <summary>What happens to unsaved changes when a view closes: the user is asked, they are committed, or dropped.</summary>
@@ -8,5 +10,22 @@ namespace DevExpress.ExpressApp.SystemModule
         Confirmation,
         AutoCommit,
         AutoRollback
+    }
+
+    /// <summary>The controller of a popup window's frame, whose accept and cancel close it.</summary>
+    public class DialogController : ViewController
+    {
+    }
+
+    public static class CustomFunctionOperatorHelper
+    {
+        /// <summary>Registers the function with the criteria language, unless a function of its name is registered.</summary>
+        public static void Register(ICustomFunctionOperator customFunction)
+        {
+            if (CriteriaOperator.GetCustomFunction(customFunction.Name) == null)
+            {
+                CriteriaOperator.RegisterCustomFunction(customFunction);
+            }
+        }
     }
 }

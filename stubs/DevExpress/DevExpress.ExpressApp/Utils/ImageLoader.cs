@@ -2,6 +2,8 @@
 // from this project's callers. The stand-in carries no image resources, so every name gives an empty image info.
 using System;
 using System.IO;
+using System.Linq;
+using DevExpress.Persistent.Base;
 using DevExpress.Utils.Svg;
 
 namespace DevExpress.ExpressApp.Utils
@@ -47,5 +49,17 @@ namespace DevExpress.ExpressApp.Utils
 
         /// <summary>The image of the name; <see cref="ImageInfo.Empty"/>, as the stand-in has no images.</summary>
         public ImageInfo GetImageInfo(string imageName) => ImageInfo.Empty;
+
+        /// <summary>The image name the enum value's field declares (its ImageName attribute); null when it declares none.</summary>
+        public string GetEnumValueImageName(object enumValue)
+        {
+            if (enumValue == null)
+            {
+                return null;
+            }
+
+            var field = enumValue.GetType().GetField(enumValue.ToString());
+            return (field?.GetCustomAttributes(typeof(ImageNameAttribute), false).FirstOrDefault() as ImageNameAttribute)?.ImageName;
+        }
     }
 }

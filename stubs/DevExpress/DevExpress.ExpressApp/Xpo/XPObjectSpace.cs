@@ -66,13 +66,26 @@ namespace DevExpress.ExpressApp.Xpo
             if (session != null)
             {
                 session.ObjectChanged -= Session_ObjectChanged;
+                spacesBySession.Remove(session);
             }
 
             session = newSession;
             if (session != null)
             {
                 session.ObjectChanged += Session_ObjectChanged;
+                spacesBySession.Remove(session);
+                spacesBySession.Add(session, this);
             }
+        }
+
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Session, XPObjectSpace> spacesBySession =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<Session, XPObjectSpace>();
+
+        /// <summary>The object space whose unit of work the persistent object belongs to; null when there is none.</summary>
+        public static XPObjectSpace FindObjectSpaceByObject(object obj)
+        {
+            var objectSession = (obj as ISessionProvider)?.Session;
+            return objectSession != null && spacesBySession.TryGetValue(objectSession, out var space) && !space.IsDisposed ? space : null;
         }
 
         private void Session_ObjectChanged(object sender, ObjectChangeEventArgs e)

@@ -40,6 +40,16 @@ namespace DevExpress.Persistent.Base
         public ImageEditorAttribute()
         {
         }
+
+        public ImageEditorMode ListViewImageEditorMode { get; set; }
+
+        public ImageEditorMode DetailViewImageEditorMode { get; set; }
+    }
+
+    /// <summary>How an image property is edited.</summary>
+    public enum ImageEditorMode
+    {
+        PictureEdit
     }
 
     /// <summary>The image a class or an enum value is shown with.</summary>
@@ -120,6 +130,9 @@ namespace DevExpress.Persistent.Base
     /// <summary>Reflection helpers over the XAF types info.</summary>
     public static class ReflectionHelper
     {
+        /// <summary>Whether the code may read the names and locations of assemblies; the runtime has no code access security to deny it.</summary>
+        public static bool HasPermissionToGetAssemblyName => true;
+
         /// <summary>The text an object is shown with: the value of its type's default member, else its ToString.</summary>
         public static string GetObjectDisplayText(object obj)
         {
@@ -188,6 +201,24 @@ namespace DevExpress.Persistent.Base
         public virtual void LogSetOfStrings(params string[] args) => System.Diagnostics.Trace.WriteLine(string.Join(Environment.NewLine, args ?? Array.Empty<string>()));
 
         public virtual void LogValue(string valueName, object objectValue) => System.Diagnostics.Trace.WriteLine(valueName + ": " + Convert.ToString(objectValue, CultureInfo.InvariantCulture));
+
+        /// <summary>The exception and its inner exceptions (type, message and stack trace of each) as text.</summary>
+        public virtual string FormatExceptionReport(Exception exception)
+        {
+            var report = new System.Text.StringBuilder();
+            for (var current = exception; current != null; current = current.InnerException)
+            {
+                if (report.Length > 0)
+                {
+                    report.AppendLine("----- Inner exception -----");
+                }
+
+                report.AppendLine(current.GetType().FullName + ": " + current.Message);
+                report.AppendLine(current.StackTrace);
+            }
+
+            return report.ToString();
+        }
     }
 
     /// <summary>

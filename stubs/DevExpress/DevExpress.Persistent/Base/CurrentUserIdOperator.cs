@@ -1,5 +1,5 @@
-// Stands in for DevExpress.Persistent.Base.CurrentUserIdOperator and DevExpress.ExpressApp.SecuritySystem.CurrentUserId
-// (the criteria function CurrentUserId() and the logged-on user it reads), written from this project's callers.
+// Stands in for DevExpress.Persistent.Base.CurrentUserIdOperator and DevExpress.ExpressApp.SecuritySystem (the criteria
+// function CurrentUserId() and the logged-on user and key it reads), written from this project's callers.
 using System;
 using DevExpress.Data.Filtering;
 
@@ -10,6 +10,9 @@ namespace DevExpress.ExpressApp
     {
         /// <summary>Key of the logged-on user; null while nobody is logged on. Set by the host's logon.</summary>
         public static object CurrentUserId { get; set; }
+
+        /// <summary>The logged-on user; null while nobody is logged on. Set by the host's logon.</summary>
+        public static object CurrentUser { get; set; }
     }
 }
 

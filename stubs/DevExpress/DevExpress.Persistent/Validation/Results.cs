@@ -203,6 +203,9 @@ namespace DevExpress.Persistent.Validation
         /// <summary>The most serious outcome of the results; <see cref="ValidationOutcome.Valid"/> when there are none.</summary>
         public ValidationOutcome ValidationOutcome => results.Count == 0 ? ValidationOutcome.Valid : results.Max(r => r.ValidationOutcome);
 
+        /// <summary>Invalid when a result is invalid, else valid.</summary>
+        public ValidationState State => results.Any(r => r.State == ValidationState.Invalid) ? ValidationState.Invalid : ValidationState.Valid;
+
         public void AddResult(RuleSetValidationResultItem item)
         {
             if (item != null)

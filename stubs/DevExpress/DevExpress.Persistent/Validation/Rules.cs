@@ -124,7 +124,13 @@ namespace DevExpress.Persistent.Validation
         public string MessageTemplateMustBeInRange { get; set; } = "\"{TargetPropertyName}\" must be from {MinimumValue} to {MaximumValue}.";
     }
 
-    public class RuleCriteriaProperties : RuleBaseProperties
+    /// <summary>The properties of a criteria rule.</summary>
+    public interface IRuleCriteriaProperties
+    {
+        string Criteria { get; set; }
+    }
+
+    public class RuleCriteriaProperties : RuleBaseProperties, IRuleCriteriaProperties
     {
         public string Criteria { get; set; }
 
@@ -704,7 +710,7 @@ namespace DevExpress.Persistent.Validation
         protected override Type PropertiesType => typeof(RuleRangeProperties);
     }
 
-    public class RuleCriteriaAttribute : RuleBaseAttribute
+    public class RuleCriteriaAttribute : RuleBaseAttribute, IRuleCriteriaProperties
     {
         public RuleCriteriaAttribute(string id, string targetContextIDs, string criteria)
             : base(id, targetContextIDs)
@@ -735,6 +741,12 @@ namespace DevExpress.Persistent.Validation
         {
             get => ((RuleCriteriaProperties)Properties).UsedProperties;
             set => ((RuleCriteriaProperties)Properties).UsedProperties = value;
+        }
+
+        string IRuleCriteriaProperties.Criteria
+        {
+            get => ((RuleCriteriaProperties)Properties).Criteria;
+            set => ((RuleCriteriaProperties)Properties).Criteria = value;
         }
 
         protected override Type RuleType => typeof(RuleCriteria);

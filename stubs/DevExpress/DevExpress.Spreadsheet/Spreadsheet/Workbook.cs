@@ -74,6 +74,33 @@ namespace DevExpress.Spreadsheet
     }
 
     /// <summary>A cell value: text, a number, a boolean, a date or nothing.</summary>
+    /// <summary>The kind of value a cell holds.</summary>
+    public enum CellValueType
+    {
+        None,
+        Boolean,
+        Numeric,
+        DateTime,
+        Text,
+        Error,
+        Unknown
+    }
+
+    /// <summary>An error value of a cell (of a formula): its text, "#DIV/0!" say.</summary>
+    public class ErrorValueInfo
+    {
+        internal ErrorValueInfo(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+
+        public string Description => Name;
+
+        public override string ToString() => Name;
+    }
+
     public class CellValue
     {
         private readonly object value;
@@ -87,6 +114,46 @@ namespace DevExpress.Spreadsheet
 
         /// <summary>The text of a text value; null for other values.</summary>
         public string TextValue => value as string;
+
+        public bool IsEmpty => value == null;
+
+        public bool IsText => value is string;
+
+        public bool IsBoolean => value is bool;
+
+        public bool IsNumeric => value is double;
+
+        public bool IsDateTime => value is DateTime;
+
+        public bool IsError => value is ErrorValueInfo;
+
+        public bool BooleanValue => value is bool b && b;
+
+        public double NumericValue => value is double d ? d : 0;
+
+        public DateTime DateTimeValue => value is DateTime dt ? dt : default;
+
+        public ErrorValueInfo ErrorValue => value as ErrorValueInfo;
+
+        public CellValueType Type
+        {
+            get
+            {
+                switch (value)
+                {
+                    case null: return CellValueType.None;
+                    case bool _: return CellValueType.Boolean;
+                    case double _: return CellValueType.Numeric;
+                    case DateTime _: return CellValueType.DateTime;
+                    case string _: return CellValueType.Text;
+                    case ErrorValueInfo _: return CellValueType.Error;
+                    default: return CellValueType.Unknown;
+                }
+            }
+        }
+
+        /// <summary>The value as a .NET value: text, number, bool, date, time span; null for an empty cell or an error.</summary>
+        internal object ObjectValue => value is ErrorValueInfo ? null : value;
 
         public static implicit operator CellValue(string text) => text == null ? Empty : new CellValue(text);
 
@@ -104,8 +171,25 @@ namespace DevExpress.Spreadsheet
                     return new CellValue(xlValue.GetDateTime());
                 case XLDataType.TimeSpan:
                     return new CellValue(xlValue.GetTimeSpan());
+                case XLDataType.Error:
+                    return new CellValue(new ErrorValueInfo(ErrorText(xlValue.GetError())));
                 default:
                     return Empty;
+            }
+        }
+
+        private static string ErrorText(XLError error)
+        {
+            switch (error)
+            {
+                case XLError.CellReference: return "#REF!";
+                case XLError.DivisionByZero: return "#DIV/0!";
+                case XLError.IncompatibleValue: return "#VALUE!";
+                case XLError.NameNotRecognized: return "#NAME?";
+                case XLError.NoValueAvailable: return "#N/A";
+                case XLError.NullValue: return "#NULL!";
+                case XLError.NumberInvalid: return "#NUM!";
+                default: return "#" + error.ToString().ToUpperInvariant();
             }
         }
 
@@ -145,27 +229,6 @@ namespace DevExpress.Spreadsheet
         }
     }
 
-    public class Cell
-    {
-        private readonly IXLCell cell;
-
-        internal Cell(IXLCell cell)
-        {
-            this.cell = cell;
-        }
-
-        public CellValue Value
-        {
-            get => CellValue.FromXL(cell.Value);
-            set => cell.Value = (value ?? CellValue.Empty).ToXL();
-        }
-
-        public Style Style
-        {
-            set => value?.Apply(cell.Style);
-        }
-    }
-
     /// <summary>A block of cells; cells are addressed relative to its top left cell, also beyond its bounds.</summary>
     public class CellRange
     {
@@ -186,7 +249,37 @@ namespace DevExpress.Spreadsheet
 
         public int ColumnCount { get; }
 
+        /// <summary>The formula of the top left cell ("=A1+1", say); empty when it has none.</summary>
+        public string Formula => worksheet.Cell(firstRow, firstColumn).HasFormula ? "=" + worksheet.Cell(firstRow, firstColumn).FormulaA1 : string.Empty;
+
         public Cell this[int rowOffset, int columnOffset] => new Cell(worksheet.Cell(firstRow + rowOffset, firstColumn + columnOffset));
+    }
+
+    /// <summary>A single cell (a range of one cell).</summary>
+    public class Cell : CellRange
+    {
+        private readonly IXLCell cell;
+
+        internal Cell(IXLCell cell)
+            : base(cell.Worksheet, cell.Address.RowNumber, cell.Address.ColumnNumber, 1, 1)
+        {
+            this.cell = cell;
+        }
+
+        public int RowIndex => cell.Address.RowNumber - 1;
+
+        public int ColumnIndex => cell.Address.ColumnNumber - 1;
+
+        public CellValue Value
+        {
+            get => CellValue.FromXL(cell.Value);
+            set => cell.Value = (value ?? CellValue.Empty).ToXL();
+        }
+
+        public Style Style
+        {
+            set => value?.Apply(cell.Style);
+        }
     }
 
     public class Protection
@@ -334,6 +427,25 @@ namespace DevExpress.Spreadsheet
             return new CellRange(XLWorksheet, first.RowNumber, first.ColumnNumber, used.RowCount(), used.ColumnCount());
         }
 
+        /// <summary>The block from the first to the last cell that holds a value; no cells for a sheet without values.</summary>
+        public CellRange GetDataRange()
+        {
+            var used = XLWorksheet.RangeUsed();
+            if (used == null)
+            {
+                return new CellRange(XLWorksheet, 1, 1, 0, 0);
+            }
+
+            var first = used.FirstCell().Address;
+            return new CellRange(XLWorksheet, first.RowNumber, first.ColumnNumber, used.RowCount(), used.ColumnCount());
+        }
+
+        /// <summary>The zero-based position of the sheet in the workbook.</summary>
+        public int Index => XLWorksheet.Position - 1;
+
+        /// <summary>Computes the formulas of the sheet.</summary>
+        public void Calculate() => XLWorksheet.RecalculateAllFormulas();
+
         /// <summary>Keeps the rows up to and including <paramref name="rowOffset"/> in view.</summary>
         public void FreezeRows(int rowOffset)
         {
@@ -380,7 +492,15 @@ namespace DevExpress.Spreadsheet
     }
 
     /// <summary>A workbook; a new one has one empty sheet.</summary>
-    public class Workbook : IDisposable
+    /// <summary>A workbook that documents are loaded into.</summary>
+    public interface IWorkbook : IDisposable
+    {
+        void LoadDocument(Stream stream, DocumentFormat format);
+
+        void LoadDocument(byte[] content, DocumentFormat format);
+    }
+
+    public class Workbook : IWorkbook
     {
         public Workbook()
         {
@@ -409,6 +529,30 @@ namespace DevExpress.Spreadsheet
             var loaded = new XLWorkbook(stream);
             XLWorkbook.Dispose();
             XLWorkbook = loaded;
+        }
+
+        public void LoadDocument(string fileName, DocumentFormat format)
+        {
+            using (var stream = File.OpenRead(fileName))
+            {
+                LoadDocument(stream, format);
+            }
+        }
+
+        /// <summary>Computes the formulas of all sheets.</summary>
+        public void CalculateFull() => XLWorkbook.RecalculateAllFormulas();
+
+        public void LoadDocument(byte[] content, DocumentFormat format)
+        {
+            if (content == null)
+            {
+                throw new ArgumentNullException(nameof(content));
+            }
+
+            using (var stream = new MemoryStream(content))
+            {
+                LoadDocument(stream, format);
+            }
         }
 
         public void SaveDocument(string fileName, DocumentFormat format)

@@ -43,6 +43,74 @@ namespace DevExpress.Xpo.Logger
         void ClearLog();
     }
 
+    /// <summary>A transport that keeps the last <see cref="Capacity"/> messages.</summary>
+    public class LoggerBase : ILogger
+    {
+        private readonly object sync = new object();
+        private readonly System.Collections.Generic.Queue<LogMessage> messages = new System.Collections.Generic.Queue<LogMessage>();
+        private int lostMessageCount;
+
+        public LoggerBase(int capacity)
+        {
+            Capacity = capacity;
+        }
+
+        public int Capacity { get; }
+
+        public int Count
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return messages.Count;
+                }
+            }
+        }
+
+        public int LostMessageCount => lostMessageCount;
+
+        public bool IsServerActive => true;
+
+        public void Log(LogMessage message)
+        {
+            lock (sync)
+            {
+                messages.Enqueue(message);
+                while (messages.Count > Capacity)
+                {
+                    messages.Dequeue();
+                    lostMessageCount++;
+                }
+            }
+        }
+
+        public void Log(LogMessage[] messages)
+        {
+            foreach (var message in messages ?? new LogMessage[0])
+            {
+                Log(message);
+            }
+        }
+
+        public void ClearLog()
+        {
+            lock (sync)
+            {
+                messages.Clear();
+            }
+        }
+
+        /// <summary>The messages kept, oldest first.</summary>
+        public LogMessage[] GetCompleteLog()
+        {
+            lock (sync)
+            {
+                return messages.ToArray();
+            }
+        }
+    }
+
     /// <summary>Holds the process-wide transport; sessions and data stores report through it.</summary>
     public static class LogManager
     {

@@ -13,7 +13,7 @@ namespace DevExpress.Xpo.Metadata
     /// <summary>
     /// Metadata of one class: its members, key, base class and how its objects are stored (tables, service members).
     /// </summary>
-    public abstract class XPClassInfo : XPTypeInfo, IXPDictionaryProvider
+    public abstract class XPClassInfo : XPTypeInfo, IXPClassInfoProvider
     {
         private readonly List<XPMemberInfo> ownMembers = new List<XPMemberInfo>();
         private readonly Dictionary<string, XPMemberInfo> ownMembersByName = new Dictionary<string, XPMemberInfo>(StringComparer.Ordinal);
@@ -148,7 +148,9 @@ namespace DevExpress.Xpo.Metadata
         }
 
         /// <summary>The members declared by this class itself.</summary>
-        public ICollection OwnMembers => ownMembers.ToArray();
+        public ICollection<XPMemberInfo> OwnMembers => ownMembers.ToArray();
+
+        XPClassInfo IXPClassInfoProvider.ClassInfo => this;
 
         /// <summary>All members, those of base classes first.</summary>
         public XPMemberInfo[] Members

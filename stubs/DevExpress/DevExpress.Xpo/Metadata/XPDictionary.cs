@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using DevExpress.Xpo.Helpers;
+using DevExpress.Xpo.Metadata.Helpers;
 
 namespace DevExpress.Xpo.Metadata
 {

@@ -53,6 +53,9 @@ namespace DevExpress.Xpo.Metadata
 
         public string AliasExpression => (FindAttributeInfo(typeof(PersistentAliasAttribute)) as PersistentAliasAttribute)?.AliasExpression;
 
+        /// <summary>The member's display name attribute; else its name.</summary>
+        public string DisplayName => (FindAttributeInfo(typeof(DisplayNameAttribute)) as DisplayNameAttribute)?.DisplayName ?? Name;
+
         public bool IsAssociation => HasAttribute(typeof(AssociationAttribute));
 
         public string AssociationName => (FindAttributeInfo(typeof(AssociationAttribute)) as AssociationAttribute)?.Name;

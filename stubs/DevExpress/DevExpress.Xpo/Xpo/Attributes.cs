@@ -102,6 +102,30 @@ namespace DevExpress.Xpo
         public int Size { get; }
     }
 
+    /// <summary>The name a member is shown with.</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Class)]
+    public class DisplayNameAttribute : Attribute
+    {
+        public DisplayNameAttribute(string displayName)
+        {
+            DisplayName = displayName;
+        }
+
+        public string DisplayName { get; }
+    }
+
+    /// <summary>The value of the member that is stored as a database null (and read back from one).</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public class NullValueAttribute : Attribute
+    {
+        public NullValueAttribute(string value)
+        {
+            Value = value;
+        }
+
+        public object Value { get; }
+    }
+
     /// <summary>Asks for an index on the member, optionally with further columns and as unique.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class IndexedAttribute : Attribute

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Xpo.Metadata;
+using DevExpress.Xpo.Metadata.Helpers;
 
 namespace DevExpress.Xpo
 {
@@ -32,7 +33,7 @@ namespace DevExpress.Xpo
     /// </summary>
     [NonPersistent]
     [MemberDesignTimeVisibility(false)]
-    public abstract class PersistentBase : IXPObject, IDataLayerProvider, INotifyPropertyChanged
+    public abstract class PersistentBase : IXPObject, IDataLayerProvider, Helpers.IObjectLayerProvider, INotifyPropertyChanged
     {
         private readonly Session session;
         private XPClassInfo classInfo;
@@ -65,6 +66,8 @@ namespace DevExpress.Xpo
         XPDictionary IXPDictionaryProvider.Dictionary => session.Dictionary;
 
         IDataLayer IDataLayerProvider.DataLayer => session.DataLayer;
+
+        IObjectLayer Helpers.IObjectLayerProvider.ObjectLayer => ((Helpers.IObjectLayerProvider)session).ObjectLayer;
 
         /// <summary>True while the session fills the object with stored values.</summary>
         [Browsable(false)]
@@ -140,6 +143,9 @@ namespace DevExpress.Xpo
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        /// <summary>Tells the property's listeners it changed, without recording a change in the session.</summary>
+        protected void RaisePropertyChangedEvent(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+
         protected void OnChanged(string propertyName)
         {
             OnChanged(propertyName, null, null);
@@ -197,6 +203,11 @@ namespace DevExpress.Xpo
             return null;
         }
 
+        /// <summary>The value of a delayed member. Members are read with their objects, so this is its value as read or set.</summary>
+        protected T GetDelayedPropertyValue<T>(string propertyName) => GetPropertyValue<T>(propertyName);
+
+        protected bool SetDelayedPropertyValue<T>(string propertyName, T newValue) => SetPropertyValue(propertyName, newValue);
+
         /// <summary>Value of the named member (property, dynamic or service member).</summary>
         public object GetMemberValue(string propertyName) => ClassInfo.GetMember(propertyName).GetValue(this);
 
@@ -234,6 +245,9 @@ namespace DevExpress.Xpo
 
             return (XPCollection<T>)collection;
         }
+
+        /// <summary>The collection of a collection member declared as a list.</summary>
+        protected IList<T> GetList<T>(string propertyName) where T : class => GetCollection<T>(propertyName);
 
         protected XPCollection GetCollection(string propertyName)
         {
@@ -387,7 +401,7 @@ namespace DevExpress.Xpo
     /// <summary>A record naming a persistent class; the ObjectType column of typed records refers to it.</summary>
     [OptimisticLocking(false)]
     [DeferredDeletion(false)]
-    public sealed class XPObjectType : XPBaseObject
+    public sealed class XPObjectType : XPBaseObject, IXPOServiceClass
     {
         private int oid = -1;
         private string typeName;
@@ -425,6 +439,9 @@ namespace DevExpress.Xpo
             get => assemblyName;
             set => SetPropertyValue(nameof(AssemblyName), ref assemblyName, value);
         }
+
+        /// <summary>The class the record names, among the loaded assemblies; null when none of them holds it.</summary>
+        public Type SystemType => DevExpress.Xpo.Metadata.XPDictionary.FindType(AssemblyName, TypeName);
 
         public override string ToString() => TypeName;
     }

@@ -22,7 +22,7 @@ namespace DevExpress.Xpo
     /// unless a transaction is open; a <see cref="UnitOfWork"/> keeps everything until <see cref="UnitOfWork.CommitChanges"/>.
     /// </summary>
     [DesignerCategory("Component")]
-    public partial class Session : Component, ISessionProvider, IDataLayerProvider, IObjectLayerProvider
+    public partial class Session : Component, ISessionProvider, IDataLayerProvider
     {
         [ThreadStatic]
         private static Session constructingForLoad;
@@ -74,8 +74,6 @@ namespace DevExpress.Xpo
         public XPDictionary Dictionary => dictionary;
 
         Session ISessionProvider.Session => this;
-
-        object IObjectLayerProvider.ObjectLayer => (object)ParentSession ?? dataLayer;
 
         public LockingOption LockingOption { get; set; } = LockingOption.Optimistic;
 

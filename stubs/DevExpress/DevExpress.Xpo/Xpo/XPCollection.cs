@@ -6,6 +6,7 @@ using System.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Xpo.Metadata;
+using DevExpress.Xpo.Metadata.Helpers;
 
 namespace DevExpress.Xpo
 {
@@ -18,6 +19,16 @@ namespace DevExpress.Xpo
         }
 
         public bool SelectDeleted { get; }
+    }
+
+    /// <summary>Whether an editor bound to a collection may add and remove objects.</summary>
+    [Flags]
+    public enum CollectionBindingBehavior
+    {
+        AllowNone = 0,
+        AllowNew = 1,
+        AllowRemove = 2,
+        AllowNewAndRemove = AllowNew | AllowRemove
     }
 
     /// <summary>One query of a session: class, criteria, sorting and paging.</summary>
@@ -109,8 +120,17 @@ namespace DevExpress.Xpo
             }
         }
 
+        public string CriteriaString
+        {
+            get => criteria?.ToString();
+            set => Criteria = CriteriaOperator.Parse(value ?? string.Empty);
+        }
+
         /// <summary>An in-memory filter over the loaded objects.</summary>
         public CriteriaOperator Filter { get; set; }
+
+        /// <summary>What a bound editor may do with the collection.</summary>
+        public CollectionBindingBehavior BindingBehavior { get; set; } = CollectionBindingBehavior.AllowNewAndRemove;
 
         public SortingCollection Sorting { get; set; }
 

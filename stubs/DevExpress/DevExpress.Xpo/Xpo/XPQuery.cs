@@ -1,9 +1,12 @@
-// Stands in for DevExpress.Xpo.XPQuery<T> and XPQueryExtensions (LINQ over a session's objects), written from this project's callers.
+// Stands in for DevExpress.Xpo.XPQuery<T> and XPQueryExtensions (LINQ over a session's objects, and running such queries
+// as tasks), written from this project's callers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Threading;
+using System.Threading.Tasks;
 using DevExpress.Xpo.Helpers;
 
 namespace DevExpress.Xpo
@@ -63,11 +66,51 @@ namespace DevExpress.Xpo
         }
     }
 
-    /// <summary>Starts LINQ queries on a session.</summary>
+    /// <summary>Starts LINQ queries on a session; runs them as tasks.</summary>
     public static class XPQueryExtensions
     {
         public static XPQuery<T> Query<T>(this Session session) => new XPQuery<T>(session);
 
         public static XPQuery<T> QueryInTransaction<T>(this Session session) => new XPQuery<T>(session, true);
+
+        // The queries run in memory, so the tasks complete at once.
+        public static Task<T[]> ToArrayAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) =>
+            Run(() => query.ToArray(), cancellationToken);
+
+        public static Task<List<T>> ToListAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) =>
+            Run(() => query.ToList(), cancellationToken);
+
+        public static Task<T> FirstOrDefaultAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) =>
+            Run(() => query.FirstOrDefault(), cancellationToken);
+
+        public static Task<T> FirstOrDefaultAsync<T>(this IQueryable<T> query, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) =>
+            Run(() => query.FirstOrDefault(predicate), cancellationToken);
+
+        public static Task<int> CountAsync<T>(this IQueryable<T> query, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) =>
+            Run(() => query.Count(predicate), cancellationToken);
+
+        public static Task<Dictionary<TKey, T>> ToDictionaryAsync<T, TKey>(this IQueryable<T> query, Func<T, TKey> keySelector, CancellationToken cancellationToken = default) =>
+            Run(() => query.ToDictionary(keySelector), cancellationToken);
+
+        /// <summary>The results, read when the task runs.</summary>
+        public static Task<IEnumerable<T>> EnumerateAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) =>
+            Run(() => (IEnumerable<T>)query.ToList(), cancellationToken);
+
+        private static Task<TResult> Run<TResult>(Func<TResult> query, CancellationToken cancellationToken)
+        {
+            if (cancellationToken.IsCancellationRequested)
+            {
+                return Task.FromCanceled<TResult>(cancellationToken);
+            }
+
+            try
+            {
+                return Task.FromResult(query());
+            }
+            catch (Exception exception)
+            {
+                return Task.FromException<TResult>(exception);
+            }
+        }
     }
 }

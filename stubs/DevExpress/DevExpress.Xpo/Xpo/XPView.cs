@@ -2,11 +2,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo.DB;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Xpo.Metadata;
+using DevExpress.Xpo.Metadata.Helpers;
 
 namespace DevExpress.Xpo
 {
@@ -31,6 +33,14 @@ namespace DevExpress.Xpo
 
         public string Name { get; set; }
         public CriteriaOperator Property { get; set; }
+
+        /// <summary>The property as criteria text.</summary>
+        public string Expression
+        {
+            get => Property?.ToString();
+            set => Property = CriteriaOperator.Parse(value);
+        }
+
         public bool Group { get; set; }
         public bool Fetch { get; set; } = true;
         public SortDirection Sorting { get; set; }
@@ -120,7 +130,7 @@ namespace DevExpress.Xpo
     /// Records of chosen properties (expressions) of the objects of a class that fit the criteria; properties marked
     /// as group make records per group, the other properties of a grouped view are aggregates over the group.
     /// </summary>
-    public class XPView : IList, ISessionProvider, IDisposable
+    public class XPView : IBindingList, ITypedList, ISupportInitialize, ISessionProvider, IXPClassInfoProvider, Helpers.IObjectLayerProvider, IDataLayerProvider, IDisposable
     {
         private CriteriaOperator criteria;
         private CriteriaOperator groupCriteria;
@@ -212,6 +222,27 @@ namespace DevExpress.Xpo
             }
         }
 
+        public string CriteriaString
+        {
+            get => criteria?.ToString();
+            set => Criteria = CriteriaOperator.Parse(value ?? string.Empty);
+        }
+
+        public string GroupCriteriaString
+        {
+            get => groupCriteria?.ToString();
+            set => GroupCriteria = CriteriaOperator.Parse(value ?? string.Empty);
+        }
+
+        /// <summary>Whether grouping tells texts apart by case; the session's setting until set.</summary>
+        public bool CaseSensitive
+        {
+            get => caseSensitive ?? Session.CaseSensitive;
+            set => caseSensitive = value;
+        }
+
+        private bool? caseSensitive;
+
         public CriteriaOperator Filter { get; set; }
 
         public SortingCollection Sorting { get; set; } = new SortingCollection();
@@ -273,7 +304,7 @@ namespace DevExpress.Xpo
             else if (grouped)
             {
                 var groupIndexes = Properties.Select((p, i) => (p, i)).Where(x => x.p.Group).Select(x => x.i).ToArray();
-                var comparer = new KeyComparer(Session.CaseSensitive);
+                var comparer = new KeyComparer(CaseSensitive);
                 result = new List<ViewRecord>();
                 var groups = groupIndexes.Length == 0
                     ? new[] { objects }
@@ -400,6 +431,98 @@ namespace DevExpress.Xpo
         bool ICollection.IsSynchronized => false;
 
         object ICollection.SyncRoot => this;
+
+        #endregion
+
+        XPClassInfo IXPClassInfoProvider.ClassInfo => ObjectClassInfo;
+
+        XPDictionary IXPDictionaryProvider.Dictionary => Session.Dictionary;
+
+        IObjectLayer Helpers.IObjectLayerProvider.ObjectLayer => ((Helpers.IObjectLayerProvider)Session).ObjectLayer;
+
+        IDataLayer IDataLayerProvider.DataLayer => Session.DataLayer;
+
+        #region binding list (read-only, unsorted, not searchable)
+
+        event ListChangedEventHandler IBindingList.ListChanged
+        {
+            add { }
+            remove { }
+        }
+
+        bool IBindingList.AllowEdit => false;
+
+        bool IBindingList.AllowNew => false;
+
+        bool IBindingList.AllowRemove => false;
+
+        bool IBindingList.IsSorted => false;
+
+        ListSortDirection IBindingList.SortDirection => ListSortDirection.Ascending;
+
+        PropertyDescriptor IBindingList.SortProperty => null;
+
+        bool IBindingList.SupportsChangeNotification => false;
+
+        bool IBindingList.SupportsSearching => false;
+
+        bool IBindingList.SupportsSorting => false;
+
+        void IBindingList.AddIndex(PropertyDescriptor property)
+        {
+        }
+
+        void IBindingList.RemoveIndex(PropertyDescriptor property)
+        {
+        }
+
+        object IBindingList.AddNew() => throw new NotSupportedException("A view is read-only.");
+
+        void IBindingList.ApplySort(PropertyDescriptor property, ListSortDirection direction) => throw new NotSupportedException("Sort a view through the sorting of its properties.");
+
+        void IBindingList.RemoveSort() => throw new NotSupportedException("Sort a view through the sorting of its properties.");
+
+        int IBindingList.Find(PropertyDescriptor property, object key) => throw new NotSupportedException("A view is not searchable.");
+
+        /// <summary>A descriptor per view property, reading the record's value of it.</summary>
+        PropertyDescriptorCollection ITypedList.GetItemProperties(PropertyDescriptor[] listAccessors) =>
+            new PropertyDescriptorCollection(Properties.Select(p => (PropertyDescriptor)new ViewRecordPropertyDescriptor(p.Name)).ToArray());
+
+        string ITypedList.GetListName(PropertyDescriptor[] listAccessors) => ObjectClassInfo.FullName;
+
+        void ISupportInitialize.BeginInit()
+        {
+        }
+
+        void ISupportInitialize.EndInit()
+        {
+        }
+
+        private sealed class ViewRecordPropertyDescriptor : PropertyDescriptor
+        {
+            public ViewRecordPropertyDescriptor(string name)
+                : base(name, null)
+            {
+            }
+
+            public override Type ComponentType => typeof(ViewRecord);
+
+            public override bool IsReadOnly => true;
+
+            public override Type PropertyType => typeof(object);
+
+            public override bool CanResetValue(object component) => false;
+
+            public override object GetValue(object component) => ((ViewRecord)component)[Name];
+
+            public override void ResetValue(object component)
+            {
+            }
+
+            public override void SetValue(object component, object value) => throw new NotSupportedException("A view is read-only.");
+
+            public override bool ShouldSerializeValue(object component) => false;
+        }
 
         #endregion
 

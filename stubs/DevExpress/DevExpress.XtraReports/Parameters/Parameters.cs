@@ -1,6 +1,7 @@
 // Stands in for DevExpress.XtraReports.Parameters (report parameters and the lookups of their values), written from
 // this project's callers.
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace DevExpress.XtraReports.Parameters
 {
@@ -26,5 +27,7 @@ namespace DevExpress.XtraReports.Parameters
 
     public class ParameterCollection : Collection<Parameter>
     {
+        /// <summary>The parameter of the name; null when the report has none of it.</summary>
+        public Parameter this[string name] => this.FirstOrDefault(p => p.Name == name);
     }
 }

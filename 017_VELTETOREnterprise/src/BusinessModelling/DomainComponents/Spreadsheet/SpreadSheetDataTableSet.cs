@@ -1,7 +1,6 @@
 using DevExpress.ExpressApp;
 using DevExpress.Spreadsheet;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents.Spreadsheet;
-using VELTETOR.Utils.Extensions;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlTypes;

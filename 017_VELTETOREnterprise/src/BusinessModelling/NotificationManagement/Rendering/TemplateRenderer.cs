@@ -9,7 +9,6 @@ using DotLiquid;
 using VELTETOR.Enterprise.BusinessModelling.NotificationManagement.Caching;
 using VELTETOR.Enterprise.BusinessModelling.NotificationManagement.Parsing;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.BusinessModelTypes;
 using VELTETOR.Enterprise.Persistent.Impl.Localization;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.ValueConverters;

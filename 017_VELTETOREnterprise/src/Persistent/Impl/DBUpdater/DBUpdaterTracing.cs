@@ -1,6 +1,7 @@
 using System;
 using System.Text;
-using DevExpress.Persistent.Base.Tracing;
+using static DevExpress.Persistent.Base.Tracing;
+using Microsoft.Extensions.Logging;
 using VELTETOR.Utils.Logging;
 
 namespace VELTETOR.Enterprise.Persistent.Impl.DBUpdater

@@ -34,7 +34,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Reporting
                 var report = uow.Query<BaseReport>().FirstOrDefault(x => x.Code == reportCode);
                 if (report == null)
                 {
-                    throw new InvalidOperationException(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Reporting_ReportDeliveryManager_ReportGenerator_ExportReportToStream_ReportNotFound.FormatWith(reportCode));
+                    throw new InvalidOperationException(string.Format(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Reporting_ReportDeliveryManager_ReportGenerator_ExportReportToStream_ReportNotFound, reportCode));
                 }
                 ExportReportToStream(stream, report, selectionParameters);
             }

@@ -32,7 +32,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Reporting
             // is wasted.
             if (reportDelivery.Recipients.Count == 0)
             {
-                throw new ArgumentException(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Reporting_ReportDeliveryManager_ReportDeliveryManager_CreateEmail_NoAdresee.FormatWith(reportDelivery.MailSubject));
+                throw new ArgumentException(string.Format(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Reporting_ReportDeliveryManager_ReportDeliveryManager_CreateEmail_NoAdresee, reportDelivery.MailSubject));
             }
 
             List<ReportDeliveryEmailMessage> emailMessages = new List<ReportDeliveryEmailMessage>();
@@ -50,7 +50,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Reporting
                     // built in this loop are not returned.
                     if (string.IsNullOrWhiteSpace(c.Email))
                     {
-                        throw new InvalidOperationException(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Reporting_ReportDeliveryManager_ReportDeliveryManager_AddEmailAddressToEmailMessage_NoEmail.FormatWith(reportDelivery.Name));
+                        throw new InvalidOperationException(string.Format(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Reporting_ReportDeliveryManager_ReportDeliveryManager_AddEmailAddressToEmailMessage_NoEmail, reportDelivery.Name));
                     }
 
                     // Each recipient gets its own message in the delivery's session, so the
@@ -122,7 +122,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Reporting
                     }
                     else
                     {
-                        throw new InvalidOperationException(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Reporting_ReportDeliveryManager_ReportMessageGenerator_CreateMailBodyFromReport_ThisValueNotSupported.FormatWith(reportDelivery.MailSubject, reportDelivery.PreferedMailBodyFormat));
+                        throw new InvalidOperationException(string.Format(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Reporting_ReportDeliveryManager_ReportMessageGenerator_CreateMailBodyFromReport_ThisValueNotSupported, reportDelivery.MailSubject, reportDelivery.PreferedMailBodyFormat));
                     }
 
                     // The export leaves the stream at its end; it must be rewound or the body

@@ -41,7 +41,7 @@ public abstract class ReportManager(IUnitOfWorkFactory unitOfWorkFactory)
         }
     }
 
-    [ExcludeFromCodeCoverage(Justification = "Bug in test coverage")]
+    [ExcludeFromCodeCoverage] // Bug in test coverage
     public bool HasDataSource(XtraReport xtraReport)
     {
         // The data counts as present when it is a list either as the report's DataSource or as any

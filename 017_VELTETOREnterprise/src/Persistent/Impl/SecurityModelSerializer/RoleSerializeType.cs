@@ -13,6 +13,17 @@ namespace VELTETOR.Enterprise.Persistent.Impl.SecurityModelSerializer
         /// Only roles that are system objects.
         /// </summary>
         SYSTEM_OBJECT = 2,
-        END_USER = 3
+        END_USER = 3,
+        /// <summary>
+        /// Other names: every role (also with its relationships and permissions), the system roles,
+        /// and the end-user roles (standard and anonymous).
+        /// </summary>
+        UpdateAllRoles = ALL,
+        AllPermissions = ALL,
+        RolesWithRelationship = ALL,
+        UpdateSystemRoles = SYSTEM_OBJECT,
+        UpdateUserRoles = END_USER,
+        Standard = END_USER,
+        Anonymous = END_USER
     }
 }

@@ -19,5 +19,13 @@ namespace VELTETOR.Enterprise.Xpo.BusinessModelling.Scripting
         /// a háže vyjímku
         /// </summary>
         ThrowException,
+        /// <summary>
+        /// Výchozí modus: neplatné skripty se ignorují
+        /// </summary>
+        None = Ignore,
+        /// <summary>
+        /// Neplatné skripty se zahodí a chyba se zapíše do logu
+        /// </summary>
+        DiscardAndLogError = Log,
     }
 }

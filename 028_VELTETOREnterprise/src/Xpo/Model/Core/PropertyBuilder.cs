@@ -15,10 +15,28 @@ public class PropertyBuilder<T, G> : IPropertyBuilder, ICalculatedSumBuilder
 {
 	private readonly XpoModelProperty<T, G> _property;
 	private readonly List<Attribute> _attributes = new List<Attribute>(5);
+	private readonly EntityBuilder<T>? _parent;
     
-	public PropertyBuilder(XpoModelEntity<T> entity, string name)
+	public PropertyBuilder(XpoModelEntity<T> entity, string name, EntityBuilder<T>? parent = null)
 	{
 		_property = new XpoModelProperty<T, G>(entity, name);
+		_parent = parent;
+	}
+
+	/// <summary>
+	/// The entity builder this property belongs to, so a chain can go on with the entity.
+	/// </summary>
+	public EntityBuilder<T> DefParent()
+	{
+		return _parent ?? throw new InvalidOperationException("The property builder was not created by an entity builder.");
+	}
+
+	/// <summary>
+	/// Starts the next property of the same entity, so registrations can be chained.
+	/// </summary>
+	public PropertyBuilder<T, G2> Property<G2>(string name)
+	{
+		return DefParent().Property<G2>(name);
 	}
 
 	public PropertyBuilder<T, G> AddAttribute(Attribute attribute)
@@ -93,9 +111,9 @@ public class PropertyBuilder<T, G> : IPropertyBuilder, ICalculatedSumBuilder
 		return this;
 	}
 
-	public PropertyBuilder<T, G> Association(string name, AssociationType type)
+	public PropertyBuilder<T, G> Association(string name, AssociationType associationType = AssociationType.One)
 	{
-		_property.Association = new Association(name, type);
+		_property.Association = new Association(name, associationType);
 		return this;
 	}
 
@@ -130,7 +148,7 @@ public class PropertyBuilder<T, G> : IPropertyBuilder, ICalculatedSumBuilder
 	/// <summary>
 	/// Each call replaces the previous Key setting.
 	/// </summary>
-	public PropertyBuilder<T, G> Key(bool autoGenerate)
+	public PropertyBuilder<T, G> Key(bool autoGenerate = true)
 	{
 		_property.Key = new Key()
 		{

@@ -223,9 +223,17 @@ public class EntityBuilder<T> : IEntityBuilder where T : class, System.Component
         if (_properties.TryGetValue(name, out var builder))
             return builder as PropertyBuilder<T, G>;
 
-        var propertyBuilder = new PropertyBuilder<T, G>(_entity, name);
+        var propertyBuilder = new PropertyBuilder<T, G>(_entity, name, this);
         _properties[name] = propertyBuilder;
         return propertyBuilder;
+    }
+
+    /// <summary>
+    /// The property read by the expression (x => x.Name), registered by its member name.
+    /// </summary>
+    public PropertyBuilder<T, G> Property<G>(System.Linq.Expressions.Expression<Func<T, G>> property)
+    {
+        return Property<G>(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
     }
 
     /// <summary>

@@ -251,6 +251,20 @@ namespace VELTETOR.Enterprise.Xpo.Validation.Rules
         public RuleValidCriteriaAttribute(string id, string targetContextIDs) : base(id, targetContextIDs)
         {
         }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RuleValidCriteriaAttribute"/> class for the given default contexts.
+        /// </summary>
+        public RuleValidCriteriaAttribute(string id, DefaultContexts targetContexts) : base(id, targetContexts)
+        {
+        }
+
+        /// <summary>
+        /// A rule without an identifier, checked on save.
+        /// </summary>
+        public RuleValidCriteriaAttribute() : base(null, DefaultContexts.Save)
+        {
+        }
         #endregion
 
         #region Protected Methods

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
+using SearchOption = System.DirectoryServices.Protocols.SearchOption;
 using System.Linq;
 using VELTETOR.Enterprise.BusinessModelling.Authentication;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;

@@ -705,7 +705,7 @@ public class XPViewGenerator : IDisposable, IEnumerable, IFilteredDataSource, IX
   public void TestCreateViewSql(string createViewSql)
   {
     // Works on a copy so the caller's script is left unchanged for saving.
-    string copy = new string(createViewSql);
+    string copy = new string(createViewSql.ToCharArray());
     // In order to test, we need to replace view name with another name
     string testCreateViewSql = ViewName + TestModePostFix;
     // Only the first occurrence of the view name is renamed, which is the name in the CREATE VIEW

@@ -93,7 +93,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication
 
         public sealed override object Authenticate(IObjectSpace objectSpace)
         {
-            IElrivioObjectSpace elrivioObjectSpace = objectSpace.ThrowIfNotType<IElrivioObjectSpace>(nameof(objectSpace));
+            IElrivioObjectSpace elrivioObjectSpace = ElrivioArgumentException.ThrowIfNotType<IElrivioObjectSpace>(objectSpace, nameof(objectSpace));
             var authenticationConfiguration = elrivioObjectSpace.ElrivioUnitOfWork.GetAuthenticationConfiguration();
 
 
@@ -219,7 +219,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication
             // name and user principal name.
             username = username?.ToLowerInvariant() ?? string.Empty;
 
-            var iq = objectSpace.ElrivioSession.ElrivioQuery<PermissionPolicyUser>()
+            var iq = objectSpace.ElrivioSession.Query<PermissionPolicyUser>()
                 .Where(i => i.UserName.ToLower() == username ||
                             i.UserPrincipalName.ToLower() == username);
 

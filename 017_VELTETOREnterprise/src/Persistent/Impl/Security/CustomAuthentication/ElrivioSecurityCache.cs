@@ -1,11 +1,8 @@
 using System.Collections.Concurrent;
 using System.Collections.Frozen;
-using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Security.Dummy;
-using VELTETOR.Enterprise.BusinessModelling.Security.Tools;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Security.Tools;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Security;
 using DevExpress.Persistent.Base;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using DevExpress.Persistent.AuditTrail;
 using DevExpress.Xpo;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.DC;
@@ -10,6 +9,9 @@ using DevExpress.ExpressApp.Security;
 using DevExpress.Persistent.Base;
 
 namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication {
+    // BusinessModelling below is the Enterprise model, not Persistent.Impl.BusinessModelling.
+    using BusinessModelling = VELTETOR.Enterprise.BusinessModelling;
+
     public class ElrivioSecurityStrategy : SecurityStrategyComplex, BusinessModelling.Security.ICurrentUserProvider {
         bool HasHiddenTypes {
             get; set;
@@ -200,7 +202,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication {
             DevExpress.Xpo.DB.SelectedData data = null;
             // The in-memory provider is read through the object query instead of a raw select, and
             // it produces a SelectedData in the same shape, so both paths share the parsing below.
-            if (session.UnitOfWorkFactory.DatabaseProvider != Utils.DatabaseProviderType.InMemory) {
+            if (session.UnitOfWorkFactory.DatabaseProvider != DatabaseProviderType.InMemory) {
                 var stm = new DevExpress.Xpo.DB.SelectStatement(permissionClassInfo.Table, permissionClassInfo.TableName);
                 var referencedRoleGuid = new DevExpress.Xpo.DB.QueryOperand("ReferencedRoleGuid", null, DevExpress.Xpo.DB.DBColumnType.Guid);
                 // Only rows whose GCRecord is null are read, which skips records that are marked
@@ -235,7 +237,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication {
                 data = session.UnitOfWorkFactory.GetDataLayer().SelectData(stm);
             } else {
                 var rows = new List<DevExpress.Xpo.DB.SelectStatementResultRow>(10);
-                var permissionObjects = session.Query<BusinessModelling.PermissionObject>().Where(x => roles.Keys.Contains(x.ReferencedRoleGuid));
+                var permissionObjects = session.Query<BusinessModelling.PermissionObject>().Where(x => roles.Keys.Contains(x.ReferencedRoleGuid ?? Guid.Empty));
                 foreach (BusinessModelling.PermissionObject perm in permissionObjects) {
                     object[] columnValues = {
                         perm.ReferencedRoleGuid,

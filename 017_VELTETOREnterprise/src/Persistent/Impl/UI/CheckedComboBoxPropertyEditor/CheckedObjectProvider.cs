@@ -52,7 +52,7 @@ public class CheckedObjectProvider : BaseNonPersistentClass
 
 	#region Ctor
 	public CheckedObjectProvider()
-		: base(null)
+		: base((IElrivioSession)null)
 	{
 		items = new List<CheckedListEditorObject>();
 		IsInitialized = false;

@@ -7,7 +7,6 @@ using DevExpress.Data;
 using DevExpress.ExpressApp;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.Common;
 using VELTETOR.Enterprise.Persistent.Impl.UI.StoredObjectsInMemory;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using DevExpress.ExpressApp;
-using static VELTETOR.Enterprise.Persistent.Impl.UI.Serializers.SerializingHelper;
 using DevExpress.ExpressApp.Model;
 using DevExpress.Data;
 
@@ -257,7 +256,7 @@ public static class StoredObjectLegacy
 				rangeControlSettings.IsRangeControlModuleEnabled =
 					bool.Parse(rangeControlXmlNode["IsRangeControlModuleEnabled"].InnerText);
 				rangeControlSettings.PropertyName =
-					rangeControlXmlNode["PropertyName"].InnerText.DecodeXmlEscapeChars();
+					StringUtils.DecodeXmlEscapeChars(rangeControlXmlNode["PropertyName"].InnerText);
 				rangeControlSettings.SetRangeControlToTodayAfterStart =
 					bool.Parse(rangeControlXmlNode["SetRangeControlToTodayAfterStart"].InnerText);
 				rangeControlSettings.StartRangeOffsetInDays =
@@ -382,7 +381,7 @@ public static class StoredObjectLegacy
 			if (element != null)
 			{
 				// Text is unescaped after XmlDocument has already decoded standard entities.
-				return element.InnerText.DecodeXmlEscapeChars();
+				return StringUtils.DecodeXmlEscapeChars(element.InnerText);
 			}
 		}
 		return defaultValue;

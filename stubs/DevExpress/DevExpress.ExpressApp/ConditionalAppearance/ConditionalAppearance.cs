@@ -1,0 +1,64 @@
+// Stands in for DevExpress.ExpressApp.ConditionalAppearance (appearance rules: which items of a view they change, in
+// which context, under which criteria), written from this project's callers.
+using System;
+using System.Collections.Generic;
+using DevExpress.ExpressApp.Editors;
+using DevExpress.ExpressApp.Model;
+
+namespace DevExpress.ExpressApp.ConditionalAppearance
+{
+    /// <summary>The kind of view item a rule changes.</summary>
+    public enum AppearanceItemType
+    {
+        ViewItem,
+        LayoutItem
+    }
+
+    /// <summary>The contexts a rule applies in.</summary>
+    public static class AppearanceContext
+    {
+        public const string Any = "Any";
+    }
+
+    /// <summary>An appearance rule a class declares.</summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Property | AttributeTargets.Method, AllowMultiple = true, Inherited = true)]
+    public class AppearanceAttribute : Attribute
+    {
+        public AppearanceAttribute(string id)
+        {
+            Id = id;
+        }
+
+        public string Id { get; }
+
+        public string AppearanceItemType { get; set; } = nameof(ConditionalAppearance.AppearanceItemType.ViewItem);
+
+        public string TargetItems { get; set; }
+
+        public string Context { get; set; } = AppearanceContext.Any;
+
+        public string Criteria { get; set; }
+
+        public bool Enabled { get; set; } = true;
+
+        public int Priority { get; set; }
+
+        public ViewItemVisibility Visibility { get; set; }
+    }
+
+    /// <summary>An appearance rule node of the application model.</summary>
+    public interface IModelAppearanceRule : IModelNode
+    {
+        string TargetItems { get; }
+
+        string Criteria { get; }
+
+        string Method { get; }
+    }
+
+    /// <summary>A class node that holds appearance rules.</summary>
+    public interface IModelConditionalAppearance : IModelNode
+    {
+        IEnumerable<IModelAppearanceRule> AppearanceRules { get; }
+    }
+}

@@ -1,0 +1,514 @@
+// Stands in for DevExpress.ExpressApp's views, frames, controllers and collection sources (View, ObjectView,
+// CompositeView, DetailView, ListView, DashboardView, Frame, Window, NestedFrame, Controller, ViewController, BoolList,
+// CollectionSourceBase, CollectionSource, PropertyCollectionSource), written from this project's callers. Nothing is
+// shown: a view holds its object space, its objects and its model node; a frame holds a view and its controllers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using DevExpress.Data.Filtering;
+using DevExpress.ExpressApp.DC;
+using DevExpress.ExpressApp.Editors;
+using DevExpress.ExpressApp.Model;
+using DevExpress.ExpressApp.Templates;
+
+namespace DevExpress.ExpressApp
+{
+    /// <summary>Whether a list view shows the detail of its current object beside it.</summary>
+    public enum MasterDetailMode
+    {
+        ListViewOnly,
+        ListViewAndDetailView
+    }
+
+    /// <summary>How a collection source reads its objects.</summary>
+    public enum CollectionSourceDataAccessMode
+    {
+        Client,
+        Server,
+        DataView
+    }
+
+    /// <summary>Whether a property collection source works on the member's collection itself or on a copy of it.</summary>
+    public enum CollectionSourceMode
+    {
+        Normal,
+        Proxy
+    }
+
+    /// <summary>
+    /// A set of named reasons that together give a value: true while no reason is false. Controllers, actions and
+    /// views are active or allow an operation as long as nothing set a reason against it.
+    /// </summary>
+    public class BoolList
+    {
+        private readonly Dictionary<string, bool> items = new Dictionary<string, bool>();
+
+        public bool this[string key]
+        {
+            get => !items.TryGetValue(key, out var value) || value;
+            set => SetItemValue(key, value);
+        }
+
+        public void SetItemValue(string key, bool value) => items[key] = value;
+
+        public static implicit operator bool(BoolList list) => list == null || list.items.Values.All(v => v);
+    }
+
+    /// <summary>A record that stands for an object in a data view: its type and its key.</summary>
+    public class ObjectRecord : IObjectRecord
+    {
+        public ObjectRecord(Type objectType, object objectKeyValue)
+        {
+            ObjectType = objectType;
+            ObjectKeyValue = objectKeyValue;
+        }
+
+        public Type ObjectType { get; }
+
+        public object ObjectKeyValue { get; }
+    }
+
+    /// <summary>A view of business objects: its id, the object space it works in and the objects it shows.</summary>
+    public abstract class View : IDisposable
+    {
+        private object currentObject;
+
+        protected View(IObjectSpace objectSpace)
+            : this(objectSpace, null, true)
+        {
+        }
+
+        protected View(IObjectSpace objectSpace, string id, bool isRoot)
+        {
+            ObjectSpace = objectSpace;
+            Id = id;
+            IsRoot = isRoot;
+            if (objectSpace != null && objectSpace.Owner == null)
+            {
+                objectSpace.Owner = this;
+            }
+        }
+
+        /// <summary>Raised before the view is disposed.</summary>
+        public event CancelEventHandler Disposing;
+
+        public string Id { get; }
+
+        public IObjectSpace ObjectSpace { get; protected set; }
+
+        /// <summary>Whether the view owns its object space (a root view disposes it with itself).</summary>
+        public bool IsRoot { get; set; }
+
+        public bool IsDisposed { get; private set; }
+
+        public virtual object CurrentObject
+        {
+            get => currentObject;
+            set => currentObject = value;
+        }
+
+        /// <summary>The objects selected in the view: the current object, if any.</summary>
+        public virtual IList SelectedObjects => CurrentObject == null ? new object[0] : new[] { CurrentObject };
+
+        public virtual void Dispose()
+        {
+            if (IsDisposed)
+            {
+                return;
+            }
+
+            var args = new CancelEventArgs();
+            Disposing?.Invoke(this, args);
+            if (args.Cancel)
+            {
+                return;
+            }
+
+            IsDisposed = true;
+            if (IsRoot && ObjectSpace != null && ObjectSpace.Owner == this)
+            {
+                ObjectSpace.Dispose();
+            }
+        }
+    }
+
+    /// <summary>A view of the objects of one type.</summary>
+    public abstract class ObjectView : View
+    {
+        protected ObjectView(IObjectSpace objectSpace, ITypeInfo objectTypeInfo, string id, bool isRoot)
+            : base(objectSpace, id, isRoot)
+        {
+            ObjectTypeInfo = objectTypeInfo;
+        }
+
+        public ITypeInfo ObjectTypeInfo { get; }
+    }
+
+    /// <summary>A view made of view items.</summary>
+    public abstract class CompositeView : ObjectView
+    {
+        private readonly List<ViewItem> items = new List<ViewItem>();
+
+        protected CompositeView(IObjectSpace objectSpace, ITypeInfo objectTypeInfo, string id, bool isRoot)
+            : base(objectSpace, objectTypeInfo, id, isRoot)
+        {
+        }
+
+        public IList<ViewItem> Items => items;
+
+        public IEnumerable<T> GetItems<T>() => items.OfType<T>();
+
+        public void AddItem(ViewItem item)
+        {
+            items.Add(item);
+            item.View = this;
+        }
+    }
+
+    /// <summary>The view of one object.</summary>
+    public class DetailView : CompositeView
+    {
+        public DetailView(IModelDetailView model, IObjectSpace objectSpace, object obj, bool isRoot)
+            : base(objectSpace, model?.ModelClass?.TypeInfo ?? (obj == null ? null : XafTypesInfo.Instance.FindTypeInfo(obj.GetType())), model?.Id, isRoot)
+        {
+            Model = model;
+            CurrentObject = obj;
+        }
+
+        public IModelDetailView Model { get; }
+    }
+
+    /// <summary>The view of a collection of objects.</summary>
+    public class ListView : ObjectView
+    {
+        public ListView(IModelListView model, CollectionSourceBase collectionSource, bool isRoot)
+            : base(collectionSource?.ObjectSpace, collectionSource?.ObjectTypeInfo, model?.Id, isRoot)
+        {
+            Model = model;
+            CollectionSource = collectionSource;
+        }
+
+        public IModelListView Model { get; }
+
+        public CollectionSourceBase CollectionSource { get; }
+
+        /// <summary>The editor that would show the list; the stand-in has none.</summary>
+        public ListEditor Editor { get; set; }
+
+        public BoolList AllowEdit { get; } = new BoolList();
+
+        public BoolList AllowNew { get; } = new BoolList();
+
+        public BoolList AllowDelete { get; } = new BoolList();
+
+        public BoolList AllowLink { get; } = new BoolList();
+
+        public BoolList AllowUnlink { get; } = new BoolList();
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (IsDisposed)
+            {
+                CollectionSource?.Dispose();
+            }
+        }
+    }
+
+    /// <summary>A view that arranges other views.</summary>
+    public class DashboardView : CompositeView
+    {
+        public DashboardView(IObjectSpace objectSpace, string id, bool isRoot)
+            : base(objectSpace, null, id, isRoot)
+        {
+        }
+    }
+
+    /// <summary>Where a view is shown: the view and the controllers that work on it.</summary>
+    public class Frame : IDisposable
+    {
+        private readonly List<Controller> controllers = new List<Controller>();
+
+        public Frame(XafApplication application, IEnumerable<Controller> controllers = null)
+        {
+            Application = application;
+            foreach (var controller in controllers ?? Enumerable.Empty<Controller>())
+            {
+                RegisterController(controller);
+            }
+        }
+
+        public XafApplication Application { get; }
+
+        public View View { get; private set; }
+
+        public void RegisterController(Controller controller)
+        {
+            controllers.Add(controller);
+            controller.SetFrame(this);
+        }
+
+        /// <summary>The first controller of the type; null when the frame has none.</summary>
+        public T GetController<T>() where T : Controller => controllers.OfType<T>().FirstOrDefault();
+
+        /// <summary>Shows the view in the frame; the old view is disposed.</summary>
+        public void SetView(View view)
+        {
+            var oldView = View;
+            View = view;
+            if (oldView != null && !ReferenceEquals(oldView, view))
+            {
+                oldView.Dispose();
+            }
+        }
+
+        public virtual void Dispose()
+        {
+            View?.Dispose();
+        }
+    }
+
+    /// <summary>A top-level frame, shown with a template.</summary>
+    public class Window : Frame
+    {
+        public Window(XafApplication application, IEnumerable<Controller> controllers = null)
+            : base(application, controllers)
+        {
+        }
+
+        public IFrameTemplate Template { get; set; }
+    }
+
+    /// <summary>A frame inside a view item (a nested list view, say).</summary>
+    public class NestedFrame : Frame
+    {
+        public NestedFrame(XafApplication application, ViewItem viewItem, IEnumerable<Controller> controllers = null)
+            : base(application, controllers)
+        {
+            ViewItem = viewItem;
+        }
+
+        public ViewItem ViewItem { get; }
+    }
+
+    /// <summary>Works on a frame while it is active.</summary>
+    public abstract class Controller
+    {
+        protected Controller()
+        {
+            Name = GetType().FullName;
+        }
+
+        public string Name { get; }
+
+        public BoolList Active { get; } = new BoolList();
+
+        public Frame Frame { get; private set; }
+
+        internal void SetFrame(Frame frame) => Frame = frame;
+    }
+
+    /// <summary>A controller that works on the view of its frame.</summary>
+    public abstract class ViewController : Controller
+    {
+    }
+
+    /// <summary>A source of the objects of a list view, with the criteria that filter them.</summary>
+    public abstract class CollectionSourceBase : IDisposable
+    {
+        private object collection;
+
+        protected CollectionSourceBase(IObjectSpace objectSpace, CollectionSourceMode mode)
+        {
+            ObjectSpace = objectSpace;
+            Mode = mode;
+            Criteria.Changed += (sender, e) => ResetCollection();
+        }
+
+        /// <summary>Raised before the criteria are applied to the collection.</summary>
+        public event EventHandler CriteriaApplying;
+
+        public event EventHandler Disposed;
+
+        public IObjectSpace ObjectSpace { get; }
+
+        public CollectionSourceMode Mode { get; }
+
+        public abstract ITypeInfo ObjectTypeInfo { get; }
+
+        public CriteriaDictionary Criteria { get; } = new CriteriaDictionary();
+
+        /// <summary>The objects, read when first asked for after a change of the criteria.</summary>
+        public object Collection
+        {
+            get
+            {
+                if (collection == null)
+                {
+                    CriteriaApplying?.Invoke(this, EventArgs.Empty);
+                    ApplyCriteriaCore(CriteriaOperator.And(Criteria.Values.ToArray()));
+                    collection = CreateCollection();
+                }
+
+                return collection;
+            }
+        }
+
+        /// <summary>Takes the criteria the collection is then created with.</summary>
+        protected abstract void ApplyCriteriaCore(CriteriaOperator criteria);
+
+        protected abstract object CreateCollection();
+
+        public void ResetCollection() => collection = null;
+
+        public virtual void Dispose()
+        {
+            collection = null;
+            Disposed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>The criteria of a collection source by name.</summary>
+    public class CriteriaDictionary : Dictionary<string, CriteriaOperator>
+    {
+        internal event EventHandler Changed;
+
+        public new CriteriaOperator this[string key]
+        {
+            get => base[key];
+            set
+            {
+                base[key] = value;
+                Changed?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    /// <summary>The objects of a type in an object space.</summary>
+    public class CollectionSource : CollectionSourceBase
+    {
+        private CriteriaOperator criteria;
+
+        public CollectionSource(IObjectSpace objectSpace, Type objectType)
+            : base(objectSpace, CollectionSourceMode.Normal)
+        {
+            ObjectType = objectType;
+            ObjectTypeInfo = (objectSpace?.TypesInfo ?? XafTypesInfo.Instance).FindTypeInfo(objectType);
+        }
+
+        public Type ObjectType { get; }
+
+        public override ITypeInfo ObjectTypeInfo { get; }
+
+        protected override void ApplyCriteriaCore(CriteriaOperator criteria) => this.criteria = criteria;
+
+        protected override object CreateCollection() => ObjectSpace.GetObjects(ObjectType, criteria);
+    }
+
+    /// <summary>The objects of a collection member of a master object.</summary>
+    public class PropertyCollectionSource : CollectionSourceBase
+    {
+        private CriteriaOperator criteria;
+
+        public PropertyCollectionSource(IObjectSpace objectSpace, Type masterObjectType, object masterObject, IMemberInfo memberInfo, CollectionSourceMode mode)
+            : base(objectSpace, mode)
+        {
+            MasterObjectType = masterObjectType;
+            MasterObject = masterObject;
+            MemberInfo = memberInfo;
+        }
+
+        public Type MasterObjectType { get; }
+
+        public object MasterObject { get; }
+
+        public IMemberInfo MemberInfo { get; }
+
+        public override ITypeInfo ObjectTypeInfo => MemberInfo?.ListElementTypeInfo;
+
+        protected override void ApplyCriteriaCore(CriteriaOperator criteria) => this.criteria = criteria;
+
+        protected override object CreateCollection()
+        {
+            var items = MasterObject == null ? null : MemberInfo.GetValue(MasterObject) as IEnumerable;
+            if (items == null || ReferenceEquals(criteria, null))
+            {
+                return Mode == CollectionSourceMode.Proxy && items != null ? items.Cast<object>().ToList() : items;
+            }
+
+            var evaluator = ObjectSpace.GetExpressionEvaluator(MemberInfo.ListElementType, criteria);
+            return items.Cast<object>().Where(evaluator.Fit).ToList();
+        }
+    }
+}
+
+namespace DevExpress.ExpressApp.Templates
+{
+    /// <summary>What shows a window; the project's templates add their own services to it.</summary>
+    public interface IFrameTemplate
+    {
+    }
+}
+
+namespace DevExpress.ExpressApp.Editors
+{
+    /// <summary>An item of a composite view.</summary>
+    public abstract class ViewItem
+    {
+        protected ViewItem(string id)
+        {
+            Id = id;
+        }
+
+        public string Id { get; }
+
+        public CompositeView View { get; internal set; }
+    }
+
+    /// <summary>A view item that shows a member of the view's object.</summary>
+    public abstract class PropertyEditor : ViewItem
+    {
+        protected PropertyEditor(IMemberInfo memberInfo)
+            : base(memberInfo?.Name)
+        {
+            MemberInfo = memberInfo;
+        }
+
+        public IMemberInfo MemberInfo { get; }
+
+        /// <summary>Raised when the editor's control has been created.</summary>
+        public event EventHandler<EventArgs> ControlCreated;
+
+        protected void OnControlCreated() => ControlCreated?.Invoke(this, EventArgs.Empty);
+    }
+
+    /// <summary>Shows a collection member as a nested list view.</summary>
+    public class ListPropertyEditor : PropertyEditor
+    {
+        public ListPropertyEditor(IMemberInfo memberInfo)
+            : base(memberInfo)
+        {
+        }
+
+        public ListView ListView { get; private set; }
+
+        /// <summary>Builds the nested list view again over the member's collection of the view's current object.</summary>
+        public void RecreateView()
+        {
+            var oldView = ListView;
+            var objectSpace = View?.ObjectSpace;
+            ListView = objectSpace == null
+                ? null
+                : new ListView(null, new PropertyCollectionSource(objectSpace, View.ObjectTypeInfo?.Type, View.CurrentObject, MemberInfo, CollectionSourceMode.Normal), false);
+            oldView?.Dispose();
+            OnControlCreated();
+        }
+    }
+
+    /// <summary>What shows the objects of a list view.</summary>
+    public abstract class ListEditor
+    {
+    }
+}

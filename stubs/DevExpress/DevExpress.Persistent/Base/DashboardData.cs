@@ -1,0 +1,9 @@
+// Stands in for DevExpress.Persistent.Base.IDashboardData (a stored dashboard), written from this project's callers.
+namespace DevExpress.Persistent.Base
+{
+    public interface IDashboardData
+    {
+        /// <summary>Whether the dashboard's title follows the name of its record.</summary>
+        bool SynchronizeTitle { get; set; }
+    }
+}
