@@ -74,6 +74,73 @@ public static class IHierarchySupportedExtension
     }
 
     /// <summary>
+    /// Bookkeeping after a property of a tree node changed: when it is the parent, the new parent is checked for a
+    /// cycle, the tree references are rebuilt at the next commit, and the calculated hierarchy values of the node
+    /// and its descendants and the child counts of the old and new parent are queued for recalculation.
+    /// </summary>
+    public static void OnIHierarchySupportedChangedCore<T, TreeReferenceType>(this T obj, string propertyName, string parentPropertyName, string childrenPropertyName, object? oldValue, T? newParent)
+        where T : ElrivioBaseObject, IHierarchySupported
+        where TreeReferenceType : ElrivioBaseObject, ITreeReference
+    {
+        if (propertyName != parentPropertyName || obj.IsLoading)
+        {
+            return;
+        }
+
+        if (newParent is not null)
+        {
+            obj.OnIHierarchySupportedParentCircularTreeCheck(newParent);
+        }
+
+        RegisterTreeReferenceManager<T, TreeReferenceType>(obj.ElrivioSession, parentPropertyName);
+        foreach (var node in new[] { obj }.Concat(obj.GetAllChildrenWithPrefetch(childrenPropertyName)))
+        {
+            node.RegisterPropertyUpdateRequest(nameof(IHierarchySupported.FullHierarchy));
+            node.RegisterPropertyUpdateRequest(nameof(IHierarchySupported.HierarchicalGuid));
+            node.RegisterPropertyUpdateRequest(nameof(IHierarchySupported.HierarchyLevel));
+            node.RegisterPropertyUpdateRequest(nameof(IHierarchySupported.ShortHierarchy));
+        }
+
+        foreach (var parent in new[] { oldValue as T, newParent })
+        {
+            if (parent is not null)
+            {
+                parent.RegisterPropertyUpdateRequest(nameof(IHierarchySupported.ChildrenCount));
+                parent.RegisterPropertyUpdateRequest(nameof(IHierarchySupported.HasChildren));
+            }
+        }
+    }
+
+    /// <summary>
+    /// Connects the calculated hierarchy properties of a tree node (paths, hierarchical id, level, child count) to
+    /// their calculations.
+    /// </summary>
+    public static void InitializeIHierarchySupportedPropertyCalculation(this IHierarchySupported obj, CalculatedProperty property)
+    {
+        switch (property.PropertyName)
+        {
+            case nameof(IHierarchySupported.FullHierarchy):
+                property.UpdateAction = () => obj.CalculateFullHierarchy();
+                break;
+            case nameof(IHierarchySupported.HierarchicalGuid):
+                property.UpdateAction = () => obj.CalculateHierarchicalGuid();
+                break;
+            case nameof(IHierarchySupported.HierarchyLevel):
+                property.UpdateAction = () => obj.CalculateHierarchyLevel();
+                break;
+            case nameof(IHierarchySupported.ShortHierarchy):
+                property.UpdateAction = () => obj.CalculateShortHierarchy();
+                break;
+            case nameof(IHierarchySupported.ChildrenCount):
+                property.UpdateAction = () => (uint)obj.Children.Count();
+                break;
+            case nameof(IHierarchySupported.HasChildren):
+                property.UpdateAction = () => obj.Children.Any();
+                break;
+        }
+    }
+
+    /// <summary>
     /// Breadth-first, level by level: each level is prefetched in one call before it is yielded, so
     /// children are not loaded one at a time. Lazy, so nothing is loaded until enumerated.
     /// </summary>

@@ -8,17 +8,22 @@ namespace VELTETOR.Utils;
 /// </summary>
 public static class DateTimeUtils
 {
-    public static DateTime FloorToSecond(DateTime value)
+    public static DateTime FloorToSecond(this DateTime value)
     {
         return new DateTime(value.Ticks - value.Ticks % TimeSpan.TicksPerSecond, value.Kind);
     }
 
-    public static DateTime FloorToHour(DateTime value)
+    public static DateTime FloorToMinute(this DateTime value)
+    {
+        return new DateTime(value.Year, value.Month, value.Day, value.Hour, value.Minute, 0, value.Kind);
+    }
+
+    public static DateTime FloorToHour(this DateTime value)
     {
         return new DateTime(value.Year, value.Month, value.Day, value.Hour, 0, 0, value.Kind);
     }
 
-    public static DateTime FloorToDay(DateTime value)
+    public static DateTime FloorToDay(this DateTime value)
     {
         return new DateTime(value.Year, value.Month, value.Day, 0, 0, 0, value.Kind);
     }
@@ -26,20 +31,42 @@ public static class DateTimeUtils
     /// <summary>
     /// Start (midnight) of the week containing <paramref name="value"/> that begins on <paramref name="firstDayOfWeek"/>.
     /// </summary>
-    public static DateTime FloorToWeek(DateTime value, DayOfWeek firstDayOfWeek)
+    public static DateTime FloorToWeek(this DateTime value, DayOfWeek firstDayOfWeek = DayOfWeek.Monday)
     {
         int daysFromWeekStart = ((int)value.DayOfWeek - (int)firstDayOfWeek + 7) % 7;
         return FloorToDay(value).AddDays(-daysFromWeekStart);
     }
 
-    public static DateTime FloorToMonth(DateTime value)
+    public static DateTime FloorToMonth(this DateTime value)
     {
         return new DateTime(value.Year, value.Month, 1, 0, 0, 0, value.Kind);
     }
 
-    public static DateTime FloorToYear(DateTime value)
+    public static DateTime FloorToYear(this DateTime value)
     {
         return new DateTime(value.Year, 1, 1, 0, 0, 0, value.Kind);
+    }
+
+    /// <summary>
+    /// Start of the next week (Monday). A value on the start of a week moves to the next one only when
+    /// <paramref name="alwaysNext"/> is set; the same holds for the month and year below.
+    /// </summary>
+    public static DateTime CeilingToWeek(this DateTime value, bool alwaysNext = true)
+    {
+        var floor = FloorToWeek(value);
+        return floor == value && !alwaysNext ? value : floor.AddDays(7);
+    }
+
+    public static DateTime CeilingToMonth(this DateTime value, bool alwaysNext = true)
+    {
+        var floor = FloorToMonth(value);
+        return floor == value && !alwaysNext ? value : floor.AddMonths(1);
+    }
+
+    public static DateTime CeilingToYear(this DateTime value, bool alwaysNext = true)
+    {
+        var floor = FloorToYear(value);
+        return floor == value && !alwaysNext ? value : floor.AddYears(1);
     }
 
     /// <summary>

@@ -561,6 +561,9 @@ public static class TimeSpanUtils
 
         switch (roundToSegment)
         {
+            case TimeSpanRoundSegments.None:
+            case TimeSpanRoundSegments.Ticks:
+                return timeSpan;
             case TimeSpanRoundSegments.Seconds:
                 // The seconds overload of the constructor is used with a sub-millisecond field of
                 // 0, so any sub-millisecond ticks are dropped as well.

@@ -12,6 +12,11 @@ namespace VELTETOR.Enterprise.Scripting
         Itanium = 3,
         AnyCpu32BitPreferred = 4,
         Arm = 5,
-        Arm64 = 6
+        Arm64 = 6,
+        /// <summary>
+        /// Scripts the running application loads into its own process: built for any CPU, so they load
+        /// whatever the process runs on.
+        /// </summary>
+        API = AnyCpu
     }
 }

@@ -615,7 +615,15 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 base(session) {
         }
         
+        /// <inheritdoc />
+        protected override void AfterConstructionInternal() {
+            base.AfterConstructionInternal();
+            this.AfterConstructionCore();
+        }
+
         private void AfterConstructionCore() {
+            // Each new document gets its own Guid, as DocumentLink and DocumentType do.
+            this.Guid = ElrivioObjectMetadata.SessionIdentificator;
             // New documents start with Private visibility.
             this.VisibilityMode = ElrivioVisibilityMode.Private;
         }

@@ -687,6 +687,14 @@ namespace VELTETOR.Enterprise.BusinessModelling
         {
         }
 
+        protected override void AfterConstructionInternal()
+        {
+            base.AfterConstructionInternal();
+            // Each new template gets its own Guid, as the other Guid-identified records do.
+            Guid = ElrivioObjectMetadata.SessionIdentificator;
+            AfterConstructionCore();
+        }
+
         // TemplateType has no setter; this is where the subclass's GetTemplateType value is
         // stored.
         private void AfterConstructionCore()

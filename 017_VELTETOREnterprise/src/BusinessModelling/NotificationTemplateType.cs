@@ -18,6 +18,10 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// scheduled ones.
         /// </summary>
         [ImageName("Enum_NotificationTemplateType_System")]
-        System = 2
+        System = 2,
+        /// <summary>
+        /// Templates of the monitoring boards (BOMES), sent by their notification nodes.
+        /// </summary>
+        Monitoring = 3
     }
 }

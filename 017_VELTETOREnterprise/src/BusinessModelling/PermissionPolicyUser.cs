@@ -752,6 +752,13 @@ namespace VELTETOR.Enterprise.BusinessModelling
 		{
 		}
 
+		protected override void AfterConstructionInternal()
+		{
+			base.AfterConstructionInternal();
+			Guid = ElrivioObjectMetadata.SessionIdentificator;
+			AfterConstructionCore();
+		}
+
 		#region Core members
 		/// <summary>
 		/// New users take language, regional format and tab-layout preferences from the system

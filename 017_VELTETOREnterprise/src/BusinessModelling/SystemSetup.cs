@@ -265,6 +265,12 @@ public abstract class SystemSetup : ElrivioBaseObject,
     // make an existing database look as if it had no configuration.
     public static Guid Identifier { get; } = new Guid("00000000-0000-0000-0001-000000000000");
 
+    protected override void AfterConstructionInternal()
+    {
+        base.AfterConstructionInternal();
+        AfterConstructionCore();
+    }
+
     private void AfterConstructionCore()
     {
         General_ReleaseMode = ReleaseMode.TestRelease;
@@ -280,6 +286,33 @@ public abstract class SystemSetup : ElrivioBaseObject,
         // The limit is stored in bytes. The file-size editor shows it in readable units.
         Mail_MaxAttachmentSize = BinaryByteSize.Parse("10MB").Bytes;
         Mail_SecureSocketOptions = ElrivioSecureSocketOptions.StartTlsWhenAvailable;
+        // The default values below start every new configuration.
+        Authentication_CreateUserAutomaticallyOnLDAPLogon = Authentication_CreateUserAutomaticallyOnLDAPLogonDefaultValue;
+        Authentication_IsLDAPAuthenticationEnabled = Authentication_IsLDAPAuthenticationEnabledDefaultValue;
+        Authentication_IsLDAPUsersSynchronizationEnabled = Authentication_IsLDAPUsersSynchronizationEnabledDefaultValue;
+        Authentication_JwtAutomaticKeyDeletionCriteria = Authentication_JwtAutomaticKeyDeletionCriteriaDefaultValue;
+        Authentication_JwtDeleteKeysOnUserPasswordChange = Authentication_JwtDeleteKeysOnUserPasswordChangeDefaultValue;
+        Authentication_JwtIssuer = Authentication_JwtIssuerDefaultValue;
+        Authentication_LDAPPort = Authentication_LDAPPortDefaultValue;
+        Authentication_UseSSOLogonInXAF = Authentication_UseSSOLogonInXAFDefaultValue;
+        SetDms_DeletedDataRetentionDuration(Dms_DeletedDataRetentionDurationDefaultValue);
+        Dms_ShowDocumentTypeSelection = Dms_ShowDocumentTypeSelectionDefaultValue;
+        SetGeneral_ClientAndDatabaseTimeAllowedRangeInterval(General_ClientAndDatabaseTimeAllowedRangeIntervalDefaultValue);
+        General_CurrencySymbol = General_CurrencySymbolDefaultValue;
+        General_EnableModelCache = General_EnableModelCacheDefaultValue;
+        General_IsClientAndDatabaseTimeCompareEnabled = General_IsClientAndDatabaseTimeCompareEnabledDefaultValue;
+        General_NewTabPosition = General_NewTabPositionDefaultValue;
+        General_TabHeaderLocation = General_TabHeaderLocationDefaultValue;
+        Mail_IsEnabled = Mail_IsEnabledDefaultValue;
+        Mail_MaxAttachmentCount = Mail_MaxAttachmentCountDefaultValue;
+        Mail_MaxEmailCountPerMailing = Mail_MaxEmailCountPerMailingDefaultValue;
+        Mail_OutgoingMailAddress = Mail_OutgoingMailAddressDefaultValue;
+        Mail_Port = Mail_PortDefaultValue;
+        SetMail_Timeout(Mail_TimeoutDefaultValue);
+        Mail_UseAuthentication = Mail_UseAuthenticationDefaultValue;
+        SetPassword_FailedLoginResetInterval(Password_FailedLoginResetIntervalDefaultValue);
+        SetPassword_LockDownDuration(Password_LockDownDurationDefaultValue);
+        Password_MaxAttemptCount = Password_MaxAttemptCountDefaultValue;
     }
 
     #region Default values

@@ -420,11 +420,11 @@ public class ElrivioMemberInfo : IMemberInfo
     }
 
     /// <summary>
-    /// System.Type is excluded alongside value types and strings, so a member of type Type is never
-    /// treated as a reference to a business object.
+    /// System.Type and binary data (byte[]) are excluded alongside value types and strings, so such a
+    /// member is never treated as a reference to a business object.
     /// </summary>
     private bool IsValidMemberTypeInfoType(Type memberType) =>
-        !memberType.IsValueType && memberType != typeof(string) && memberType != typeof(Type);
+        !memberType.IsValueType && memberType != typeof(string) && memberType != typeof(Type) && memberType != typeof(byte[]);
 
     private IEnumerable<ValidationRule> FindImmediateRules()
     {

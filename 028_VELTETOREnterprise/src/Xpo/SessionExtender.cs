@@ -140,18 +140,17 @@ namespace VELTETOR.Enterprise.Xpo
       }
 
       /// <summary>
-      /// Same rule as the object cache: ReadWrite may return null, and any other request creates
-      /// the metadata if it is missing.
+      /// As ICustomMetadataProvider asks: a read request may get null, a ReadWrite request creates the
+      /// metadata if it is missing.
       /// </summary>
       internal CustomMetadata GetCustomMetadata(CustomMetadataRequest request)
       {
-         if (request == CustomMetadataRequest.ReadWrite)
+         if (request != CustomMetadataRequest.ReadWrite)
          {
-            //this is always the session cache, an override prevents objects to be loaded into the cache!
             return _customMetadata;
          }
 
-         //this request mode creates the metadata if missing, such that objects can be loaded into it
+         //this request mode creates the metadata if missing, such that values can be written into it
          _customMetadata ??= new CustomMetadata();
 
          return _customMetadata;

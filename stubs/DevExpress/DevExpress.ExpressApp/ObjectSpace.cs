@@ -51,6 +51,13 @@ namespace DevExpress.ExpressApp
         /// <summary>Raised after the object space has read its objects again.</summary>
         event EventHandler Reloaded;
 
+        /// <summary>Raised when a property of an object the object space tracks changed.</summary>
+        event EventHandler<ObjectChangedEventArgs> ObjectChanged;
+
+        event EventHandler Committed;
+
+        event EventHandler ModifiedChanged;
+
         bool IsDisposed { get; }
 
         ITypesInfo TypesInfo { get; }
@@ -170,6 +177,8 @@ namespace DevExpress.ExpressApp
 
         public event EventHandler Committed;
 
+        public event EventHandler ModifiedChanged;
+
         public ITypesInfo TypesInfo { get; }
 
         public IEntityStore EntityStore { get; }
@@ -189,12 +198,20 @@ namespace DevExpress.ExpressApp
 
         public virtual void SetModified(object obj)
         {
+            bool wasModified = isModified;
             isModified = true;
+            if (!wasModified)
+            {
+                ModifiedChanged?.Invoke(this, EventArgs.Empty);
+            }
+
             if (obj != null && modifiedSet.Add(obj))
             {
                 modifiedObjects.Add(obj);
             }
         }
+
+        public event EventHandler<ObjectChangedEventArgs> ObjectChanged;
 
         /// <summary>Marks the sender modified; object spaces subscribe it to the PropertyChanged event of objects they track.</summary>
         protected void Object_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -202,12 +219,19 @@ namespace DevExpress.ExpressApp
             if (!IsDisposed)
             {
                 SetModified(sender);
+                ObjectChanged?.Invoke(this, new ObjectChangedEventArgs(sender, e.PropertyName, null, null));
             }
         }
 
         protected void ClearModified()
         {
+            bool wasModified = isModified;
             isModified = false;
+            if (wasModified)
+            {
+                ModifiedChanged?.Invoke(this, EventArgs.Empty);
+            }
+
             modifiedObjects.Clear();
             modifiedSet.Clear();
         }

@@ -70,6 +70,51 @@ namespace DevExpress.ExpressApp
         public object ObjectKeyValue { get; }
     }
 
+    public enum ViewEditMode
+    {
+        View,
+        Edit
+    }
+
+    /// <summary>The messages of a view's validation, shown beside its items.</summary>
+    public class ErrorMessages
+    {
+        private readonly List<KeyValuePair<string, string>> messages = new List<KeyValuePair<string, string>>();
+        private int lockCount;
+
+        public event EventHandler MessagesChanged;
+
+        public int Count => messages.Count;
+
+        public void AddMessage(string propertyName, object target, string message, object image = null)
+        {
+            messages.Add(new KeyValuePair<string, string>(propertyName, message));
+            Changed();
+        }
+
+        public void Clear()
+        {
+            messages.Clear();
+            Changed();
+        }
+
+        public void LockEvents() => lockCount++;
+
+        public void UnlockEvents()
+        {
+            lockCount--;
+            Changed();
+        }
+
+        private void Changed()
+        {
+            if (lockCount == 0)
+            {
+                MessagesChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+
     /// <summary>A view of business objects: its id, the object space it works in and the objects it shows.</summary>
     public abstract class View : IDisposable
     {
@@ -96,6 +141,64 @@ namespace DevExpress.ExpressApp
 
         public string Id { get; }
 
+        public string Caption { get; set; }
+
+        /// <summary>Any data the caller keeps with the view.</summary>
+        public object Tag { get; set; }
+
+        /// <summary>The view's node of the application model.</summary>
+        public IModelView Model => ModelCore;
+
+        protected virtual IModelView ModelCore => null;
+
+        /// <summary>The type of the view's objects; null for views of no one type.</summary>
+        public virtual ITypeInfo ObjectTypeInfo => null;
+
+        public BoolList AllowEdit { get; } = new BoolList();
+
+        public BoolList AllowNew { get; } = new BoolList();
+
+        public BoolList AllowDelete { get; } = new BoolList();
+
+        public ErrorMessages ErrorMessages { get; } = new ErrorMessages();
+
+        public event EventHandler CurrentObjectChanged;
+
+        public event EventHandler SelectionChanged;
+
+        public event EventHandler AllowNewChanged;
+
+        public event EventHandler Closing;
+
+        public event EventHandler Closed;
+
+        /// <summary>Raises SelectionChanged (the stand-in's views have no controls that would).</summary>
+        protected void OnSelectionChanged() => SelectionChanged?.Invoke(this, EventArgs.Empty);
+
+        protected void OnAllowNewChanged() => AllowNewChanged?.Invoke(this, EventArgs.Empty);
+
+        /// <summary>Reads the view's objects again from its object space.</summary>
+        public virtual void Refresh()
+        {
+            ObjectSpace?.Refresh();
+        }
+
+        public virtual void RefreshDataSource()
+        {
+        }
+
+        /// <summary>Closes the view: Closing, Closed, then disposes it.</summary>
+        public bool Close()
+        {
+            Closing?.Invoke(this, EventArgs.Empty);
+            Closed?.Invoke(this, EventArgs.Empty);
+            Dispose();
+            return true;
+        }
+
+        /// <summary>The frame that shows the view.</summary>
+        public Frame Frame { get; internal set; }
+
         public IObjectSpace ObjectSpace { get; protected set; }
 
         /// <summary>Whether the view owns its object space (a root view disposes it with itself).</summary>
@@ -106,7 +209,15 @@ namespace DevExpress.ExpressApp
         public virtual object CurrentObject
         {
             get => currentObject;
-            set => currentObject = value;
+            set
+            {
+                if (!ReferenceEquals(currentObject, value))
+                {
+                    currentObject = value;
+                    CurrentObjectChanged?.Invoke(this, EventArgs.Empty);
+                    SelectionChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
         }
 
         /// <summary>The objects selected in the view: the current object, if any.</summary>
@@ -140,10 +251,12 @@ namespace DevExpress.ExpressApp
         protected ObjectView(IObjectSpace objectSpace, ITypeInfo objectTypeInfo, string id, bool isRoot)
             : base(objectSpace, id, isRoot)
         {
-            ObjectTypeInfo = objectTypeInfo;
+            this.objectTypeInfo = objectTypeInfo;
         }
 
-        public ITypeInfo ObjectTypeInfo { get; }
+        private readonly ITypeInfo objectTypeInfo;
+
+        public override ITypeInfo ObjectTypeInfo => objectTypeInfo;
     }
 
     /// <summary>A view made of view items.</summary>
@@ -177,7 +290,11 @@ namespace DevExpress.ExpressApp
             CurrentObject = obj;
         }
 
-        public IModelDetailView Model { get; }
+        public new IModelDetailView Model { get; }
+
+        protected override IModelView ModelCore => Model;
+
+        public ViewEditMode ViewEditMode { get; set; } = ViewEditMode.Edit;
     }
 
     /// <summary>The view of a collection of objects.</summary>
@@ -190,18 +307,14 @@ namespace DevExpress.ExpressApp
             CollectionSource = collectionSource;
         }
 
-        public IModelListView Model { get; }
+        public new IModelListView Model { get; }
+
+        protected override IModelView ModelCore => Model;
 
         public CollectionSourceBase CollectionSource { get; }
 
         /// <summary>The editor that would show the list; the stand-in has none.</summary>
         public ListEditor Editor { get; set; }
-
-        public BoolList AllowEdit { get; } = new BoolList();
-
-        public BoolList AllowNew { get; } = new BoolList();
-
-        public BoolList AllowDelete { get; } = new BoolList();
 
         public BoolList AllowLink { get; } = new BoolList();
 
@@ -224,95 +337,6 @@ namespace DevExpress.ExpressApp
             : base(objectSpace, null, id, isRoot)
         {
         }
-    }
-
-    /// <summary>Where a view is shown: the view and the controllers that work on it.</summary>
-    public class Frame : IDisposable
-    {
-        private readonly List<Controller> controllers = new List<Controller>();
-
-        public Frame(XafApplication application, IEnumerable<Controller> controllers = null)
-        {
-            Application = application;
-            foreach (var controller in controllers ?? Enumerable.Empty<Controller>())
-            {
-                RegisterController(controller);
-            }
-        }
-
-        public XafApplication Application { get; }
-
-        public View View { get; private set; }
-
-        public void RegisterController(Controller controller)
-        {
-            controllers.Add(controller);
-            controller.SetFrame(this);
-        }
-
-        /// <summary>The first controller of the type; null when the frame has none.</summary>
-        public T GetController<T>() where T : Controller => controllers.OfType<T>().FirstOrDefault();
-
-        /// <summary>Shows the view in the frame; the old view is disposed.</summary>
-        public void SetView(View view)
-        {
-            var oldView = View;
-            View = view;
-            if (oldView != null && !ReferenceEquals(oldView, view))
-            {
-                oldView.Dispose();
-            }
-        }
-
-        public virtual void Dispose()
-        {
-            View?.Dispose();
-        }
-    }
-
-    /// <summary>A top-level frame, shown with a template.</summary>
-    public class Window : Frame
-    {
-        public Window(XafApplication application, IEnumerable<Controller> controllers = null)
-            : base(application, controllers)
-        {
-        }
-
-        public IFrameTemplate Template { get; set; }
-    }
-
-    /// <summary>A frame inside a view item (a nested list view, say).</summary>
-    public class NestedFrame : Frame
-    {
-        public NestedFrame(XafApplication application, ViewItem viewItem, IEnumerable<Controller> controllers = null)
-            : base(application, controllers)
-        {
-            ViewItem = viewItem;
-        }
-
-        public ViewItem ViewItem { get; }
-    }
-
-    /// <summary>Works on a frame while it is active.</summary>
-    public abstract class Controller
-    {
-        protected Controller()
-        {
-            Name = GetType().FullName;
-        }
-
-        public string Name { get; }
-
-        public BoolList Active { get; } = new BoolList();
-
-        public Frame Frame { get; private set; }
-
-        internal void SetFrame(Frame frame) => Frame = frame;
-    }
-
-    /// <summary>A controller that works on the view of its frame.</summary>
-    public abstract class ViewController : Controller
-    {
     }
 
     /// <summary>A source of the objects of a list view, with the criteria that filter them.</summary>
@@ -444,13 +468,6 @@ namespace DevExpress.ExpressApp
     }
 }
 
-namespace DevExpress.ExpressApp.Templates
-{
-    /// <summary>What shows a window; the project's templates add their own services to it.</summary>
-    public interface IFrameTemplate
-    {
-    }
-}
 
 namespace DevExpress.ExpressApp.Editors
 {

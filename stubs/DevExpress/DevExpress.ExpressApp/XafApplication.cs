@@ -30,16 +30,78 @@ namespace DevExpress.ExpressApp
         void UpdateSchema();
     }
 
+    /// <summary>What showed a view: the frame and the action.</summary>
+    public class ShowViewSource
+    {
+        public ShowViewSource(Frame sourceFrame, Actions.ActionBase sourceAction)
+        {
+            SourceFrame = sourceFrame;
+            SourceAction = sourceAction;
+        }
+
+        public Frame SourceFrame { get; }
+
+        public Actions.ActionBase SourceAction { get; }
+    }
+
+    /// <summary>Shows views in windows: a new window with the view and its controllers for each view shown.</summary>
+    public class ShowViewStrategyBase
+    {
+        private readonly List<Window> windows = new List<Window>();
+
+        public ShowViewStrategyBase(XafApplication application)
+        {
+            Application = application;
+        }
+
+        public XafApplication Application { get; }
+
+        /// <summary>The windows shown and not closed.</summary>
+        public IList<Window> Windows => windows;
+
+        public virtual void ShowView(ShowViewParameters parameters, ShowViewSource showViewSource)
+        {
+            if (parameters?.CreatedView == null)
+            {
+                return;
+            }
+
+            var window = Application.CreateWindow(parameters.Context == default ? TemplateContext.View : parameters.Context, parameters.Controllers, parameters.CreateAllControllers);
+            window.Closed += (sender, e) => windows.Remove(window);
+            windows.Add(window);
+            window.SetView(parameters.CreatedView, showViewSource?.SourceFrame);
+        }
+    }
+
     /// <summary>Where a view is shown.</summary>
     public enum TargetWindow
     {
-        Default
+        Default,
+        Current,
+        NewWindow,
+        NewModalWindow
     }
 
     /// <summary>Keeps the users' model differences in the database; the shared ones under a fixed name.</summary>
     public class ModelDifferenceDbStore
     {
         public const string SharedModelDifferenceName = "Shared Model Difference";
+
+        public ModelDifferenceDbStore(XafApplication application, Type modelDifferenceType, bool isSharedModelStore, string contextId)
+        {
+            Application = application;
+            ModelDifferenceType = modelDifferenceType;
+            IsSharedModelStore = isSharedModelStore;
+            ContextId = contextId;
+        }
+
+        public XafApplication Application { get; }
+
+        public Type ModelDifferenceType { get; }
+
+        public bool IsSharedModelStore { get; }
+
+        public string ContextId { get; }
     }
 
     /// <summary>An application that shows a splash screen while it starts.</summary>
@@ -62,14 +124,100 @@ namespace DevExpress.ExpressApp
 
     }
 
-    /// <summary>A module of the application: its name, its version (its assembly's) and its setup.</summary>
-    public abstract class ModuleBase
+    /// <summary>
+    /// A module of the application: its name, its version (its assembly's), the modules it requires, the types and
+    /// controllers it exports, the interfaces it extends the model with, and its setup.
+    /// </summary>
+    public abstract class ModuleBase : System.ComponentModel.Component
     {
         public virtual string Name => GetType().Name;
 
         public virtual Version Version => GetType().Assembly.GetName().Version;
 
+        public XafApplication Application { get; private set; }
+
+        public List<Type> RequiredModuleTypes { get; } = new List<Type>();
+
+        public List<Type> AdditionalExportedTypes { get; } = new List<Type>();
+
+        public List<Type> AdditionalControllerTypes { get; } = new List<Type>();
+
+        /// <summary>The modules this one requires: RequiredModuleTypes and GetRequiredModuleTypesCore.</summary>
+        public IEnumerable<Type> GetRequiredModuleTypes() => RequiredModuleTypes.Concat(GetRequiredModuleTypesCore() ?? new ModuleTypeList()).Distinct();
+
+        protected virtual ModuleTypeList GetRequiredModuleTypesCore() => new ModuleTypeList();
+
+        /// <summary>The business types of the module: its declared and additional exported types.</summary>
+        public IEnumerable<Type> GetExportedTypes() => (GetDeclaredExportedTypes() ?? Type.EmptyTypes).Concat(AdditionalExportedTypes).Distinct();
+
+        protected virtual IEnumerable<Type> GetDeclaredExportedTypes() => Type.EmptyTypes;
+
+        /// <summary>The controllers of the module: its declared and additional controller types.</summary>
+        public IEnumerable<Type> GetControllerTypes() => (GetDeclaredControllerTypes() ?? Type.EmptyTypes).Concat(AdditionalControllerTypes).Distinct();
+
+        protected virtual IEnumerable<Type> GetDeclaredControllerTypes() => Type.EmptyTypes;
+
+        public virtual IEnumerable<ModuleUpdater> GetModuleUpdaters(IObjectSpace objectSpace, Version versionFromDB) => new ModuleUpdater[0];
+
+        public virtual void ExtendModelInterfaces(ModelInterfaceExtenders extenders)
+        {
+        }
+
+        public virtual void AddGeneratorUpdaters(Model.Core.ModelNodesGeneratorUpdaters updaters)
+        {
+        }
+
+        public virtual void CustomizeTypesInfo(ITypesInfo typesInfo)
+        {
+        }
+
+        public virtual void Setup(ApplicationModulesManager moduleManager)
+        {
+        }
+
         public virtual void Setup(XafApplication application)
+        {
+            Application = application;
+        }
+    }
+
+    public class ModuleTypeList : List<Type>
+    {
+        public ModuleTypeList(params Type[] types)
+            : base(types ?? Type.EmptyTypes)
+        {
+        }
+    }
+
+    /// <summary>The modules of an application while they are set up.</summary>
+    public class ApplicationModulesManager
+    {
+        public ApplicationModulesManager(ModuleList modules)
+        {
+            Modules = modules;
+        }
+
+        public ModuleList Modules { get; }
+    }
+
+    /// <summary>Updates the database for a module: before and after the schema update.</summary>
+    public abstract class ModuleUpdater
+    {
+        protected ModuleUpdater(IObjectSpace objectSpace, Version currentDBVersion)
+        {
+            ObjectSpace = objectSpace;
+            CurrentDBVersion = currentDBVersion;
+        }
+
+        public IObjectSpace ObjectSpace { get; }
+
+        public Version CurrentDBVersion { get; }
+
+        public virtual void UpdateDatabaseBeforeUpdateSchema()
+        {
+        }
+
+        public virtual void UpdateDatabaseAfterUpdateSchema()
         {
         }
     }
@@ -89,6 +237,9 @@ namespace DevExpress.ExpressApp
 
         public ModuleList Modules { get; } = new ModuleList();
 
+        /// <summary>The security strategy of the application; null without security.</summary>
+        public Security.SecurityStrategy Security { get; set; }
+
         public ITypesInfo TypesInfo => XafTypesInfo.Instance;
 
         public IModelApplication Model { get; private set; }
@@ -99,6 +250,26 @@ namespace DevExpress.ExpressApp
 
         public IObjectSpaceProvider ObjectSpaceProvider => objectSpaceProviders.FirstOrDefault();
 
+        public event EventHandler<LogonEventArgs> LoggedOn;
+
+        public event EventHandler LoggedOff;
+
+        public event EventHandler<ObjectSpaceCreatedEventArgs> ObjectSpaceCreated;
+
+        public event EventHandler<CreateCustomLogonWindowObjectSpaceEventArgs> CreateCustomLogonWindowObjectSpace;
+
+        public event EventHandler<DatabaseVersionMismatchEventArgs> DatabaseVersionMismatch;
+
+        public event EventHandler<CustomCheckCompatibilityEventArgs> CustomCheckCompatibility;
+
+        public event EventHandler<CreateCustomModelDifferenceStoreEventArgs> CreateCustomModelDifferenceStore;
+
+        public event EventHandler<CreateCustomModelDifferenceStoreEventArgs> CreateCustomUserModelDifferenceStore;
+
+        protected void OnLoggedOn(object logonParameters) => LoggedOn?.Invoke(this, new LogonEventArgs(logonParameters));
+
+        protected void OnLoggedOff() => LoggedOff?.Invoke(this, EventArgs.Empty);
+
         /// <summary>Raised with the messages of the application's long operations (a database update, say).</summary>
         public event EventHandler<StatusUpdatingEventArgs> StatusUpdating;
 
@@ -107,6 +278,7 @@ namespace DevExpress.ExpressApp
         {
             ApplicationName = applicationName;
             ConnectionString = connectionString;
+            ShowViewStrategy ??= new ShowViewStrategyBase(this);
             if (objectSpaceProviders.Count == 0)
             {
                 var args = new CreateCustomObjectSpaceProviderEventArgs(connectionString);
@@ -114,12 +286,113 @@ namespace DevExpress.ExpressApp
                 objectSpaceProviders.AddRange(args.ObjectSpaceProviders);
             }
 
+            AddRequiredModules();
+            var manager = new ApplicationModulesManager(Modules);
+            var extenders = new ModelInterfaceExtenders();
+            var updaters = new Model.Core.ModelNodesGeneratorUpdaters();
             foreach (var module in Modules)
             {
+                foreach (var type in module.GetExportedTypes())
+                {
+                    TypesInfo.FindTypeInfo(type);
+                }
+            }
+
+            foreach (var module in Modules)
+            {
+                module.CustomizeTypesInfo(TypesInfo);
+                module.ExtendModelInterfaces(extenders);
+                module.AddGeneratorUpdaters(updaters);
+                module.Setup(manager);
                 module.Setup(this);
             }
 
-            Model = ModelBuilder.Build(TypesInfo);
+            Model = ModelBuilder.Build(TypesInfo, extenders, updaters);
+        }
+
+        /// <summary>Adds the modules the modules require (their types made with their parameterless constructors), each before its first user.</summary>
+        private void AddRequiredModules()
+        {
+            var ordered = new ModuleList();
+            void Add(ModuleBase module)
+            {
+                if (ordered.Any(m => m.GetType() == module.GetType()))
+                {
+                    return;
+                }
+
+                foreach (var type in module.GetRequiredModuleTypes())
+                {
+                    Add(Modules.FirstOrDefault(m => m.GetType() == type) ?? ordered.FirstOrDefault(m => m.GetType() == type) ?? (ModuleBase)Activator.CreateInstance(type));
+                }
+
+                ordered.Add(module);
+            }
+
+            foreach (var module in Modules.ToList())
+            {
+                Add(module);
+            }
+
+            Modules.Clear();
+            Modules.AddRange(ordered);
+        }
+
+        /// <summary>Shows views: each in a new window (the stand-in renders nothing).</summary>
+        public ShowViewStrategyBase ShowViewStrategy { get; set; }
+
+        /// <summary>The controller types of the modules, in module order.</summary>
+        public IEnumerable<Type> ControllerTypes => Modules.SelectMany(m => m.GetControllerTypes()).Distinct();
+
+        /// <summary>A new controller of the type.</summary>
+        public T CreateController<T>() where T : Controller, new() => new T();
+
+        /// <summary>New instances of the modules' controllers (those with a parameterless constructor).</summary>
+        public IList<Controller> CreateControllers()
+        {
+            return ControllerTypes.Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+                .Select(t => (Controller)Activator.CreateInstance(t))
+                .ToList();
+        }
+
+        /// <summary>A window with the given controllers and, when asked, all the modules' controllers.</summary>
+        public Window CreateWindow(TemplateContext context, IEnumerable<Controller> controllers, bool createAllControllers, bool isMain = false)
+        {
+            var all = (controllers ?? Enumerable.Empty<Controller>()).ToList();
+            if (createAllControllers)
+            {
+                all.AddRange(CreateControllers().Where(c => all.All(a => a.GetType() != c.GetType())));
+            }
+
+            return new Window(this, context, all, isMain);
+        }
+
+        /// <summary>The model class of the type; null when the model has none.</summary>
+        public IModelClass FindModelClass(Type type) => Model?.BOModel.GetClass(type);
+
+        /// <summary>The language the model is shown in ("" is the default).</summary>
+        public string CurrentAspect { get; private set; } = string.Empty;
+
+        public virtual void SetLanguage(string language)
+        {
+            CurrentAspect = language ?? string.Empty;
+            (Model as Model.Core.ModelApplicationBase)?.SetCurrentAspect(CurrentAspect);
+        }
+
+        public virtual void SetFormattingCulture(string culture)
+        {
+            if (!string.IsNullOrEmpty(culture))
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(culture);
+            }
+        }
+
+        /// <summary>Raised when the application is asked to exit.</summary>
+        public event EventHandler Exiting;
+
+        public virtual void Exit()
+        {
+            Exiting?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Creates the object space providers of the connection string.</summary>
@@ -135,7 +408,9 @@ namespace DevExpress.ExpressApp
             var provider = objectSpaceProviders.FirstOrDefault(p => (p is NonPersistentObjectSpaceProvider) != persistent)
                 ?? ObjectSpaceProvider
                 ?? throw new InvalidOperationException("The application has no object space provider; call Setup first.");
-            return provider.CreateObjectSpace();
+            var objectSpace = provider.CreateObjectSpace();
+            ObjectSpaceCreated?.Invoke(this, new ObjectSpaceCreatedEventArgs(objectSpace));
+            return objectSpace;
         }
 
         public virtual DatabaseUpdater CreateDatabaseUpdater(IObjectSpaceProvider objectSpaceProvider) =>

@@ -68,7 +68,6 @@ namespace VELTETOR.Enterprise.Xpo.Model
         Merged = Normal,
         Constant = Normal,
         BackingField = Normal,
-        Custom = Normal,
         FixedAssociation = Normal,
         DerivedPersistentProperty = Normal,
 
@@ -92,7 +91,6 @@ namespace VELTETOR.Enterprise.Xpo.Model
         AttributePersistentAlias = PersistentAlias,
         Aliased = PersistentAlias,
         Expression = PersistentAlias,
-        ExpressionTransformation = PersistentAlias,
         CalculatedProperty = PersistentAlias,
         PersistentCalculation = PersistentAlias,
         BusinessModelComputedPersistent = PersistentAlias,
@@ -109,6 +107,8 @@ namespace VELTETOR.Enterprise.Xpo.Model
         ReadOnlyCalculatedPersistent = Calculated,
         AggregateProperty = Calculated,
         ViewOnlyCalculated = Calculated,
+        Custom = Calculated,
+        ExpressionTransformation = Calculated,
 
         /// <summary>
         /// Other names of a non persistent property.

@@ -17,6 +17,9 @@ namespace DevExpress.Data.Filtering
         /// <summary>A number as a constant operand.</summary>
         public static implicit operator CriteriaOperator(int value) => new OperandValue(value);
 
+        /// <summary>Both criteria, as <see cref="And(CriteriaOperator[])"/> joins them.</summary>
+        public static CriteriaOperator operator &(CriteriaOperator left, CriteriaOperator right) => And(left, right);
+
         #region Visiting
 
         /// <summary>Dispatches to the visitor method for this node type.</summary>

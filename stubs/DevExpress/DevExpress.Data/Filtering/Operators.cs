@@ -56,6 +56,10 @@ namespace DevExpress.Data.Filtering
             OperatorType = type;
         }
 
+        /// <summary>The operands are equal.</summary>
+        public BinaryOperator(CriteriaOperator leftOperand, CriteriaOperator rightOperand)
+            : this(leftOperand, rightOperand, BinaryOperatorType.Equal) { }
+
         /// <summary>Compares the property with the value (a criteria operator value is used as it is).</summary>
         public BinaryOperator(string propertyName, object value, BinaryOperatorType type)
             : this(new OperandProperty(propertyName), value as CriteriaOperator ?? new OperandValue(value), type) { }

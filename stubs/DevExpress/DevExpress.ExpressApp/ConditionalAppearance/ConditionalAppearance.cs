@@ -15,9 +15,11 @@ namespace DevExpress.ExpressApp.ConditionalAppearance
     }
 
     /// <summary>The contexts a rule applies in.</summary>
-    public static class AppearanceContext
+    public enum AppearanceContext
     {
-        public const string Any = "Any";
+        Any,
+        AnyView,
+        DetailView
     }
 
     /// <summary>An appearance rule a class declares.</summary>
@@ -35,7 +37,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance
 
         public string TargetItems { get; set; }
 
-        public string Context { get; set; } = AppearanceContext.Any;
+        public string Context { get; set; } = nameof(AppearanceContext.Any);
 
         public string Criteria { get; set; }
 
@@ -49,16 +51,38 @@ namespace DevExpress.ExpressApp.ConditionalAppearance
     /// <summary>An appearance rule node of the application model.</summary>
     public interface IModelAppearanceRule : IModelNode
     {
-        string TargetItems { get; }
+        string Id { get; set; }
 
-        string Criteria { get; }
+        string TargetItems { get; set; }
 
-        string Method { get; }
+        string Criteria { get; set; }
+
+        string Method { get; set; }
+
+        string Context { get; set; }
+
+        string AppearanceItemType { get; set; }
+
+        bool? Enabled { get; set; }
+
+        ViewItemVisibility? Visibility { get; set; }
+
+        int Priority { get; set; }
+
+        System.Drawing.Color? FontColor { get; set; }
+
+        System.Drawing.Color? BackColor { get; set; }
+
+        DevExpress.Drawing.DXFontStyle? FontStyle { get; set; }
+    }
+
+    public interface IModelAppearanceRules : IModelNode, IModelList<IModelAppearanceRule>
+    {
     }
 
     /// <summary>A class node that holds appearance rules.</summary>
     public interface IModelConditionalAppearance : IModelNode
     {
-        IEnumerable<IModelAppearanceRule> AppearanceRules { get; }
+        IModelAppearanceRules AppearanceRules { get; }
     }
 }

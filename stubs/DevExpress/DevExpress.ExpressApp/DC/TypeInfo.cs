@@ -220,10 +220,11 @@ namespace DevExpress.ExpressApp.DC
                 }
 
                 var own = new Dictionary<string, IMemberInfo>();
-                var bindingFlags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+                // Non-public properties are members too (IsPublic tells them apart); explicit interface implementations are not.
+                var bindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
                 foreach (var property in Type.GetProperties(bindingFlags))
                 {
-                    if (property.GetIndexParameters().Length > 0 || own.ContainsKey(property.Name))
+                    if (property.GetIndexParameters().Length > 0 || own.ContainsKey(property.Name) || property.Name.Contains('.'))
                     {
                         continue;
                     }
@@ -309,7 +310,14 @@ namespace DevExpress.ExpressApp.DC
             }
 
             EnsureMembers();
-            return allMembers.TryGetValue(name, out var found) ? found : null;
+            if (allMembers.TryGetValue(name, out var found))
+            {
+                return found;
+            }
+
+            // A non-public property is found by its name (e.g. the type a CriteriaOptions attribute names), not listed.
+            var hidden = Type.GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            return hidden != null && hidden.GetIndexParameters().Length == 0 ? new XafMemberInfo(this, hidden, null) : null;
         }
 
         /// <summary>Adds a member that has no property: an XPO custom member for XPO classes, else one whose values the member keeps.</summary>

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DevExpress.ExpressApp.ConditionalAppearance;
 using DevExpress.ExpressApp.DC;
+using DevExpress.ExpressApp.Model.Core;
 using DevExpress.Persistent.Base;
 
 namespace DevExpress.ExpressApp.Model
@@ -16,10 +17,22 @@ namespace DevExpress.ExpressApp.Model
         IModelBOModel BOModel { get; }
 
         IModelViews Views { get; }
+
+        IModelOptions Options { get; }
+
+        IModelActionDesign ActionDesign { get; }
+
+        IModelLocalization Localization { get; }
+
+        string Title { get; set; }
+    }
+
+    public interface IModelOptions : IModelNode
+    {
     }
 
     /// <summary>The business classes of the model.</summary>
-    public interface IModelBOModel : IModelNode, IEnumerable<IModelClass>
+    public interface IModelBOModel : IModelNode, IModelList<IModelClass>
     {
         /// <summary>The node of the type; null for a type the model has no class for.</summary>
         IModelClass GetClass(Type type);
@@ -27,215 +40,237 @@ namespace DevExpress.ExpressApp.Model
 
     public interface IModelClass : IModelNode
     {
+        string Name { get; }
+
+        string Caption { get; set; }
+
         ITypeInfo TypeInfo { get; }
 
-        string ImageName { get; }
+        string ImageName { get; set; }
+
+        IModelBOModelClassMembers OwnMembers { get; }
+
+        string ObjectCaptionFormat { get; set; }
+
+        IModelListView DefaultListView { get; set; }
+
+        IModelDetailView DefaultDetailView { get; set; }
+
+        IModelListView DefaultLookupListView { get; set; }
+
+        IModelMember FindMember(string name);
     }
 
-    public interface IModelViews : IModelNode, IEnumerable<IModelView>
+    public interface IModelMember : IModelNode
+    {
+        string Name { get; }
+
+        string Caption { get; set; }
+
+        IMemberInfo MemberInfo { get; }
+
+        IModelClass ModelClass { get; }
+
+        string ToolTip { get; set; }
+
+        string CaptionForTrue { get; set; }
+
+        string CaptionForFalse { get; set; }
+
+        string ImageForTrue { get; set; }
+
+        string ImageForFalse { get; set; }
+
+        string PredefinedValues { get; set; }
+    }
+
+    public interface IModelBOModelClassMembers : IModelNode, IModelList<IModelMember>
+    {
+    }
+
+    public interface IModelViews : IModelNode, IModelList<IModelView>
     {
     }
 
     public interface IModelView : IModelNode
     {
-        string Id { get; }
+        string Id { get; set; }
+
+        string Caption { get; set; }
+
+        bool AllowEdit { get; set; }
+
+        bool AllowNew { get; set; }
+
+        bool AllowDelete { get; set; }
+
+        /// <summary>The node as an object view; null for other views.</summary>
+        IModelObjectView AsObjectView { get; }
     }
 
     public interface IModelObjectView : IModelView
     {
-        IModelClass ModelClass { get; }
+        IModelClass ModelClass { get; set; }
     }
 
     public interface IModelColumn : IModelNode
     {
-        string PropertyName { get; }
+        string Id { get; set; }
 
-        string Caption { get; }
+        string PropertyName { get; set; }
+
+        string Caption { get; set; }
+
+        IModelMember ModelMember { get; set; }
+    }
+
+    public interface IModelColumns : IModelNode, IModelList<IModelColumn>
+    {
     }
 
     public interface IModelListView : IModelObjectView
     {
-        string Criteria { get; }
+        string Criteria { get; set; }
 
-        string Filter { get; }
+        string Filter { get; set; }
 
-        MasterDetailMode MasterDetailMode { get; }
+        MasterDetailMode MasterDetailMode { get; set; }
 
-        CollectionSourceDataAccessMode DataAccessMode { get; }
+        CollectionSourceDataAccessMode DataAccessMode { get; set; }
 
-        IEnumerable<IModelColumn> Columns { get; }
+        IModelColumns Columns { get; }
+
+        IModelDetailView DetailView { get; set; }
+
+        IModelListViewSplitLayout SplitLayout { get; }
     }
 
     public interface IModelViewItem : IModelNode
     {
-        string Id { get; }
+        string Id { get; set; }
 
-        string Caption { get; }
+        string Caption { get; set; }
     }
 
-    public interface IModelDetailView : IModelObjectView
+    public interface IModelViewItems : IModelNode, IModelList<IModelViewItem>
     {
-        IEnumerable<IModelViewItem> Items { get; }
+    }
+
+    public interface IModelCompositeView : IModelObjectView
+    {
+        IModelViewItems Items { get; }
+
+        IModelViewLayout Layout { get; }
+    }
+
+    public interface IModelDetailView : IModelCompositeView
+    {
+    }
+
+    /// <summary>The base classes of the nodes whose interfaces have methods.</summary>
+    public class ModelBOModelNode : ModelNodeList<IModelClass>
+    {
+        public IModelClass GetClass(Type type) => type == null ? null : this.FirstOrDefault(c => c.TypeInfo?.Type == type);
+
+        private IModelClass FirstOrDefault(Func<IModelClass, bool> predicate) => ((IEnumerable<IModelClass>)this).FirstOrDefault(predicate);
+    }
+
+    public class ModelClassNode : ModelNode
+    {
+        public IModelMember FindMember(string name) =>
+            GetNodes<IModelBOModelClassMembers>().SelectMany(m => m).FirstOrDefault(m => m.Name == name);
     }
 
     /// <summary>Builds the model of the types info's visible types.</summary>
     internal static class ModelBuilder
     {
-        public static IModelApplication Build(ITypesInfo typesInfo)
+        public static IModelApplication Build(ITypesInfo typesInfo, ModelInterfaceExtenders extenders = null, ModelNodesGeneratorUpdaters updaters = null)
         {
-            var classes = typesInfo.PersistentTypes
+            updaters ??= new ModelNodesGeneratorUpdaters();
+            ModelNodeFactory.NodeBaseTypes[typeof(IModelApplication)] = typeof(ModelApplicationBase);
+            ModelNodeFactory.NodeBaseTypes[typeof(IModelBOModel)] = typeof(ModelBOModelNode);
+            ModelNodeFactory.NodeBaseTypes[typeof(IModelClass)] = typeof(ModelClassNode);
+            extenders ??= new ModelInterfaceExtenders();
+            extenders.Add<IModelClass, IModelConditionalAppearance>();
+            ModelNodeFactory.Extenders = extenders;
+            var application = ModelNodeFactory.Create<IModelApplication>();
+            var types = typesInfo.PersistentTypes
                 .Where(t => t.Type != null && t.IsVisible && !t.IsInterface && (t.IsPersistent || t.IsDomainComponent))
-                .Select(t => new ModelClass(t))
                 .ToList();
-            var views = new List<IModelView>();
-            foreach (var modelClass in classes)
+            foreach (var typeInfo in types)
             {
-                views.Add(new ModelListView(modelClass));
-                views.Add(new ModelDetailView(modelClass));
+                var modelClass = application.BOModel.AddNode<IModelClass>(typeInfo.FullName);
+                modelClass.SetValue("Name", typeInfo.FullName);
+                modelClass.SetValue("TypeInfo", typeInfo);
+                modelClass.Caption = Caption(typeInfo.Name);
+                modelClass.ImageName = typeInfo.FindAttribute<ImageNameAttribute>()?.ImageName;
+                foreach (var member in Members(typeInfo))
+                {
+                    var modelMember = modelClass.OwnMembers.AddNode<IModelMember>(member.Name);
+                    modelMember.SetValue("Name", member.Name);
+                    modelMember.SetValue("MemberInfo", member);
+                    modelMember.SetValue("ModelClass", modelClass);
+                    modelMember.Caption = Caption(member.Name);
+                }
+
+                foreach (var attribute in typeInfo.Type.GetCustomAttributes(typeof(AppearanceAttribute), true).Cast<AppearanceAttribute>())
+                {
+                    var rule = ((IModelConditionalAppearance)modelClass).AppearanceRules.AddNode<IModelAppearanceRule>(attribute.Id);
+                    rule.TargetItems = attribute.TargetItems;
+                    rule.Criteria = attribute.Criteria;
+                    // An attribute on a method makes the method the rule's condition.
+                    rule.Method = typeInfo.Type.GetMethods().FirstOrDefault(m => m.GetCustomAttributes(typeof(AppearanceAttribute), true)
+                        .Cast<AppearanceAttribute>().Any(a => a.Id == attribute.Id))?.Name;
+                }
             }
 
-            return new ModelApplication(new ModelBOModel(classes), new ModelViews(views));
+            updaters.Update<NodeGenerators.ModelBOModelClassNodesGenerator>((ModelNode)application.BOModel);
+            foreach (var modelClass in application.BOModel)
+            {
+                updaters.Update<NodeGenerators.ModelBOModelMemberNodesGenerator>((ModelNode)modelClass.OwnMembers);
+            }
+
+            foreach (var modelClass in application.BOModel)
+            {
+                var detailView = application.Views.AddNode<IModelDetailView>(modelClass.TypeInfo.Name + "_DetailView");
+                detailView.ModelClass = modelClass;
+                detailView.Caption = modelClass.Caption;
+                var listView = application.Views.AddNode<IModelListView>(modelClass.TypeInfo.Name + "_ListView");
+                listView.ModelClass = modelClass;
+                listView.Caption = modelClass.Caption;
+                listView.DetailView = detailView;
+                detailView.SetValue<IModelObjectView>("AsObjectView", detailView);
+                listView.SetValue<IModelObjectView>("AsObjectView", listView);
+                modelClass.DefaultDetailView = detailView;
+                modelClass.DefaultListView = listView;
+                modelClass.DefaultLookupListView = listView;
+                foreach (var view in new IModelView[] { detailView, listView })
+                {
+                    view.AllowEdit = view.AllowNew = view.AllowDelete = true;
+                }
+
+                listView.MasterDetailMode = MasterDetailMode.ListViewOnly;
+                foreach (var member in modelClass.OwnMembers)
+                {
+                    var column = listView.Columns.AddNode<IModelColumn>(member.Name);
+                    column.PropertyName = member.Name;
+                    column.Caption = member.Caption;
+                    column.ModelMember = member;
+                    var item = detailView.Items.AddNode<IModelViewItem>(member.Name);
+                    item.Caption = member.Caption;
+                }
+
+                updaters.Update<NodeGenerators.ModelListViewColumnsNodesGenerator>((ModelNode)listView.Columns);
+                updaters.Update<NodeGenerators.ModelDetailViewItemsNodesGenerator>((ModelNode)detailView.Items);
+            }
+
+            updaters.Update<NodeGenerators.ModelViewsNodesGenerator>((ModelNode)application.Views);
+            return application;
         }
 
         /// <summary>The caption of a member: its name with spaces before the inner capitals.</summary>
         public static string Caption(string name) =>
             string.Concat(name.Select((c, i) => i > 0 && char.IsUpper(c) && !char.IsUpper(name[i - 1]) ? " " + c : c.ToString()));
-
-        private sealed class ModelApplication : IModelApplication
-        {
-            public ModelApplication(IModelBOModel boModel, IModelViews views)
-            {
-                BOModel = boModel;
-                Views = views;
-            }
-
-            public IModelBOModel BOModel { get; }
-
-            public IModelViews Views { get; }
-        }
-
-        private sealed class ModelBOModel : IModelBOModel
-        {
-            private readonly Dictionary<Type, IModelClass> classes;
-
-            public ModelBOModel(IEnumerable<ModelClass> classes)
-            {
-                this.classes = classes.ToDictionary(c => c.TypeInfo.Type, c => (IModelClass)c);
-            }
-
-            public IModelClass GetClass(Type type) => type != null && classes.TryGetValue(type, out var result) ? result : null;
-
-            public IEnumerator<IModelClass> GetEnumerator() => classes.Values.GetEnumerator();
-
-            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        }
-
-        /// <summary>A class node; the appearance rules are the <see cref="AppearanceAttribute"/>s of the class.</summary>
-        private sealed class ModelClass : IModelClass, IModelConditionalAppearance
-        {
-            public ModelClass(ITypeInfo typeInfo)
-            {
-                TypeInfo = typeInfo;
-                ImageName = typeInfo.FindAttribute<ImageNameAttribute>()?.ImageName;
-                AppearanceRules = typeInfo.Type.GetCustomAttributes(typeof(AppearanceAttribute), true)
-                    .Cast<AppearanceAttribute>()
-                    .Select(a => (IModelAppearanceRule)new ModelAppearanceRule(a, typeInfo.Type))
-                    .ToList();
-            }
-
-            public ITypeInfo TypeInfo { get; }
-
-            public string ImageName { get; }
-
-            public IEnumerable<IModelAppearanceRule> AppearanceRules { get; }
-        }
-
-        private sealed class ModelAppearanceRule : IModelAppearanceRule
-        {
-            public ModelAppearanceRule(AppearanceAttribute attribute, Type declaringType)
-            {
-                TargetItems = attribute.TargetItems;
-                Criteria = attribute.Criteria;
-                // An attribute on a method makes the method the rule's condition.
-                Method = declaringType.GetMethods().FirstOrDefault(m => m.GetCustomAttributes(typeof(AppearanceAttribute), true)
-                    .Cast<AppearanceAttribute>().Any(a => a.Id == attribute.Id))?.Name;
-            }
-
-            public string TargetItems { get; }
-
-            public string Criteria { get; }
-
-            public string Method { get; }
-        }
-
-        private sealed class ModelViews : IModelViews
-        {
-            private readonly List<IModelView> views;
-
-            public ModelViews(List<IModelView> views)
-            {
-                this.views = views;
-            }
-
-            public IEnumerator<IModelView> GetEnumerator() => views.GetEnumerator();
-
-            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        }
-
-        private sealed class ModelColumn : IModelColumn, IModelViewItem
-        {
-            public ModelColumn(IMemberInfo member)
-            {
-                PropertyName = member.Name;
-                Caption = ModelBuilder.Caption(member.Name);
-            }
-
-            public string PropertyName { get; }
-
-            public string Id => PropertyName;
-
-            public string Caption { get; }
-        }
-
-        private sealed class ModelListView : IModelListView
-        {
-            public ModelListView(ModelClass modelClass)
-            {
-                ModelClass = modelClass;
-                Id = modelClass.TypeInfo.Name + "_ListView";
-                Columns = Members(modelClass.TypeInfo).Select(m => (IModelColumn)new ModelColumn(m)).ToList();
-            }
-
-            public string Id { get; }
-
-            public IModelClass ModelClass { get; }
-
-            public string Criteria => null;
-
-            public string Filter => null;
-
-            public MasterDetailMode MasterDetailMode => MasterDetailMode.ListViewOnly;
-
-            public CollectionSourceDataAccessMode DataAccessMode => CollectionSourceDataAccessMode.Client;
-
-            public IEnumerable<IModelColumn> Columns { get; }
-        }
-
-        private sealed class ModelDetailView : IModelDetailView
-        {
-            public ModelDetailView(ModelClass modelClass)
-            {
-                ModelClass = modelClass;
-                Id = modelClass.TypeInfo.Name + "_DetailView";
-                Items = Members(modelClass.TypeInfo).Select(m => (IModelViewItem)new ModelColumn(m)).ToList();
-            }
-
-            public string Id { get; }
-
-            public IModelClass ModelClass { get; }
-
-            public IEnumerable<IModelViewItem> Items { get; }
-        }
 
         private static IEnumerable<IMemberInfo> Members(ITypeInfo typeInfo) => typeInfo.Members.Where(m => m.IsVisible && m.IsPublic);
     }

@@ -7,10 +7,10 @@ namespace DevExpress.ExpressApp.Model
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true, Inherited = true)]
     public class ModelDefaultAttribute : Attribute
     {
-        public ModelDefaultAttribute(string propertyName, string propertyValue)
+        public ModelDefaultAttribute(string name, string value)
         {
-            PropertyName = propertyName;
-            PropertyValue = propertyValue;
+            PropertyName = name;
+            PropertyValue = value;
         }
 
         public string PropertyName { get; }

@@ -170,7 +170,7 @@ namespace DevExpress.ExpressApp.Security
 
         public virtual Type UserType { get; set; }
 
-        public abstract object LogonParameters { get; }
+        public virtual object LogonParameters => null;
 
         /// <summary>The user the logon parameters name, read from the object space; throws when the logon fails.</summary>
         public abstract object Authenticate(IObjectSpace objectSpace);
@@ -187,7 +187,13 @@ namespace DevExpress.ExpressApp.Security
 
         public virtual bool IsSecurityMember(Type type, string memberName) => false;
 
-        public abstract void SetLogonParameters(object logonParameters);
+        public virtual void SetLogonParameters(object logonParameters)
+        {
+        }
+
+        public virtual void Logoff()
+        {
+        }
 
         public virtual void Dispose()
         {
@@ -224,7 +230,21 @@ namespace DevExpress.ExpressApp.Security
 
         public PermissionsReloadMode PermissionsReloadMode { get; set; }
 
-        public AuthenticationBase Authentication { get; set; }
+        private AuthenticationBase authentication;
+
+        /// <summary>How users log on; it authenticates users of the strategy's user type.</summary>
+        public AuthenticationBase Authentication
+        {
+            get => authentication;
+            set
+            {
+                authentication = value;
+                if (value != null && value.UserType == null && UserType != null)
+                {
+                    value.UserType = UserType;
+                }
+            }
+        }
 
         public object User { get; private set; }
 

@@ -1,5 +1,5 @@
 // Stands in for DevExpress.ExpressApp.SystemModule (the XAF system module's UI-neutral types: ModificationsHandlingMode,
-// DialogController, CustomFunctionOperatorHelper), written from this project's callers.
+// CustomFunctionOperatorHelper), written from this project's callers.
 using DevExpress.Data.Filtering;
 
 namespace DevExpress.ExpressApp.SystemModule
@@ -10,11 +10,6 @@ namespace DevExpress.ExpressApp.SystemModule
         Confirmation,
         AutoCommit,
         AutoRollback
-    }
-
-    /// <summary>The controller of a popup window's frame, whose accept and cancel close it.</summary>
-    public class DialogController : ViewController
-    {
     }
 
     public static class CustomFunctionOperatorHelper

@@ -44,6 +44,8 @@ namespace DevExpress.Persistent.Base
         public ImageEditorMode ListViewImageEditorMode { get; set; }
 
         public ImageEditorMode DetailViewImageEditorMode { get; set; }
+
+        public ImageSizeMode ImageSizeMode { get; set; }
     }
 
     /// <summary>How an image property is edited.</summary>

@@ -42,6 +42,8 @@ namespace DevExpress.Persistent.Base
         public const string CriteriaPropertyEditor = "CriteriaPropertyEditor";
 
         public const string StringPropertyEditor = "StringPropertyEditor";
+
+        public const string ObjectProperty = "ObjectProperty";
     }
 
     /// <summary>Whether a type or member is offered in reports.</summary>
@@ -92,7 +94,8 @@ namespace DevExpress.Persistent.Base
     /// <summary>Whether the members of a reference property are shown in its place.</summary>
     public enum ExpandObjectMembers
     {
-        Never
+        Never,
+        Always
     }
 
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, Inherited = true)]
@@ -118,10 +121,10 @@ namespace DevExpress.Persistent.Base
         public string ToolTip { get; }
     }
 
-    /// <summary>Whether a permission grants or denies an operation.</summary>
+    /// <summary>Whether a permission grants or denies an operation (the numbers of the project's ElrivioPermissionState, which its roles cast).</summary>
     public enum SecurityPermissionState
     {
-        Allow,
-        Deny
+        Deny = 0,
+        Allow = 1
     }
 }

@@ -56,7 +56,9 @@ namespace DevExpress.Xpo.DB.Helpers
 
         public virtual string Visit(OperandValue theOperand)
         {
-            if (!parameterNames.TryGetValue(theOperand, out var name))
+            // a null goes without a type, so each one is a parameter of its own: one shared by columns of
+            // different types is refused by the database
+            if (theOperand.Value == null || !parameterNames.TryGetValue(theOperand, out var name))
             {
                 var create = true;
                 name = Formatter.GetParameterName(theOperand, QueryParameters.Count, ref create);

@@ -294,7 +294,7 @@ namespace DevExpress.Xpo.Metadata
 
         public XPMemberInfo GCRecordMember => IdClass?.QueryOwnMember(GCRecordField.StaticName);
 
-        public XPMemberInfo ObjectTypeMember => IdClass?.QueryOwnMember(ObjectTypeField.StaticName);
+        public XPMemberInfo ObjectTypeMember => IdClass?.QueryOwnMember(ObjectTypeField.StaticName) as ObjectTypeField; // not a class's own member of that name
 
         /// <summary>Adds the service members the root of a persistent hierarchy carries.</summary>
         protected void AddServiceMembers()

@@ -278,7 +278,8 @@ namespace DevExpress.Xpo
 
             if (stored == null)
             {
-                return member.MemberType != null && member.MemberType.IsValueType && Nullable.GetUnderlyingType(member.MemberType) == null
+                // A live record's GC record stays null (deleted objects are told by a value there).
+                return member.MemberType != null && member.MemberType.IsValueType && Nullable.GetUnderlyingType(member.MemberType) == null && !(member is Metadata.Helpers.GCRecordField)
                     ? Activator.CreateInstance(member.MemberType)
                     : null;
             }

@@ -381,7 +381,8 @@ namespace DevExpress.Xpo
             {
                 foreach (var path in propertyPaths)
                 {
-                    if (!string.IsNullOrEmpty(path) && Descriptor.GetPropertyValue(obj, path) is XPBaseCollection collection)
+                    // A path through a collection ("Items.Children") loads its first step; the rest load when read.
+                    if (!string.IsNullOrEmpty(path) && Descriptor.GetPropertyValue(obj, path.Split('.')[0]) is XPBaseCollection collection)
                     {
                         collection.Load();
                     }

@@ -69,7 +69,7 @@ namespace DevExpress.Xpo
     /// A lazily loaded list of persistent objects of a session: either a query (class, criteria, sorting) or the
     /// objects of an association (those whose reference points to the owner).
     /// </summary>
-    public abstract class XPBaseCollection : IList, ISessionProvider, IXPClassInfoProvider, IDisposable
+    public abstract partial class XPBaseCollection : IList, ISessionProvider, IXPClassInfoProvider, IDisposable
     {
         private readonly List<object> objects = new List<object>();
         private readonly XPMemberInfo associatedReference;
@@ -93,7 +93,17 @@ namespace DevExpress.Xpo
             Owner = theOwner;
             CollectionMember = refProperty;
             associatedReference = refProperty?.GetAssociatedMember();
+            manyToManyAlias = refProperty?.FindAttributeInfo(typeof(ManyToManyAliasAttribute)) as ManyToManyAliasAttribute;
             CriteriaEvaluationBehavior = PersistentCriteriaEvaluationBehavior.InTransaction;
+        }
+
+        private readonly ManyToManyAliasAttribute manyToManyAlias;
+
+        /// <summary>The owner's link objects behind a many-to-many alias, and their reference to the objects of this collection.</summary>
+        private (XPBaseCollection Links, XPMemberInfo Reference) AliasLinks()
+        {
+            var links = (XPBaseCollection)Session.GetClassInfo(Owner).GetMember(manyToManyAlias.OneToManyCollectionName).GetValue(Owner);
+            return (links, links.ObjectClassInfo.GetMember(manyToManyAlias.ReferenceInTheIntermediateTableName));
         }
 
         public Session Session { get; }
@@ -193,6 +203,13 @@ namespace DevExpress.Xpo
         /// <summary>Takes the loaded objects (keeping objects added before loading).</summary>
         protected void EndLoad(ICollection loadedObjects)
         {
+            if (manyToManyAlias != null && Owner != null)
+            {
+                // a many-to-many alias holds what the owner's link objects refer to
+                var (links, reference) = AliasLinks();
+                loadedObjects = links.Cast<object>().Select(reference.GetValue).Where(o => o != null).ToList();
+            }
+
             var added = objects.ToList();
             objects.Clear();
             if (loadedObjects != null)
@@ -318,7 +335,14 @@ namespace DevExpress.Xpo
             }
 
             EnsureLoaded();
-            if (Owner != null && associatedReference != null)
+            if (manyToManyAlias != null && Owner != null && !objects.Contains(newObject))
+            {
+                var (links, reference) = AliasLinks();
+                var link = links.ObjectClassInfo.CreateNewObject(Session);
+                reference.SetValue(link, newObject);
+                links.Add(link);
+            }
+            else if (Owner != null && associatedReference != null)
             {
                 if (IsOneToManyAssociation)
                 {
@@ -338,6 +362,7 @@ namespace DevExpress.Xpo
             if (!objects.Contains(newObject))
             {
                 objects.Add(newObject);
+                OnCollectionChanged(XPCollectionChangedType.AfterAdd, newObject);
             }
 
             return objects.IndexOf(newObject);
@@ -369,7 +394,16 @@ namespace DevExpress.Xpo
             }
 
             objects.Remove(theObject);
-            if (Owner != null && associatedReference != null)
+            if (manyToManyAlias != null && Owner != null)
+            {
+                var (links, reference) = AliasLinks();
+                foreach (var link in links.Cast<object>().Where(l => ReferenceEquals(reference.GetValue(l), theObject)).ToList())
+                {
+                    links.Remove(link);
+                    Session.Delete(link);
+                }
+            }
+            else if (Owner != null && associatedReference != null)
             {
                 if (IsOneToManyAssociation)
                 {
@@ -390,6 +424,8 @@ namespace DevExpress.Xpo
             {
                 Session.Delete(theObject);
             }
+
+            OnCollectionChanged(XPCollectionChangedType.AfterRemove, theObject);
         }
 
         public bool Contains(object value) => Visible.Contains(value);
@@ -464,7 +500,7 @@ namespace DevExpress.Xpo
     }
 
     /// <summary>A typed collection of persistent objects.</summary>
-    public class XPCollection<T> : XPBaseCollection, IList<T>, IReadOnlyList<T>
+    public partial class XPCollection<T> : XPBaseCollection, IList<T>, IReadOnlyList<T>
     {
         public XPCollection() : this(XpoDefault.GetSession()) { }
 

@@ -38,7 +38,7 @@ namespace DevExpress.Xpo
 
         public Expression Expression => inner.Expression;
 
-        public IQueryProvider Provider => inner.Provider;
+        public IQueryProvider Provider => new NullSafeQueryProvider(inner.Provider);
 
         public IEnumerator<T> GetEnumerator() => inner.GetEnumerator();
 

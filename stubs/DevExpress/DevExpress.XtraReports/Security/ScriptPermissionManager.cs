@@ -3,7 +3,8 @@ namespace DevExpress.XtraReports.Security
 {
     public enum ExecutionMode
     {
-        Deny
+        Deny,
+        Unrestricted
     }
 
     /// <summary>The permission report scripts run with; the stand-in runs no scripts in either mode.</summary>

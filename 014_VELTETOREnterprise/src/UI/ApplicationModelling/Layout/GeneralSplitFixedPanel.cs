@@ -11,6 +11,7 @@ namespace VELTETOR.Enterprise.UI.ApplicationModelling.Layout
         /// </summary>
         None = 0,
         Panel1 = 1,
-        Panel2 = 2
+        Panel2 = 2,
+        BothPanels = 3
     }
 }

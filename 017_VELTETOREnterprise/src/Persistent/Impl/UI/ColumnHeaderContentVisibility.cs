@@ -11,6 +11,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
         /// <summary>
         /// Shows neither text nor image.
         /// </summary>
-        Empty
+        Empty,
+        All
     }
 }

@@ -6,6 +6,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
         /// Where the header image comes from.
         /// </summary>
         BusinessObjectImage,
-        CustomImage
+        CustomImage,
+        Gradient
     }
 }

@@ -7,6 +7,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
     {
         ImageAndText,
         TextOnly,
-        ImageOnly
+        ImageOnly,
+        All
     }
 }

@@ -309,8 +309,8 @@ public class ModelBuilder
 		
 		// A Calculated or ReadOnly property takes its storage from a backing field named as the
 		// property with a lower-cased first letter. For example, Total uses total, and Value uses
-		// _value instead of value.
-		if (property.MemberType == ElrivioMemberType.Calculated || property.MemberType == ElrivioMemberType.ReadOnly)
+		// _value instead of value. A Calculated property given a persistent alias is evaluated from it.
+		if ((property.MemberType == ElrivioMemberType.Calculated && property.PersistentAlias is null) || property.MemberType == ElrivioMemberType.ReadOnly)
 		{
 			// Calculated property requires the persistent property to contain a value
 			var fieldName = StringUtils.ToFirstCharLowerCased(property.Name);

@@ -260,10 +260,11 @@ namespace VELTETOR.Enterprise.Xpo.Validation.Rules
         }
 
         /// <summary>
-        /// A rule without an identifier, checked on save.
+        /// A rule without an identifier, checked on save against the type its property's CriteriaOptions names.
         /// </summary>
         public RuleValidCriteriaAttribute() : base(null, DefaultContexts.Save)
         {
+            TypeSource = RuleValidCriteriaSource.CriteriaOptions;
         }
         #endregion
 

@@ -34,6 +34,12 @@ namespace DevExpress.Data.Filtering.Helpers
             this.caseSensitive = caseSensitive;
         }
 
+        /// <summary>An evaluator of the criteria text over objects whose members the property descriptors describe.</summary>
+        public ExpressionEvaluator(System.ComponentModel.PropertyDescriptorCollection properties, string criteria)
+            : this(new EvaluatorContextDescriptorDefault(typeof(object)), CriteriaOperator.Parse(criteria))
+        {
+        }
+
         public EvaluatorContextDescriptor Descriptor => descriptor;
 
         public CriteriaOperator Criteria => criteria;

@@ -128,6 +128,13 @@ public class XPViewProperty : ViewProperty
     }
 
     /// <summary>
+    /// A fetched, ungrouped and unsorted column, e.g. "Metric_Code" of "Metric.Code".
+    /// </summary>
+    public XPViewProperty(string name, string property) : this(name, property, false, true, SortDirection.None)
+    {
+    }
+
+    /// <summary>
     /// E.g. x.fName[> 'A']
     /// </summary>
     /// <param name="name"></param>

@@ -242,7 +242,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication {
                     object[] columnValues = {
                         perm.ReferencedRoleGuid,
                         perm.GetItemPath(),
-                        perm.GetTargetType(),
+                        perm.GetTargetType()?.Key,
                         perm.GetTypePermissionId(),
                         perm.GetCriteria(),
                         perm.GetMembers(),

@@ -1,0 +1,556 @@
+// Stands in for DevExpress.ExpressApp's frames and controllers (Frame, Window, NestedFrame, Controller, ViewController,
+// WindowController, ShowViewParameters, TemplateContext), written from this project's callers. A frame holds a view and
+// its controllers; setting a view deactivates the controllers, then activates those whose targets fit the new view.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using DevExpress.ExpressApp.Actions;
+using DevExpress.ExpressApp.Editors;
+using DevExpress.ExpressApp.Model;
+using DevExpress.ExpressApp.Templates;
+
+namespace DevExpress.ExpressApp
+{
+    /// <summary>The kinds of views a controller or an action targets (flags: Any is all).</summary>
+    [Flags]
+    public enum ViewType
+    {
+        Any = 0,
+        ListView = 1,
+        DetailView = 2,
+        DashboardView = 4
+    }
+
+    /// <summary>Whether a controller targets root views, nested views or both.</summary>
+    public enum Nesting
+    {
+        Any,
+        Root,
+        Nested
+    }
+
+    public enum NewWindowTarget
+    {
+        Default,
+        Separate,
+        MdiChild
+    }
+
+    /// <summary>What a frame is used for (an application window, a popup, a lookup...).</summary>
+    public readonly struct TemplateContext : IEquatable<TemplateContext>
+    {
+        private readonly string name;
+
+        public TemplateContext(string name)
+        {
+            this.name = name;
+        }
+
+        public static readonly TemplateContext Undefined = new TemplateContext(null);
+        public static readonly TemplateContext ApplicationWindow = new TemplateContext("ApplicationWindow");
+        public static readonly TemplateContext View = new TemplateContext("View");
+        public static readonly TemplateContext PopupWindow = new TemplateContext("PopupWindow");
+        public static readonly TemplateContext LookupWindow = new TemplateContext("LookupWindow");
+        public static readonly TemplateContext LookupControl = new TemplateContext("LookupControl");
+        public static readonly TemplateContext NestedFrame = new TemplateContext("NestedFrame");
+        public static readonly TemplateContext LogonWindow = new TemplateContext("LogonWindow");
+
+        public string Name => name;
+
+        public static bool operator ==(TemplateContext a, TemplateContext b) => a.name == b.name;
+
+        public static bool operator !=(TemplateContext a, TemplateContext b) => a.name != b.name;
+
+        public static implicit operator string(TemplateContext context) => context.name;
+
+        public static implicit operator TemplateContext(string name) => new TemplateContext(name);
+
+        public bool Equals(TemplateContext other) => other.name == name;
+
+        public override bool Equals(object obj) => obj is TemplateContext c && c.name == name;
+
+        public override int GetHashCode() => name?.GetHashCode() ?? 0;
+
+        public override string ToString() => name;
+    }
+
+    /// <summary>How a view is shown by ShowViewStrategy: the view, where, and the controllers it gets.</summary>
+    public class ShowViewParameters
+    {
+        public ShowViewParameters()
+        {
+        }
+
+        public ShowViewParameters(View view)
+        {
+            CreatedView = view;
+        }
+
+        public View CreatedView { get; set; }
+
+        public TargetWindow TargetWindow { get; set; }
+
+        public NewWindowTarget NewWindowTarget { get; set; }
+
+        public TemplateContext Context { get; set; }
+
+        public List<Controller> Controllers { get; } = new List<Controller>();
+
+        public bool CreateAllControllers { get; set; } = true;
+    }
+
+    public class ViewChangedEventArgs : EventArgs
+    {
+        public ViewChangedEventArgs(View view, Frame sourceFrame = null)
+        {
+            View = view;
+            SourceFrame = sourceFrame;
+        }
+
+        public View View { get; }
+
+        public Frame SourceFrame { get; }
+    }
+
+    public class ViewChangingEventArgs : EventArgs
+    {
+        public ViewChangingEventArgs(View view)
+        {
+            View = view;
+        }
+
+        public View View { get; }
+    }
+
+    /// <summary>Where a view is shown: the view and the controllers that work on it.</summary>
+    public class Frame : IDisposable
+    {
+        private readonly List<Controller> controllers = new List<Controller>();
+
+        public Frame(XafApplication application, IEnumerable<Controller> controllers = null)
+            : this(application, TemplateContext.View, controllers)
+        {
+        }
+
+        public Frame(XafApplication application, TemplateContext context, IEnumerable<Controller> controllers = null)
+        {
+            Application = application;
+            Context = context;
+            foreach (var controller in controllers ?? Enumerable.Empty<Controller>())
+            {
+                RegisterController(controller);
+            }
+        }
+
+        public XafApplication Application { get; }
+
+        public TemplateContext Context { get; set; }
+
+        public View View { get; private set; }
+
+        public IFrameTemplate Template { get; set; }
+
+        public bool IsViewControllersActivation { get; private set; }
+
+        public IEnumerable<Controller> Controllers => controllers;
+
+        public event EventHandler<ViewChangingEventArgs> ViewChanging;
+
+        public event EventHandler<ViewChangedEventArgs> ViewChanged;
+
+        public event EventHandler Disposing;
+
+        public void RegisterController(Controller controller)
+        {
+            if (controllers.Contains(controller))
+            {
+                return;
+            }
+
+            controllers.Add(controller);
+            controller.SetFrame(this);
+        }
+
+        public void RegisterController(IEnumerable<Controller> list)
+        {
+            foreach (var controller in list)
+            {
+                RegisterController(controller);
+            }
+        }
+
+        /// <summary>The first controller of the type; null when the frame has none.</summary>
+        public T GetController<T>() where T : Controller => controllers.OfType<T>().FirstOrDefault();
+
+        public Controller GetController(Type type) => controllers.FirstOrDefault(type.IsInstanceOfType);
+
+        /// <summary>Shows the view in the frame: the controllers are deactivated, the old view disposed, the fitting controllers activated.</summary>
+        public bool SetView(View view, Frame sourceFrame = null) => SetView(view, true, sourceFrame);
+
+        public bool SetView(View view, bool updateControllers, Frame sourceFrame)
+        {
+            var oldView = View;
+            ViewChanging?.Invoke(this, new ViewChangingEventArgs(view));
+            foreach (var controller in controllers)
+            {
+                controller.OnViewChangingCore(view);
+            }
+
+            View = view;
+            if (oldView != null && !ReferenceEquals(oldView, view))
+            {
+                oldView.Dispose();
+            }
+
+            if (view != null)
+            {
+                view.Frame = this;
+            }
+
+            foreach (var controller in controllers)
+            {
+                controller.OnViewChangedCore(view);
+            }
+
+            ViewChanged?.Invoke(this, new ViewChangedEventArgs(view, sourceFrame));
+            return true;
+        }
+
+        /// <summary>Sets the frame's view again, so that its controllers are activated anew.</summary>
+        public void RecreateFrameView()
+        {
+            var view = View;
+            foreach (var controller in controllers)
+            {
+                controller.OnViewChangingCore(null);
+            }
+
+            foreach (var controller in controllers)
+            {
+                controller.OnViewChangedCore(view);
+            }
+        }
+
+        public virtual void Dispose()
+        {
+            Disposing?.Invoke(this, EventArgs.Empty);
+            foreach (var controller in controllers.ToList())
+            {
+                controller.OnViewChangingCore(null);
+                controller.Dispose();
+            }
+
+            View?.Dispose();
+        }
+    }
+
+    /// <summary>A top-level frame, shown with a template.</summary>
+    public class Window : Frame
+    {
+        public Window(XafApplication application, IEnumerable<Controller> controllers = null)
+            : base(application, TemplateContext.ApplicationWindow, controllers)
+        {
+        }
+
+        public Window(XafApplication application, IEnumerable<Controller> controllers, View view)
+            : base(application, TemplateContext.PopupWindow, controllers)
+        {
+            if (view != null)
+            {
+                SetView(view);
+            }
+        }
+
+        public Window(XafApplication application, TemplateContext context, IEnumerable<Controller> controllers, bool isMain)
+            : base(application, context, controllers)
+        {
+            IsMain = isMain;
+        }
+
+        public bool IsMain { get; }
+
+        public event EventHandler Closed;
+
+        public bool Close()
+        {
+            Closed?.Invoke(this, EventArgs.Empty);
+            Dispose();
+            return true;
+        }
+    }
+
+    /// <summary>A frame inside a view item (a nested list view, say).</summary>
+    public class NestedFrame : Frame
+    {
+        public NestedFrame(XafApplication application, ViewItem viewItem, IEnumerable<Controller> controllers = null)
+            : base(application, TemplateContext.NestedFrame, controllers)
+        {
+            ViewItem = viewItem;
+        }
+
+        public ViewItem ViewItem { get; }
+    }
+
+    public class ActivatedEventArgs : EventArgs
+    {
+    }
+
+    /// <summary>Works on a frame while it is active; owns its actions.</summary>
+    public abstract class Controller : Component
+    {
+        private bool active;
+
+        protected Controller()
+        {
+            Name = GetType().FullName;
+            Actions = new ActionList(this);
+        }
+
+        public string Name { get; set; }
+
+        public BoolList Active { get; } = new BoolList();
+
+        public Frame Frame { get; private set; }
+
+        public XafApplication Application => Frame?.Application;
+
+        public ActionList Actions { get; }
+
+        /// <summary>The type of the objects the controller works on (null: all).</summary>
+        public Type TargetObjectType { get; set; }
+
+        public event EventHandler Activated;
+
+        public event EventHandler Deactivated;
+
+        public event EventHandler FrameAssigned;
+
+        public event EventHandler<EventArgs> AfterConstruction;
+
+        /// <summary>Adds the actions of the container (created by InitializeComponent) to the controller.</summary>
+        protected void RegisterActions(IContainer container)
+        {
+            if (container == null)
+            {
+                return;
+            }
+
+            foreach (var action in container.Components.OfType<ActionBase>())
+            {
+                Actions.Add(action);
+            }
+        }
+
+        protected void RegisterActions(params ActionBase[] actions)
+        {
+            foreach (var action in actions)
+            {
+                Actions.Add(action);
+            }
+        }
+
+        internal void SetFrame(Frame frame)
+        {
+            Frame = frame;
+            OnFrameAssigned();
+            FrameAssigned?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected virtual void OnFrameAssigned()
+        {
+        }
+
+        /// <summary>Whether the controller fits the frame's new view.</summary>
+        protected virtual bool FitsView(View view) => true;
+
+        internal virtual void OnViewChangingCore(View view)
+        {
+            if (active)
+            {
+                active = false;
+                OnDeactivated();
+                Deactivated?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        internal virtual void OnViewChangedCore(View view)
+        {
+            if (Active && FitsView(view))
+            {
+                active = true;
+                OnActivated();
+                Activated?.Invoke(this, EventArgs.Empty);
+                foreach (var action in Actions)
+                {
+                    UpdateActionActivity(action);
+                }
+            }
+        }
+
+        /// <summary>Updates the action's state from the view (its selection and criteria).</summary>
+        protected virtual void UpdateActionActivity(ActionBase action) => action.UpdateState();
+
+        /// <summary>A new controller of the same type for another frame (made with its parameterless constructor).</summary>
+        public virtual Controller Clone(IModelApplication modelApplication, IServiceProvider serviceProvider)
+        {
+            var clone = (Controller)Activator.CreateInstance(GetType());
+            clone.Name = Name;
+            return clone;
+        }
+
+        /// <summary>Whether the controller is active on its frame's current view.</summary>
+        public bool IsActive => active;
+
+        protected virtual void OnActivated()
+        {
+        }
+
+        protected virtual void OnDeactivated()
+        {
+        }
+
+        protected void OnAfterConstruction() => AfterConstruction?.Invoke(this, EventArgs.Empty);
+    }
+
+    /// <summary>A controller that works on the view of its frame when the view fits its targets.</summary>
+    public abstract class ViewController : Controller
+    {
+        public View View => Frame?.View;
+
+        public IObjectSpace ObjectSpace => View?.ObjectSpace;
+
+        public ViewType TargetViewType { get; set; }
+
+        public Nesting TargetViewNesting { get; set; }
+
+        public string TargetViewId { get; set; }
+
+        public event EventHandler ViewControlsCreated;
+
+        protected override bool FitsView(View view)
+        {
+            if (view == null)
+            {
+                return false;
+            }
+
+            if (TargetViewType == ViewType.ListView && view is not ListView
+                || TargetViewType == ViewType.DetailView && view is not DetailView
+                || TargetViewType == ViewType.DashboardView && view is not DashboardView)
+            {
+                return false;
+            }
+
+            if (TargetViewNesting == Nesting.Root && !view.IsRoot || TargetViewNesting == Nesting.Nested && view.IsRoot)
+            {
+                return false;
+            }
+
+            if (!string.IsNullOrEmpty(TargetViewId) && !TargetViewId.Split(';').Contains(view.Id))
+            {
+                return false;
+            }
+
+            if (TargetObjectType != null)
+            {
+                var type = (view as ObjectView)?.ObjectTypeInfo?.Type;
+                return type != null && TargetObjectType.IsAssignableFrom(type);
+            }
+
+            return true;
+        }
+
+        internal override void OnViewChangingCore(View view)
+        {
+            base.OnViewChangingCore(view);
+            OnViewChanging(view);
+        }
+
+        internal override void OnViewChangedCore(View view)
+        {
+            OnViewChanged();
+            base.OnViewChangedCore(view);
+            if (IsActive)
+            {
+                OnViewControlsCreated();
+                ViewControlsCreated?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        protected virtual void OnViewControlsCreated()
+        {
+        }
+
+        /// <summary>Called before the frame's view changes to the given view.</summary>
+        protected virtual void OnViewChanging(View view)
+        {
+        }
+
+        /// <summary>Called after the frame's view changed, before the controller is activated for it.</summary>
+        protected virtual void OnViewChanged()
+        {
+        }
+
+        protected virtual void OnViewControllersActivated()
+        {
+        }
+    }
+
+    /// <summary>A view controller for views of one kind.</summary>
+    public abstract class ViewController<TView> : ViewController where TView : View
+    {
+        protected ViewController()
+        {
+            TargetViewType = typeof(ListView).IsAssignableFrom(typeof(TView)) ? ViewType.ListView
+                : typeof(DetailView).IsAssignableFrom(typeof(TView)) ? ViewType.DetailView
+                : typeof(DashboardView).IsAssignableFrom(typeof(TView)) ? ViewType.DashboardView
+                : ViewType.Any;
+        }
+
+        public new TView View => base.View as TView;
+    }
+
+    public enum WindowType
+    {
+        Any,
+        Main,
+        Child
+    }
+
+    /// <summary>A controller that works on a window, whatever view it shows.</summary>
+    public abstract class WindowController : Controller
+    {
+        public Window Window => Frame as Window;
+
+        public WindowType TargetWindowType { get; set; }
+
+        protected override bool FitsView(View view) =>
+            Window != null && (TargetWindowType == WindowType.Any || (TargetWindowType == WindowType.Main) == Window.IsMain);
+
+        protected override void OnFrameAssigned()
+        {
+            base.OnFrameAssigned();
+        }
+    }
+}
+
+namespace DevExpress.ExpressApp.Templates
+{
+    public enum ActionItemPaintStyle
+    {
+        Default,
+        Caption,
+        Image,
+        CaptionAndImage
+    }
+
+    /// <summary>What shows a window; the project's templates add their own services to it.</summary>
+    public interface IFrameTemplate
+    {
+    }
+
+    public interface ILookupPopupFrameTemplate : IFrameTemplate
+    {
+    }
+}

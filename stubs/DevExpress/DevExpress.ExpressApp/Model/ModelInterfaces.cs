@@ -1,0 +1,209 @@
+// Stands in for the XAF application model's interfaces beyond classes and views (actions, navigation items, layout,
+// localization, validation rules, member view items, modules), written from this project's callers. Their nodes are made
+// by ModelNodeFactory: properties read and write the node's values.
+using System;
+using DevExpress.ExpressApp.DC;
+
+namespace DevExpress.ExpressApp.Model
+{
+    public interface IModelAction : IModelNode
+    {
+        string Id { get; set; }
+
+        string Caption { get; set; }
+
+        string ImageName { get; set; }
+
+        string Category { get; set; }
+
+        string ToolTip { get; set; }
+
+        string Shortcut { get; set; }
+
+        IModelController Controller { get; set; }
+    }
+
+    /// <summary>A controller's node: its name.</summary>
+    public interface IModelController : IModelNode
+    {
+        string Name { get; set; }
+    }
+
+    public interface IModelActions : IModelNode, IModelList<IModelAction>
+    {
+    }
+
+    public interface IModelActionDesign : IModelNode
+    {
+        IModelActions Actions { get; }
+    }
+
+    public interface IModelViewLayoutElement : IModelNode
+    {
+        string Id { get; set; }
+    }
+
+    public interface IModelLayoutElementWithCaption : IModelViewLayoutElement
+    {
+        string Caption { get; set; }
+
+        bool ShowCaption { get; set; }
+    }
+
+    public interface IModelLayoutGroup : IModelLayoutElementWithCaption, IModelList<IModelViewLayoutElement>
+    {
+        FlowDirection Direction { get; set; }
+    }
+
+    public interface IModelTabbedGroup : IModelViewLayoutElement, IModelList<IModelLayoutGroup>
+    {
+    }
+
+    public interface IModelLayoutViewItem : IModelLayoutElementWithCaption
+    {
+        IModelViewItem ViewItem { get; set; }
+    }
+
+    public interface IModelViewLayout : IModelNode, IModelList<IModelViewLayoutElement>
+    {
+    }
+
+    public enum FlowDirection
+    {
+        Horizontal,
+        Vertical
+    }
+
+    public interface IModelLocalizationItem : IModelNode
+    {
+        string Name { get; set; }
+
+        string Value { get; set; }
+    }
+
+    public interface IModelLocalizationGroup : IModelNode, IModelList<IModelNode>
+    {
+        string Name { get; set; }
+
+        string Value { get; set; }
+    }
+
+    public interface IModelLocalization : IModelNode, IModelList<IModelLocalizationGroup>
+    {
+    }
+
+    /// <summary>A view item that shows a member of the view's object.</summary>
+    public interface IModelCommonMemberViewItem : IModelNode
+    {
+        string PropertyName { get; set; }
+
+        string Caption { get; set; }
+
+        string PropertyEditorType { get; set; }
+
+        IModelMember ModelMember { get; set; }
+    }
+
+    public interface IModelMemberViewItem : IModelViewItem, IModelCommonMemberViewItem
+    {
+        new string Caption { get; set; }
+
+        IModelView View { get; set; }
+    }
+
+    public interface IModelPropertyEditor : IModelMemberViewItem
+    {
+    }
+
+    public interface IModelValidationRules : IModelNode, IModelList<IModelNode>
+    {
+    }
+
+    public interface IModelValidationOptions : IModelNode
+    {
+    }
+
+    public interface IModelModule : IModelNode
+    {
+    }
+
+    public interface IModelBarSettings : IModelNode
+    {
+    }
+
+    public interface IModelViewController : IModelNode
+    {
+    }
+
+    /// <summary>Gives the node's value as first set (before localization), for translation tools.</summary>
+    public interface IModelNodeInternal : IModelNode
+    {
+        string Id { get; }
+    }
+
+    public interface IModelClassReportsVisibility : IModelNode
+    {
+        bool IsVisibleInReports { get; set; }
+    }
+
+    public interface IModelClassDashboardsVisibility : IModelNode
+    {
+        bool IsVisibleInDashboards { get; set; }
+    }
+
+    public interface IModelListViewSplitLayout : IModelNode
+    {
+        FlowDirection Direction { get; set; }
+    }
+}
+
+namespace DevExpress.ExpressApp.SystemModule
+{
+    using DevExpress.ExpressApp.Model;
+
+    public interface IModelNavigationItem : IModelNode
+    {
+        string Id { get; set; }
+
+        string Caption { get; set; }
+
+        string ImageName { get; set; }
+
+        IModelView View { get; set; }
+
+        string ObjectKey { get; set; }
+
+        bool Visible { get; set; }
+
+        IModelNavigationItems Items { get; }
+    }
+
+    public interface IModelNavigationItems : IModelNode, IModelList<IModelNavigationItem>
+    {
+    }
+
+    public interface IModelRootNavigationItems : IModelNode
+    {
+        IModelNavigationItems Items { get; }
+    }
+
+    public interface IModelApplicationNavigationItems : IModelNode
+    {
+        IModelRootNavigationItems NavigationItems { get; }
+    }
+
+    /// <summary>The classes whose list views appear in the navigation (their default navigation item).</summary>
+    public interface IModelClassNavigation : IModelNode
+    {
+        bool IsNavigationItem { get; set; }
+    }
+}
+
+namespace DevExpress.ExpressApp.ReportsV2
+{
+    using DevExpress.ExpressApp.Model;
+
+    public interface IModelNavigationItemsForReports : IModelNode
+    {
+    }
+}

@@ -1,0 +1,469 @@
+// Stands in for the XAF system module and its controllers (SystemModule, DialogController's actions, delete, new,
+// save, process-current-object, window caption, navigation, object-method and data-locking controllers), written from this
+// project's callers. The actions do their work on the frame's view and its object space; nothing is shown.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using DevExpress.ExpressApp.Actions;
+using DevExpress.ExpressApp.Model;
+
+namespace DevExpress.ExpressApp.SystemModule
+{
+    /// <summary>The system module every application requires.</summary>
+    public sealed class SystemModule : ModuleBase
+    {
+    }
+
+    public static class PredefinedCategory
+    {
+        public const string Edit = "Edit";
+        public const string Export = "Export";
+        public const string Print = "Print";
+        public const string RecordEdit = "RecordEdit";
+        public const string Save = "Save";
+        public const string Tools = "Tools";
+        public const string View = "View";
+    }
+
+    public class DialogControllerAcceptingEventArgs : CancelEventArgs
+    {
+        public DialogControllerAcceptingEventArgs(SimpleActionExecuteEventArgs acceptActionArgs)
+        {
+            AcceptActionArgs = acceptActionArgs;
+        }
+
+        public SimpleActionExecuteEventArgs AcceptActionArgs { get; }
+    }
+
+    /// <summary>The controller of a popup window's frame, whose accept and cancel close it.</summary>
+    public class DialogController : ViewController
+    {
+        public DialogController()
+        {
+            AcceptAction = new SimpleAction(this, "DialogOK", "PopupActions") { Caption = "OK" };
+            CancelAction = new SimpleAction(this, "DialogCancel", "PopupActions") { Caption = "Cancel" };
+            AcceptAction.Execute += (sender, e) => Accept(e);
+            CancelAction.Execute += (sender, e) => Cancel(e);
+        }
+
+        public SimpleAction AcceptAction { get; }
+
+        public SimpleAction CancelAction { get; }
+
+        /// <summary>Whether accepting commits the popup view's object space.</summary>
+        public bool SaveOnAccept { get; set; } = true;
+
+        public bool CanCloseWindow { get; set; } = true;
+
+        public event EventHandler<DialogControllerAcceptingEventArgs> Accepting;
+
+        public event EventHandler Cancelling;
+
+        public event EventHandler ViewClosed;
+
+        protected virtual void Accept(SimpleActionExecuteEventArgs args)
+        {
+            var accepting = new DialogControllerAcceptingEventArgs(args);
+            Accepting?.Invoke(this, accepting);
+            if (accepting.Cancel)
+            {
+                return;
+            }
+
+            if (SaveOnAccept && View?.ObjectSpace?.IsModified == true)
+            {
+                View.ObjectSpace.CommitChanges();
+            }
+
+            Close();
+        }
+
+        protected virtual void Cancel(SimpleActionExecuteEventArgs args)
+        {
+            Cancelling?.Invoke(this, EventArgs.Empty);
+            Close();
+        }
+
+        private void Close()
+        {
+            if (CanCloseWindow)
+            {
+                ViewClosed?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    /// <summary>Deletes the selected objects of the view.</summary>
+    public class DeleteObjectsViewController : ViewController
+    {
+        public DeleteObjectsViewController()
+        {
+            DeleteAction = new SimpleAction(this, "Delete", PredefinedCategory.Edit)
+            {
+                ConfirmationMessage = "You are about to delete the selected record(s). Do you want to proceed?",
+                SelectionDependencyType = SelectionDependencyType.RequireMultipleObjects
+            };
+            DeleteAction.Execute += (sender, e) => Delete(e);
+        }
+
+        public SimpleAction DeleteAction { get; }
+
+        protected virtual void Delete(SimpleActionExecuteEventArgs args)
+        {
+            var objectSpace = View?.ObjectSpace;
+            if (objectSpace == null)
+            {
+                return;
+            }
+
+            objectSpace.Delete(args.SelectedObjects);
+            if (View is DetailView || View?.IsRoot == true)
+            {
+                objectSpace.CommitChanges();
+            }
+        }
+    }
+
+    /// <summary>Creates a new object of the view's type in the view's object space.</summary>
+    public class NewObjectViewController : ViewController
+    {
+        public NewObjectViewController()
+        {
+            NewObjectAction = new SingleChoiceAction(this, "New", PredefinedCategory.Edit) { ItemType = SingleChoiceActionItemType.ItemIsOperation };
+            NewObjectAction.Execute += (sender, e) => New(e);
+        }
+
+        public SingleChoiceAction NewObjectAction { get; }
+
+        public event EventHandler<ObjectCreatedEventArgs> ObjectCreated;
+
+        protected virtual void New(SingleChoiceActionExecuteEventArgs args)
+        {
+            var type = args.SelectedChoiceActionItem?.Data as Type ?? (View as ObjectView)?.ObjectTypeInfo?.Type;
+            if (type == null || View?.ObjectSpace == null)
+            {
+                return;
+            }
+
+            var created = View.ObjectSpace.CreateObject(type);
+            ObjectCreated?.Invoke(this, new ObjectCreatedEventArgs(created, View.ObjectSpace));
+            args.ShowViewParameters.CreatedView = Application?.CreateDetailView(View.ObjectSpace, null, true, created);
+        }
+
+        /// <summary>Makes the action available only when the security allows creating objects of the view's type.</summary>
+        public void SetSecurityAllowNewByPermissions()
+        {
+            var type = (View as ObjectView)?.ObjectTypeInfo?.Type;
+            NewObjectAction.Active["Security"] = type == null || Application?.Security == null || Application.Security.IsGranted(new Security.PermissionRequest(type, Security.SecurityOperations.Create));
+        }
+
+        /// <summary>For a many-to-many nested view, the new object is linked to the master object (nothing to keep here).</summary>
+        public void UpdateIsManyToManyKey()
+        {
+        }
+    }
+
+    public class ObjectCreatedEventArgs : EventArgs
+    {
+        public ObjectCreatedEventArgs(object createdObject, IObjectSpace objectSpace)
+        {
+            CreatedObject = createdObject;
+            ObjectSpace = objectSpace;
+        }
+
+        public object CreatedObject { get; }
+
+        public IObjectSpace ObjectSpace { get; }
+    }
+
+    /// <summary>Saves the view's changes (save, save and close, save and new) or drops them.</summary>
+    public class ModificationsController : ViewController
+    {
+        public ModificationsController()
+        {
+            SaveAction = new SimpleAction(this, "Save", PredefinedCategory.Save);
+            SaveAndCloseAction = new SimpleAction(this, "SaveAndClose", PredefinedCategory.Save);
+            SaveAndNewAction = new SingleChoiceAction(this, "SaveAndNew", PredefinedCategory.Save);
+            CancelAction = new SimpleAction(this, "Cancel", PredefinedCategory.Save);
+            SaveAction.Execute += (sender, e) => Save(e);
+            SaveAndCloseAction.Execute += (sender, e) => Save(e);
+            SaveAndNewAction.Execute += (sender, e) => View?.ObjectSpace?.CommitChanges();
+            CancelAction.Execute += (sender, e) => View?.ObjectSpace?.Rollback();
+        }
+
+        public SimpleAction SaveAction { get; }
+
+        public SimpleAction SaveAndCloseAction { get; }
+
+        public SingleChoiceAction SaveAndNewAction { get; }
+
+        public SimpleAction CancelAction { get; }
+
+        public ModificationsHandlingMode ModificationsHandlingMode { get; set; }
+
+        protected virtual void Save(SimpleActionExecuteEventArgs args) => View?.ObjectSpace?.CommitChanges();
+    }
+
+    public class CustomProcessListViewSelectedItemEventArgs : HandledEventArgs
+    {
+        public CustomProcessListViewSelectedItemEventArgs(ActionBaseEventArgs innerArgs)
+        {
+            InnerArgs = innerArgs;
+        }
+
+        public ActionBaseEventArgs InnerArgs { get; }
+    }
+
+    /// <summary>Opens the current object of a list view (its detail view), unless a handler does it.</summary>
+    public class ListViewProcessCurrentObjectController : ViewController<ListView>
+    {
+        public ListViewProcessCurrentObjectController()
+        {
+            ProcessCurrentObjectAction = new SimpleAction(this, "ListViewShowObject", "ListView") { SelectionDependencyType = SelectionDependencyType.RequireSingleObject };
+            ProcessCurrentObjectAction.Execute += (sender, e) => Process(e);
+        }
+
+        public SimpleAction ProcessCurrentObjectAction { get; }
+
+        public event EventHandler<CustomProcessListViewSelectedItemEventArgs> CustomProcessSelectedItem;
+
+        public event EventHandler<HandledEventArgs> CustomHandleProcessSelectedItem;
+
+        private void Process(SimpleActionExecuteEventArgs args)
+        {
+            var handle = new HandledEventArgs();
+            CustomHandleProcessSelectedItem?.Invoke(this, handle);
+            var custom = new CustomProcessListViewSelectedItemEventArgs(args) { Handled = handle.Handled };
+            CustomProcessSelectedItem?.Invoke(this, custom);
+            if (custom.Handled || args.CurrentObject == null || Application == null)
+            {
+                return;
+            }
+
+            var objectSpace = Application.CreateObjectSpace(args.CurrentObject.GetType());
+            args.ShowViewParameters.CreatedView = Application.CreateDetailView(objectSpace, null, true, objectSpace.GetObject(args.CurrentObject));
+        }
+    }
+
+    /// <summary>Prints the selection of a list view as a report.</summary>
+    public class PrintSelectionBaseController : ViewController
+    {
+        public PrintSelectionBaseController()
+        {
+            ShowInReportAction = new SimpleAction(this, "ShowInReportV2", PredefinedCategory.Print) { SelectionDependencyType = SelectionDependencyType.RequireMultipleObjects };
+        }
+
+        public SimpleAction ShowInReportAction { get; }
+    }
+
+    public class CustomizeWindowCaptionEventArgs : EventArgs
+    {
+        public CustomizeWindowCaptionEventArgs(WindowTemplateController.WindowCaption windowCaption)
+        {
+            WindowCaption = windowCaption;
+        }
+
+        public WindowTemplateController.WindowCaption WindowCaption { get; }
+    }
+
+    /// <summary>Sets the caption of a window from its view and the application.</summary>
+    public class WindowTemplateController : WindowController
+    {
+        public class WindowCaption
+        {
+            public string FirstPart { get; set; }
+
+            public string SecondPart { get; set; }
+
+            public string Separator { get; set; } = " - ";
+
+            public string Text => string.IsNullOrEmpty(SecondPart) ? FirstPart : FirstPart + Separator + SecondPart;
+        }
+
+        public event EventHandler<CustomizeWindowCaptionEventArgs> CustomizeWindowCaption;
+
+        /// <summary>The window's caption as last calculated.</summary>
+        public string Caption { get; private set; }
+
+        public void UpdateWindowCaption()
+        {
+            var caption = new WindowCaption { FirstPart = Window?.View?.Id, SecondPart = Application?.ApplicationName };
+            CustomizeWindowCaption?.Invoke(this, new CustomizeWindowCaptionEventArgs(caption));
+            Caption = caption.Text;
+        }
+
+        protected override void OnActivated()
+        {
+            base.OnActivated();
+            UpdateWindowCaption();
+        }
+    }
+
+    /// <summary>Resets the password of a selected user.</summary>
+    public class ResetPasswordController : ViewController
+    {
+        public ResetPasswordController()
+        {
+            ResetPasswordAction = new PopupWindowShowAction(this, "ResetPassword", PredefinedCategory.Edit) { SelectionDependencyType = SelectionDependencyType.RequireSingleObject };
+        }
+
+        public PopupWindowShowAction ResetPasswordAction { get; }
+    }
+
+    /// <summary>Opens the views of the navigation items.</summary>
+    public class ShowNavigationItemController : WindowController
+    {
+        public ShowNavigationItemController()
+        {
+            ShowNavigationItemAction = new SingleChoiceAction(this, "ShowNavigationItem", "ViewsNavigation") { ItemType = SingleChoiceActionItemType.ItemIsMode };
+            ShowNavigationItemAction.Execute += (sender, e) => ShowNavigationItem(e);
+        }
+
+        public SingleChoiceAction ShowNavigationItemAction { get; }
+
+        public event EventHandler<CustomShowNavigationItemEventArgs> CustomShowNavigationItem;
+
+        protected virtual void ShowNavigationItem(SingleChoiceActionExecuteEventArgs args)
+        {
+            var custom = new CustomShowNavigationItemEventArgs(args);
+            CustomShowNavigationItem?.Invoke(this, custom);
+            if (!custom.Handled && args.SelectedChoiceActionItem?.Data is ViewShortcut shortcut)
+            {
+                args.ShowViewParameters.CreatedView = ProcessShortcut(shortcut);
+            }
+        }
+
+        /// <summary>The view of the shortcut: a list view of its object type.</summary>
+        protected virtual View ProcessShortcut(ViewShortcut viewShortcut)
+        {
+            var type = viewShortcut?.ObjectClassName == null ? null : XafTypesInfo.Instance.FindTypeInfo(viewShortcut.ObjectClassName)?.Type;
+            if (type == null || Application == null)
+            {
+                return null;
+            }
+
+            var objectSpace = Application.CreateObjectSpace(type);
+            return Application.CreateListView(viewShortcut.ViewId, Application.CreateCollectionSource(objectSpace, type, viewShortcut.ViewId), true);
+        }
+
+        /// <summary>Whether the user may open the item's view.</summary>
+        protected virtual bool HasRights(ChoiceActionItem item, IModelViews views) => IsGranted(item);
+
+        protected virtual bool IsGranted(ChoiceActionItem item) => true;
+
+        protected virtual void OnNavigationItemCreated(IModelNavigationItem item, ChoiceActionItem navigationItem)
+        {
+        }
+
+        protected virtual void NavigationItemsInitializedHandler()
+        {
+        }
+    }
+
+    public class CustomShowNavigationItemEventArgs : HandledEventArgs
+    {
+        public CustomShowNavigationItemEventArgs(SingleChoiceActionExecuteEventArgs actionArguments)
+        {
+            ActionArguments = actionArguments;
+        }
+
+        public SingleChoiceActionExecuteEventArgs ActionArguments { get; }
+    }
+
+    /// <summary>Lets the user customize the navigation items.</summary>
+    public class CustomizeNavigationItemsController : WindowController
+    {
+    }
+
+    /// <summary>Runs the methods of business classes marked as actions.</summary>
+    public class ObjectMethodActionsViewController : ViewController
+    {
+    }
+
+    /// <summary>Shows the current user's own object.</summary>
+    public class MyDetailsController : WindowController
+    {
+        public MyDetailsController()
+        {
+            MyDetailsAction = new SimpleAction(this, "MyDetails", "Security");
+        }
+
+        public SimpleAction MyDetailsAction { get; }
+
+        /// <summary>The detail view of the current user's object.</summary>
+        protected virtual View ProcessShortcut(ViewShortcut viewShortcut) => null;
+
+        protected virtual void NavigationItemsInitializedHandler()
+        {
+        }
+    }
+
+    /// <summary>Resets or exports the user's model differences.</summary>
+    public class ModelDifferenceViewController : WindowController
+    {
+    }
+
+    /// <summary>What the data-locking check reports for the view's objects.</summary>
+    public class DataLockingInfo
+    {
+        public static readonly DataLockingInfo Empty = new DataLockingInfo(false, new object[0]);
+
+        public DataLockingInfo(bool isLocked, IList<object> lockedObjects)
+        {
+            IsLocked = isLocked;
+            LockedObjects = lockedObjects;
+        }
+
+        public bool IsLocked { get; }
+
+        public IList<object> LockedObjects { get; }
+    }
+
+    /// <summary>Checks whether another user changed the view's objects meanwhile.</summary>
+    public class ProcessDataLockingInfoController : ViewController
+    {
+        protected virtual DataLockingInfo GetDataLockingInfo() => DataLockingInfo.Empty;
+    }
+}
+
+namespace DevExpress.ExpressApp
+{
+    /// <summary>What a navigation item opens: a view id, an object type and key.</summary>
+    public class ViewShortcut : Dictionary<string, string>
+    {
+        public ViewShortcut()
+        {
+        }
+
+        public ViewShortcut(string viewId, string objectKey)
+        {
+            ViewId = viewId;
+            ObjectKey = objectKey;
+        }
+
+        public ViewShortcut(Type objectClass, string objectKey, string viewId)
+            : this(viewId, objectKey)
+        {
+            ObjectClassName = objectClass?.FullName;
+        }
+
+        public string ViewId
+        {
+            get => TryGetValue("ViewId", out var value) ? value : null;
+            set => this["ViewId"] = value;
+        }
+
+        public string ObjectKey
+        {
+            get => TryGetValue("ObjectKey", out var value) ? value : null;
+            set => this["ObjectKey"] = value;
+        }
+
+        public string ObjectClassName
+        {
+            get => TryGetValue("ObjectClassName", out var value) ? value : null;
+            set => this["ObjectClassName"] = value;
+        }
+    }
+}

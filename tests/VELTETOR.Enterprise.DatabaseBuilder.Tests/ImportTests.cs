@@ -1,0 +1,142 @@
+using DevExpress.Spreadsheet;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.Persistent.Impl.Security.ModelSerializer;
+using VELTETOR.Enterprise.Persistent.Impl.UI.Serializers;
+using VELTETOR.Enterprise.Persistent.Impl.UI.StoredObjectsInMemory;
+using VELTETOR.Enterprise.Xpo;
+using Xunit;
+
+namespace VELTETOR.Enterprise.DatabaseBuilder.Tests;
+
+public class ImportTests
+{
+    private static string WriteWorkbook(string directory, string name, params (string Sheet, string[][] Rows)[] sheets)
+    {
+        using var workbook = new Workbook();
+        for (var i = 0; i < sheets.Length; i++)
+        {
+            var sheet = i == 0 ? workbook.Worksheets[0] : workbook.Worksheets.Add();
+            sheet.Name = sheets[i].Sheet;
+            for (var r = 0; r < sheets[i].Rows.Length; r++)
+                for (var c = 0; c < sheets[i].Rows[r].Length; c++)
+                    sheet[r, c].Value = sheets[i].Rows[r][c];
+        }
+        var path = Path.Combine(directory, name);
+        workbook.SaveDocument(path, DocumentFormat.Xlsx);
+        return path;
+    }
+
+    /// <summary>
+    /// ImportDataFromFile imports one sheet per type, decoding "[Base64]" cells into binary members; a file
+    /// with a sheet of an unknown type, or a sheet without the IdOriginal column, fails with the importer's
+    /// error and imports none of its rows.
+    /// </summary>
+    [Fact]
+    public void ImportDataFromFileImportsSheetsAndRejectsBadFiles()
+    {
+        using var database = new TestDatabase(inMemory: true);
+        var builder = new AppDataBuilder(database.Factory);
+        builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
+        var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), database.Name)).FullName;
+
+        builder.ImportDataFromFile(WriteWorkbook(directory, "data.xlsx",
+            ("DocumentType", new[] { new[] { "IdOriginal", "Code", "Name" }, new[] { "dt1", "INV", "Invoice" } }),
+            ("AppReport", new[] { new[] { "IdOriginal", "Code", "Name", "Content" }, new[] { "r1", "R1", "Report", "[Base64]" + Convert.ToBase64String(new byte[] { 1, 2, 3 }) } })));
+
+        var unknownType = Assert.Throws<InvalidOperationException>(() => builder.ImportDataFromFile(WriteWorkbook(directory, "unknown.xlsx",
+            ("DocumentType", new[] { new[] { "IdOriginal", "Code", "Name" }, new[] { "dt2", "ORD", "Order" } }),
+            ("NoSuchType", new[] { new[] { "IdOriginal" }, new[] { "x" } }))));
+        Assert.Contains("Object type was not found! Worksheet name: 'NoSuchType'", unknownType.Message);
+
+        var missingColumn = Assert.Throws<InvalidOperationException>(() => builder.ImportDataFromFile(WriteWorkbook(directory, "column.xlsx",
+            ("DocumentType", new[] { new[] { "Code", "Name" }, new[] { "DEL", "Delivery" } }))));
+        Assert.Contains("Data table doesn't have 'IdOriginal' column", missingColumn.InnerException!.Message);
+
+        using var unitOfWork = database.Factory.CreateUnitOfWork();
+        var documentType = Assert.Single(unitOfWork.Query<DocumentType>());
+        Assert.Equal(("dt1", "INV", "Invoice"), (documentType.IdOriginal, documentType.Code, documentType.Name));
+        Assert.Equal(new byte[] { 1, 2, 3 }, Assert.Single(unitOfWork.Query<AppReport>()).Content);
+    }
+
+    /// <summary>
+    /// ImportDataFromCsvFile takes the type from the file name ("[NNN_]Type.csv"), the members from the
+    /// ";"-separated header, and imports or updates the rows by IdOriginal.
+    /// </summary>
+    [Fact]
+    public void ImportDataFromCsvFileImportsRowsOfTheNamedType()
+    {
+        using var database = new TestDatabase(inMemory: true);
+        var builder = new AppDataBuilder(database.Factory);
+        builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
+        var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), database.Name)).FullName, "010_DocumentType.csv");
+
+        File.WriteAllText(path, "IdOriginal;Code;Name\ndt1;INV;Invoice\ndt2;ORD;Order\n");
+        builder.ImportDataFromCsvFile(path);
+        File.WriteAllText(path, "IdOriginal;Code;Name\ndt2;ORD;Purchase order\n");
+        builder.ImportDataFromCsvFile(path);
+
+        using var unitOfWork = database.Factory.CreateUnitOfWork();
+        Assert.Equal(new[] { "dt1:Invoice", "dt2:Purchase order" },
+            unitOfWork.Query<DocumentType>().Select(x => x.IdOriginal + ":" + x.Name).OrderBy(x => x));
+    }
+
+    /// <summary>
+    /// ImportRolesFromFile reads a roles XML (as PermissionPolicySerializer writes it) and, by default,
+    /// creates or updates only the system roles with their type permissions.
+    /// </summary>
+    [Fact]
+    public void ImportRolesFromFileCreatesSystemRolesWithPermissions()
+    {
+        using var database = new TestDatabase(inMemory: true);
+        var builder = new AppDataBuilder(database.Factory);
+        builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
+        var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), database.Name)).FullName, "Roles.xml");
+        var viewer = new SerializableRole { Code = "VIEWER", Name = "Viewer", IdOriginal = "viewer", IsSystemObject = true };
+        viewer.PermissionTypes.Add(new SerializablePermissionType { TargetType = typeof(DocumentType).FullName, ReadState = ElrivioPermissionState.Allow });
+        new PermissionPolicySerializer().Serialize(new[] { viewer, new SerializableRole { Code = "LOCAL", Name = "Local" } }, path);
+
+        builder.ImportRolesFromFile(path);
+
+        using var unitOfWork = database.Factory.CreateUnitOfWork();
+        var role = Assert.Single(unitOfWork.Query<AppRole>());
+        Assert.Equal(("VIEWER", "Viewer", true), (role.Code, role.Name, role.IsSystemObject));
+        var permission = Assert.Single(role.TypePermissions);
+        Assert.Equal((typeof(DocumentType), (ElrivioPermissionState?)ElrivioPermissionState.Allow), (permission.TargetType.SystemType, permission.ReadState));
+    }
+
+    /// <summary>
+    /// ImportStoredViewsFromDirectory and ImportDashboardsFromDirectory each take their own documents from
+    /// the files of a directory (as StoredObjectSerializer writes them); importing again updates the
+    /// object of the same name instead of adding one.
+    /// </summary>
+    [Fact]
+    public void ImportStoredViewsAndDashboardsFromDirectory()
+    {
+        using var database = new TestDatabase(inMemory: true);
+        var builder = new AppDataBuilder(database.Factory);
+        builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
+        var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), database.Name)).FullName;
+        File.WriteAllText(Path.Combine(directory, "view.json"), StoredObjectSerializer.ToJsonObject(new StoredViewData
+        {
+            Name = "Invoices", IsSystemObject = true, TargetType = BusinessModelType.Get(typeof(DocumentType)),
+            DataSet = new StoredDataSetData { Filter = "IsNull([Code])" },
+        }).ToJsonString());
+        File.WriteAllText(Path.Combine(directory, "board.json"), StoredObjectSerializer.ToJsonObject(new StoredDashboardData
+        {
+            Name = "Overview", IsSystemObject = true, Content = "<Dashboard />",
+        }).ToJsonString());
+
+        for (var i = 0; i < 2; i++)
+        {
+            builder.ImportStoredViewsFromDirectory(directory);
+            builder.ImportDashboardsFromDirectory(directory);
+        }
+
+        using var unitOfWork = database.Factory.CreateUnitOfWork();
+        var view = Assert.Single(unitOfWork.Query<StoredView>());
+        Assert.Equal(("Invoices", typeof(DocumentType), true), (view.Name, view.TargetType.SystemType, view.IsSystemObject));
+        Assert.Contains("IsNull([Code])", view.Data);
+        var dashboard = Assert.Single(unitOfWork.Query<DashboardData>());
+        Assert.Equal(("Overview", "<Dashboard />"), (dashboard.Name, dashboard.Content));
+    }
+}
