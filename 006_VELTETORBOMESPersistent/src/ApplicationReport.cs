@@ -15,7 +15,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using DevExpress.Persistent.Validation;
-using DevExpress.Persistent.ValueConverters;
 using VELTETOR.Enterprise.Xpo.Model;
 
 namespace VELTETOR.BOMES.Persistent
@@ -24,7 +23,7 @@ namespace VELTETOR.BOMES.Persistent
     /// Report stored in its own table, joined to the BaseReport table, and filed under an optional
     /// ReportGroup.
     /// </summary>
-    [DisplayName("")]
+    [System.ComponentModel.DisplayName("")]
     [MapInheritance(MapInheritanceType.OwnTable)]
     [ImageName("BO_Report")]
     [DeferredDeletion(true)]

@@ -3,13 +3,10 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 
-using VELTETOR.BOMES.Persistent.Base;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.Model.Calculation;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Core;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
@@ -18,8 +15,6 @@ using VELTETOR.Utils;
 using System;
 using System.Diagnostics;
 
-using static VELTETOR.BOMES.Persistent.Localization.PersistentResource;
-using static VELTETOR.Enterprise.Xpo.Model.ElrivioMemberLabelResourceLocalizer;
 
 namespace VELTETOR.BOMES.Persistent
 {

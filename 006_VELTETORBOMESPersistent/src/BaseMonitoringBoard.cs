@@ -24,6 +24,7 @@ using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
+using ExecutionContext = VELTETOR.BOMES.Persistent.FactoryData.ExecutionContext;
 
 namespace VELTETOR.BOMES.Persistent {
     [ModelDefault("IsVisibleInDashboards", "True")]
@@ -543,7 +544,7 @@ namespace VELTETOR.BOMES.Persistent {
             // Marked abstract so only concrete board types are created.
             instance.IsAbstract();
             {
-                PropertyBuilder<System.DateTime> instance_x002E_DateInsert = instance.Property<System.DateTime>(DateInsertPropertyName).
+                var instance_x002E_DateInsert = instance.Property<System.DateTime>(DateInsertPropertyName).
                     MemberType(ElrivioMemberType.PersistentAlias).
                     Getter(x => x.DateInsert).
                     ValueConverter(typeof(Enterprise.Xpo.ValueConverters.GeneralDateTimeConverter)).
@@ -552,7 +553,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                PropertyBuilder<System.DateTime> instance_x002E_DateUpdate = instance.Property<System.DateTime>(DateUpdatePropertyName).
+                var instance_x002E_DateUpdate = instance.Property<System.DateTime>(DateUpdatePropertyName).
                     MemberType(ElrivioMemberType.PersistentAlias).
                     Getter(x => x.DateUpdate).
                     ValueConverter(typeof(Enterprise.Xpo.ValueConverters.GeneralDateTimeConverter)).
@@ -561,7 +562,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                PropertyBuilder<System.Nullable<System.Double>> instance_x002E_DiagnosticDataCleanInterval = instance.Property<System.Nullable<System.Double>>(DiagnosticDataCleanIntervalPropertyName).
+                var instance_x002E_DiagnosticDataCleanInterval = instance.Property<System.Nullable<System.Double>>(DiagnosticDataCleanIntervalPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.DiagnosticDataCleanInterval).
                     Setter((obj, value) => obj.DiagnosticDataCleanInterval = value).
@@ -569,7 +570,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(true);
             }
             {
-                PropertyBuilder<System.Boolean> instance_x002E_EnableDiagnosticOnStartup = instance.Property<System.Boolean>(EnableDiagnosticOnStartupPropertyName).
+                var instance_x002E_EnableDiagnosticOnStartup = instance.Property<System.Boolean>(EnableDiagnosticOnStartupPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.EnableDiagnosticOnStartup).
                     Setter((obj, value) => obj.EnableDiagnosticOnStartup = value).
@@ -577,7 +578,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(true);
             }
             {
-                PropertyBuilder<System.Guid> instance_x002E_Guid = instance.Property<System.Guid>(GuidPropertyName).
+                var instance_x002E_Guid = instance.Property<System.Guid>(GuidPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.Guid).
                     Setter((obj, value) => obj.Guid = value).NonCloneable().
@@ -585,7 +586,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                PropertyBuilder<System.Int32> instance_x002E_Id = instance.Property<System.Int32>(IdPropertyName).
+                var instance_x002E_Id = instance.Property<System.Int32>(IdPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.Id).
                     Setter((obj, value) => obj.Id = value).
@@ -594,7 +595,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                PropertyBuilder<System.String> instance_x002E_IdOriginal = instance.Property<System.String>(IdOriginalPropertyName).
+                var instance_x002E_IdOriginal = instance.Property<System.String>(IdOriginalPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.IdOriginal).
                     Setter((obj, value) => obj.IdOriginal = value).
@@ -603,7 +604,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                PropertyBuilder<System.String> instance_x002E_ObjectLastUpdateAuthorName = instance.Property<System.String>(ObjectLastUpdateAuthorNamePropertyName).
+                var instance_x002E_ObjectLastUpdateAuthorName = instance.Property<System.String>(ObjectLastUpdateAuthorNamePropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.ObjectLastUpdateAuthorName).
                     Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value).
@@ -612,7 +613,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                PropertyBuilder<System.Nullable<System.Int32>> instance_x002E_ObjectOwnerId = instance.Property<System.Nullable<System.Int32>>(ObjectOwnerIdPropertyName).
+                var instance_x002E_ObjectOwnerId = instance.Property<System.Nullable<System.Int32>>(ObjectOwnerIdPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.ObjectOwnerId).
                     Setter((obj, value) => obj.ObjectOwnerId = value).NonCloneable().
@@ -620,7 +621,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                PropertyBuilder<System.String> instance_x002E_ObjectOwnerName = instance.Property<System.String>(ObjectOwnerNamePropertyName).
+                var instance_x002E_ObjectOwnerName = instance.Property<System.String>(ObjectOwnerNamePropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.ObjectOwnerName).
                     Setter((obj, value) => obj.ObjectOwnerName = value).
@@ -629,7 +630,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                PropertyBuilder<System.Int32> instance_x002E_Version = instance.Property<System.Int32>(VersionPropertyName).
+                var instance_x002E_Version = instance.Property<System.Int32>(VersionPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.Version).
                     Setter((obj, value) => obj.Version = value).
@@ -639,7 +640,7 @@ namespace VELTETOR.BOMES.Persistent {
             {
                 // The info record is an extender of this board and loads explicitly one level
                 // deep, matching the attribute on the property.
-                PropertyBuilder<BaseMonitoringBoardInfo> instance_x002E_BaseMonitoringBoardInfo = instance.Property<BaseMonitoringBoardInfo>(BaseMonitoringBoardInfoPropertyName).
+                var instance_x002E_BaseMonitoringBoardInfo = instance.Property<BaseMonitoringBoardInfo>(BaseMonitoringBoardInfoPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Association("BaseMonitoringBoard-BaseMonitoringBoardInfo", AssociationType.OneToOne).
                     Getter(x => x.BaseMonitoringBoardInfo).
@@ -650,7 +651,7 @@ namespace VELTETOR.BOMES.Persistent {
                     ExplicitLoading(1);
             }
             {
-                PropertyBuilder<MonitoringBoardStartupType> instance_x002E_MonitoringBoardStartupType = instance.Property<MonitoringBoardStartupType>(MonitoringBoardStartupTypePropertyName).
+                var instance_x002E_MonitoringBoardStartupType = instance.Property<MonitoringBoardStartupType>(MonitoringBoardStartupTypePropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.MonitoringBoardStartupType).
                     Setter((obj, value) => obj.MonitoringBoardStartupType = value).
@@ -658,7 +659,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(true);
             }
             {
-                PropertyBuilder<MonitoringBoardType> instance_x002E_MonitoringBoardType = instance.Property<MonitoringBoardType>(MonitoringBoardTypePropertyName).
+                var instance_x002E_MonitoringBoardType = instance.Property<MonitoringBoardType>(MonitoringBoardTypePropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.MonitoringBoardType).
                     Setter((obj, value) => obj.MonitoringBoardType = value).NonCloneable().
@@ -666,7 +667,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(true);
             }
             {
-                PropertyBuilder<DevExpress.Xpo.XPCollection<ProcessingNode>> instance_x002E_ProcessingNodes = instance.Property<DevExpress.Xpo.XPCollection<ProcessingNode>>(ProcessingNodesPropertyName).
+                var instance_x002E_ProcessingNodes = instance.Property<DevExpress.Xpo.XPCollection<ProcessingNode>>(ProcessingNodesPropertyName).
                     Association("ProcessingNodes-MonitoringBoard", AssociationType.OneToMany).
                     Aggregated().NonCloneable().
                     Getter(x => x.ProcessingNodes);

@@ -640,41 +640,41 @@ namespace VELTETOR.BOMES.Persistent
                 .IsInfoExtender(true)
                 .TypeId(new Guid("ae59ad11-1f0a-40b2-b180-5533808ce1d9"));
             entityBuilder.Constructor(x => new BaseMonitoringBoardInfo(x.Session));
-            entityBuilder.Property(DateInsertPropertyName)
+            entityBuilder.Property<DateTime>(DateInsertPropertyName)
                 .MemberType(ElrivioMemberType.PersistentReadonly)
                 .Getter(x => x.DateInsert)
                 .ValueConverter(typeof(GeneralDateTimeConverter))
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            entityBuilder.Property(DateUpdatePropertyName)
+            entityBuilder.Property<DateTime>(DateUpdatePropertyName)
                 .MemberType(ElrivioMemberType.PersistentReadonly)
                 .Getter(x => x.DateUpdate)
                 .ValueConverter(typeof(GeneralDateTimeConverter))
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            entityBuilder.Property(GuidPropertyName)
+            entityBuilder.Property<Guid>(GuidPropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.Guid)
                 .Setter((obj, value) => obj.Guid = value)
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            entityBuilder.Property(HorizontalPositionPropertyName)
+            entityBuilder.Property<float>(HorizontalPositionPropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.HorizontalPosition)
                 .Setter((obj, value) => obj.HorizontalPosition = value)
                 .IsAuditable(false)
                 .IsNotifiable(true);
-            entityBuilder.Property(IdPropertyName)
+            entityBuilder.Property<int>(IdPropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.Id)
                 .Setter((obj, value) => obj.Id = value)
                 .Key(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            entityBuilder.Property(IdOriginalPropertyName)
+            entityBuilder.Property<string>(IdOriginalPropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.IdOriginal)
                 .Setter((obj, value) => obj.IdOriginal = value)
@@ -684,12 +684,12 @@ namespace VELTETOR.BOMES.Persistent
                 .IsNotifiable(false);
             // IsValid and DeployedVersion are registered without a setter, because they are only
             // written by their calculations.
-            entityBuilder.Property(IsValidPropertyName)
-                .MemberType(ElrivioMemberType.PersistentAlias)
+            entityBuilder.Property<bool>(IsValidPropertyName)
+                .MemberType(ElrivioMemberType.Calculated)
                 .Getter(x => x.IsValid)
                 .IsAuditable(false)
                 .IsNotifiable(true);
-            entityBuilder.Property(ObjectLastUpdateAuthorNamePropertyName)
+            entityBuilder.Property<string>(ObjectLastUpdateAuthorNamePropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.ObjectLastUpdateAuthorName)
                 .Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value)
@@ -697,14 +697,14 @@ namespace VELTETOR.BOMES.Persistent
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            entityBuilder.Property(ObjectOwnerIdPropertyName)
+            entityBuilder.Property<int?>(ObjectOwnerIdPropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.ObjectOwnerId)
                 .Setter((obj, value) => obj.ObjectOwnerId = value)
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            entityBuilder.Property(ObjectOwnerNamePropertyName)
+            entityBuilder.Property<string>(ObjectOwnerNamePropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.ObjectOwnerName)
                 .Setter((obj, value) => obj.ObjectOwnerName = value)
@@ -712,13 +712,13 @@ namespace VELTETOR.BOMES.Persistent
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            entityBuilder.Property(VerticalPositionPropertyName)
+            entityBuilder.Property<float>(VerticalPositionPropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.VerticalPosition)
                 .Setter((obj, value) => obj.VerticalPosition = value)
                 .IsAuditable(false)
                 .IsNotifiable(true);
-            entityBuilder.Property(ZoomFactorPropertyName)
+            entityBuilder.Property<float>(ZoomFactorPropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.ZoomFactor)
                 .Setter((obj, value) => obj.ZoomFactor = value)
@@ -726,7 +726,7 @@ namespace VELTETOR.BOMES.Persistent
                 .IsNotifiable(true);
             // This side is marked as the info-extender owner of the one-to-one link, which matches
             // IsInfoExtender on the entity.
-            entityBuilder.Property(BaseMonitoringBoardPropertyName)
+            entityBuilder.Property<BaseMonitoringBoard>(BaseMonitoringBoardPropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Association("BaseMonitoringBoard-BaseMonitoringBoardInfo", AssociationType.OneToOne)
                 .Getter(x => x.BaseMonitoringBoard)
@@ -735,8 +735,8 @@ namespace VELTETOR.BOMES.Persistent
                 .IsAuditable(false)
                 .IsNotifiable(true)
                 .ExplicitLoading(-1);
-            entityBuilder.Property(DeployedVersionPropertyName)
-                .MemberType(ElrivioMemberType.PersistentAlias)
+            entityBuilder.Property<DeployedVersion>(DeployedVersionPropertyName)
+                .MemberType(ElrivioMemberType.Calculated)
                 .Getter(x => x.DeployedVersion)
                 .IsAuditable(false)
                 .IsNotifiable(true);

@@ -6,27 +6,17 @@ namespace VELTETOR.BOMES.Persistent {
 	using System.Drawing;
 	using System.Security.Cryptography;
 
-	using VELTETOR.Enterprise.Persistent.Base;
-	using VELTETOR.Enterprise.Persistent.BaseImpl;
 	using DevExpress.Xpo;
 	using DevExpress.ExpressApp;
 	using DevExpress.ExpressApp.Actions;
 	using DevExpress.ExpressApp.Editors;
-	using DevExpress.ExpressApp.Layout;
 	using DevExpress.ExpressApp.Model;
 	using DevExpress.ExpressApp.ConditionalAppearance;
 	using DevExpress.ExpressApp.Localization;
 	using DevExpress.ExpressApp.DC;
-	using DevExpress.ExpressApp.Model.DomainLogics;
-	using DevExpress.ExpressApp.Validation;
 	using DevExpress.Persistent.Base;
-	using DevExpress.Persistent.BaseImpl;
-	using DevExpress.Persistent.BaseImpl.PermissionPolicy;
 	using DevExpress.Persistent.Validation;
-	using DevExpress.ExpressApp.Security.Strategy;
 	using DevExpress.ExpressApp.Xpo;
-	using VELTETOR.Enterprise.Persistent.Base.NotificationsModule;
-	using VELTETOR.Enterprise.Persistent.Base.General;
 
 	using VELTETOR.Enterprise;
 	using VELTETOR.Enterprise.BusinessModelling;

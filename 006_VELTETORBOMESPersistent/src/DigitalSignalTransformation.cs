@@ -5,7 +5,6 @@ using DevExpress.Persistent.Base;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 
-using VELTETOR.BOMES.Persistent.Base;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using System;
@@ -78,7 +77,7 @@ namespace VELTETOR.BOMES.Persistent
                 // The whole response is processed here, which is why dataRespose is only used
                 // below for the history update.
                 var result = await this.ExecuteCoreAsync(context.Diagnostics, response.Data, dateExecuted, cancellationToken);
-                if(result == null || result.Result == PushResultType.Valid) {
+                if(result == null || result.Result == InteractionResult.Success) {
                     // The last processed properties are advanced only after a valid push or no
                     // push at all. A null result comes from the missing-lower-boundary exit and
                     // still moves the history forward.

@@ -1,7 +1,6 @@
 using DevExpress.Persistent.Base;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.BOMES.Base;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
@@ -9,7 +8,6 @@ using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Model.Utils;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
 using System;

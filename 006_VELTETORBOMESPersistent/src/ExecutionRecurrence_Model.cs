@@ -9,7 +9,6 @@ using DevExpress.Persistent.Validation;
 
 using DevExpress.ExpressApp.Model;
 
-using VELTETOR.BOMES.Base;
 using VELTETOR.BOMES.Persistent;
 
 using VELTETOR.Enterprise.BusinessModelling;
@@ -20,11 +19,9 @@ using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Model.Utils;
 
 using VELTETOR.Utils;
 using VELTETOR.Utils.Metadata;
-using VELTETOR.Utils.Localization;
 
 namespace VELTETOR.BOMES.Persistent
 {

@@ -216,9 +216,7 @@ public sealed partial class FunctionNode
                 return;
             }
 
-            // Passing saveResultInSession: false keeps the lookup from being added to the
-            // session's own results.
-            this.StoredFunction = this.ElrivioSession.GetObjectByKey<StoredFunction>(value.Value, saveResultInSession: false)
+            this.StoredFunction = this.ElrivioSession.GetObjectByKey<StoredFunction>(value.Value)
                 ?? throw new InvalidOperationException($"The record of type '{nameof(StoredFunction)}' with the key '{value}' was not found!");
         }
     }

@@ -1019,11 +1019,11 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
         // These two fields are required in the JSON. The count and mode fields that follow are
         // optional and keep their current values when absent.
         this.IsPullableInputRequired = jsonNode[IsPullableInputRequiredPropertyName].GetValue<bool>();
-        this.InputAggregationLevel = jsonNode[InputAggregationLevelPropertyName].GetValue<string>().ToEnum<AggregationLevel>();
+        this.InputAggregationLevel = DefaultConverter.ToEnum<AggregationLevel>(jsonNode[InputAggregationLevelPropertyName].GetValue<string>());
         {
             if (jsonNode[FunctionNodeModePropertyName] is not null)
             {
-                this.FunctionNodeMode = jsonNode[FunctionNodeModePropertyName].GetValue<string>().ToEnum<FunctionNodeMode>();
+                this.FunctionNodeMode = DefaultConverter.ToEnum<FunctionNodeMode>(jsonNode[FunctionNodeModePropertyName].GetValue<string>());
             }
 
             if (jsonNode[MaxInputCountPropertyName] is not null)

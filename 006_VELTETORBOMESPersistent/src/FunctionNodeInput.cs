@@ -12,7 +12,6 @@ using DevExpress.ExpressApp.Editors;
 using DevExpress.Persistent.Base;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
-using VELTETOR.BOMES.Persistent.Properties;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using ModelDefaultAttribute = DevExpress.ExpressApp.Model.ModelDefaultAttribute;
 

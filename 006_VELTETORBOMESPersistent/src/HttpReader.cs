@@ -5,7 +5,6 @@ using DevExpress.Persistent.Base;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.BOMES.Base.MonitoringBoard;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.BOMES.Persistent.FactoryData.Mqtt;
@@ -14,7 +13,6 @@ using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Transaction.Data;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
 using Newtonsoft.Json;
@@ -33,7 +31,7 @@ using System.Xml;
 
 namespace VELTETOR.BOMES.Persistent
 {
-	[MapInheritance(MapInheritanceType.Parent)]
+	[MapInheritance(MapInheritanceType.ParentTable)]
 	[DeferredDeletion(true)]
 	[AppearanceRule("CA_HttpReader_Basic_Auth", AppearanceItemType.ViewItem, TargetItems = "Password, Username", Context = "Any", Criteria = "Authentication != 1", Visibility = ViewItemVisibility.Show)]
 	[AppearanceRule("CA_HttpReader_Bearer_Auth", AppearanceItemType.ViewItem, TargetItems = "ApiToken", Context = "Any", Criteria = "Authentication != 2", Visibility = ViewItemVisibility.Show)]
@@ -539,7 +537,7 @@ namespace VELTETOR.BOMES.Persistent
 		{
 			var eb = modelBuilder.Entity<HttpReader>()
 				.Parent(modelBuilder.Entity<ExecutableNode>())
-				.MapInheritance(MapInheritanceType.Parent)
+				.MapInheritance(MapInheritanceType.ParentTable)
 				.DeferredDeletion(true)
 				.OptimisticLocking(true)
 				.IsAuditable(true)

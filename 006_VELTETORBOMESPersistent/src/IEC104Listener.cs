@@ -8,24 +8,16 @@ using VELTETOR.BOMES.Persistent.Connectors;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.BOMES.Persistent.Localization;
-using VELTETOR.BOMES.Persistent.ProcessDataSources.IEC104.Node.ExtendedProperties;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.Conditions;
-using VELTETOR.Enterprise.BusinessModelling.Dashboards;
-using VELTETOR.Enterprise.BusinessModelling.HybridFilter;
-using VELTETOR.Enterprise.BusinessModelling.ModelExtractor;
-using VELTETOR.Enterprise.BusinessModelling.RecordHistories.Validation;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Model.Core.ModelApplier;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
-using static DevExpress.Xpo.DB.DataStoreLongrunnersWatch;
-using VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
+using static VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
 
 namespace VELTETOR.BOMES.Persistent
 {
@@ -35,7 +27,7 @@ namespace VELTETOR.BOMES.Persistent
     /// <seealso cref="BOMES.Persistent.ProcessingNode" />
     /// <seealso cref="BOMES.Persistent.Connectors.IListener" />
     /// <seealso cref="BOMES.Persistent.ProcessingNodes.IProcessingNodeRuleSet" />
-    [ModelDefault(name: "IsVisibleInDashboards", value: bool.TrueString)]
+    [ModelDefault(name: "IsVisibleInDashboards", value: "True")]
     [MapInheritance(MapInheritanceType.ParentTable)][DeferredDeletion(true)]
     public sealed class IEC104Listener : ProcessingNode, IListener, IProcessingNodeRuleSet, IDataSourceProvider {
         private uint ioAddress;
@@ -91,9 +83,9 @@ namespace VELTETOR.BOMES.Persistent
                 // Values flagged as errors only go to diagnostics and do not advance
                 // LastTimestamp, so they never reset the throttle window.
                 if (isError) {
-                    diagnostics.WriteWarning($"Invalid value (only written to the diagnostics):", logToConsole: true);
-                    diagnostics.WriteWarning($" - Value: {s}", logToConsole: true);
-                    diagnostics.WriteWarning($" - Flags: {flags}", logToConsole: true);
+                    diagnostics.WriteWarning($"Invalid value (only written to the diagnostics):", true);
+                    diagnostics.WriteWarning($" - Value: {s}", true);
+                    diagnostics.WriteWarning($" - Flags: {flags}", true);
                 }
                 else {
                     // LastTimestamp only moves forward, so an out-of-order value that passed
@@ -101,7 +93,7 @@ namespace VELTETOR.BOMES.Persistent
                     if (LastTimestamp == null || LastTimestamp.Value < timestamp)
                         LastTimestamp = timestamp;
 
-                    diagnostics.WriteInfo($" - Value: {s}", logToConsole: true);
+                    diagnostics.WriteInfo($" - Value: {s}", true);
                     await NodeRunner.PushValuesToAllOutputsAsync(s, diagnostics, cancellationToken);
                 }
 
@@ -128,7 +120,7 @@ namespace VELTETOR.BOMES.Persistent
                 if(IEC104Device == null || IEC104Device.IsDeleted)
                     throw new InvalidOperationException(string.Format(LocalizationResource.Common_DeviceIsEmptyOrDeleted, nameof(IEC104Device)));
                 if(diagnostics.IsDiagnosticEnabled)
-                    diagnostics.WriteInfo($"Subscribing listener [{Title}] to device [{IEC104Device.Name}].", logToConsole: true);
+                    diagnostics.WriteInfo($"Subscribing listener [{Title}] to device [{IEC104Device.Name}].", true);
 
                 var connector = ConnectorRepository.GetIEC104ConnectorRepository()
                     .GetConnector(IEC104Device.ToDeviceParameters());
@@ -161,7 +153,7 @@ namespace VELTETOR.BOMES.Persistent
                 if(IEC104Device == null)
                     throw new InvalidOperationException(string.Format(LocalizationResource.Common_DeviceIsEmptyOrDeleted, nameof(IEC104Device)));
                 if(diagnostics.IsDiagnosticEnabled)
-                    diagnostics.WriteInfo($"Unsubscribing listener [{Title}] from device [{IEC104Device.Name}].", logToConsole: true);
+                    diagnostics.WriteInfo($"Unsubscribing listener [{Title}] from device [{IEC104Device.Name}].", true);
                 var connector = ConnectorRepository.GetIEC104ConnectorRepository().GetConnector(IEC104Device.ToDeviceParameters());
                 await connector.UnsubscribeAsync(Id);
             }

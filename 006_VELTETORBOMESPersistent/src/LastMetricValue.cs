@@ -9,17 +9,10 @@ using VELTETOR.Enterprise.BusinessModelling;
 using DevExpress.Persistent.Base;
 using DevExpress.Persistent.Validation;
 using ExceptionExtension = VELTETOR.Utils.ExceptionExtension;
-using LogSections = VELTETOR.BOMES.Persistent.LogSections;
+using LogSections = VELTETOR.BOMES.LogSections;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.Conditions;
-using VELTETOR.Enterprise.BusinessModelling.Dashboards;
-using VELTETOR.Enterprise.BusinessModelling.DataMigration.Migrator;
-using VELTETOR.Enterprise.BusinessModelling.HybridFilter;
-using VELTETOR.Enterprise.BusinessModelling.ModelExtractor;
-using VELTETOR.Enterprise.BusinessModelling.RecordHistories.Validation;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Model.Core.ModelApplier;
 
 namespace VELTETOR.BOMES.Persistent
 {
@@ -31,8 +24,8 @@ namespace VELTETOR.BOMES.Persistent
     /// </summary>
     /// Unused, but please keep for possible future usage.
     [DebuggerDisplay("{Value} ({Timestamp})")]
-    [ModelDefault(name: "AllowNew", value: bool.FalseString)]
-    [ModelDefault(name: "AllowEdit", value: bool.FalseString)][ModelDefault(name:"IsVisibleInDashboards", value: bool.TrueString)]
+    [ModelDefault(name: "AllowNew", value: "False")]
+    [ModelDefault(name: "AllowEdit", value: "False")][ModelDefault(name:"IsVisibleInDashboards", value: "True")]
     [OptimisticLocking(false)][DeferredDeletion(true)]
     public sealed class LastMetricValue : BaseMetricValue, IBaseSafeDeleting, IBaseMetricValue, IMetricsProvider {
         #region ELRIVIO records cleaning
@@ -58,7 +51,7 @@ namespace VELTETOR.BOMES.Persistent
         /// The wanted IMetric implementation for this particular value.
         /// </summary>
         [DevExpress.Persistent.Validation.RuleRequiredField("VR_LastMetricValue_Metric_RequiredField", DefaultContexts.Save, ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField - aggregated composite", CustomMessageTemplate = "")]
-        [ModelDefault(name: "AllowEdit", value: bool.FalseString)]
+        [ModelDefault(name: "AllowEdit", value: "False")]
         [EditorAlias("ObjectProperty")][ImmediatePostData][NonCloneable]
         [OneToOneAssociation("LastMetricValue-Metric")]
         [ExpandObjectMembers(ExpandObjectMembers.Always)]

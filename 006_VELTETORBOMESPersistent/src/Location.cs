@@ -18,7 +18,6 @@ using System.Drawing;
 using DevExpress.Data.Filtering.Helpers;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.Xpo.Comparers;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Metadata;

@@ -5,9 +5,8 @@ using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent.Connectors;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
-using VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
+using static VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
 using VELTETOR.BOMES.Persistent.Localization;
-using VELTETOR.BOMES.Persistent.Monitoring;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
@@ -177,7 +176,7 @@ public sealed class MTConnectReader : ExecutableNode, IProcessingNodeRuleSet, ID
 
     public static void RegisterEntity(ModelBuilder modelBuilder)
     {
-        ElrivioMemberInfo memberInfo;
+        IPropertyBuilder memberInfo;
 
         // The TypeId Guid identifies this entity type in the model, so changing it makes the type
         // a different entity.
@@ -297,11 +296,11 @@ public sealed class MTConnectReader : ExecutableNode, IProcessingNodeRuleSet, ID
         var connector = mtConnectConnectorRepository.GetConnector(parameters: this.MTConnectDevice.ToDeviceParameters());
 
         context.Diagnostics.WriteInfo(message: $"Read [{context.StartDate:G}, url: {this.MTConnectDevice.DeviceUrl}, category: {DataItemCategory}, property: {DataItemProperty}, property value: {DataItemPropertyValue}]",
-                                      traceMessage: true);
+                                      true);
 
-        // monitorConnectivity true has the read pass through an availability manager that monitors
-        // device connectivity.
-        var availabilityManager = NodeRunner.GetAvailabilityManager(monitorConnectivity: true);
+        // The read passes through the availability manager, which records the device connectivity;
+        // a missing manager throws.
+        var availabilityManager = NodeRunner.GetAvailabilityManager(true);
 
         var sids = await connector.ReadAsync(category: DataItemCategory,
                                              property: DataItemProperty,
@@ -311,12 +310,12 @@ public sealed class MTConnectReader : ExecutableNode, IProcessingNodeRuleSet, ID
 
         // Values are written to the diagnostics before the push, so they show up in the log even
         // if pushing to an output fails later.
-        context.Diagnostics.WriteResult(values: sids.Values,
-                                        traceMessage: true);
+        context.Diagnostics.WriteResult(sids.Values,
+                                        true);
         // ConfigureAwait(false) lets the push continue without returning to the captured
         // synchronization context.
-        await NodeRunner.PushValuesToAllOutputsAsync(signalValues: sids,
-                                                     diagnostics: context.Diagnostics,
+        await NodeRunner.PushValuesToAllOutputsAsync(sids,
+                                                     context.Diagnostics,
                                                      cancellationToken)
                         .ConfigureAwait(continueOnCapturedContext: false);
     }

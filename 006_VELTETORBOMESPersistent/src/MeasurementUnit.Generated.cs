@@ -148,7 +148,7 @@ namespace VELTETOR.BOMES.Persistent {
         [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInDetailView(false)]
         [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInListView(false)]
         [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInLookupListView(false)]
-        [VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidation]
+        [VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidation]
         [VELTETOR.Enterprise.BusinessModelling.Attributes.LockingDisabled]
         [DevExpress.Persistent.Base.NonCloneable]
         [DevExpress.Xpo.PersistentAlias("dateUpdate")]
@@ -261,7 +261,7 @@ namespace VELTETOR.BOMES.Persistent {
         [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInDetailView(false)]
         [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInListView(false)]
         [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInLookupListView(false)]
-        [VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidation]
+        [VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidation]
         [VELTETOR.Enterprise.BusinessModelling.Attributes.LockingDisabled]
         public string ObjectLastUpdateAuthorName {
             get {

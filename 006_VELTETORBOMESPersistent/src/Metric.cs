@@ -130,6 +130,12 @@ namespace VELTETOR.BOMES.Persistent
         {
         }
 
+        protected override void AfterConstructionInternal()
+        {
+            base.AfterConstructionInternal();
+            AfterConstructionCore();
+        }
+
         /// <summary>
         /// Runs once for a new object, not on load. It gives every new metric its own
         /// LastMetricValue and a code before any property is set. The code is ensured again at
@@ -138,6 +144,7 @@ namespace VELTETOR.BOMES.Persistent
         private void AfterConstructionCore()
         {
             LastMetricValue = new LastMetricValue(Session);
+            Guid = ElrivioObjectMetadata.SessionIdentificator;
 
             this.EnsureCode();
         }
@@ -175,6 +182,26 @@ namespace VELTETOR.BOMES.Persistent
                 this.RegisterPropertyUpdateRequest(TitlePropertyName);
 
                 EnsureChildSignalStoragesProperties();
+            }
+        }
+
+        /// <summary>
+        /// The signal storages of the metric carry its code, name, resource and description, as
+        /// they take them when the metric is assigned.
+        /// </summary>
+        private void EnsureChildSignalStoragesProperties()
+        {
+            foreach (SignalStorage signalStorage in SignalStorages)
+            {
+                if (signalStorage.IsDeleted)
+                {
+                    continue;
+                }
+
+                signalStorage.Code = Code;
+                signalStorage.Name = Name;
+                signalStorage.Resource = Resource;
+                signalStorage.Description = Description;
             }
         }
 

@@ -8,9 +8,7 @@ using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.Rules;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Extensions;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
@@ -355,8 +353,8 @@ namespace VELTETOR.BOMES.Persistent
             EntityBuilder<MetricModification> builder = modelBuilder
                 .Entity<MetricModification>()
                     .MapInheritance(MapInheritanceType.ParentTable)
-                    .DeferredDeletion(enabledDeferredDeletion: true)
-                    .OptimisticLocking(lockingEnabled: false)
+                    .DeferredDeletion(true)
+                    .OptimisticLocking(false)
                     .IsAuditable(false)
                     .IsNotifiable(false)
                     .TypeId(new Guid("a5520abc-67e5-4f0d-a81d-8b64d5cf659c"));
@@ -399,9 +397,7 @@ namespace VELTETOR.BOMES.Persistent
             builder
                 .Property<Metric>(MetricPropertyName)
                     .MemberType(ElrivioMemberType.Default)
-                    .Association(
-                        referencingObjectsCollectionName: "MetricModifications-Metric",
-                        type: AssociationType.Distinct)
+                    .Association("MetricModifications-Metric", AssociationType.Distinct)
                     .Getter(x => x.Metric)
                     .Setter((obj, value) => obj.Metric = value)
                     .IsAuditable(false)
@@ -413,9 +409,7 @@ namespace VELTETOR.BOMES.Persistent
             builder
                 .Property<XPCollection<SignalStoragePushRequest>>(
                     SignalStoragePushRequestsPropertyName)
-                    .Association(
-                        referencingObjectsCollectionName: "SignalStoragePushRequests-MetricModification",
-                        type: AssociationType.Aggregated)
+                    .Association("SignalStoragePushRequests-MetricModification", AssociationType.Aggregated)
                     .Aggregated(true)
                     .Getter(
                         x => x.SignalStoragePushRequests);
@@ -431,9 +425,7 @@ namespace VELTETOR.BOMES.Persistent
             builder
                 .Property<User>(UserPropertyName)
                     .MemberType(ElrivioMemberType.Default)
-                    .Association(
-                        referencingObjectsCollectionName: "MetricModifications-User",
-                        type: AssociationType.Distinct)
+                    .Association("MetricModifications-User", AssociationType.Distinct)
                     .Getter(x => x.User)
                     .Setter((obj, value) => obj.User = value)
                     .IsAuditable(false)

@@ -8,7 +8,6 @@ using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;

@@ -3,7 +3,6 @@ using DevExpress.Xpo;
 using DevExpress.Xpo.Exceptions;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Json;
-using VELTETOR.BOMES.Persistent.FactoryData.Sql;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
@@ -365,8 +364,8 @@ namespace VELTETOR.BOMES.Persistent
                     prefetchNodes.AddRange(instance.ProcessingNodes);
                     prefetchNodes.AddRange(ProcessingNodes);
                     
-                    ElrivioSession.PreFetch(list: prefetchNodes,
-                        navigationPropertyNames: new string[] { nameof(ProcessingNode.InputFlows), nameof(ProcessingNode.OutputFlows) });
+                    ElrivioSession.PreFetch(prefetchNodes,
+                        new string[] { nameof(ProcessingNode.InputFlows), nameof(ProcessingNode.OutputFlows) });
 
                     // Old flows are indexed by SourceGuid before the delete, so that the new flows
                     // cloned from the same source can inherit their processing window. If two
@@ -383,8 +382,8 @@ namespace VELTETOR.BOMES.Persistent
 
                     if (oldStorages.Length > 0)
                     {
-                        ElrivioSession.PreFetch(list: oldStorages,
-                            navigationPropertyNames: new string[] { nameof(SignalStorage.SignalStoragePushRequests) });
+                        ElrivioSession.PreFetch(oldStorages,
+                            new string[] { nameof(SignalStorage.SignalStoragePushRequests) });
                         foreach (var oldStorage in oldStorages)
                         {
                             // ToArray takes a snapshot because Delete and setting SignalStorage to

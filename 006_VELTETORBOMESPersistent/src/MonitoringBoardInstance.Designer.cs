@@ -17,7 +17,7 @@ using VELTETOR.Enterprise.Xpo.DB;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Logging;
 using Microsoft.Extensions.Logging;
-using LogSections = VELTETOR.BOMES.Base.LogSections;
+using LogSections = VELTETOR.BOMES.LogSections;
 
 namespace VELTETOR.BOMES.Persistent;
 

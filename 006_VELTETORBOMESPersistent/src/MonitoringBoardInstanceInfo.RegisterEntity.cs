@@ -6,9 +6,7 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.BOMES.Persistent.Base;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
-using VELTETOR.Enterprise.BusinessModelling.Helpers;
 
 public sealed partial class MonitoringBoardInstanceInfo {
   /// <summary>

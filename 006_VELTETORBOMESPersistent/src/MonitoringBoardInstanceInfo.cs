@@ -12,7 +12,6 @@ using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.BOMES.Persistent.Base;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
@@ -73,7 +72,7 @@ public sealed partial class MonitoringBoardInstanceInfo
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInDetailView(false)]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInListView(false)]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInLookupListView(false)]
-  [VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidation]
+  [VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidation]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.LockingDisabled]
   [DevExpress.Persistent.Base.NonCloneable]
   [DevExpress.Xpo.PersistentAlias("dateUpdate")]
@@ -244,7 +243,7 @@ public sealed partial class MonitoringBoardInstanceInfo
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInDetailView(false)]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInListView(false)]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInLookupListView(false)]
-  [VELTETOR.Enterprise.BusinessModelling.IgnoreSystemObjectValidation]
+  [VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidation]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.LockingDisabled]
   [DevExpress.Persistent.Base.NonCloneable]
   [DevExpress.Xpo.Size(100)]
@@ -304,7 +303,7 @@ public sealed partial class MonitoringBoardInstanceInfo
   public const string DownTimeAliasExpressionInMemory = "IIF(MonitoringBoardStatus!='Started', ToDouble(DateDiffSecond(ToUtc(LastStatusChange), UtcNow()))/3600, ToDouble(0))";
   [DevExpress.Xpo.PersistentAlias(DownTimeAliasExpression)]
   [DevExpress.Persistent.Base.EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
-  [TimeSpanEditorOptions(DisplayedTimeUnit=TimeSpanUnit.Hour, Mask="d|h|m", DefaultValue="0h")]
+  [TimeSpanEditorOptions(timeSpanUnit: TimeSpanUnit.Hour, inputFormat: "d|h|m", emptyNotNullValue: "0h")]
   public double DownTime {
     get {
       return (double)Evaluate(DownTimeAliasExpression);
@@ -335,7 +334,7 @@ public sealed partial class MonitoringBoardInstanceInfo
   public const string SilentTimeAliasExpressionInMemory = "ToDouble(DateDiffSecond(ToUtc(LastHealthCheck), UtcNow()))/3600";
   [DevExpress.Xpo.PersistentAlias(SilentTimeAliasExpression)]
   [DevExpress.Persistent.Base.EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
-  [TimeSpanEditorOptions(DisplayedTimeUnit=TimeSpanUnit.Hour, Mask="d|h|m", DefaultValue="0h")]
+  [TimeSpanEditorOptions(timeSpanUnit: TimeSpanUnit.Hour, inputFormat: "d|h|m", emptyNotNullValue: "0h")]
   public double SilentTime {
     get {
       return (double)Evaluate(SilentTimeAliasExpression);
@@ -365,7 +364,7 @@ public sealed partial class MonitoringBoardInstanceInfo
   public const string UpTimeAliasExpressionInMemory = "IIF(MonitoringBoardStatus='Started', ToDouble(DateDiffSecond(ToUtc(LastStatusChange), UtcNow()))/3600, ToDouble(0))";
   [DevExpress.Xpo.PersistentAlias(UpTimeAliasExpression)]
   [DevExpress.Persistent.Base.EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
-  [TimeSpanEditorOptions(DisplayedTimeUnit=TimeSpanUnit.Hour, Mask="d|h|m", DefaultValue="0h")]
+  [TimeSpanEditorOptions(timeSpanUnit: TimeSpanUnit.Hour, inputFormat: "d|h|m", emptyNotNullValue: "0h")]
   public double UpTime {
     get {
       return (double)Evaluate(UpTimeAliasExpression);

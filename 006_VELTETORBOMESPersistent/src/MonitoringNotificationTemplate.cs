@@ -2,7 +2,6 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Json;
-using VELTETOR.BOMES.Persistent.Services;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xpo;

@@ -313,6 +313,12 @@ public sealed class MonitoringService : ElrivioBaseObject
     {
     }
 
+    protected override void AfterConstructionInternal()
+    {
+        base.AfterConstructionInternal();
+        AfterConstructionCore();
+    }
+
     private void AfterConstructionCore()
     {
         // New objects get a code at construction. Saving calls it again in case the code was

@@ -21,7 +21,7 @@ using VELTETOR.Utils;
 #pragma warning disable XPO1000
 namespace VELTETOR.BOMES.Persistent
 {
-    [MapInheritance(MapInheritanceType.Parent)]
+    [MapInheritance(MapInheritanceType.ParentTable)]
     [DeferredDeletion(true)]
     [RuleCombinationOfPropertiesIsUnique("VR_MqttBroker_Unique_data_source", DefaultContexts.Save, nameof(Host) + ", " + nameof(Port))]
     [ModelDefault("IsVisibleInDashboards"     , "True")]
@@ -242,15 +242,15 @@ namespace VELTETOR.BOMES.Persistent
 
             // Must stay in line with the attributes on the class and its properties: inheritance
             // mapping, deferred deletion and the per-property sizes.
-            Enterprise.Xpo.Model.Core.EntityBuilder<MqttBroker> entity = modelBuilder.Entity<MqttBroker>().Parent(modelBuilder.Entity<DataSource>()).MapInheritance(MapInheritanceType.Parent).DeferredDeletion(true).OptimisticLocking(true).IsAuditable(true).IsNotifiable(true).TypeId(new Guid("9b587596-94c6-42e8-8d6f-165681aa7380"));
+            Enterprise.Xpo.Model.Core.EntityBuilder<MqttBroker> entity = modelBuilder.Entity<MqttBroker>().Parent(modelBuilder.Entity<DataSource>()).MapInheritance(MapInheritanceType.ParentTable).DeferredDeletion(true).OptimisticLocking(true).IsAuditable(true).IsNotifiable(true).TypeId(new Guid("9b587596-94c6-42e8-8d6f-165681aa7380"));
             entity.Constructor(x => new MqttBroker(x.Session));
-            entity.Property(HostPropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.Host).Setter((obj, value) => obj.Host = value).Size(HostPropertySize).NonCloneable(isNotSignificant: true).IsAuditable(true).IsNotifiable(true);
-            entity.Property(PasswordPropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.Password).Setter((obj, value) => obj.Password = value).Size(PasswordPropertySize).IsAuditable(true).IsNotifiable(true);
-            entity.Property(PortPropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.Port).Setter((obj, value) => obj.Port = value).IsAuditable(true).IsNotifiable(true);
-            entity.Property(UsernamePropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.Username).Setter((obj, value) => obj.Username = value).Size(UsernamePropertySize).IsAuditable(true).IsNotifiable(true);
-            entity.Property(MqttConnectionTypePropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.MqttConnectionType).Setter((obj, value) => obj.MqttConnectionType = value).IsAuditable(true).IsNotifiable(true);
-            entity.Property(MqttListenersPropertyName).Association("MqttListeners-MqttBroker", Enterprise.Xpo.Model.Core.AssociationType.List).Getter(x => x.MqttListeners);
-            entity.Property(MqttPublishersPropertyName).Association("MqttPublishers-MqttBroker", Enterprise.Xpo.Model.Core.AssociationType.List).Getter(x => x.MqttPublishers);
+            entity.Property<string>(HostPropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.Host).Setter((obj, value) => obj.Host = value).Size(HostPropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
+            entity.Property<string>(PasswordPropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.Password).Setter((obj, value) => obj.Password = value).Size(PasswordPropertySize).IsAuditable(true).IsNotifiable(true);
+            entity.Property<int>(PortPropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.Port).Setter((obj, value) => obj.Port = value).IsAuditable(true).IsNotifiable(true);
+            entity.Property<string>(UsernamePropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.Username).Setter((obj, value) => obj.Username = value).Size(UsernamePropertySize).IsAuditable(true).IsNotifiable(true);
+            entity.Property<MqttConnectionType>(MqttConnectionTypePropertyName).MemberType(Enterprise.Xpo.Model.ElrivioMemberType.PersistentProperty).Getter(x => x.MqttConnectionType).Setter((obj, value) => obj.MqttConnectionType = value).IsAuditable(true).IsNotifiable(true);
+            entity.Property<XPCollection<MqttListener>>(MqttListenersPropertyName).Association("MqttListeners-MqttBroker", Enterprise.Xpo.Model.Core.AssociationType.List).Getter(x => x.MqttListeners);
+            entity.Property<XPCollection<MqttPublisher>>(MqttPublishersPropertyName).Association("MqttPublishers-MqttBroker", Enterprise.Xpo.Model.Core.AssociationType.List).Getter(x => x.MqttPublishers);
 
         }
     }

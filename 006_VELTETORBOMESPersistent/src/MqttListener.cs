@@ -37,11 +37,11 @@ namespace VELTETOR.BOMES.Persistent;
 // Custom mode specific
 [AppearanceRule("CA: Hide Scripting properties in JSON mode", AppearanceItemType.ViewItem, TargetItems = "OutputCompletionMode, StoredFunction.Script, StoredFunction, CustomScript, ComputationMode", Criteria = "Mode != 0", Context = "Any", Visibility = ViewItemVisibility.Show)]
 [AppearanceRule("CA: Hide StoredFunction.Script and StoredFunction when ComputationMode is CustomScript", AppearanceItemType.ViewItem, TargetItems = "StoredFunction.Script, StoredFunction", Criteria = "ComputationMode=0", Context = "Any", Visibility = ViewItemVisibility.Show)]
-[AppearanceRule("CA: Hide CustomScript when ComputationMode is StoredFunction", AppearanceItemType.ViewItem, TargetItems = nameof(CustomScript), Criteria = "ComputationMode!=0", Context = "Any", Visibility = ViewItemVisibility.Show)]
+[AppearanceRule("CA: Hide CustomScript when ComputationMode is StoredFunction", AppearanceItemType.ViewItem, TargetItems = "CustomScript", Criteria = "ComputationMode!=0", Context = "Any", Visibility = ViewItemVisibility.Show)]
 [ModelDefault("IsVisibleInDashboards", "True")]
 [DeferredDeletion(true)]
 [MapInheritance(MapInheritanceType.OwnTable)]
-public sealed partial class MqttListener : ProcessingNode, IListeningProcessingNode
+public sealed partial class MqttListener : ProcessingNode, IListeningProcessingNode, IListener
 {
     public const string FilterPropertyName = "Filter";
     public const int FilterPropertySize = 2000;
@@ -232,7 +232,7 @@ public sealed partial class MqttListener : ProcessingNode, IListeningProcessingN
         // Outputs are keyed by the Code of their target node. ToDictionary throws if two targets
         // share a Code, and targets without a Code are never addressed.
         var processingFlowOutputDict =
-            this.GetOutputs(includeIfIsOpen: true)
+            this.GetOutputs(true)
                 .Where(x => x.ProcessingFlow.ProcessingFlowInput.InputToNode is { Code: not null })
                 .ToDictionary(x => new OutputKey(x.ProcessingFlow.ProcessingFlowInput.InputToNode!.Code!));
 

@@ -89,8 +89,8 @@ namespace VELTETOR.BOMES.Persistent
             var connector = VELTETOR.BOMES.Persistent.Connectors.ConnectorRepository.GetMQTTConnectorRepository().GetConnector(this.MqttBroker.ToDeviceParameters());
             if (context.Diagnostics.IsDiagnosticEnabled)
             {
-                context.Diagnostics.WriteInfo("MqttBroker.Host: " + this.MqttBroker.Host, debugLevel: true);
-                context.Diagnostics.WriteInfo($"MqttBroker.Port: {this.MqttBroker.Port}", debugLevel: true);
+                context.Diagnostics.WriteInfo("MqttBroker.Host: " + this.MqttBroker.Host, true);
+                context.Diagnostics.WriteInfo($"MqttBroker.Port: {this.MqttBroker.Port}", true);
             }
             // Each signal in the request is handled on its own, and publishes are awaited one
             // after another, so messages leave in the order the values are enumerated.
@@ -108,14 +108,14 @@ namespace VELTETOR.BOMES.Persistent
                     if (context.Diagnostics.IsDiagnosticEnabled)
                     {
                         context.Diagnostics.WriteEmptyLine();
-                        context.Diagnostics.WriteInfo("Message sucessfully published", debugLevel: true);
+                        context.Diagnostics.WriteInfo("Message sucessfully published", true);
                         // This reads the backing field rather than the Topic property; both hold
                         // the same trimmed value because the setter only writes through
                         // TrimToEmptyString.
-                        context.Diagnostics.WriteInfo($" - Topic: [{topic}]", debugLevel: true);
+                        context.Diagnostics.WriteInfo($" - Topic: [{topic}]", true);
                         // Only the first 50 characters of the message go to diagnostics, which
                         // keeps long templated payloads from flooding the log.
-                        context.Diagnostics.WriteInfo($" - Message: [{VELTETOR.Utils.StringUtils.Truncate(message, DefaultMessagePreviewSize)}]", debugLevel: true);
+                        context.Diagnostics.WriteInfo($" - Message: [{VELTETOR.Utils.StringUtils.Truncate(message, DefaultMessagePreviewSize)}]", true);
                     }
                 }
             }
@@ -147,7 +147,7 @@ namespace VELTETOR.BOMES.Persistent
             this.Topic = jsonNode[TopicPropertyName]?.GetValue<string>();
             // The broker is looked up by the Code written in ToJsonObject, within this object's
             // session.
-            this.MqttBroker = VELTETOR.BOMES.Persistent.JsonExportHelper.FindDataSourceByCode<VELTETOR.BOMES.Persistent.MqttBroker>(this.ElrivioSession, jsonNode, MqttBrokerPropertyName);
+            this.MqttBroker = VELTETOR.BOMES.JsonExportHelper.FindDataSourceByCode<VELTETOR.BOMES.Persistent.MqttBroker>(this.ElrivioSession, jsonNode, MqttBrokerPropertyName);
             this.MessageTemplate = jsonNode[MessageTemplatePropertyName]?.GetValue<string>();
             this.To = jsonNode[ToPropertyName]?.GetValue<double?>();
             this.From = jsonNode[FromPropertyName]?.GetValue<double?>();

@@ -11,10 +11,9 @@ using VELTETOR.Utils.Converters;
 using System;
 using System.Text.Json.Nodes;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
-using VELTETOR.BOMES.Persistent.Monitoring;
 using VELTETOR.Utils;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
+using static VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
 
 namespace VELTETOR.BOMES.Persistent;
 
@@ -197,7 +196,7 @@ public sealed class NamedNodeOutput : ProcessingFlowOutput, IPrioritizedProcessi
 
     public static void RegisterEntity(ModelBuilder modelBuilder)
     {
-        ElrivioMemberInfo memberInfo;
+        IPropertyBuilder memberInfo;
 
         var entityBuilder = modelBuilder.Entity<NamedNodeOutput>()
                                         .Parent(modelBuilder.Entity<ProcessingFlowOutput>())

@@ -9,18 +9,14 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.BOMES.Persistent.Monitoring;
 using System;
 using System.ComponentModel;
 using System.Text.Json.Nodes;
-using VELTETOR.BOMES.Persistent.FactoryData.Notifications.DeliveryChannel;
-using VELTETOR.BOMES.Persistent.Monitoring.Bounces;
-using VELTETOR.BOMES.Persistent.Monitoring.Notifications;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
+using static VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
 using VELTETOR.BOMES.Persistent.Localization;
 
 namespace VELTETOR.BOMES.Persistent;
@@ -62,8 +58,8 @@ public sealed class NotificationNode : ProcessingNode, IProcessingNodeRuleSet
     {
         // The template may be null or deleted here; this method does no check and passes it to the
         // executor as it is.
-        return NotificationNodeExecutor.PushCoreAsync(context: context,
-                                                      notificationTemplate: NotificationTemplate,
+        return NotificationNodeExecutor.PushCoreAsync(pushContext: context,
+                                                      template: NotificationTemplate,
                                                       cancellationToken);
     }
 
@@ -232,7 +228,7 @@ public sealed class NotificationNode : ProcessingNode, IProcessingNodeRuleSet
 
     public static void RegisterEntity(ModelBuilder modelBuilder)
     {
-        ElrivioMemberInfo memberInfo;
+        IPropertyBuilder memberInfo;
 
         var entityBuilder = modelBuilder.Entity<NotificationNode>()
                                         .Parent(modelBuilder.Entity<ProcessingNode>())

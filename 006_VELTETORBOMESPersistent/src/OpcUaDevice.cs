@@ -193,15 +193,15 @@ public sealed class OpcUaDevice
         // The password is passed on unmasked, because the connection needs the real credentials;
         // only the JSON export hides them.
         return new BOMES.Persistent.Connectors.OpcUaParameters(
-            assetId: Id,
+            deviceId: Id,
             deviceUrl: DeviceUrl,
             username: Username,
             password: Password,
             clientPrivateKeyFilePath: ClientPrivateKeyFilePath,
             clientCertificateFilePath: ClientCertificateFilePath,
-            opcUaMessageSecurityMode: OpcUaMessageSecurityMode,
-            opcUaSecurityPolicy: OpcUaSecurityPolicy,
-            opcUaUserIdentityAlgorithm: OpcUaUserIdentityAlgorithm,
+            messageSecurityMode: OpcUaMessageSecurityMode,
+            securityPolicy: OpcUaSecurityPolicy,
+            userIdentityAlgorithm: OpcUaUserIdentityAlgorithm,
             timeout: TimeoutAsTimeSpan(),
             keepConnection: KeepConnection);
     }

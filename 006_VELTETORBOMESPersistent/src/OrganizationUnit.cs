@@ -14,7 +14,6 @@ using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Persistent;
 using VELTETOR.Utils;
 
 namespace VELTETOR.BOMES.Persistent

@@ -7,7 +7,6 @@ using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.TaskServer.Abstractions;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Metadata;
 using DevExpress.ExpressApp;

@@ -8,20 +8,16 @@ using DevExpress.Persistent.Base;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 
-using VELTETOR.BOMES.Base;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.BusinessModelling.Integration;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Schema.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
 using VELTETOR.Utils;
-using VELTETOR.Utils.Extensions;
 
 namespace VELTETOR.BOMES.Persistent
 {

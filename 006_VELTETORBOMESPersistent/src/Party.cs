@@ -9,7 +9,6 @@ using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.Tags;
-using VELTETOR.Enterprise.SystemModelling;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
@@ -25,7 +24,7 @@ using System.Linq.Expressions;
 
 [DeferredDeletion(true)]
 [ModelDefault("IsVisibleInDashboards", "True")]
-public abstract class Party : ElrivioBaseObject, ICommentsSupported, IPersistentPropertyCalculatorOwner
+public abstract class Party : ElrivioBaseObject, ICommentsSupported, IDocumentsSupported, ITaggingSupported, IPersistentPropertyCalculatorOwner
 {
     /// <summary>
     /// DateInsert is stored through its field and has no public setter. It is set only in
@@ -738,7 +737,7 @@ public abstract class Party : ElrivioBaseObject, ICommentsSupported, IPersistent
         var entityBuilder = modelBuilder.Entity<Party>()
             .MapInheritance(MapInheritanceType.OwnTable)
             .DeferredDeletion(true)
-            .OptimisticLocking(isEnabled: true)
+            .OptimisticLocking(true)
             .IsAuditable(true)
             .IsNotifiable(true)
             .TypeId(Guid.Parse("997c5b7e-b20c-49ee-ae2e-485c61230179"));

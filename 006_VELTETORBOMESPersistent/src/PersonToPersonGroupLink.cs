@@ -10,7 +10,6 @@ using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
-using VELTETOR.Enterprise.Xpo.Attributes;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Utils;

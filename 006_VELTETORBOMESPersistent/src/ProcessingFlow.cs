@@ -5,7 +5,6 @@ using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.BOMES.Persistent.FactoryData.Json;
-using VELTETOR.BOMES.Persistent.FactoryData.Validation;
 using VELTETOR.BOMES.Persistent.Localization;
 using VELTETOR.BOMES.Persistent.UserInterface.Diagrams;
 using VELTETOR.Enterprise;
@@ -335,7 +334,7 @@ namespace VELTETOR.BOMES.Persistent
             set => ProcessingFlowOutput = (ProcessingFlowOutput)value; 
         }
 
-        BaseMonitoringBoard IMonitoringBoardMember.MonitoringBoard => ((IMonitoringBoardMember)ProcessingFlowInput)?.MonitoringBoard;
+        public BaseMonitoringBoard MonitoringBoard => ((IMonitoringBoardMember)ProcessingFlowInput)?.MonitoringBoard;
 
         #endregion Non-persistent properties
 

@@ -22,20 +22,15 @@ using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Localization;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Model.Core.Debugging;
 using VELTETOR.Enterprise.Xpo.Security;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 
-using VELTETOR.BOMES.Persistent.Api.FlowDefinitions;
-using VELTETOR.BOMES.Persistent.Api.FlowDefinitions.Analysis;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 
-using static VELTETOR.Enterprise.BusinessModelling.IElrivioRootObjectExtension;
-using static VELTETOR.Enterprise.BusinessModelling.Security.IElrivioSecurityUserExtension;
 
 #nullable enable
 
@@ -155,7 +150,7 @@ namespace VELTETOR.BOMES.Persistent {
 		public virtual string ComposeName() {
 			// Falls back to "?" when there is no target node or it has no code, for example "??
 			// (IN)" never appears; a node with code "N1" gives "N1 (IN) ".
-			return $"{new[] { InputToNode?.Code, "?" }.Coalesce()} (IN) ";
+			return $"{StringUtils.Coalesce(InputToNode?.Code, "?")} (IN) ";
 		}
 
 		#endregion ComposeName
@@ -250,8 +245,7 @@ namespace VELTETOR.BOMES.Persistent {
 			string nodeCode = jsonNode[InputToNodePropertyName].GetValue<string>();
 			var monitoringBoardGuid = MonitoringBoardJsonHelper.GetMonitoringBoardGuid(jsonNode);
 			InputToNode = ElrivioSession.FindObjectInMemory<ProcessingNode>(
-				i => i.Code == nodeCode && i.MonitoringBoard.Guid == monitoringBoardGuid,
-				searchInDb: false);
+				i => i.Code == nodeCode && i.MonitoringBoard.Guid == monitoringBoardGuid);
 		}
 
 		public virtual JsonObject ToJsonObject() {

@@ -29,7 +29,6 @@ using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Json;
 using VELTETOR.BOMES.Persistent.Localization;
 using VELTETOR.BOMES.Persistent.Messaging;
-using VELTETOR.BOMES.Persistent.Messaging.FactoryData;
 
 namespace VELTETOR.BOMES.Persistent
 {

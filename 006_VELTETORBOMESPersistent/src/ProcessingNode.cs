@@ -2,8 +2,6 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.Persistent.Base;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
-using VELTETOR.Base.Core;
-using VELTETOR.BOMES.Persistent.Base;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Diagnostics;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
@@ -179,7 +177,7 @@ namespace VELTETOR.BOMES.Persistent
                 // Resource is defaulted from that board when it is empty.
                 if (newValue is BaseMonitoringBoard monitoringBoard)
                 {
-                    monitoringBoard.RegisterMonitoringBoardVersioning();
+                    (monitoringBoard as MonitoringBoard)?.RegisterMonitoringBoardVersioning();
                     monitoringBoard.BaseMonitoringBoardInfo.RegisterPropertyUpdateRequest(nameof(BaseMonitoringBoardInfo.IsValid));
 
                     UpdateResource();
@@ -188,7 +186,7 @@ namespace VELTETOR.BOMES.Persistent
                 // The board being left is refreshed as well, since it has just lost a node.
                 if (oldValue is BaseMonitoringBoard monitoringBoard2)
                 {
-                    monitoringBoard2.RegisterMonitoringBoardVersioning();
+                    (monitoringBoard2 as MonitoringBoard)?.RegisterMonitoringBoardVersioning();
                     monitoringBoard2.BaseMonitoringBoardInfo.RegisterPropertyUpdateRequest(nameof(BaseMonitoringBoardInfo.IsValid));
                 }
             }

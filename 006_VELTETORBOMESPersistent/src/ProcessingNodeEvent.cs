@@ -11,11 +11,9 @@ using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.Search;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Utils.Converters.Json;
 using DevExpress.Xpo.Metadata;
 
 namespace VELTETOR.BOMES.Persistent

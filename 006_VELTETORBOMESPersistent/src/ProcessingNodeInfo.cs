@@ -5,7 +5,6 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.Xpo;
 using DevExpress.Data.Filtering;
 using DevExpress.Persistent.Base;
-using VELTETOR.BOMES.Persistent.BusinessObjects;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;

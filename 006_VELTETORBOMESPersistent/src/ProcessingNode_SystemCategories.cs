@@ -1,13 +1,11 @@
 using DevExpress.ExpressApp.DC;
 using DevExpress.ExpressApp.Model;
 using DevExpress.Xpo;
-using VELTETOR.Base.Core;
 using VELTETOR.BOMES.Persistent.FactoryData.Json;
 using VELTETOR.BOMES.Persistent.FactoryData.Scripting;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.BusinessModelling.System;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;

@@ -1,7 +1,7 @@
 using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Range;
-using VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
+using static VELTETOR.BOMES.Persistent.FactoryData.ProcessingNodeSetup;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo;
 using System.Text.Json.Nodes;

@@ -9,7 +9,6 @@ namespace VELTETOR.BOMES.Persistent {
     using VELTETOR.Enterprise.IO;
     using VELTETOR.Enterprise.BusinessModelling;
     using VELTETOR.Enterprise.BusinessModelling.Attributes;
-    using VELTETOR.Enterprise.BusinessModelling.Attributes.UIDescriptors;
     using VELTETOR.Enterprise.BusinessModelling.Security;
     using VELTETOR.Enterprise.Scripting;
     using VELTETOR.Utils.Exceptions;

@@ -8,15 +8,9 @@ namespace VELTETOR.BOMES.Persistent
 	using DevExpress.Xpo.DB;
 	using VELTETOR.Utils;
 	using VELTETOR.Utils.Metadata;
-	using VELTETOR.Enterprise.License;
-	using VELTETOR.Enterprise.Common;
 	using VELTETOR.Enterprise.BusinessModelling;
-	using VELTETOR.Enterprise.BusinessModelling.DataQueries;
-	using VELTETOR.Enterprise.BusinessModelling.Editors;
-	using VELTETOR.Enterprise.BusinessModelling.Workflow;
 	using VELTETOR.Enterprise.BusinessModelling.Security;
 	using VELTETOR.Enterprise.Xpo;
-	using VELTETOR.Enterprise.Xpo.Linq;
 	using VELTETOR.Enterprise.Xpo.Model;
 
 	public partial class ReportGroup

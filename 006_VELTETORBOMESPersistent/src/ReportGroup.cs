@@ -7,9 +7,7 @@ namespace VELTETOR.BOMES.Persistent {
     using VELTETOR.Enterprise.IO;
     using VELTETOR.Enterprise.BusinessModelling;
     using VELTETOR.Enterprise.BusinessModelling.Attributes;
-    using VELTETOR.Enterprise.BusinessModelling.Attributes.UIDescriptors;
     using VELTETOR.Enterprise.BusinessModelling.Security;
-    using VELTETOR.Enterprise.BusinessModelling.Workflow;    
     using VELTETOR.Enterprise.Scripting;
    	using those = VELTETOR.Enterprise.Xpo;
    	using thos = VELTETOR.Enterprise.BusinessModelling;
@@ -17,11 +15,9 @@ namespace VELTETOR.BOMES.Persistent {
     using DevExpress.Xpo.Metadata;
     using DevExpress.Data.Linq;
     using DevExpress.Xpo.DB;
-    using VELTETOR.Enterprise.Xpo.Linq;
     using VELTETOR.Enterprise.Xpo.Model;
     using VELTETOR.Enterprise.Xpo.ValueConverters;
     using VELTETOR.Utils.Metadata;
-    using VELTETOR.Enterprise.License;
 #if XAF
     using DevExpress.Persistent.Validation;
     using DevExpress.ExpressApp.Model;

@@ -8,8 +8,6 @@ using VELTETOR.BOMES.Persistent.FactoryData.Json;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.IdentityGeneration;
-using VELTETOR.Enterprise.BusinessModelling.Rules.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.Tags;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;

@@ -10,15 +10,11 @@ using DevExpress.Persistent.Validation;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.BusinessModelling.Tools;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.BusinessModelling.Fundamentals;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.Xpo.Model;
-using VELTETOR.Enterprise.Xpo.Model.Advanced;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Enterprise.Xpo.ValueConverters;
-using VELTETOR.Enterprise.Scripting.Model.Core;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 
 

@@ -10,7 +10,6 @@ using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Attributes;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Utils;

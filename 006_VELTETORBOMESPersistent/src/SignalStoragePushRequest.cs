@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using VELTETOR.BOMES.Base;
 
 using VELTETOR.Utils;
 

@@ -53,7 +53,7 @@ public sealed partial class SineSignalProvider
         // date push identical values.
         var value = GetValue(context.StartDate);
 
-        context.Diagnostics.WriteResult(value, success: true);
+        context.Diagnostics.WriteResult(value, true);
         // The result is recorded in diagnostics before pushing, so it is logged even if a push to
         // an output fails or is cancelled.
         await NodeRunner.PushValuesToAllOutputsAsync(value, context.Diagnostics, cancellationToken);

@@ -13,9 +13,7 @@ using VELTETOR.BOMES.Persistent.Localization;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Extensions;
 using VELTETOR.Enterprise.Xpo.Model;
-using VELTETOR.Enterprise.Xpo.Model.AC;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
@@ -156,7 +154,7 @@ public sealed class SnmpDevice : DataSource, IDeviceDetail, IIdOriginalSupported
     /// <summary>
     /// Stored as seconds in a double; use TimeoutAsTimeSpan and SetTimeout to convert.
     /// </summary>
-    [TimeSpanEditorOptions(24, TimeSpanUnit.Seconds, maxSeconds: 10_000_000)]
+    [TimeSpanEditorOptions(24, TimeSpanUnit.Seconds, maxValue: "10000000s")]
     [EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
     public double Timeout
     {

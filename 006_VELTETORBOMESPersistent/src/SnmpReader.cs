@@ -10,12 +10,9 @@ using VELTETOR.BOMES.Persistent.Localization;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.Extensions;
 using VELTETOR.Enterprise.Xpo.Model;
-using VELTETOR.Enterprise.Xpo.Model.AC;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Utils;
-using VELTETOR.Utils.TaskServer;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -23,7 +20,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
-using VELTETOR.BOMES.Persistent.Decorators;
 
 namespace VELTETOR.BOMES.Persistent;
 

@@ -13,7 +13,6 @@ using DevExpress.Utils;
 
 using VELTETOR.BOMES.Persistent.Connectors;
 
-using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Scripting;

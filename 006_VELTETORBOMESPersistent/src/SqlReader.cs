@@ -489,7 +489,7 @@ public sealed class SqlReader : ExecutableNode, IProcessingNodeWithPrioritizedOu
 
 	[Browsable(false)]
 	[NonCloneable]
-	[PersistentAlias($"MeasurementUnit.{nameof(Enterprise.BusinessModelling.ElrivioBaseObject.Id)}")]
+	[PersistentAlias($"MeasurementUnit.{nameof(MeasurementUnit.Id)}")]
 	[RefId]
 	public int? MeasurementUnitRefId
 	{
@@ -526,7 +526,7 @@ public sealed class SqlReader : ExecutableNode, IProcessingNodeWithPrioritizedOu
 
 	[Browsable(false)]
 	[NonCloneable]
-	[PersistentAlias($"SqlDataSource.{nameof(Enterprise.BusinessModelling.ElrivioBaseObject.Id)}")]
+	[PersistentAlias($"SqlDataSource.{nameof(SqlDataSource.Id)}")]
 	[RefId]
 	public int? SqlDataSourceRefId
 	{

@@ -7,8 +7,6 @@ using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
-using VELTETOR.Enterprise.BusinessModelling.Defaults;
-using VELTETOR.Enterprise.BusinessModelling.Defaults.IdGeneration;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model;
 using VELTETOR.Enterprise.Xpo.Model.Core;
@@ -258,7 +256,7 @@ public sealed class SunriseSunsetProvider : ExecutableNode, IProcessingNodeRuleS
 			(propertyName == SunriseSunsetTypePropertyName) ||
 			(propertyName == TimeZonePropertyName))
 		{
-			_ = this.TryRegisterMonitoringBoardVersioning();
+			this.TryRegisterMonitoringBoardVersioning();
 		}
 	}
 
@@ -462,7 +460,7 @@ public sealed class SunriseSunsetProvider : ExecutableNode, IProcessingNodeRuleS
 		// The signal is stamped with the run's start date, but the value is always computed for
 		// today's date from DateTimeProvider, not for that start date.
 		SignalValue output = new SignalValue(context.StartDate, GetValue());
-		context.Diagnostics.WriteResult(output, pushed: true);
+		context.Diagnostics.WriteResult(output, true);
 		await NodeRunner.PushValuesToAllOutputsAsync(output, context.Diagnostics, cancellationToken);
 	}
 

@@ -12,4 +12,8 @@ public enum ZapsiDataType : byte
     AnalogFile = 0,
     [ImageName("Enum_ZapsiDataType_DigitalFile")]
     DigitalFile = 1,
+    /// <summary>The name the connectors use for AnalogFile.</summary>
+    Analog = AnalogFile,
+    /// <summary>The name the connectors use for DigitalFile.</summary>
+    Digital = DigitalFile,
 }

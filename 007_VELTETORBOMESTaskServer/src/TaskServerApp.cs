@@ -210,8 +210,11 @@ public class TaskServerApp : TaskServerServiceImpl
                 var waitTime = DbWaitTimeout.ToTimeSpanExpression();
                 var message = $"Unable to establish a connection to the database. Retrying in {waitTime} ... ";
 
-                // Only way how to safely InstallService
-                EventLog.WriteEntry("BOMES-TaskServer", message, EventLogEntryType.Error);
+                // Only way how to safely InstallService; the event log exists on Windows only.
+                if (OperatingSystem.IsWindows())
+                {
+                    EventLog.WriteEntry("BOMES-TaskServer", message, EventLogEntryType.Error);
+                }
                 Logger.LogError(ex, message);
 
                 done = false;

@@ -1,10 +1,8 @@
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persistent.Interoperability.DataView;
-using VELTETOR.BOMES.Tools.Automation;
 using VELTETOR.Data;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
-using VELTETOR.Enterprise.BusinessModelling.SystemService;
 using VELTETOR.Enterprise.BusinessModelling.TaskServer;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl;
 using VELTETOR.Enterprise.Xpo;
@@ -61,7 +59,7 @@ namespace VELTETOR.BOMES.Tools.DatabaseBuilder
             ImportStoredViewsFromEmbeddedResource(assembly, "StoredComponents");
             WriteSeparator();
 
-            ImportReportsFromEmbeddedResource(assembly, "Reports.xlsx");
+            ImportReportsFromEmbeddedResource(assembly, "Reports.xlsx", "Reports");
             WriteSeparator();
 
             ImportDataFromEmbeddedResource(assembly, "InitData_General.xlsx");
@@ -121,10 +119,10 @@ namespace VELTETOR.BOMES.Tools.DatabaseBuilder
             ImportStoredViewsFromEmbeddedResource(assembly, "StoredComponents", true);
             WriteSeparator();
 
-            ImportReportsFromEmbeddedResource(assembly, "Reports.xlsx", iscOverwriteExisting: true);
+            ImportReportsFromEmbeddedResource(assembly, "Reports.xlsx", "Reports", forceSystemObjects: true);
             WriteSeparator();
 
-            ImportDataFromEmbeddedResource(assembly, "SystemData_General.xlsx", overwriteExistingRows: true);
+            ImportDataFromEmbeddedResource(assembly, "SystemData_General.xlsx", forceSystemObjects: true);
             WriteSeparator();
         }
 

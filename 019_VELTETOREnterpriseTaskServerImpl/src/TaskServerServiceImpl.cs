@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using VELTETOR.Data;
-using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Configuration;
 using VELTETOR.Enterprise.Persistent.Impl;

@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.OData;
 using Microsoft.OData.Edm;
+using VELTETOR.Enterprise.WebAPI.OData;
 using VELTETOR.Enterprise.WebAPI.OData.Builders;
 using VELTETOR.Enterprise.WebAPI.OData.Serialization;
 using VELTETOR.Utils;

@@ -1,4 +1,3 @@
-using DevExpress.Data.Utils;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Xpo;
 using DevExpress.Xpo;
@@ -51,7 +50,7 @@ namespace VELTETOR.Enterprise
 
             services.AddOData();
             services.AddODataQueryFilter(new OptimizedEnableQueryAttribute());
-            SessionOptions.SetCustomValidationExceptionProducer<SimpleValidationException>((rulesetValidationResult) =>
+            Xpo.SessionOptions.SetCustomValidationExceptionProducer<SimpleValidationException>((rulesetValidationResult) =>
             {
                 return new SimpleValidationException(rulesetValidationResult);
             });
@@ -74,9 +73,9 @@ namespace VELTETOR.Enterprise
             services.AddSingleton<IObjectModelValidator, ModelValidator>();
 
             services.AddControllersWithViews(options => {
-                // Conventional MVC routing is used here, while OData routing is mapped separately
-                // in MapElrivioOData.
-                options.EnableEndpointRouting = false;
+                // Endpoint routing: the host maps the controllers and the OData route through
+                // MapElrivioOData inside UseEndpoints.
+                options.EnableEndpointRouting = true;
                 options.Conventions.Add(new GenericControllerRouteConvention(pluralizationService));
             }).ConfigureApplicationPartManager(m =>
               {

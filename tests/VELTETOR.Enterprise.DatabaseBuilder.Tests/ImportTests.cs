@@ -1,5 +1,6 @@
 using DevExpress.Spreadsheet;
 using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport;
 using VELTETOR.Enterprise.Persistent.Impl.Security.ModelSerializer;
 using VELTETOR.Enterprise.Persistent.Impl.UI.Serializers;
 using VELTETOR.Enterprise.Persistent.Impl.UI.StoredObjectsInMemory;
@@ -37,7 +38,7 @@ public class ImportTests
         using var database = new TestDatabase(inMemory: true);
         var builder = new AppDataBuilder(database.Factory);
         builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
-        var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), database.Name)).FullName;
+        var directory = database.Files;
 
         builder.ImportDataFromFile(WriteWorkbook(directory, "data.xlsx",
             ("DocumentType", new[] { new[] { "IdOriginal", "Code", "Name" }, new[] { "dt1", "INV", "Invoice" } }),
@@ -68,7 +69,7 @@ public class ImportTests
         using var database = new TestDatabase(inMemory: true);
         var builder = new AppDataBuilder(database.Factory);
         builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
-        var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), database.Name)).FullName, "010_DocumentType.csv");
+        var path = Path.Combine(database.Files, "010_DocumentType.csv");
 
         File.WriteAllText(path, "IdOriginal;Code;Name\ndt1;INV;Invoice\ndt2;ORD;Order\n");
         builder.ImportDataFromCsvFile(path);
@@ -90,7 +91,7 @@ public class ImportTests
         using var database = new TestDatabase(inMemory: true);
         var builder = new AppDataBuilder(database.Factory);
         builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
-        var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), database.Name)).FullName, "Roles.xml");
+        var path = Path.Combine(database.Files, "Roles.xml");
         var viewer = new SerializableRole { Code = "VIEWER", Name = "Viewer", IdOriginal = "viewer", IsSystemObject = true };
         viewer.PermissionTypes.Add(new SerializablePermissionType { TargetType = typeof(DocumentType).FullName, ReadState = ElrivioPermissionState.Allow });
         new PermissionPolicySerializer().Serialize(new[] { viewer, new SerializableRole { Code = "LOCAL", Name = "Local" } }, path);
@@ -115,7 +116,7 @@ public class ImportTests
         using var database = new TestDatabase(inMemory: true);
         var builder = new AppDataBuilder(database.Factory);
         builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
-        var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), database.Name)).FullName;
+        var directory = database.Files;
         File.WriteAllText(Path.Combine(directory, "view.json"), StoredObjectSerializer.ToJsonObject(new StoredViewData
         {
             Name = "Invoices", IsSystemObject = true, TargetType = BusinessModelType.Get(typeof(DocumentType)),
@@ -138,5 +139,37 @@ public class ImportTests
         Assert.Contains("IsNull([Code])", view.Data);
         var dashboard = Assert.Single(unitOfWork.Query<DashboardData>());
         Assert.Equal(("Overview", "<Dashboard />"), (dashboard.Name, dashboard.Content));
+    }
+
+    /// <summary>
+    /// WorkbookExporter writes the import template of the model: one sheet per class, the classes it
+    /// references first, headed by the writable persistent members; filled in, ImportDataFromFile reads it.
+    /// </summary>
+    [Fact]
+    public void WorkbookExporterWritesTheImportTemplate()
+    {
+        using var database = new TestDatabase(inMemory: true);
+        var builder = new AppDataBuilder(database.Factory);
+        builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
+        var exporter = new WorkbookExporter(database.Factory.GetDataLayer().Dictionary);
+        exporter.ExportedNamespaces.Add(typeof(Document).FullName!);
+
+        using var workbook = exporter.Export();
+
+        var sheets = workbook.Worksheets.Select(x => x.Name).ToList();
+        Assert.InRange(sheets.IndexOf("DocumentType"), 0, sheets.IndexOf("Document") - 1);
+        var sheet = workbook.Worksheets.Single(x => x.Name == "DocumentType");
+        var header = Enumerable.Range(0, sheet.GetDataRange().ColumnCount).Select(i => sheet[0, i].Value.ToString()).ToList();
+        Assert.Subset(header.ToHashSet(), new HashSet<string> { "IdOriginal", "Code", "Name" });
+        Assert.DoesNotContain("Id", header);
+        Assert.DoesNotContain("GCRecord", header);
+        foreach (var (column, value) in new[] { ("IdOriginal", "dt1"), ("Code", "INV"), ("Name", "Invoice") })
+            sheet[1, header.IndexOf(column)].Value = value;
+        var path = Path.Combine(database.Files, "template.xlsx");
+        workbook.SaveDocument(path, DocumentFormat.Xlsx);
+        builder.ImportDataFromFile(path);
+
+        using var unitOfWork = database.Factory.CreateUnitOfWork();
+        Assert.Equal("Invoice", Assert.Single(unitOfWork.Query<DocumentType>()).Name);
     }
 }

@@ -132,11 +132,16 @@ public sealed class TestDatabase : IDisposable
 
     public string Name { get; }
 
+    /// <summary>A directory for the test's input files, deleted on dispose.</summary>
+    public string Files => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Name)).FullName;
+
     public IUnitOfWorkFactory Factory { get; }
 
     public void Dispose()
     {
         File.Delete(Path.Combine(Path.GetTempPath(), Name + ".xml"));
+        if (Directory.Exists(Path.Combine(Path.GetTempPath(), Name)))
+            Directory.Delete(Path.Combine(Path.GetTempPath(), Name), true);
         NpgsqlConnection.ClearAllPools();
         using var connection = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=postgres");
         connection.Open();

@@ -1,13 +1,11 @@
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persistent.Connectors;
 using VELTETOR.BOMES.Persistent.FactoryData;
-using VELTETOR.BOMES.Persistent.EmitterImpl;
 using VELTETOR.Ecdac;
 using VELTETOR.Ecdac.Logging;
 using VELTETOR.Utils.Logging;
 using Microsoft.Extensions.Logging;
 using System.Collections.Concurrent;
-using VELTETOR.BOMES.Persistent.EmitterImpl.Storage;
 
 namespace VELTETOR.BOMES.Interoperability.BomesConnector.IEC104
 {
@@ -32,7 +30,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.IEC104
 
         public IEC104Parameters Parameters { get; }
 
-        private IEC104Device? Device { get; set; }
+        private VELTETOR.Ecdac.IEC104Device? Device { get; set; }
 
         private ConcurrentDictionary<int, ListenerInfo> SubscribedListeners { get; } = new ConcurrentDictionary<int, ListenerInfo>();
 

@@ -9,7 +9,7 @@ using VELTETOR.BOMES.Persistent.Connectors;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Logging;
 using MQTTnet;
-using MQTTnet.Client;
+using FactoryData = VELTETOR.BOMES.Persistent.FactoryData;
 using MQTTnet.Extensions.ManagedClient;
 using MQTTnet.Protocol;
 using Microsoft.Extensions.Logging;
@@ -143,7 +143,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.MQTT
                 return;
             }
 
-            var factory = new MqttFactory();
+            var factory = new MqttClientFactory();
             MQTTClient = factory.CreateManagedMqttClient();
             // The handler is attached before StartAsync so that messages arriving right after the
             // connection are not lost.
@@ -190,14 +190,14 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.MQTT
                         {
                             // "ws://host:port"
                             clientOptions = new MqttClientOptionsBuilder()
-                                            .WithWebSocketServer(UrlWebSocket.ToString())
+                                            .WithWebSocketServer(o => o.WithUri(UrlWebSocket.ToString()))
                                             .WithClientId($"ESClient({clientRnd})")
                                             .Build();
                         }
                         else
                         {
                             clientOptions = new MqttClientOptionsBuilder()
-                                            .WithWebSocketServer($"ws://{Parameters.Host}:{Parameters.Port}")
+                                            .WithWebSocketServer(o => o.WithUri($"ws://{Parameters.Host}:{Parameters.Port}"))
                                             .WithClientId($"ESClient({clientRnd})")
                                             .Build();
                         }
@@ -224,7 +224,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.MQTT
                 msg.AppendLine("### RECEIVED MQTT MESSAGE ###");
                 msg.AppendLine($"+ ClientId = {e.ClientId} ContextKeyDevice = {this.Parameters.DeviceId}");
                 msg.AppendLine($"+ Topic = {e.ApplicationMessage.Topic}");
-                msg.AppendLine($"+ Payload = {System.Text.Encoding.UTF8.GetString(e.ApplicationMessage.Payload)}");
+                msg.AppendLine($"+ Payload = {e.ApplicationMessage.ConvertPayloadToString()}");
                 this.Logger.LogDebug(msg.ToString());
             }
 

@@ -1,4 +1,4 @@
-using MQTTnet.Client;
+using MQTTnet;
 using System.Text;
 
 namespace VELTETOR.BOMES.Interoperability.BomesConnector.MQTT;

@@ -1,6 +1,5 @@
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persistent.Connectors;
-using VELTETOR.BOMES.Persistent.Core.DataCollection;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.Utils;
 using MTConnect.Observations;

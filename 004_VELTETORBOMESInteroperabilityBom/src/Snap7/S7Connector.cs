@@ -199,19 +199,19 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snap7
         {
             switch (fieldType)
             {
-                case Snap7FieldType.UInt8:
+                case Snap7FieldType.USInt:
                     {
                         return 1;
                     }
-                case Snap7FieldType.UInt16:
+                case Snap7FieldType.UInt:
                     {
                         return 2;
                     }
-                case Snap7FieldType.UInt32:
+                case Snap7FieldType.UDInt:
                     {
                         return 4;
                     }
-                case Snap7FieldType.UInt64:
+                case Snap7FieldType.ULInt:
                     {
                         return 8;
                     }
@@ -233,29 +233,29 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snap7
                         return 8;
                     }
 
-                case Snap7FieldType.Int8:
+                case Snap7FieldType.SInt:
                     {
                         return 1;
                     }
-                case Snap7FieldType.Int16:
+                case Snap7FieldType.Int:
                     {
                         return 2;
                     }
-                case Snap7FieldType.Int32:
+                case Snap7FieldType.DInt:
                     {
                         return 4;
                     }
-                case Snap7FieldType.Int64:
+                case Snap7FieldType.LInt:
                     {
                         return 8;
                     }
 
-                case Snap7FieldType.Single:
+                case Snap7FieldType.Real:
                     {
                         return 4;
                     }
 
-                case Snap7FieldType.Double:
+                case Snap7FieldType.LReal:
                     {
                         return 8;
                     }
@@ -276,22 +276,22 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snap7
 
             switch (fieldType)
             {
-                case Snap7FieldType.UInt8:
+                case Snap7FieldType.USInt:
                     {
                         rawValue = (double)S7.GetByteAt(buffer, offset);
                         break;
                     }
-                case Snap7FieldType.UInt16:
+                case Snap7FieldType.UInt:
                     {
                         rawValue = (double)S7.GetWordAt(buffer, offset);
                         break;
                     }
-                case Snap7FieldType.UInt32:
+                case Snap7FieldType.UDInt:
                     {
                         rawValue = (double)S7.GetDWordAt(buffer, offset);
                         break;
                     }
-                case Snap7FieldType.UInt64:
+                case Snap7FieldType.ULInt:
                     {
                         rawValue = (double)S7.GetLWordAt(buffer, offset);
                         break;
@@ -318,34 +318,34 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snap7
                         break;
                     }
 
-                case Snap7FieldType.Int8:
+                case Snap7FieldType.SInt:
                     {
                         rawValue = S7.GetSIntAt(buffer, offset);
                         break;
                     }
-                case Snap7FieldType.Int16:
+                case Snap7FieldType.Int:
                     {
                         rawValue = (double)S7.GetIntAt(buffer, offset);
                         break;
                     }
-                case Snap7FieldType.Int32:
+                case Snap7FieldType.DInt:
                     {
                         rawValue = (double)S7.GetDIntAt(buffer, offset);
                         break;
                     }
-                case Snap7FieldType.Int64:
+                case Snap7FieldType.LInt:
                     {
                         rawValue = (double)S7.GetLIntAt(buffer, offset);
                         break;
                     }
 
-                case Snap7FieldType.Single:
+                case Snap7FieldType.Real:
                     {
                         rawValue = (double)S7.GetRealAt(buffer, offset);
                         break;
                     }
 
-                case Snap7FieldType.Double:
+                case Snap7FieldType.LReal:
                     {
                         rawValue = (double)S7.GetLRealAt(buffer, offset);
                         break;

@@ -46,8 +46,8 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snmp
         {
             return snmpVersion switch
             {
-                SnmpVersion.Ver1 => VersionCode.V1,
-                SnmpVersion.Ver2 => VersionCode.V2,
+                SnmpVersion.V1 => VersionCode.V1,
+                SnmpVersion.V2 => VersionCode.V2,
                 _ => throw ElrivioNotSupportedException.Create(snmpVersion),
             };
         }

@@ -46,7 +46,7 @@ public class ZapsiClient : IDisposable
 
     #region Private Methods
 
-    private string CreateRequestUriString(string fileName) => this.DeviceUri.AbsoluteUri + "/log/" + fileName;
+    private string CreateRequestUriString(string fileName) => this.DeviceUri.AbsoluteUri.TrimEnd('/') + "/log/" + fileName;
 
     #endregion
 

@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 
-using VELTETOR.BOMES.Persistent.FactoryData.Connectors.MTConnect;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.BOMES.Persistent.FactoryData.Storage;
 

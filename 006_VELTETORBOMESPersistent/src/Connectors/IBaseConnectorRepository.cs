@@ -6,10 +6,10 @@ namespace VELTETOR.BOMES.Persistent.Connectors;
 /// </summary>
 public interface IBaseConnectorRepository<DeviceParameters, Connector>
 {
-    public Connector GetConnector(DeviceParameters device);
-    public void UpdateConnectors(DeviceParameters device);
-    public void CleanConnectors(DeviceParameters device);
-    public Task<bool> PingAsync(DeviceParameters device);
+    public Connector GetConnector(DeviceParameters parameters);
+    public void UpdateConnectors(DeviceParameters parameters);
+    public void CleanConnectors(DeviceParameters parameters);
+    public Task<bool> PingAsync(DeviceParameters parameters);
     public void CleanAllConnectors();
     /// <summary>
     /// Releases connectors for devices that are not used by any of the given nodes.

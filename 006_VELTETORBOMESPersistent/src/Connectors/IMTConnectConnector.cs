@@ -9,6 +9,6 @@ public interface IMTConnectConnector : IDeviceConnector<MTConnectParameters>, ID
     Task<SortedList<DateTime, ISignalValue>> ReadAsync(MTConnectDataItemCategory category,
         MTConnectDataItemPropery property,
         string propertyValue,
-        DataSourceAvailabilityManager manager,
+        DataSourceAvailabilityManager availabilityManager,
         CancellationToken cancellationToken = default);
 }

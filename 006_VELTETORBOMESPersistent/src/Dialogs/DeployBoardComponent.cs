@@ -5,8 +5,6 @@ using DevExpress.Persistent.Base;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent.FactoryData;
-using VELTETOR.BOMES.Persistent.FactoryData.Setup;
-using VELTETOR.BOMES.Persistent.Misc;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.General;
 

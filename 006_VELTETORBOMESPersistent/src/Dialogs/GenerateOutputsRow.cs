@@ -8,17 +8,14 @@ using DevExpress.Persistent.Base;
 using DevExpress.Xpo;
 
 using VELTETOR.BOMES.Persistent.FactoryData;
-using VELTETOR.BOMES.Persistent.Misc;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using DevExpress.Data.Filtering;
 using VELTETOR.Utils;
 using VELTETOR.Enterprise.Xpo.DB;
-using VELTETOR.BOMES.Persistent.FactoryData.Signals;
 using VELTETOR.BOMES.Persistent.Localization;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils.Logging;
-using VELTETOR.Utils.Xpo;
 
 namespace VELTETOR.BOMES.Persistent.Dialogs
 {

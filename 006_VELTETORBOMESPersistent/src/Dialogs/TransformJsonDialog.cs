@@ -7,6 +7,7 @@ using DevExpress.ExpressApp.Editors;
 using VELTETOR.BOMES.Persistent.FactoryData.Json;
 
 using ComponentType = VELTETOR.BOMES.Persistent.FactoryData.Json.ComponentType;
+using JsonProperty = VELTETOR.BOMES.Persistent.FactoryData.Json.JsonProperty;
 
 namespace VELTETOR.BOMES.Persistent.Dialogs {
 

@@ -9,9 +9,9 @@ namespace VELTETOR.BOMES.Persistent.FactoryData
     public class BrokenBoardRule
     {
         public IDiagramPersistentObject AffectedDiagramPersistentObject { get; private set; }
-        public BrokenBoardRule(IDiagramPersistentObject affectedDiagramPersistentObject, string message)
+        public BrokenBoardRule(IDiagramPersistentObject item, string message)
         {
-            AffectedDiagramPersistentObject = affectedDiagramPersistentObject;
+            AffectedDiagramPersistentObject = item;
             Message = message;
         }
 

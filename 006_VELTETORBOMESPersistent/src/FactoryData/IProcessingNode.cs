@@ -1,7 +1,6 @@
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.DevExpress.Xpo;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils.Metadata;
 

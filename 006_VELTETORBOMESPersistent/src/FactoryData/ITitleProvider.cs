@@ -8,6 +8,7 @@ namespace VELTETOR.BOMES.Persistent.FactoryData
 
         string ComposeTitle();
 
+#if !NETFRAMEWORK
         /// <summary>
         /// A nonblank Name overrides the composed title; ComposeTitle runs only when Name is null
         /// or whitespace.
@@ -20,5 +21,21 @@ namespace VELTETOR.BOMES.Persistent.FactoryData
             }
             return ComposeTitle();
         }
+#endif
     }
+
+#if NETFRAMEWORK
+    // .NET Framework has no default interface members: GetTitle is an extension there.
+    public static class ITitleProviderExtension
+    {
+        public static string GetTitle(this ITitleProvider titleProvider)
+        {
+            if (!string.IsNullOrWhiteSpace(titleProvider.Name))
+            {
+                return titleProvider.Name;
+            }
+            return titleProvider.ComposeTitle();
+        }
+    }
+#endif
 }

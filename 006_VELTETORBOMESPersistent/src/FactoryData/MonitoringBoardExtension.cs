@@ -1,11 +1,8 @@
-using VELTETOR.BOMES.Persistent.FactoryData.Attributes;
-using VELTETOR.BOMES.Persistent.FactoryData.DTOs.Messages;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.DB;
 using VELTETOR.Utils;
-using VELTETOR.Utils.DB;
 using VELTETOR.Utils.Exceptions;
 using VELTETOR.Utils.Metadata;
 using System.Text;
@@ -14,7 +11,6 @@ using DevExpress.Data.Filtering;
 using DevExpress.Xpo.DB;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.BOMES.Persistent.FactoryData.Persistent;
 
 
 namespace VELTETOR.BOMES.Persistent.FactoryData;
@@ -207,8 +203,7 @@ public static class MonitoringBoardExtension
         newFlow.ProcessingFlowOutput.OutputFromNode = (ProcessingNode)outputNode;
         newFlow.ProcessingFlowInput.InputToNode = (ProcessingNode)inputNode;
 
-        // Cascade management is off here because the flow is not yet part of any saved graph.
-        newFlow.SetFlowType(preferredFlowType, allowCascadeManagement: false);
+        newFlow.SetFlowType(preferredFlowType);
         
         processingFlow = newFlow;
         

@@ -1,6 +1,7 @@
 namespace VELTETOR.BOMES.Persistent.FactoryData;
 /// <summary>
-/// InternalServerError is set to 500 explicitly; the other members count up from 0.
+/// InternalServerError is set to 500 explicitly; the other members count up from 0. Success and
+/// ProcessingError are the names the task server uses for Successful and InternalServerError.
 /// </summary>
 public enum MonitoringBoardTransitionResultType
 {
@@ -9,4 +10,6 @@ public enum MonitoringBoardTransitionResultType
     InTransition,
     NotFound,
     InternalServerError = 500,
+    Success = Successful,
+    ProcessingError = InternalServerError,
 }

@@ -1,5 +1,4 @@
 using DevExpress.Xpo;
-using VELTETOR.BOMES.Base.Xpo.QueryExtensions;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;

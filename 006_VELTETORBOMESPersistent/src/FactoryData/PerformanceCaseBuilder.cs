@@ -1,6 +1,5 @@
 using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent;
-using VELTETOR.BOMES.Persistent.FactoryData.ModelCreation;
 using VELTETOR.Enterprise.Xpo;
 using System;
 using VELTETOR.Enterprise;

@@ -1,6 +1,5 @@
 using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
-using VELTETOR.BOMES.Properties;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
@@ -99,7 +98,7 @@ public static class SignalStorageDelayedPushProcessor
 								// Only inserts are pushed, and for a duplicate timestamp the later
 								// request wins. All requests in the group are still marked
 								// processed on success.
-								if (request.MetricModification?.Type == ModificationType.Insert)
+								if (request.MetricModification?.Type == MetricModificationType.Insert)
 								{
 									storageData[request.MetricModification.Timestamp] = new SignalValue(request.MetricModification.Timestamp, request.MetricModification.Value);
 								}

@@ -17,5 +17,15 @@ public enum MonitoringBoardOperation {
 	/// <summary>
 	/// Pause monitoring.
 	/// </summary>
-	Pause
+	Pause,
+
+	/// <summary>
+	/// Switch the board diagnostics on.
+	/// </summary>
+	EnableDiagnostic,
+
+	/// <summary>
+	/// Switch the board diagnostics off.
+	/// </summary>
+	DisableDiagnostic
 }

@@ -1,32 +1,19 @@
 using System.Collections.Generic;
 namespace VELTETOR.BOMES.Persistent.Model;
 
-using VELTETOR.Enterprise.Base.Enums;
 using VELTETOR.Enterprise.Xpo.Base;
 using VELTETOR.Enterprise.Xpo.Model.Core;
-using VELTETOR.Enterprise.Xpo.Model.Metadata;
-using VELTETOR.Enterprise.Xpo.Types;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
 using DevExpress.Xpo.DB;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Data.Filtering;
 using DevExpress.Data;
-using DevExpress.Data.Utils.ServiceModel;
 using System.ComponentModel;
-using L = DevExpress.Persistent.Base.Localization;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using VELTETOR.Enterprise.Xpo.Events;
-using VELTETOR.CustomYielding;
-using VELTETOR.LockManager;
 using System.Runtime.ExceptionServices;
-using VELTETOR.Enterprise.Persistent.Impl.Helper;
-using VELTETOR.Enterprise.Xpo.Exceptions;
-using VELTETOR.Enterprise.Xpo.Helper;
-using VELTETOR.Localization.Model.Meta;
-using VELTETOR.Enterprise.Base.Structures.Meta;
 using System.ComponentModel.DataAnnotations;
 using System.Collections;
 
@@ -195,7 +182,7 @@ public static class ModelInitializer
         entities.Add(typeof(SqlReader));
         entities.Add(typeof(StoredFunction));
         entities.Add(typeof(SunriseSunsetProvider));
-        entities.Add(typeof(TimeZone));
+        entities.Add(typeof(Persistent.TimeZone));
         entities.Add(typeof(User));
         entities.Add(typeof(ZapsiDevice));
         entities.Add(typeof(ZapsiReader));
@@ -346,7 +333,7 @@ public static class ModelInitializer
         SqlReader.RegisterEntity(builder);
         StoredFunction.RegisterEntity(builder);
         SunriseSunsetProvider.RegisterEntity(builder);
-        TimeZone.RegisterEntity(builder);
+        Persistent.TimeZone.RegisterEntity(builder);
         User.RegisterEntity(builder);
         ZapsiDevice.RegisterEntity(builder);
         ZapsiReader.RegisterEntity(builder);

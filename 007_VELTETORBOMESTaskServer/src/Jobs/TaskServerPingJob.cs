@@ -21,7 +21,7 @@ namespace VELTETOR.BOMES.TaskServer.Jobs
                 {
                     await TaskServerToMqttMessageMapping.RunningNodesCountResponseAsync(new MqttMessageArgs(
                         TaskServerServiceImpl.UnitOfWorkFactory,
-                        TaskServerApp.Instance.Mqtt4TaskServer.MqttServer));
+                        TaskServerApp.Instance.Mqtt4TaskServer.MqttServer, null));
                 }
             }
             catch (Exception ex)

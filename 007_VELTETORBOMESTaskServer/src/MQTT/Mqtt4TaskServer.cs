@@ -22,7 +22,7 @@ public class Mqtt4TaskServer
 
     public MqttServer MqttServer { get; private set; }
 
-    public MqttFactory MqttFactory { get; private set; }
+    public MqttServerFactory MqttFactory { get; private set; }
 
     public IUnitOfWorkFactory UnitOfWorkFactory { get; }
 
@@ -74,7 +74,7 @@ public class Mqtt4TaskServer
 			optionsBuilder = optionsBuilder
 				.WithDefaultEndpointPort(configuration.MqttBrokerPort);
 
-			this.MqttFactory = new MqttFactory();
+			this.MqttFactory = new MqttServerFactory();
 			this.MqttServer = this.MqttFactory.CreateMqttServer(optionsBuilder.Build());
 			this.MqttServer.ValidatingConnectionAsync += this.MqttService_ValidatingConnectionAsync;
 			this.MqttServer.ClientSubscribedTopicAsync += this.MqttService_ClientSubscribedTopicAsync;

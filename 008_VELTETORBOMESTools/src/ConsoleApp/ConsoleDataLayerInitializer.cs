@@ -1,7 +1,6 @@
 using DevExpress.ExpressApp.DC;
 using VELTETOR.Enterprise.Persistent;
 using VELTETOR.Enterprise.UniversalConsole.Commands;
-using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.UniversalConsole;
 using DevExpress.Data.Filtering;
@@ -11,7 +10,9 @@ using DevExpress.ExpressApp.Xpo;
 using DevExpress.Xpo;
 using System;
 using VELTETOR.BOMES.Tools.ConsoleApp.Commands.Database;
+#if NETFRAMEWORK
 using VELTETOR.BOMES.Tools.ConsoleApp.Commands.Xaf;
+#endif
 
 namespace VELTETOR.BOMES.Tools.ConsoleApp
 {
@@ -38,10 +39,12 @@ namespace VELTETOR.BOMES.Tools.ConsoleApp
         /// </summary>
         private readonly Type[] CommandsWithSchemaChangesByXpoDataLayer =
         [
+#if NETFRAMEWORK
             typeof(FinalizeXafWinApplicationCommand),
+            typeof(UpdateModuleInfoWinCommand),
+#endif
             typeof(RecreateDatabaseCommand),
-            typeof(UpgradeDatabaseCommand),
-            typeof(UpdateModuleInfoWinCommand)
+            typeof(UpgradeDatabaseCommand)
         ];
     }
 }

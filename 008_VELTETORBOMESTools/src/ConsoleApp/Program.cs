@@ -18,7 +18,6 @@ using MQTTnet.Protocol;
 using VELTETOR.UniversalConsole;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
-using VELTETOR.Enterprise.Xaf;
 using System;
 using VELTETOR.Utils.Configuration;
 using VELTETOR.BOMES.Persistent;

@@ -4,6 +4,8 @@ using System.Data;
 using System.Collections.Generic;
 using DevExpress.Spreadsheet;
 using DevExpress.Xpo.Metadata;
+using DevExpress.Xpo.Metadata.Helpers;
+using VELTETOR.Enterprise.BusinessModelling.Attributes;
 
 namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport
 {
@@ -30,10 +32,29 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport
             ExcludedTypes.Add(typeof(BusinessModelling.SystemLog));
         }
 
+        /// <summary>
+        /// Writes the template: one sheet per class in the order of the chain, named as the importer looks
+        /// it up (import alias or type name), whose first row names the writable persistent members.
+        /// </summary>
         public Workbook Export()
         {
             InitClassInfoChain();
             Workbook workbook = new Workbook();
+            int index = 0;
+            foreach (var classInfo in ClassInfoChain)
+            {
+                // a new workbook already holds one empty sheet, which takes the first class
+                Worksheet worksheet = index++ == 0 ? workbook.Worksheets[0] : workbook.Worksheets.Add();
+                worksheet.Name = (classInfo.FindAttributeInfo(typeof(ImportAliasAttribute)) as ImportAliasAttribute)?.Alias ?? classInfo.ClassType.Name;
+                string[] columns = classInfo.PersistentProperties.OfType<XPMemberInfo>()
+                                            .Where(i => !i.IsKey && !i.IsReadOnly && i is not ServiceField)
+                                            .Select(i => i.Name)
+                                            .ToArray();
+                for (int i = 0; i < columns.Length; i++)
+                {
+                    worksheet[0, i].Value = columns[i];
+                }
+            }
             return workbook;
         }
 

@@ -135,6 +135,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .IsNotifiable(true)
                 .IsAuditable(true);
 
+            entityBuilder.Property<int>(OrderIndexPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.OrderIndex).Setter((obj, value) => obj.OrderIndex = value).IsAuditable(true).IsNotifiable(true);
+
             entityBuilder.Property<string>(ObjectLastUpdateAuthorNamePropertyName)
                 .Getter(x => x.ObjectLastUpdateAuthorName)
                 .Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value)

@@ -270,6 +270,16 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #endregion
 
+        #region OrderIndex
+
+        public int OrderIndex
+        {
+            get => orderIndex;
+            set => SetPropertyValue(nameof(OrderIndex), ref orderIndex, value);
+        }
+
+        #endregion
+
         #region IsSystemObject
 
         [DevExpress.Persistent.Base.ImmediatePostData()]

@@ -87,6 +87,9 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const string NamePropertyName = nameof(Name);
         public const int NamePropertySize = 255;
 
+        private int orderIndex;
+        public const string OrderIndexPropertyName = nameof(OrderIndex);
+
         private string objectLastUpdateAuthorName = string.Empty;
         public const string ObjectLastUpdateAuthorNamePropertyName = nameof(ObjectLastUpdateAuthorName);
         public const int ObjectLastUpdateAuthorNamePropertySize = 100;

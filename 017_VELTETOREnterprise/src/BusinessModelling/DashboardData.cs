@@ -399,6 +399,14 @@ public sealed class DashboardData : ElrivioBaseObject, IElrivioDashboardData
 		set => SetPropertyValue(VisibilityModePropertyName, ref visibilityMode, value);
 	}
 
+	private int orderIndex;
+	public const string OrderIndexPropertyName = "OrderIndex";
+	public int OrderIndex
+	{
+		get => orderIndex;
+		set => SetPropertyValue(OrderIndexPropertyName, ref orderIndex, value);
+	}
+
 	[ModelDefault("AllowEdit", "False")]
 	[ModelDefault("DisplayFormat", "#,0.##")]
 	[ModelDefault("EditMask", "")]
@@ -588,6 +596,7 @@ public sealed class DashboardData : ElrivioBaseObject, IElrivioDashboardData
 				.Setter((obj, value) => obj.VisibilityMode = value)
 				.IsAuditable(true)
 				.IsNotifiable(false);
+		entity.Property<int>(OrderIndexPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.OrderIndex).Setter((obj, value) => obj.OrderIndex = value).IsAuditable(true).IsNotifiable(false);
 	}
      
 	#region Tags

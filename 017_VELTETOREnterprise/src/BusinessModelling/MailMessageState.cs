@@ -21,6 +21,14 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ImageName("Enum_MailMessageState_LastSendingFailed")]
         LastSendingFailed = 4,
         [ImageName("Enum_MailMessageState_CanceledByUser")]
-        CanceledByUser = 5
+        CanceledByUser = 5,
+
+        /// <summary>
+        /// Other names of the values above.
+        /// </summary>
+        Idle = Draft,
+        RetryPending = Waiting,
+        Error = LastSendingFailed,
+        Cancel = CanceledByUser
     }
 }

@@ -43,7 +43,7 @@ namespace VELTETOR.Enterprise.TaskServer.Impl.Jobs
 
                     // The duration is rounded up by TimeSpanUtils.Ceiling before it is written to
                     // the log.
-                    TimeSpan duration = TimeSpanUtils.Ceiling(DateTimeProvider.UtcNow - startUtc);
+                    TimeSpan duration = TimeSpanUtils.Ceiling(DateTimeProvider.UtcNow - startUtc, TimeSpanRoundSegments.Seconds);
 
                     Logger.LogInformation(ElrivioLogSections.SECURITY, $"LDAP Users synchronization execution completed. Duration: {duration.ToTimeSpanExpression()}");
                 }

@@ -36,7 +36,7 @@ namespace VELTETOR.Enterprise.TaskServer.Impl.Jobs
         /// </summary>
         private static Dictionary<string, Type>? _allJobTypes = null;
 
-        public static bool ScheduledJobsFromDatabase { get; set; } = default;
+        public static bool ScheduledJobsFromDatabase { get => TaskServerServiceImpl.JobsAreConfiguredOnlyFromDatabase; set => TaskServerServiceImpl.JobsAreConfiguredOnlyFromDatabase = value; }
 
         /// <summary>
         /// The schedulers are created lazily and shared by every run, because ExecuteCoreAsync is

@@ -10,11 +10,6 @@ public class ClearSchemaCommand : DataLayerCommand
     #region Public Properties
 
     public override string Description => "Clear database schema. Empty database will remain. Works only with MSSQL provider!!!";
-    /// <summary>
-    /// The data layer is not initialized here, so UnitOfWorkFactory depends on ConsoleDataLayer
-    /// having been filled elsewhere.
-    /// </summary>
-    public override bool RequiresDataLayerInitialization => false;
     public override bool UsesConnectionString => true;
 
     #endregion Public Properties

@@ -16,7 +16,7 @@ public class DeleteDataCommand : DataLayerCommand
 
     public DeleteDataCommand()
     {
-        AddRequiredOption("Type:", "Type of the object to be deleted", x => Type = x);
+        AddRequiredOption("Type", "Type of the object to be deleted", x => Type = x);
     }
 
     #endregion Public Constructors

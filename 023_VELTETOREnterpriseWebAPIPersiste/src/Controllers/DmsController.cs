@@ -14,7 +14,6 @@ using VELTETOR.Enterprise.WebAPI.Persistent.DataTransferObjects;
 using VELTETOR.Utils;
 using VELTETOR.Enterprise.BusinessModelling.DMS;
 using VELTETOR.Enterprise.DMS;
-using VELTETOR.Enterprise.Persistent.BaseImpl;
 using VELTETOR.Enterprise.WebAPI.Persistent.Helpers;
 
 namespace VELTETOR.Enterprise.WebAPI.Persistent.Controllers
@@ -51,8 +50,8 @@ namespace VELTETOR.Enterprise.WebAPI.Persistent.Controllers
             //validation
             var validationDelegate = (POSTDocumentParameters inputParameters) =>
             {
-                var ownerId = inputParameters.Form.GetValue(nameof(Document.OwnerId));
-                var ownerTypeName = inputParameters.Form.GetValue(nameof(Document.OwnerType));
+                var ownerId = inputParameters.Form.GetValue(nameof(LinkDocumentsRequest.OwnerId));
+                var ownerTypeName = inputParameters.Form.GetValue(nameof(LinkDocumentsRequest.OwnerType));
                 bool hasOwner = !String.IsNullOrWhiteSpace(ownerId);
                 if (hasOwner)
                 {
@@ -401,7 +400,7 @@ namespace VELTETOR.Enterprise.WebAPI.Persistent.Controllers
             //validation
             var validationDelegate = (POSTDocumentParameters inputParameters) =>
             {
-                hasDocumentId = Guid.TryParse(inputParameters.Form.GetValue(nameof(Document.DocumentId)), out documentId);
+                hasDocumentId = Guid.TryParse(inputParameters.Form.GetValue(nameof(DocumentUploadStatus.DocumentId)), out documentId);
                 if (hasDocumentId)
                 {
                     documentToChange = inputParameters.UnitOfWork.GetObjectByIdentifier<Document>(documentId);
@@ -486,7 +485,7 @@ namespace VELTETOR.Enterprise.WebAPI.Persistent.Controllers
             //validation
             var validationDelegate = (POSTDocumentParameters inputParameters) =>
             {
-                hasDocumentId = Guid.TryParse(inputParameters.Form.GetValue(nameof(Document.DocumentId)), out documentId);
+                hasDocumentId = Guid.TryParse(inputParameters.Form.GetValue(nameof(DocumentUploadStatus.DocumentId)), out documentId);
                 if (hasDocumentId)
                 {
                     documentToChange = inputParameters.UnitOfWork.GetObjectByIdentifier<Document>(documentId);

@@ -18,6 +18,10 @@ namespace VELTETOR.Enterprise.Xpo
         /// </summary>
         LogoutPreviousUser = LogoutCurrentUser,
         /// <summary>
+        /// Jiný název pro <see cref="LogoutCurrentUser"/>: přijme přihlášení nového uživatele
+        /// </summary>
+        Accept = LogoutCurrentUser,
+        /// <summary>
         /// Ponechá přihlášeného jiného uživatele
         /// </summary>
         DoNothing,

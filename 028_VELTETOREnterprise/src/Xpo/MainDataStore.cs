@@ -10,5 +10,11 @@ namespace VELTETOR.Enterprise.Xpo
         /// </summary>
         ThreadSafe,
         Simple,
+
+        /// <summary>
+        /// Names the BOMES console uses: the simple XPO layer for schema changes, the thread-safe store otherwise.
+        /// </summary>
+        XpoDataLayer = Simple,
+        EntityFramework = ThreadSafe,
     }
 }

@@ -14,7 +14,7 @@ namespace VELTETOR.Enterprise.Xpo;
 /// A reference to an object cloned in the same run points at its clone. Each clone that implements
 /// <see cref="IAfterCloningCustomization"/> is customized once its graph is cloned.
 /// </summary>
-public class XpoCloner
+public class XpoCloner : ICloner
 {
     private readonly Dictionary<object, object> clonedObjects = new();
     private readonly List<CloneObjectReferenceEntry> references = new();

@@ -22,6 +22,11 @@ namespace DevExpress.ExpressApp
         DashboardView = 4
     }
 
+    /// <summary>The template of a lookup's popup frame.</summary>
+    public interface ILookupPopupFrameTemplate : IFrameTemplate
+    {
+    }
+
     /// <summary>Whether a controller targets root views, nested views or both.</summary>
     public enum Nesting
     {
@@ -150,6 +155,9 @@ namespace DevExpress.ExpressApp
         public View View { get; private set; }
 
         public IFrameTemplate Template { get; set; }
+
+        /// <summary>Any data the caller keeps with the frame.</summary>
+        public object Tag { get; set; }
 
         public bool IsViewControllersActivation { get; private set; }
 
@@ -402,6 +410,23 @@ namespace DevExpress.ExpressApp
         /// <summary>Whether the controller is active on its frame's current view.</summary>
         public bool IsActive => active;
 
+        /// <summary>Suspends the change notifications of the controller's actions until EndUpdate.</summary>
+        public void BeginUpdate()
+        {
+            foreach (ActionBase action in Actions)
+            {
+                action.BeginUpdate();
+            }
+        }
+
+        public void EndUpdate()
+        {
+            foreach (ActionBase action in Actions)
+            {
+                action.EndUpdate();
+            }
+        }
+
         protected virtual void OnActivated()
         {
         }
@@ -426,6 +451,9 @@ namespace DevExpress.ExpressApp
 
         public string TargetViewId { get; set; }
 
+        /// <summary>The class of the views the controller works in (null: any).</summary>
+        public Type TypeOfView { get; set; }
+
         public event EventHandler ViewControlsCreated;
 
         protected override bool FitsView(View view)
@@ -438,6 +466,11 @@ namespace DevExpress.ExpressApp
             if (TargetViewType == ViewType.ListView && view is not ListView
                 || TargetViewType == ViewType.DetailView && view is not DetailView
                 || TargetViewType == ViewType.DashboardView && view is not DashboardView)
+            {
+                return false;
+            }
+
+            if (TypeOfView != null && !TypeOfView.IsInstanceOfType(view))
             {
                 return false;
             }
@@ -547,10 +580,6 @@ namespace DevExpress.ExpressApp.Templates
 
     /// <summary>What shows a window; the project's templates add their own services to it.</summary>
     public interface IFrameTemplate
-    {
-    }
-
-    public interface ILookupPopupFrameTemplate : IFrameTemplate
     {
     }
 }

@@ -16,13 +16,36 @@ namespace DevExpress.ExpressApp.Security
     }
 
     /// <summary>The new password (twice) a user gives when the password must be changed at logon.</summary>
-    public class ChangePasswordOnLogonParameters
+    public class ChangePasswordOnLogonParameters : INotifyPropertyChanged
     {
-        [PasswordPropertyText(true)]
-        public string NewPassword { get; set; }
+        private string newPassword;
+        private string confirmPassword;
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         [PasswordPropertyText(true)]
-        public string ConfirmPassword { get; set; }
+        public string NewPassword
+        {
+            get => newPassword;
+            set
+            {
+                newPassword = value;
+                RaisePropertyChanged(nameof(NewPassword));
+            }
+        }
+
+        [PasswordPropertyText(true)]
+        public string ConfirmPassword
+        {
+            get => confirmPassword;
+            set
+            {
+                confirmPassword = value;
+                RaisePropertyChanged(nameof(ConfirmPassword));
+            }
+        }
+
+        protected void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
     /// <summary>Lets a handler change the password itself (Handled).</summary>

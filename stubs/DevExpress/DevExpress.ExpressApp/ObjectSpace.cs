@@ -1,5 +1,5 @@
 // Stands in for DevExpress.ExpressApp (XafTypesInfo, IObjectSpace and its companions, BaseObjectSpace,
-// NonPersistentObjectSpace, NonPersistentObjectSpaceProvider, IModelDifference), written from this project's callers.
+// NonPersistentObjectSpace, NonPersistentObjectSpaceProvider, IModelDifference, IDataLockingManager), written from this project's callers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,6 +43,14 @@ namespace DevExpress.ExpressApp
         }
     }
 
+    /// <summary>An object space that can tell which of its objects others changed since they were loaded.</summary>
+    public interface IDataLockingManager
+    {
+        bool IsActive { get; }
+
+        SystemModule.DataLockingInfo GetDataLockingInfo();
+    }
+
     /// <summary>A unit of work over business objects: what XAF's views and the project's code read, create, change and commit.</summary>
     public interface IObjectSpace : IDisposable
     {
@@ -56,7 +64,16 @@ namespace DevExpress.ExpressApp
 
         event EventHandler Committed;
 
+        /// <summary>Raised before the changes are committed; a handler can cancel the commit.</summary>
+        event EventHandler<CancelEventArgs> Committing;
+
         event EventHandler ModifiedChanged;
+
+        /// <summary>The objects changed since the last commit or rollback.</summary>
+        IList ModifiedObjects { get; }
+
+        /// <summary>Whether the object is deleted in this object space (to be deleted at commit, or deleted).</summary>
+        bool IsDeletedObject(object obj);
 
         bool IsDisposed { get; }
 
@@ -177,9 +194,13 @@ namespace DevExpress.ExpressApp
 
         public event EventHandler Committed;
 
+        public event EventHandler<CancelEventArgs> Committing;
+
         public event EventHandler ModifiedChanged;
 
         public ITypesInfo TypesInfo { get; }
+
+        public virtual bool IsDeletedObject(object obj) => false;
 
         public IEntityStore EntityStore { get; }
 
@@ -378,6 +399,13 @@ namespace DevExpress.ExpressApp
 
         public void CommitChanges()
         {
+            var committing = new CancelEventArgs();
+            Committing?.Invoke(this, committing);
+            if (committing.Cancel)
+            {
+                return;
+            }
+
             foreach (var additional in AdditionalObjectSpaces.ToArray())
             {
                 if (additional.IsModified)
@@ -540,6 +568,8 @@ namespace DevExpress.ExpressApp
         public override bool Contains(object obj) => obj != null && objects.Contains(obj);
 
         public override bool IsNewObject(object obj) => obj != null && newObjects.Contains(obj);
+
+        public override bool IsDeletedObject(object obj) => obj != null && deletedObjects.Contains(obj);
 
         /// <summary>Any class XPO does not store counts as known here.</summary>
         public override bool IsKnownType(Type type)

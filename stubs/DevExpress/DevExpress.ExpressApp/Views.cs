@@ -53,6 +53,10 @@ namespace DevExpress.ExpressApp
 
         public void SetItemValue(string key, bool value) => items[key] = value;
 
+        public void RemoveItem(string key) => items.Remove(key);
+
+        public bool Contains(string key) => items.ContainsKey(key);
+
         public static implicit operator bool(BoolList list) => list == null || list.items.Values.All(v => v);
     }
 
@@ -68,12 +72,6 @@ namespace DevExpress.ExpressApp
         public Type ObjectType { get; }
 
         public object ObjectKeyValue { get; }
-    }
-
-    public enum ViewEditMode
-    {
-        View,
-        Edit
     }
 
     /// <summary>The messages of a view's validation, shown beside its items.</summary>
@@ -176,6 +174,15 @@ namespace DevExpress.ExpressApp
         protected void OnSelectionChanged() => SelectionChanged?.Invoke(this, EventArgs.Empty);
 
         protected void OnAllowNewChanged() => AllowNewChanged?.Invoke(this, EventArgs.Empty);
+
+        /// <summary>Keeps the view's settings in its model node (the stand-in's views have none of their own).</summary>
+        public virtual void SaveModel()
+        {
+        }
+
+        public virtual void LoadModel(bool refresh)
+        {
+        }
 
         /// <summary>Reads the view's objects again from its object space.</summary>
         public virtual void Refresh()
@@ -295,6 +302,9 @@ namespace DevExpress.ExpressApp
         protected override IModelView ModelCore => Model;
 
         public ViewEditMode ViewEditMode { get; set; } = ViewEditMode.Edit;
+
+        /// <summary>The item of the id; null when the view has none.</summary>
+        public ViewItem FindItem(string id) => Items.FirstOrDefault(i => i.Id == id);
     }
 
     /// <summary>The view of a collection of objects.</summary>
@@ -364,6 +374,31 @@ namespace DevExpress.ExpressApp
 
         public CriteriaDictionary Criteria { get; } = new CriteriaDictionary();
 
+        /// <summary>Whether the objects are read page by page from the data store (the stand-in reads them all at once).</summary>
+        public bool IsServerMode { get; protected set; }
+
+        /// <summary>Whether the list view's sorting is applied to the collection.</summary>
+        public bool CanApplySorting { get; set; } = true;
+
+        /// <summary>The objects as a list; null when the collection is no list.</summary>
+        public IList List => Collection as IList;
+
+        /// <summary>Sets the criteria of the key from a criteria string (null removes it).</summary>
+        public void SetCriteria(string key, string criteria)
+        {
+            if (string.IsNullOrEmpty(criteria))
+            {
+                if (Criteria.Remove(key))
+                {
+                    ResetCollection();
+                }
+            }
+            else
+            {
+                Criteria[key] = CriteriaOperator.Parse(criteria);
+            }
+        }
+
         /// <summary>The objects, read when first asked for after a change of the criteria.</summary>
         public object Collection
         {
@@ -385,7 +420,23 @@ namespace DevExpress.ExpressApp
 
         protected abstract object CreateCollection();
 
-        public void ResetCollection() => collection = null;
+        public void ResetCollection()
+        {
+            collection = null;
+            CollectionChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler CollectionChanged;
+
+        /// <summary>Adds an object to the collection (to the list it keeps).</summary>
+        public virtual void Add(object obj)
+        {
+            if (Collection is IList list)
+            {
+                list.Add(obj);
+                CollectionChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
 
         public virtual void Dispose()
         {
@@ -422,6 +473,14 @@ namespace DevExpress.ExpressApp
             ObjectTypeInfo = (objectSpace?.TypesInfo ?? XafTypesInfo.Instance).FindTypeInfo(objectType);
         }
 
+        public CollectionSource(IObjectSpace objectSpace, Type objectType, bool isServerMode, CollectionSourceMode mode)
+            : base(objectSpace, mode)
+        {
+            ObjectType = objectType;
+            ObjectTypeInfo = (objectSpace?.TypesInfo ?? XafTypesInfo.Instance).FindTypeInfo(objectType);
+            IsServerMode = isServerMode;
+        }
+
         public Type ObjectType { get; }
 
         public override ITypeInfo ObjectTypeInfo { get; }
@@ -440,13 +499,25 @@ namespace DevExpress.ExpressApp
             : base(objectSpace, mode)
         {
             MasterObjectType = masterObjectType;
-            MasterObject = masterObject;
+            this.masterObject = masterObject;
             MemberInfo = memberInfo;
         }
 
         public Type MasterObjectType { get; }
 
-        public object MasterObject { get; }
+        private object masterObject;
+
+        public object MasterObject => masterObject;
+
+        public event EventHandler MasterObjectChanged;
+
+        /// <summary>Shows the member's collection of another master object.</summary>
+        public void SetMasterObject(object value)
+        {
+            masterObject = value;
+            ResetCollection();
+            MasterObjectChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public IMemberInfo MemberInfo { get; }
 
@@ -471,6 +542,12 @@ namespace DevExpress.ExpressApp
 
 namespace DevExpress.ExpressApp.Editors
 {
+    public enum ViewEditMode
+    {
+        View,
+        Edit
+    }
+
     /// <summary>An item of a composite view.</summary>
     public abstract class ViewItem
     {
@@ -482,6 +559,13 @@ namespace DevExpress.ExpressApp.Editors
         public string Id { get; }
 
         public CompositeView View { get; internal set; }
+
+        /// <summary>The control that shows the item; the stand-in's items have none unless a subclass makes one.</summary>
+        public object Control { get; protected set; }
+
+        public object CurrentObject => View?.CurrentObject;
+
+        public ITypeInfo ObjectTypeInfo => View?.ObjectTypeInfo;
     }
 
     /// <summary>A view item that shows a member of the view's object.</summary>
@@ -494,6 +578,8 @@ namespace DevExpress.ExpressApp.Editors
         }
 
         public IMemberInfo MemberInfo { get; }
+
+        public BoolList AllowEdit { get; } = new BoolList();
 
         /// <summary>Raised when the editor's control has been created.</summary>
         public event EventHandler<EventArgs> ControlCreated;
@@ -521,6 +607,13 @@ namespace DevExpress.ExpressApp.Editors
                 : new ListView(null, new PropertyCollectionSource(objectSpace, View.ObjectTypeInfo?.Type, View.CurrentObject, MemberInfo, CollectionSourceMode.Normal), false);
             oldView?.Dispose();
             OnControlCreated();
+        }
+
+        /// <summary>Reads the nested list's objects again.</summary>
+        public void Refresh()
+        {
+            ListView?.CollectionSource?.ResetCollection();
+            ListView?.Refresh();
         }
     }
 

@@ -238,7 +238,17 @@ namespace DevExpress.ExpressApp
         public ModuleList Modules { get; } = new ModuleList();
 
         /// <summary>The security strategy of the application; null without security.</summary>
-        public Security.SecurityStrategy Security { get; set; }
+        public Security.SecurityStrategy Security
+        {
+            get => security;
+            set
+            {
+                security = value;
+                SecuritySystem.SetInstance(value);
+            }
+        }
+
+        private Security.SecurityStrategy security;
 
         public ITypesInfo TypesInfo => XafTypesInfo.Instance;
 
@@ -367,6 +377,23 @@ namespace DevExpress.ExpressApp
             return new Window(this, context, all, isMain);
         }
 
+        /// <summary>The id of the type's default list view; null when the model has no class for it.</summary>
+        public string FindListViewId(Type type) => FindModelClass(type)?.DefaultListView?.Id;
+
+        public string FindDetailViewId(Type type) => FindModelClass(type)?.DefaultDetailView?.Id;
+
+        /// <summary>Keeps the model's changes (the stand-in's model lives in memory only).</summary>
+        public virtual void SaveModelChanges()
+        {
+        }
+
+        /// <summary>Logs the user off: the security forgets the user, LoggedOff is raised.</summary>
+        public virtual void LogOff()
+        {
+            Security?.Logoff();
+            OnLoggedOff();
+        }
+
         /// <summary>The model class of the type; null when the model has none.</summary>
         public IModelClass FindModelClass(Type type) => Model?.BOModel.GetClass(type);
 
@@ -413,6 +440,15 @@ namespace DevExpress.ExpressApp
             return objectSpace;
         }
 
+        /// <summary>An object space of the first provider.</summary>
+        public IObjectSpace CreateObjectSpace() => CreateObjectSpace((Type)null);
+
+        public IObjectSpace CreateObjectSpace<T>() => CreateObjectSpace(typeof(T));
+
+        /// <summary>The detail view of the object (its type's default detail view).</summary>
+        public DetailView CreateDetailView(IObjectSpace objectSpace, object obj, bool isRoot = true) =>
+            CreateDetailView(objectSpace, obj == null ? null : FindDetailViewId(obj.GetType()), isRoot, obj);
+
         public virtual DatabaseUpdater CreateDatabaseUpdater(IObjectSpaceProvider objectSpaceProvider) =>
             new DatabaseUpdater(objectSpaceProvider, Modules, ApplicationName);
 
@@ -424,6 +460,26 @@ namespace DevExpress.ExpressApp
 
         public CollectionSourceBase CreateCollectionSource(IObjectSpace objectSpace, Type objectType, string listViewId) =>
             new CollectionSource(objectSpace, objectType);
+
+        public CollectionSourceBase CreateCollectionSource(IObjectSpace objectSpace, Type objectType, string listViewId, CollectionSourceDataAccessMode dataAccessMode, CollectionSourceMode mode) =>
+            new CollectionSource(objectSpace, objectType, dataAccessMode == CollectionSourceDataAccessMode.Server, mode);
+
+        public CollectionSourceBase CreateCollectionSource(IObjectSpace objectSpace, Type objectType, string listViewId, bool isServerMode, CollectionSourceMode mode) =>
+            new CollectionSource(objectSpace, objectType, isServerMode, mode);
+
+        public ListView CreateListView(IModelListView modelListView, CollectionSourceBase collectionSource, bool isRoot) =>
+            new ListView(modelListView, collectionSource, isRoot);
+
+        /// <summary>The default list view of the type, over all its objects in the object space.</summary>
+        public ListView CreateListView(IObjectSpace objectSpace, Type objectType, bool isRoot)
+        {
+            var listViewId = FindListViewId(objectType);
+            return CreateListView(listViewId, CreateCollectionSource(objectSpace, objectType, listViewId), isRoot);
+        }
+
+        /// <summary>The detail view of the object opened from another view (a root view when the source view is one).</summary>
+        public DetailView CreateDetailView(IObjectSpace objectSpace, object obj, View sourceView) =>
+            CreateDetailView(objectSpace, obj, sourceView?.IsRoot ?? true);
 
         public PropertyCollectionSource CreatePropertyCollectionSource(IObjectSpace objectSpace, Type masterObjectType, object masterObject, IMemberInfo memberInfo, string listViewId, CollectionSourceMode mode) =>
             new PropertyCollectionSource(objectSpace, masterObjectType, masterObject, memberInfo, mode);

@@ -1,6 +1,5 @@
 using System;
 
-using VELTETOR.BOMES.Persistent.Base;
 using VELTETOR.Utils;
 
 namespace VELTETOR.BOMES.Persistent.FactoryData.Interactions;

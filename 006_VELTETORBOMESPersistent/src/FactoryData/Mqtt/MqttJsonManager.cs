@@ -1,9 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json.Nodes;
-using VELTETOR.BOMES.Persistent.FactoryData.Base;
-using VELTETOR.BOMES.Persistent.FactoryData.Extensions;
-using VELTETOR.BOMES.Persistent.FactoryData.GoodData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.Enterprise.Scripting;
 using VELTETOR.Utils;

@@ -1,5 +1,3 @@
-using VELTETOR.BOMES.Persistent.FactoryData.GoodData;
-using VELTETOR.BOMES.Persistent.FactoryData.Extensions;
 using VELTETOR.Utils;
 
 namespace VELTETOR.BOMES.Persistent.FactoryData.Mqtt;

@@ -1,5 +1,3 @@
-using VELTETOR.BOMES.Persistent.FactoryData.GoodData;
-using VELTETOR.Enterprise.Base;
 
 namespace VELTETOR.BOMES.Persistent.FactoryData.Mqtt;
 

@@ -1,5 +1,3 @@
-using VELTETOR.BOMES.Base;
-using VELTETOR.Enterprise.Persistent.Base;
 
 namespace VELTETOR.BOMES.Persistent.FactoryData.Scripting;
 /// <summary>

@@ -1,6 +1,4 @@
-using VELTETOR.BOMES.Base;
 using VELTETOR.BOMES.Persistent.Connectors;
-using VELTETOR.Enterprise.Persistent.Base;
 
 namespace VELTETOR.BOMES.Persistent.FactoryData.Scripting;
 /// <summary>

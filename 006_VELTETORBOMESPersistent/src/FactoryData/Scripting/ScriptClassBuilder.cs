@@ -1,6 +1,5 @@
 using System.Text;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.Persistent.Base;
 using VELTETOR.Utils;
 
 namespace VELTETOR.BOMES.Persistent.FactoryData.Scripting;

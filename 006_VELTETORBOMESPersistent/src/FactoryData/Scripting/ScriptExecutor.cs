@@ -357,7 +357,7 @@ public class ScriptExecutor : IDisposable
         }
         catch (BoardScriptingException ex)
         {
-            throw ModelValidationException.User(ex.Message, errorNumber: 1000);
+            throw ModelValidationException.User(ex.Message, errorCode: 1000);
         }
     }
 

@@ -5,7 +5,6 @@ using DevExpress.Xpo;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.BusinessModelling.Validation;
 using VELTETOR.Enterprise.Utils;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;

@@ -65,7 +65,11 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.SqlSignalReader
                     });
                 }
 
+#if NETFRAMEWORK
+                using (var transaction = connection.BeginTransaction())
+#else
                 using (var transaction = (SqlTransaction)await connection.BeginTransactionAsync(cancellationToken))
+#endif
                 {
                     try
                     {
@@ -82,7 +86,11 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.SqlSignalReader
                     finally
                     {
                         // The rollback runs whether the read succeeded or threw.
+#if NETFRAMEWORK
+                        transaction.Rollback();
+#else
                         await transaction.RollbackAsync(cancellationToken);
+#endif
                     }
                 }
             }

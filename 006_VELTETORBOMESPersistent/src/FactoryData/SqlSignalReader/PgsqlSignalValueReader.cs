@@ -69,7 +69,11 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.SqlSignalReader
                     });
                 }
 
+#if NETFRAMEWORK
+                using (var transaction = connection.BeginTransaction())
+#else
                 using (var transaction = await connection.BeginTransactionAsync(cancellationToken))
+#endif
                 {
                     try
                     {

@@ -122,7 +122,7 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
                     timestampSql = GetSqlDate(item.Value.Timestamp);
                     // Forces '.' as the decimal separator, so a culture that formats 1.5 as "1,5"
                     // cannot split one value into two SQL columns.
-                    valueSql = StringUtils.CorrectNumberDecimalSeparator(item.Value.Value.ToString(), decimalSeparator: '.');
+                    valueSql = StringUtils.CorrectNumberDecimalSeparator(item.Value.Value.ToString(), numberDecimalSeparator: '.');
 
                     if (batchSql.Length > 0)
                     {

@@ -1,14 +1,7 @@
 using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent.FactoryData.Diagnostics;
-using VELTETOR.BOMES.Persistent.FactoryData.Domain;
-using VELTETOR.BOMES.Persistent.FactoryData.Errors;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
-using VELTETOR.BOMES.Persistent.FactoryData.Outputs;
-using VELTETOR.BOMES.Persistent.FactoryData.Statuses;
-using VELTETOR.BOMES.Persistent.FactoryData.Suppliers;
-using VELTETOR.BOMES.Persistent.FactoryData.Targets;
 using VELTETOR.Utils;
-using VELTETOR.Utils.Serialization;
 using System.ComponentModel;
 
 namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
@@ -40,7 +33,7 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
         /// Wraps a single reading in a one-item list, so one value and many values take the same
         /// save-and-forward path.
         /// </summary>
-        public Task PushAsync(DateTime timestamp, double value, IBoardDiagnostics? diagnostics, IOutputPusher? output,
+        public Task PushAsync(DateTime timestamp, double value, IBoardDiagnostics? diagnostics = null, IOutputPusher? output = null,
             CancellationToken cancellationToken = default)
         {
             SortedList<DateTime, ISignalValue> list =
@@ -62,8 +55,8 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
         /// Saves the values first and forwards them to the outputs only afterwards, so a save that
         /// throws never reaches the outputs. An empty list returns before anything is touched.
         /// </summary>
-        public async Task PushAsync(SortedList<DateTime, ISignalValue> values, IBoardDiagnostics? diagnostics,
-            IOutputPusher? output, CancellationToken cancellationToken = default)
+        public async Task PushAsync(SortedList<DateTime, ISignalValue> values, IBoardDiagnostics? diagnostics = null,
+            IOutputPusher? output = null, CancellationToken cancellationToken = default)
         {
             if (values.Count == 0)
             {

@@ -19,7 +19,7 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
 
         public int Capacity => _capacity;
 
-        public TaskCompletionSource TaskCompletionSource { get; }
+        internal TaskCompletionSource TaskCompletionSource { get; }
 
         public StorageBatch(int capacity)
         {
@@ -43,9 +43,14 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
                     return true;
                 }
 
+#if NETFRAMEWORK
+                if (!_metrics.TryGetValue(metricId, out MetricBatch? lastBatch))
+                    _metrics[metricId] = lastBatch = new MetricBatch(metricId);
+#else
                 ref MetricBatch? lastBatch = ref CollectionsMarshal.GetValueRefOrAddDefault(_metrics, metricId, out var exists);
                 if (!exists)
                     lastBatch = new MetricBatch(metricId);
+#endif
 
                 if (lastBatch!.Add(ToBatchValue(signalValue, dateRecorded)))
                     _count++;
@@ -63,8 +68,12 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
                     return _lastMetricBatch.TryUpdate(ToBatchValue(signalValue, dateRecorded));
                 }
 
+#if NETFRAMEWORK
+                if (_metrics.TryGetValue(metricId, out var lastBatch) && lastBatch.TryUpdate(ToBatchValue(signalValue, dateRecorded)))
+#else
                 ref var lastBatch = ref CollectionsMarshal.GetValueRefOrNullRef(_metrics, metricId);
                 if (!Unsafe.IsNullRef(ref lastBatch) && lastBatch.TryUpdate(ToBatchValue(signalValue, dateRecorded)))
+#endif
                 {
                     _lastMetricBatch = lastBatch;
                     return true;

@@ -52,7 +52,7 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
         /// fit adds nothing. The completion source returned belongs to the batch holding the last
         /// value.
         /// </summary>
-        public TaskCompletionSource Add(SortedList<DateTime, ISignalValue> list, int metricId, DateTime dateRecorded)
+        internal TaskCompletionSource Add(SortedList<DateTime, ISignalValue> list, int metricId, DateTime dateRecorded)
         {
             ThrowExceptionIfNotEnoughSpace(list);
 

@@ -6,7 +6,6 @@ using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.BOMES.Persistent.Localization;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Utils;
-using VELTETOR.Utils.DateTimeHistoryUtils;
 using VELTETOR.Utils.Exceptions;
 using JetBrains.Annotations;
 using Microsoft.CodeAnalysis.Scripting;
@@ -127,7 +126,7 @@ public static class FactoryDataExtension
     /// Unlike the extension overload, a null result returns null here instead of reaching the
     /// default branch and throwing.
     /// </summary>
-    public static ICollection<ScriptValue> ConvertScriptResultToPacketCollection(object obj, DateTime timestampIfNotSetByUser)
+    public static ICollection<ScriptValue> ConvertScriptResultToPacketCollection(this object obj, DateTime timestampIfNotSetByUser)
     {
         if (obj == null) {
             return null;
@@ -220,7 +219,7 @@ public static class FactoryDataExtension
     public static void TryRegisterMonitoringBoardVersioning(this IMonitoringBoardMember boardMember)
     {
         // A null member throws. A board that is not a MonitoringBoard is skipped without error.
-        _ = ElrivioArgumentException.ThrowIfNull(boardMember);
+        ElrivioArgumentException.ThrowIfNull(boardMember);
         if (boardMember.MonitoringBoard != null) {
             (boardMember.MonitoringBoard as MonitoringBoard)?.RegisterMonitoringBoardVersioning();
         }
@@ -239,13 +238,17 @@ public static class FactoryDataExtension
     {
         return guid.ToString().Split([
                 "-"],
+#if NETFRAMEWORK
+            StringSplitOptions.None)
+#else
             StringSplitOptions.TrimEntries)
+#endif
             .First();
     }
 
     public static void ValidateCodeIdentifiedObject(this ICodeIdentifiedObject obj)
     {
-        _ = ElrivioArgumentException.ThrowIfNull(obj);
+        ElrivioArgumentException.ThrowIfNull(obj);
 
         ValidateCode(obj.Code, obj);
     }
@@ -334,9 +337,9 @@ public static class FactoryDataExtension
         return date.GetBoundary(aggregationLevel, BoundaryType.Down);
     }
 
-    public static DateTime GetUpperBoundary(this DateTime date, AggregationLevel aggregationLevel, bool alwayReturnNextUpperBoundary = true)
+    public static DateTime GetUpperBoundary(this DateTime date, AggregationLevel aggregationLevel, bool exclude = true)
     {
-        return date.GetBoundary(aggregationLevel, BoundaryType.Up, alwayReturnNextUpperBoundary);
+        return date.GetBoundary(aggregationLevel, BoundaryType.Up, exclude);
     }
 
     /// <summary>
@@ -511,7 +514,7 @@ public static class FactoryDataExtension
     public static string ToStringWithMilliseconds(this DateTime dateTime, [CanBeNull] string fullPattern = null)
     {
         //if string is not specified, FullDateTimePattern is taken from actual culture info; this pattern includes seconds but no milliseconds
-        fullPattern = new[] { fullPattern, DateTimeFormatInfo.CurrentInfo.FullDateTimePattern }.Coalesce();
+        fullPattern = StringUtils.Coalesce(fullPattern, DateTimeFormatInfo.CurrentInfo.FullDateTimePattern);
 
         const string msPattern = ".fff";
 

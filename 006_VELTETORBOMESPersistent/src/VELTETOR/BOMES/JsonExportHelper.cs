@@ -95,9 +95,8 @@ public static class JsonExportHelper
     {
         var elrivioSession = obj.ElrivioSession;
 
-        obj.ComputationMode =
-            (jsonNode["ComputationMode"]?.GetValue<string>() ?? ComputationMode.CustomScript.ToString())
-            .ConvertToTypeFromNotNull<ComputationMode>();
+        obj.ComputationMode = DefaultConverter.ConvertToTypeFromNotNull<ComputationMode>(
+            jsonNode["ComputationMode"]?.GetValue<string>() ?? ComputationMode.CustomScript.ToString());
         obj.CustomScript = jsonNode["CustomScript"]?.GetValue<string>();
 
         string? code = jsonNode["StoredFunction"]?.GetValue<string>();

@@ -1,7 +1,6 @@
 using System.Collections.Immutable;
 using DevExpress.Data.Filtering;
 using VELTETOR.BOMES.Persistent;
-using VELTETOR.BOMES.Persistent.Base;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xpo;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using DevExpress.Data.Helpers;
 using DevExpress.Xpo;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Logging;
@@ -26,7 +25,7 @@ namespace VELTETOR.Enterprise {
         }
 
         public TimeSpan GetTimeFrom(SmartCheckpoint checkpoint, bool throwExceptionWhenComparingCheckpointInFuture = true){
-            VELTETOR.Utils.ElrivioArgumentException.ThrowIfNull(checkpoint, nameof(checkpoint));
+            VELTETOR.ElrivioArgumentException.ThrowIfNull(checkpoint, nameof(checkpoint));
             // Comparing against a later checkpoint throws unless the flag is false; with the flag
             // false the result is negative.
             if (throwExceptionWhenComparingCheckpointInFuture && checkpoint.Timestamp > Timestamp) {
@@ -105,7 +104,7 @@ namespace VELTETOR.Enterprise {
             if (FirstCheckpoint == null) {
                 return TimeSpan.Zero;
             }
-            return Utils.DateTimeProvider.Now.Subtract(FirstCheckpoint.Timestamp);
+            return VELTETOR.Utils.DateTimeProvider.Now.Subtract(FirstCheckpoint.Timestamp);
         }
 
         /// <summary>
@@ -123,7 +122,7 @@ namespace VELTETOR.Enterprise {
             stb.AppendLine($"Total: {totalTime.ToString()}");
             // Divides by all checkpoints including the start. Example: 3 checkpoints over 6s give
             // 2s even though there are only 2 laps.
-            stb.AppendLine($"AVG:   {TimeSpanTostring(totalTime / this.Checkpoints.Count)}");
+            stb.AppendLine($"AVG:   {TimeSpanTostring(TimeSpan.FromTicks(totalTime.Ticks / this.Checkpoints.Count))}");
             stb.AppendLine();
             stb.Append("Lap".PadRight(10, ' '));
             if (withFloatingAverage) {
@@ -160,7 +159,7 @@ namespace VELTETOR.Enterprise {
                 if (withFloatingAverage && id > 1) {
                     // Row id has id - 1 laps behind it. Example: laps of 2s and 4s give a 3s
                     // average on row 3.
-                    TimeSpan avg = sumOfLaps / (id-1);
+                    TimeSpan avg = TimeSpan.FromTicks(sumOfLaps.Ticks / (id-1));
                     floatingAverageStr = TimeSpanTostring(avg);
                 }
                 floatingAverageStr = floatingAverageStr.PadRight(10, ' ');
@@ -188,7 +187,7 @@ namespace VELTETOR.Enterprise {
             if (!IsStarted) {
                 throw new InvalidOperationException("Checkpoint can not be added. SmartWatch is not started yet.");
             }
-            DateTime now = Utils.DateTimeProvider.Now;
+            DateTime now = VELTETOR.Utils.DateTimeProvider.Now;
 
             SmartCheckpoint checkpoint = new SmartCheckpoint(this, now , code, detail);
 

@@ -5,7 +5,6 @@ using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.UniversalConsole.Commands;
 using VELTETOR.Enterprise.Xpo;
 using MQTTnet;
-using MQTTnet.Client;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -50,7 +49,7 @@ public abstract class BaseBoardCommand : DataLayerCommand
     /// </summary>
     protected override async Task ExecuteAsync(CancellationToken cancellationToken = default)
     {
-        var mqttFactory = new MqttFactory();
+        var mqttFactory = new MqttClientFactory();
 
         mqttClient = mqttFactory.CreateMqttClient();
 

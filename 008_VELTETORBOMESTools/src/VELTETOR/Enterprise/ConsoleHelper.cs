@@ -31,7 +31,7 @@ public static class ConsoleHelper
 
         if (foundObject.IsNullOrDeleted() && typeof(ICodeIdentifiedObject).IsAssignableFrom(typeof(T)))
         {
-            foundObject = (T)session.FindObject(typeof(T), new BinaryOperator(nameof(BaseObject.Code), simulationIdentifier));
+            foundObject = (T)session.FindObject(typeof(T), new BinaryOperator(nameof(ICodeIdentifiedObject.Code), simulationIdentifier));
         }
 
         if (foundObject.IsNullOrDeleted() && typeof(IIdOriginalSupported).IsAssignableFrom(typeof(T)))

@@ -13,6 +13,13 @@ namespace VELTETOR.Enterprise.BusinessModelling.General
         /// <summary>
         /// Objekty včetně označených jako smazané.
         /// </summary>
-        DeletedObjects = 1
+        DeletedObjects = 1,
+
+        /// <summary>
+        /// Other names of the values above.
+        /// </summary>
+        ValidObjects = Default,
+        Visible = DeletedObjects,
+        ShowSafeDeleted = DeletedObjects
     }
 }

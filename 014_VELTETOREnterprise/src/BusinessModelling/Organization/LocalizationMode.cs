@@ -14,6 +14,11 @@ namespace VELTETOR.Enterprise.BusinessModelling.Organization
         /// <summary>
         /// Vrací výchozí hodnotu aktuální kultury.
         /// </summary>
-        ReturnDefaultValues
+        ReturnDefaultValues,
+
+        /// <summary>
+        /// Titles for women and men of the language, else the default ones (as ReturnDefaultValues).
+        /// </summary>
+        FemaleMale = ReturnDefaultValues
     }
 }

@@ -23,12 +23,12 @@ public static class DateTimeExtension
 
     /// <summary>
     /// Up to the next whole unit. With <paramref name="isCeilingIfOver"/> a value already on a
-    /// whole unit stays; without it, it moves to the next one too.
+    /// whole unit moves to the next one too (as 002's CeilingToWeek/Month/Year); without it, it stays.
     /// </summary>
     private static DateTime Ceiling(DateTime value, long unitTicks, bool isCeilingIfOver)
     {
         var remainder = value.Ticks % unitTicks;
-        if (remainder == 0 && isCeilingIfOver)
+        if (remainder == 0 && !isCeilingIfOver)
         {
             return value;
         }

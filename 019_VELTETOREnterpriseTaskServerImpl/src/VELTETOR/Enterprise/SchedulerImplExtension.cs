@@ -196,7 +196,7 @@ public static class SchedulerImplExtension
     /// <param name="scheduler">Scheduler</param>
     /// <param name="elrivioTrigger">Trigger to be removed</param>
     /// <param name="throwExceptionIfJobNotFound"> Decides whether to throw an exception when the specified job is not found.</param>
-    public static async Task UnscheduleElrivioTriggerAsync(IScheduler scheduler, VELTETOR.TaskServer.Triggers.IElrivioTrigger elrivioTrigger, bool throwExceptionIfJobNotFound = false)
+    public static async Task UnscheduleElrivioTriggerAsync(this IScheduler scheduler, VELTETOR.TaskServer.Triggers.IElrivioTrigger elrivioTrigger, bool throwExceptionIfJobNotFound = false)
     {
         ElrivioArgumentException.ThrowIfNull(scheduler, nameof(scheduler));
         ElrivioArgumentException.ThrowIfNull(elrivioTrigger, nameof(elrivioTrigger));

@@ -118,9 +118,9 @@ namespace VELTETOR.Enterprise.WebAPI.OData
             var customPropertiesFunction = builder.Function("GetCustomProperties").Returns<IActionResult>();
             customPropertiesFunction.Parameter<string>("guid");
             customPropertiesFunction.Parameter<string>("objectType");
-            var action = builder.EntityType<WorkflowStatus>().Function(nameof(WorkflowStatus.GetSymbol));
+            var action = builder.EntityType<WorkflowStatus>().Function(nameof(WorkflowStatusesController.GetSymbol));
             action.Returns<IActionResult>();
-            builder.EntityType<ApplicationNotification>().Collection.Action(nameof(ApplicationNotification.MarkAllNotificationsAsRead)).Returns<IActionResult>().Parameter<int>("UserId");
+            builder.EntityType<ApplicationNotification>().Collection.Action(nameof(ApplicationNotificationsController.MarkAllNotificationsAsRead)).Returns<IActionResult>().Parameter<int>("UserId");
         }
     }
 

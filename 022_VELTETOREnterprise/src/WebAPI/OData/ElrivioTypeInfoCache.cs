@@ -17,7 +17,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData
 
             JsonProperty odataTypeProperty = jElement.EnumerateObject().FirstOrDefault(i => i.Name == "@odata.type");
 
-            ElrivioTypeInfo typeInfoOverOriginalType = XpoCache.FindTypeInfo(type: originalType);
+            ElrivioTypeInfo typeInfoOverOriginalType = XpoCache.FindTypeInfo(targetType: originalType);
 
             // Without @odata.type, the declared type is used and the cache is not touched.
             if (odataTypeProperty.Value.ValueKind == JsonValueKind.Undefined)

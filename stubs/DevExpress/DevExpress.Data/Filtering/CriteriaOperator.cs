@@ -47,6 +47,19 @@ namespace DevExpress.Data.Filtering
             return CriteriaParser.Parse(criteria, parameters, out criteriaParametersList);
         }
 
+        /// <summary>As <see cref="Parse(string, object[])"/>, but text that cannot be parsed gives null.</summary>
+        public static CriteriaOperator TryParse(string criteria, params object[] parameters)
+        {
+            try
+            {
+                return Parse(criteria, parameters);
+            }
+            catch (DevExpress.Data.Filtering.Exceptions.CriteriaParserException)
+            {
+                return null;
+            }
+        }
+
         #endregion
 
         #region Combination

@@ -49,6 +49,14 @@ namespace DevExpress.ExpressApp.Actions
         UseItemImage
     }
 
+    /// <summary>What an action means in a dialog (its accept or cancel button).</summary>
+    public enum ActionMeaning
+    {
+        Unknown,
+        Accept,
+        Cancel
+    }
+
     /// <summary>A command the user runs on a view.</summary>
     public abstract class ActionBase : Component
     {
@@ -114,6 +122,26 @@ namespace DevExpress.ExpressApp.Actions
         public Nesting TargetViewNesting { get; set; }
 
         public string TargetViewId { get; set; }
+
+        public ActionMeaning ActionMeaning { get; set; }
+
+        /// <summary>The type of the views the action targets (ListView, DetailView...); null: all.</summary>
+        public Type TypeOfView { get; set; }
+
+        private int updateCount;
+
+        public bool IsUpdating => updateCount > 0;
+
+        /// <summary>Suspends the action's change notifications until EndUpdate.</summary>
+        public void BeginUpdate() => updateCount++;
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0)
+            {
+                updateCount--;
+            }
+        }
 
         public string TargetObjectsCriteria { get; set; }
 
@@ -374,6 +402,28 @@ namespace DevExpress.ExpressApp.Actions
         /// <summary>The first item, at any depth, whose data equals the given data.</summary>
         public ChoiceActionItem Find(object data) =>
             this.Select(i => Equals(i.Data, data) ? i : i.Items.Find(data)).FirstOrDefault(i => i != null);
+
+        /// <summary>The first item with the id, among the top items or at any depth, that is a leaf, a node or any item.</summary>
+        public ChoiceActionItem Find(string id, ChoiceActionItemFindType findType, ChoiceActionItemFindTarget findTarget)
+        {
+            foreach (var item in this)
+            {
+                var fits = findTarget == ChoiceActionItemFindTarget.Any
+                    || (findTarget == ChoiceActionItemFindTarget.Leaf) == (item.Items.Count == 0);
+                if (item.Id == id && fits)
+                {
+                    return item;
+                }
+
+                var found = findType == ChoiceActionItemFindType.Recursive ? item.Items.Find(id, findType, findTarget) : null;
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+
+            return null;
+        }
     }
 
     /// <summary>An action that offers items.</summary>
@@ -397,11 +447,44 @@ namespace DevExpress.ExpressApp.Actions
 
         public event EventHandler<ItemsChangedEventArgs> ItemsChanged;
 
-        protected void OnItemsChanged() => ItemsChanged?.Invoke(this, new ItemsChangedEventArgs());
+        protected void OnItemsChanged() => ItemsChanged?.Invoke(this, new ItemsChangedEventArgs(new Dictionary<object, ChoiceActionItemChangesType> { [this] = ChoiceActionItemChangesType.Items }));
+    }
+
+    /// <summary>What changed on an action or an item.</summary>
+    [Flags]
+    public enum ChoiceActionItemChangesType
+    {
+        None = 0,
+        Items = 1,
+        Caption = 2,
+        Active = 4,
+        Enabled = 8
     }
 
     public class ItemsChangedEventArgs : EventArgs
     {
+        public ItemsChangedEventArgs(IDictionary<object, ChoiceActionItemChangesType> changedItemsInfo)
+        {
+            ChangedItemsInfo = changedItemsInfo;
+        }
+
+        /// <summary>The changed actions or items and what changed on each.</summary>
+        public IDictionary<object, ChoiceActionItemChangesType> ChangedItemsInfo { get; }
+    }
+
+    /// <summary>How deep a search of choice items goes.</summary>
+    public enum ChoiceActionItemFindType
+    {
+        NonRecursive,
+        Recursive
+    }
+
+    /// <summary>Which items a search of choice items returns.</summary>
+    public enum ChoiceActionItemFindTarget
+    {
+        Any,
+        Leaf,
+        Node
     }
 
     public class SingleChoiceActionExecuteEventArgs : ActionBaseEventArgs
@@ -450,6 +533,13 @@ namespace DevExpress.ExpressApp.Actions
         public bool ShowItemsOnClick { get; set; }
 
         public ChoiceActionItem SelectedItem { get; set; }
+
+        /// <summary>The index of the selected item among the top items; -1 when none is selected.</summary>
+        public int SelectedIndex
+        {
+            get => SelectedItem == null ? -1 : Items.IndexOf(SelectedItem);
+            set => SelectedItem = value >= 0 && value < Items.Count ? Items[value] : null;
+        }
 
         public event SingleChoiceActionExecuteEventHandler Execute;
 

@@ -2,6 +2,7 @@
 // which context, under which criteria), written from this project's callers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Model;
 
@@ -19,7 +20,8 @@ namespace DevExpress.ExpressApp.ConditionalAppearance
     {
         Any,
         AnyView,
-        DetailView
+        DetailView,
+        ListView
     }
 
     /// <summary>An appearance rule a class declares.</summary>
@@ -84,5 +86,32 @@ namespace DevExpress.ExpressApp.ConditionalAppearance
     public interface IModelConditionalAppearance : IModelNode
     {
         IModelAppearanceRules AppearanceRules { get; }
+    }
+}
+
+namespace DevExpress.ExpressApp.ConditionalAppearance
+{
+    /// <summary>The conditional appearance module.</summary>
+    public sealed class ConditionalAppearanceModule : ModuleBase
+    {
+    }
+
+    /// <summary>
+    /// Applies the appearance rules of the view's class to its items; the stand-in shows nothing, so it keeps the rules
+    /// it read and reads them again when asked.
+    /// </summary>
+    public class AppearanceController : ViewController
+    {
+        private System.Collections.Generic.List<IModelAppearanceRule> rules;
+
+        /// <summary>The rules of the view's class, read at first use after a reset.</summary>
+        public System.Collections.Generic.IList<IModelAppearanceRule> Rules =>
+            rules ??= ((View as ObjectView)?.ObjectTypeInfo == null ? null
+                : Application?.Model?.BOModel.GetClass(((ObjectView)View).ObjectTypeInfo.Type) as IModelConditionalAppearance)?.AppearanceRules
+                    .ToList() ?? new System.Collections.Generic.List<IModelAppearanceRule>();
+
+        public void ResetRulesCache() => rules = null;
+
+        public void Refresh() => ResetRulesCache();
     }
 }

@@ -82,6 +82,12 @@ namespace DevExpress.ExpressApp.Model
         string ImageForFalse { get; set; }
 
         string PredefinedValues { get; set; }
+
+        /// <summary>The member's type (set from its member info).</summary>
+        Type Type { get; set; }
+
+        /// <summary>Whether an edited value is posted to the object at once.</summary>
+        bool ImmediatePostData { get; set; }
     }
 
     public interface IModelBOModelClassMembers : IModelNode, IModelList<IModelMember>
@@ -122,6 +128,17 @@ namespace DevExpress.ExpressApp.Model
         string Caption { get; set; }
 
         IModelMember ModelMember { get; set; }
+
+        int Width { get; set; }
+
+        int SortIndex { get; set; }
+
+        int? Index { get; set; }
+
+        /// <summary>The column's position among the grouped columns; -1 when not grouped.</summary>
+        int GroupIndex { get; set; }
+
+        DevExpress.Data.ColumnSortOrder SortOrder { get; set; }
     }
 
     public interface IModelColumns : IModelNode, IModelList<IModelColumn>
@@ -143,6 +160,27 @@ namespace DevExpress.ExpressApp.Model
         IModelDetailView DetailView { get; set; }
 
         IModelListViewSplitLayout SplitLayout { get; }
+
+        bool AutoExpandAllGroups { get; set; }
+
+        bool IsFooterVisible { get; set; }
+
+        bool AllowLink { get; set; }
+
+        bool AllowUnlink { get; set; }
+
+        /// <summary>The sort properties of the view's collection.</summary>
+        IModelSortProperties Sorting { get; }
+    }
+
+    /// <summary>A property the objects of a list view are sorted by.</summary>
+    public interface IModelSortProperty : IModelNode
+    {
+        string PropertyName { get; set; }
+    }
+
+    public interface IModelSortProperties : IModelNode, IModelList<IModelSortProperty>
+    {
     }
 
     public interface IModelViewItem : IModelNode
@@ -165,6 +203,9 @@ namespace DevExpress.ExpressApp.Model
 
     public interface IModelDetailView : IModelCompositeView
     {
+        /// <summary>Whether the layout is kept as it is (not generated again).</summary>
+        bool FreezeLayout { get; set; }
+
     }
 
     /// <summary>The base classes of the nodes whose interfaces have methods.</summary>
@@ -173,6 +214,21 @@ namespace DevExpress.ExpressApp.Model
         public IModelClass GetClass(Type type) => type == null ? null : this.FirstOrDefault(c => c.TypeInfo?.Type == type);
 
         private IModelClass FirstOrDefault(Func<IModelClass, bool> predicate) => ((IEnumerable<IModelClass>)this).FirstOrDefault(predicate);
+    }
+
+    /// <summary>A property editor's node: its choices of views are the application's views.</summary>
+    public class ModelPropertyEditorNode : ModelNode
+    {
+        public IModelViews Views => Application?.Views;
+    }
+
+    /// <summary>The root of the navigation items: all its items at any depth.</summary>
+    public class ModelRootNavigationItemsNode : ModelNode
+    {
+        public IEnumerable<DevExpress.ExpressApp.SystemModule.IModelNavigationItem> AllItems => All(((DevExpress.ExpressApp.SystemModule.IModelRootNavigationItems)(object)this).Items);
+
+        private static IEnumerable<DevExpress.ExpressApp.SystemModule.IModelNavigationItem> All(DevExpress.ExpressApp.SystemModule.IModelNavigationItems items) =>
+            items == null ? Enumerable.Empty<DevExpress.ExpressApp.SystemModule.IModelNavigationItem>() : items.SelectMany(i => new DevExpress.ExpressApp.SystemModule.IModelNavigationItem[] { i }.Concat(All(i.Items)));
     }
 
     public class ModelClassNode : ModelNode
@@ -190,11 +246,14 @@ namespace DevExpress.ExpressApp.Model
             ModelNodeFactory.NodeBaseTypes[typeof(IModelApplication)] = typeof(ModelApplicationBase);
             ModelNodeFactory.NodeBaseTypes[typeof(IModelBOModel)] = typeof(ModelBOModelNode);
             ModelNodeFactory.NodeBaseTypes[typeof(IModelClass)] = typeof(ModelClassNode);
+            ModelNodeFactory.NodeBaseTypes[typeof(DevExpress.ExpressApp.SystemModule.IModelRootNavigationItems)] = typeof(ModelRootNavigationItemsNode);
+            ModelNodeFactory.NodeBaseTypes[typeof(IModelPropertyEditor)] = typeof(ModelPropertyEditorNode);
             extenders ??= new ModelInterfaceExtenders();
             extenders.Add<IModelClass, IModelConditionalAppearance>();
             ModelNodeFactory.Extenders = extenders;
             var application = ModelNodeFactory.Create<IModelApplication>();
-            var types = typesInfo.PersistentTypes
+            // The business classes: the persistent ones and the domain components the modules exported.
+            var types = ((typesInfo as TypesInfo)?.KnownTypeInfos() ?? typesInfo.PersistentTypes)
                 .Where(t => t.Type != null && t.IsVisible && !t.IsInterface && (t.IsPersistent || t.IsDomainComponent))
                 .ToList();
             foreach (var typeInfo in types)
@@ -210,6 +269,7 @@ namespace DevExpress.ExpressApp.Model
                     modelMember.SetValue("Name", member.Name);
                     modelMember.SetValue("MemberInfo", member);
                     modelMember.SetValue("ModelClass", modelClass);
+                    modelMember.Type = member.MemberType;
                     modelMember.Caption = Caption(member.Name);
                 }
 
@@ -250,9 +310,13 @@ namespace DevExpress.ExpressApp.Model
                 }
 
                 listView.MasterDetailMode = MasterDetailMode.ListViewOnly;
+                var columnIndex = 0;
                 foreach (var member in modelClass.OwnMembers)
                 {
                     var column = listView.Columns.AddNode<IModelColumn>(member.Name);
+                    column.Index = columnIndex++;
+                    column.SortIndex = -1;
+                    column.GroupIndex = -1;
                     column.PropertyName = member.Name;
                     column.Caption = member.Caption;
                     column.ModelMember = member;

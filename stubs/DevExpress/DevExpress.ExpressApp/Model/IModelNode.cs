@@ -178,7 +178,8 @@ namespace DevExpress.ExpressApp.Model.Core
             Parent = null;
         }
 
-        public IEnumerator GetEnumerator() => nodes.GetEnumerator();
+        /// <summary>The children as they are now: a child may be removed while they are walked.</summary>
+        public IEnumerator GetEnumerator() => nodes.ToList().GetEnumerator();
 
         public override string ToString() => Id;
     }
@@ -227,7 +228,7 @@ namespace DevExpress.ExpressApp.Model.Core
 
         public void RemoveAt(int index) => this[index].Remove();
 
-        IEnumerator<T> IEnumerable<T>.GetEnumerator() => Items.GetEnumerator();
+        IEnumerator<T> IEnumerable<T>.GetEnumerator() => Items.ToList().GetEnumerator();
     }
 
     /// <summary>Makes the node class of a model interface: a <see cref="ModelNode"/> implementing it and its extenders.</summary>

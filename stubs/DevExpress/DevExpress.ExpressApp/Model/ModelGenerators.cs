@@ -79,7 +79,7 @@ namespace DevExpress.ExpressApp.Model.Core
 
     public interface ICurrentAspectProvider
     {
-        string CurrentAspect { get; }
+        string CurrentAspect { get; set; }
     }
 }
 
@@ -164,10 +164,24 @@ namespace DevExpress.ExpressApp.Model
         public Type VisibilityCalculatorType { get; }
     }
 
-    /// <summary>Marks a bool model property whose value is exported to the user differences even when default.</summary>
-    [AttributeUsage(AttributeTargets.Property)]
+    /// <summary>
+    /// A bool value a type or member gives a model property (the Visible* attributes); as a plain marker, a bool model
+    /// property whose value is exported to the user differences even when default.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field, Inherited = true)]
     public class ModelExportedBoolValueAttribute : Attribute
     {
+        public ModelExportedBoolValueAttribute()
+        {
+        }
+
+        protected ModelExportedBoolValueAttribute(bool value)
+        {
+            Value = value;
+        }
+
+        /// <summary>The value (a bool; null for a marker).</summary>
+        public object Value { get; }
     }
 
     /// <summary>The property that is the node's id.</summary>
@@ -190,5 +204,8 @@ namespace DevExpress.ExpressApp.Model
 
     public abstract class VisibilityCalculatorBase
     {
+        /// <summary>The type info of the member a member view item node shows; null for other nodes.</summary>
+        protected static DC.ITypeInfo GetTypeInfo(IModelNode node, string propertyName) =>
+            (node as IModelCommonMemberViewItem)?.ModelMember?.MemberInfo?.MemberTypeInfo;
     }
 }

@@ -113,6 +113,8 @@ namespace DevExpress.ExpressApp.Model
 
     public interface IModelPropertyEditor : IModelMemberViewItem
     {
+        /// <summary>The views of the application, the choices of the editor's nested view.</summary>
+        IModelViews Views { get; }
     }
 
     public interface IModelValidationRules : IModelNode, IModelList<IModelNode>
@@ -133,6 +135,8 @@ namespace DevExpress.ExpressApp.Model
 
     public interface IModelViewController : IModelNode
     {
+        /// <summary>The full name of the type of objects the controller works on.</summary>
+        string TargetObjectType { get; set; }
     }
 
     /// <summary>Gives the node's value as first set (before localization), for translation tools.</summary>
@@ -154,12 +158,30 @@ namespace DevExpress.ExpressApp.Model
     public interface IModelListViewSplitLayout : IModelNode
     {
         FlowDirection Direction { get; set; }
+
+        int SplitterPosition { get; set; }
     }
 }
 
 namespace DevExpress.ExpressApp.SystemModule
 {
     using DevExpress.ExpressApp.Model;
+
+    /// <summary>The path of a navigation item's node (its ids from the root, joined by '/').</summary>
+    public interface IModelNavigationItemPath : IModelNode
+    {
+        string ItemPath { get; }
+    }
+
+    public interface IModelListViewShowAutoFilterRow : IModelNode
+    {
+        bool ShowAutoFilterRow { get; set; }
+    }
+
+    public interface IModelListViewPreviewColumn : IModelNode
+    {
+        IModelColumn PreviewColumnName { get; set; }
+    }
 
     public interface IModelNavigationItem : IModelNode
     {
@@ -185,6 +207,9 @@ namespace DevExpress.ExpressApp.SystemModule
     public interface IModelRootNavigationItems : IModelNode
     {
         IModelNavigationItems Items { get; }
+
+        /// <summary>The items at any depth.</summary>
+        IEnumerable<IModelNavigationItem> AllItems { get; }
     }
 
     public interface IModelApplicationNavigationItems : IModelNode

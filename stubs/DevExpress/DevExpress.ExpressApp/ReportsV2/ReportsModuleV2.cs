@@ -25,6 +25,18 @@ namespace DevExpress.ExpressApp.ReportsV2
 
         public ReportStoreModes ReportStoreMode { get; set; }
 
+        /// <summary>The persistent class the application's reports are stored as.</summary>
+        public Type ReportDataType { get; set; }
+
+        /// <summary>Sets reports' data sources up before printing; made for the application the module is set up with.</summary>
+        public ReportDataSourceHelper ReportsDataSourceHelper { get; set; }
+
+        public override void Setup(XafApplication application)
+        {
+            base.Setup(application);
+            ReportsDataSourceHelper ??= new ReportDataSourceHelper(application);
+        }
+
         /// <summary>The reports module among the modules; null when there is none.</summary>
         public static ReportsModuleV2 FindReportsModule(ModuleList modules) => modules?.OfType<ReportsModuleV2>().FirstOrDefault();
     }
@@ -104,6 +116,24 @@ namespace DevExpress.ExpressApp.ReportsV2
                 }
 
                 dataSource.Refresh();
+            }
+        }
+
+        /// <summary>
+        /// As <see cref="SetupBeforePrint(XtraReport, object, CriteriaOperator)"/>, adding the criteria only when it may be
+        /// applied, and sorting the data sources by the sort properties when they may be applied.
+        /// </summary>
+        public void SetupBeforePrint(XtraReport report, object parametersObject, CriteriaOperator criteria, bool canApplyCriteria, DevExpress.Xpo.SortProperty[] sortProperty, bool canApplySortProperty)
+        {
+            SetupBeforePrint(report, parametersObject, canApplyCriteria ? criteria : null);
+            if (canApplySortProperty && sortProperty != null && sortProperty.Length > 0)
+            {
+                foreach (var dataSource in new[] { report.DataSource }.Concat(report.ComponentStorage).OfType<DataSourceBase>().Distinct())
+                {
+                    dataSource.Sorting.Clear();
+                    dataSource.Sorting.AddRange(sortProperty);
+                    dataSource.Refresh();
+                }
             }
         }
 

@@ -201,7 +201,7 @@ namespace DevExpress.ExpressApp.Security
     }
 
     /// <summary>The logged-on user and the decision of permission requests.</summary>
-    public abstract class SecurityStrategy : IDisposable
+    public abstract class SecurityStrategy : IRequestSecurity, IDisposable
     {
         private static readonly List<Type> additionalSecuredTypes = new List<Type>();
 
@@ -223,6 +223,17 @@ namespace DevExpress.ExpressApp.Security
         }
 
         public ITypesInfo TypesInfo { get; }
+
+        /// <summary>Whether objects of the type are secured: persistent business classes and the additional secured types.</summary>
+        public static bool IsSecuredType(Type type, ITypesInfo typesInfo = null)
+        {
+            if (type == null)
+            {
+                return false;
+            }
+
+            return additionalSecuredTypes.Contains(type) || (typesInfo ?? XafTypesInfo.Instance).FindTypeInfo(type)?.IsPersistent == true;
+        }
 
         public Type UserType { get; set; }
 
@@ -322,6 +333,18 @@ namespace DevExpress.ExpressApp.Security
             : base(typesInfo)
         {
         }
+
+        /// <summary>A strategy for users and roles of the types, logging users on through the authentication.</summary>
+        public SecurityStrategyComplex(Type userType, Type roleType, AuthenticationBase authentication, ITypesInfo typesInfo = null)
+            : base(typesInfo)
+        {
+            UserType = userType;
+            RoleType = roleType;
+            Authentication = authentication;
+        }
+
+        /// <summary>Whether the logged-on user may open the navigation item of the path (or, without a path rule, objects of the type).</summary>
+        public bool CanNavigate(string navigationItemPath, Type type) => IsGranted(new NavigationPermissionRequest(navigationItemPath, type));
 
         public override bool IsGranted(IPermissionRequest permissionRequest)
         {

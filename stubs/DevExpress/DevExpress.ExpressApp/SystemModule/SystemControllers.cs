@@ -152,14 +152,22 @@ namespace DevExpress.ExpressApp.SystemModule
         }
 
         /// <summary>Makes the action available only when the security allows creating objects of the view's type.</summary>
-        public void SetSecurityAllowNewByPermissions()
+        public void SetSecurityAllowNewByPermissions() => SetSecurityAllowNewByPermissions(NewObjectAction);
+
+        /// <summary>Makes the action available only when the security allows creating objects of the view's type.</summary>
+        public void SetSecurityAllowNewByPermissions(ActionBase action)
         {
             var type = (View as ObjectView)?.ObjectTypeInfo?.Type;
-            NewObjectAction.Active["Security"] = type == null || Application?.Security == null || Application.Security.IsGranted(new Security.PermissionRequest(type, Security.SecurityOperations.Create));
+            action.Active["Security"] = type == null || Application?.Security == null || Application.Security.IsGranted(new Security.PermissionRequest(type, Security.SecurityOperations.Create));
         }
 
         /// <summary>For a many-to-many nested view, the new object is linked to the master object (nothing to keep here).</summary>
         public void UpdateIsManyToManyKey()
+        {
+        }
+
+        /// <summary>As <see cref="UpdateIsManyToManyKey()"/>, for another action (nothing to keep here).</summary>
+        public void UpdateIsManyToManyKey(ActionBase action)
         {
         }
     }
@@ -251,10 +259,11 @@ namespace DevExpress.ExpressApp.SystemModule
     {
         public PrintSelectionBaseController()
         {
-            ShowInReportAction = new SimpleAction(this, "ShowInReportV2", PredefinedCategory.Print) { SelectionDependencyType = SelectionDependencyType.RequireMultipleObjects };
+            ShowInReportAction = new SingleChoiceAction(this, "ShowInReportV2", PredefinedCategory.Print) { SelectionDependencyType = SelectionDependencyType.RequireMultipleObjects, ItemType = SingleChoiceActionItemType.ItemIsOperation };
         }
 
-        public SimpleAction ShowInReportAction { get; }
+        /// <summary>Its items are the reports that can show the selection.</summary>
+        public SingleChoiceAction ShowInReportAction { get; }
     }
 
     public class CustomizeWindowCaptionEventArgs : EventArgs
@@ -278,7 +287,14 @@ namespace DevExpress.ExpressApp.SystemModule
 
             public string Separator { get; set; } = " - ";
 
-            public string Text => string.IsNullOrEmpty(SecondPart) ? FirstPart : FirstPart + Separator + SecondPart;
+            private string text;
+
+            /// <summary>The parts joined by the separator, unless a text was set.</summary>
+            public string Text
+            {
+                get => text ?? (string.IsNullOrEmpty(SecondPart) ? FirstPart : FirstPart + Separator + SecondPart);
+                set => text = value;
+            }
         }
 
         public event EventHandler<CustomizeWindowCaptionEventArgs> CustomizeWindowCaption;
@@ -347,6 +363,9 @@ namespace DevExpress.ExpressApp.SystemModule
             return Application.CreateListView(viewShortcut.ViewId, Application.CreateCollectionSource(objectSpace, type, viewShortcut.ViewId), true);
         }
 
+        /// <summary>The views of the application model.</summary>
+        protected IModelViews GetModelViews() => Application?.Model?.Views;
+
         /// <summary>Whether the user may open the item's view.</summary>
         protected virtual bool HasRights(ChoiceActionItem item, IModelViews views) => IsGranted(item);
 
@@ -371,6 +390,53 @@ namespace DevExpress.ExpressApp.SystemModule
         public SingleChoiceActionExecuteEventArgs ActionArguments { get; }
     }
 
+    /// <summary>Reads the view's objects again from the data store.</summary>
+    public class RefreshController : ViewController
+    {
+        public RefreshController()
+        {
+            RefreshAction = new SimpleAction(this, "Refresh", PredefinedCategory.View);
+            RefreshAction.Execute += (sender, e) =>
+            {
+                View?.ObjectSpace?.Refresh();
+                View?.Refresh();
+            };
+        }
+
+        public SimpleAction RefreshAction { get; }
+    }
+
+    /// <summary>Links existing objects to, and unlinks them from, the collection of a nested list view's master object.</summary>
+    public class LinkUnlinkController : ViewController<ListView>
+    {
+        public LinkUnlinkController()
+        {
+            TargetViewNesting = Nesting.Nested;
+            LinkAction = new PopupWindowShowAction(this, "Link", PredefinedCategory.Edit);
+            UnlinkAction = new SimpleAction(this, "Unlink", PredefinedCategory.Edit) { SelectionDependencyType = SelectionDependencyType.RequireMultipleObjects };
+            UnlinkAction.Execute += (sender, e) => Unlink(e.SelectedObjects);
+        }
+
+        public PopupWindowShowAction LinkAction { get; }
+
+        public SimpleAction UnlinkAction { get; }
+
+        /// <summary>Removes the objects from the master object's collection.</summary>
+        protected virtual void Unlink(System.Collections.IList objects)
+        {
+            if (View?.CollectionSource is PropertyCollectionSource source && source.MasterObject != null
+                && source.MemberInfo?.GetValue(source.MasterObject) is System.Collections.IList collection)
+            {
+                foreach (var obj in objects.Cast<object>().ToList())
+                {
+                    collection.Remove(obj);
+                }
+
+                source.ResetCollection();
+            }
+        }
+    }
+
     /// <summary>Lets the user customize the navigation items.</summary>
     public class CustomizeNavigationItemsController : WindowController
     {
@@ -391,8 +457,15 @@ namespace DevExpress.ExpressApp.SystemModule
 
         public SimpleAction MyDetailsAction { get; }
 
+        /// <summary>The shortcut of the current user's detail view, found among the navigation items.</summary>
+        protected ViewShortcut MyDetailsViewShortcut { get; set; }
+
         /// <summary>The detail view of the current user's object.</summary>
         protected virtual View ProcessShortcut(ViewShortcut viewShortcut) => null;
+
+        /// <summary>The items of the window's navigation action; empty without one.</summary>
+        protected ChoiceActionItemCollection GetShowNavigationItemActionItems() =>
+            Frame?.GetController<ShowNavigationItemController>()?.ShowNavigationItemAction.Items ?? new ChoiceActionItemCollection();
 
         protected virtual void NavigationItemsInitializedHandler()
         {
@@ -400,8 +473,14 @@ namespace DevExpress.ExpressApp.SystemModule
     }
 
     /// <summary>Resets or exports the user's model differences.</summary>
-    public class ModelDifferenceViewController : WindowController
+    public class ModelDifferenceViewController : ViewController
     {
+        public ModelDifferenceViewController()
+        {
+            CreateModelDifferencesAction = new SimpleAction(this, "CreateModelDifferences", PredefinedCategory.Tools);
+        }
+
+        public SimpleAction CreateModelDifferencesAction { get; }
     }
 
     /// <summary>What the data-locking check reports for the view's objects.</summary>
@@ -465,5 +544,16 @@ namespace DevExpress.ExpressApp
             get => TryGetValue("ObjectClassName", out var value) ? value : null;
             set => this["ObjectClassName"] = value;
         }
+
+        /// <summary>Copies the values of this shortcut into the other one.</summary>
+        public void CopyTo(ViewShortcut target)
+        {
+            foreach (var pair in this)
+            {
+                target[pair.Key] = pair.Value;
+            }
+        }
+
+        public override string ToString() => string.Join(", ", this.Select(pair => pair.Key + "=" + pair.Value));
     }
 }

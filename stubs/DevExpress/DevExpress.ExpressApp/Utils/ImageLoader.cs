@@ -9,7 +9,7 @@ using DevExpress.Utils.Svg;
 namespace DevExpress.ExpressApp.Utils
 {
     /// <summary>An image by name: its bytes and whether it is an SVG image.</summary>
-    public class ImageInfo
+    public struct ImageInfo
     {
         public static readonly ImageInfo Empty = new ImageInfo(null, null);
 
@@ -27,6 +27,23 @@ namespace DevExpress.ExpressApp.Utils
 
         /// <summary>Whether the bytes are SVG text (they start with an XML declaration or an svg element).</summary>
         public bool IsSvgImage => !IsEmpty && SvgImage.LooksLikeSvg(ImageBytes);
+
+        /// <summary>The raster image of the bytes; null for an empty or SVG image.</summary>
+        public DevExpress.Drawing.DXImage Image
+        {
+            get
+            {
+                if (IsEmpty || IsSvgImage)
+                {
+                    return null;
+                }
+
+                using (var stream = new MemoryStream(ImageBytes))
+                {
+                    return DevExpress.Drawing.DXImage.FromStream(stream);
+                }
+            }
+        }
 
         public SvgImage CreateSvgImage()
         {

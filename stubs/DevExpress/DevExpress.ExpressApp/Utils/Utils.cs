@@ -38,6 +38,15 @@ namespace DevExpress.ExpressApp.Utils
             return string.Concat(name.Select((c, i) => i > 0 && char.IsUpper(c) && !char.IsUpper(name[i - 1]) ? " " + c : c.ToString()));
         }
 
+        /// <summary>The caption of the class of the full type name: its model caption, else its name spaced out.</summary>
+        public static string GetClassCaption(string classFullName)
+        {
+            var typeInfo = XafTypesInfo.Instance.FindTypeInfo(classFullName);
+            var name = typeInfo?.Name ?? classFullName?.Substring(classFullName.LastIndexOf('.') + 1) ?? string.Empty;
+            return typeInfo?.FindAttribute<DisplayNameAttribute>()?.DisplayName
+                ?? string.Concat(name.Select((c, i) => i > 0 && char.IsUpper(c) && !char.IsUpper(name[i - 1]) ? " " + c : c.ToString()));
+        }
+
         /// <summary>The text of the group and name in the current language: the default text.</summary>
         public static string GetLocalizedText(string groupPath, string itemName, string defaultText) => defaultText;
     }

@@ -7,6 +7,7 @@ using System.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Filtering.Helpers;
 using DevExpress.ExpressApp.DC;
+using DevExpress.ExpressApp.SystemModule;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Helpers;
 using DevExpress.Xpo.Metadata;
@@ -20,7 +21,7 @@ namespace DevExpress.ExpressApp.Xpo
     /// An object space over an XPO unit of work: objects are created, read, changed and deleted in <see cref="Session"/>
     /// and <see cref="BaseObjectSpace.CommitChanges"/> commits it; the unit of work is disposed with the space.
     /// </summary>
-    public class XPObjectSpace : BaseObjectSpace, ISessionProvider
+    public class XPObjectSpace : BaseObjectSpace, ISessionProvider, IDataLockingManager
     {
         private readonly CreateUnitOfWorkHandler createUnitOfWorkDelegate;
         private UnitOfWork session;
@@ -184,6 +185,9 @@ namespace DevExpress.ExpressApp.Xpo
 
         public override bool IsNewObject(object obj) => obj != null && IsNewObjectCore(obj);
 
+        /// <summary>Whether the session deletes the object at commit or has it marked deleted.</summary>
+        public override bool IsDeletedObject(object obj) => obj != null && session != null && (session.IsObjectToDelete(obj, true) || session.IsObjectMarkedDeleted(obj));
+
         protected virtual bool IsNewObjectCore(object obj) => ActiveSession.IsNewObject(obj);
 
         /// <summary>Whether the object belongs to the space's unit of work.</summary>
@@ -286,6 +290,36 @@ namespace DevExpress.ExpressApp.Xpo
         /// <summary>Checks before a commit whether others changed the objects; XPO's own optimistic locking does that here.</summary>
         protected virtual void CheckLocking()
         {
+        }
+
+        /// <summary>Locking is checked while the unit of work locks optimistically.</summary>
+        public bool IsActive => session != null && session.LockingOption == LockingOption.Optimistic;
+
+        /// <summary>
+        /// The changed objects whose stored lock count moved on (or whose record went) since they were loaded: the lock
+        /// column of each record is read as the commit's lock check reads it.
+        /// </summary>
+        public DataLockingInfo GetDataLockingInfo()
+        {
+            var locked = ActiveSession.GetObjectsToSave().Cast<object>().Where(obj =>
+            {
+                var root = ActiveSession.GetClassInfo(obj).IdClass;
+                var lockField = root?.OptimisticLockField;
+                if (lockField == null || ActiveSession.IsNewObject(obj))
+                {
+                    return false;
+                }
+
+                var select = new DevExpress.Xpo.DB.SelectStatement(root.Table, "N0")
+                {
+                    Condition = new BinaryOperator(new QueryOperand(root.KeyProperty.MappingField, "N0"), new OperandValue(Session.NormalizeKey(root, root.GetId(obj))), BinaryOperatorType.Equal)
+                };
+                select.Operands.Add(new QueryOperand(lockField.MappingField, "N0"));
+                var rows = ActiveSession.DataLayer.SelectData(select).ResultSet[0].Rows;
+                var stored = rows.Length == 0 ? null : rows[0].Values[0];
+                return rows.Length == 0 || (stored == null || stored is DBNull ? null : (int?)Convert.ToInt32(stored)) != lockField.GetValue(obj) as int?;
+            }).ToList();
+            return locked.Count == 0 ? DataLockingInfo.Empty : new DataLockingInfo(true, locked);
         }
 
         protected override void DoCommit()

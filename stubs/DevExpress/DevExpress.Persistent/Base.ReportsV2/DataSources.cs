@@ -32,6 +32,9 @@ namespace DevExpress.Persistent.Base.ReportsV2
         private Type dataType;
         private IList data;
 
+        /// <summary>Whether report data sources may read their objects in the background (a process-wide setting).</summary>
+        public static bool EnableAsyncLoading { get; set; }
+
         public string Name { get; set; }
 
         /// <summary>The full name of the type of the objects.</summary>

@@ -68,38 +68,41 @@ namespace DevExpress.Persistent.Base
 
     /// <summary>Whether a type or member shows in detail views.</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field, Inherited = true)]
-    public class VisibleInDetailViewAttribute : Attribute
+    public class VisibleInDetailViewAttribute : DevExpress.ExpressApp.Model.ModelExportedBoolValueAttribute
     {
         public VisibleInDetailViewAttribute(bool value)
+            : base(value)
         {
             Value = value;
         }
 
-        public bool Value { get; }
+        public new bool Value { get; }
     }
 
     /// <summary>Whether a type or member shows in list views.</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field, Inherited = true)]
-    public class VisibleInListViewAttribute : Attribute
+    public class VisibleInListViewAttribute : DevExpress.ExpressApp.Model.ModelExportedBoolValueAttribute
     {
         public VisibleInListViewAttribute(bool value)
+            : base(value)
         {
             Value = value;
         }
 
-        public bool Value { get; }
+        public new bool Value { get; }
     }
 
     /// <summary>Whether a type or member shows in lookup list views.</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field, Inherited = true)]
-    public class VisibleInLookupListViewAttribute : Attribute
+    public class VisibleInLookupListViewAttribute : DevExpress.ExpressApp.Model.ModelExportedBoolValueAttribute
     {
         public VisibleInLookupListViewAttribute(bool value)
+            : base(value)
         {
             Value = value;
         }
 
-        public bool Value { get; }
+        public new bool Value { get; }
     }
 
     /// <summary>A member whose value a copy of the object does not take over.</summary>
@@ -164,6 +167,9 @@ namespace DevExpress.Persistent.Base
     public class Tracing
     {
         private static Tracing tracer;
+
+        /// <summary>Whether traced messages may hold sensitive data (object keys and the like).</summary>
+        public static bool LogSensitiveData { get; set; }
 
         public static Tracing Tracer
         {

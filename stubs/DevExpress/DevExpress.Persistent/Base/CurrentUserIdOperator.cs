@@ -6,7 +6,7 @@ using DevExpress.Data.Filtering;
 namespace DevExpress.ExpressApp
 {
     /// <summary>The security of the running application: who is logged on.</summary>
-    public static class SecuritySystem
+    public static partial class SecuritySystem
     {
         /// <summary>Key of the logged-on user; null while nobody is logged on. Set by the host's logon.</summary>
         public static object CurrentUserId { get; set; }

@@ -95,7 +95,9 @@ namespace DevExpress.Persistent.Base
     public enum ExpandObjectMembers
     {
         Never,
-        Always
+        Always,
+        InListView,
+        InDetailView
     }
 
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, Inherited = true)]

@@ -225,6 +225,30 @@ namespace DevExpress.Persistent.Validation
             }
         }
 
+        /// <summary>
+        /// The messages of the broken rules of one result type (all types when null), one a line; a non-empty
+        /// objectHeaderFormat puts a header ({0} = the object's display text) before each object's messages.
+        /// </summary>
+        public string GetFormattedErrorMessage(string objectHeaderFormat, ValidationResultType? resultType)
+        {
+            var sb = new StringBuilder();
+            var broken = results.Where(r => r.State == ValidationState.Invalid && (resultType == null || (r.Rule?.Properties?.ResultType ?? ValidationResultType.Error) == resultType));
+            foreach (var group in broken.GroupBy(r => r.Target))
+            {
+                if (!string.IsNullOrEmpty(objectHeaderFormat))
+                {
+                    sb.AppendLine(string.Format(objectHeaderFormat, group.First().DisplayObjectName));
+                }
+
+                foreach (var item in group)
+                {
+                    sb.Append(" - ").AppendLine(item.ErrorMessage);
+                }
+            }
+
+            return sb.ToString();
+        }
+
         /// <summary>The messages of the broken rules, one a line, each with the object it is about.</summary>
         internal string GetFormattedErrorMessage()
         {

@@ -578,7 +578,7 @@ namespace DevExpress.Persistent.Validation
 
     /// <summary>Declares a rule on a class or member; the rule set makes the rule from it.</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true, Inherited = true)]
-    public abstract class RuleBaseAttribute : Attribute
+    public abstract partial class RuleBaseAttribute : Attribute
     {
         private readonly RuleBaseProperties properties;
 

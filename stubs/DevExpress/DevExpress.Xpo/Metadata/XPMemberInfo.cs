@@ -81,6 +81,12 @@ namespace DevExpress.Xpo.Metadata
 
         public bool IsAssociationList => IsCollection && IsAssociation;
 
+        /// <summary>A collection member without an association (a plain list of persistent objects).</summary>
+        public bool IsNonAssociationList => IsCollection && !IsAssociation;
+
+        /// <summary>A member whose value is a persistent object, so it can be expanded to that object.</summary>
+        public bool IsExpandableToPersistent => ReferenceType != null;
+
         public bool IsManyToMany => IsAssociationList && GetAssociatedMember() is XPMemberInfo other && other.IsAssociationList;
 
         public bool IsAggregated => HasAttribute(typeof(AggregatedAttribute));

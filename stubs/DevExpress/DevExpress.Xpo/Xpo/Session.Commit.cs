@@ -379,6 +379,7 @@ namespace DevExpress.Xpo
             var statements = new List<ModificationStatement>();
             var inserts = new List<PendingInsert>();
             var identities = new Dictionary<object, PendingInsert>(RefComparer.Instance);
+            var inserted = new HashSet<PersistentBase>(RefComparer.Instance);
             var tag = 0;
 
             // keys and identities of new objects
@@ -434,10 +435,17 @@ namespace DevExpress.Xpo
                 {
                     if (identities.TryGetValue(referenced, out var pending))
                     {
+                        // a new object inserted earlier in the batch is referred to by the identity its insert reads
+                        // back; one inserted later is set by an update after the inserts
                         if (pending.Identity != null)
                         {
-                            deferred?.Add((member, referenced));
-                            return deferred == null ? pending.Identity : null;
+                            if (deferred == null || inserted.Contains(referenced))
+                            {
+                                return pending.Identity;
+                            }
+
+                            deferred.Add((member, referenced));
+                            return null;
                         }
 
                         return pending.Key;
@@ -494,11 +502,13 @@ namespace DevExpress.Xpo
                             deferredReferences.Add((obj, owner, d.Item1, d.Item2));
                         }
 
-                        AddValue(insert, member.MappingField, member.MappingFieldDBType, new OperandValue(value));
+                        AddValue(insert, member.MappingField, member.MappingFieldDBType, value as OperandValue ?? new OperandValue(value));
                     }
 
                     statements.Add(insert);
                 }
+
+                inserted.Add(obj);
             }
 
             // references between new objects whose identities are handed out in this batch

@@ -40,6 +40,11 @@ namespace DevExpress.Xpo
 
         private void OnCollectionChanged(XPCollectionChangedType changedType, object changedObject)
         {
+            if (ChangedEventsSuspended())
+            {
+                return;
+            }
+
             CollectionChanged?.Invoke(this, new XPCollectionChangedEventArgs(changedType, changedObject));
             listChanged?.Invoke(this, new ListChangedEventArgs(changedType == XPCollectionChangedType.AfterAdd ? ListChangedType.ItemAdded : ListChangedType.ItemDeleted, -1));
         }

@@ -303,9 +303,9 @@ namespace DevExpress.Xpo
             objects.Remove(obj);
         }
 
-        internal void BaseRemove(object obj) => objects.Remove(obj);
+        public void BaseRemove(object obj) => objects.Remove(obj);
 
-        internal void BaseAdd(object obj)
+        public void BaseAdd(object obj)
         {
             EnsureLoaded();
             if (!objects.Contains(obj))

@@ -28,7 +28,19 @@ namespace DevExpress.Xpo.Helpers
 
         public object Execute(Expression expression) => inner.Execute(Visit(expression));
 
-        public TResult Execute<TResult>(Expression expression) => inner.Execute<TResult>(Visit(expression));
+        public TResult Execute<TResult>(Expression expression)
+        {
+            // An aggregate of an empty set is NULL in the store, which XPO hands back as the default value
+            // (Max of no rows is 0), where LINQ to objects throws.
+            if (expression is MethodCallExpression { Method.Name: "Min" or "Max" or "Average" } call && call.Method.DeclaringType == typeof(Queryable)
+                && typeof(TResult).IsValueType && Nullable.GetUnderlyingType(typeof(TResult)) == null
+                && !inner.Execute<bool>(Expression.Call(typeof(Queryable), nameof(Queryable.Any), new[] { call.Arguments[0].Type.GetGenericArguments()[0] }, Visit(call.Arguments[0]))))
+            {
+                return default;
+            }
+
+            return inner.Execute<TResult>(Visit(expression));
+        }
 
         protected override Expression VisitMember(MemberExpression node)
         {

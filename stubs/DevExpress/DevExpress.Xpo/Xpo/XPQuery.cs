@@ -86,6 +86,9 @@ namespace DevExpress.Xpo
         public static Task<T> FirstOrDefaultAsync<T>(this IQueryable<T> query, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) =>
             Run(() => query.FirstOrDefault(predicate), cancellationToken);
 
+        public static Task<bool> AnyAsync<T>(this IQueryable<T> query, CancellationToken cancellationToken = default) =>
+            Run(() => query.Any(), cancellationToken);
+
         public static Task<int> CountAsync<T>(this IQueryable<T> query, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) =>
             Run(() => query.Count(predicate), cancellationToken);
 

@@ -406,7 +406,10 @@ namespace DevExpress.Xpo
             set => throw new NotSupportedException();
         }
 
-        public IEnumerator GetEnumerator() => Records.ToList().GetEnumerator();
+        /// <summary>The records, as a snapshot (so the view may be changed while they are enumerated).</summary>
+        public IEnumerator<ViewRecord> GetEnumerator() => Records.ToList().GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         int IList.Add(object value) => throw new NotSupportedException();
 

@@ -23,6 +23,9 @@ namespace DevExpress.Xpo
 
         public static string ConnectionString { get; set; }
 
+        /// <summary>Whether sessions keep which properties of their objects were changed (a process-wide setting the application turns on).</summary>
+        public static bool TrackPropertiesModifications { get; set; }
+
         /// <summary>The dictionary used when no other is given.</summary>
         public static XPDictionary Dictionary
         {

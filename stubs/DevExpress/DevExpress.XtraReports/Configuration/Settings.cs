@@ -19,6 +19,9 @@ namespace DevExpress.XtraReports.Configuration
     public class UserDesignerOptions
     {
         public bool ShowDesignAnalyzerNotificationPopup { get; set; }
+
+        /// <summary>How deep the designer's field list expands members when searching (0: not at all).</summary>
+        public int FieldListMaxExpandLevelOnSearch { get; set; }
     }
 
     public class Settings

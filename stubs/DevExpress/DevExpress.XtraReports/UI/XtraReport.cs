@@ -324,6 +324,9 @@ namespace DevExpress.XtraReports.UI
 
         public void ExportToPdf(Stream stream) => ReportExporter.Export(this, stream, ReportExportFormat.Pdf);
 
+        /// <summary>Prints the report without preview on the named printer (the default printer when empty).</summary>
+        public void Print(string printerName = null) => ReportPrinter.Print(this, printerName);
+
         public void ExportToHtml(Stream stream) => ReportExporter.Export(this, stream, ReportExportFormat.Html);
 
         public void ExportToHtml(Stream stream, HtmlExportOptions options) => ReportExporter.Export(this, stream, ReportExportFormat.Html);

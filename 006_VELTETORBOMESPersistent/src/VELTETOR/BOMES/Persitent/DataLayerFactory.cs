@@ -5,7 +5,6 @@ using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.BOMES.Persistent.Model;
-using VELTETOR.BOMES.Persistent.Base;
 using VELTETOR.Enterprise.IO.UriProtocol;
 using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.Xpo;

@@ -14,15 +14,15 @@ public class CreateSysAdminCommand : DataLayerCommand
     protected override Task ExecuteAsync(CancellationToken cancellationToken = default)
     {
         var builder = new DataBuilder(UnitOfWorkFactory, Application);
-        // Users come from the factory's user and role types and the security-system users, with
-        // enterprise security and without permission policy; the user object type is Person.
+        // Users come from the factory's user and role types: SysAdmin is created, with a person
+        // for 'admin' but none for 'SysAdmin'; the person type is Person.
         builder.CreateSystemUsersAndRoles(new SystemUsersOptions(
             userType: UnitOfWorkFactory.UserType,
             roleType: UnitOfWorkFactory.RoleType,
-            useSecuritySystemUsers: true,
-            useEnterpriseSecurity: true,
-            usePermissionPolicy: false,
-            userObjectType: typeof(Person)));
+            createSysAdmin: true,
+            createPersonForAdmin: true,
+            createPersonForSysAdmin: false,
+            personType: typeof(Person)));
 
         return Task.CompletedTask;
     }

@@ -19,10 +19,10 @@ public class MetricCleanerCommand : DataLayerCommand
 
     protected override async Task ExecuteAsync(CancellationToken cancellationToken = default)
     {
-        // On an error the cleaner waits 250 ms before it goes on.
+        // The cleaner pauses 250 ms between its delete batches.
         var cleaner = new MetricCleaner(
             unitOfWorkFactory: UnitOfWorkFactory,
-            sleepTimeOnErrorMilliseconds: 250);
+            databasePauseTimeInMilliseconds: 250);
 
         // 0 means every signal, so no signal with ID 0 can be cleaned on its own.
         if (SignalId == 0)

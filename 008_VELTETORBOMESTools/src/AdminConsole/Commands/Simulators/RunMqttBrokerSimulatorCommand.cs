@@ -54,7 +54,7 @@ namespace VELTETOR.BOMES.Tools.AdminConsole.Commands.Simulators
 						.WithDefaultEndpointPort(Port);
 				MqttServerOptions serverOptions = optionsBuilder.Build();
 
-				MqttFactory factory = new MqttFactory();
+				MqttServerFactory factory = new MqttServerFactory();
 				MqttService = factory.CreateMqttServer(serverOptions);
 				MqttService.ValidatingConnectionAsync += MqttService_ValidatingConnectionAsync;
 				MqttService.ClientSubscribedTopicAsync += MqttService_ClientSubscribedTopicAsync;

@@ -1,6 +1,5 @@
 using VELTETOR.Enterprise.Persistent;
 using VELTETOR.Enterprise.UniversalConsole.Commands.Database;
-using VELTETOR.Enterprise.Xaf.Win;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl;
 using VELTETOR.BOMES.Tools.DatabaseBuilder;

@@ -12,6 +12,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
         /// Shows neither text nor image.
         /// </summary>
         Empty,
-        All
+        All,
+        ShowOnlyImage = ImageOnly
     }
 }

@@ -7,6 +7,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
         /// </summary>
         BusinessObjectImage,
         CustomImage,
-        Gradient
+        Gradient,
+        Custom = CustomImage
     }
 }

@@ -8,6 +8,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
         ImageAndText,
         TextOnly,
         ImageOnly,
-        All
+        All,
+        ShowAsMuchContentAsPossible = All
     }
 }

@@ -25,7 +25,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Attributes
         /// attribute instance.
         /// </summary>
         private IElrivioODataConfiguration? ODataConfiguration { get; set; }
-        protected string[] ExcludedProperties { get; } = new[] { nameof(VELTETOR.Enterprise.BusinessModelling.ElrivioBaseObject.DateSafelyDeleted) };
+        protected string[] ExcludedProperties { get; } = new[] { nameof(VELTETOR.Enterprise.BusinessModelling.IBaseSafeDeleting.DateSafelyDeleted) };
         /// <summary>
         /// Caches the implicit $select list per persistent type. ConcurrentDictionary is used
         /// because one attribute instance serves requests in parallel.

@@ -195,8 +195,8 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Builders
             // CollectionChange has to be registered before entity types because its enum and
             // complex type are used by CollectionChanges properties.
             var collectionChangeType = this.EnumType<CollectionChangeType>();
-            collectionChangeType.Member(CollectionChangeType.Added);
-            collectionChangeType.Member(CollectionChangeType.Removed);
+            collectionChangeType.Member(CollectionChangeType.Add);
+            collectionChangeType.Member(CollectionChangeType.Remove);
             var collectionChange = this.ComplexType<CollectionChange>();
             collectionChange.Property(c => c.ObjectKey);
             collectionChange.Property(c => c.PropertyName);
@@ -240,7 +240,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Builders
             var entitySet = this.AddEntitySet(entitySetName, @case);
             // Each entity set gets a fixed edit link, because the real link does not depend on the
             // entity.
-            var selfLinkBank = new SelfLinkBuilder<Uri>(_ => new Uri("http://localhost"), required: true);
+            var selfLinkBank = new SelfLinkBuilder<Uri>(_ => new Uri("http://localhost"), followsConventions: true);
             entitySet.HasEditLink(selfLinkBank);
             return @case;
         }

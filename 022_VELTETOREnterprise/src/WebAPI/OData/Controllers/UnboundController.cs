@@ -1,7 +1,6 @@
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.CustomProperties;
 using VELTETOR.Enterprise.WebAPI.OData.Model;
-using VELTETOR.Enterprise.WebAPI.OData.Utils;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using Microsoft.Extensions.DependencyInjection;
@@ -89,7 +88,7 @@ public class UnboundController : AspNetOData::ODataController
                 // The schema Guid is fetched through the attribute's property path in the same
                 // query, so the record object is never loaded.
                 xpView.AddProperty("SchemaGuid", pathToCustomPropertySchemaGuidAttribute.Path);
-                xpView.Criteria = new BinaryOperator(nameof(BusinessModelling.ElrivioBaseObject.Guid), objectGuid);
+                xpView.Criteria = new BinaryOperator(nameof(BusinessModelling.IGuidIdentifiedObject.Guid), objectGuid);
                 // Guid is expected to be unique, so one row is enough and saves reading further
                 // matches.
                 xpView.TopReturnedRecords = 1;

@@ -1,6 +1,5 @@
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.UI;
-using VELTETOR.Enterprise.BusinessModelling.Uom;
 using VELTETOR.Enterprise.WebAPI.OData.Builders;
 using VELTETOR.Enterprise.Xpo;
 using DevExpress.Xpo;
@@ -14,13 +13,13 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Controllers;
 /// <summary>
 /// Entity set route for workflow statuses with an int key.
 /// </summary>
-[ODataRoutePrefix("WorkflowStatus")]
-public class WorkflowStatusController : XpoODataController<WorkflowStatus, int>
+[ODataRoutePrefix("WorkflowStatuses")]
+public class WorkflowStatusesController : XpoODataController<WorkflowStatus, int>
 {
-    public WorkflowStatusController(
+    public WorkflowStatusesController(
         IUnitOfWorkFactory uowFactory,
         XpoODataModelBuilder modelBuilder,
-        ILogger<WorkflowStatusController> logger )
+        ILogger<WorkflowStatusesController> logger )
         : base(uowFactory, modelBuilder, logger )
     {
     }

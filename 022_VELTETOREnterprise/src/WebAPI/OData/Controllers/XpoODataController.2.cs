@@ -1,6 +1,5 @@
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.Contracts.DataSynchronization;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Interoperability;
 using VELTETOR.Enterprise.Utils;
@@ -194,7 +193,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Controllers
         }
 
         [HttpPut]
-        public virtual IActionResult Put([FromODataUri] TKey key, TXpoClass obj) //Update (PUT)
+        public virtual IActionResult Put([FromODataUri] TKey key, [Microsoft.AspNetCore.Mvc.ModelBinding.BindNever] TXpoClass obj) //Update (PUT)
         {
             return BadRequest("PUT operation is not supported.");
         }
@@ -274,7 +273,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Controllers
         /// </summary>
         protected void ApplyCollectionChanges(TXpoClass owner)
         {
-            VELTETOR.Utils.ElrivioArgumentException.ThrowIfNull(owner);
+            VELTETOR.ElrivioArgumentException.ThrowIfNull(owner);
             // This is reached only if ThrowIfNull does not throw for null.
             if (owner == null)
             {
@@ -303,7 +302,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Controllers
 
                         HandleTagCollectionChanges(taggingSupportedOwner, changes);
                     }
-                    else if ((property1.Name == nameof(IDocumentsSupported.DocumentLinks) || property1.Name == nameof(IDocumentsSupported.DocumentSet)) && owner is IDocumentsSupported documentsSupportedOwner)
+                    else if ((property1.Name == nameof(IDocumentsSupported.DocumentLinks) || property1.Name == "DocumentSet") && owner is IDocumentsSupported documentsSupportedOwner)
                     {
                         HandleDocumentCollectionChanges(documentsSupportedOwner, changes);
                     }
@@ -367,7 +366,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Controllers
         {
             foreach (var change in changes)
             {
-                if (change.PropertyName != nameof(IDocumentsSupported.DocumentLinks) && change.PropertyName != nameof(IDocumentsSupported.DocumentSet))
+                if (change.PropertyName != nameof(IDocumentsSupported.DocumentLinks) && change.PropertyName != "DocumentSet")
                 {
                     continue;
                 }

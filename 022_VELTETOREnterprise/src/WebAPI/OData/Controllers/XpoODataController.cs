@@ -1,5 +1,4 @@
 using VELTETOR.Enterprise.WebAPI.OData.Builders;
-using VELTETOR.Enterprise.WebAPI.OData.Configuration;
 using VELTETOR.Enterprise.Xpo;
 using Microsoft.AspNet.OData;
 using Microsoft.Extensions.Logging;

@@ -1,13 +1,12 @@
-using System.Data.Entity.Design.PluralizationServices;
-using System.Globalization;
+using Pluralize.NET;
 using VELTETOR.Enterprise.WebAPI.OData.Abstractions;
 
 namespace VELTETOR.Enterprise.WebAPI.OData.Services
 {
     public class ODataPluralizationService : IODataPluralizationService
     {
-        PluralizationService PluralizationService { get; }
-        = PluralizationService.CreateService(CultureInfo.GetCultureInfo("en-US"));
+        Pluralizer PluralizationService { get; }
+        = new Pluralizer();
 
         /// <summary>
         /// Person is special-cased to Persons. Any name ending in Info has every occurrence of Info

@@ -1,8 +1,6 @@
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Logging;
-using VELTETOR.Enterprise.Model;
-using VELTETOR.Enterprise.Model.Helpers;
 using VELTETOR.Enterprise.Persistent.Impl.Security;
 using VELTETOR.Enterprise.WebAPI.Security.Abstractions;
 using VELTETOR.Enterprise.WebAPI.Security.Exceptions;
@@ -129,7 +127,7 @@ public class AuthenticationOperationsController : ControllerBase, IDisposable
 
         // Only the new password is validated; the old one was already checked by
         // AuthenticateUserAsync.
-        var validationErrors = ElrivioPasswordValidator.Validate(user, changePasswordLogonRequest.NewPassword, validateNewPasswordOnly: true);
+        var validationErrors = ElrivioPasswordValidator.Validate(user, changePasswordLogonRequest.NewPassword, changingPassword: true);
 
         if (validationErrors.Count > 0)
         {

@@ -44,9 +44,6 @@ public class WebApiUser : SecurityUserInMemory, IWebApiUser {
         return copy;
     }
 
-    int IWebApiUser.Id { set => Id = value; }
-    System.Guid IWebApiUser.Guid { set => Guid = value; }
-    string IWebApiUser.UserName { set => UserName = value; }
     #endregion implemented members of IWebApiUser
 
     public override string ToString() {

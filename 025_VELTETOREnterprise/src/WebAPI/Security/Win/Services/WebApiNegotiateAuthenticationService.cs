@@ -1,6 +1,5 @@
 using VELTETOR.Enterprise.Logging;
 using VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication;
-using VELTETOR.Enterprise.Persistent.Security.CustomAuthentication;
 using VELTETOR.Enterprise.Security;
 using VELTETOR.Enterprise.WebAPI.Security.Abstractions;
 using VELTETOR.Enterprise.WebAPI.Security.Services;

@@ -1,0 +1,19 @@
+#region Using directives
+
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+
+#endregion
+
+namespace VELTETOR.Utils
+{
+/// <summary>
+/// The type check the connector repositories (and 007's MQTT mapping) call on a value as an extension;
+/// it is the one of <see cref="ElrivioArgumentException.ThrowIfNotType{T}"/>.
+/// </summary>
+public static class ObjectTypeExtension
+{
+    public static T ThrowIfNotType<T>([NotNull] this object? value, [CallerArgumentExpression("value")] string? paramName = null)
+        => ElrivioArgumentException.ThrowIfNotType<T>(value, paramName);
+}
+}

@@ -1,0 +1,9 @@
+namespace VELTETOR.BOMES.Persistent;
+
+/// <summary>
+/// Gender of a person.
+/// </summary>
+public enum Gender : byte
+{
+    Undefined = 0,
+}

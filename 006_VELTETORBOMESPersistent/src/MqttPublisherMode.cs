@@ -1,0 +1,10 @@
+namespace VELTETOR.BOMES.Persistent;
+
+/// <summary>
+/// Basic publishes the message template; Advanced runs a script.
+/// </summary>
+public enum MqttPublisherMode : byte
+{
+    Basic = 0,
+    Advanced = 1,
+}

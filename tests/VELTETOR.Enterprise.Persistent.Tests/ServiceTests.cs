@@ -1,0 +1,202 @@
+using System.Text;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.BusinessModelling.Auditing;
+using VELTETOR.Enterprise.BusinessModelling.DMS;
+using VELTETOR.Enterprise.BusinessModelling.SystemMaintenance;
+using VELTETOR.Enterprise.BusinessModelling.TaskServer;
+using VELTETOR.Enterprise.Persistent.Impl.Logging;
+using VELTETOR.Enterprise.Validation;
+using VELTETOR.Enterprise.Xpo;
+using VELTETOR.Utils;
+using VELTETOR.Utils.Configuration;
+using VELTETOR.Utils.Logging;
+using Xunit;
+
+namespace VELTETOR.Enterprise.Persistent.Tests;
+
+/// <summary>The services of 017 over the data layer of a program (in-memory store, DMS storage in memory).</summary>
+public class ServiceTests
+{
+    private static IUnitOfWorkFactory Factory => TestSetup.Factory;
+
+    /// <summary>Job: the cron presets are offered per interval in sort order; a handler may edit the list.</summary>
+    [Fact]
+    public void CronTemplatesAreOfferedInOrder()
+    {
+        using var uow = Factory.CreateUnitOfWork();
+        var templates = CronExpressionTemplateManager.GetTemplates(uow);
+
+        Assert.Equal("0/1 * * ? * * *", templates[0].CronExpression);
+        Assert.Equal(QuartzInterval.Seconds, templates[0].Interval);
+        Assert.All(templates, t => Assert.False(string.IsNullOrWhiteSpace(t.Name)));
+        Assert.Equal(templates.Select(t => t.OrderIndex).OrderBy(x => x), templates.Select(t => t.OrderIndex));
+        Assert.Contains(templates, t => t.Interval == QuartzInterval.Months);
+
+        EventHandler<CronExpressionTemplateCustomArgs> handler = (_, e) => e.Templates.RemoveAll(t => t.Interval != QuartzInterval.Hours);
+        CronExpressionTemplateManager.CustomizeTemplates += handler;
+        try
+        {
+            Assert.All(CronExpressionTemplateManager.GetTemplates(uow), t => Assert.Equal(QuartzInterval.Hours, t.Interval));
+        }
+        finally
+        {
+            CronExpressionTemplateManager.CustomizeTemplates -= handler;
+        }
+    }
+
+    /// <summary>Job: a document's content goes to the DMS storage and is read back; a link has none; a deleted document is gone.</summary>
+    [SkiaFact]
+    public void DocumentsStoreLinkReadAndDelete()
+    {
+        byte[] content = Encoding.UTF8.GetBytes("report " + TestSetup.Unique("dms"));
+        Guid documentId, linkId;
+        using (var uow = Factory.CreateUnitOfWork())
+        {
+            var document = DocumentManager.CreateFromStream(uow, new MemoryStream(content), "report.txt");
+            var link = DocumentManager.CreateLink(uow, "https://example.com/manual");
+            uow.CommitChanges();
+            documentId = document.Guid;
+            linkId = link.Guid;
+        }
+
+        using (var uow = Factory.CreateUnitOfWork())
+        {
+            var document = uow.Query<Document>().Single(x => x.Guid == documentId);
+            Assert.Equal(FileType.Text, document.FileType);
+            Assert.Equal(content, DocumentManager.GetContent(document));
+            Assert.Equal(content.Length, document.Size);
+            Assert.Equal(".txt", document.FileExtension);
+
+            var link = uow.Query<Document>().Single(x => x.Guid == linkId);
+            Assert.Equal("https://example.com/manual", link.Name);
+            Assert.Throws<InvalidOperationException>(() => DocumentManager.GetContent(link));
+
+            document.Delete();
+            uow.CommitChanges();
+        }
+
+        using (var uow = Factory.CreateUnitOfWork())
+        {
+            Assert.DoesNotContain(uow.Query<Document>().ToArray(), x => x.Guid == documentId);
+        }
+    }
+
+    /// <summary>Job: with auditing on, creating and changing an auditable object writes its audit records.</summary>
+    [Fact]
+    public void AuditManagerWritesRecordsOnChange()
+    {
+        // A second factory over the program's data layer, so auditing stays off for the other tests.
+        using var factory = TestSetup.DataLayer.CreateUnitOfWorkFactory();
+        factory.LoginSystemUser();
+        factory.EnableAuditing();
+        Guid documentId;
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            documentId = DocumentManager.CreateLink(uow, "https://example.com/audit", "Manual").Guid;
+            uow.CommitChanges();
+        }
+
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            uow.Query<Document>().Single(x => x.Guid == documentId).Name = "Handbook";
+            uow.CommitChanges();
+        }
+
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var records = uow.Query<AuditRecord>().Where(x => x.OwnerId == documentId).ToArray();
+            Assert.Contains(records, x => x.AuditRecordType == AuditRecordType.Create && x.IsMain);
+            var change = Assert.Single(records, x => x.AuditRecordType == AuditRecordType.Change && x.PropertyName.EndsWith("|Name"));
+            Assert.Equal("Manual", change.OldValue);
+            Assert.Equal("Handbook", change.NewValue);
+            Assert.Equal("system", change.UserName);
+        }
+    }
+
+    /// <summary>Job: the logger configured with a "DatabaseSink" section writes SystemLog rows.</summary>
+    [Fact]
+    public void DatabaseSinkWritesSystemLogRows()
+    {
+        _ = TestSetup.Factory;
+        string marker = TestSetup.Unique("log");
+        AppConfigManager.ConfigureOptions(o => o.Builder.AddInMemoryCollection(TestSetup.Settings.Concat(new Dictionary<string, string?>
+        {
+            ["ElrivioLogger:Sinks:" + DatabaseLogSink.DEFAULT_CONFIG_KEY + ":Factory"] = nameof(DatabaseLogSinkFactory),
+            ["ElrivioLogger:Sinks:" + DatabaseLogSink.DEFAULT_CONFIG_KEY + ":Level"] = "Information",
+        })));
+        DatabaseLogSink.LogToDatabaseEventWhenDataLayerCanChangeSchema = true;
+        try
+        {
+            ElrivioLoggerFactory.CreateFactory(logging =>
+            {
+                logging.RegisterSinkFactory<DatabaseLogSinkFactory>();
+                logging.LoadFromAppSettings();
+            });
+            var logger = ElrivioLogger.Get<ServiceTests>();
+            logger.LogInformation("stored " + marker);
+            logger.LogDebug("skipped " + marker);
+        }
+        finally
+        {
+            ElrivioLoggerFactory.CreateFactory(_ => { });
+            DatabaseLogSink.LogToDatabaseEventWhenDataLayerCanChangeSchema = false;
+            AppConfigManager.ConfigureOptions(o => o.Builder.AddInMemoryCollection(TestSetup.Settings));
+        }
+
+        using var uow = Factory.CreateUnitOfWork();
+        var rows = uow.Query<SystemLog>().ToArray().Where(x => x.Message.Contains(marker)).ToArray();
+        var row = Assert.Single(rows);
+        Assert.Equal("stored " + marker, row.Message);
+        Assert.Equal(SystemLogLevel.Info, row.Level);
+        Assert.Equal(typeof(ServiceTests).FullName, row.LoggerName);
+    }
+
+    /// <summary>Job: the application validator reports a notification template with a broken template or property, and passes a good one.</summary>
+    [Fact]
+    public void ValidatorReportsBrokenNotificationTemplate()
+    {
+        using var uow = Factory.CreateUnitOfWork();
+        var validator = ApplicationValidator.CreateValidator();
+        TriggeredNotificationTemplate Template(string body) => new(uow.Session)
+        {
+            Code = TestSetup.Unique("nt"), Name = "Role changed", NotificationObjectType = typeof(TestRole).ToBusinessModelType(),
+            EmailSubject = "Role {{ TargetObject.code }}", EmailBody = body,
+        };
+
+        var good = validator.ValidateNotificationTemplate(Template("Role {{ TargetObject.name }} changed."));
+        Assert.Empty(good.Errors);
+
+        var badSyntax = validator.ValidateNotificationTemplate(Template("Role {% if TargetObject.name %} changed."));
+        Assert.Contains(nameof(NotificationTemplate.EmailBody) + " has erros in the dot liquid template", badSyntax.ToPlainText());
+
+        var badProperty = validator.ValidateNotificationTemplate(Template("Role {{ TargetObject.no_such_member }}"));
+        Assert.Contains("TargetObject.NoSuchMember", badProperty.ToPlainText());
+    }
+
+    /// <summary>Job: purging physically removes objects deleted with deferred deletion and stores the purge result.</summary>
+    [Fact]
+    public async Task PurgeRemovesDeletedObjects()
+    {
+        string code = TestSetup.Unique("purge");
+        using (var uow = Factory.CreateUnitOfWork())
+        {
+            new TestRole(uow.Session) { Code = code, Name = "Temporary" };
+            uow.CommitChanges();
+        }
+
+        using (var uow = Factory.CreateUnitOfWork())
+        {
+            uow.Query<TestRole>().Single(x => x.Code == code).Delete();
+            uow.CommitChanges();
+        }
+
+        var status = await CleanTypeMaintenanceManagerImpl.PurgeDeletedObjectsAndSaveResultAsync(Factory);
+
+        Assert.True(status.Purged >= 1);
+        using var check = Factory.CreateUnitOfWork();
+        Assert.Empty(check.Session.GetObjects(check.Session.GetClassInfo<TestRole>(), DevExpress.Data.Filtering.CriteriaOperator.Parse("Code = ?", code), null, 0, true, true).Cast<object>());
+        Assert.Contains(check.Query<PurgeResult>().ToArray(), x => x.DatePurgeFinished == status.DatePurgeFinished);
+    }
+}

@@ -1,0 +1,168 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.BusinessModelling.SystemMaintenance;
+using VELTETOR.Enterprise.TaskServer.Impl.Jobs.Internal;
+using VELTETOR.Enterprise.Xpo;
+using Xunit;
+
+namespace VELTETOR.Enterprise.Tests;
+
+/// <summary>The jobs configured in the database and the cron-object jobs, each run by the server's scheduler.</summary>
+public class JobTests : TaskServerTestBase
+{
+    private static SystemSetup Setup(IElrivioUnitOfWork uow) => uow.Query<SystemSetup>().Single();
+
+    [Fact]
+    public async Task Scheduled_notification_is_processed_and_its_mail_is_sent_to_the_smtp_server()
+    {
+        using var smtp = new SmtpListener();
+        Prepare(uow =>
+        {
+            var setup = Setup(uow);
+            (setup.Mail_IsEnabled, setup.Mail_HostName, setup.Mail_Port) = (true, "127.0.0.1", smtp.Port);
+            (setup.Mail_UseAuthentication, setup.Mail_SecureSocketOptions) = (false, ElrivioSecureSocketOptions.None);
+            new TestReport(uow.Session) { Name = "Monthly sales", Code = "MS" };
+            var template = new ScheduledNotificationTemplate(uow.Session)
+            {
+                Code = "Digest", Name = "Digest", IsEnabled = true, IsEmailNotification = true, IsApplicationNotification = true,
+                NotificationObjectType = typeof(TestReport).ToBusinessModelType(), Criteria = "StartsWith([Name], 'Monthly')",
+                CronExpression = "* * * * * ?", EmailSubject = "{{ targetObjects.size }} reports", EmailBody = "Reports", NotificationSubject = "Reports", NotificationBody = "Reports", NotificationAlertBody = "Reports",
+            };
+            template.Recipients.Add(new NotificationRecipientEntity(uow.Session) { Name = "Jan", Email = "jan@example.com", GenerateApplicationNotifications = true });
+            AddJobs(uow, true, TaskJob.JOB_NOTIFICATION_PROCESSING, TaskJob.JOB_SEND_WAITING_EMAILS);
+        });
+
+        await StartAsync();
+
+        var mail = await smtp.Received.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Contains("RCPT TO:<jan@example.com>", mail.Commands);
+        Assert.Contains("Subject: 1 reports", mail.Data);
+        Assert.True(Read(uow => uow.Query<ApplicationNotification>().Any(x => x.RecipientName == "Jan")));
+        await WaitUntilAsync(() => Read(uow => uow.Query<NotificationEmail>().Any(x => x.MailMessageState == MailMessageState.SuccessfullySent)));
+    }
+
+    private static readonly string[] MaintenanceJobs =
+        [TaskJob.JOB_CLEAR_API_TOKENS, TaskJob.JOB_MAINTENANCE_CLEANING, TaskJob.JOB_MAINTENANCE_REINDEXING, TaskJob.JOB_DMS_RETENTION,
+         TaskJob.JOB_VALIDATE_CALCULATED_PROPERTIES];
+
+    [Fact]
+    public async Task Maintenance_jobs_clean_purge_reindex_check_calculations_and_clear_api_tokens()
+    {
+        Prepare(uow =>
+        {
+            Setup(uow).Authentication_JwtAutomaticKeyDeletionCriteria = "[Name] = 'expired'";
+            var owner = uow.Query<PermissionPolicyUser>().Single(x => x.UserName == "admin");
+            foreach (var name in new[] { "expired", "valid" })
+                new ApiToken(uow.Session) { Name = name, Issuer = "WebApi", HashedValue = name, ApiTokenOwner = owner };
+            new TaskJobCategory(uow.Session) { Name = "Old", IdOriginal = "OLD" };
+            new CleanTypeSetting(uow.Session) { IsEnabled = true, PersistentType = typeof(TaskJobCategory).ToBusinessModelType(), RemoveBatchItemCount = 100 };
+            new ReindexTypeSetting(uow.Session) { IsEnabled = true, PersistentType = typeof(TaskJobCategory).ToBusinessModelType() };
+            new CalculatedPropertyIssue(uow.Session) { PropertyName = "Stale", OwnerType = typeof(TaskJobCategory).ToBusinessModelType() };
+            AddJobs(uow, false, MaintenanceJobs);
+        });
+
+        await StartAsync();
+
+        foreach (var job in MaintenanceJobs)
+            await WaitForRunAsync(job);
+        Assert.Equal(["valid"], Read(uow => uow.Query<ApiToken>().Select(x => x.Name).ToArray()));
+        Assert.Equal(0, Read(uow => uow.Query<TaskJobCategory>().Count()));
+        Assert.True(Read(uow => uow.Query<PurgeResult>().Any()));
+        // The issues of the calculated properties are generated anew: the model's own calculations agree.
+        Assert.Equal(0, Read(uow => uow.Query<CalculatedPropertyIssue>().Count()));
+    }
+
+    [Fact]
+    public async Task Cron_object_jobs_deliver_reports_and_run_scripts_on_their_cron()
+    {
+        var directory = Directory.CreateTempSubdirectory("vt_delivery_").FullName;
+        Prepare(uow =>
+        {
+            var report = new TestReport(uow.Session) { Name = "Jobs", Code = "JOBS" };
+            report.SetDataType(typeof(TaskJob));
+            new ReportDelivery(uow.Session)
+            {
+                Name = "Daily", MailSubject = "Daily", IsEnabled = true, IsFileExportOnly = true, CronExpression = "* * * * * ?",
+                XtraReport = report, ExportFormat = ExportFormat.Csv, ExportDirectoryPathMasked = directory, ExportFileNameMasked = "#FILENAME#",
+            };
+            new Script(uow.Session)
+            {
+                Name = "Tagging", Code = "TAGGING", ScriptEvent = ScriptEvent.Job, IsEnabled = true, CronExpression = "* * * * * ?",
+                SourceCode = """
+                    using (var uow = factory.CreateUnitOfWork())
+                    {
+                        new VELTETOR.Enterprise.BusinessModelling.Tag(uow.Session) { Name = "from-script" };
+                        uow.CommitChanges();
+                    }
+                    """,
+            };
+        });
+        try
+        {
+            await StartAsync();
+
+            Assert.NotNull(await Scheduler.GetTrigger(new Quartz.TriggerKey("* * * * * ?", nameof(ReportDeliveryJob) + "_Internal")));
+            await WaitUntilAsync(() => Directory.GetFiles(directory).Length > 0);
+            await WaitForRunAsync(nameof(ReportDeliveryJob));
+            await WaitUntilAsync(() => Read(uow => uow.Query<Tag>().Any(x => x.Name == "from-script")));
+        }
+        finally
+        {
+            Directory.Delete(directory, true);
+        }
+    }
+
+    /// <summary>Answers the SMTP sessions of 127.0.0.1 and records the commands and data of the first message.</summary>
+    private sealed class SmtpListener : IDisposable
+    {
+        private readonly TcpListener listener = new(IPAddress.Loopback, 0);
+
+        public SmtpListener()
+        {
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                    _ = ServeAsync(await listener.AcceptTcpClientAsync());
+            });
+        }
+
+        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+        public TaskCompletionSource<(List<string> Commands, string Data)> Received { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        private async Task ServeAsync(TcpClient tcp)
+        {
+            using var _ = tcp;
+            using var reader = new StreamReader(tcp.GetStream(), Encoding.ASCII);
+            using var writer = new StreamWriter(tcp.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+            var commands = new List<string>();
+            await writer.WriteLineAsync("220 localhost ready");
+            string? line;
+            while ((line = await reader.ReadLineAsync()) != null)
+            {
+                commands.Add(line);
+                var verb = line.Split(' ')[0].ToUpperInvariant();
+                if (verb == "DATA")
+                {
+                    await writer.WriteLineAsync("354 go ahead");
+                    var data = new StringBuilder();
+                    while ((line = await reader.ReadLineAsync()) != null && line != ".")
+                        data.AppendLine(line);
+                    await writer.WriteLineAsync("250 queued");
+                    Received.TrySetResult((commands.ToList(), data.ToString()));
+                }
+                else
+                {
+                    await writer.WriteLineAsync(verb == "QUIT" ? "221 bye" : "250 ok");
+                    if (verb == "QUIT")
+                        break;
+                }
+            }
+        }
+
+        public void Dispose() => listener.Stop();
+    }
+}
