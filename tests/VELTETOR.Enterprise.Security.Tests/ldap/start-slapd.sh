@@ -5,6 +5,9 @@
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 port="${LDAP_TEST_PORT:-3389}"
+if ldapsearch -x -H "ldap://127.0.0.1:$port" -b "" -s base >/dev/null 2>&1; then
+  echo "slapd already answers on 127.0.0.1:$port"; exit 0
+fi
 dir="$(mktemp -d /tmp/vt_slapd.XXXXXX)"
 mkdir -p "$dir/data"
 cat > "$dir/rootdse.ldif" <<LDIF
