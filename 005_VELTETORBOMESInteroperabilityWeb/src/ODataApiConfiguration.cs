@@ -30,5 +30,6 @@ public class ODataApiConfiguration : ElrivioODataConfiguration
 
     public override void UpdateBuilder(XpoODataModelBuilder builder)
     {
+        base.UpdateBuilder(builder);
     }
 }

@@ -1,7 +1,9 @@
 using VELTETOR.BOMES.Interoperability.WebApi.Providers;
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persitent;
+using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.WebAPI.Security;
+using VELTETOR.Enterprise.WebAPI.Security.Abstractions;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils.Logging;
 using Microsoft.Extensions.DependencyInjection;
@@ -16,13 +18,10 @@ public partial class Startup
 {
     public void ConfigureServices(IServiceCollection services)
     {
-        DataLayerFactory = DataLayerFactory.Init(ConnectionStringEncryption.Get());
+        DataLayerFactory = ElrivioDataLayerFactory.Create<DataLayerFactory>(new ElrivioDataLayerFactoryOptions());
         services.AddSingleton(typeof(IElrivioDataLayerFactory), DataLayerFactory);
-        services.AddSingleton(typeof(IUnitOfWorkFactory), DataLayerFactory);
+        services.AddScoped(typeof(IUnitOfWorkFactory), _ => DataLayerFactory.CreateUnitOfWorkFactory());
 
-        new MonitoringBoard().SceneBoard();
-
-        services.AddTransient<IApiUsersRepository, ApiUsersRepository>();
         services.AddTransient(typeof(ILogger<>), typeof(ElrivioLogger<>));
         services.AddSingleton<ILogger>(serviceProvider => ElrivioLogger.Get<Startup>());
         services.AddControllers();
@@ -38,9 +37,10 @@ public partial class Startup
                               });
         });
 
-        new ODataApiConfiguration().RegisterUp(services);
+        services.AddElrivioOData(Environment, new ODataApiConfiguration());
+        services.AddElrivioDmsApi();
 
         services.AddTransient<IElrivioWebApiSecurityConfiguration, WebApiSecurityConfiguration>();
-        services.AddElrivioWebApiSecurity(Configuration["Security:WebApi:JwtSigningKey"] ?? "JWT_SIGNING_KEY_PLACEHOLDER");
+        services.AddElrivioApiAuthentication<ApiUsersRepository, WebApiSecurityConfiguration>();
     }
 }

@@ -2,7 +2,6 @@ using DevExpress.ExpressApp;
 using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Code.Tags;
 using VELTETOR.Enterprise.Xaf.Editors;
-using VELTETOR.Enterprise.Xaf.Utils;
 using VELTETOR.Utils;
 using System.Collections.Generic;
 

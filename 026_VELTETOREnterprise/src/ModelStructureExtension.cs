@@ -70,8 +70,8 @@ namespace VELTETOR.Enterprise
                 && (!memberInfo.IsList || memberInfo.IsImage())
                 && !memberInfo.IsInfoExtender
                 && !memberInfo.IsInfoExtenderOwner
-                && memberInfo.Name != nameof(IElrivioSafelyDeletable.DateSafelyDeleted)
-                && memberInfo.Name != nameof(IElrivioSafelyDeletable.IsDeleted)
+                && memberInfo.Name != nameof(IBaseSafeDeleting.DateSafelyDeleted)
+                && memberInfo.Name != nameof(BusinessModelling.General.IPersistentObjectBase.IsDeleted)
                 && IsVisibleInListView((IMemberInfo)memberInfo);
         }
 
@@ -95,10 +95,10 @@ namespace VELTETOR.Enterprise
                 && !memberInfo.IsInfoExtender
                 && !memberInfo.IsInfoExtenderOwner
                 && memberInfo.Name != nameof(IElrivioCustomAttributes.CustomPropertiesJson)
-                && memberInfo.Name != nameof(IElrivioSafelyDeletable.DateSafelyDeleted)
-                && memberInfo.Name != nameof(IElrivioSafelyDeletable.IsDeleted)
-                && memberInfo.Name != nameof(IElrivioCommentableObject.HasComments)
-                && memberInfo.Name != nameof(IElrivioDocumentsObject.HasDocuments)
+                && memberInfo.Name != nameof(IBaseSafeDeleting.DateSafelyDeleted)
+                && memberInfo.Name != nameof(BusinessModelling.General.IPersistentObjectBase.IsDeleted)
+                && memberInfo.Name != nameof(ICommentsSupported.HasComments)
+                && memberInfo.Name != nameof(IDocumentsSupported.HasDocuments)
                 && IsVisibleInDetailView((IMemberInfo)memberInfo);
         }
 

@@ -49,6 +49,8 @@ public class BoardRunnerTests
         builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
         builder.ImportInitialData(ElrivioLanguage.EN, ElrivioRegionalFormat.US, true);
         factory.LoginSystemUser();
+        // The metric storage is process-wide; each test has a data layer of its own.
+        VELTETOR.BOMES.Persistent.FactoryData.Storage.MetricStorage.UpdateInstanceWhenNeeded(factory, true);
         return factory;
     }
 

@@ -45,11 +45,13 @@ public class JobTests : TaskServerTestBase
 
     private static readonly string[] MaintenanceJobs =
         [TaskJob.JOB_CLEAR_API_TOKENS, TaskJob.JOB_MAINTENANCE_CLEANING, TaskJob.JOB_MAINTENANCE_REINDEXING, TaskJob.JOB_DMS_RETENTION,
-         TaskJob.JOB_VALIDATE_CALCULATED_PROPERTIES];
+         TaskJob.JOB_VALIDATE_CALCULATED_PROPERTIES, TaskJob.JOB_FAVORITE_OBJECT_MANAGER];
 
     [Fact]
     public async Task Maintenance_jobs_clean_purge_reindex_check_calculations_and_clear_api_tokens()
     {
+        BusinessModelType? userType = null;
+        var adminGuid = Guid.Empty;
         Prepare(uow =>
         {
             Setup(uow).Authentication_JwtAutomaticKeyDeletionCriteria = "[Name] = 'expired'";
@@ -60,6 +62,11 @@ public class JobTests : TaskServerTestBase
             new CleanTypeSetting(uow.Session) { IsEnabled = true, PersistentType = typeof(TaskJobCategory).ToBusinessModelType(), RemoveBatchItemCount = 100 };
             new ReindexTypeSetting(uow.Session) { IsEnabled = true, PersistentType = typeof(TaskJobCategory).ToBusinessModelType() };
             new CalculatedPropertyIssue(uow.Session) { PropertyName = "Stale", OwnerType = typeof(TaskJobCategory).ToBusinessModelType() };
+            // favourite links: of a missing user and to a missing object go, the admin's link to himself stays
+            (userType, adminGuid) = (owner.ClassInfo.ClassType.ToBusinessModelType(), owner.Guid);
+            new UserToFavoriteObjectLink(uow.Session) { UserId = owner.Id, ObjectType = userType, ObjectGuid = owner.Guid };
+            new UserToFavoriteObjectLink(uow.Session) { UserId = owner.Id, ObjectType = userType, ObjectGuid = Guid.NewGuid() };
+            new UserToFavoriteObjectLink(uow.Session) { UserId = owner.Id + 1000, ObjectType = userType, ObjectGuid = owner.Guid };
             AddJobs(uow, false, MaintenanceJobs);
         });
 
@@ -72,6 +79,7 @@ public class JobTests : TaskServerTestBase
         Assert.True(Read(uow => uow.Query<PurgeResult>().Any()));
         // The issues of the calculated properties are generated anew: the model's own calculations agree.
         Assert.Equal(0, Read(uow => uow.Query<CalculatedPropertyIssue>().Count()));
+        Assert.Equal([adminGuid], Read(uow => uow.Query<UserToFavoriteObjectLink>().Where(x => x.ObjectType == userType).Select(x => x.ObjectGuid).ToArray()));
     }
 
     [Fact]

@@ -151,7 +151,7 @@ public class PostgresStoreTests
     /// <summary>
     /// Job 1: the schema of the model is created; an object saved in one unit of work is found by key and by
     /// criteria through a second data layer (a second program), where a custom function without SQL form is
-    /// evaluated on the loaded objects; it is changed there and deleted, which marks its record (GCRecord).
+    /// evaluated on the loaded objects and an empty In list matches nothing; it is changed there and deleted, which marks its record (GCRecord).
     /// </summary>
     [Fact]
     public void ObjectsAreStoredInTheDatabaseAndSeenByAnotherDataLayer()
@@ -173,6 +173,10 @@ public class PostgresStoreTests
                 Assert.Equal("Press", asset.Name);
                 Assert.Same(asset, unitOfWork.Session.FindObject<TestAsset>(CriteriaOperator.Parse("Line = ? And Not IsValidEmail(Name)", "L1")));
                 Assert.Null(unitOfWork.Session.FindObject<TestAsset>(CriteriaOperator.Parse("Line = ? And IsValidEmail(Name)", "L1")));
+                // an empty In list matches nothing, its negation everything
+                var noLine = new InOperator(nameof(TestAsset.Line), Array.Empty<string>());
+                Assert.Null(unitOfWork.Session.FindObject<TestAsset>(noLine));
+                Assert.Same(asset, unitOfWork.Session.FindObject<TestAsset>(new UnaryOperator(UnaryOperatorType.Not, noLine)));
                 asset.Name = "Press 2";
                 unitOfWork.CommitChanges();
             }

@@ -6,7 +6,6 @@ using VELTETOR.Enterprise.Xpo;
 using VELTETOR.WebAPI.Exceptions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using VELTETOR.Enterprise.Xpo.ORM;
 using System.Collections.Generic;
 
 namespace VELTETOR.BOMES.Interoperability.WebApi.Controllers;

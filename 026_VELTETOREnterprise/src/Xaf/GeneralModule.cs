@@ -219,7 +219,7 @@ public sealed class GeneralModule : ModuleBase, IViewLogicProvider {
 		extenders.Add<IModelListView, IModelNestedListViewDeletingListViewSettings>();
 
 		//list and detailView
-		extenders.Add<IModelListViewSplitLayout, IModelListViewListAndDetailViewSplitFixedPanelModeOptions>();
+		extenders.Add<IModelListViewSplitLayout, IModelListAndDetailViewSplitFixedPanelMode>();
 
 		//toolbar settings
 		extenders.Add<IModelOptions, IModelBarSettingsExtension>();
@@ -233,18 +233,18 @@ public sealed class GeneralModule : ModuleBase, IViewLogicProvider {
 		extenders.Add<IModelViewItem, IModelContainerBarSetting>();
 
 		extenders.Add<IModelClass, IModelClassHideViewToolBar>();
-		extenders.Add<IModelObjectView, IModelViewHideViewToolBarSettings>();
+		extenders.Add<IModelObjectView, IModelViewHideViewToolBar>();
 		extenders.Add<IModelViewItem, IModelViewHideViewItemToolBar>();
 
 		//MemberSettings
 		extenders.Add<IModelMember, IModelMemberRangeSettings>();
 		extenders.Add<IModelMember, IModelStringMember>();
-		extenders.Add<IModelPropertyEditor, IModelViewItemRangeSettings>();
-		extenders.Add<IModelColumn, IModelViewItemRangeSettings>();
+		extenders.Add<IModelPropertyEditor, IModelViewMemberRangeSettings>();
+		extenders.Add<IModelColumn, IModelViewMemberRangeSettings>();
 
 		//ColumnImageInListView
-		extenders.Add<IModelColumn, IModelViewItemColumnHeaderInListView>();
-		extenders.Add<IModelPropertyEditor, IModelViewItemColumnHeaderInListView>();
+		extenders.Add<IModelColumn, IModelViewMemberColumnHeader>();
+		extenders.Add<IModelPropertyEditor, IModelViewMemberColumnHeader>();
 		extenders.Add<IModelMember, IModelMemberColumnHeader>();
 
 		extenders.Add<IModelRootNavigationItems, IElrivioModelNavigationItemsForReports>();

@@ -6,7 +6,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.Persistent.Impl.UI;
-using VELTETOR.Enterprise.Xaf.Modules.General.Controllers;
 
 namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 

@@ -8,7 +8,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.ContextHelp;
 using VELTETOR.Enterprise.Xaf.Localization;
-using VELTETOR.Enterprise.Xaf.Modules.General.Controllers;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.Persistent.Impl.UI;
 

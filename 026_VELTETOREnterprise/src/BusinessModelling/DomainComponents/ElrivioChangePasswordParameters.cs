@@ -91,8 +91,8 @@ public class ElrivioChangePasswordParameters : ChangePasswordOnLogonParameters, 
         if (!PasswordsAreEqual(NewPassword, ConfirmPassword))
         {
             // "New passwords didn't match"
-            string message = LocalizationResource.PasswordsDoNotMatch;
-            validationError.Add(message);
+            string mismatchMessage = LocalizationResource.PasswordsDoNotMatch;
+            validationError.Add(mismatchMessage);
         }
         
         // Validator messages are collected even when the passwords differ, so all errors show at

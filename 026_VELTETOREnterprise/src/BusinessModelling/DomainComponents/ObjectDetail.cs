@@ -348,7 +348,7 @@ public class ObjectDetail : BaseNonPersistentClass
         {
             // Matches on the integer-like Id, while the audit criteria above match on Guid.
             return _object is IWorkflowSupported ws
-                ? CriteriaOperator.Parse($"{nameof(WorkflowRecord.OwnerId)} = ? AND {nameof(WorkflowRecord.OwnerType)} = ?", ws.Id, ws.ToBusinessModelType())
+                ? CriteriaOperator.Parse($"{nameof(WorkflowTransitionRecord.OwnerId)} = ? AND {nameof(WorkflowTransitionRecord.OwnerType)} = ?", ws.Id, ws.ToBusinessModelType())
                 : CriteriaOperator.Parse("False");
         }
     }

@@ -25,7 +25,7 @@ public class ElrivioDisplayableValidationResultItem : BaseNonPersistentClass
     private string targetCaption;
     private RuleSetValidationResultItem ResultItem { get; set; }
 
-    [DisplayName("State")]
+    [System.ComponentModel.DisplayName("State")]
     public ValidationOutcome Outcome => ResultItem.ValidationOutcome;
 
     public string ErrorMessage => ResultItem.ErrorMessage;
@@ -37,7 +37,7 @@ public class ElrivioDisplayableValidationResultItem : BaseNonPersistentClass
     [Browsable(false)]
     public IRule Rule => ResultItem.Rule;
 
-    [DisplayName("Target")]
+    [System.ComponentModel.DisplayName("Target")]
     public string TargetCaption
     {
         // The caption is cached after the first build, but an empty result is rebuilt on every

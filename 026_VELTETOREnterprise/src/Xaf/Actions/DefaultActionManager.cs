@@ -1,4 +1,3 @@
-using VELTETOR.Enterprise.Base;
 using System.Collections.Generic;
 
 namespace VELTETOR.Enterprise.Xaf.Actions;

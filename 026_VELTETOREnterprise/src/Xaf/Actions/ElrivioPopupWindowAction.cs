@@ -160,8 +160,8 @@ public class ElrivioPopupWindowAction : PopupWindowShowAction, IElrivioXafAction
             elrivioOs.ElrivioUnitOfWork.ValidateTargetObjects(
                 new[] { e.PopupWindowViewCurrentObject },
                 Options.ValidationContext,
-                includeAggregated: Options.ValidationIncludesAggregatedObjects,
-                extraValidationIncludesAggregated: true);
+                true,
+                includeAggregatedObjects: Options.ValidationIncludesAggregatedObjects);
         }
 
         try

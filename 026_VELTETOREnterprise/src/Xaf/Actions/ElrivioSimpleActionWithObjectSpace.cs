@@ -2,11 +2,9 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using VELTETOR.Enterprise.Xaf.Actions.Options;
 using VELTETOR.Enterprise.Xaf.Actions.Build;
-using VELTETOR.Enterprise.Xaf.Actions.Options.Base;
 using VELTETOR.Enterprise.Xaf.Actions.Helpers;
 using VELTETOR.Enterprise.Xpo;
 using System;
-using VELTETOR.Enterprise.Xaf.Actions.Exceptions;
 using VELTETOR.Utils.Metadata;
 
 namespace VELTETOR.Enterprise.Xaf.Actions

@@ -4,9 +4,8 @@ using VELTETOR.Enterprise.Xaf.Actions.Build;
 using DevExpress.ExpressApp.Templates;
 using DevExpress.ExpressApp;
 using System;
-using VELTETOR.Enterprise.Xaf.Actions.Exceptions;
-using VELTETOR.Enterprise.Xaf.Actions.Options.Base;
 using VELTETOR.Utils.Metadata;
+using VELTETOR.Enterprise.Xpo;
 
 namespace VELTETOR.Enterprise.Xaf.Actions
 {

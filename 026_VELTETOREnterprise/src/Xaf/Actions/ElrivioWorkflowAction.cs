@@ -230,7 +230,7 @@ public class ElrivioWorkflowAction : SimpleAction, IElrivioXafAction, IBuildXafA
         if (viewToShow is DetailView { CurrentObject : IElrivioObject currentObject })
         {
           // Ignore non-persistent objects in the popup window!
-          objectSpace.ElrivioUnitOfWork.ValidateTargetObjects(currentObject.ToEnumerable());
+          objectSpace.ElrivioUnitOfWork.ValidateTargetObjects(currentObject.ToEnumerable(), "Save", true);
         }
 
         var context = new WorkflowExecuteContext(this, viewToShow, objectSpace, dialogController, _customMetadata);

@@ -10,7 +10,7 @@ namespace VELTETOR.Enterprise.Xaf.BusinessObjects
 {
     [DomainComponent]
     [TypeId("157656da-bf70-43f0-a316-4544a8f6e3b0")]
-    [RemoveXafView(type: RemoveViewType.AssignNewModelImplicitly)]
+    [RemoveXafView(viewType: RemoveViewType.AssignNewModelImplicitly)]
     public class WatcherDialog : BaseNonPersistentClass, IDisabledRefreshAction
     {
         /// <summary>

@@ -5,8 +5,6 @@ using DevExpress.ExpressApp.Model;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.Xaf.Localization;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Utils.Serialization;
-using VELTETOR.Utils.TypeExtensions;
 
 namespace VELTETOR.Enterprise.Xaf.Code;
 

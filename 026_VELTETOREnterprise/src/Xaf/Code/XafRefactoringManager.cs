@@ -7,7 +7,6 @@ using System.Text.Json.Nodes;
 using DevExpress.ExpressApp.Model;
 using System.ComponentModel;
 using VELTETOR.Enterprise.BusinessModelling;
-using DevExpress.ExpressApp.Model.Internal;
 
 namespace VELTETOR.Enterprise.Xaf.Code
 {

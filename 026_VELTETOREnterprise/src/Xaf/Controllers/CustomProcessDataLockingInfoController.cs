@@ -1,6 +1,5 @@
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.SystemModule;
-using VELTETOR.Enterprise.BusinessModelling.OptimisticLocking;
 using VELTETOR.Enterprise.Xpo;
 
 namespace VELTETOR.Enterprise.Xaf.Controllers;

@@ -11,7 +11,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings;
 using VELTETOR.Enterprise.Xaf.Code.Cloning;
-using VELTETOR.Enterprise.Xaf.Construction;
 using DevExpress.ExpressApp.Editors;
 using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xpo;

@@ -4,10 +4,8 @@ using DevExpress.ExpressApp.Actions;
 
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.UI.Dialogs;
-using VELTETOR.Enterprise.Xaf.App;
 using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Localization;
-using VELTETOR.Enterprise.Xaf.Modules.General.BusinessModelling;
 
 namespace VELTETOR.Enterprise.Xaf.Controllers
 {

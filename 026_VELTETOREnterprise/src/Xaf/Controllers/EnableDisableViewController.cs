@@ -35,7 +35,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
             // Accounts of a type above AccountType.User skip the per-record check and always get
             // write access.
             var currentUser = ((ICurrentUserProvider)ObjectSpace)?.GetCurrentUserFromSecurity();
-            if (currentUser != null && currentUser.AccountType > AccountType.User)
+            if (currentUser != null && currentUser.AccountType > SecurityAccountType.User)
             {
                 hasWritePermission = true;
             }
@@ -94,7 +94,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
                 {
                     item.IsEnabled = isEnabled;
                 }
-                objectSpace.CommitChangesIncludingOneParentObjectSpace(refreshParent: true);
+                objectSpace.CommitChangesIncludingOneParentObjectSpace(commitModifiedParentOjbectSpace: true);
             }
             // This commits all pending changes in the view's space, not only the IsEnabled values.
             View.ObjectSpace.CommitChanges();

@@ -207,7 +207,7 @@ public class GeneralViewController : ElrivioViewController
             }            
             if (ListViewProcessCurrentObjectController != null) {
                 ListViewProcessCurrentObjectController.CustomProcessSelectedItem += CustomProcessSelectedItem;
-                this.DisableEditActionInNonPersistentView(ListViewProcessCurrentObjectController, includeListViewAndDetailView: false);
+                this.DisableEditActionInNonPersistentView(ListViewProcessCurrentObjectController, forceIfAlreadyEnabled: false);
             }
             View.SelectionChanged += ListView_SelectionChanged;
             

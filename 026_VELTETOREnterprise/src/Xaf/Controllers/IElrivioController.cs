@@ -6,6 +6,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers;
 /// </summary>
 public interface IElrivioController
 {
+#if !NETFRAMEWORK
     /// <summary>
     /// Use this to override the default behavior that one controller can only be new instanced by
     /// the application (IApplication.NewInstanceOfController(type : ControllerType)).
@@ -24,4 +25,25 @@ public interface IElrivioController
     /// Disable automatically add permissions with actions.
     /// </summary>
     public bool ShowActionsInPermissionLookup => true;
+#endif
 }
+#if NETFRAMEWORK
+
+/// <summary>
+/// .NET Framework has no default interface members: read through the interface, a member is the controller's own
+/// public property of that name, else the default the interface gives on .NET.
+/// </summary>
+public static class ElrivioControllerDefaults
+{
+    extension(IElrivioController controller)
+    {
+        public bool OnlyForSysAdmin => controller.Read("OnlyForSysAdmin", false);
+
+        public bool IsExcludedFromApplication => controller.Read("IsExcludedFromApplication", false);
+
+        public bool ShowActionsInPermissionLookup => controller.Read("ShowActionsInPermissionLookup", true);
+
+        private bool Read(string name, bool defaultValue) => controller.GetType().GetProperty(name, typeof(bool))?.GetValue(controller) as bool? ?? defaultValue;
+    }
+}
+#endif

@@ -13,19 +13,13 @@ using DevExpress.Data.Filtering;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xaf.Localization;
-using VELTETOR.Enterprise.BusinessModelling.MobileData;
 using VELTETOR.Utils;
 using VELTETOR.Enterprise.BusinessModelling.NotificationManagement;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Persistent.Impl.Mail;
-using VELTETOR.Enterprise.BusinessModelling.Jobs.Impl;
 using VELTETOR.Enterprise.UI.Alert;
-using DevExpress.ExpressApp.Security.ClientServer;
 using DevExpress.Persistent.Base.General;
-using VELTETOR.Enterprise.Persistent.Impl.MobileEntityDataChanges;
-using VELTETOR.Enterprise.Persistent.Impl.Notifications;
 using Microsoft.Extensions.Logging;
-using VELTETOR.Enterprise.BusinessModelling.FileHandling;
 
 #endregion
 

@@ -282,7 +282,7 @@ public class PermissionPolicyUserViewController : ElrivioViewController
         // permission while the children are built below.
         user.Session.PreFetch(user.Roles, "TypePermissions.ObjectPermissions", "TypePermissions.MemberPermissions");
 
-        foreach (var typeInfo in objectSpace.ElrivioUnitOfWork.UnitOfWork.Dictionary.Classes)
+        foreach (DevExpress.Xpo.Metadata.XPClassInfo typeInfo in objectSpace.ElrivioUnitOfWork.UnitOfWork.Dictionary.Classes)
         {
             // Abstract classes are skipped because they have no instances, and the list shows one
             // row per concrete persistent or additionally secured type.

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Utils.Extensions;
 using DevExpress.ExpressApp.ReportsV2;
 using DevExpress.ExpressApp.SystemModule;
 

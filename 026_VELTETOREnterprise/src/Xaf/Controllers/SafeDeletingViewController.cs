@@ -337,7 +337,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
             string text = LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Modules_General_Controllers_GeneralViewController_DeleteAction_Executing_RestoreAlerterText;
             // The user gets an information alert only after both commits succeed. An exception in
             // either commit skips it.
-            base.Application.ShowAlert(text, caption, ElrivioAlertLevel.Information, localized: true);
+            base.Application.ShowAlert(text, caption, ElrivioAlertLevel.Information);
         }
     }
 }

@@ -5,7 +5,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.Data;
-using VELTETOR.Enterprise.Persistent.Base;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xpo;
 
@@ -64,7 +63,7 @@ public partial class ScriptProviderSysAdminViewController : ElrivioViewControlle
                 application.ShowWaitForm();
                 // Reloads the stored scripts and compiles them all; any compilation failure
                 // surfaces as an exception and skips the success message.
-                unitOfWorkFactory.EnableScripting(reload: true, compile: true);
+                unitOfWorkFactory.EnableScripting(throwExpcetionOnCompilationError: true, recreateCache: true);
                 application.ShowInfo("Všechny skripty jsou kompilovatelné a připravené na použití.", caption);
             } catch(Exception e) {
                 // The wait form is hidden here before the message box is shown, so the error

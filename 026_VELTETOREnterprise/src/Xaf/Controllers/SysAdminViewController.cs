@@ -1,7 +1,6 @@
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.ObjectLocking;
-using VELTETOR.Enterprise.Model;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.MasterDetailMode;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
@@ -9,7 +8,6 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp.DC;
 using DevExpress.ExpressApp.Editors;
-using DevExpress.ExpressApp.Layout;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Model.NodeGenerators;
 using DevExpress.ExpressApp.SystemModule;

@@ -18,7 +18,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.NotificationManagement;
 using VELTETOR.Enterprise.BusinessModelling.SystemInformation;
-using VELTETOR.Enterprise.BusinessModelling.Users;
 using VELTETOR.Enterprise.Logging;
 using VELTETOR.Enterprise.Persistent.Impl.Mail;
 using VELTETOR.Enterprise.Persistent.Impl.Security.ModelSerializer;
@@ -29,7 +28,6 @@ using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xaf.BusinessObjects;
 using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Code.Globalization;
-using VELTETOR.Enterprise.Xaf.DevExpress.ExpressApp.Security;
 using VELTETOR.Enterprise.Xaf.Localization;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Logging;
@@ -133,7 +131,7 @@ public partial class SysAdminWindowController : ElrivioWindowController
         // without action.
         if (context.IsSelected("TooltipsSaveToJson"))
         {
-            XafRefactoringManager.SaveTooltipsToJsonFile(Application);
+            XafRefactoringManager.SaveTooltipsToJsonFile(Application, true);
         }
     }
 

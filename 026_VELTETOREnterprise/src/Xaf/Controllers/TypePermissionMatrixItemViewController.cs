@@ -321,7 +321,7 @@ public partial class TypePermissionMatrixItemViewController : ElrivioViewControl
     {
         try
         {
-            Application.ShowWaitForm(syncMinVisiblePeriodByUserInteration: 150);
+            Application.ShowWaitForm(delay: 150);
             // Re-resolves the owner role on every bulk change, so a role cached from an earlier,
             // disposed session is never used here.
             _ownerRole = FindOwnerRole()!;

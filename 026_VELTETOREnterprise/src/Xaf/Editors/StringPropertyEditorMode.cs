@@ -7,6 +7,9 @@ namespace VELTETOR.Enterprise.Xaf.Editors
         /// </summary>
         Default = 0,
         StripDiacritics = 1,
-        SafeCode = 2
+        SafeCode = 2,
+        Search = 3,
+        LettersOnly = 4,
+        LettersAndNumsOnly = 5
     }
 }

@@ -306,6 +306,15 @@ namespace VELTETOR.Enterprise.Xaf.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Record must be saved.
         /// </summary>
+        internal static string VELTETOR_ELRIVIO_ActionExtension_SetEnabledBySelectedObjectsIsNewObjectStatus_RecordMustBeSaved {
+            get {
+                return ResourceManager.GetString("VELTETOR_ELRIVIO_ActionExtension_SetEnabledBySelectedObjectsIsNewObjectStatus_RecordMustBeSaved", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Record must be saved.
+        /// </summary>
         internal static string VELTETOR_ELRIVIO_ActionExtension_SetEnabledByObjectSpaceIsModifiedStatus_RecordMustBeSaved {
             get {
                 return ResourceManager.GetString("VELTETOR_ELRIVIO_ActionExtension_SetEnabledByObjectSpaceIsModifiedStatus_RecordMustBeSaved", resourceCulture);

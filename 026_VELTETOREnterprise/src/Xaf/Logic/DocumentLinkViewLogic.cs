@@ -3,7 +3,6 @@ using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DMS;
 using VELTETOR.Enterprise.Xaf.Code.DMS;
-using VELTETOR.Enterprise.Xaf.SharedUI;
 
 using System.Collections.Generic;
 using System.Linq;

@@ -122,7 +122,7 @@ namespace VELTETOR.Enterprise.Xaf.Logic
                     //Autoam?t aby se samo jelo pouze pri prvotni insert detajlu
                     if (!(detailView.Id == "Workflow_DetailView" && nestedFrame.ViewItem is DevExpress.ExpressApp.Editors.PropertyEditor pe && pe.MemberInfo != null && pe.MemberInfo.Name == "DefaultWorkflowStatus" && pe.CurrentObject is Workflow wf && wf.IsOneToOneRequired))
                     {
-                        var validationResult = elrivioObjectSpace.ElrivioUnitOfWork.ValidateTargetObjects([detailView.CurrentObject], "Save", includeOptimisticLockingTargetObjects: false, includeChildren: true, validateInUseCheckingObjects: true, ValidationResultType.Error);
+                        var validationResult = elrivioObjectSpace.ElrivioUnitOfWork.ValidateTargetObjects([detailView.CurrentObject], "Save", false, true, true, ValidationResultType.Error);
                         if (validationResult.ValidationOutcome == ValidationOutcome.Error)
                         {
                             string nested = XafConfirmationHelper.GetTryOpenNotValidNestedViewMessage();

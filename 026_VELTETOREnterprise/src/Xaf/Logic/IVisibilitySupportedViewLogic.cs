@@ -1,6 +1,5 @@
 using DevExpress.ExpressApp;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.Xaf.SharedUI;
 
 namespace VELTETOR.Enterprise.Xaf.Logic
 {

@@ -8,7 +8,7 @@ using DevExpress.ExpressApp.ReportsV2;
 using DevExpress.Xpo;
 using ElrivioReport = VELTETOR.Enterprise.BusinessModelling.BaseReport;
 using ElrivioReportDataInfo = VELTETOR.Enterprise.Persistent.Impl.Reporting.ElrivioReportDataInfo;
-using ElrivioArgumentException = VELTETOR.Utils.ElrivioArgumentException;
+using ElrivioArgumentException = VELTETOR.ElrivioArgumentException;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Reporting;
 using VELTETOR.Enterprise.Xaf.Code.Reports;

@@ -4,7 +4,6 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.BusinessModelling.Security.Extensions;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings;
 using VELTETOR.Enterprise.Xaf.Code.Tags;
 using VELTETOR.Enterprise.Xpo;

@@ -5,7 +5,6 @@ using DevExpress.ExpressApp.Editors;
 
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Security;
-using VELTETOR.Enterprise.BusinessModelling.Security.Extensions;
 using VELTETOR.Enterprise.Xpo;
 
 namespace VELTETOR.Enterprise.Xaf.Logic

@@ -1,11 +1,8 @@
 using DevExpress.ExpressApp;
-using VELTETOR.Enterprise.Data.Constants;
 using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xaf.Logic.Base;
 using VELTETOR.Enterprise.Xaf.Localization;
-using VELTETOR.Enterprise.Xaf.Settings;
-using VELTETOR.Enterprise.Xaf.SharedUI;
 
 using VELTETOR.Utils;
 using System.Collections.Frozen;
@@ -67,7 +64,7 @@ namespace VELTETOR.Enterprise.Xaf.Logic
                 XafViewType.DetailView => viewType == DevExpress.ExpressApp.ViewType.DetailView,
                 XafViewType.ListView => viewType == DevExpress.ExpressApp.ViewType.ListView,
                 XafViewType.DashboardView => viewType == DevExpress.ExpressApp.ViewType.DashboardView,
-                _ => throw VELTETOR.Utils.ElrivioNotSupportedException.Create(ViewType),
+                _ => throw VELTETOR.ElrivioNotSupportedException.Create(ViewType),
             };
         }
 

@@ -188,7 +188,7 @@ namespace VELTETOR.Enterprise.Xaf.Security
 
         private Func<(PermissionPolicyUser user, bool postLogonOk)> LogonInfo { get; set; }
 
-        protected override (PermissionPolicyUser user, bool postLogonOk) GetPreLoadedLogonInfo()
+        protected override (PermissionPolicyUser preLoadedUser, bool skipAuthenticationCheck) GetPreLoadedLogonInfo()
         {
             // Without a stored result, a null user with a failed check is reported, meaning
             // nothing was logged on before the dialog.

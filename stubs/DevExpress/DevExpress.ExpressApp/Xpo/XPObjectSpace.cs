@@ -312,9 +312,9 @@ namespace DevExpress.ExpressApp.Xpo
 
                 var select = new DevExpress.Xpo.DB.SelectStatement(root.Table, "N0")
                 {
-                    Condition = new BinaryOperator(new QueryOperand(root.KeyProperty.MappingField, "N0"), new OperandValue(Session.NormalizeKey(root, root.GetId(obj))), BinaryOperatorType.Equal)
+                    Condition = new BinaryOperator(new DevExpress.Xpo.DB.QueryOperand(root.KeyProperty.MappingField, "N0"), new OperandValue(DevExpress.Xpo.Session.NormalizeKey(root, root.GetId(obj))), BinaryOperatorType.Equal)
                 };
-                select.Operands.Add(new QueryOperand(lockField.MappingField, "N0"));
+                select.Operands.Add(new DevExpress.Xpo.DB.QueryOperand(lockField.MappingField, "N0"));
                 var rows = ActiveSession.DataLayer.SelectData(select).ResultSet[0].Rows;
                 var stored = rows.Length == 0 ? null : rows[0].Values[0];
                 return rows.Length == 0 || (stored == null || stored is DBNull ? null : (int?)Convert.ToInt32(stored)) != lockField.GetValue(obj) as int?;

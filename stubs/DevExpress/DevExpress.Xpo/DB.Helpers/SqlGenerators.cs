@@ -101,6 +101,12 @@ namespace DevExpress.Xpo.DB.Helpers
 
         public virtual string Visit(InOperator theOperator)
         {
+            // an empty list matches nothing (SQL has no "in ()"); "not" around it then matches everything
+            if (theOperator.Operands.Count == 0)
+            {
+                return "(1=0)";
+            }
+
             return Process(theOperator.LeftOperand) + " in (" + string.Join(",", theOperator.Operands.Select(Process)) + ")";
         }
 
@@ -272,7 +278,7 @@ namespace DevExpress.Xpo.DB.Helpers
 
         protected virtual object VisitUnary(UnaryOperator theOperator) => BaseFormatterHelper.DefaultFormatUnary(theOperator.OperatorType, Process(theOperator.Operand));
 
-        protected virtual object VisitIn(InOperator theOperator) => Process(theOperator.LeftOperand) + " in (" + string.Join(",", theOperator.Operands.Select(Process)) + ")";
+        protected virtual object VisitIn(InOperator theOperator) => theOperator.Operands.Count == 0 ? "(1=0)" : Process(theOperator.LeftOperand) + " in (" + string.Join(",", theOperator.Operands.Select(Process)) + ")";
 
         protected virtual object VisitGroup(GroupOperator theOperator) => "(" + string.Join(theOperator.OperatorType == GroupOperatorType.And ? " and " : " or ", theOperator.Operands.Select(Process).Where(s => s != null)) + ")";
 

@@ -1,6 +1,5 @@
 using System.Security.AccessControl;
 using DevExpress.ExpressApp.Model;
-using DevExpress.ExpressApp.Model.Internal;
 
 namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.Localization
 {

@@ -4,15 +4,14 @@ using DevExpress.ExpressApp.Model.NodeGenerators;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.Persistent.Base;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.ImplementationSpecific;
 using VELTETOR.Enterprise.Persistent.Impl.UI;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.ColumnImageInListView;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.MemberSettings;
-using VELTETOR.Enterprise.Xpo.ModelSetup;
 using VELTETOR.Utils;
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Globalization;
 
 namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators;
 
@@ -107,6 +106,25 @@ public class ModelBOModelMemberNodesGeneratorUpdater : ModelNodesGeneratorUpdate
             }
         }
     }
+
+    /// <summary>
+    /// The lower and upper bound (as invariant text) that a numeric editor of each simple
+    /// numeric type accepts.
+    /// </summary>
+    private static readonly System.Collections.Generic.Dictionary<Type, (string, string)> NumericEditorLimits = new()
+    {
+        [typeof(byte)] = (byte.MinValue.ToString(CultureInfo.InvariantCulture), byte.MaxValue.ToString(CultureInfo.InvariantCulture)),
+        [typeof(sbyte)] = (sbyte.MinValue.ToString(CultureInfo.InvariantCulture), sbyte.MaxValue.ToString(CultureInfo.InvariantCulture)),
+        [typeof(short)] = (short.MinValue.ToString(CultureInfo.InvariantCulture), short.MaxValue.ToString(CultureInfo.InvariantCulture)),
+        [typeof(ushort)] = (ushort.MinValue.ToString(CultureInfo.InvariantCulture), ushort.MaxValue.ToString(CultureInfo.InvariantCulture)),
+        [typeof(int)] = (int.MinValue.ToString(CultureInfo.InvariantCulture), int.MaxValue.ToString(CultureInfo.InvariantCulture)),
+        [typeof(uint)] = (uint.MinValue.ToString(CultureInfo.InvariantCulture), uint.MaxValue.ToString(CultureInfo.InvariantCulture)),
+        [typeof(long)] = (long.MinValue.ToString(CultureInfo.InvariantCulture), long.MaxValue.ToString(CultureInfo.InvariantCulture)),
+        [typeof(ulong)] = (ulong.MinValue.ToString(CultureInfo.InvariantCulture), ulong.MaxValue.ToString(CultureInfo.InvariantCulture)),
+        [typeof(float)] = (float.MinValue.ToString("R", CultureInfo.InvariantCulture), float.MaxValue.ToString("R", CultureInfo.InvariantCulture)),
+        [typeof(double)] = (double.MinValue.ToString("R", CultureInfo.InvariantCulture), double.MaxValue.ToString("R", CultureInfo.InvariantCulture)),
+        [typeof(decimal)] = (decimal.MinValue.ToString(CultureInfo.InvariantCulture), decimal.MaxValue.ToString(CultureInfo.InvariantCulture)),
+    };
 
     private void SetMaxValue(IModelMember modelMember, IModelMemberRangeSettings rangeSettings)
     {

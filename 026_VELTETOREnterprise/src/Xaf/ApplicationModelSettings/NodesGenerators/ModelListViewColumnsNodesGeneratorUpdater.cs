@@ -2,7 +2,6 @@ using DevExpress.ExpressApp.Data;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Model.Core;
 using DevExpress.ExpressApp.Model.NodeGenerators;
-using DevExpress.ExpressApp.NodeUpdaters;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.Persistent.Base;
 using VELTETOR.Enterprise.BusinessModelling;

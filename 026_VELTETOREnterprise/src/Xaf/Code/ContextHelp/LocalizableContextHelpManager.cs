@@ -1,4 +1,3 @@
-using VELTETOR.Enterprise.Xpo.XpoCache;
 using VELTETOR.Utils;
 using System.Collections.Frozen;
 
@@ -43,7 +42,7 @@ namespace VELTETOR.Enterprise.Xaf.Code.ContextHelp
             // frozen dictionary, whose order is not defined.
             if (_dictionary.TryGetValue(pageName.ToLowerInvariant(), out var languageDict))
             {
-                string currentLanguage = Localization.LocalLanguageCode.ToLowerInvariant();
+                string currentLanguage = VELTETOR.Enterprise.Xpo.XpoCache.Localization.LocalLanguageCode.ToLowerInvariant();
                 if (languageDict.TryGetValue(currentLanguage, out int pageId))
                     return pageId;
 

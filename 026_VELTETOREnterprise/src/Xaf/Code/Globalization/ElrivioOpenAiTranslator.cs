@@ -1,6 +1,5 @@
 using DevExpress.Drawing;
 using DevExpress.ExpressApp;
-using DevExpress.ExpressApp.Layout;
 using DevExpress.ExpressApp.Model.NodeGenerators;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Templates;
@@ -164,7 +163,7 @@ namespace VELTETOR.Enterprise.Xaf.Code.Globalization
                 }
                 var notTranslatedCount = allObjects.Count;
                 var translatedCount = list.Count - notTranslatedCount;
-                WriteLog(result, $"Batch {batchIndex} processed with {translatedCount}/{list.Count} records translated ({stopWatch.Elapsed.ToTimeSpanExpression(renderDays: 24)})", LogLevel.Information, fullDate: false);
+                WriteLog(result, $"Batch {batchIndex} processed with {translatedCount}/{list.Count} records translated ({stopWatch.Elapsed.ToTimeSpanExpression(hoursPerDay: 24)})", LogLevel.Information, fullDate: false);
                 if (notTranslatedCount == 0)
                 {
                     return new List<TranslatorRow>();

@@ -10,6 +10,7 @@ namespace VELTETOR.Enterprise.Xaf.Code.Navigation
         /// NavigationPermissions.
         /// </summary>
         ItemsInNavigation = 0,
-        NavigationPermissions = 1
+        NavigationPermissions = 1,
+        NavigationAndViewPermissions = 2
     }
 }

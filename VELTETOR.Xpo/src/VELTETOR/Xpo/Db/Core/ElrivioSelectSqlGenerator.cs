@@ -52,7 +52,7 @@ namespace VELTETOR.Xpo.Db.Core
 
         public override string Visit(InOperator theOperator)
         {
-            if (_elrivioFormatter == null)
+            if (_elrivioFormatter == null || theOperator.Operands.Count == 0)
                 return base.Visit(theOperator);
 
             var left = _elrivioFormatter.FormatLeftInOperand(theOperator.LeftOperand, Process(theOperator.LeftOperand));

@@ -1,0 +1,8 @@
+namespace VELTETOR.Enterprise.BusinessModelling;
+
+/// <summary>
+/// An object shown as an HTML dashboard: its views offer no record actions of their own.
+/// </summary>
+public interface IHtmlDashboard
+{
+}

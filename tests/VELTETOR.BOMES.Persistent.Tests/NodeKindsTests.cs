@@ -1,0 +1,128 @@
+using VELTETOR.BOMES.Persistent.FactoryData;
+using VELTETOR.Enterprise;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.Xpo;
+using Xunit;
+
+namespace VELTETOR.BOMES.Persistent.Tests;
+
+/// <summary>Node kinds run through the runner's node runners on boards of at most the licensed 10 nodes.</summary>
+public class NodeKindsTests
+{
+    /// <summary>The values the storage of each keyed node wrote, in time order.</summary>
+    internal static double[] Stored(IUnitOfWorkFactory factory, int metricId)
+    {
+        using var session = factory.CreateSession();
+        return new ElrivioXPQuery<MetricValue>(session).Where(v => v.Metric.Id == metricId).OrderBy(v => v.Timestamp).Select(v => v.Value).ToArray();
+    }
+
+    internal static string Errors(IUnitOfWorkFactory factory)
+    {
+        using var session = factory.CreateSession();
+        return string.Join("\n", new ElrivioXPQuery<MonitoringLog>(session).ToArray().Select(l => l.ToString() + " " + l.Message));
+    }
+
+    internal static SignalStorage Store(ProcessingNode node, string code, MonitoringBoard board)
+    {
+        node.Code = code;
+        node.MonitoringBoard = board;
+        var storage = node.AttachOutputProcessingNode<SignalStorage>(out _);
+        storage.EnsureMetric(storage.Code, storage.Resource);
+        storage.MonitoringBoard = board;
+        return storage;
+    }
+
+    internal static async Task<int> StartAsync(MonitoringBoard board)
+    {
+        var instance = board.EnsureInstance();
+        board.Session.CommitTransaction();
+        var result = await MonitoringBoardRunner.Instance.StartMonitoringBoardAsync(instance.Id);
+        Assert.Equal(MonitoringBoardTransitionResultType.Successful, result.ResultType);
+        return instance.Id;
+    }
+
+    internal static Task RunAsync(string code)
+    {
+        var node = MonitoringBoardRunner.Instance.GetRunningProcessingNodes().Single(n => n.Code == code);
+        return MonitoringBoardRunner.Instance.ExecuteLoadedProcessingNodeAsync(node.Id, node.Code);
+    }
+
+    internal static void AddService(IUnitOfWorkFactory factory)
+    {
+        using var uow = factory.CreateUnitOfWork();
+        new MonitoringService(uow.Session) { Code = MonitoringService.DEFAULT_SERVICE_CODE, Name = "Default" };
+        uow.CommitChanges();
+    }
+
+    [Fact]
+    public async Task ScriptAggregationFilterRangeRateLimitAndForwarder()
+    {
+        var factory = BoardRunnerTests.CreateServer();
+        AddService(factory);
+        var runner = MonitoringBoardRunner.Instance;
+        var metrics = new Dictionary<string, int>();
+        int boardId;
+
+        // Board 1: a C# script pushes five values of the past hour into seven nodes.
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = new MonitoringBoard(uow.Session) { Name = "Kinds" };
+            var root = new FunctionNode(uow.Session) { MonitoringBoard = board, Code = "Script", Resource = Resource.GetUndefinedResource(uow) };
+            root.SetCustomScript("""
+                var t = DateTime.Now.Date.AddHours(DateTime.Now.Hour - 1);
+                return new[] { 10.0, 12, 30, 31, 5 }.Select((v, i) => new ScriptValue(v, t.AddSeconds(i))).ToArray();
+                """);
+            root.ExecutionRecurrence = CronExpressionTemplateHelper.FindCronExpression(uow, "0/1 * * ? * * *");
+            var stores = new Dictionary<string, SignalStorage>
+            {
+                ["Sum"] = Store(root.AttachOutputProcessingNode<FunctionNode>(), "Sum", board),
+                ["Filter"] = Store(root.AttachOutputProcessingNode<FilterNode>(), "Filter", board),
+                ["Range"] = Store(root.AttachOutputProcessingNode<RangeNode>(), "Range", board),
+                ["RateLimit"] = Store(root.AttachOutputProcessingNode<RateLimitNode>(), "RateLimit", board),
+            };
+            var sum = (FunctionNode)stores["Sum"].GetInputs().Single().ProcessingFlow.ProcessingFlowOutput.OutputFromNode;
+            sum.FunctionNodeMode = FunctionNodeMode.Sum;
+            sum.InputAggregationLevel = AggregationLevel.Hour;
+            var filter = (FilterNode)stores["Filter"].GetInputs().Single().ProcessingFlow.ProcessingFlowOutput.OutputFromNode;
+            filter.FilterType = FilterType.ChangeIsGreaterThan;
+            filter.FilterComparisonMode = FilterComparisonMode.LastOutput;
+            filter.Difference = 5;
+            var range = (RangeNode)stores["Range"].GetInputs().Single().ProcessingFlow.ProcessingFlowOutput.OutputFromNode;
+            range.RangeFilter = RangeFilterType.Between;
+            range.From = 10;
+            range.To = 30;
+            range.AllowMultipleValues = true;
+            var rateLimit = (RateLimitNode)stores["RateLimit"].GetInputs().Single().ProcessingFlow.ProcessingFlowOutput.OutputFromNode;
+            rateLimit.Rate = 3;
+            rateLimit.Interval = 1;
+            rateLimit.BatchOverflowStrategy = BatchOverflowStrategy.SendOldest;
+            uow.CommitChanges();
+            foreach (var pair in stores) metrics[pair.Key] = pair.Value.Metric.Id;
+            boardId = await StartAsync(board);
+        }
+
+        await RunAsync("Script");
+        Assert.True(Errors(factory).Length == 0, Errors(factory));
+        Assert.Equal([88.0], Stored(factory, metrics["Sum"]));
+        Assert.Equal([10.0, 30, 5], Stored(factory, metrics["Filter"]));
+        Assert.Equal([10.0, 12, 30], Stored(factory, metrics["Range"]));
+        Assert.Equal([10.0, 12, 30], Stored(factory, metrics["RateLimit"]));
+        await runner.StopMonitoringBoardAsync(boardId);
+
+        // Board 2: a forwarder sends its value on each scheduled run.
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = new MonitoringBoard(uow.Session) { Name = "Forward" };
+            var forwarder = new SignalForwarder(uow.Session) { ForwardedValue = 7, Resource = Resource.GetUndefinedResource(uow) };
+            forwarder.ExecutionRecurrence = CronExpressionTemplateHelper.FindCronExpression(uow, "0/1 * * ? * * *");
+            var storage = Store(forwarder, "Forwarder", board);
+            uow.CommitChanges();
+            metrics["Forwarder"] = storage.Metric.Id;
+            boardId = await StartAsync(board);
+        }
+
+        await RunAsync("Forwarder");
+        Assert.Equal([7.0], Stored(factory, metrics["Forwarder"]));
+        await runner.StopMonitoringBoardAsync(boardId);
+    }
+}
