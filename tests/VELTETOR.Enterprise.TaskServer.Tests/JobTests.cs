@@ -50,8 +50,7 @@ public class JobTests : TaskServerTestBase
     [Fact]
     public async Task Maintenance_jobs_clean_purge_reindex_check_calculations_and_clear_api_tokens()
     {
-        BusinessModelType? userType = null;
-        var adminGuid = Guid.Empty;
+        var viewGuid = Guid.Empty;
         Prepare(uow =>
         {
             Setup(uow).Authentication_JwtAutomaticKeyDeletionCriteria = "[Name] = 'expired'";
@@ -62,11 +61,11 @@ public class JobTests : TaskServerTestBase
             new CleanTypeSetting(uow.Session) { IsEnabled = true, PersistentType = typeof(TaskJobCategory).ToBusinessModelType(), RemoveBatchItemCount = 100 };
             new ReindexTypeSetting(uow.Session) { IsEnabled = true, PersistentType = typeof(TaskJobCategory).ToBusinessModelType() };
             new CalculatedPropertyIssue(uow.Session) { PropertyName = "Stale", OwnerType = typeof(TaskJobCategory).ToBusinessModelType() };
-            // favourite links: of a missing user and to a missing object go, the admin's link to himself stays
-            (userType, adminGuid) = (owner.ClassInfo.ClassType.ToBusinessModelType(), owner.Guid);
-            new UserToFavoriteObjectLink(uow.Session) { UserId = owner.Id, ObjectType = userType, ObjectGuid = owner.Guid };
-            new UserToFavoriteObjectLink(uow.Session) { UserId = owner.Id, ObjectType = userType, ObjectGuid = Guid.NewGuid() };
-            new UserToFavoriteObjectLink(uow.Session) { UserId = owner.Id + 1000, ObjectType = userType, ObjectGuid = owner.Guid };
+            // favourite links of a missing user and to a missing view go, the admin's link to a view stays
+            var view = new StoredView(uow.Session) { Name = "Jobs", TargetType = typeof(TaskJob).ToBusinessModelType() };
+            foreach (var (user, guid) in new[] { (owner.Id, view.Guid), (owner.Id, Guid.NewGuid()), (owner.Id + 1000, view.Guid) })
+                new UserToFavoriteObjectLink(uow.Session) { UserId = user, ObjectType = typeof(StoredView).ToBusinessModelType(), ObjectGuid = guid };
+            viewGuid = view.Guid;
             AddJobs(uow, false, MaintenanceJobs);
         });
 
@@ -79,7 +78,7 @@ public class JobTests : TaskServerTestBase
         Assert.True(Read(uow => uow.Query<PurgeResult>().Any()));
         // The issues of the calculated properties are generated anew: the model's own calculations agree.
         Assert.Equal(0, Read(uow => uow.Query<CalculatedPropertyIssue>().Count()));
-        Assert.Equal([adminGuid], Read(uow => uow.Query<UserToFavoriteObjectLink>().Where(x => x.ObjectType == userType).Select(x => x.ObjectGuid).ToArray()));
+        Assert.Equal([viewGuid], Read(uow => uow.Query<UserToFavoriteObjectLink>().Select(x => x.ObjectGuid).ToArray()));
     }
 
     [Fact]

@@ -378,7 +378,8 @@ namespace DevExpress.Xpo.Metadata
 
         /// <summary>
         /// The table storing this class's own members, with every column the classes mapped to it need:
-        /// the key, the stored members of each such class and, for the root, the service members.
+        /// the key, the stored members of each such class and, for the root, the service members (the deletion mark
+        /// also in the tables below it).
         /// </summary>
         public DBTable Table
         {
@@ -414,6 +415,14 @@ namespace DevExpress.Xpo.Metadata
                 var keyColumn = new DBColumn(key.MappingField, true, key.MappingFieldDBTypeName, key.MappingFieldSize, DBColumn.GetColumnType(key.StorageType));
                 keyColumn.IsIdentity = PersistentBaseClass == null && key.IsAutoGenerate && DBColumn.IsIdentityType(key.StorageType);
                 table.AddColumn(keyColumn);
+            }
+
+            // a table below the root of a hierarchy with deferred deletion carries the deletion mark too, so that
+            // SQL over the table alone sees which of its records are deleted
+            var gcRecord = PersistentBaseClass == null ? null : GCRecordMember;
+            if (gcRecord != null)
+            {
+                table.AddColumn(new DBColumn(gcRecord.MappingField, false, gcRecord.MappingFieldDBTypeName, gcRecord.MappingFieldSize, DBColumn.GetColumnType(gcRecord.StorageType)));
             }
 
             foreach (var classInfo in Dictionary.Classes.OfType<XPClassInfo>().Where(c => ReferenceEquals(c.TableOwner, this)).OrderBy(c => ReferenceEquals(c, this) ? 0 : 1))

@@ -618,6 +618,13 @@ namespace DevExpress.Xpo
                     }
 
                     statements.Add(update);
+                    foreach (var owner in TableOwnersOf(classInfo).Where(o => !ReferenceEquals(o, root)))
+                    {
+                        var mark = new UpdateStatement(owner.Table, "N0") { RecordsAffected = 1, Condition = keyCondition };
+                        AddValue(mark, root.GCRecordMember.MappingField, DBColumnType.Int32, new OperandValue(gc));
+                        statements.Add(mark);
+                    }
+
                     gcValues.Add((obj, gc));
                 }
                 else
