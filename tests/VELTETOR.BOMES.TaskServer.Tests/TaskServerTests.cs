@@ -74,30 +74,56 @@ public sealed class TaskServerTests : IDisposable
         return value;
     }
 
+    private long Status(long instance)
+        => Convert.ToInt64(Execute(database, $"select \"MonitoringBoardStatus\" from \"MonitoringBoardInstanceInfo\" where \"MonitoringBoardInstance\" = {instance}"));
+
     [Fact]
     public async Task TaskServer_starts_the_deployed_board_and_answers_the_board_commands_of_the_console()
     {
         var port = FreePort();
+        // the seed brings the 2-node Sine board; CreateBoard adds a 600-node one
         Assert.Equal(0, Tools("RecreateDatabase", "-m=DropDatabase", "-l=en"));
         Assert.Equal(0, Tools("UpdateMqttBrokerConfiguration", $"-p={port}"));
         Assert.Equal(0, Tools("CreateBoard", "-n=Line 1"));
         Assert.Equal(0, Tools("DeployMonitoringBoards"));
+        const string instanceOf = "select i.\"Id\" from \"BaseMonitoringBoard\" i join \"MonitoringBoard\" b on b.\"Id\" = i.\"MonitoringBoard\" where b.\"Name\" = ";
+        var sine = Convert.ToInt64(Execute(database, instanceOf + "'Sine'"));
+        var line1 = Convert.ToInt64(Execute(database, instanceOf + "'Line 1'"));
 
         using var host = BuildTaskServer();
         await host.StartAsync();
+        var console = Console.Out;
+        var output = new StringWriter();
         try
         {
-            using (var uow = VELTETOR.Enterprise.TaskServer.Impl.TaskServerServiceImpl.UnitOfWorkFactory.CreateUnitOfWork())
-            {
-                var b = VELTETOR.BOMES.Persistent.FactoryData.PerformanceCaseBuilder.CreateSinusBoard(uow, 2);
-                b.Name = "Sine";
-                File.WriteAllText("/tmp/w/board.json", VELTETOR.BOMES.MonitoringBoardJsonHelper.ToJsonString(b));
-            }
+            // the Sine board's cron node stores values; Line 1 exceeds the licensed 10 nodes and stays stopped
             Assert.True(await WaitForAsync("select count(*) from \"MetricValue\"", n => n > 0) > 0);
+            Assert.Equal(2, Status(sine));
+            Assert.Equal(0, Status(line1));
+
+            // the board commands of the console go to the TaskServer's broker on the port of ApplicationSetup
+            Console.SetOut(output);
+            string[] Command(string name, long board) => [name, $"-b={board}", "-h=127.0.0.1", $"-p={port}"];
+            Assert.Equal(0, Tools(Command("PauseBoard", sine)));
+            Assert.Equal(5, Status(sine));
+            Assert.Equal(0, Tools(Command("StartBoard", sine)));
+            Assert.Equal(2, Status(sine));
+            Assert.Equal(0, Tools(Command("StopBoard", sine)));
+            Assert.Equal(0, Status(sine));
+            Assert.Equal(0, Tools(Command("StartBoard", 999999)));
         }
         finally
         {
+            Console.SetOut(console);
             await host.StopAsync();
         }
+
+        // the TaskServer's responses as the console printed them, the last one its error for the unknown board
+        var responses = output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+            .Where(line => line.StartsWith("{\"") && line.Contains("TransitionResult")).ToArray();
+        Assert.Equal(4, responses.Length);
+        Assert.All(responses[..3], response => Assert.Contains("\"TransitionResult\":0", response));
+        Assert.Contains("MonitoringBoardInstance with Id 999999 was not found in database.", responses[3]);
+        Assert.Contains("\"TransitionResult\":500", responses[3]);
     }
 }

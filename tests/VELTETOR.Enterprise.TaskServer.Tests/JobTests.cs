@@ -81,6 +81,46 @@ public class JobTests : TaskServerTestBase
         Assert.Equal([viewGuid], Read(uow => uow.Query<UserToFavoriteObjectLink>().Select(x => x.ObjectGuid).ToArray()));
     }
 
+    private static ushort LdapPort => ushort.Parse(Environment.GetEnvironmentVariable("LDAP_TEST_PORT") ?? "3389");
+
+    /// <summary>A test that needs the directory of ldap/start-slapd.sh of the security tests; skipped with the reason when it is not reachable.</summary>
+    private sealed class LdapFactAttribute : FactAttribute
+    {
+        public LdapFactAttribute()
+        {
+            try
+            {
+                using var client = new TcpClient();
+                client.Connect("127.0.0.1", LdapPort);
+            }
+            catch (SocketException)
+            {
+                Skip = $"No LDAP server on 127.0.0.1:{LdapPort} (tests/VELTETOR.Enterprise.Security.Tests/ldap/start-slapd.sh starts one)";
+            }
+        }
+    }
+
+    [LdapFact]
+    public async Task Ldap_synchronization_creates_the_directory_users()
+    {
+        var port = LdapPort;
+        Prepare(uow =>
+        {
+            var setup = Setup(uow);
+            (setup.Authentication_IsLDAPAuthenticationEnabled, setup.Authentication_IsLDAPUsersSynchronizationEnabled) = (true, true);
+            (setup.Authentication_LDAPHost, setup.Authentication_LDAPPort, setup.Authentication_LDAPBaseDN) = ("127.0.0.1", port, "dc=example,dc=test");
+            (setup.Authentication_LDAPLoginUser, setup.Authentication_LDAPLoginPassword) = ("cn=admin,dc=example,dc=test", "admin-secret");
+            (setup.Authentication_LDAPDomainName, setup.Authentication_LDAPAuthenticationType) = ("EXAMPLE", LDAPAuthenticationType.Basic);
+            setup.Authentication_JwtAutomaticKeyDeletionCriteria = "false";
+            AddJobs(uow, false, TaskJob.JOB_LDAP_USERS_SYNCHRONIZATION);
+        });
+
+        await StartAsync();
+
+        await WaitForRunAsync(TaskJob.JOB_LDAP_USERS_SYNCHRONIZATION);
+        Assert.Equal(["asmith", "jdoe"], Read(uow => uow.Query<PermissionPolicyUser>().Where(x => x.IsLDAPUser).Select(x => x.UserName).OrderBy(x => x).ToArray()));
+    }
+
     [Fact]
     public async Task Cron_object_jobs_deliver_reports_and_run_scripts_on_their_cron()
     {

@@ -7,6 +7,7 @@ using VELTETOR.BOMES.Persitent;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl;
 using VELTETOR.Enterprise.Persistent.Impl;
+using VELTETOR.Enterprise.UI.Dialogs;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xpo;
@@ -14,6 +15,9 @@ using VELTETOR.Utils.Configuration;
 using VELTETOR.Utils.IO;
 using XAF.Module;
 using Xunit;
+
+// The data layer factory and the XPO metadata cache are process-wide: the tests build them one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace VELTETOR.Enterprise.Xaf.Tests;
 
@@ -35,15 +39,28 @@ public sealed class TestDataBuilder(IUnitOfWorkFactory factory, IStandardOutput?
 }
 
 /// <summary>The application as the Win application builds it, without windows: its objects come from the BOMES data layer.</summary>
-public sealed class TestApplication(IUnitOfWorkFactory factory) : XafApplication
+public sealed class TestApplication(IUnitOfWorkFactory factory) : XafApplication, IMessageDialogSupported
 {
     protected override void CreateDefaultObjectSpaceProvider(CreateCustomObjectSpaceProviderEventArgs args)
         => args.ObjectSpaceProviders.Add(ElrivioObjectSpaceProvider.Create(factory, args.ConnectionString, null));
+
+    /// <summary>The questions asked; the user answers each with Yes.</summary>
+    public List<string> Questions { get; } = [];
+
+    public void ShowInfo(string text, string caption) { }
+
+    public void ShowWarning(string text, string caption) { }
+
+    public GeneralDialogResult ShowQuestion(string text, string caption, MessageDialogButtons buttons = MessageDialogButtons.YesNo)
+    {
+        Questions.Add(text);
+        return GeneralDialogResult.Yes;
+    }
 }
 
 public class XafModuleTests
 {
-    private static IUnitOfWorkFactory CreateDatabase()
+    internal static IUnitOfWorkFactory CreateDatabase()
     {
         AppConfigManager.ConfigureOptions(o => o.Builder.AddInMemoryCollection(new Dictionary<string, string?>
         {
@@ -60,14 +77,30 @@ public class XafModuleTests
         return factory;
     }
 
+    internal static TestApplication CreateApplication(IUnitOfWorkFactory factory)
+    {
+        var application = new TestApplication(factory);
+        application.Modules.Add(new GeneralModule());
+        application.Modules.Add(new XAFModule());
+        application.Setup("BOMES", "XpoProvider=ElrivioInMemoryDataStoreProvider;");
+        return application;
+    }
+
+    /// <summary>A detail view of the object in a frame with the controller, as the Win application opens it.</summary>
+    internal static (T Controller, DetailView View) Open<T>(XafApplication application, IObjectSpace objectSpace, object? obj, Type? type = null) where T : Controller, new()
+    {
+        var view = application.CreateDetailView(objectSpace, application.FindDetailViewId(type ?? obj!.GetType()), true, obj);
+        var controller = application.CreateController<T>();
+        var frame = new Frame(application, [controller]);
+        frame.SetView(view);
+        return (controller, view);
+    }
+
     [Fact]
     public void ModulesSetUpAndEnableDisableActionChangesTheCurrentObject()
     {
         var factory = CreateDatabase();
-        using var application = new TestApplication(factory);
-        application.Modules.Add(new GeneralModule());
-        application.Modules.Add(new XAFModule());
-        application.Setup("BOMES", "XpoProvider=ElrivioInMemoryDataStoreProvider;");
+        using var application = CreateApplication(factory);
 
         Assert.Equal(typeof(ApplicationReport), application.Modules.FindModule<ReportsModuleV2>().ReportDataType);
         Assert.Contains(application.ControllerTypes, t => t == typeof(EnableDisableViewController));

@@ -575,7 +575,8 @@ namespace DevExpress.ExpressApp.Actions
 
         public View View { get; set; }
 
-        public SystemModule.DialogController DialogController { get; set; }
+        /// <summary>The popup's dialog controller; a plain one unless a handler sets another.</summary>
+        public SystemModule.DialogController DialogController { get; set; } = new SystemModule.DialogController();
 
         public TemplateContext Context { get; set; }
 
