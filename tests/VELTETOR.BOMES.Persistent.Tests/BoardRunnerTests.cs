@@ -35,15 +35,19 @@ public sealed class TestDataBuilder(IUnitOfWorkFactory factory, IStandardOutput?
 
 public class BoardRunnerTests
 {
-    internal static IUnitOfWorkFactory CreateServer()
+    /// <summary>The server's data layer over the in-memory store or, given a connection string, over that database.</summary>
+    internal static IUnitOfWorkFactory CreateServer(string? connectionString = null)
     {
+        // The configuration caches each connection string by name for the process, so each database gets a name of its own.
+        var name = connectionString == null ? "ConnectionString" : "ConnectionString_" + Guid.NewGuid().ToString("N");
         AppConfigManager.ConfigureOptions(o => o.Builder.AddInMemoryCollection(new Dictionary<string, string?>
         {
             ["appSettings:ConnectionStringEncryption"] = "None",
             ["appSettings:AppDataFolder"] = Path.Combine(Path.GetTempPath(), "vt_bomes_" + Guid.NewGuid().ToString("N").Substring(0, 8)),
-            ["ConnectionString:ConnectionString"] = "XpoProvider=ElrivioInMemoryDataStoreProvider;",
-            ["ConnectionString:ProviderName"] = "InMemoryDataStore",
+            [name + ":ConnectionString"] = connectionString ?? "XpoProvider=ElrivioInMemoryDataStoreProvider;",
+            [name + ":ProviderName"] = connectionString == null ? "InMemoryDataStore" : "Npgsql",
         }));
+        AppConfigManager.ChangeMainConnectionStringName(name);
         var factory = ElrivioDataLayerFactory.Create<DataLayerFactory>().CreateUnitOfWorkFactory();
         var builder = new TestDataBuilder(factory);
         builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);

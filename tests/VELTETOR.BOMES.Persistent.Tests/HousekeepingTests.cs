@@ -32,4 +32,38 @@ public class HousekeepingTests
             Assert.Equal(2, copy.ProcessingNodes.OfType<SignalStorage>().Count(s => s.GetInputs().Single().ProcessingFlow.ProcessingFlowOutput.OutputFromNode is SineSignalProvider));
         }
     }
+
+    [Fact]
+    public async Task CleanersDeleteWhatIsOlderThanTheirSettingOnPostgres()
+    {
+        using var server = new PostgresServer();
+        var factory = server.Factory;
+        NodeKindsTests.AddService(factory);
+        var old = DateTime.Now.AddHours(-48);
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = uow.CreateSinusBoard(1);
+            board.Name = "Sine";
+            uow.CommitChanges();
+            var instance = board.EnsureInstance();
+            instance.DiagnosticDataCleanInterval = 24;
+            var node = instance.ProcessingNodes.OfType<SignalStorage>().Single();
+            node.Metric.CleanValuesOlderThan = 24;
+            foreach (var date in new[] { old, DateTime.Now })
+            {
+                new MetricValue(uow.Session) { Metric = node.Metric, Timestamp = date, Value = 1 };
+                new MonitoringLog(uow.Session) { ProcessingNode = node, DateOccured = date, Message = "log" };
+                new ProcessingNodeEvent(uow.Session) { ProcessingNode = node, DateStarted = date, DateEnd = date, Message = "event" };
+            }
+            uow.CommitChanges();
+        }
+
+        await new MetricCleaner(factory).CleanOlderValuesAsync();
+        await new MonitoringLogCleaner(factory).CleanOutdatedMonitringLogsAsync();
+        await new ProcessingNodeEventCleaner(factory).CleanOutdatedDiagnosticDataAsync();
+        foreach (var table in new[] { "MetricValue", "MonitoringLog", "ProcessingNodeEvent" })
+        {
+            Assert.Equal(1L, server.Scalar($"SELECT COUNT(*) FROM \"{table}\""));
+        }
+    }
 }

@@ -125,4 +125,111 @@ public class NodeKindsTests
         Assert.Equal([7.0], Stored(factory, metrics["Forwarder"]));
         await runner.StopMonitoringBoardAsync(boardId);
     }
+
+    private static SignalStorage StoreAs(ProcessingNode node, string code, MonitoringBoard board)
+    {
+        var storage = node.AttachOutputProcessingNode<SignalStorage>();
+        storage.Code = code;
+        storage.EnsureMetric(code, storage.Resource);
+        storage.MonitoringBoard = board;
+        return storage;
+    }
+
+    [Fact]
+    public async Task SqlHttpSunriseSunsetDigitalTransformationAndDiagnosticsOnPostgres()
+    {
+        using var server = new PostgresServer();
+        var factory = server.Factory;
+        AddService(factory);
+        var runner = MonitoringBoardRunner.Instance;
+        var metrics = new Dictionary<string, int>();
+        int boardId;
+
+        // A JSON document served on a local port for the HTTP reader.
+        var tcp = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        tcp.Start();
+        var port = ((System.Net.IPEndPoint)tcp.LocalEndpoint).Port;
+        tcp.Stop();
+        using var http = new System.Net.HttpListener();
+        http.Prefixes.Add($"http://127.0.0.1:{port}/");
+        http.Start();
+        _ = Task.Run(async () =>
+        {
+            var context = await http.GetContextAsync();
+            var body = System.Text.Encoding.UTF8.GetBytes("{\"data\": {\"value\": 42.5}}");
+            context.Response.ContentType = "application/json";
+            await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
+            context.Response.Close();
+        });
+
+        // Board 1: rows of a query on this database routed by code, the HTTP reader and the day length at the equator.
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = new MonitoringBoard(uow.Session) { Name = "Readers" };
+            var every = CronExpressionTemplateHelper.FindCronExpression(uow, "0/1 * * ? * * *");
+            var source = new SqlDataSource(uow.Session) { Code = "DB", Name = "DB", UseCurrentApplicationConnection = true };
+            var sql = new SqlReader(uow.Session)
+            {
+                MonitoringBoard = board, Code = "Sql", Resource = Resource.GetUndefinedResource(uow), ExecutionRecurrence = every, SqlDataSource = source,
+                SqlCommand = "SELECT code, LOCALTIMESTAMP(0) - make_interval(mins => n) AS timestamp, value FROM (VALUES ('A', 2, 1.5), ('B', 1, 2.5), ('C', 1, 3.5), ('A', 1, 4.5)) AS v(code, n, value)",
+            };
+            var reader = new HttpReader(uow.Session) { Url = $"http://127.0.0.1:{port}/plant", ValuePath = "data.value", Resource = Resource.GetUndefinedResource(uow), ExecutionRecurrence = every };
+            var sun = new SunriseSunsetProvider(uow.Session) { SunriseSunsetResult = SunriseSunsetResult.DayLength, Resource = Resource.GetUndefinedResource(uow), ExecutionRecurrence = every };
+            var stores = new Dictionary<string, SignalStorage>
+            {
+                ["A"] = StoreAs(sql, "A", board),
+                ["B"] = StoreAs(sql, "B", board),
+                ["Http"] = Store(reader, "Http", board),
+                ["Sun"] = Store(sun, "Sun", board),
+            };
+            uow.CommitChanges();
+            foreach (var pair in stores) metrics[pair.Key] = pair.Value.Metric.Id;
+            boardId = await StartAsync(board);
+        }
+
+        // With diagnostics on, each run writes its trace as a node event.
+        await runner.UpdateDiagnosticAsync(boardId, true);
+        foreach (var code in new[] { "Sql", "Http", "Sun" }) await RunAsync(code);
+        using (var session = factory.CreateSession())
+        {
+            var events = new ElrivioXPQuery<ProcessingNodeEvent>(session).ToArray();
+            Assert.Contains(events, e => e.ProcessingNode.Code == "Sql" && e.Message.Contains("OK (Count: 4)"));
+            Assert.Contains(events, e => e.ProcessingNode.Code == "Http" && e.Message.Contains("42.5"));
+        }
+        Assert.True(Errors(factory).Length == 0, Errors(factory));
+        Assert.Equal([1.5, 4.5], Stored(factory, metrics["A"]));
+        Assert.Equal([2.5], Stored(factory, metrics["B"]));
+        Assert.Equal([42.5], Stored(factory, metrics["Http"]));
+        Assert.InRange(Stored(factory, metrics["Sun"]).Single(), 12.0, 12.3);
+        await runner.StopMonitoringBoardAsync(boardId);
+
+        // Board 2: hours at 1 per day of a digital signal stored since the day before yesterday (12, then 0 for the days at 0).
+        var day = DateTime.Today.AddDays(-2);
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = new MonitoringBoard(uow.Session) { Name = "Digital" };
+            var forwarder = new SignalForwarder(uow.Session) { Resource = Resource.GetUndefinedResource(uow) };
+            var input = Store(forwarder, "Digital", board);
+            var transformation = input.AttachOutputProcessingNode<DigitalSignalTransformation>();
+            transformation.Code = "DST";
+            transformation.Resource = Resource.GetUndefinedResource(uow);
+            transformation.AggregationLevel = AggregationLevel.Day;
+            transformation.OutputDataType = DigitalSignalTransformationOutput.Hours;
+            transformation.TransformedValue = DigitalSignalTransformationValue.One;
+            transformation.ExecutionRecurrence = CronExpressionTemplateHelper.FindCronExpression(uow, "0/1 * * ? * * *");
+            var output = StoreAs(transformation, "Hours", board);
+            foreach (var (hours, value) in new[] { (0, 1.0), (6, 0), (18, 1), (24, 0), (48, 0) })
+            {
+                new MetricValue(uow.Session) { Metric = input.Metric, Timestamp = day.AddHours(hours), Value = value };
+            }
+            uow.CommitChanges();
+            metrics["Hours"] = output.Metric.Id;
+            boardId = await StartAsync(board);
+        }
+
+        await RunAsync("DST");
+        Assert.True(Errors(factory).Length == 0, Errors(factory));
+        Assert.Equal([12.0, 0, 0], Stored(factory, metrics["Hours"]));
+        await runner.StopMonitoringBoardAsync(boardId);
+    }
 }
