@@ -126,6 +126,42 @@ public class NodeKindsTests
         await runner.StopMonitoringBoardAsync(boardId);
     }
 
+    /// <summary>A notification node sends the pushed value through a template set up as a user does: enabled, in-app, with a recipient.</summary>
+    [Fact]
+    public async Task NotificationNodeGivesApplicationNotification()
+    {
+        var factory = BoardRunnerTests.CreateServer();
+        AddService(factory);
+        int boardId;
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = new MonitoringBoard(uow.Session) { Name = "Notify" };
+            var template = new MonitoringNotificationTemplate(uow.Session)
+            {
+                Code = "High", Name = "High", IsEnabled = true, IsApplicationNotification = true,
+                NotificationSubject = "Value {{ LastValue }}", NotificationBody = "{{ LastValue }}", NotificationAlertBody = "{{ LastValue }}",
+            };
+            template.Recipients.Add(new NotificationRecipientEntity(uow.Session) { Name = "Operator", GenerateApplicationNotifications = true });
+            var forwarder = new SignalForwarder(uow.Session) { MonitoringBoard = board, Code = "Source", ForwardedValue = 7, Resource = Resource.GetUndefinedResource(uow) };
+            forwarder.ExecutionRecurrence = CronExpressionTemplateHelper.FindCronExpression(uow, "0/1 * * ? * * *");
+            var node = forwarder.AttachOutputProcessingNode<NotificationNode>();
+            node.MonitoringBoard = board;
+            node.NotificationTemplate = template;
+            uow.CommitChanges();
+            boardId = await StartAsync(board);
+        }
+
+        await RunAsync("Source");
+        Assert.True(Errors(factory).Length == 0, Errors(factory));
+        await VELTETOR.Enterprise.BusinessModelling.NotificationManagement.NotificationManager.ProcessPendingNotificationPatternsAsync(factory);
+        using (var session = factory.CreateSession())
+        {
+            var notification = Assert.Single(new ElrivioXPQuery<ApplicationNotification>(session).ToArray());
+            Assert.Equal(("Operator", "Value 7"), (notification.RecipientName, notification.NotificationPattern.NotificationSubject));
+        }
+        await MonitoringBoardRunner.Instance.StopMonitoringBoardAsync(boardId);
+    }
+
     private static SignalStorage StoreAs(ProcessingNode node, string code, MonitoringBoard board)
     {
         var storage = node.AttachOutputProcessingNode<SignalStorage>();

@@ -503,7 +503,7 @@ namespace DevExpress.Xpo.DB
 
         private T Execute<T>(Query query, Func<IDbCommand, T> action)
         {
-            LogManager.Log(LogMessageType.DbCommand, query.Sql);
+            LogManager.Log(LogMessageType.DbCommand, $"Executing sql '{query.Sql}'" + (query.Parameters.Count == 0 ? "" : $" with parameters {{{string.Join(",", query.Parameters.Select(p => Convert.ToString(p?.Value, CultureInfo.CurrentCulture)))}}}"));
             for (var attempt = 0; ; attempt++)
             {
                 try
