@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 namespace VELTETOR.Utils
 {
 /// <summary>
-/// The type check the connector repositories (and 007's MQTT mapping) call on a value as an extension;
+/// The type check that callers (004's connector repositories, 007's MQTT mapping) make on a value as an extension;
 /// it is the one of <see cref="ElrivioArgumentException.ThrowIfNotType{T}"/>.
 /// </summary>
 public static class ObjectTypeExtension
