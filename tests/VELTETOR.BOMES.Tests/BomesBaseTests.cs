@@ -2,6 +2,9 @@ using VELTETOR.Utils;
 using VELTETOR.Utils.Configuration;
 using Xunit;
 
+// Mono (net48) can crash when test classes load assemblies at the same time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VELTETOR.BOMES.Tests;
 
 public class BomesBaseTests

@@ -1,5 +1,8 @@
 using VELTETOR.Utils.Configuration;
 
+// Mono (net48) can crash when test classes load assemblies at the same time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VELTETOR.Data.Tests;
 
 /// <summary>

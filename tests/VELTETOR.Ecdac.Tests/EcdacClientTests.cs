@@ -4,6 +4,9 @@ using VELTETOR.Ecdac.Logging;
 using Xunit;
 using ValueType = VELTETOR.Ecdac.ValueType;
 
+// Mono (net48) can crash when test classes load assemblies at the same time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VELTETOR.Ecdac.Tests;
 
 /// <summary>

@@ -8,6 +8,9 @@ using Xunit;
 using MailMessage = VELTETOR.Enterprise.Emailing.MailMessage;
 using MailPriority = VELTETOR.Enterprise.BusinessModelling.MailPriority;
 
+// Mono (net48) can crash when test classes load assemblies at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VELTETOR.Enterprise.Base.Tests;
 
 public class MailTests

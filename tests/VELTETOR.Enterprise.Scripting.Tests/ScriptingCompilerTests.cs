@@ -7,6 +7,9 @@ using VELTETOR.Enterprise.Scripting.Compiler;
 using VELTETOR.Utils;
 using Xunit;
 
+// Mono (net48) can crash when test classes load assemblies at the same time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VELTETOR.Enterprise.Scripting.Tests;
 
 /// <summary>

@@ -1,5 +1,8 @@
 using DevExpress.Xpo.Metadata;
 
+// Mono (net48) can crash when test classes load assemblies at the same time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VELTETOR.Xpo.Tests;
 
 /// <summary>
