@@ -93,6 +93,11 @@ public static class JobDataMapExtension
                 // The parsed time is marked Local, not UTC.
                 resultValue = DateTime.SpecifyKind(DateTime.ParseExact(resultValue.ToString() ?? string.Empty, dateTimeformats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None), DateTimeKind.Local);               
             }
+            else if (typeof(List<int>).IsAssignableFrom(type))
+            {
+                // A list of integers is stored as a comma-separated string, e.g. "3,7".
+                resultValue = (resultValue.ToString() ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(x => int.Parse(x.Trim(), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture)).ToList();
+            }
             else {
                 throw new InvalidOperationException($"Type is not supported. Type in JobDataMap is '{type.FullName}'");
             }

@@ -2,6 +2,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.BusinessModelling.CustomProperties;
+using VELTETOR.Enterprise.Persistent.Tests;
 using VELTETOR.Enterprise.BusinessModelling.SystemMaintenance;
 using VELTETOR.Enterprise.TaskServer.Impl.Jobs.Internal;
 using VELTETOR.Enterprise.Xpo;
@@ -79,6 +81,30 @@ public class JobTests : TaskServerTestBase
         // The issues of the calculated properties are generated anew: the model's own calculations agree.
         Assert.Equal(0, Read(uow => uow.Query<CalculatedPropertyIssue>().Count()));
         Assert.Equal([viewGuid], Read(uow => uow.Query<UserToFavoriteObjectLink>().Select(x => x.ObjectGuid).ToArray()));
+    }
+
+    [Fact]
+    public async Task Custom_property_calculation_recalculates_the_properties_its_trigger_names()
+    {
+        Prepare(uow =>
+        {
+            var schema = new CustomPropertySchema(uow.Session) { Code = "MACHINES", Name = "Machines", SupportedObjectType = typeof(TestMachine).ToBusinessModelType() };
+            var property = new CustomProperty(uow.Session)
+            {
+                Code = "NameLength", Name = "Name length", CustomPropertySchema = schema, PropertyType = CustomPropertyType.Calculated,
+                DataType = CustomPropertyDataType.Integer, Expression = "Len([Name])", CronExpression = "0 0 * ? * * *",
+            };
+            new TestMachine(uow.Session) { Name = "Lathe 7", Schema = schema };
+            AddJobs(uow, false, TaskJob.JOB_CUSTOM_PROPERTIES);
+            uow.CommitChanges();
+            // The administrator's trigger parameters carry the ids as text.
+            uow.Query<TaskJobToTriggerLink>().Single().Parameters = $"\"CustomPropertyIds\": \"{property.Id}\"";
+        });
+
+        await StartAsync();
+
+        await WaitForRunAsync(TaskJob.JOB_CUSTOM_PROPERTIES);
+        Assert.Equal(7, Read(uow => uow.Query<TestMachine>().ToArray().Single().GetCustomValueInt32("NameLength")));
     }
 
     private static ushort LdapPort => ushort.Parse(Environment.GetEnvironmentVariable("LDAP_TEST_PORT") ?? "3389");

@@ -55,6 +55,7 @@ public sealed class TestDataLayerFactory : ElrivioDataLayerFactoryImpl
             .DeferredDeletion(true).TypeId(new Guid("7d3c1a52-0b6e-4a4f-9a31-5e2f7c9d1e03")).Constructor(x => new TestReport(x.Session));
         builder.Entity<TestSetup>().Parent(builder.Entity<SystemSetup>()).MapInheritance(MapInheritanceType.ParentTable)
             .DeferredDeletion(true).TypeId(new Guid("7d3c1a52-0b6e-4a4f-9a31-5e2f7c9d1e04")).Constructor(x => new TestSetup(x.Session));
+        Persistent.Tests.TestMachine.RegisterEntity(builder);
     }
 
     protected override ScriptingOptions CreateScriptingOptions() => new(new ScriptingCompiler(), new ScriptLoader(), typeof(TestDataLayerFactory).Assembly);
