@@ -187,13 +187,13 @@ namespace VELTETOR.BOMES.Tools.DatabaseBuilder
         public void ImportMonitoringBoardsFromAssemblyResource(Assembly assembly, string resourceNamePrefix)
         {
             // A missing trailing dot is added so that "X.Boards" cannot also match
-            // "X.BoardsOld.*". A null prefix becomes ".".
+            // "X.BoardsOld.*". A null prefix becomes ".". A whole resource name imports that one resource.
             if (resourceNamePrefix?.EndsWith('.') != true)
             {
                 resourceNamePrefix += ".";
             }
 
-            string[] allResourcesToImport = assembly.GetManifestResourceNames().Where(i => i.StartsWith(resourceNamePrefix)).ToArray();
+            string[] allResourcesToImport = assembly.GetManifestResourceNames().Where(i => i.StartsWith(resourceNamePrefix) || i + "." == resourceNamePrefix).ToArray();
 
             // All boards share one unit of work, so an exception on any board skips the commit and
             // none are saved. Resource order is not sorted here, unlike the folder import.

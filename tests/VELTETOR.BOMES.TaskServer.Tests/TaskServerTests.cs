@@ -2,16 +2,24 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.Extensions.Hosting;
+using MQTTnet;
 using Npgsql;
+using Quartz;
+using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.TaskServer;
 using VELTETOR.BOMES.Tools.ConsoleApp.Commands;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.TaskServer.Impl;
+using VELTETOR.Enterprise.TaskServer.Impl.Jobs;
+using VELTETOR.Enterprise.Xpo;
 using Xunit;
 
 namespace VELTETOR.BOMES.TaskServer.Tests;
 
 /// <summary>
 /// The TaskServer as its Main builds and runs it, on a PostgreSQL database of the test's own that the Tools
-/// console seeds (RecreateDatabase), fills with a deployed board and sends the board commands to.
+/// console seeds (RecreateDatabase), fills with deployed boards and sends the board commands to; one test, as the
+/// TaskServer keeps its runner, data layer and scheduled database jobs in statics (one host per process).
 /// </summary>
 public sealed class TaskServerTests : IDisposable
 {
@@ -78,17 +86,38 @@ public sealed class TaskServerTests : IDisposable
         => Convert.ToInt64(Execute(database, $"select \"MonitoringBoardStatus\" from \"MonitoringBoardInstanceInfo\" where \"MonitoringBoardInstance\" = {instance}"));
 
     [Fact]
-    public async Task TaskServer_starts_the_deployed_board_and_answers_the_board_commands_of_the_console()
+    public async Task TaskServer_runs_the_deployed_boards_and_its_jobs_and_answers_the_board_commands_of_the_console()
     {
         var port = FreePort();
-        // the seed brings the 2-node Sine board; CreateBoard adds a 600-node one
+        // the seed brings the 2-node Sine board; CreateBoard adds a 600-node one; the Query board reads this database
+        // through a data source, and a transformation pulls from its storage
+        var board = Path.Combine(AppContext.BaseDirectory, database + ".json");
+        File.WriteAllText(board, """
+            { "Name": "Query", "Resources": [], "MeasurementUnits": [], "NotificationTemplates": [],
+              "DataSources": [ { "__ObjectType": "VELTETOR.BOMES.Persistent.SqlDataSource", "Code": "DB", "Name": "DB", "DatabaseEngine": "PostgreSql", "UseCurrentApplicationConnection": true } ],
+              "Metrics": [ { "Code": "ROWS", "Name": "Rows", "Resource": null, "MeasurementUnit": null, "CleanValuesOlderThan": null, "Description": "" },
+                           { "Code": "HOURS", "Name": "Hours", "Resource": null, "MeasurementUnit": null, "CleanValuesOlderThan": null, "Description": "" } ],
+              "ProcessingNodes": [
+                { "Code": "QUERY", "Name": "Query", "ProcessingNodeType": "SqlReader", "Description": "", "PositionX": 0, "PositionY": 0, "ExecutionRecurrence": "0/1 * * ? * * *",
+                  "SqlDataSource": "DB", "Timeout": 30, "SqlCommand": "SELECT 'ROWS' AS code, LOCALTIMESTAMP(0) AS timestamp, 7.5 AS value" },
+                { "Code": "ROWS", "Name": "Rows", "ProcessingNodeType": "SignalStorage", "Description": "", "PositionX": 300, "PositionY": 0, "Metric": "ROWS" },
+                { "Code": "DST", "Name": "Hours", "ProcessingNodeType": "DigitalSignalTransformation", "Description": "", "PositionX": 600, "PositionY": 0, "ExecutionRecurrence": "0/1 * * ? * * *",
+                  "TransformedValue": "One", "AggregationLevel": "Minute" },
+                { "Code": "HOURS", "Name": "Hours", "ProcessingNodeType": "SignalStorage", "Description": "", "PositionX": 900, "PositionY": 0, "Metric": "HOURS" } ],
+              "ProcessingFlows": [ { "FlowType": "Push", "ProcessingFlowOutput": { "OutputFromNode": "QUERY" }, "ProcessingFlowInput": { "InputToNode": "ROWS" } },
+                                   { "FlowType": "Pull", "ProcessingFlowOutput": { "OutputFromNode": "ROWS" }, "ProcessingFlowInput": { "InputToNode": "DST", "Code": "IN", "Priority": 0 } },
+                                   { "FlowType": "Push", "ProcessingFlowOutput": { "OutputFromNode": "DST" }, "ProcessingFlowInput": { "InputToNode": "HOURS" } } ] }
+            """);
         Assert.Equal(0, Tools("RecreateDatabase", "-m=DropDatabase", "-l=en"));
         Assert.Equal(0, Tools("UpdateMqttBrokerConfiguration", $"-p={port}"));
         Assert.Equal(0, Tools("CreateBoard", "-n=Line 1"));
+        Assert.Equal(0, Tools("ImportMonitoringBoard", $"-p={board}"));
+        File.Delete(board);
         Assert.Equal(0, Tools("DeployMonitoringBoards"));
         const string instanceOf = "select i.\"Id\" from \"BaseMonitoringBoard\" i join \"MonitoringBoard\" b on b.\"Id\" = i.\"MonitoringBoard\" where b.\"Name\" = ";
         var sine = Convert.ToInt64(Execute(database, instanceOf + "'Sine'"));
         var line1 = Convert.ToInt64(Execute(database, instanceOf + "'Line 1'"));
+        const string valuesOf = "select count(*) from \"MetricValue\" v join \"Metric\" m on m.\"Id\" = v.\"Metric\" where ";
 
         using var host = BuildTaskServer();
         await host.StartAsync();
@@ -96,10 +125,76 @@ public sealed class TaskServerTests : IDisposable
         var output = new StringWriter();
         try
         {
-            // the Sine board's cron node stores values; Line 1 exceeds the licensed 10 nodes and stays stopped
-            Assert.True(await WaitForAsync("select count(*) from \"MetricValue\"", n => n > 0) > 0);
+            // ProcessingNodeExecution: the cron nodes of both boards store values; Line 1 exceeds the licensed 10 nodes
+            // and stays stopped
+            Assert.True(await WaitForAsync(valuesOf + "m.\"Code\" = 'ROWS' and v.\"Value\" = 7.5", n => n > 0) > 0);
+            Assert.True(await WaitForAsync(valuesOf + "m.\"Code\" = 'SINE'", n => n > 0) > 0);
             Assert.Equal(2, Status(sine));
             Assert.Equal(0, Status(line1));
+            var scheduler = TaskServerApp.Instance.GetScheduler();
+
+            // MonitoringBoardStatusCheck writes the runner's status over a changed row
+            Execute(database, $"update \"MonitoringBoardInstanceInfo\" set \"MonitoringBoardStatus\" = 0 where \"MonitoringBoardInstance\" = {sine}");
+            await scheduler.TriggerJob(new JobKey("MonitoringBoardStatusCheckJob"));
+            Assert.Equal(2, await WaitForAsync($"select \"MonitoringBoardStatus\" from \"MonitoringBoardInstanceInfo\" where \"MonitoringBoardInstance\" = {sine}", n => n == 2));
+
+            // TaskServerPing publishes the count of running nodes on the broker
+            using var client = new MqttClientFactory().CreateMqttClient();
+            var count = new TaskCompletionSource<string>();
+            client.ApplicationMessageReceivedAsync += e =>
+            {
+                count.TrySetResult(e.ApplicationMessage.ConvertPayloadToString());
+                return Task.CompletedTask;
+            };
+            await client.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", port).Build());
+            await client.SubscribeAsync("BOMES/MonitoringService/+/RunningNodesCount/Response");
+            await scheduler.TriggerJob(new JobKey("TaskServerPingJob"));
+            Assert.Equal("6", await count.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+
+            // the data for the jobs configured in the database: an outdated Sine value, a pending push to its storage,
+            // an unused tag; the seeded trigger of the 4 BOMES jobs changed from every minute to every second, and
+            // an Enterprise job (019) added to it
+            var factory = TaskServerServiceImpl.UnitOfWorkFactory;
+            using (var uow = factory.CreateUnitOfWork())
+            {
+                var metric = uow.Query<Metric>().Single(x => x.Code == "SINE");
+                metric.CleanValuesOlderThan = 24;
+                new MetricValue(uow.Session) { Metric = metric, Timestamp = DateTime.Now.AddDays(-3), Value = -5 };
+                new Tag(uow.Session) { Name = "unused" };
+                uow.CommitChanges();
+            }
+            // (apart: a unit of work that changes metric values makes its own push requests in place of any given)
+            using (var uow = factory.CreateUnitOfWork())
+            {
+                var storage = uow.Query<SignalStorage>().Single(x => x.Code == "SINE" && x.MonitoringBoard.Id == sine);
+                var modification = new MetricModification(uow.Session) { Metric = storage.Metric, Type = MetricModificationType.Insert, Timestamp = DateTime.Now, Value = 3 };
+                new SignalStoragePushRequest(uow.Session) { SignalStorage = storage, MetricModification = modification };
+                var trigger = uow.Query<TaskJobTrigger>().Single(x => x.Name == "Every minute");
+                trigger.CronExpression = "* * * ? * *";
+                var job = new TaskJob(uow.Session) { Name = TaskJob.JOB_SYNCHRONIZE_TAGS, JobType = TaskJob.JOB_SYNCHRONIZE_TAGS, IsEnabled = true, StatisticsEnabled = true };
+                new TaskJobToTriggerLink(uow.Session) { Job = job, Trigger = trigger, IsEnabled = true };
+                uow.CommitChanges();
+            }
+
+            // the pass that 019 repeats each minute schedules them anew in this host
+            using (var session = factory.CreateSession())
+                await TaskServerSchedulerJob.ExecuteCoreAsync(session, scheduler, false);
+
+            // their work: the outdated value deleted, the push request processed, the flows' progress and the data
+            // source's availability written, the unused tag deleted
+            await WaitUntilAsync(factory, uow => !uow.Query<MetricValue>().Any(x => x.Value == -5));
+            await WaitUntilAsync(factory, uow => uow.Query<SignalStoragePushRequest>().Single().DateProcessed != null);
+            await WaitUntilAsync(factory, uow => uow.Query<ProcessingFlow>().ToArray()
+                .Any(x => x.MonitoringBoard is MonitoringBoardInstance && x.FlowType == FlowType.Pull && x.LastProcessingDateTo != null));
+            await WaitUntilAsync(factory, uow => uow.Query<MetricValue>().Any(x => x.Metric.MetricType == MetricType.Availability && x.Value == 1));
+            await WaitUntilAsync(factory, uow => !uow.Query<Tag>().Any());
+            // each run recorded as a success
+            using (var uow = factory.CreateUnitOfWork())
+            {
+                var runs = uow.Query<TaskJobExecution>().Where(x => x.EndDate != null).ToArray();
+                Assert.All(runs, run => Assert.True(run.Result == TaskJobExecutionState.Success, run.TaskJobStatus.JobType + ": " + run.Message));
+                Assert.Equal(5, runs.Select(run => run.TaskJobStatus.JobType).Distinct().Count());
+            }
 
             // the board commands of the console go to the TaskServer's broker on the port of ApplicationSetup
             Console.SetOut(output);
@@ -125,5 +220,17 @@ public sealed class TaskServerTests : IDisposable
         Assert.All(responses[..3], response => Assert.Contains("\"TransitionResult\":0", response));
         Assert.Contains("MonitoringBoardInstance with Id 999999 was not found in database.", responses[3]);
         Assert.Contains("\"TransitionResult\":500", responses[3]);
+    }
+
+    private static async Task WaitUntilAsync(IUnitOfWorkFactory factory, Func<IElrivioUnitOfWork, bool> done)
+    {
+        bool Read()
+        {
+            using var uow = factory.CreateUnitOfWork();
+            return done(uow);
+        }
+        for (var i = 0; i < 60 && !Read(); i++)
+            await Task.Delay(500);
+        Assert.True(Read());
     }
 }

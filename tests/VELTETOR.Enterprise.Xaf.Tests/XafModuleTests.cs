@@ -5,11 +5,20 @@ using Microsoft.Extensions.Configuration;
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persitent;
 using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl;
 using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.UI.Dialogs;
 using VELTETOR.Enterprise.Xaf;
+using VELTETOR.Enterprise.Xaf.Code;
+using VELTETOR.Enterprise.Xaf.Code.ContextHelp;
+using VELTETOR.Enterprise.Xaf.Code.Globalization;
 using VELTETOR.Enterprise.Xaf.Controllers;
+using VELTETOR.Enterprise.Xaf.Modules;
+using VELTETOR.Enterprise.IO.UriProtocol;
+using VELTETOR.Enterprise.BusinessModelling.Security;
+using VELTETOR.Utils.Logging;
+using Microsoft.Extensions.Logging;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils.Configuration;
 using VELTETOR.Utils.IO;
@@ -39,23 +48,100 @@ public sealed class TestDataBuilder(IUnitOfWorkFactory factory, IStandardOutput?
 }
 
 /// <summary>The application as the Win application builds it, without windows: its objects come from the BOMES data layer.</summary>
-public sealed class TestApplication(IUnitOfWorkFactory factory) : XafApplication, IMessageDialogSupported
+public sealed class TestApplication(IUnitOfWorkFactory factory) : XafApplication, IElrivioXafApplication, IMessageDialogSupported, ISaveFileDialogSupported, IOpenFileDialogSupported
 {
+    public IUnitOfWorkFactory UnitOfWorkFactory => factory;
+
+    public ILogger Logger { get; } = ElrivioLogger.Get<TestApplication>();
+
+    public IContextHelpManager? ContextHelpManager { get; set; }
+
+    public ElrivioXafModules ElrivioModules { get; } = new();
+
+    public TranslationOptions GetTranslationOptions() => new(null, []);
+
+    public void HandleApplicationUri(ApplicationUri applicationUri) { }
+
+    public IElrivioSecurityUser GetCurrentUserFromSecurity() => (IElrivioSecurityUser)DevExpress.ExpressApp.SecuritySystem.CurrentUser;
+
+    public IReadOnlyCollection<Controller> GetControllers() => [];
+
     protected override void CreateDefaultObjectSpaceProvider(CreateCustomObjectSpaceProviderEventArgs args)
         => args.ObjectSpaceProviders.Add(ElrivioObjectSpaceProvider.Create(factory, args.ConnectionString, null));
 
     /// <summary>The questions asked; the user answers each with Yes.</summary>
     public List<string> Questions { get; } = [];
 
-    public void ShowInfo(string text, string caption) { }
+    /// <summary>The infos and warnings shown.</summary>
+    public List<string> Messages { get; } = [];
 
-    public void ShowWarning(string text, string caption) { }
+    /// <summary>The folder the user picks in file dialogs (the file name the program offers is kept).</summary>
+    public string Folder { get; } = Directory.CreateTempSubdirectory("vt_xaf_files_").FullName;
+
+    /// <summary>What the user does in each window shown (a modal dialog is answered before ShowView returns).</summary>
+    public Action<Window>? User { get; set; }
+
+    /// <summary>Shows views as the stand-in does, then lets the user act in the new window.</summary>
+    private sealed class UserShowViewStrategy(TestApplication application) : ShowViewStrategyBase(application)
+    {
+        public override void ShowView(ShowViewParameters parameters, ShowViewSource showViewSource)
+        {
+            base.ShowView(parameters, showViewSource);
+            if (parameters?.CreatedView != null)
+            {
+                application.User?.Invoke(Windows.Last());
+            }
+        }
+    }
+
+    public TestApplication UseUser()
+    {
+        ShowViewStrategy = new UserShowViewStrategy(this);
+        return this;
+    }
+
+    public void ShowInfo(string text, string caption) => Messages.Add(text);
+
+    public void ShowWarning(string text, string caption) => Messages.Add(text);
+
+    public ISaveFileDialog CreateSaveFileDialog() => new TestFileDialog(Folder);
+
+    public IOpenFileDialog CreateOpenFileDialog() => new TestFileDialog(Folder);
 
     public GeneralDialogResult ShowQuestion(string text, string caption, MessageDialogButtons buttons = MessageDialogButtons.YesNo)
     {
         Questions.Add(text);
         return GeneralDialogResult.Yes;
     }
+}
+
+/// <summary>A file dialog whose user confirms the offered file name in the folder of the test.</summary>
+public sealed class TestFileDialog(string folder) : ISaveFileDialog, IOpenFileDialog
+{
+    public string Title { get; set; } = "";
+    public string Filter { get; set; } = "";
+    public string FileName { get; set; } = "";
+    public string[] FileNames => [FileName];
+    public bool AddExtension { get; set; }
+    public bool CheckPathExists { get; set; }
+    public string InitialDirectory { get; set; } = "";
+    public bool RestoreDirectory { get; set; }
+    public bool SupportMultiDottedExtensions { get; set; }
+    public bool CreatePrompt { get; set; }
+    public bool OverwritePrompt { get; set; }
+    public bool MultiSelect { get; set; }
+    public string SafeFileName => Path.GetFileName(FileName);
+    public string[] SafeFileNames => [SafeFileName];
+
+    public void Reset() => FileName = "";
+
+    public GeneralDialogResult ShowDialog()
+    {
+        FileName = Path.Combine(folder, Path.GetFileName(FileName) is { Length: > 0 } name ? name : Directory.GetFiles(folder).Select(Path.GetFileName).First()!);
+        return GeneralDialogResult.OK;
+    }
+
+    public void Dispose() { }
 }
 
 public class XafModuleTests
@@ -82,7 +168,7 @@ public class XafModuleTests
         var application = new TestApplication(factory);
         application.Modules.Add(new GeneralModule());
         application.Modules.Add(new XAFModule());
-        application.Setup("BOMES", "XpoProvider=ElrivioInMemoryDataStoreProvider;");
+        application.UseUser().Setup("BOMES", "XpoProvider=ElrivioInMemoryDataStoreProvider;");
         return application;
     }
 

@@ -103,11 +103,12 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Modbus
         }
 
         /// <summary>
-        /// Creates the client only when none exists, then connects it; callers hold the semaphore.
+        /// Creates the client only when none exists, then connects it; the reads hold the
+        /// semaphore, a writer (the Modbus simulator) calls it before writing.
         /// Host must be a literal IP address, since IPAddress.Parse throws FormatException on a
         /// host name.
         /// </summary>
-        private void Connect()
+        public void Connect()
         {
             if (ModbusClient is null)
             {

@@ -56,8 +56,8 @@ public class BatchSignalGenerator : SignalGenerator
 			value.Timestamp = date;
 			ExpressionEvaluator eval = new ExpressionEvaluator(this.PropertyCollection, this.SignalSetup.SignalExpression);
 			object val = eval.Evaluate(value);
-			// The expression must evaluate to a boxed double. An int or null result throws here.
-			value.Value = (double)val;
+			// The expression's number (a float from ToFloat, a double or an int) is converted to double.
+			value.Value = Convert.ToDouble(val);
 			values.Add(value);
 			date = date.Add(this.SignalSetup.SamplingRate);
 		} while (date < to);

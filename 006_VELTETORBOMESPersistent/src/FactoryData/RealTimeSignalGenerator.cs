@@ -88,7 +88,7 @@ public class RealTimeSignalGenerator : SignalGenerator
 				GeneratedSignalValue value = new GeneratedSignalValue();
 				value.DateStart = dateStart;
 				value.Timestamp = DateTimeProvider.Now;
-				value.Value = (double)eval.Evaluate(value);
+				value.Value = Convert.ToDouble(eval.Evaluate(value));
 				await signalStorage.ForwardAsync(value.Value, value.Timestamp);
 
 				if (this.AfterSignalValueForwardedAction != null)

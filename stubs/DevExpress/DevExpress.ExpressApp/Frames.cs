@@ -496,8 +496,22 @@ namespace DevExpress.ExpressApp
 
         internal override void OnViewChangingCore(View view)
         {
+            if (View != null)
+            {
+                View.SelectionChanged -= View_SelectionChanged;
+            }
+
             base.OnViewChangingCore(view);
             OnViewChanging(view);
+        }
+
+        /// <summary>The actions follow the selection of the view (their selection dependency and criteria).</summary>
+        private void View_SelectionChanged(object sender, EventArgs e)
+        {
+            foreach (var action in Actions)
+            {
+                UpdateActionActivity(action);
+            }
         }
 
         internal override void OnViewChangedCore(View view)
@@ -506,6 +520,7 @@ namespace DevExpress.ExpressApp
             base.OnViewChangedCore(view);
             if (IsActive)
             {
+                view.SelectionChanged += View_SelectionChanged;
                 OnViewControlsCreated();
                 ViewControlsCreated?.Invoke(this, EventArgs.Empty);
             }

@@ -65,6 +65,8 @@ namespace DevExpress.ExpressApp.Security
         public SecurityModule()
         {
             ChangePasswordOnLogonAction = new PopupWindowShowAction { Id = "ChangePasswordOnLogon" };
+            // Accepting the popup changes the password through the hook.
+            ChangePasswordOnLogonAction.Execute += (sender, e) => OnCustomChangePasswordOnLogon(e.PopupWindowViewCurrentObject);
         }
 
         public PopupWindowShowAction ChangePasswordOnLogonAction { get; }

@@ -265,7 +265,12 @@ namespace DevExpress.ExpressApp
             }
 
             var result = CreateObjectCore(type);
-            SetModified(result);
+            // An object of a type the space does not keep (a dialog made with its session) leaves nothing to save.
+            if (IsKnownType(type))
+            {
+                SetModified(result);
+            }
+
             return result;
         }
 

@@ -184,10 +184,17 @@ namespace DevExpress.ExpressApp
         {
         }
 
-        /// <summary>Reads the view's objects again from its object space.</summary>
+        /// <summary>Reads the view's objects again from its object space (a nested view shares it with its master: only its data source).</summary>
         public virtual void Refresh()
         {
-            ObjectSpace?.Refresh();
+            if (IsRoot)
+            {
+                ObjectSpace?.Refresh();
+            }
+            else
+            {
+                RefreshDataSource();
+            }
         }
 
         public virtual void RefreshDataSource()

@@ -21,19 +21,19 @@ public class GenerateSignalValuesCommand : DataLayerCommand
     public bool ForceDelete { get; private set; }
     public string? SignalIdentifier { get; private set; }
     public DateTime DateStart { get; private set; }
-    public TimeSpan SamplingRate { get; private set; }
+    public TimeSpan SamplingRate { get; private set; } = TimeSpan.FromHours(1);
     /// <summary>
     /// The default expression gives sin of the seconds elapsed since DateStart, so the signal is 1
     /// while the sine is positive and 0 otherwise.
     /// </summary>
-    public string SignalExpression { get; private set; } = "ToFloat(Sin(DateDiffSecond(DateStart, DateMeasured)))";
+    public string SignalExpression { get; private set; } = "ToFloat(Sin(DateDiffSecond(DateStart, Timestamp)))";
 
     public GenerateSignalValuesCommand()
     {
         AddRequiredOption("s|Signal", "Signal identifier. Id (int), Guid, IdOriginal, Code or Title can be used as identifier.", i => SignalIdentifier = i);
         AddRequiredOption<DateTime>("ds|DateStart", "Point in time where singal value generation starts.", i => DateStart= i);
         AddOption("se|SignalExpression", $"Function/expression to be evaluated as digital singal. Values greater than zero are evaluated as 1. Values lesser or equal zero are evaluated as 0. If not provided, a simple SINE() periodic function is applied.", i => SignalExpression = i);
-        // When this option is not given, SamplingRate stays TimeSpan.Zero.
+        // When this option is not given, SamplingRate stays one hour, the default of the generation setup.
         AddOption<TimeSpan>("sr|SamplingRate", "TODO", i => SamplingRate = i);
         AddFlag("fd|ForceDelete", $"If applied, all existing SignalValues are removed before generating new ones.", nameof(ForceDelete));
     }

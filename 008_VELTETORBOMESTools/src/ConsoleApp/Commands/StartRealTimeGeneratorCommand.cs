@@ -24,7 +24,7 @@ public class StartRealTimeGeneratorCommand : DataLayerCommand
     /// </summary>
     public float SamplingRate { get; private set; }
     public bool ProcessSignalTransformations { get; private set; }
-    public string SignalExpression { get; private set; } = "ToFloat(Sin(DateDiffSecond(DateStart, DateMeasured)))";
+    public string SignalExpression { get; private set; } = "ToFloat(Sin(DateDiffSecond(DateStart, Timestamp)))";
 
     public StartRealTimeGeneratorCommand()
     {

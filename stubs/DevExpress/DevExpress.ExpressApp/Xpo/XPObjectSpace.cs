@@ -115,7 +115,9 @@ namespace DevExpress.ExpressApp.Xpo
             var classInfo = FindClassInfo(type);
             if (classInfo == null)
             {
-                throw new InvalidOperationException($"The type '{type.FullName}' is no XPO class the object space knows.");
+                // A non-persistent object made with the space's session (the dialogs of the project take one).
+                var withSession = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType.IsInstanceOfType(ActiveSession));
+                return withSession?.Invoke(new object[] { ActiveSession }) ?? throw new InvalidOperationException($"The type '{type.FullName}' is no XPO class the object space knows.");
             }
 
             var result = classInfo.CreateNewObject(ActiveSession);

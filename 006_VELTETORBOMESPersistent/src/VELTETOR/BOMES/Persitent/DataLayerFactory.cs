@@ -6,7 +6,9 @@ using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
 using VELTETOR.BOMES.Persistent.Model;
 using VELTETOR.Enterprise.IO.UriProtocol;
+using VELTETOR.Enterprise.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.Persistent.Impl;
+using VELTETOR.Enterprise.Scripting.Compiler;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xpo.Model.Core;
 using VELTETOR.Xpo.Mssql;
@@ -61,4 +63,6 @@ public class DataLayerFactory : ElrivioDataLayerFactoryImpl
     protected override Type GetUserType() => typeof(User);
     protected override Type GetRoleType() => typeof(Role);
     protected override Type GetReportType() => typeof(ApplicationReport);
+    // Stored scripts compile with the Enterprise compiler against the BOMES model.
+    protected override ScriptingOptions? CreateScriptingOptions() => new(new ScriptingCompiler(), new ScriptLoader(), typeof(DataLayerFactory).Assembly);
 }

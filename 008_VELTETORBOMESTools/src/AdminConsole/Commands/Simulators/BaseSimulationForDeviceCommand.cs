@@ -23,6 +23,7 @@ namespace VELTETOR.BOMES.Tools.AdminConsole.Commands.Simulators
 
         protected sealed override async Task ExecuteAsync(System.Threading.CancellationToken cancellationToken = default)
         {
+            await base.ExecuteAsync(cancellationToken);
             using (var uow = this.UnitOfWorkFactory.CreateUnitOfWork())
             {
                 DataSource dataSource = ConsoleHelper.FindObjectByIdentifier<DataSource>(uow, this.DataSourceIdentifier);

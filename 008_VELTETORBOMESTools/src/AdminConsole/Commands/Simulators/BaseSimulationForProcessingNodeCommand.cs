@@ -23,6 +23,7 @@ namespace VELTETOR.BOMES.Tools.AdminConsole.Commands.Simulators
 
         protected sealed override async Task ExecuteAsync(System.Threading.CancellationToken cancellationToken = default)
         {
+            await base.ExecuteAsync(cancellationToken);
             using (var uow = this.UnitOfWorkFactory.CreateUnitOfWork())
             {
                 ProcessingNode node = ConsoleHelper.FindObjectByIdentifier<ProcessingNode>(uow, this.SignalIdentifier);
@@ -48,8 +49,10 @@ namespace VELTETOR.BOMES.Tools.AdminConsole.Commands.Simulators
                 }
 
                 // The node itself, not the device, is passed on, so subclasses read the device
-                // from the node.
-                await ExecuteAsync(node, cancellationToken);
+                // from the node. Each call is one step (one value, one sampling delay); the steps
+                // repeat until the command is cancelled.
+                while (!cancellationToken.IsCancellationRequested)
+                    await ExecuteAsync(node, cancellationToken);
                 uow.CommitChanges();
             }
         }

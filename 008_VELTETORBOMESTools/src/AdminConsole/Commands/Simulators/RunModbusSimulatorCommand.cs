@@ -23,7 +23,8 @@ namespace VELTETOR.BOMES.Tools.AdminConsole.Commands.Simulators
                     ModbusDevice modbusDevice = modbusReader.ModbusDevice;
                     using (ModbusConnector connector = new ModbusConnector(modbusDevice.ToDeviceParameters()))
                     {
-                        // Each call opens a new connector and produces one value.
+                        // Each call opens a new connector, connects it and produces one value.
+                        connector.Connect();
                         GeneratedSignalValue generatedValue = CreateSignalValue(this.StartDate, this.ExpressionEvaluator);
 
                         switch (modbusReader.ModbusIOType)
