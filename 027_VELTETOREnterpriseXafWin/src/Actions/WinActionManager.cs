@@ -22,7 +22,6 @@ using VELTETOR.Enterprise.Xaf.Code.ContextHelp;
 using VELTETOR.Enterprise.Xaf.Actions;
 using DevExpress.Utils;
 using DevExpress.ExpressApp.Win;
-using VELTETOR.Enterprise.Actions;
 using VELTETOR.Enterprise.Xaf;
 using DevExpress.ExpressApp.ConditionalAppearance.Win;
 using VELTETOR.Enterprise.Xaf.Win.Templates;

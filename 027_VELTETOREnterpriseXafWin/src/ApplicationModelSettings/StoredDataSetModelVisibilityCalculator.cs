@@ -1,6 +1,5 @@
 using DevExpress.ExpressApp.Model;
 using VELTETOR.Utils;
-using VELTETOR.Enterprise.DataSets;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
 

@@ -5,7 +5,6 @@ using DevExpress.ExpressApp.Model.Internal;
 using DevExpress.Persistent.Base;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.Metadata;
 using VELTETOR.Enterprise.UI.Dialogs;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings;

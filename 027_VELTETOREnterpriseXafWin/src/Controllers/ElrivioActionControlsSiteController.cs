@@ -11,7 +11,6 @@ using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Persistent.Impl;
 using DevExpress.ExpressApp.Templates.ActionControls.Binding;
 using DevExpress.ExpressApp.Templates.ActionControls;
-using VELTETOR.Enterprise.Extensions;
 using DevExpress.ExpressApp.Actions;
 
 

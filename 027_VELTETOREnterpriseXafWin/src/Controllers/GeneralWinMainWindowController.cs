@@ -31,7 +31,6 @@ using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xaf.Security;
 using VELTETOR.Enterprise.Xaf.Win.Actions;
 using VELTETOR.Enterprise.Xaf.Win.ApplicationModelSettings;
-using VELTETOR.Enterprise.Xaf.Win.Code.Timers;
 using VELTETOR.Enterprise.Xaf.Win.Controllers.Base;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
 using VELTETOR.Enterprise.Xaf.Win.Localization;

@@ -32,7 +32,6 @@ using VELTETOR.Enterprise.Xaf.Win.Editors.DMS;
 using VELTETOR.Enterprise.Xaf.Win.Editors.DMS.Controls;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using VELTETOR.Enterprise.Xpo;
-using VELTETOR.Enterprise.Xpo.DMS.Metadata;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Metadata;
 using System;

@@ -3,7 +3,6 @@ using System.Linq;
 using DevExpress.ExpressApp;
 
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.Language.Extensions;
 using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xaf.Actions;

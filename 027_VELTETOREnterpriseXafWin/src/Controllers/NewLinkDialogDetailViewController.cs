@@ -7,7 +7,6 @@ using VELTETOR.Enterprise.BusinessModelling.Configuration;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Utils;
 using VELTETOR.Enterprise.Xaf.Actions;
-using VELTETOR.Enterprise.Language.Extensions;
 using VELTETOR.Enterprise.Xaf.Actions.Build;
 using VELTETOR.Enterprise.Xaf;
 

@@ -3,7 +3,6 @@ using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp.Utils;
 using DevExpress.XtraEditors;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.BusinessModelling.SystemModule.Cultures;
 using VELTETOR.Enterprise.UI.Dialogs;
 using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xaf.Code;

@@ -6,7 +6,6 @@ using DevExpress.ExpressApp.Actions;
 using DevExpress.XtraPivotGrid;
 using VELTETOR.Enterprise.Xaf.Win.Code.Pivot;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
-using VELTETOR.Enterprise.Xaf.Win.Extensions;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.PivotGrid.Win;
@@ -14,7 +13,6 @@ using DevExpress.XtraPivotGrid.Data;
 using VELTETOR.Enterprise.UI.Alert;
 using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Code.Tags;
-using VELTETOR.Enterprise.Persistent.DAL;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Controllers {
     /// <summary>

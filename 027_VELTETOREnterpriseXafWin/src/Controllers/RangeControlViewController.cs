@@ -15,7 +15,6 @@ using VELTETOR.Enterprise.Xaf.Win.Controls.Range;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
-using VELTETOR.Utils.Code.Extensions;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 {

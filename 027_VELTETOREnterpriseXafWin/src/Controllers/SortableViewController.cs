@@ -1,9 +1,7 @@
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Editors;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
-using VELTETOR.Enterprise.Xaf.Extensions;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
-using VELTETOR.Enterprise.Xaf.Win.Extensions;
 using VELTETOR.Utils;
 using System;
 using System.ComponentModel;

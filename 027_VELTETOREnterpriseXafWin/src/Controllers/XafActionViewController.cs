@@ -10,7 +10,6 @@ using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling.UI;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xaf.Actions.Context;
-using VELTETOR.Enterprise.Xaf.Actions.Dependencies;
 using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
 using VELTETOR.Enterprise.Xpo;

@@ -14,7 +14,6 @@ using VELTETOR.Enterprise.Xaf.Code.DMS;
 using VELTETOR.Enterprise.Xaf.Editors;
 using VELTETOR.Enterprise.Xaf.Win.Editors.DMS.Controls;
 using VELTETOR.Enterprise.Xaf.Win.Editors.DMS.Core;
-using VELTETOR.Enterprise.Xaf.Win.Editors.DMS.ViewItems;
 using VELTETOR.Enterprise.Xpo;
 using System;
 using System.Collections;

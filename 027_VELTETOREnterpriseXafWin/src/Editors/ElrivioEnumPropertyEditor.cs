@@ -10,7 +10,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using VELTETOR.Enterprise;
-using VELTETOR.Enterprise.Interfaces;
 using VELTETOR.Enterprise.Xaf.Win.Code;
 using VELTETOR.Enterprise.Xaf.Win.Editors.EnumEditor;
 using VELTETOR.Enterprise.Xpo;

@@ -13,7 +13,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.BusinessModelling.UI;
-using VELTETOR.Enterprise.Persistent.Impl.Base;
 using VELTETOR.Enterprise.Xaf.Modules;
 using VELTETOR.Enterprise.Xaf.Win.Code;
 using VELTETOR.Enterprise.Xaf.Win.Editors.Lookup;

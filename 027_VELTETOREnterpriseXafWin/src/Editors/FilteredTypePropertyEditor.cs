@@ -5,7 +5,6 @@ using DevExpress.ExpressApp.Utils;
 using DevExpress.ExpressApp.Win.Editors;
 using DevExpress.Utils;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.Extensions;
 using VELTETOR.Enterprise.Localization;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using VELTETOR.Utils;

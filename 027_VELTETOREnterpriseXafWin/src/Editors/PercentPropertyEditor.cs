@@ -4,7 +4,6 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Win.Editors;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
-using VELTETOR.Enterprise.LocalizedStrings;
 using VELTETOR.Enterprise.Xaf.Win.Code;
 using VELTETOR.Enterprise.Xpo;
 

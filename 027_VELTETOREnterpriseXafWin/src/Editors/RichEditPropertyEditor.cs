@@ -8,7 +8,6 @@ using DevExpress.ExpressApp.Model;
 #if EXL
 namespace VELTETOR.Enterprise.Xaf.Win.Editors
 {
-    using VELTETOR.Enterprise.Xaf.Win.Editors.Rtf;
 
     [PropertyEditor(typeof(string), "ELRIVIO RtfEditor", false)]
 	public class RichEditPropertyEditor : WinPropertyEditor, IInplaceEditSupport

@@ -4,6 +4,7 @@ using VELTETOR.Enterprise.Xaf.Win.Editors.Tree;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using DevExpress.Data.Filtering;
+using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
 using DevExpress.Data.Linq;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Editors;

@@ -15,7 +15,6 @@ using System;
 using Microsoft.Win32;
 using System.Text;
 using System.Collections.Generic;
-using VELTETOR.Utils.Resources;
 using VELTETOR.Enterprise.Emailing;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using DevExpress.Utils;

@@ -18,17 +18,11 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.NonPersistent;
-using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.Logic;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.MemberSettings;
 using VELTETOR.Enterprise.Xaf.Controllers;
-using VELTETOR.Enterprise.Xaf.ExtendProperties;
-using VELTETOR.Enterprise.Xaf.Win.ActionsControls;
-using VELTETOR.Enterprise.Xaf.Win.ActionsControls.PivotGrid;
 using VELTETOR.Enterprise.Xaf.Win.ApplicationModelSettings;
 using VELTETOR.Enterprise.Xaf.Win.Controllers;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
-using VELTETOR.Enterprise.Xaf.Win.Enums;
-using VELTETOR.Enterprise.Xaf.Win.Reporting;
 using VELTETOR.Enterprise.Xpo;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Logic;

@@ -2,8 +2,6 @@ using System;
 using DevExpress.ExpressApp.Templates;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
-using VELTETOR.Enterprise.Xaf.Win.Templates.DocumentTransfer;
-using VELTETOR.Enterprise.Xaf.Win.Templates.DocumentTransfer.Template;
 using Font = System.Drawing.Font;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Templates

@@ -3,7 +3,6 @@ using DevExpress.ExpressApp.Templates;
 using DevExpress.Utils;
 using DevExpress.ExpressApp.Win.Templates.Bars;
 using DevExpress.XtraBars;
-using VELTETOR.Enterprise.Xaf.Win.Templates.Import;
 
 
 namespace VELTETOR.Enterprise.Xaf.Win.Templates

@@ -7,7 +7,6 @@ using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.ExpressApp.Win.Templates.Bars;
 using DevExpress.ExpressApp.Win.Templates.Utils;
-using VELTETOR.Enterprise.Xaf.Win.Templates.MainRibbonPages;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Templates
 {

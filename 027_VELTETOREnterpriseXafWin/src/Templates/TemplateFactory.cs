@@ -20,8 +20,6 @@ using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using VELTETOR.Enterprise.Xaf.Win.Templates.Forms;
-using VELTETOR.Enterprise.Xaf.Win.Templates.Lookup;
-using VELTETOR.Enterprise.Xaf.Win.Templates.Nested;
 using VELTETOR.Enterprise.Xaf.Win.Templates.TemplateCreation;
 using VELTETOR.Utils;
 using Environment = System.Environment;

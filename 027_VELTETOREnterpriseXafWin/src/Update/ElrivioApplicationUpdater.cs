@@ -7,7 +7,7 @@ using DevExpress.Data.Utils;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Localization;
 using DevExpress.ExpressApp.Updating;
-using DevExpress.Persistent.Base.Tracing;
+using static DevExpress.Persistent.Base.Tracing;
 
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xpo;

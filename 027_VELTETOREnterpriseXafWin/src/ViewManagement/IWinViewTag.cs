@@ -9,18 +9,12 @@ using VELTETOR.Utils.Metadata;
 using DevExpress.ExpressApp.Win.Editors;
 using DevExpress.ExpressApp.Win.SystemModule;
 using VELTETOR.Enterprise.Xaf.Actions;
-using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.Custom;
-using VELTETOR.Enterprise.Xaf.Attribute;
 using VELTETOR.Enterprise.Xaf.Editors;
-using VELTETOR.Enterprise.Xaf.Editors.ElrivioExpandCollapseAllSupport;
-using VELTETOR.Enterprise.Xaf.Forms.FulltextSearchForm;
-using VELTETOR.Enterprise.Xaf.OrganizationalFlow.ApplicationModelSettings;
 using VELTETOR.Enterprise.Xaf.Win.Controls;
 using VELTETOR.Enterprise.Xaf.Win.Controls.Dashboards;
 using VELTETOR.Enterprise.Xaf.Win.Code;
 using VELTETOR.Enterprise.Xaf.Win.Code.ApplicationDesign;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
-using VELTETOR.Enterprise.Xaf.Win.PropertyEditors;
 using VELTETOR.Enterprise.Xaf.Win.ViewManagement;
 
 namespace VELTETOR.Enterprise.Xaf.Win.ViewManagement

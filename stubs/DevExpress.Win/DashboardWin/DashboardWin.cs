@@ -2,6 +2,9 @@
 // control providers, the designer's ribbon pages), written from this project's callers: the viewer and designer keep
 // their settings and raise their events; no dashboard rendering. Members that carry dashboard model types wait for
 // those types in the non-UI stand-in (DevExpress.DashboardCommon).
+using System.ComponentModel.Design;
+using DevExpress.DashboardCommon;
+using DevExpress.DashboardCommon.ViewerData;
 using System;
 using System.Windows.Forms;
 using DevExpress.XtraBars.Ribbon;
@@ -15,6 +18,24 @@ namespace DevExpress.DashboardWin
         public event EventHandler<DashboardItemControlEventArgs> DashboardItemControlUpdated;
         public event EventHandler<DashboardItemMouseActionEventArgs> DashboardItemDoubleClick;
         public event EventHandler<CustomDashboardItemControlCreatingEventArgs> CustomDashboardItemControlCreating;
+        public event EventHandler<DashboardConfigureDataConnectionEventArgs> ConfigureDataConnection;
+        public event EventHandler<DashboardLoadedEventArgs> DashboardLoaded;
+
+        private Dashboard dashboard;
+
+        /// <summary>The dashboard shown; setting it raises <see cref="DashboardLoaded"/>.</summary>
+        public Dashboard Dashboard
+        {
+            get => dashboard;
+            set
+            {
+                dashboard = value;
+                if (value != null) DashboardLoaded?.Invoke(this, new DashboardLoadedEventArgs(value));
+            }
+        }
+
+        /// <summary>Lets handlers adjust the connection parameters of a data source before it connects.</summary>
+        protected internal void OnConfigureDataConnection(DashboardConfigureDataConnectionEventArgs e) => ConfigureDataConnection?.Invoke(this, e);
     }
 
     public class DashboardDesigner : DashboardViewer
@@ -24,6 +45,65 @@ namespace DevExpress.DashboardWin
         public object MenuManager { get; set; }
         public DataSourceWizardSettings DataSourceWizard { get; } = new DataSourceWizardSettings();
         public void CreateCustomItemBars() { }
+
+        /// <summary>The designer's services (the connection storage of the data source wizard).</summary>
+        public IServiceContainer ServiceContainer { get; } = new ServiceContainer();
+
+        public DashboardItem SelectedDashboardItem { get; set; }
+
+        /// <summary>Undo history of the designer; an added item is applied at once.</summary>
+        public System.Collections.Generic.List<CustomPropertyHistoryItem> History { get; } = new System.Collections.Generic.List<CustomPropertyHistoryItem>();
+
+        public void AddToHistory(CustomPropertyHistoryItem item)
+        {
+            item.Redo();
+            History.Add(item);
+        }
+    }
+
+    /// <summary>A change of one custom property of a dashboard item, kept for undo.</summary>
+    public class CustomPropertyHistoryItem
+    {
+        private readonly DashboardItem item;
+        private readonly string propertyName;
+        private readonly string newValue;
+        private string oldValue;
+
+        public CustomPropertyHistoryItem(DashboardItem item, string propertyName, string newValue, string caption)
+        {
+            this.item = item;
+            this.propertyName = propertyName;
+            this.newValue = newValue;
+            Caption = caption;
+        }
+
+        public string Caption { get; }
+
+        public void Redo()
+        {
+            oldValue = item.CustomProperties.GetValue(propertyName);
+            item.CustomProperties.SetValue(propertyName, newValue);
+        }
+
+        public void Undo() => item.CustomProperties.SetValue(propertyName, oldValue);
+    }
+
+    /// <summary>The designer's connection storage: hands on to the storage service given.</summary>
+    public class DashboardConnectionStorageService : DevExpress.DataAccess.Wizard.Services.IConnectionStorageService
+    {
+        private readonly DevExpress.DataAccess.Wizard.Services.IConnectionStorageService storage;
+
+        public DashboardConnectionStorageService(DashboardDesigner designer, DevExpress.DataAccess.Wizard.Services.IConnectionStorageService storage)
+        {
+            Designer = designer;
+            this.storage = storage;
+        }
+
+        public DashboardDesigner Designer { get; }
+        public bool CanSaveConnection => storage.CanSaveConnection;
+        public bool Contains(string connectionName) => storage.Contains(connectionName);
+        public System.Collections.Generic.IEnumerable<DevExpress.DataAccess.Sql.SqlDataConnection> GetConnections() => storage.GetConnections();
+        public void SaveConnection(string connectionName, DevExpress.DataAccess.Sql.IDataConnection connection, bool saveCredentials) => storage.SaveConnection(connectionName, connection, saveCredentials);
     }
 
     public class DataSourceWizardSettings
@@ -38,12 +118,20 @@ namespace DevExpress.DashboardWin
         public bool DisableNewConnections { get; set; }
         public bool EnableCustomSql { get; set; }
         public bool QueryBuilderDiagramView { get; set; }
+        public DevExpress.DataAccess.Wizard.SensitiveInfoSavingBehavior DatabaseCredentialsSavingBehavior { get; set; }
     }
 
     /// <summary>Supplies the WinForms control of a custom dashboard item.</summary>
     public abstract class CustomControlProviderBase
     {
         protected abstract Control Control { get; }
+
+        /// <summary>Called with the item's data whenever it changes.</summary>
+        protected virtual void UpdateControl(CustomItemData customItemData) { }
+
+        public Control GetControl() => Control;
+
+        public void Update(CustomItemData customItemData) => UpdateControl(customItemData);
     }
 
     public class DashboardItemControlEventArgs : EventArgs
@@ -55,7 +143,22 @@ namespace DevExpress.DashboardWin
         public DevExpress.XtraCharts.ChartControl ChartControl { get; set; }
     }
 
-    public class DashboardItemMouseActionEventArgs : EventArgs { }
+    /// <summary>A click on an item: the item's data and the axis point clicked (null off the data).</summary>
+    public class DashboardItemMouseActionEventArgs : EventArgs
+    {
+        private readonly AxisPoint axisPoint;
+
+        public DashboardItemMouseActionEventArgs(string dashboardItemName, MultiDimensionalData data, AxisPoint axisPoint)
+        {
+            DashboardItemName = dashboardItemName;
+            Data = data;
+            this.axisPoint = axisPoint;
+        }
+
+        public string DashboardItemName { get; }
+        public MultiDimensionalData Data { get; }
+        public AxisPoint GetAxisPoint() => axisPoint;
+    }
     public class DashboardDesignerShownEventArgs : EventArgs
     {
         public DashboardDesignerShownEventArgs(DashboardDesigner dashboardDesigner) { DashboardDesigner = dashboardDesigner; }
@@ -92,7 +195,13 @@ namespace DevExpress.DashboardWin
 
 namespace DevExpress.DashboardWin.Native
 {
-    public class DashboardItemViewer : Control { }
+    /// <summary>The grid view of a grid dashboard item.</summary>
+    public class GridDashboardView : DevExpress.XtraGrid.Views.Grid.GridView { }
+
+    public class DashboardItemViewer : Control
+    {
+        public DevExpress.DashboardCommon.ViewerData.MultiDimensionalData MultiDimensionalData { get; set; }
+    }
 }
 
 namespace DevExpress.DashboardWin.Localization

@@ -30,10 +30,12 @@ namespace DevExpress.ExpressApp.Win.Editors
 
         protected virtual ColumnView CreateGridViewCore() => new XafGridView();
 
+        protected virtual GridControl CreateGridControl() => new GridControl();
+
         /// <summary>Creates the grid with its view and a column per visible model column; the rows are the list's objects.</summary>
         protected override object CreateControlsCore()
         {
-            Grid = new GridControl();
+            Grid = CreateGridControl();
             var view = CreateGridViewCore() ?? new XafGridView();
             Grid.MainView = view;
             if (Model?.Columns != null)
@@ -52,6 +54,11 @@ namespace DevExpress.ExpressApp.Win.Editors
             return wrapper;
         }
 
+        protected override void AssignDataSourceToControls(IList dataSource)
+        {
+            if (Grid != null) Grid.DataSource = dataSource;
+        }
+
         public override IList GetSelectedObjects() => GridView == null ? new object[0] : GridView.GetSelectedRows().Select(GridView.GetRow).Where(o => o != null).ToList();
 
         public override object FocusedObject
@@ -64,6 +71,34 @@ namespace DevExpress.ExpressApp.Win.Editors
         public string Filter { get => GridView?.ActiveFilterString; set { if (GridView != null) GridView.ActiveFilterString = value; } }
         public void BeginUpdate() => GridView?.BeginUpdate();
         public void EndUpdate() => GridView?.EndUpdate();
+
+        /// <summary>Caption, order, width and visibility of each column from its model column.</summary>
+        public override void ApplyModel()
+        {
+            if (Model?.Columns == null) return;
+            foreach (var column in Columns.OfType<XafGridColumnWrapper>())
+            {
+                var model = Model.Columns.FirstOrDefault(c => c.PropertyName == column.PropertyName);
+                if (model == null) continue;
+                column.Caption = model.Caption;
+                column.Visible = model.Index == null || model.Index >= 0;
+                if (model.Index >= 0) column.VisibleIndex = model.Index.Value;
+                if (model.Width > 0) column.Width = model.Width;
+            }
+        }
+
+        /// <summary>Order, width and visibility of each column back to its model column.</summary>
+        public override void SaveModel()
+        {
+            if (Model?.Columns == null) return;
+            foreach (var column in Columns.OfType<XafGridColumnWrapper>())
+            {
+                var model = Model.Columns.FirstOrDefault(c => c.PropertyName == column.PropertyName);
+                if (model == null) continue;
+                model.Index = column.Visible ? column.VisibleIndex : -1;
+                model.Width = column.Width;
+            }
+        }
 
         public event EventHandler<ColumnCreatedEventArgs> ColumnCreated;
         public event EventHandler ColumnAdded;
@@ -90,6 +125,9 @@ namespace DevExpress.ExpressApp.Win.Editors
         public override string PropertyName => Column.FieldName;
         public override string Caption { get => Column.Caption; set => Column.Caption = value; }
         public override string ToolTip { get => Column.ToolTip; set => Column.ToolTip = value; }
+        public override int VisibleIndex { get => Column.VisibleIndex; set => Column.VisibleIndex = value; }
+        public override int Width { get => Column.Width; set => Column.Width = value; }
+        public override bool Visible { get => Column.Visible; set => Column.Visible = value; }
         public object GridColumnInfo { get; set; }
     }
 
@@ -161,5 +199,28 @@ namespace DevExpress.ExpressApp.Win.Editors
         protected virtual void DisposeCore() { }
         public event EventHandler<ModelBrowserCreatedEventArgs> ModelBrowserCreated;
         public void Dispose() => DisposeCore();
+    }
+}
+
+namespace DevExpress.ExpressApp.Win.Editors
+{
+    /// <summary>A synchronizer of a grid view's component (a column) with its model node.</summary>
+    public interface IModelSynchronizer : IModelSynchronizable { }
+
+    /// <summary>A grid view that keeps a model synchronizer per component (column).</summary>
+    public interface IModelSynchronizersHolder
+    {
+        IModelSynchronizer GetSynchronizer(System.ComponentModel.Component component);
+        void RegisterSynchronizer(System.ComponentModel.Component component, IModelSynchronizer modelSynchronizer);
+        void RemoveSynchronizer(System.ComponentModel.Component component);
+        void AssignSynchronizers(ColumnView sourceView);
+        event EventHandler<CustomModelSynchronizerEventArgs> CustomModelSynchronizer;
+    }
+
+    public class CustomModelSynchronizerEventArgs : EventArgs
+    {
+        public CustomModelSynchronizerEventArgs(System.ComponentModel.Component component) { Component = component; }
+        public System.ComponentModel.Component Component { get; }
+        public IModelSynchronizer ModelSynchronizer { get; set; }
     }
 }

@@ -8,6 +8,19 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.XtraBars.Docking;
 
+namespace DevExpress.ExpressApp.Win.Core
+{
+    /// <summary>The saved state (position, size, maximized) of a form in the model.</summary>
+    public interface IModelFormState : IModelNode
+    {
+        System.Windows.Forms.FormWindowState State { get; set; }
+        int X { get; set; }
+        int Y { get; set; }
+        int Width { get; set; }
+        int Height { get; set; }
+    }
+}
+
 namespace DevExpress.ExpressApp.Win.SystemModule
 {
     public sealed class SystemWindowsFormsModule : ModuleBase { }
@@ -26,20 +39,11 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 
     public interface IModelOptionsRibbon : IModelNode { }
 
-    public interface IModelFormState : IModelNode
-    {
-        System.Windows.Forms.FormWindowState State { get; set; }
-        int X { get; set; }
-        int Y { get; set; }
-        int Width { get; set; }
-        int Height { get; set; }
-    }
-
     public class WinModificationsController : ModificationsController { }
 
     public class WinNewObjectViewController : NewObjectViewController
     {
-        protected bool IsLookupPopupFrame => Frame?.Template is DevExpress.ExpressApp.Templates.ILookupPopupFrameTemplate;
+        protected bool IsLookupPopupFrame => Frame?.Template is DevExpress.ExpressApp.ILookupPopupFrameTemplate;
     }
 
     public class WinExportController : ExportController { }
@@ -86,7 +90,6 @@ namespace DevExpress.ExpressApp.Win.SystemModule
     }
 
     public class NestedViewInModelController : ViewInModelController { }
-    public class WindowTemplateController : WindowController { }
     public class ListViewFocusedElementToClipboardController : ViewController { }
     public class GridEditorColumnChooserController : ViewController
     {
@@ -171,7 +174,10 @@ namespace DevExpress.ExpressApp.Dashboards.Win
         public WinEditDashboardController() { ShowDesignerAction = new DevExpress.ExpressApp.Actions.SimpleAction(this, "ShowDashboardDesigner", DevExpress.ExpressApp.SystemModule.PredefinedCategory.Tools); }
         public DevExpress.ExpressApp.Actions.SimpleAction ShowDesignerAction { get; }
     }
-    public class WinShowDashboardDesignerController : ViewController { }
+    public class WinShowDashboardDesignerController : ViewController
+    {
+        public DashboardDesignerManager DashboardDesignerManager { get; } = new DashboardDesignerManager();
+    }
 }
 
 namespace DevExpress.ExpressApp.PivotGrid.Win
@@ -184,6 +190,10 @@ namespace DevExpress.ExpressApp.PivotGrid.Win
         public PivotGridListEditor(IModelListView model) : base(model) { }
         public DevExpress.XtraPivotGrid.PivotGridControl PivotGridControl { get; private set; }
         protected override object CreateControlsCore() { PivotGridControl = new DevExpress.XtraPivotGrid.PivotGridControl { DataSource = List }; return PivotGridControl; }
+        protected override void AssignDataSourceToControls(System.Collections.IList dataSource)
+        {
+            if (PivotGridControl != null) PivotGridControl.DataSource = dataSource;
+        }
         public override System.Collections.IList GetSelectedObjects() => new object[0];
         public override object FocusedObject { get; set; }
         protected override DevExpress.ExpressApp.Editors.ColumnWrapper AddColumnCore(IModelColumn columnInfo)

@@ -140,7 +140,7 @@ namespace DevExpress.ExpressApp.Win.Templates
     {
         public TemplatesHelper(IModelTemplate templateInfo) { TemplateInfo = templateInfo; }
         public IModelTemplate TemplateInfo { get; }
-        public DevExpress.ExpressApp.Win.SystemModule.IModelFormState GetFormStateNode() => TemplateInfo as DevExpress.ExpressApp.Win.SystemModule.IModelFormState;
+        public DevExpress.ExpressApp.Win.Core.IModelFormState GetFormStateNode() => TemplateInfo as DevExpress.ExpressApp.Win.Core.IModelFormState;
         public IModelNode GetNavBarCustomizationNode() => TemplateInfo;
         public void SetRibbonSettings(RibbonControl ribbon) { }
     }
@@ -148,15 +148,8 @@ namespace DevExpress.ExpressApp.Win.Templates
 
 namespace DevExpress.ExpressApp.Win.Core
 {
-    /// <summary>Where form state is stored: a settings node of the model.</summary>
-    public abstract class SettingsStorage
-    {
-        public abstract string LoadOption(string optionPath, string optionName);
-        public abstract void SaveOption(string optionPath, string optionName, string optionValue);
-        public int LoadIntOption(string optionPath, string optionName, int defaultValue) => int.TryParse(LoadOption(optionPath, optionName), out var v) ? v : defaultValue;
-    }
-
-    public class SettingsStorageOnModel : SettingsStorage
+    /// <summary>Form state stored in a settings node of the model.</summary>
+    public class SettingsStorageOnModel : DevExpress.ExpressApp.Utils.SettingsStorage
     {
         readonly IModelNode model;
         public SettingsStorageOnModel(IModelNode model) { this.model = model; }
@@ -234,6 +227,7 @@ namespace DevExpress.ExpressApp.Win.Templates.Bars.ActionControls
         public string ActionId { get; set; }
         public BarItem BarItem { get; set; }
         public BarItem SkinPaletteBarItem { get; set; }
+        public object NativeControl => BarItem;
         public void BeginInit() { }
         public void EndInit() { }
     }

@@ -168,7 +168,41 @@ namespace DevExpress.XtraGrid.Views.Base
         public IEnumerable<GridColumn> VisibleColumns => Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex);
         public IEnumerable<GridColumn> SortedColumns => Columns.Where(c => c.SortOrder != ColumnSortOrder.None).OrderBy(c => c.SortIndex);
         public string ActiveFilterString { get => ActiveFilterCriteria?.ToString() ?? ""; set => ActiveFilterCriteria = CriteriaOperator.Parse(value); }
-        public CriteriaOperator ActiveFilterCriteria { get; set; }
+
+        CriteriaOperator activeFilterCriteria;
+
+        /// <summary>The filter of the rows; SubstituteFilter handlers may put another in its place as it is set.</summary>
+        public CriteriaOperator ActiveFilterCriteria
+        {
+            get => activeFilterCriteria;
+            set
+            {
+                var args = new DevExpress.Data.SubstituteFilterEventArgs(value);
+                SubstituteFilter?.Invoke(this, args);
+                activeFilterCriteria = args.Filter;
+            }
+        }
+
+        public event EventHandler<DevExpress.Data.SubstituteFilterEventArgs> SubstituteFilter;
+
+        public event DevExpress.Data.SelectionChangedEventHandler SelectionChanged;
+
+        /// <summary>The columns the find panel searches: the visible ones that allow it.</summary>
+        protected virtual List<DevExpress.Data.IDataColumnInfo> GetFindToColumnsCollection() =>
+            VisibleColumns.Where(IsAllowFindColumn).Select(CreateIDataColumnInfoForFilter).ToList();
+
+        protected virtual bool IsAllowFindColumn(GridColumn column) => column != null && !string.IsNullOrEmpty(column.FieldName);
+
+        protected DevExpress.Data.IDataColumnInfo CreateIDataColumnInfoForFilter(GridColumn column) => new FindColumnInfo(column);
+
+        sealed class FindColumnInfo : DevExpress.Data.IDataColumnInfo
+        {
+            readonly GridColumn column;
+            public FindColumnInfo(GridColumn column) { this.column = column; }
+            public string FieldName => column.FieldName;
+            public string Caption => column.Caption;
+            public Type FieldType => column.ColumnType;
+        }
         public bool ActiveFilterEnabled { get; set; } = true;
         public GridColumn FocusedColumn { get; set; }
 
@@ -204,8 +238,8 @@ namespace DevExpress.XtraGrid.Views.Base
         public void ClearSorting() { foreach (var c in Columns) c.SortOrder = ColumnSortOrder.None; }
         public void RefreshData() { if (FocusedRowHandle >= RowCount) FocusedRowHandle = RowCount - 1; }
         public virtual void ApplyFindFilter(string text) { }
-        protected virtual object GetGroupRowValue(int rowHandle, GridColumn column) => GetRowCellValue(rowHandle, column);
-        void OnSelectionChanged() { }
+        public virtual object GetGroupRowValue(int rowHandle, GridColumn column) => GetRowCellValue(rowHandle, column);
+        void OnSelectionChanged() => SelectionChanged?.Invoke(this, new DevExpress.Data.SelectionChangedEventArgs());
 
         public event FocusedRowChangedEventHandler FocusedRowChanged;
         public event EventHandler FocusedRowObjectChanged;

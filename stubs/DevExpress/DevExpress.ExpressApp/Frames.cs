@@ -594,7 +594,7 @@ namespace DevExpress.ExpressApp.Templates
     }
 
     /// <summary>What shows a window; the project's templates add their own services to it.</summary>
-    public interface IFrameTemplate
+    public partial interface IFrameTemplate
     {
     }
 }

@@ -51,9 +51,22 @@ namespace DevExpress.ExpressApp
             set => SetItemValue(key, value);
         }
 
-        public void SetItemValue(string key, bool value) => items[key] = value;
+        /// <summary>Raised when a reason is set or removed.</summary>
+        public event EventHandler Changed;
 
-        public void RemoveItem(string key) => items.Remove(key);
+        public void SetItemValue(string key, bool value)
+        {
+            items[key] = value;
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void RemoveItem(string key)
+        {
+            if (items.Remove(key))
+            {
+                Changed?.Invoke(this, EventArgs.Empty);
+            }
+        }
 
         public bool Contains(string key) => items.ContainsKey(key);
 
@@ -114,7 +127,7 @@ namespace DevExpress.ExpressApp
     }
 
     /// <summary>A view of business objects: its id, the object space it works in and the objects it shows.</summary>
-    public abstract class View : IDisposable
+    public abstract partial class View : IDisposable
     {
         private object currentObject;
 
@@ -291,6 +304,7 @@ namespace DevExpress.ExpressApp
         {
             items.Add(item);
             item.View = this;
+            CurrentObjectChanged += (sender, e) => item.RaiseCurrentObjectChanged();
         }
     }
 
@@ -315,7 +329,7 @@ namespace DevExpress.ExpressApp
     }
 
     /// <summary>The view of a collection of objects.</summary>
-    public class ListView : ObjectView
+    public partial class ListView : ObjectView
     {
         public ListView(IModelListView model, CollectionSourceBase collectionSource, bool isRoot)
             : base(collectionSource?.ObjectSpace, collectionSource?.ObjectTypeInfo, model?.Id, isRoot)
@@ -357,7 +371,7 @@ namespace DevExpress.ExpressApp
     }
 
     /// <summary>A source of the objects of a list view, with the criteria that filter them.</summary>
-    public abstract class CollectionSourceBase : IDisposable
+    public abstract partial class CollectionSourceBase : IDisposable
     {
         private object collection;
 
@@ -556,7 +570,7 @@ namespace DevExpress.ExpressApp.Editors
     }
 
     /// <summary>An item of a composite view.</summary>
-    public abstract class ViewItem
+    public abstract partial class ViewItem
     {
         protected ViewItem(string id)
         {
@@ -576,7 +590,7 @@ namespace DevExpress.ExpressApp.Editors
     }
 
     /// <summary>A view item that shows a member of the view's object.</summary>
-    public abstract class PropertyEditor : ViewItem
+    public abstract partial class PropertyEditor : ViewItem
     {
         protected PropertyEditor(IMemberInfo memberInfo)
             : base(memberInfo?.Name)
@@ -591,7 +605,11 @@ namespace DevExpress.ExpressApp.Editors
         /// <summary>Raised when the editor's control has been created.</summary>
         public event EventHandler<EventArgs> ControlCreated;
 
-        protected void OnControlCreated() => ControlCreated?.Invoke(this, EventArgs.Empty);
+        protected override void OnControlCreated()
+        {
+            ReadValue();
+            ControlCreated?.Invoke(this, EventArgs.Empty);
+        }
     }
 
     /// <summary>Shows a collection member as a nested list view.</summary>
@@ -625,7 +643,7 @@ namespace DevExpress.ExpressApp.Editors
     }
 
     /// <summary>What shows the objects of a list view.</summary>
-    public abstract class ListEditor
+    public abstract partial class ListEditor
     {
     }
 }

@@ -2,7 +2,6 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings;
 using VELTETOR.Enterprise.Xaf.Win.Code;
-using VELTETOR.Enterprise.Xaf.Win.Code.ApplicationDesign.Source;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Win;
@@ -11,17 +10,13 @@ using System.CodeDom;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.ChartSettings;
 using DevExpress.DataAccess.Sql;
 using DevExpress.ExpressApp.Utils;
 using DevExpress.Xpo.DB;
-using VELTETOR.Enterprise.BusinessModelling.SupportClasses;
-using VELTETOR.Enterprise.Xaf.Code.Logging;
 using VELTETOR.Enterprise.Xaf.Win.Code.ApplicationDesign;
 using VELTETOR.Enterprise.UI.Alert;
 using VELTETOR.Enterprise.Xpo;
 using DevExpress.ExpressApp.SystemModule;
-using DevExpress.ExpressApp.Controllers;
 using DevExpress.ExpressApp.Templates;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Code.ApplicationDesign

@@ -1,7 +1,6 @@
 using DevExpress.Data.Filtering;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Model.Core;
-using DevExpress.ExpressApp.Model.DomainLogics;
 using DevExpress.Utils;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings;
 using VELTETOR.Enterprise.Xaf.Win.Code.Layout;

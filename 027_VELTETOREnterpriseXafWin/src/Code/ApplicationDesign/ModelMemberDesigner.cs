@@ -5,7 +5,6 @@ using DevExpress.ExpressApp.DC;
 using DevExpress.ExpressApp.Model;
 using DevExpress.XtraReports.UI;
 
-using VELTETOR.Enterprise.Globalization;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 

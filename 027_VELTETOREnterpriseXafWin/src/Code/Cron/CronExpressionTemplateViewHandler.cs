@@ -1,7 +1,6 @@
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.TaskServer;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings;
-using VELTETOR.Enterprise.Xaf.Attributes;
 using VELTETOR.Enterprise.Xpo;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.SystemModule;

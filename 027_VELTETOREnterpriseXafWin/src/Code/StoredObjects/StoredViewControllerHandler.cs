@@ -47,7 +47,6 @@ using VELTETOR.Enterprise.Xpo.Data.Filtering;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Exceptions;
 using System.Diagnostics.CodeAnalysis;
-using static VELTETOR.Enterprise.Xaf.Code.StoredObjects.StoredObjectControllerHandler;
 using StoredViewObjectHelper = VELTETOR.Enterprise.Persistent.Impl.BusinessModelling.UI.StoredViewObjectHelper;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Code.StoredObjects;

@@ -4,7 +4,6 @@ using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Utils;
 using DevExpress.Persistent.Base;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.Enterprise.Xaf.Code.Validation;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using System;

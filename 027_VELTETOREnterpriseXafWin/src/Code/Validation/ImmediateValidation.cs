@@ -3,7 +3,6 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Editors;
 using DevExpress.Persistent.Base;
 using DevExpress.Xpo.Metadata;
-using VELTETOR.Enterprise.Xaf.Code.Validation;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using System;

@@ -7,7 +7,6 @@ using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xaf.Win.Actions;
-using VELTETOR.Enterprise.Xaf.Win.Base;
 using VELTETOR.Enterprise.Xaf.Win.Code;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Controllers.Base

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using VELTETOR.Utils.Json.Converters;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Controls.Dashboards;
 

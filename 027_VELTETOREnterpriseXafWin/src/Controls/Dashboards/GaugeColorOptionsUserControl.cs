@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 
-using DevExpress.Dashboard;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraLayout;

@@ -13,7 +13,6 @@ using DevExpress.Xpo.DB;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.SystemSetup;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

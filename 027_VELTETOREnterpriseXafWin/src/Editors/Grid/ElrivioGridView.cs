@@ -41,7 +41,6 @@ using VELTETOR.Enterprise.Xaf.Win.ApplicationModelSettings;
 using DevExpress.Data.Utils;
 using DevExpress.Drawing;
 using System.ComponentModel;
-using VELTETOR.Enterprise.DMS.Common;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using VELTETOR.Enterprise.BusinessModelling.Security;

@@ -3,6 +3,7 @@ using DevExpress.XtraEditors.Controls;
 using System.Drawing;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Editors.Image {
+    using Image = System.Drawing.Image;
 /// <summary>
 /// Exposes the clipboard images and the base paste methods so the custom menu can call them.
 /// </summary>

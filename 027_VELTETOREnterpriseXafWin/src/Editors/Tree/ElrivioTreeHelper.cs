@@ -14,15 +14,11 @@ using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.General;
-using VELTETOR.Enterprise.Persistent.BaseImpl;
 using VELTETOR.Enterprise.UI.Dialogs;
-using VELTETOR.Enterprise.Xaf.Win.Activities;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
-using VELTETOR.Utils.CriteriaEditor;
 using VELTETOR.Utils.Exceptions;
-using VELTETOR.Utils.Messaging.WinForms;
 using DateTime = System.DateTime;
 using GeneralDialogResult =
      VELTETOR.Enterprise.UI.Dialogs.GeneralDialogResult;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using VELTETOR.Enterprise.Persistent.BaseImpl;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Editors.Tree
 {

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using DevExpress.Data;
 using DevExpress.Data.Filtering;
 using DevExpress.ExpressApp;
+using ListView = DevExpress.ExpressApp.ListView;
 using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.SystemModule;

@@ -25,7 +25,7 @@ using VELTETOR.Utils.Exceptions;
 using VELTETOR.Utils.Logging;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
-using DevExpress.Persistent.Base.Tracing;
+using static DevExpress.Persistent.Base.Tracing;
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -20,7 +20,7 @@ namespace DevExpress.DashboardCommon
         public LookUpSettings LookUpSettings { get; set; }
     }
 
-    public class Dashboard
+    public partial class Dashboard
     {
         public List<object> DataSources { get; } = new List<object>();
 

@@ -58,7 +58,7 @@ namespace DevExpress.ExpressApp.Actions
     }
 
     /// <summary>A command the user runs on a view.</summary>
-    public abstract class ActionBase : Component
+    public abstract partial class ActionBase : Component
     {
         private string caption;
 

@@ -138,6 +138,9 @@ namespace DevExpress.ExpressApp.SystemModule
 
         public event EventHandler<ObjectCreatedEventArgs> ObjectCreated;
 
+        /// <summary>Creates an object of the chosen type in an object space of <see cref="CreateObjectSpace"/> and shows its
+        /// detail view; <see cref="OnObjectCreating"/> may cancel or supply the object, and a nested list view's collection
+        /// gets it through <see cref="OnCustomAddObjectToCollection"/>.</summary>
         protected virtual void New(SingleChoiceActionExecuteEventArgs args)
         {
             var type = args.SelectedChoiceActionItem?.Data as Type ?? (View as ObjectView)?.ObjectTypeInfo?.Type;
@@ -146,9 +149,42 @@ namespace DevExpress.ExpressApp.SystemModule
                 return;
             }
 
-            var created = View.ObjectSpace.CreateObject(type);
-            ObjectCreated?.Invoke(this, new ObjectCreatedEventArgs(created, View.ObjectSpace));
-            args.ShowViewParameters.CreatedView = Application?.CreateDetailView(View.ObjectSpace, null, true, created);
+            var objectSpace = CreateObjectSpace(type) ?? View.ObjectSpace;
+            var collectionSource = (View as ListView)?.CollectionSource;
+            var creating = new ObjectCreatingEventArgs(type, objectSpace) { DisposeObjectSpaceOnCancel = objectSpace != View.ObjectSpace };
+            OnObjectCreating(collectionSource, creating);
+            if (creating.Cancel)
+            {
+                if (creating.DisposeObjectSpaceOnCancel) creating.ObjectSpace.Dispose();
+                return;
+            }
+
+            var created = creating.NewObject ?? creating.ObjectSpace.CreateObject(type);
+            OnObjectCreated(created, creating.ObjectSpace);
+            if (collectionSource != null)
+            {
+                OnCustomAddObjectToCollection(new ProcessNewObjectEventArgs(created, creating.ObjectSpace, collectionSource, args.ShowViewParameters));
+            }
+
+            args.ShowViewParameters.CreatedView = Application?.CreateDetailView(creating.ObjectSpace, null, true, created);
+        }
+
+        /// <summary>The object space the new object is made in; the view's own object space by default.</summary>
+        protected virtual IObjectSpace CreateObjectSpace(Type objectType) => View?.ObjectSpace;
+
+        public event EventHandler<ObjectCreatingEventArgs> ObjectCreating;
+
+        protected virtual void OnObjectCreating(CollectionSourceBase currentCollectionSource, ObjectCreatingEventArgs queryNewObjectArgs) => ObjectCreating?.Invoke(this, queryNewObjectArgs);
+
+        protected virtual void OnObjectCreated(object newObject, IObjectSpace objectSpace) => ObjectCreated?.Invoke(this, new ObjectCreatedEventArgs(newObject, objectSpace));
+
+        /// <summary>Adds the new object to the nested list view's collection when it was made in that list's object space.</summary>
+        protected virtual void OnCustomAddObjectToCollection(ProcessNewObjectEventArgs args)
+        {
+            if (args.ObjectSpace == args.CurrentCollectionSource?.ObjectSpace && args.CurrentCollectionSource?.List is System.Collections.IList list && !list.IsReadOnly && !list.Contains(args.NewObject))
+            {
+                list.Add(args.NewObject);
+            }
         }
 
         /// <summary>Makes the action available only when the security allows creating objects of the view's type.</summary>
@@ -170,6 +206,39 @@ namespace DevExpress.ExpressApp.SystemModule
         public void UpdateIsManyToManyKey(ActionBase action)
         {
         }
+    }
+
+    /// <summary>Before a new object is made: a handler may cancel or supply it.</summary>
+    public class ObjectCreatingEventArgs : CancelEventArgs
+    {
+        public ObjectCreatingEventArgs(Type objectType, IObjectSpace objectSpace)
+        {
+            ObjectType = objectType;
+            ObjectSpace = objectSpace;
+        }
+
+        public Type ObjectType { get; }
+        public IObjectSpace ObjectSpace { get; set; }
+        public object NewObject { get; set; }
+        public bool DisposeObjectSpaceOnCancel { get; set; }
+        public bool ShowDetailView { get; set; } = true;
+    }
+
+    /// <summary>A new object to be added to the collection of the list view it was made from.</summary>
+    public class ProcessNewObjectEventArgs : HandledEventArgs
+    {
+        public ProcessNewObjectEventArgs(object newObject, IObjectSpace objectSpace, CollectionSourceBase currentCollectionSource, ShowViewParameters showViewParameters)
+        {
+            NewObject = newObject;
+            ObjectSpace = objectSpace;
+            CurrentCollectionSource = currentCollectionSource;
+            ShowViewParameters = showViewParameters;
+        }
+
+        public object NewObject { get; }
+        public IObjectSpace ObjectSpace { get; }
+        public CollectionSourceBase CurrentCollectionSource { get; }
+        public ShowViewParameters ShowViewParameters { get; }
     }
 
     public class ObjectCreatedEventArgs : EventArgs
@@ -266,6 +335,12 @@ namespace DevExpress.ExpressApp.SystemModule
         public SingleChoiceAction ShowInReportAction { get; }
     }
 
+    public class CustomizeWindowStatusMessagesEventArgs : EventArgs
+    {
+        public CustomizeWindowStatusMessagesEventArgs(List<string> statusMessages) { StatusMessages = statusMessages; }
+        public List<string> StatusMessages { get; }
+    }
+
     public class CustomizeWindowCaptionEventArgs : EventArgs
     {
         public CustomizeWindowCaptionEventArgs(WindowTemplateController.WindowCaption windowCaption)
@@ -299,6 +374,19 @@ namespace DevExpress.ExpressApp.SystemModule
 
         public event EventHandler<CustomizeWindowCaptionEventArgs> CustomizeWindowCaption;
 
+        public event EventHandler<CustomizeWindowStatusMessagesEventArgs> CustomizeWindowStatusMessages;
+
+        /// <summary>The status bar messages of the window as last calculated.</summary>
+        public List<string> StatusMessages { get; } = new List<string>();
+
+        public void UpdateWindowStatusMessages()
+        {
+            var args = new CustomizeWindowStatusMessagesEventArgs(new List<string>());
+            CustomizeWindowStatusMessages?.Invoke(this, args);
+            StatusMessages.Clear();
+            StatusMessages.AddRange(args.StatusMessages);
+        }
+
         /// <summary>The window's caption as last calculated.</summary>
         public string Caption { get; private set; }
 
@@ -313,6 +401,7 @@ namespace DevExpress.ExpressApp.SystemModule
         {
             base.OnActivated();
             UpdateWindowCaption();
+            UpdateWindowStatusMessages();
         }
     }
 

@@ -72,5 +72,8 @@ namespace DevExpress.ExpressApp.Utils
         public abstract string LoadOption(string optionPath, string optionName);
 
         public abstract void SaveOption(string optionPath, string optionName, string optionValue);
+
+        /// <summary>The option as a number; the default when it is missing or not a number.</summary>
+        public int LoadIntOption(string optionPath, string optionName, int defaultValue) => int.TryParse(LoadOption(optionPath, optionName), out var v) ? v : defaultValue;
     }
 }

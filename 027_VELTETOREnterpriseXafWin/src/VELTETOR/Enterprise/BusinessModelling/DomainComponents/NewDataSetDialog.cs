@@ -14,7 +14,6 @@ using VELTETOR.Utils;
 using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Model;
 using VELTETOR.Enterprise;
-using VELTETOR.Enterprise.DMS.Accounting;
 using DevExpress.ExpressApp.Model.Core;
 
 namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents {

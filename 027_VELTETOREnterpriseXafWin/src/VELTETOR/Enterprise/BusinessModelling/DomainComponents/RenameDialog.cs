@@ -15,12 +15,8 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.General;
 using VELTETOR.Enterprise.BusinessModelling.NonPersistent;
-using VELTETOR.Enterprise.BusinessModelling.UI.Localization;
-using VELTETOR.Enterprise.BusinessModelling.UI.Localization.Resources;
-using VELTETOR.Enterprise.BusinessModelling.XPO.UserboV2;
 using VELTETOR.Enterprise.Xaf.Win.BusinessObjects;
 using VELTETOR.Enterprise.Xaf.Win.Editors.Grid;
-using VELTETOR.Enterprise.Xaf.Win.XafApplication;
 using VELTETOR.Utils;
 
 namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents {

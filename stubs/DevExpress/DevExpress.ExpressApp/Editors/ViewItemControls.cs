@@ -1,0 +1,197 @@
+// Stands in for the control side of DevExpress.ExpressApp.Editors' view items (ViewItem.CreateControl, the property
+// editor's read/write cycle between its control and the edited object, StaticText, EditMaskType), written from this
+// project's callers (the WinForms property editors and view items). An item makes its control once; a property editor
+// reads the member's value into the control and writes the control's value back to the member when it changes.
+using System;
+using DevExpress.ExpressApp.Model;
+
+namespace DevExpress.ExpressApp.Editors
+{
+    /// <summary>The kind of input mask of an editor.</summary>
+    public enum EditMaskType
+    {
+        Default,
+        Simple,
+        RegEx,
+        DateTime
+    }
+
+    public abstract partial class ViewItem : IDisposable
+    {
+        protected ViewItem(Type objectType, string id)
+            : this(id)
+        {
+            ObjectType = objectType;
+        }
+
+        /// <summary>The type of the objects the item is shown for.</summary>
+        public Type ObjectType { get; }
+
+        /// <summary>Makes the item's control (once) and tells that it was made.</summary>
+        public void CreateControl()
+        {
+            if (Control != null)
+            {
+                return;
+            }
+
+            Control = CreateControlCore();
+            OnControlCreated();
+        }
+
+        /// <summary>The control of the item; items without one give null.</summary>
+        protected virtual object CreateControlCore() => null;
+
+        protected virtual void OnControlCreated()
+        {
+        }
+
+        /// <summary>Called when the view shows another object.</summary>
+        protected virtual void OnCurrentObjectChanged()
+        {
+        }
+
+        internal void RaiseCurrentObjectChanged() => OnCurrentObjectChanged();
+
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose()
+        {
+            if (!IsDisposed)
+            {
+                IsDisposed = true;
+                Dispose(true);
+            }
+        }
+
+        /// <summary>Disposes the item's control.</summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                (Control as IDisposable)?.Dispose();
+                Control = null;
+            }
+        }
+    }
+
+    public abstract partial class PropertyEditor
+    {
+        private bool isReading;
+
+        protected PropertyEditor(Type objectType, IModelMemberViewItem model)
+            : base(objectType, model?.Id)
+        {
+            Model = model;
+            MemberInfo = model?.ModelMember?.MemberInfo
+                ?? (objectType == null || model?.PropertyName == null ? null : XafTypesInfo.Instance.FindTypeInfo(objectType)?.FindMember(model.PropertyName));
+            Caption = model?.Caption;
+            AllowEdit.Changed += (sender, e) => OnAllowEditChanged();
+        }
+
+        /// <summary>The editor's node of the view's model.</summary>
+        public IModelMemberViewItem Model { get; }
+
+        public string Caption { get; set; }
+
+        public string PropertyName => MemberInfo?.Name;
+
+        public string DisplayFormat { get; set; }
+
+        public string EditMask { get; set; }
+
+        public EditMaskType EditMaskType { get; set; }
+
+        /// <summary>The member's value on the view's current object.</summary>
+        public object PropertyValue
+        {
+            get => CurrentObject == null || MemberInfo == null ? null : MemberInfo.GetValue(CurrentObject);
+            set
+            {
+                if (CurrentObject != null && MemberInfo != null)
+                {
+                    MemberInfo.SetValue(CurrentObject, value);
+                }
+            }
+        }
+
+        /// <summary>The value the control shows.</summary>
+        public object ControlValue => Control == null ? null : GetControlValueCore();
+
+        public event EventHandler ControlValueChanged;
+
+        /// <summary>Shows the member's value in the control.</summary>
+        public void ReadValue()
+        {
+            if (Control == null)
+            {
+                return;
+            }
+
+            isReading = true;
+            try
+            {
+                ReadValueCore();
+            }
+            finally
+            {
+                isReading = false;
+            }
+        }
+
+        /// <summary>Writes the control's value to the member.</summary>
+        public void WriteValue()
+        {
+            if (Control != null && AllowEdit && IsMemberSetterRequired())
+            {
+                WriteValueCore();
+            }
+        }
+
+        protected virtual void ReadValueCore()
+        {
+        }
+
+        /// <summary>Shows the member's value of the view's new object.</summary>
+        protected override void OnCurrentObjectChanged()
+        {
+            base.OnCurrentObjectChanged();
+            ReadValue();
+        }
+
+        protected virtual void WriteValueCore() => PropertyValue = GetControlValueCore();
+
+        protected virtual object GetControlValueCore() => null;
+
+        protected virtual bool IsMemberSetterRequired() => MemberInfo != null && !MemberInfo.IsReadOnly;
+
+        protected virtual void OnAllowEditChanged()
+        {
+        }
+
+        /// <summary>The control's value changed: tells so, and (unless the value is being read) writes it to the member.</summary>
+        protected virtual void OnControlValueChanged()
+        {
+            ControlValueChanged?.Invoke(this, EventArgs.Empty);
+            if (!isReading)
+            {
+                WriteValue();
+            }
+        }
+    }
+
+    /// <summary>A view item showing a text of the model.</summary>
+    public abstract class StaticText : ViewItem
+    {
+        protected StaticText(IModelStaticText model, Type objectType)
+            : base(objectType, model?.Id)
+        {
+            Model = model;
+            Text = model?.Text;
+        }
+
+        public IModelStaticText Model { get; }
+
+        public string Text { get; set; }
+    }
+}

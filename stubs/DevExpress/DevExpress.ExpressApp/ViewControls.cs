@@ -1,0 +1,47 @@
+// Stands in for the control side of DevExpress.ExpressApp's views (View.Control made by CreateControls; a list view's
+// control is its list editor's, over the collection source's list), written from this project's callers (the
+// WinForms templates place View.Control in their view site).
+namespace DevExpress.ExpressApp
+{
+    public abstract partial class View
+    {
+        /// <summary>The control that shows the view; null until CreateControls.</summary>
+        public object Control { get; private set; }
+
+        public bool IsControlCreated => Control != null;
+
+        /// <summary>Makes the view's control (once).</summary>
+        public object CreateControls()
+        {
+            if (Control == null)
+            {
+                Control = CreateControlsCore();
+            }
+
+            return Control;
+        }
+
+        protected virtual object CreateControlsCore() => null;
+    }
+
+    public partial class ListView
+    {
+        /// <summary>The list editor's control, showing the collection source's objects.</summary>
+        protected override object CreateControlsCore()
+        {
+            if (Editor == null)
+            {
+                return null;
+            }
+
+            Editor.SetDataSource(CollectionSource?.List);
+            return Editor.CreateControls();
+        }
+    }
+
+    public abstract partial class CollectionSourceBase
+    {
+        /// <summary>Server when the source reads its objects page by page from the data store, else Client.</summary>
+        public CollectionSourceDataAccessMode DataAccessMode => IsServerMode ? CollectionSourceDataAccessMode.Server : CollectionSourceDataAccessMode.Client;
+    }
+}
