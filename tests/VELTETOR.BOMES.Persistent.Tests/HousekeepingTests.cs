@@ -1,4 +1,5 @@
 using VELTETOR.BOMES.Persistent.FactoryData;
+using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.Xpo;
 using Xunit;
 
@@ -31,6 +32,28 @@ public class HousekeepingTests
             Assert.Equal(4, copy.ProcessingNodes.Count);
             Assert.Equal(2, copy.ProcessingNodes.OfType<SignalStorage>().Count(s => s.GetInputs().Single().ProcessingFlow.ProcessingFlowOutput.OutputFromNode is SineSignalProvider));
         }
+    }
+
+    [Fact]
+    public async Task DeletedBoardGoesWithItsNodes()
+    {
+        // the first step of the Tools console's TestBoardMemory: every board deleted in one unit of work
+        var factory = BoardRunnerTests.CreateServer();
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            uow.CreateSinusBoard(2).Name = "Sine";
+            uow.CommitChanges();
+        }
+
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            await uow.DeleteAsync(uow.Query<BaseMonitoringBoard>().ToArray());
+            uow.CommitChanges();
+        }
+
+        using var session = factory.CreateSession();
+        Assert.Empty(new ElrivioXPQuery<BaseMonitoringBoard>(session));
+        Assert.Empty(new ElrivioXPQuery<ProcessingNode>(session));
     }
 
     [Fact]

@@ -1,8 +1,11 @@
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
+using DevExpress.ExpressApp.SystemModule;
+using DevExpress.ExpressApp.Templates;
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
+using VELTETOR.Enterprise.BusinessModelling.NotificationManagement;
 using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xpo;
 using Xunit;
@@ -36,6 +39,104 @@ public class NotificationsAndReportsTests
         using var check = factory.CreateUnitOfWork();
         Assert.Equal(MailMessageState.Cancel, check.Session.GetObjectByKey<EmailMessage>(id).MailMessageState);
         Assert.False(action.Enabled);
+    }
+
+    [Fact]
+    public void TriggerScheduledNotificationActionCreatesThePatternOfTheTemplatesObjects()
+    {
+        var factory = CreateDatabase();
+        int id;
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            new Metric(uow.Session) { Code = "M1", Name = "Metric 1" };
+            new Metric(uow.Session) { Code = "M2", Name = "Metric 2" };
+            var template = new ScheduledNotificationTemplate(uow.Session)
+            {
+                Code = "DIGEST", Name = "Digest", IsEnabled = true, IsApplicationNotification = true, NotificationObjectType = typeof(Metric).ToBusinessModelType(),
+                CronExpression = "0 0 8 * * ?", Criteria = "StartsWith([Code], 'M')", NotificationSubject = "{{ targetObjects.size }} metrics", NotificationBody = "Metrics", NotificationAlertBody = "Metrics",
+            };
+            template.Recipients.Add(new NotificationRecipientEntity(uow.Session) { Name = "Operator", GenerateApplicationNotifications = true });
+            uow.CommitChanges();
+            id = template.Id;
+        }
+
+        using var application = CreateApplication(factory);
+        var objectSpace = application.CreateObjectSpace(typeof(ScheduledNotificationTemplate));
+        var (controller, _) = Open<ScheduledNotificationTemplateSysadminViewController>(application, objectSpace, objectSpace.GetObjectByKey<ScheduledNotificationTemplate>(id));
+        var action = controller.TriggerScheduledNotificationAction!;
+        Assert.True(action.Enabled);
+        action.DoExecute();
+
+        Assert.Equal("Notification pattern was successfully created!", Assert.Single(application.Alerts).Text);
+        using var check = factory.CreateUnitOfWork();
+        Assert.Equal("2 metrics", check.Query<NotificationPattern>().Single(p => p.NotificationTemplateName == "Digest").NotificationSubject);
+    }
+
+    [Fact]
+    public void SendTestNotificationActionNeedsMailSendingAndMailsTheTemplateRenderedForTheChosenObject()
+    {
+        var factory = CreateDatabase();
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            new Metric(uow.Session) { Code = "M1", Name = "Metric 1" };
+            new TriggeredNotificationTemplate(uow.Session)
+            {
+                Code = "CHANGED", Name = "Changed", IsEnabled = true, IsEmailNotification = true, EmailSubject = "{{ targetObject.Code }} changed", EmailBody = "{{ targetObject.Name }}", NotificationObjectType = typeof(Metric).ToBusinessModelType(),
+                NotificationEvents = NotificationManager.COMMIT_TRIGGER_CHANGE_CODE,
+            };
+            uow.Session.GetObjectByKey<User>(SecuritySystem.CurrentUserId).Person = new Person(uow.Session) { FirstName = "Jan", LastName = "Novak", Email = "jan@example.com" };
+            uow.CommitChanges();
+        }
+
+        using var application = CreateApplication(factory);
+        PopupWindowShowAction OpenList()
+        {
+            var controller = application.CreateController<NotificationTemplateViewController>();
+            var objectSpace = application.CreateObjectSpace(typeof(TriggeredNotificationTemplate));
+            var view = application.CreateListView(objectSpace, typeof(TriggeredNotificationTemplate), true);
+            new Frame(application, [controller]).SetView(view);
+            view.CurrentObject = objectSpace.GetObjects<TriggeredNotificationTemplate>().Single();
+            return controller.SendTestNotificationAction;
+        }
+
+        Assert.False(OpenList().Enabled);
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var setup = uow.Query<ApplicationSetup>().Single();
+            (setup.Mail_IsEnabled, setup.Mail_HostName, setup.Mail_Port) = (true, "127.0.0.1", 9);
+            uow.CommitChanges();
+        }
+
+        var action = OpenList();
+        Assert.True(action.Enabled);
+        var popup = action.ShowPopupWindow();
+        popup.View.CurrentObject = popup.View.ObjectSpace.GetObjects<Metric>().Single();
+        action.DoExecute(popup);
+
+        Assert.StartsWith("The e-mail was not sent.", Assert.Single(application.Messages)); // nothing listens on the SMTP port
+        using var check = factory.CreateUnitOfWork();
+        var email = check.Query<NotificationEmail>().Single();
+        Assert.Equal(("jan@example.com", "M1 changed"), (email.To, email.Subject));
+    }
+
+    [Fact]
+    public void ViewSearchListsTheNavigableViewsAndOpensTheChosenOne()
+    {
+        var factory = CreateDatabase();
+        using var application = CreateApplication(factory);
+        var controller = application.CreateController<GeneralWindowController>();
+        using var mainWindow = application.CreateWindow(TemplateContext.ApplicationWindow, [application.CreateController<ElrivioShowNavigationItemController>(), controller], false, true);
+        controller.ViewSearchAction.DoExecute();
+
+        var dialog = application.ShowViewStrategy.Windows.Last();
+        var entries = ((ListView)dialog.View).CollectionSource.List.Cast<ViewSearch>().ToList();
+        Assert.NotNull(application.Model.Views["XPObjectType_ListView"]);
+        Assert.DoesNotContain(entries, e => e.ModelListView?.Id is "XPObjectType_ListView" or "TransformJsonDialog_ListView"); // no Elrivio object, not persistent
+        dialog.View.CurrentObject = entries.First(e => e.ModelListView?.Id == "Metric_ListView");
+        dialog.GetController<DialogController>().AcceptAction.DoExecute();
+
+        Assert.Equal("Metric_ListView", application.ShowViewStrategy.Windows.Last().View.Id);
+        Assert.DoesNotContain(dialog, application.ShowViewStrategy.Windows);
     }
 
     [Fact]

@@ -1,6 +1,10 @@
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp.Templates;
+using DevExpress.Data.Filtering;
+using DevExpress.Xpo;
+using VELTETOR.BOMES.Persistent;
+using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
@@ -51,6 +55,37 @@ public class SysAdminTests
 
         ((SimpleAction)controller.Actions["SendAllEmailMessagesAction"]).DoExecute();
         Assert.Contains("Email sending is disabled in the configuration!", application.Messages);
+    }
+
+    [Fact]
+    public void UpdateSchemaActionWritesMissingTypeRecordsAndSaveModelActionStoresTheModelDifferences()
+    {
+        var factory = CreateDatabase();
+        var criteria = CriteriaOperator.Parse("TypeName = ?", typeof(Metric).FullName);
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            uow.Session.Delete(uow.Session.FindObject<XPObjectType>(criteria));
+            uow.CommitChanges();
+        }
+
+        using var application = CreateApplication(factory);
+        XafApplicationHelper.RegisterModelDifferenceStore(application, "Win");
+        var controller = application.CreateController<SysAdminWindowController>();
+        using var window = new Window(application, TemplateContext.ApplicationWindow, [controller], true);
+        window.SetView(application.CreateListView(application.CreateObjectSpace(typeof(Metric)), typeof(Metric), true));
+
+        ((SimpleAction)controller.Actions["UpdateSchemaAction"]).DoExecute();
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            Assert.NotNull(uow.Session.FindObject<XPObjectType>(criteria));
+        }
+
+        application.Model.Views["Metric_ListView"]!.Caption = "Measured values";
+        ((SimpleAction)controller.Actions["SaveApplicationModelToStoreAction"]).DoExecute();
+        using var check = factory.CreateUnitOfWork();
+        var difference = check.Query<ModelDifference>().Single(d => d.ContextId == "Win");
+        Assert.Equal(SecuritySystem.CurrentUserId.ToString(), difference.UserId);
+        Assert.Contains("Caption=\"Measured values\"", difference.Aspects.Single().Xml);
     }
 
     [Fact]

@@ -8,7 +8,9 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.DatabaseBuilder.Impl;
 using VELTETOR.Enterprise.Persistent.Impl;
+using VELTETOR.Enterprise.UI.Alert;
 using VELTETOR.Enterprise.UI.Dialogs;
+using VELTETOR.Enterprise.UI.XafTemplates;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Code.ContextHelp;
@@ -48,7 +50,7 @@ public sealed class TestDataBuilder(IUnitOfWorkFactory factory, IStandardOutput?
 }
 
 /// <summary>The application as the Win application builds it, without windows: its objects come from the BOMES data layer.</summary>
-public sealed class TestApplication(IUnitOfWorkFactory factory) : XafApplication, IElrivioXafApplication, IMessageDialogSupported, ISaveFileDialogSupported, IOpenFileDialogSupported
+public sealed class TestApplication(IUnitOfWorkFactory factory) : XafApplication, IElrivioXafApplication, IMessageDialogSupported, ISaveFileDialogSupported, IOpenFileDialogSupported, IAlertControlSupported
 {
     public IUnitOfWorkFactory UnitOfWorkFactory => factory;
 
@@ -103,6 +105,16 @@ public sealed class TestApplication(IUnitOfWorkFactory factory) : XafApplication
     public void ShowInfo(string text, string caption) => Messages.Add(text);
 
     public void ShowWarning(string text, string caption) => Messages.Add(text);
+
+    /// <summary>The alerts shown.</summary>
+    public List<ElrivioAlertInfo> Alerts { get; } = [];
+
+    public void ShowAlert(string message, string caption = "", ElrivioAlertLevel level = ElrivioAlertLevel.Information, bool throwExceptionWhenTextExceed = true, string? formID = null)
+        => Alerts.Add(new ElrivioAlertInfo(caption, message, level));
+
+    public void ShowAlert(ElrivioAlertInfo alertInfo, bool throwExceptionWhenTextExceed = true) => Alerts.Add(alertInfo);
+
+    public void ShowAlert(ElrivioAlertInfo alertInfo, string formID, bool throwExceptionWhenTextExceed = true) => Alerts.Add(alertInfo);
 
     public ISaveFileDialog CreateSaveFileDialog() => new TestFileDialog(Folder);
 

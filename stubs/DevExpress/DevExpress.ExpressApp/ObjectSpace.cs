@@ -680,12 +680,22 @@ namespace DevExpress.ExpressApp
     /// <summary>The stored differences of a user's application model, by context.</summary>
     public interface IModelDifference
     {
+        /// <summary>The user's id; empty for the shared differences.</summary>
+        string UserId { get; set; }
+
+        string ContextId { get; set; }
+
         IList<IModelDifferenceAspect> Aspects { get; }
     }
 
     /// <summary>The model differences of one language (aspect) as XML.</summary>
     public interface IModelDifferenceAspect
     {
+        /// <summary>The language of the differences; empty for the default one.</summary>
+        string Name { get; set; }
+
+        string Xml { get; set; }
+
         IModelDifference Owner { get; set; }
     }
 }

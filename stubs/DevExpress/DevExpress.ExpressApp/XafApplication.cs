@@ -44,7 +44,7 @@ namespace DevExpress.ExpressApp
         public Actions.ActionBase SourceAction { get; }
     }
 
-    /// <summary>Shows views in windows: a new window with the view and its controllers for each view shown.</summary>
+    /// <summary>Shows views in windows: a new window with the view and its controllers for each view shown; a dialog's window closes once it is accepted or cancelled.</summary>
     public class ShowViewStrategyBase
     {
         private readonly List<Window> windows = new List<Window>();
@@ -69,6 +69,23 @@ namespace DevExpress.ExpressApp
             var window = Application.CreateWindow(parameters.Context == default ? TemplateContext.View : parameters.Context, parameters.Controllers, parameters.CreateAllControllers);
             window.Closed += (sender, e) => windows.Remove(window);
             windows.Add(window);
+            foreach (var dialog in window.Controllers.OfType<SystemModule.DialogController>())
+            {
+                // A dialog closes its window once its accept or cancel action has run (and asked to close).
+                var closing = false;
+                dialog.ViewClosed += (sender, e) => closing = true;
+                void Close(object sender, Actions.ActionBaseEventArgs e)
+                {
+                    if (closing && windows.Contains(window))
+                    {
+                        window.Close();
+                    }
+                }
+
+                dialog.AcceptAction.ExecuteCompleted += Close;
+                dialog.CancelAction.ExecuteCompleted += Close;
+            }
+
             window.SetView(parameters.CreatedView, showViewSource?.SourceFrame);
         }
     }
@@ -102,6 +119,32 @@ namespace DevExpress.ExpressApp
         public bool IsSharedModelStore { get; }
 
         public string ContextId { get; }
+
+        /// <summary>Writes the model's differences from the generated model as the XML of the current aspect of the user's (or the shared) record.</summary>
+        public void SaveDifference(Model.Core.ModelApplicationBase model)
+        {
+            using var objectSpace = Application.CreateObjectSpace(ModelDifferenceType);
+            var userId = IsSharedModelStore ? string.Empty : Convert.ToString(SecuritySystem.CurrentUserId) ?? string.Empty;
+            var difference = (IModelDifference)objectSpace.FindObject(ModelDifferenceType, DevExpress.Data.Filtering.CriteriaOperator.Parse("UserId = ? And ContextId = ?", userId, ContextId));
+            if (difference == null)
+            {
+                difference = (IModelDifference)objectSpace.CreateObject(ModelDifferenceType);
+                difference.UserId = userId;
+                difference.ContextId = ContextId;
+            }
+
+            var aspectName = model.GetCurrentAspectName();
+            var aspect = difference.Aspects.FirstOrDefault(a => a.Name == aspectName);
+            if (aspect == null)
+            {
+                aspect = (IModelDifferenceAspect)objectSpace.CreateObject(Application.TypesInfo.FindTypeInfo(ModelDifferenceType).FindMember("Aspects").ListElementType);
+                aspect.Name = aspectName;
+                aspect.Owner = difference;
+            }
+
+            aspect.Xml = model.GetDifferences()?.ToString() ?? string.Empty;
+            objectSpace.CommitChanges();
+        }
     }
 
     /// <summary>An application that shows a splash screen while it starts.</summary>
@@ -365,7 +408,7 @@ namespace DevExpress.ExpressApp
                 .ToList();
         }
 
-        /// <summary>A window with the given controllers and, when asked, all the modules' controllers.</summary>
+        /// <summary>A window with the given controllers and, when asked, all the modules' controllers; the first main window is the application's MainWindow.</summary>
         public Window CreateWindow(TemplateContext context, IEnumerable<Controller> controllers, bool createAllControllers, bool isMain = false)
         {
             var all = (controllers ?? Enumerable.Empty<Controller>()).ToList();
@@ -374,7 +417,13 @@ namespace DevExpress.ExpressApp
                 all.AddRange(CreateControllers().Where(c => all.All(a => a.GetType() != c.GetType())));
             }
 
-            return new Window(this, context, all, isMain);
+            var window = new Window(this, context, all, isMain);
+            if (isMain && MainWindow == null)
+            {
+                MainWindow = window;
+            }
+
+            return window;
         }
 
         /// <summary>The id of the type's default list view; null when the model has no class for it.</summary>
@@ -382,9 +431,15 @@ namespace DevExpress.ExpressApp
 
         public string FindDetailViewId(Type type) => FindModelClass(type)?.DefaultDetailView?.Id;
 
-        /// <summary>Keeps the model's changes (the stand-in's model lives in memory only).</summary>
+        /// <summary>Writes the model's differences to the user's store a CreateCustomUserModelDifferenceStore handler gives; without one the model lives in memory only.</summary>
         public virtual void SaveModelChanges()
         {
+            var args = new CreateCustomModelDifferenceStoreEventArgs();
+            CreateCustomUserModelDifferenceStore?.Invoke(this, args);
+            if (args.Store != null && Model is Model.Core.ModelApplicationBase model)
+            {
+                args.Store.SaveDifference(model);
+            }
         }
 
         /// <summary>Logs the user off: the security forgets the user, LoggedOff is raised.</summary>

@@ -329,6 +329,7 @@ namespace DevExpress.ExpressApp.Model
             }
 
             updaters.Update<NodeGenerators.ModelViewsNodesGenerator>((ModelNode)application.Views);
+            ((ModelNode)application).MarkGenerated();
             return application;
         }
 

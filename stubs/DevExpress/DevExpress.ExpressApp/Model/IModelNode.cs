@@ -172,6 +172,31 @@ namespace DevExpress.ExpressApp.Model.Core
 
         public IEnumerable<T> GetNodes<T>() => nodes.OfType<T>();
 
+        private Dictionary<string, object> generated;
+
+        /// <summary>Takes the values of the node and its children as generated: what is set later is a difference.</summary>
+        public void MarkGenerated()
+        {
+            generated = new Dictionary<string, object>(values);
+            nodes.ForEach(n => n.MarkGenerated());
+        }
+
+        /// <summary>The values set since the model was generated, in an element per node (as the node's id and interface name); null without any.</summary>
+        public System.Xml.Linq.XElement GetDifferences()
+        {
+            var changed = values.Where(v => v.Key != "Id" && (generated == null || !generated.TryGetValue(v.Key, out var old) || !Equals(old, v.Value))).ToList();
+            var children = nodes.Select(n => n.GetDifferences()).Where(e => e != null).ToList();
+            if (changed.Count == 0 && children.Count == 0)
+            {
+                return null;
+            }
+
+            var element = new System.Xml.Linq.XElement(NodeInterface?.Name.StartsWith("IModel") == true ? NodeInterface.Name.Substring(6) : "Node", new System.Xml.Linq.XAttribute("Id", Id ?? string.Empty));
+            element.Add(changed.Select(v => new System.Xml.Linq.XAttribute(v.Key, v.Value is ModelNode node ? node.Id : Convert.ToString(v.Value, System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty)));
+            element.Add(children);
+            return element;
+        }
+
         public void Remove()
         {
             Parent?.nodes.Remove(this);

@@ -13,6 +13,8 @@ namespace DevExpress.ExpressApp.SystemModule
     /// <summary>The system module every application requires.</summary>
     public sealed class SystemModule : ModuleBase
     {
+        /// <summary>Gives the application model its navigation.</summary>
+        public override void ExtendModelInterfaces(ModelInterfaceExtenders extenders) => extenders.Add<IModelApplication, IModelApplicationNavigationItems>();
     }
 
     public static class PredefinedCategory

@@ -125,7 +125,11 @@ namespace DevExpress.ExpressApp.Xpo
             return result;
         }
 
-        public override IList GetObjects(Type type, CriteriaOperator criteria) => CreateCollection(type, criteria, null, false);
+        /// <summary>The objects of the type; those of a type XPO does not store come from the additional object space that knows it.</summary>
+        public override IList GetObjects(Type type, CriteriaOperator criteria) =>
+            FindClassInfo(type) == null && AdditionalObjectSpaces.FirstOrDefault(s => s.IsKnownType(type)) is IObjectSpace additional
+                ? additional.GetObjects(type, criteria)
+                : CreateCollection(type, criteria, null, false);
 
         /// <summary>The objects of the type that fit the criteria: as stored, or with the space's changes when <paramref name="inTransaction"/>.</summary>
         protected virtual IList CreateCollection(Type objectType, CriteriaOperator criteria, IList<SortProperty> sorting, bool inTransaction)

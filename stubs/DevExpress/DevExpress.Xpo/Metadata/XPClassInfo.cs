@@ -21,6 +21,7 @@ namespace DevExpress.Xpo.Metadata
         private int membersCacheVersion = -1;
         private DBTable tableCache;
         private int tableCacheVersion = -1;
+        private Tuple<(object, int, object, int, int), bool> isPersistentCache;
 
         protected XPClassInfo(XPDictionary dictionary)
         {
@@ -51,7 +52,17 @@ namespace DevExpress.Xpo.Metadata
                     return false;
                 }
 
-                return FindAttributeInfo(typeof(NonPersistentAttribute)) == null && !ClassType.GetCustomAttributes(typeof(NonPersistentAttribute), false).Any();
+                // read again only when the class's attributes have changed
+                var state = AttributeState;
+                var cached = isPersistentCache;
+                if (cached != null && cached.Item1.Equals(state))
+                {
+                    return cached.Item2;
+                }
+
+                var result = FindAttributeInfo(typeof(NonPersistentAttribute)) == null && !ClassType.GetCustomAttributes(typeof(NonPersistentAttribute), false).Any();
+                isPersistentCache = Tuple.Create(state, result);
+                return result;
             }
         }
 

@@ -1,5 +1,6 @@
 // Stands in for DevExpress.Xpo.Metadata (XPTypeInfo, the attribute store of XPO metadata), written from this project's callers.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -85,6 +86,9 @@ namespace DevExpress.Xpo.Metadata
             }
         }
 
+        /// <summary>Changes whenever an attribute is added, also when the stores are written directly.</summary>
+        internal (object, int, object, int, int) AttributeState => (attributes, attributes?.Count ?? 0, typedAttributes, typedAttributes?.Count ?? 0, allAttributes.Count);
+
         public bool HasAttribute(Type attributeType) => FindAttributeInfo(attributeType) != null;
 
         public bool HasAttribute(string attributeName) => FindAttributeInfo(attributeName) != null;
@@ -97,29 +101,62 @@ namespace DevExpress.Xpo.Metadata
                 return null;
             }
 
+            if (typedAttributes != null && typedAttributes.TryGetValue(attributeType, out var exact))
+            {
+                return exact;
+            }
+
+            // where the search over the stores ended is kept until an attribute is added
+            var state = AttributeState;
+            var searched = searches;
+            if (searched == null || !searched.Item1.Equals(state))
+            {
+                searched = Tuple.Create(state, new ConcurrentDictionary<Type, object>());
+                searches = searched;
+            }
+
+            var place = searched.Item2.GetOrAdd(attributeType, Search);
+            if (place is Type typedKey && typedAttributes != null && typedAttributes.TryGetValue(typedKey, out var typed))
+            {
+                return typed;
+            }
+
+            if (place is string name && attributes != null && attributes.TryGetValue(name, out var named) && attributeType.IsInstanceOfType(named))
+            {
+                return named;
+            }
+
+            return place == null ? null : Search(attributeType) switch
+            {
+                Type k => typedAttributes[k],
+                string n => attributes[n],
+                _ => null,
+            };
+        }
+
+        private Tuple<(object, int, object, int, int), ConcurrentDictionary<Type, object>> searches;
+
+        // the key of the store entry that holds an attribute of the type (or a subtype of it); null when none does
+        private object Search(Type attributeType)
+        {
             if (typedAttributes != null)
             {
-                if (typedAttributes.TryGetValue(attributeType, out var exact))
-                {
-                    return exact;
-                }
-
                 foreach (var pair in typedAttributes)
                 {
                     if (attributeType.IsAssignableFrom(pair.Key))
                     {
-                        return pair.Value;
+                        return pair.Key;
                     }
                 }
             }
 
             if (attributes != null)
             {
-                foreach (var attribute in attributes.Values)
+                foreach (var pair in attributes)
                 {
-                    if (attributeType.IsInstanceOfType(attribute))
+                    if (attributeType.IsInstanceOfType(pair.Value))
                     {
-                        return attribute;
+                        return pair.Key;
                     }
                 }
             }

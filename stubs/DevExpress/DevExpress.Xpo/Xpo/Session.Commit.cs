@@ -101,7 +101,9 @@ namespace DevExpress.Xpo
 
         private void DeleteAssociated(PersistentBase obj)
         {
-            foreach (var member in obj.ClassInfo.Members)
+            // The associated collections go first, then the aggregated references: the parts that the collection
+            // items reach through the object are still linked while the items are deleted.
+            foreach (var member in obj.ClassInfo.Members.OrderBy(m => !m.IsAssociationList))
             {
                 if (member.IsAssociationList)
                 {

@@ -256,7 +256,8 @@ namespace DevExpress.Xpo
             var found = FindInIdentityMap(classInfo, key);
             if (found == null)
             {
-                found = newObjects.FirstOrDefault(o => Equals(NormalizeKey(classInfo, GetClassInfo(o).GetId(o)), key) && RootOf(GetClassInfo(o)) == RootOf(classInfo));
+                var root = RootOf(classInfo);
+                found = newObjects.FirstOrDefault(o => RootOf(GetClassInfo(o)) == root && Equals(NormalizeKey(classInfo, GetClassInfo(o).GetId(o)), key));
                 if (found != null)
                 {
                     return found;
