@@ -1,12 +1,15 @@
 namespace VELTETOR.Enterprise.Validation
 {
     /// <summary>
-    /// Chooses whether immediate validation checks only changed objects or every object.
+    /// Chooses whether immediate validation checks only changed objects or every object, and (Direct, Buffered)
+    /// whether a nested list validates a row as soon as it changes or when the row is left.
     /// </summary>
     public enum ImmediateValidationMode
     {
         OnlyChangedObjects,
-        AllObjects
+        AllObjects,
+        Direct,
+        Buffered
     }
 
     /// <summary>

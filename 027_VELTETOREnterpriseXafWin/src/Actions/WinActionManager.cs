@@ -10,7 +10,6 @@ using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Templates;
 using DevExpress.ExpressApp.Utils;
 using DevExpress.XtraBars;
-using DevExpress.XtraBars.Docking2010.Customization;
 using DevExpress.XtraEditors;
 using System;
 using System.Collections.Generic;
@@ -23,7 +22,6 @@ using VELTETOR.Enterprise.Xaf.Actions;
 using DevExpress.Utils;
 using DevExpress.ExpressApp.Win;
 using VELTETOR.Enterprise.Xaf;
-using DevExpress.ExpressApp.ConditionalAppearance.Win;
 using VELTETOR.Enterprise.Xaf.Win.Templates;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Actions

@@ -9,7 +9,6 @@ using VELTETOR.Enterprise.Xaf.Win.Actions;
 using VELTETOR.Enterprise.Xaf.Win.Templates;
 using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Persistent.Impl;
-using DevExpress.ExpressApp.Templates.ActionControls.Binding;
 using DevExpress.ExpressApp.Templates.ActionControls;
 using DevExpress.ExpressApp.Actions;
 

@@ -3,7 +3,6 @@ using DevExpress.DataAccess.UI.Wizard;
 using DevExpress.DataAccess.Wizard;
 using DevExpress.DataAccess.Wizard.Services;
 using DevExpress.ExpressApp.ReportsV2.Win;
-using DevExpress.XtraPrinting.Native;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraReports.UserDesigner;
 using VELTETOR.Enterprise.Xaf.Controllers;

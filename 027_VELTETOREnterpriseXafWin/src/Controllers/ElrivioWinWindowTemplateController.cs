@@ -5,11 +5,9 @@ using DevExpress.ExpressApp.Security;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Win.SystemModule;
 using DevExpress.ExpressApp.Win.Templates;
-using DevExpress.ExpressApp.Win.Templates.ActionControls;
 using DevExpress.ExpressApp.Win.Utils;
 using DevExpress.Utils;
 using DevExpress.XtraBars;
-using DevExpress.XtraBars.Docking2010.Customization;
 using DevExpress.XtraBars.Docking2010.Views;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
 using DevExpress.XtraBars.Ribbon;
@@ -30,8 +28,6 @@ using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpressDXApplication = DevExpress.ExpressApp.XafApplication;
-using DXViewItemList = System.Collections.Generic.List<DevExpress.ExpressApp.ViewItem>;
-using VELTETORMessageBoxChoice = VELTETOR.Enterprise.BusinessModelling.ElrivioMessageBoxChoice;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Controllers {
     /// <summary>

@@ -5,7 +5,6 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp.Utils;
 using DevExpress.XtraEditors;
-using DevExpress.XtraPivotGrid.Localization;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.UI.Alert;

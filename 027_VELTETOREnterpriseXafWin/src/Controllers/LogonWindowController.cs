@@ -1,7 +1,6 @@
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Win.Templates;
 using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.Container;
 using DevExpress.XtraEditors.ViewInfo;
 using VELTETOR.Enterprise.Xaf.Controllers;
 using System.Windows.Forms;

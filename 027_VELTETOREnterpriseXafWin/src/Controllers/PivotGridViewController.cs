@@ -9,7 +9,6 @@ using VELTETOR.Enterprise.Xaf.Win.Editors;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.PivotGrid.Win;
-using DevExpress.XtraPivotGrid.Data;
 using VELTETOR.Enterprise.UI.Alert;
 using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Code.Tags;

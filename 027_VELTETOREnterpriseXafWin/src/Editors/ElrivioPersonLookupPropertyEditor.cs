@@ -6,7 +6,6 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Model;
 using DevExpress.XtraEditors.Controls;
-using Xaf.Editors.Lookup;
 using Xaf.Win.Editors.Lookup;
 using Xpo;
 

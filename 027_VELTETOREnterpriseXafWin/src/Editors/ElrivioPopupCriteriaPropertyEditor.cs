@@ -6,7 +6,6 @@ using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Security;
 using DevExpress.ExpressApp.Win.Editors;
-using DevExpress.ExpressApp.Win.Security;
 using DevExpress.ExpressApp.Win.Templates;
 using DevExpress.Persistent.Base;
 using DevExpress.Utils;

@@ -3,7 +3,6 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
     using DevExpress.ExpressApp;
     using DevExpress.ExpressApp.Editors;
     using DevExpress.ExpressApp.Model;
-    using DevExpress.Persistent.BaseImpl;
     using DevExpress.XtraGrid.Views.Base;
     using DevExpress.XtraGrid.Views.Tile;
     using VELTETOR.Enterprise.Persistent.Impl.Editors.Kanban.DataSource;

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Windows.Forms;
 
 namespace VELTETOR.Enterprise.Xaf.Win.IO;
 

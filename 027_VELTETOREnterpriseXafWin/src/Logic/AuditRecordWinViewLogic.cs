@@ -22,7 +22,6 @@ using DevExpress.XtraGrid.Views.Grid;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.Xaf.Win.ApplicationModelSettings;
 using VELTETOR.Enterprise.Xaf.Win.Ribbons;
-using FilterOperator = DevExpress.Xpo.FilterOperator;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Logic;
 

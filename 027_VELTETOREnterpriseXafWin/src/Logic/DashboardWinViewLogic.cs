@@ -17,7 +17,6 @@ using DevExpress.DataAccess.Wizard.Services;
 using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 using DevExpress.Xpo.DB;
-using DevExpress.XtraPrinting.Native;
 using VELTETOR.Utils.Configuration;
 using DevExpress.XtraNavBar;
 using DevExpress.XtraRichEdit;

@@ -4,7 +4,6 @@ using DevExpress.ExpressApp.Templates;
 using DevExpress.ExpressApp.Templates.ActionControls;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
-using DevExpress.XtraBars.Ribbon.Internal;
 using DevExpress.ExpressApp.Win.Templates.Bars;
 using DevExpress.ExpressApp.Win.Templates.Utils;
 

@@ -43,7 +43,7 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 
     public class WinNewObjectViewController : NewObjectViewController
     {
-        protected bool IsLookupPopupFrame => Frame?.Template is DevExpress.ExpressApp.ILookupPopupFrameTemplate;
+        protected bool IsLookupPopupFrame => Frame?.Template is DevExpress.ExpressApp.Editors.ILookupPopupFrameTemplate;
     }
 
     public class WinExportController : ExportController { }
@@ -139,6 +139,19 @@ namespace DevExpress.ExpressApp.ReportsV2.Win
         protected virtual void OnCustomizePrintTool(CustomizePrintToolEventArgs e) => CustomizePrintTool?.Invoke(this, e);
         protected virtual void OnDesignFormCreated(DevExpress.XtraReports.UserDesigner.IDesignForm designForm, DevExpress.XtraReports.UI.XtraReport report) { }
         public event EventHandler<CustomizePrintToolEventArgs> CustomizePrintTool;
+        /// <summary>Raised before the wizard of a new report is shown, with the wizard's settings.</summary>
+        public event EventHandler<NewXafReportWizardShowingEventArgs> NewXafReportWizardShowing;
+    }
+
+    public class NewXafReportWizardShowingEventArgs : EventArgs
+    {
+        public ReportWizardSettings ReportWizardSettings { get; } = new ReportWizardSettings();
+    }
+
+    /// <summary>What the wizard of a new report offers.</summary>
+    public class ReportWizardSettings
+    {
+        public bool UseMasterDetailReportWizard { get; set; } = true;
     }
 
     public class CustomizePrintToolEventArgs : EventArgs

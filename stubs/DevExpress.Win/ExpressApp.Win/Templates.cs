@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Templates;
 using DevExpress.ExpressApp.Templates.ActionControls;
@@ -38,7 +39,7 @@ namespace DevExpress.ExpressApp.Win.Templates
 
 
     /// <summary>Creates the template of a window by its context; each kind has its own factory method.</summary>
-    public abstract class FrameTemplateFactoryBase
+    public abstract class FrameTemplateFactoryBase : IFrameTemplateFactory
     {
         public IFrameTemplate CreateTemplate(TemplateContext context) => CreateTemplateCore(context);
 

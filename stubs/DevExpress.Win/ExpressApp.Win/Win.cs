@@ -24,6 +24,8 @@ namespace DevExpress.ExpressApp.Win
     {
         protected WinApplication() { ShowViewStrategy = new ShowInMultipleWindowsStrategy(this); }
 
+        protected override DevExpress.ExpressApp.Layout.LayoutManager CreateLayoutManager(bool simple) => new DevExpress.ExpressApp.Win.Layout.WinLayoutManager();
+
         public ISplash SplashScreen { get; set; }
         public WinShowViewStrategyBase ShowViewStrategy { get; set; }
         public bool LinkNewObjectToParentImmediately { get; set; }

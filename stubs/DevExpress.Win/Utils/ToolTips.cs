@@ -211,13 +211,12 @@ namespace DevExpress.Utils
         public Size ImageSize { get; set; } = new Size(16, 16);
         public int Count => images.Count;
         public void Add(string name, DevExpress.Utils.Svg.SvgImage image) => images.Add(new KeyValuePair<string, DevExpress.Utils.Svg.SvgImage>(name, image));
+        /// <summary>Adds an image without a name.</summary>
+        public void Add(DevExpress.Utils.Svg.SvgImage image) => Add(null, image);
         public DevExpress.Utils.Svg.SvgImage this[int index] => images[index].Value;
     }
 
     public enum EditorShowMode { Default, MouseDown }
-    public enum HorzAlignment { Default, Near, Center }
-    public enum VertAlignment { Default, Top, Center }
-    public enum WordWrap { Default, Wrap, NoWrap }
     public enum Trimming { Default, EllipsisCharacter }
     public enum GroupStyle { Default, Title, Light }
     public enum ImageContentAnimationType { None, Slide }

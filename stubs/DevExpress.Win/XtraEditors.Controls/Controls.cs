@@ -98,6 +98,13 @@ namespace DevExpress.XtraEditors.Controls
     public class ImageComboBoxItemCollection : Collection<ImageComboBoxItem>
     {
         public ImageComboBoxItem GetItem(object value) => this.FirstOrDefault(i => Equals(i.Value, value));
+        /// <summary>Adds an item with the text, value and image index.</summary>
+        public ImageComboBoxItem Add(string description, object value, int imageIndex)
+        {
+            var item = new ImageComboBoxItem(description, value, imageIndex);
+            Add(item);
+            return item;
+        }
         public void AddRange(ImageComboBoxItem[] items) { foreach (var i in items) Add(i); }
     }
 

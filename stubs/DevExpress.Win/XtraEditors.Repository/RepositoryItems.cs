@@ -138,7 +138,6 @@ namespace DevExpress.XtraEditors.Repository
         public decimal MaxValue { get; set; }
     }
 
-    public class RepositoryItemTimeSpanEdit : RepositoryItemButtonEdit { }
     public class RepositoryItemDateEdit : RepositoryItemPopupBase
     {
         public CalendarView CalendarView { get; set; }

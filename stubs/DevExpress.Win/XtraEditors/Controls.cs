@@ -131,12 +131,6 @@ namespace DevExpress.XtraEditors
         public decimal Value { get => Convert.ToDecimal(EditValue ?? 0m); set => EditValue = value; }
     }
 
-    public class TimeSpanEdit : ButtonEdit
-    {
-        public new RepositoryItemTimeSpanEdit Properties => (RepositoryItemTimeSpanEdit)base.Properties;
-        protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemTimeSpanEdit();
-    }
-
     public class DateEdit : PopupBaseEdit
     {
         public new RepositoryItemDateEdit Properties => (RepositoryItemDateEdit)base.Properties;

@@ -24,6 +24,7 @@ namespace DevExpress.XtraGrid
         public const int InvalidRowHandle = int.MinValue;
         public const int AutoFilterRowHandle = -2147483646;
         public const int NewItemRowHandle = -2147483647;
+        public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
 
         object dataSource;
         BaseView mainView;
@@ -143,6 +144,11 @@ namespace DevExpress.XtraGrid.Views.Base
         public virtual void BeginUpdate() { }
         public virtual void EndUpdate() { }
 
+        private BaseGridController dataController;
+        /// <summary>The controller of the view's data, made once by CreateDataController.</summary>
+        public BaseGridController DataController => dataController ??= CreateDataController();
+        protected virtual BaseGridController CreateDataController() => new BaseGridController();
+
         public event KeyEventHandler KeyDown;
         public event KeyEventHandler KeyUp;
         public event MouseEventHandler MouseDown;
@@ -218,7 +224,7 @@ namespace DevExpress.XtraGrid.Views.Base
                 var previous = focusedRowHandle;
                 focusedRowHandle = value;
                 FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(previous, value));
-                FocusedRowObjectChanged?.Invoke(this, EventArgs.Empty);
+                FocusedRowObjectChanged?.Invoke(this, new FocusedRowObjectChangedEventArgs(value, GetRow(value)));
             }
         }
 
@@ -242,7 +248,7 @@ namespace DevExpress.XtraGrid.Views.Base
         void OnSelectionChanged() => SelectionChanged?.Invoke(this, new DevExpress.Data.SelectionChangedEventArgs());
 
         public event FocusedRowChangedEventHandler FocusedRowChanged;
-        public event EventHandler FocusedRowObjectChanged;
+        public event EventHandler<FocusedRowObjectChangedEventArgs> FocusedRowObjectChanged;
         public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
         public event EventHandler<ValidateRowEventArgs> ValidateRow;
         public event CancelEventHandler ShowingEditor;
@@ -320,7 +326,7 @@ namespace DevExpress.XtraGrid.Columns
         public RepositoryItem ColumnEdit { get; set; }
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
-        public ImageOptions ImageOptions { get; } = new ImageOptions();
+        public DevExpress.Utils.Drawing.HeaderObjectImageOptions ImageOptions { get; } = new DevExpress.Utils.Drawing.HeaderObjectImageOptions();
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
         public OptionsColumnFilter OptionsFilter { get; } = new OptionsColumnFilter();
         public GridColumnSummaryItemCollection Summary { get; } = new GridColumnSummaryItemCollection();

@@ -22,11 +22,6 @@ namespace DevExpress.ExpressApp
         DashboardView = 4
     }
 
-    /// <summary>The template of a lookup's popup frame.</summary>
-    public interface ILookupPopupFrameTemplate : IFrameTemplate
-    {
-    }
-
     /// <summary>Whether a controller targets root views, nested views or both.</summary>
     public enum Nesting
     {
@@ -154,7 +149,22 @@ namespace DevExpress.ExpressApp
 
         public View View { get; private set; }
 
-        public IFrameTemplate Template { get; set; }
+        private IFrameTemplate template;
+
+        /// <summary>What shows the frame; setting another raises TemplateChanged.</summary>
+        public IFrameTemplate Template
+        {
+            get => template;
+            set
+            {
+                if (ReferenceEquals(template, value))
+                    return;
+                template = value;
+                TemplateChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler TemplateChanged;
 
         /// <summary>Any data the caller keeps with the frame.</summary>
         public object Tag { get; set; }
@@ -194,7 +204,9 @@ namespace DevExpress.ExpressApp
         public Controller GetController(Type type) => controllers.FirstOrDefault(type.IsInstanceOfType);
 
         /// <summary>Shows the view in the frame: the controllers are deactivated, the old view disposed, the fitting controllers activated.</summary>
-        public bool SetView(View view, Frame sourceFrame = null) => SetView(view, true, sourceFrame);
+        /// <summary>Shows the view; with <paramref name="requireConfirmation"/> only when the view shown now agrees to close.</summary>
+        public bool SetView(View view, Frame sourceFrame = null, bool requireConfirmation = false) =>
+            (!requireConfirmation || View == null || View.CanClose()) && SetView(view, true, sourceFrame);
 
         public bool SetView(View view, bool updateControllers, Frame sourceFrame)
         {
@@ -579,6 +591,15 @@ namespace DevExpress.ExpressApp
         protected override void OnFrameAssigned()
         {
             base.OnFrameAssigned();
+            if (Window != null)
+            {
+                OnWindowChanging(Window);
+            }
+        }
+
+        /// <summary>Called when the controller is given its window.</summary>
+        protected virtual void OnWindowChanging(Window window)
+        {
         }
     }
 }

@@ -16,10 +16,14 @@ namespace DevExpress.ExpressApp
             if (Control == null)
             {
                 Control = CreateControlsCore();
+                ControlsCreated?.Invoke(this, System.EventArgs.Empty);
             }
 
             return Control;
         }
+
+        /// <summary>Raised when CreateControls has made the view's control.</summary>
+        public event System.EventHandler ControlsCreated;
 
         protected virtual object CreateControlsCore() => null;
     }

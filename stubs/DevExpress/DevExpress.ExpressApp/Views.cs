@@ -54,21 +54,50 @@ namespace DevExpress.ExpressApp
         /// <summary>Raised when a reason is set or removed.</summary>
         public event EventHandler Changed;
 
+        private int updateCount;
+        private bool changedWhileLocked;
+
         public void SetItemValue(string key, bool value)
         {
             items[key] = value;
-            Changed?.Invoke(this, EventArgs.Empty);
+            OnChanged();
         }
 
         public void RemoveItem(string key)
         {
             if (items.Remove(key))
             {
-                Changed?.Invoke(this, EventArgs.Empty);
+                OnChanged();
             }
         }
 
         public bool Contains(string key) => items.ContainsKey(key);
+
+        /// <summary>The keys of the reasons set.</summary>
+        public IEnumerable<string> GetKeys() => items.Keys.ToList();
+
+        /// <summary>The value the reasons give together: true while none is false.</summary>
+        public bool ResultValue => items.Values.All(v => v);
+
+        /// <summary>Holds back Changed until the matching EndUpdate, which raises it once if anything changed.</summary>
+        public void BeginUpdate() => updateCount++;
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0 && --updateCount == 0 && changedWhileLocked)
+            {
+                changedWhileLocked = false;
+                Changed?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private void OnChanged()
+        {
+            if (updateCount > 0)
+                changedWhileLocked = true;
+            else
+                Changed?.Invoke(this, EventArgs.Empty);
+        }
 
         public static implicit operator bool(BoolList list) => list == null || list.items.Values.All(v => v);
     }
@@ -173,6 +202,8 @@ namespace DevExpress.ExpressApp
 
         public ErrorMessages ErrorMessages { get; } = new ErrorMessages();
 
+        public event EventHandler CurrentObjectChanging;
+
         public event EventHandler CurrentObjectChanged;
 
         public event EventHandler SelectionChanged;
@@ -193,8 +224,19 @@ namespace DevExpress.ExpressApp
         {
         }
 
-        public virtual void LoadModel(bool refresh)
+        public virtual void LoadModel(bool setAsCurrent = true)
         {
+        }
+
+        /// <summary>Raised when the view is asked whether it may close; a handler cancels to keep it open.</summary>
+        public event EventHandler<System.ComponentModel.CancelEventArgs> QueryCanClose;
+
+        /// <summary>Whether the view may close: no QueryCanClose handler cancels.</summary>
+        public bool CanClose()
+        {
+            var args = new System.ComponentModel.CancelEventArgs();
+            QueryCanClose?.Invoke(this, args);
+            return !args.Cancel;
         }
 
         /// <summary>Reads the view's objects again from its object space (a nested view shares it with its master: only its data source).</summary>
@@ -240,6 +282,7 @@ namespace DevExpress.ExpressApp
             {
                 if (!ReferenceEquals(currentObject, value))
                 {
+                    CurrentObjectChanging?.Invoke(this, EventArgs.Empty);
                     currentObject = value;
                     CurrentObjectChanged?.Invoke(this, EventArgs.Empty);
                     SelectionChanged?.Invoke(this, EventArgs.Empty);
@@ -304,6 +347,7 @@ namespace DevExpress.ExpressApp
         {
             items.Add(item);
             item.View = this;
+            CurrentObjectChanging += (sender, e) => item.RaiseCurrentObjectChanging();
             CurrentObjectChanged += (sender, e) => item.RaiseCurrentObjectChanged();
         }
     }
@@ -317,6 +361,9 @@ namespace DevExpress.ExpressApp
             Model = model;
             CurrentObject = obj;
         }
+
+        /// <summary>What lays out the view's items; the application gives it when it makes the view.</summary>
+        public Layout.LayoutManager LayoutManager { get; set; }
 
         public new IModelDetailView Model { get; }
 
@@ -344,8 +391,31 @@ namespace DevExpress.ExpressApp
 
         public CollectionSourceBase CollectionSource { get; }
 
-        /// <summary>The editor that would show the list; the stand-in has none.</summary>
-        public ListEditor Editor { get; set; }
+        private ListEditor editor;
+
+        /// <summary>The editor that shows the list; setting another raises EditorChanged.</summary>
+        public ListEditor Editor
+        {
+            get => editor;
+            set
+            {
+                if (ReferenceEquals(editor, value))
+                    return;
+                if (editor != null)
+                    editor.ProcessSelectedItem -= Editor_ProcessSelectedItem;
+                editor = value;
+                if (editor != null)
+                    editor.ProcessSelectedItem += Editor_ProcessSelectedItem;
+                EditorChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler EditorChanged;
+
+        /// <summary>Raised when the editor asks to open its focused object.</summary>
+        public event EventHandler ProcessSelectedItem;
+
+        private void Editor_ProcessSelectedItem(object sender, EventArgs e) => ProcessSelectedItem?.Invoke(this, e);
 
         public BoolList AllowLink { get; } = new BoolList();
 

@@ -190,6 +190,9 @@ namespace DevExpress.ExpressApp
 
         protected virtual ModuleTypeList GetRequiredModuleTypesCore() => new ModuleTypeList();
 
+        /// <summary>The localizer types whose texts the module puts in the application model.</summary>
+        public List<Type> ResourcesExportedToModel { get; } = new List<Type>();
+
         /// <summary>The business types of the module: its declared and additional exported types.</summary>
         public IEnumerable<Type> GetExportedTypes() => (GetDeclaredExportedTypes() ?? Type.EmptyTypes).Concat(AdditionalExportedTypes).Distinct();
 
@@ -213,6 +216,13 @@ namespace DevExpress.ExpressApp
         public virtual void CustomizeTypesInfo(ITypesInfo typesInfo)
         {
         }
+
+        /// <summary>Registers the module's list and property editors (and their aliases).</summary>
+        protected virtual void RegisterEditorDescriptors(Editors.EditorDescriptorsFactory editorDescriptorsFactory)
+        {
+        }
+
+        internal void RegisterEditors(Editors.EditorDescriptorsFactory editorDescriptorsFactory) => RegisterEditorDescriptors(editorDescriptorsFactory);
 
         public virtual void Setup(ApplicationModulesManager moduleManager)
         {
@@ -297,6 +307,9 @@ namespace DevExpress.ExpressApp
 
         public IModelApplication Model { get; private set; }
 
+        /// <summary>The list and property editors the modules registered, filled when the modules are set up.</summary>
+        public Editors.EditorDescriptorsFactory EditorDescriptorsFactory { get; private set; } = new Editors.EditorDescriptorsFactory();
+
         public Window MainWindow { get; protected set; }
 
         public IList<IObjectSpaceProvider> ObjectSpaceProviders => objectSpaceProviders;
@@ -341,6 +354,7 @@ namespace DevExpress.ExpressApp
 
             AddRequiredModules();
             var manager = new ApplicationModulesManager(Modules);
+            EditorDescriptorsFactory = new Editors.EditorDescriptorsFactory();
             var extenders = new ModelInterfaceExtenders();
             var updaters = new Model.Core.ModelNodesGeneratorUpdaters();
             foreach (var module in Modules)
@@ -356,11 +370,13 @@ namespace DevExpress.ExpressApp
                 module.CustomizeTypesInfo(TypesInfo);
                 module.ExtendModelInterfaces(extenders);
                 module.AddGeneratorUpdaters(updaters);
+                module.RegisterEditors(EditorDescriptorsFactory);
                 module.Setup(manager);
                 module.Setup(this);
             }
 
             Model = ModelBuilder.Build(TypesInfo, extenders, updaters);
+            Utils.CaptionHelper.ApplicationModel = Model;
         }
 
         /// <summary>Adds the modules the modules require (their types made with their parameterless constructors), each before its first user.</summary>
@@ -508,7 +524,10 @@ namespace DevExpress.ExpressApp
             new DatabaseUpdater(objectSpaceProvider, Modules, ApplicationName);
 
         public DetailView CreateDetailView(IObjectSpace objectSpace, string detailViewId, bool isRoot, object obj) =>
-            new DetailView(FindView<IModelDetailView>(detailViewId), objectSpace, obj, isRoot);
+            new DetailView(FindView<IModelDetailView>(detailViewId), objectSpace, obj, isRoot) { LayoutManager = CreateLayoutManager(false) };
+
+        /// <summary>The layout manager of a new detail view; none unless the platform's application gives one.</summary>
+        protected virtual Layout.LayoutManager CreateLayoutManager(bool simple) => null;
 
         public ListView CreateListView(string listViewId, CollectionSourceBase collectionSource, bool isRoot) =>
             new ListView(FindView<IModelListView>(listViewId), collectionSource, isRoot);

@@ -7,6 +7,9 @@ namespace VELTETOR.Enterprise.Core.ErrorReporter
     {
         Feedback = 1,
         Error = 2,
-        Info = 3
+        Info = 3,
+        Exception = 4,
+        Warning = 5,
+        User = 6
     }
 }

@@ -2,6 +2,7 @@ using System;
 
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Model.NodeGenerators;
+using DevExpress.ExpressApp.Model.Core;
 
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Xaf.Win.ApplicationModelSettings.RangeControlSettings;

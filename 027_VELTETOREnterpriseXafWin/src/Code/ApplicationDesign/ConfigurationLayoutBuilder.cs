@@ -6,6 +6,7 @@ using DevExpress.Persistent.Base;
 using VELTETOR.Enterprise.DMS;
 using VELTETOR.Enterprise.Xaf.Win.Code.Layout;
 using VELTETOR.Enterprise.Xpo;
+using XAFConfiguration = VELTETOR.Enterprise.BusinessModelling.SystemSetup;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Code.ApplicationDesign;
 

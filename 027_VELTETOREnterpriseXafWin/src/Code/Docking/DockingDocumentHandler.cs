@@ -30,6 +30,7 @@ using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Utils.Exceptions;
 using ListView = DevExpress.ExpressApp.ListView;
 using View = DevExpress.ExpressApp.View;
+using Document = DevExpress.XtraBars.Docking2010.Views.Tabbed.Document;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Code.Docking;
 

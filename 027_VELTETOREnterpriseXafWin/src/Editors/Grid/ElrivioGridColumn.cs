@@ -3,7 +3,6 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Win.Editors;
 using DevExpress.Utils.Drawing;
 using DevExpress.Utils.Svg;
-using DevExpress.XtraEditors.Container;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;

@@ -5,9 +5,10 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Win.Editors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Base;
+using VELTETOR.Enterprise.Xaf.Win.Editors.Grid;
 using VELTETOR.Enterprise.Xpo;
 
-namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid;
+namespace VELTETOR.Enterprise.Xaf.Win.Editors;
 
 /// <summary>
 /// The grid list editor of the application's list views (registered for every object type and for tree

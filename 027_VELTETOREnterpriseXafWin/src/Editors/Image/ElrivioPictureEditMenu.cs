@@ -1,5 +1,4 @@
 using DevExpress.Utils.DPI;
-using DevExpress.Utils.Extensions;
 using DevExpress.Utils.Menu;
 using DevExpress.Utils.Svg;
 using DevExpress.XtraEditors;

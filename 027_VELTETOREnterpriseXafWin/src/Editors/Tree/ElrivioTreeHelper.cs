@@ -10,7 +10,6 @@ using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Templates;
 using DevExpress.Xpo;
 using DevExpress.XtraGrid.Columns;
-using VELTETOR.Enterprise.Base;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.General;

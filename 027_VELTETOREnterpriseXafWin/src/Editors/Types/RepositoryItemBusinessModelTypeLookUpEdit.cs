@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DevExpress.XtraBars.Docking2010.Customization;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;

@@ -7,13 +7,10 @@ using DevExpress.XtraEditors;
 using DevExpress.DashboardCommon;
 using DevExpress.DashboardCommon.ViewerData;
 using DevExpress.DashboardWin;
-using DevExpress.XtraBars.Ribbon.ViewInfo;
 using DevExpress.LookAndFeel;
 using DevExpress.Skins;
 using DevExpress.Utils;
 using DevExpress.XtraBars;
-using DevExpress.XtraBars.ViewInfo;
-using DevExpress.Skins.XtraForm;
 
 namespace VELTETOR.Enterprise
 {

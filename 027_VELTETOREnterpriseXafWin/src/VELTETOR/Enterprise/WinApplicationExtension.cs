@@ -1,7 +1,6 @@
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Win;
 using DevExpress.Utils;
-using DevExpress.XtraDialogs;
 using DevExpress.XtraEditors;
 using DevExpress.XtraReports.Extensions;
 using VELTETOR.Enterprise.Core.ErrorReporter;

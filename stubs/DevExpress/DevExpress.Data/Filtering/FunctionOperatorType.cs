@@ -86,6 +86,7 @@ namespace DevExpress.Data.Filtering
         GetDayOfWeek,
         GetDayOfYear,
         GetTimeOfDay,
+        GetTime,
         Now,
         UtcNow,
         Today,

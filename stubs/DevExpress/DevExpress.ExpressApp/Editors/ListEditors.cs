@@ -54,9 +54,7 @@ namespace DevExpress.ExpressApp.Editors
             AssignDataSourceToControls(list);
         }
 
-        protected virtual void AssignDataSourceToControls(IList dataSource)
-        {
-        }
+        protected virtual void AssignDataSourceToControls(IList dataSource) => AssignDataSourceToControl(dataSource);
 
         protected virtual object CreateControlsCore() => null;
 

@@ -53,6 +53,13 @@ namespace DevExpress.ExpressApp.Editors
 
         internal void RaiseCurrentObjectChanged() => OnCurrentObjectChanged();
 
+        /// <summary>Called before the view shows another object.</summary>
+        protected virtual void OnCurrentObjectChanging()
+        {
+        }
+
+        internal void RaiseCurrentObjectChanging() => OnCurrentObjectChanging();
+
         public bool IsDisposed { get; private set; }
 
         public void Dispose()
@@ -115,6 +122,9 @@ namespace DevExpress.ExpressApp.Editors
             }
         }
 
+        /// <summary>Whether the member's value is being shown in the control (ReadValue runs).</summary>
+        protected bool IsValueReading => isReading;
+
         /// <summary>The value the control shows.</summary>
         public object ControlValue => Control == null ? null : GetControlValueCore();
 
@@ -137,6 +147,8 @@ namespace DevExpress.ExpressApp.Editors
             {
                 isReading = false;
             }
+
+            OnValueRead();
         }
 
         /// <summary>Writes the control's value to the member.</summary>
@@ -145,7 +157,18 @@ namespace DevExpress.ExpressApp.Editors
             if (Control != null && AllowEdit && IsMemberSetterRequired())
             {
                 WriteValueCore();
+                OnValueStored();
             }
+        }
+
+        /// <summary>Called after the member's value was shown in the control.</summary>
+        protected virtual void OnValueRead()
+        {
+        }
+
+        /// <summary>Called after the control's value was written to the member.</summary>
+        protected virtual void OnValueStored()
+        {
         }
 
         protected virtual void ReadValueCore()

@@ -9,7 +9,8 @@ namespace DevExpress.ExpressApp.Localization
     /// <summary>The framework's exceptions whose messages a localizer gives.</summary>
     public enum ExceptionId
     {
-        UnableToConductValidationWithRuleSetBecauseOfNonexistentPropert
+        UnableToConductValidationWithRuleSetBecauseOfNonexistentPropert,
+        CannotAccessTheApplicationServerFolder
     }
 
     /// <summary>The messages of the framework's exceptions (in English), with {0}-style places for their arguments.</summary>
@@ -19,19 +20,26 @@ namespace DevExpress.ExpressApp.Localization
         {
             [ExceptionId.UnableToConductValidationWithRuleSetBecauseOfNonexistentPropert] =
                 "Unable to conduct validation with the '{0}' rule: the '{1}' property does not exist in the '{2}' type.",
+            [ExceptionId.CannotAccessTheApplicationServerFolder] =
+                "Cannot access the application server folder. The application cannot be updated.",
         };
     }
 
     /// <summary>Formats an exception message of the localizer <typeparamref name="TLocalizer"/>.</summary>
-    public static class ExceptionLocalizerTemplate<TLocalizer, TExceptionId>
+    public class ExceptionLocalizerTemplate<TLocalizer, TExceptionId>
         where TLocalizer : SystemExceptionResourceLocalizer, new()
         where TExceptionId : struct, Enum
     {
         private static readonly TLocalizer Localizer = new TLocalizer();
 
+        protected ExceptionLocalizerTemplate() { }
+
+        /// <summary>The localizer in use; an activated localizer puts itself here.</summary>
+        public static TLocalizer Instance { get; set; }
+
         public static string GetExceptionMessage(TExceptionId exceptionId, params object[] args)
         {
-            var template = Localizer.Texts.TryGetValue(exceptionId, out var text)
+            var template = (Instance ?? Localizer).Texts.TryGetValue(exceptionId, out var text)
                 ? text
                 : exceptionId.ToString();
             return args == null || args.Length == 0 ? template : string.Format(CultureInfo.CurrentCulture, template, args);

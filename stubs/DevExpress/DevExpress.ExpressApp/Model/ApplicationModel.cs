@@ -59,9 +59,12 @@ namespace DevExpress.ExpressApp.Model
         IModelListView DefaultLookupListView { get; set; }
 
         IModelMember FindMember(string name);
+
+        /// <summary>The node of the class's nearest base class in the model; null when none is there.</summary>
+        IModelClass BaseClass { get; }
     }
 
-    public interface IModelMember : IModelNode
+    public interface IModelMember : IModelNode, IModelMemberFormat
     {
         string Name { get; }
 
@@ -102,6 +105,8 @@ namespace DevExpress.ExpressApp.Model
     {
         string Id { get; set; }
 
+        string ImageName { get; set; }
+
         string Caption { get; set; }
 
         bool AllowEdit { get; set; }
@@ -119,7 +124,7 @@ namespace DevExpress.ExpressApp.Model
         IModelClass ModelClass { get; set; }
     }
 
-    public interface IModelColumn : IModelNode
+    public interface IModelColumn : IModelNode, IModelColumnOptions
     {
         string Id { get; set; }
 
@@ -145,7 +150,7 @@ namespace DevExpress.ExpressApp.Model
     {
     }
 
-    public interface IModelListView : IModelObjectView
+    public interface IModelListView : IModelObjectView, IModelListViewOptions
     {
         string Criteria { get; set; }
 
@@ -206,6 +211,8 @@ namespace DevExpress.ExpressApp.Model
         /// <summary>Whether the layout is kept as it is (not generated again).</summary>
         bool FreezeLayout { get; set; }
 
+        /// <summary>The format of the view's caption from its object's members, e.g. "{0:Name}".</summary>
+        string ObjectCaptionFormat { get; set; }
     }
 
     /// <summary>The base classes of the nodes whose interfaces have methods.</summary>
@@ -281,6 +288,18 @@ namespace DevExpress.ExpressApp.Model
                     // An attribute on a method makes the method the rule's condition.
                     rule.Method = typeInfo.Type.GetMethods().FirstOrDefault(m => m.GetCustomAttributes(typeof(AppearanceAttribute), true)
                         .Cast<AppearanceAttribute>().Any(a => a.Id == attribute.Id))?.Name;
+                }
+            }
+
+            foreach (var modelClass in application.BOModel)
+            {
+                for (var baseInfo = modelClass.TypeInfo?.Base; baseInfo != null; baseInfo = baseInfo.Base)
+                {
+                    if (application.BOModel[baseInfo.FullName] is IModelClass baseClass)
+                    {
+                        ((ModelNode)modelClass).SetValue<IModelClass>("BaseClass", baseClass);
+                        break;
+                    }
                 }
             }
 

@@ -3,6 +3,7 @@
 // by ModelNodeFactory: properties read and write the node's values.
 using System;
 using DevExpress.ExpressApp.DC;
+using DevExpress.ExpressApp.Layout;
 
 namespace DevExpress.ExpressApp.Model
 {
@@ -38,9 +39,8 @@ namespace DevExpress.ExpressApp.Model
         IModelActions Actions { get; }
     }
 
-    public interface IModelViewLayoutElement : IModelNode
+    public interface IModelViewLayoutElement : IModelLayoutElement
     {
-        string Id { get; set; }
     }
 
     public interface IModelLayoutElementWithCaption : IModelViewLayoutElement
@@ -50,28 +50,22 @@ namespace DevExpress.ExpressApp.Model
         bool ShowCaption { get; set; }
     }
 
-    public interface IModelLayoutGroup : IModelLayoutElementWithCaption, IModelList<IModelViewLayoutElement>
+    public interface IModelLayoutGroup : IModelLayoutElementWithCaption, IModelList<IModelViewLayoutElement>, IModelLayoutElementSizing, IModelLayoutCaptionOptions, IModelLayoutGroupOptions
     {
         FlowDirection Direction { get; set; }
     }
 
-    public interface IModelTabbedGroup : IModelViewLayoutElement, IModelList<IModelLayoutGroup>
+    public interface IModelTabbedGroup : IModelLayoutElementWithCaption, IModelList<IModelLayoutGroup>, IModelLayoutCaptionOptions, IModelTabbedGroupOptions
     {
     }
 
-    public interface IModelLayoutViewItem : IModelLayoutElementWithCaption
+    public interface IModelLayoutViewItem : IModelLayoutElementWithCaption, IModelLayoutElementSizing, IModelLayoutCaptionOptions
     {
         IModelViewItem ViewItem { get; set; }
     }
 
     public interface IModelViewLayout : IModelNode, IModelList<IModelViewLayoutElement>
     {
-    }
-
-    public enum FlowDirection
-    {
-        Horizontal,
-        Vertical
     }
 
     public interface IModelLocalizationItem : IModelNode
@@ -104,14 +98,14 @@ namespace DevExpress.ExpressApp.Model
         IModelMember ModelMember { get; set; }
     }
 
-    public interface IModelMemberViewItem : IModelViewItem, IModelCommonMemberViewItem
+    public interface IModelMemberViewItem : IModelViewItem, IModelCommonMemberViewItem, IModelMemberViewItemFormat
     {
         new string Caption { get; set; }
 
         IModelView View { get; set; }
     }
 
-    public interface IModelPropertyEditor : IModelMemberViewItem
+    public interface IModelPropertyEditor : IModelMemberViewItem, IModelPropertyEditorOptions
     {
         /// <summary>The views of the application, the choices of the editor's nested view.</summary>
         IModelViews Views { get; }

@@ -63,7 +63,7 @@ namespace DevExpress.ExpressApp.Model
     }
 
     /// <summary>A static text item of a detail view.</summary>
-    public interface IModelStaticText : IModelViewItem
+    public interface IModelStaticText : IModelViewItem, IModelStaticTextAlignment
     {
         string Text { get; set; }
     }

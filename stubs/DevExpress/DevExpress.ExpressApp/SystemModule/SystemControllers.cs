@@ -87,11 +87,19 @@ namespace DevExpress.ExpressApp.SystemModule
             Close();
         }
 
+        /// <summary>Raised before the dialog closes; a handler cancels to keep it open.</summary>
+        public event EventHandler<System.ComponentModel.CancelEventArgs> ViewQueryCanClose;
+
         private void Close()
         {
             if (CanCloseWindow)
             {
-                ViewClosed?.Invoke(this, EventArgs.Empty);
+                var args = new System.ComponentModel.CancelEventArgs();
+                ViewQueryCanClose?.Invoke(this, args);
+                if (!args.Cancel)
+                {
+                    ViewClosed?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
     }
@@ -300,7 +308,7 @@ namespace DevExpress.ExpressApp.SystemModule
         public ListViewProcessCurrentObjectController()
         {
             ProcessCurrentObjectAction = new SimpleAction(this, "ListViewShowObject", "ListView") { SelectionDependencyType = SelectionDependencyType.RequireSingleObject };
-            ProcessCurrentObjectAction.Execute += (sender, e) => Process(e);
+            ProcessCurrentObjectAction.Execute += (sender, e) => ProcessCurrentObject(e);
         }
 
         public SimpleAction ProcessCurrentObjectAction { get; }
@@ -309,7 +317,7 @@ namespace DevExpress.ExpressApp.SystemModule
 
         public event EventHandler<HandledEventArgs> CustomHandleProcessSelectedItem;
 
-        private void Process(SimpleActionExecuteEventArgs args)
+        protected virtual void ProcessCurrentObject(SimpleActionExecuteEventArgs args)
         {
             var handle = new HandledEventArgs();
             CustomHandleProcessSelectedItem?.Invoke(this, handle);
@@ -505,15 +513,44 @@ namespace DevExpress.ExpressApp.SystemModule
             TargetViewNesting = Nesting.Nested;
             LinkAction = new PopupWindowShowAction(this, "Link", PredefinedCategory.Edit);
             UnlinkAction = new SimpleAction(this, "Unlink", PredefinedCategory.Edit) { SelectionDependencyType = SelectionDependencyType.RequireMultipleObjects };
-            UnlinkAction.Execute += (sender, e) => Unlink(e.SelectedObjects);
+            LinkAction.CustomizePopupWindowParams += (sender, e) => e.View = CreateLinkView();
+            LinkAction.Execute += (sender, e) => LinkObjects(e.PopupWindowViewSelectedObjects);
+            UnlinkAction.Execute += (sender, e) => UnlinkObjects(e.SelectedObjects);
         }
 
         public PopupWindowShowAction LinkAction { get; }
 
         public SimpleAction UnlinkAction { get; }
 
+        /// <summary>The master object whose collection the nested list shows.</summary>
+        protected object MasterObject => (View?.CollectionSource as PropertyCollectionSource)?.MasterObject;
+
+        /// <summary>The list view the objects to link are chosen from: all objects of the list's type.</summary>
+        protected virtual View CreateLinkView()
+        {
+            var type = View?.ObjectTypeInfo?.Type;
+            return type == null || Application == null ? null : Application.CreateListView(Application.CreateObjectSpace(type), type, false);
+        }
+
+        /// <summary>Adds the objects (in the list's object space) to the master object's collection.</summary>
+        protected virtual void LinkObjects(System.Collections.IList objects)
+        {
+            if (View?.CollectionSource is PropertyCollectionSource source && source.MasterObject != null
+                && source.MemberInfo?.GetValue(source.MasterObject) is System.Collections.IList collection)
+            {
+                foreach (var obj in objects.Cast<object>().ToList())
+                {
+                    var own = View.ObjectSpace.GetObject(obj);
+                    if (!collection.Contains(own))
+                        collection.Add(own);
+                }
+
+                source.ResetCollection();
+            }
+        }
+
         /// <summary>Removes the objects from the master object's collection.</summary>
-        protected virtual void Unlink(System.Collections.IList objects)
+        protected virtual void UnlinkObjects(System.Collections.IList objects)
         {
             if (View?.CollectionSource is PropertyCollectionSource source && source.MasterObject != null
                 && source.MemberInfo?.GetValue(source.MasterObject) is System.Collections.IList collection)

@@ -19,7 +19,7 @@ namespace DevExpress.ExpressApp.Utils
         }
     }
 
-    public static class CaptionHelper
+    public static partial class CaptionHelper
     {
         public static string GetMemberCaption(IMemberInfo memberInfo)
         {

@@ -51,7 +51,8 @@ namespace DevExpress.XtraScheduler
 
     public enum AppointmentType
     {
-        Normal
+        Normal,
+        Pattern
     }
 
     /// <summary>A recurrence rule.</summary>

@@ -1,6 +1,5 @@
 using DevExpress.Utils.Drawing;
 using DevExpress.XtraGrid.Drawing;
-using DevExpress.XtraGrid.Skins;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid.Drawing;
 using DevExpress.XtraPrinting;

@@ -1,8 +1,5 @@
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Skins;
-using DevExpress.XtraGrid.UI;
-using DevExpress.XtraGrid.Views.BaseEx.ViewInfo;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 

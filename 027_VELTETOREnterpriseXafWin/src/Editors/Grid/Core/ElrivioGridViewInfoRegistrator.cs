@@ -1,7 +1,6 @@
 using DevExpress.LookAndFeel;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Registrator;
-using DevExpress.XtraGrid.Skins;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Base.Handler;
 using DevExpress.XtraGrid.Views.Grid;

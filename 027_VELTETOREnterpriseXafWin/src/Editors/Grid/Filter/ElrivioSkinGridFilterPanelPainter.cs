@@ -3,7 +3,6 @@ using DevExpress.Skins;
 using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
 using DevExpress.XtraEditors.Drawing;
-using DevExpress.XtraEditors.Painters;
 using DevExpress.XtraGrid.Drawing;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid.Filter

@@ -131,6 +131,7 @@ namespace DevExpress.Data.Filtering.Helpers
                 case FunctionOperatorType.GetDayOfWeek: Count(type, args, 1); return (int)Date(args[0]).DayOfWeek;
                 case FunctionOperatorType.GetDayOfYear: Count(type, args, 1); return Date(args[0]).DayOfYear;
                 case FunctionOperatorType.GetTimeOfDay: Count(type, args, 1); return Date(args[0]).TimeOfDay;
+                case FunctionOperatorType.GetTime: Count(type, args, 1); return Date(args[0]).TimeOfDay;
                 case FunctionOperatorType.AddTimeSpan: Count(type, args, 2); return Date(args[0]) + (TimeSpan)args[1];
                 case FunctionOperatorType.AddTicks: Count(type, args, 2); return Date(args[0]).AddTicks(Convert.ToInt64(args[1], Inv));
                 case FunctionOperatorType.AddMilliSeconds: Count(type, args, 2); return Date(args[0]).AddMilliseconds(Dbl(args[1]));
