@@ -1,13 +1,25 @@
+using DevExpress.Data.Filtering;
 using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Win;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.BusinessModelling.Security;
+using VELTETOR.Enterprise.DMS.Cache;
+using VELTETOR.Enterprise.ErrorReporter;
 using VELTETOR.Enterprise.IO.UriProtocol;
+using VELTETOR.Enterprise.Persistent.Impl;
+using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling.UI;
+using VELTETOR.Enterprise.Persistent.Impl.DBUpdater;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xaf.Code.ContextHelp;
 using VELTETOR.Enterprise.Xaf.Code.Globalization;
 using VELTETOR.Enterprise.Xaf.Modules;
+using VELTETOR.Enterprise.Xaf.Win.Actions;
+using VELTETOR.Enterprise.Xaf.Win.Editors.Tree;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
+using VELTETOR.Utils.Logging;
 using Microsoft.Extensions.Logging;
 
 namespace VELTETOR.Enterprise.Xaf.Win;
@@ -20,6 +32,19 @@ namespace VELTETOR.Enterprise.Xaf.Win;
 public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
 {
     private ApplicationUri? _applicationUriOnStartUp;
+    private XafTreeConfiguration? _xafTreeConfiguration;
+
+    /// <summary>
+    /// The action access rules are read from the database each time a user logs on.
+    /// </summary>
+    public BaseWinApplication()
+    {
+        LoggedOn += (sender, e) =>
+        {
+            using IElrivioObjectSpace objectSpace = this.CreateElrivioObjectSpace();
+            ReloadActionRules(objectSpace);
+        };
+    }
 
     /// <inheritdoc />
     public ILogger Logger { get; } = ElrivioLogger.Get(typeof(BaseWinApplication));
@@ -29,6 +54,46 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
 
     /// <inheritdoc />
     public IContextHelpManager? ContextHelpManager { get; set; }
+
+    /// <summary>
+    /// The local cache of the documents opened from the DMS.
+    /// </summary>
+    public DocumentMetadataCache DocumentMetadataCache { get; } = new DocumentMetadataCache();
+
+    /// <summary>
+    /// The tree settings of the hierarchical types, made once by <see cref="CreateXafTreeConfiguration"/>.
+    /// </summary>
+    public XafTreeConfiguration XafTreeConfiguration => _xafTreeConfiguration ??= CreateXafTreeConfiguration();
+
+    /// <summary>
+    /// The enabled action access rules by action id, each rule with its criteria and message.
+    /// </summary>
+    public Dictionary<string, List<ActionRule>> ActionRules { get; } = new Dictionary<string, List<ActionRule>>();
+
+    /// <summary>
+    /// The non-persistent wizard shown on the first start; it is made with a constructor taking the session.
+    /// </summary>
+    public Type XafStartupWizardType { get; set; } = typeof(ElrivioStartupWizard);
+
+    /// <summary>
+    /// Changes the exception reporter's configuration before it is loaded.
+    /// </summary>
+    public Action<IExceptionReporterConfiguration>? CustomizeExceptionReporterConfigurationBeforeLoad { get; set; }
+
+    /// <summary>
+    /// Changes the exception reporter's configuration after it is loaded.
+    /// </summary>
+    public Action<IExceptionReporterConfiguration>? CustomizeExceptionReporterConfigurationAfterLoad { get; set; }
+
+    /// <summary>
+    /// Whether the finalizing of the application generates the application model cache too.
+    /// </summary>
+    public bool ForceModelCacheCreation { get; set; }
+
+    /// <summary>
+    /// The directory of the application the finalizing writes its files for; null for the running one.
+    /// </summary>
+    public string? CustomModuleDirectory { get; set; }
 
     /// <inheritdoc />
     public ElrivioXafModules ElrivioModules { get; } = new ElrivioXafModules();
@@ -60,6 +125,142 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
         }
 
         Logger.LogDebug($"Application uri {applicationUri} ({applicationUri?.OperationType})");
+    }
+
+    /// <summary>
+    /// The languages the application can be switched to.
+    /// </summary>
+    public IReadOnlyList<ElrivioLanguage> GetSupportedLanguages() => XpoCache.Localization.SupportedLanguages;
+
+    /// <summary>
+    /// Registers the tree settings of the hierarchical types; an override adds its types with
+    /// <see cref="XafTreeConfiguration.FindOrCreateTypeConfiguration{T}"/>.
+    /// </summary>
+    protected virtual XafTreeConfiguration CreateXafTreeConfiguration() => new XafTreeConfiguration();
+
+    /// <summary>
+    /// Lets an application change the recurrence dialog before it is shown for a member of an object.
+    /// </summary>
+    public virtual void CustomizeRecurrenceInfoDialog(ElrivioRecurrenceInfoDialog dialog, object currentObject, ElrivioMemberInfo memberInfo)
+    {
+    }
+
+    /// <summary>
+    /// Reads the enabled action access rules again and keeps them by the ids of the actions they name.
+    /// </summary>
+    public void ReloadActionRules(IElrivioObjectSpace objectSpace)
+    {
+        ActionRules.Clear();
+        foreach (XafActionAccessRule accessRule in objectSpace.Query<XafActionAccessRule>().Where(x => x.IsEnabled).ToList())
+        {
+            var rule = new ActionRule
+            {
+                Id = accessRule.Id,
+                Criteria = accessRule.Criteria,
+                Message = accessRule.Message,
+                TargetObjectType = accessRule.TargetObjectType
+            };
+            foreach (string actionId in ObjectInStringCollection.ParseObjetIdsFromStorageValue(accessRule.Actions))
+            {
+                if (!ActionRules.TryGetValue(actionId, out List<ActionRule> rules))
+                {
+                    rules = new List<ActionRule>();
+                    ActionRules[actionId] = rules;
+                }
+
+                rules.Add(rule);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Opens an object in its detail view. A window already showing it is brought to the front; with
+    /// <paramref name="forceNestedObjectSpace"/> the view works in a nested object space of
+    /// <paramref name="objectSpace"/> and is modal, otherwise in an object space of its own.
+    /// </summary>
+    public virtual void OpenRelatedObject(IElrivioObjectSpace objectSpace, object obj, bool forceNestedObjectSpace, Frame? sourceFrame)
+    {
+        string detailViewId = FindDetailViewId(obj.GetType());
+        if (!forceNestedObjectSpace && obj is IGuidIdentifiedObject guidObject)
+        {
+            WinWindow? window = this.FindWindowByViewIdAndObjectGuid(guidObject.Guid, detailViewId);
+            if (window?.Form != null)
+            {
+                window.Form.Activate();
+                return;
+            }
+        }
+
+        IObjectSpace viewObjectSpace = forceNestedObjectSpace ? objectSpace.CreateNestedObjectSpace() : CreateObjectSpace(obj.GetType());
+        DetailView view = CreateDetailView(viewObjectSpace, detailViewId, true, viewObjectSpace.GetObject(obj));
+        var parameters = new ShowViewParameters(view)
+        {
+            TargetWindow = forceNestedObjectSpace ? TargetWindow.NewModalWindow : TargetWindow.NewWindow
+        };
+        ShowViewStrategy.ShowView(parameters, new ShowViewSource(sourceFrame ?? MainWindow, null));
+    }
+
+    /// <summary>
+    /// Opens the view of the model with the id: a detail view shows the object with the Guid
+    /// <paramref name="objectId"/> (a new object for <see cref="Guid.Empty"/>), a list view all objects.
+    /// A window already showing it is brought to the front and its view returned.
+    /// </summary>
+    public virtual View OpenView(string viewId, Guid objectId)
+    {
+        var modelView = Model.Views[viewId] as IModelObjectView
+                        ?? throw new ArgumentException($"View '{viewId}' was not found in the application model.", nameof(viewId));
+        Type objectType = modelView.ModelClass.TypeInfo.Type;
+
+        WinWindow? window = modelView is IModelDetailView && objectId != Guid.Empty
+            ? this.FindWindowByViewIdAndObjectGuid(objectId, viewId)
+            : modelView is IModelListView ? this.FindWindowByViewId(viewId) : null;
+        if (window?.Form != null)
+        {
+            window.Form.Activate();
+            return window.View;
+        }
+
+        IObjectSpace objectSpace = CreateObjectSpace(objectType);
+        View view;
+        if (modelView is IModelListView)
+        {
+            view = CreateListView(viewId, CreateCollectionSource(objectSpace, objectType, viewId), true);
+        }
+        else
+        {
+            object obj = objectId == Guid.Empty
+                ? objectSpace.CreateObject(objectType)
+                : objectSpace.FindObject(objectType, new BinaryOperator(nameof(IGuidIdentifiedObject.Guid), objectId))
+                  ?? throw new InvalidOperationException($"Object '{objectId}' of type '{objectType.Name}' was not found.");
+            view = CreateDetailView(objectSpace, viewId, true, obj);
+        }
+
+        ShowViewStrategy.ShowView(new ShowViewParameters(view) { TargetWindow = TargetWindow.NewWindow }, new ShowViewSource(MainWindow, null));
+        return view;
+    }
+
+    /// <summary>
+    /// Runs the database updater with the given console arguments ("-update", "-quiet") and returns
+    /// its result without ending the process; failures are thrown. With
+    /// <paramref name="withModulesUpdater"/> the modules' updaters bring the schema and data up to
+    /// date; the Win application holds no update scripts, so <paramref name="withScripts"/> adds none.
+    /// With <paramref name="alterModulesTableSchemaWhenDBUpdaterFinishesSuccessfully"/> the ModuleInfo
+    /// table gets the versions of the modules after a run without error.
+    /// </summary>
+    public DBUpdaterExitCode RunDBUpdater(string[] args, bool withModulesUpdater, bool withScripts, bool alterModulesTableSchemaWhenDBUpdaterFinishesSuccessfully)
+    {
+        DBUpdaterExitCode exitCode = withModulesUpdater
+            ? DBUpdaterExtension.RunDBUpdater(this, args, throwExceptionOutside: true, exitOnFinish: false)
+            : DBUpdaterExitCode.UpdateNotNeeded;
+
+        if (alterModulesTableSchemaWhenDBUpdaterFinishesSuccessfully && exitCode != DBUpdaterExitCode.UpdateError)
+        {
+            using IObjectSpace objectSpace = CreateObjectSpace(typeof(ModuleInfo));
+            ModuleInfoHelper.UpdateModuleInfo(this, objectSpace);
+            objectSpace.CommitChanges();
+        }
+
+        return exitCode;
     }
 
     /// <summary>

@@ -49,9 +49,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.StoredObjects
 
         public StoredObjectControllerHandler(SingleChoiceAction storedAction, ElrivioViewController viewController, ListView listView)
         {
-            Utils.ElrivioArgumentException.ThrowIfNull(storedAction, nameof(storedAction));
-            Utils.ElrivioArgumentException.ThrowIfNull(listView, nameof(listView));
-            Utils.ElrivioArgumentException.ThrowIfNull(viewController, nameof(viewController));
+            ElrivioArgumentException.ThrowIfNull(storedAction, nameof(storedAction));
+            ElrivioArgumentException.ThrowIfNull(listView, nameof(listView));
+            ElrivioArgumentException.ThrowIfNull(viewController, nameof(viewController));
 
             StoredXafAction = storedAction;
             ViewController = viewController;
@@ -141,7 +141,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.StoredObjects
             // cannot tell which case occurred.
             if (storedView == null)
             {
-                throw Utils.Exceptions.ResponsibleActorException.User(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Modules_General_Win_Controllers_StoredObjects_StoredObjectControllerHandler_ThrowExceptionIfCantApplyStoredObject_No_Permissions, null, 1001);
+                throw VELTETOR.Utils.Exceptions.ResponsibleActorException.User(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Modules_General_Win_Controllers_StoredObjects_StoredObjectControllerHandler_ThrowExceptionIfCantApplyStoredObject_No_Permissions, null, 1001);
             }
 
             return storedView;

@@ -67,7 +67,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controls.Reporting
         /// </summary>
         public void Initialize(DevExpress.ExpressApp.XafApplication application, bool isSubReportOpen)
         {
-            Utils.ElrivioArgumentException.ThrowIfNull(application, nameof(application));
+            ElrivioArgumentException.ThrowIfNull(application, nameof(application));
 
             XafApplication = application;
             IsSubReport = isSubReportOpen;
