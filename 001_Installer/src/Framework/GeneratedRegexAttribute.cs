@@ -25,6 +25,14 @@ namespace System.Text.RegularExpressions
             Options = options;
         }
 
+        public GeneratedRegexAttribute(string pattern, RegexOptions options, string cultureName)
+            : this(pattern, options)
+        {
+            CultureName = cultureName;
+        }
+
+        public string CultureName { get; }
+
         public string Pattern { get; }
 
         public RegexOptions Options { get; }
