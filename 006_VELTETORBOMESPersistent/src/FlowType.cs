@@ -9,6 +9,8 @@ public enum FlowType : byte
     Push = 1,
     Pull = 2,
     /// <summary>Spelling used by the diagram designer.</summary>
+    PULL = Pull,
+    /// <summary>Spelling used by the diagram designer.</summary>
     PUSH = Push,
     /// <summary>Outputs that values can be pushed to.</summary>
     Pushable = Push,

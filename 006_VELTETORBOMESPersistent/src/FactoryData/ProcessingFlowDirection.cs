@@ -5,5 +5,11 @@ namespace VELTETOR.BOMES.Persistent.FactoryData;
 public enum ProcessingFlowDirection
 {
     Output,
-    Input
+    Input,
+    /// <summary>Designer: the existing node feeds the new one.</summary>
+    Conveyor2People = Output,
+    /// <summary>Designer: the new node feeds the existing one.</summary>
+    People2Conveyor = Input,
+    /// <summary>Designer connector: the source node feeds the node attached to it.</summary>
+    New = Output,
 }

@@ -1182,6 +1182,29 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
         }
 
         /// <summary>
+        /// Add when none of the new columns is in the list yet (by custom property key or by caption); otherwise the user
+        /// chooses: Yes replaces the existing columns, No adds new ones beside them, Cancel leaves the list unchanged.
+        /// </summary>
+        private AddCustomColumnActionMode GetColumnActionMode(Dictionary<Int32, IModelUnboundColumn[]> columnsByCustomPropertyKey, Dictionary<String, IModelUnboundColumn[]> columnsByCaption, IEnumerable<(String Name, Int32? Id)> newColumns)
+        {
+            var existing = newColumns
+                .Where(x => (x.Id.HasValue && columnsByCustomPropertyKey.ContainsKey(x.Id.Value)) || (x.Name != null && columnsByCaption.ContainsKey(x.Name)))
+                .Select(x => x.Name)
+                .ToArray();
+            if (existing.Length == 0)
+            {
+                return AddCustomColumnActionMode.Add;
+            }
+            var text = String.Format(LocalizationResource.TheListAlreadyHasTheColumns0ReplaceThem, String.Join(", ", existing));
+            return Application.ShowQuestion(text, LocalizationResource.Columns, VELTETOR.Enterprise.UI.Dialogs.MessageDialogButtons.YesNoCancel) switch
+            {
+                VELTETOR.Enterprise.UI.Dialogs.GeneralDialogResult.Yes => AddCustomColumnActionMode.Replace,
+                VELTETOR.Enterprise.UI.Dialogs.GeneralDialogResult.No => AddCustomColumnActionMode.Add,
+                _ => AddCustomColumnActionMode.Cancel
+            };
+        }
+
+        /// <summary>
         /// The grid layout is saved to the model first. Columns are edited under the empty aspect,
         /// which is restored in finally.
         /// </summary>

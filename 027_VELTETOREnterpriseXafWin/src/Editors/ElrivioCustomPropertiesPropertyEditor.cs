@@ -26,6 +26,7 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Windows.Forms;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Editors
 {

@@ -288,7 +288,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
         private object GetNoneValue()
         {
             // Nullability is read once and cached, and a missing model counts as not nullable.
-            if ((IsNullableCached ??= this.Model?.ModelMember?.MemberInfo?.MemberType.IsNullable() ?? false).Value)
+            if ((IsNullableCached ??= this.Model?.ModelMember?.MemberInfo?.MemberType.IsNullable() ?? false))
             {
                 return null;
             }

@@ -5,6 +5,7 @@ using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using DevExpress.Data.Filtering;
 using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
+using System.Windows.Forms;
 using DevExpress.Data.Linq;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Editors;

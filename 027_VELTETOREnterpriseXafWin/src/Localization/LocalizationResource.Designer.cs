@@ -243,6 +243,24 @@ namespace VELTETOR.Enterprise.Xaf.Win.Localization {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to The file {0} holds no object of this type..
+        /// </summary>
+        internal static string TheFile0HoldsNoObjectOfThisType {
+            get {
+                return ResourceManager.GetString("TheFile0HoldsNoObjectOfThisType", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The list already has the columns {0}. Replace them (Yes), add new columns beside them (No) or cancel?.
+        /// </summary>
+        internal static string TheListAlreadyHasTheColumns0ReplaceThem {
+            get {
+                return ResourceManager.GetString("TheListAlreadyHasTheColumns0ReplaceThem", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Copy the view id to your clipboard.
         /// </summary>
         internal static string CopyTheViewIDToYourClipboard {

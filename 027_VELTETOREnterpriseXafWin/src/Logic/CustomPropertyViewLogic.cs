@@ -77,7 +77,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
             // Only ClassProperties filters the list here. For other sources, any criteria set
             // earlier stay as they are.
             if (IsListView(out var listView)
-                && (dialog.Source == AddCustomColumnSource.ClassProperties))
+                && (dialog.Source == CustomColumnSource.CustomSchema))
             {
                 BusinessModelType[]? parents = null;
                 var criteria = (CriteriaOperator?)null;

@@ -51,7 +51,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic;
                             }
                         }
                         if(!isHidden.HasValue) {
-                            if(View.Model is IModelViewHideViewToolBarSettings model) {
+                            if(View.Model is IModelViewHideViewToolBar model) {
                                 isHidden = model.HideToolBar;
                             }
                         }

@@ -302,7 +302,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
                 {
                     // The 1–20 limit applies only to the ClassProperties source. Other sources are
                     // accepted with any selection.
-                    if (dialog.Source != AddCustomColumnSource.ClassProperties)
+                    if (dialog.Source != CustomColumnSource.CustomSchema)
                     {
                         DialogController.AcceptAction.Enabled.RemoveItem(EMPTY);
                         DialogController.AcceptAction.Enabled.RemoveItem(INVALID_COUNT);

@@ -298,7 +298,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
 
         void LabelControl_HyperlinkClick(object sender, HyperlinkClickEventArgs e)
         {
-            IELVACEnterpriseXafApplication XafApplication = Application.ToElrivioXafApplication();
+            IElrivioXafApplication XafApplication = Application.ToElrivioXafApplication();
 
             XafApplication.HandleApplicationUri(e.Link);
         }
@@ -573,7 +573,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
             // selected.
             if (ViewHolder.TypeInfo.HasBaseObjectLockingInterface && View.SelectedObjects != null && View.SelectedObjects.Count > 0)
             {
-                SelectableObjects selecableObjects = View.GetSelectedObjects();
+                List<object> selecableObjects = View.GetSelectedObjects();
 
                 // Only the first selected object is examined. Locks on the other selected objects
                 // produce no alert.

@@ -180,16 +180,30 @@ namespace DevExpress.ExpressApp.Win.Editors
         protected virtual bool IsSuitableType(Type type) => true;
     }
 
-    public class ObjectPropertyEditor : DXPropertyEditor
+    public class ObjectPropertyEditor : DXPropertyEditor, DevExpress.ExpressApp.Editors.IComplexViewItem
     {
         public ObjectPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+
+        /// <summary>The object editor needs nothing of the object space or application: it shows the value it is bound to.</summary>
+        public void Setup(IObjectSpace objectSpace, XafApplication application) { }
         public new ObjectEdit Control => (ObjectEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemObjectEdit();
     }
 
-    public class LookupPropertyEditor : DXPropertyEditor
+    public class LookupPropertyEditor : DXPropertyEditor, DevExpress.ExpressApp.Editors.IComplexViewItem
     {
+        IObjectSpace lookupObjectSpace;
         public LookupPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
+
+        /// <summary>Keeps the object space the lookup lists the objects of the edited reference's type from.</summary>
+        public void Setup(IObjectSpace objectSpace, XafApplication application) => lookupObjectSpace = objectSpace;
+
+        protected override void SetupRepositoryItem(RepositoryItem item)
+        {
+            base.SetupRepositoryItem(item);
+            if (item is RepositoryItemLookupEdit lookup && lookupObjectSpace != null && MemberInfo?.MemberType != null)
+                lookup.DataSource = lookupObjectSpace.GetObjects(MemberInfo.MemberType, null);
+        }
         public new LookupEdit Control => (LookupEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookupEdit();
 

@@ -21,10 +21,24 @@ namespace DevExpress.ExpressApp.Win.Editors
         public XafGridView(GridControl grid) { GridControl = grid; }
     }
 
+    /// <summary>The grid view whose columns stand in bands; the stand-in shows the columns without band headers.</summary>
+    public class XafBandedGridView : GridView { }
+
     /// <summary>A list editor that shows its columns in a grid-like control.</summary>
-    public abstract class WinColumnsListEditor : ColumnsListEditor
+    public abstract class WinColumnsListEditor : ColumnsListEditor, IComplexListEditor
     {
         protected WinColumnsListEditor(IModelListView model) : base(model) { }
+
+        /// <summary>The collection the list view shows and the application it runs in, given by Setup.</summary>
+        public CollectionSourceBase CollectionSource { get; private set; }
+        public WinApplication Application { get; private set; }
+        public ITypeInfo ObjectTypeInfo => CollectionSource?.ObjectTypeInfo;
+
+        public virtual void Setup(CollectionSourceBase collectionSource, XafApplication application)
+        {
+            CollectionSource = collectionSource;
+            Application = application as WinApplication;
+        }
         public GridControl Grid { get; private set; }
         public ColumnView GridView => Grid?.MainView as ColumnView;
 

@@ -39,6 +39,18 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 
     public interface IModelOptionsRibbon : IModelNode { }
 
+    /// <summary>The settings a WinForms window template keeps in the model: its form state and its navigation panel.</summary>
+    public interface IModelTemplateWin : IModelTemplate, DevExpress.ExpressApp.Win.Core.IModelFormState
+    {
+        IModelNavBarCustomization NavBarCustomization { get; }
+    }
+
+    /// <summary>The navigation panel's settings; a width of 0 is not set yet.</summary>
+    public interface IModelNavBarCustomization : IModelNode
+    {
+        int Width { get; set; }
+    }
+
     public class WinModificationsController : ModificationsController { }
 
     public class WinNewObjectViewController : NewObjectViewController
@@ -47,6 +59,37 @@ namespace DevExpress.ExpressApp.Win.SystemModule
     }
 
     public class WinExportController : ExportController { }
+
+    /// <summary>Exports the list view of an export controller through the spreadsheet exporter: a header row with
+    /// the captions of the visible columns, then a row per object of the list view's collection.</summary>
+    public class GridListViewControllerExporter
+    {
+        readonly ExportController controller;
+        public GridListViewControllerExporter(ExportController controller) { this.controller = controller; }
+
+        public void ExportToXlsx(System.IO.Stream stream) => Export(stream, DevExpress.Export.Xl.XlDocumentFormat.Xlsx);
+
+        public void ExportToXls(System.IO.Stream stream) => Export(stream, DevExpress.Export.Xl.XlDocumentFormat.Xls);
+
+        void Export(System.IO.Stream stream, DevExpress.Export.Xl.XlDocumentFormat format)
+        {
+            var listView = controller.View as ListView ?? throw new InvalidOperationException("The export controller shows no list view.");
+            var columns = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(
+                System.Linq.Enumerable.Where(listView.Model.Columns, c => c.Index == null || c.Index >= 0), c => c.Index ?? 0));
+            var members = columns.ConvertAll(c => listView.ObjectTypeInfo?.FindMember(c.PropertyName));
+            using (var document = DevExpress.Export.Xl.XlExport.CreateExporter(format).CreateDocument(stream))
+            using (var sheet = document.CreateSheet())
+            {
+                using (var header = sheet.CreateRow())
+                    foreach (var column in columns)
+                        using (var cell = header.CreateCell()) cell.Value = column.Caption ?? column.PropertyName;
+                foreach (var obj in (System.Collections.IEnumerable)listView.CollectionSource.List ?? new object[0])
+                    using (var row = sheet.CreateRow())
+                        foreach (var member in members)
+                            using (var cell = row.CreateCell()) cell.Value = DevExpress.Export.Xl.XlVariantValue.FromObject(member?.GetValue(obj));
+            }
+        }
+    }
 
     /// <summary>Prints the current view; the actions are created here and executed by the application's printing.</summary>
     public class PrintingController : ViewController

@@ -142,7 +142,7 @@ namespace DevExpress.ExpressApp.Win.Templates
         public TemplatesHelper(IModelTemplate templateInfo) { TemplateInfo = templateInfo; }
         public IModelTemplate TemplateInfo { get; }
         public DevExpress.ExpressApp.Win.Core.IModelFormState GetFormStateNode() => TemplateInfo as DevExpress.ExpressApp.Win.Core.IModelFormState;
-        public IModelNode GetNavBarCustomizationNode() => TemplateInfo;
+        public IModelNode GetNavBarCustomizationNode() => (TemplateInfo as DevExpress.ExpressApp.Win.SystemModule.IModelTemplateWin)?.NavBarCustomization ?? (IModelNode)TemplateInfo;
         public void SetRibbonSettings(RibbonControl ribbon) { }
     }
 }
@@ -200,7 +200,8 @@ namespace DevExpress.ExpressApp.Win.Templates.Ribbon
     public class XafRibbonControlV2 : RibbonControl
     {
         public List<IActionControlContainer> ActionContainers { get; } = new List<IActionControlContainer>();
-        public IEnumerable<IActionControl> ActionControls => ActionContainers.SelectMany(c => c is DevExpress.ExpressApp.Win.Templates.Bars.ActionControls.BarLinkActionControlContainer b ? b.ActionControls : c is DevExpress.ExpressApp.Win.Templates.Ribbon.ActionControls.RibbonGroupActionControlContainer r ? r.ActionControls : new List<IActionControl>());
+        /// <summary>The action controls placed on the ribbon outside its containers (a skin selector, say).</summary>
+        public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
     }
 
     public class DetailRibbonForm : DevExpress.ExpressApp.Win.Templates.XafFormTemplate
@@ -266,7 +267,6 @@ namespace DevExpress.ExpressApp.Win.Templates.Navigation
 
     public class XafNavBarControl : DevExpress.XtraNavBar.NavBarControl
     {
-        public event EventHandler ActiveGroupChanged;
         public NavBarNavigationControl ActionControl { get; set; }
     }
 

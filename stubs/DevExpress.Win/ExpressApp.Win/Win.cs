@@ -20,19 +20,69 @@ namespace DevExpress.ExpressApp.Win
 
     /// <summary>The WinForms XAF application: shows its windows through a show-view strategy and reports unhandled
     /// exceptions through CustomHandleException.</summary>
-    public abstract class WinApplication : XafApplication
+    public abstract class WinApplication : XafApplication, ISupportSplashScreen
     {
         protected WinApplication() { ShowViewStrategy = new ShowInMultipleWindowsStrategy(this); }
 
         protected override DevExpress.ExpressApp.Layout.LayoutManager CreateLayoutManager(bool simple) => new DevExpress.ExpressApp.Win.Layout.WinLayoutManager();
 
         public ISplash SplashScreen { get; set; }
-        public WinShowViewStrategyBase ShowViewStrategy { get; set; }
+        public new WinShowViewStrategyBase ShowViewStrategy { get => base.ShowViewStrategy as WinShowViewStrategyBase; set => base.ShowViewStrategy = value; }
         public bool LinkNewObjectToParentImmediately { get; set; }
 
-        /// <summary>Runs the application's message loop on its main window's form.</summary>
+        /// <summary>Creates the templates (forms and controls) the windows and frames are shown in.</summary>
+        public IFrameTemplateFactory FrameTemplateFactory { get; set; } = new DevExpress.ExpressApp.Win.Templates.DefaultLightStyleFrameTemplateFactory();
+
+        /// <summary>The splash shown while the application starts: a plain form with the application's name.</summary>
+        public virtual ISplash CreateSplashScreenCore() => new DevExpress.ExpressApp.Win.Utils.DXSplashScreen(typeof(DevExpress.ExpressApp.Win.Utils.SplashForm));
+
+        public void StartSplash() { if (SplashScreen != null && !SplashScreen.IsStarted) SplashScreen.Start(); }
+
+        public void StopSplash() { if (SplashScreen != null && SplashScreen.IsStarted) SplashScreen.Stop(); }
+
+        void ISupportSplashScreen.RemoveSplash() => StopSplash();
+
+        /// <summary>The stand-in draws with GDI+ only: there is no DirectX renderer to switch on.</summary>
+        public void EnableDirectXAcceleration() { }
+
+        /// <summary>Starts recording the JIT profile under the given name in the application's local data folder, so later starts compile in the background.</summary>
+        public void EnableMulticoreJit(string profileName)
+        {
+            var root = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ApplicationName ?? "XafApplication");
+            System.IO.Directory.CreateDirectory(root);
+            System.Runtime.ProfileOptimization.SetProfileRoot(root);
+            System.Runtime.ProfileOptimization.StartProfile(profileName);
+        }
+
+        /// <summary>Raises LoggingOff; a handler that cancels (where cancelling is allowed) keeps the user logged on.</summary>
+        public override void LogOff()
+        {
+            var args = new LoggingOffEventArgs(Security?.Authentication?.LogonParameters, true);
+            LoggingOff?.Invoke(this, args);
+            if (args.Cancel) return;
+            base.LogOff();
+        }
+
+        /// <summary>Raises ViewShowing before a view is shown in a window.</summary>
+        protected internal void OnViewShowing(Frame targetFrame, View view, Frame sourceFrame) => ViewShowing?.Invoke(this, new ViewShowingEventArgs(targetFrame, view, sourceFrame));
+
+        public event EventHandler<LoggingOffEventArgs> LoggingOff;
+        public event EventHandler<ViewShowingEventArgs> ViewShowing;
+
+        /// <summary>Creates the main window (the modules' controllers, the application window template of the
+        /// FrameTemplateFactory as its form) unless there is one, and runs the message loop on its form.</summary>
         public virtual void Start()
         {
+            if (MainWindow == null)
+            {
+                var main = new WinWindow(this, TemplateContext.ApplicationWindow, CreateControllers(), true);
+                MainWindow = main;
+                var template = FrameTemplateFactory?.CreateTemplate(TemplateContext.ApplicationWindow);
+                main.Template = template;
+                main.Form = template as Form;
+                (template as IWindowTemplate)?.SetCaption(ApplicationName);
+            }
+
             SplashScreen?.Stop();
             if (MainWindow is WinWindow window && window.Form != null) Application.Run(window.Form);
         }
@@ -77,10 +127,8 @@ namespace DevExpress.ExpressApp.Win
     {
         Form form;
         public WinWindow(XafApplication application, TemplateContext context, IEnumerable<Controller> controllers, bool isMain)
-            : base(application, controllers) { Context = context; IsMain = isMain; }
+            : base(application, context, controllers, isMain) { }
 
-        public TemplateContext Context { get; }
-        public bool IsMain { get; }
         public bool IsClosing { get; private set; }
 
         public Form Form
@@ -91,7 +139,7 @@ namespace DevExpress.ExpressApp.Win
                 if (form != null) { form.FormClosing -= OnFormClosing; form.FormClosed -= OnFormClosed; }
                 form = value;
                 if (form != null) { form.FormClosing += OnFormClosing; form.FormClosed += OnFormClosed; }
-                TemplateChanged?.Invoke(this, EventArgs.Empty);
+                if (value is IFrameTemplate template) Template = template;
             }
         }
 
@@ -103,23 +151,68 @@ namespace DevExpress.ExpressApp.Win
             IsClosing = !args.Cancel;
         }
 
-        void OnFormClosed(object sender, FormClosedEventArgs e) => Closed?.Invoke(this, EventArgs.Empty);
+        /// <summary>The form is gone: the window raises Closed and disposes its controllers and view.</summary>
+        void OnFormClosed(object sender, FormClosedEventArgs e) => base.Close();
 
-        public void Close() => form?.Close();
+        /// <summary>Closes the form (its closing can be cancelled); a window without a form closes at once.</summary>
+        public new bool Close()
+        {
+            if (form == null) return base.Close();
+            form.Close();
+            return form.IsDisposed || !form.Visible;
+        }
 
         public event CancelEventHandler Closing;
-        public event EventHandler Closed;
-        public event EventHandler TemplateChanged;
     }
 
-    /// <summary>Decides how views are shown as windows; keeps the windows it opened.</summary>
-    public abstract class WinShowViewStrategyBase
+    /// <summary>Decides how views are shown as windows: each shown view gets a window whose template (from the
+    /// application's FrameTemplateFactory) is a form holding the view's controls.</summary>
+    public abstract class WinShowViewStrategyBase : ShowViewStrategyBase
     {
-        readonly List<WinWindow> windows = new List<WinWindow>();
-        protected WinShowViewStrategyBase(XafApplication application) { Application = application; }
-        public XafApplication Application { get; }
-        public IList<WinWindow> Windows => windows;
-        protected internal void AddWindow(WinWindow window) { windows.Add(window); window.Closed += (s, e) => windows.Remove(window); }
+        protected WinShowViewStrategyBase(XafApplication application) : base(application) { }
+
+        public override void ShowView(ShowViewParameters parameters, ShowViewSource showViewSource)
+        {
+            var view = parameters?.CreatedView;
+            if (view == null) return;
+            var context = parameters.Context == default(TemplateContext) ? TemplateContext.View : parameters.Context;
+            var controllers = parameters.Controllers.ToList();
+            if (parameters.CreateAllControllers)
+                controllers.AddRange(Application.CreateControllers().Where(c => controllers.All(a => a.GetType() != c.GetType())));
+            var window = new WinWindow(Application, context, controllers, false);
+            (Application as WinApplication)?.OnViewShowing(window, view, showViewSource?.SourceFrame);
+            AddWindow(window);
+            foreach (var dialog in window.Controllers.OfType<DevExpress.ExpressApp.SystemModule.DialogController>())
+            {
+                // A dialog closes its window once its accept or cancel action has run (and asked to close).
+                var closing = false;
+                dialog.ViewClosed += (sender, e) => closing = true;
+                void Close(object sender, DevExpress.ExpressApp.Actions.ActionBaseEventArgs e) { if (closing && base.Windows.Contains(window)) window.Close(); }
+                dialog.AcceptAction.ExecuteCompleted += Close;
+                dialog.CancelAction.ExecuteCompleted += Close;
+            }
+
+            // The view first, so that the window's controllers are active when its template arrives.
+            window.SetView(view, showViewSource?.SourceFrame);
+            var template = (Application as WinApplication)?.FrameTemplateFactory?.CreateTemplate(context);
+            window.Template = template;
+            view.CreateControls();
+            template?.SetView(view);
+            if (!(template is Form form)) return;
+            window.Form = form;
+            (template as IWindowTemplate)?.SetCaption(view.Caption);
+            if (parameters.TargetWindow == TargetWindow.NewModalWindow) form.ShowDialog((Application.MainWindow as WinWindow)?.Form);
+            else form.Show();
+        }
+
+        /// <summary>The shown windows that are not closed.</summary>
+        public new IList<WinWindow> Windows => base.Windows.OfType<WinWindow>().ToList();
+
+        /// <summary>The windows that explore data: the main window and the shown windows holding a list view.</summary>
+        public IList<WinWindow> Explorers => Windows.Where(w => w.View is ListView).Prepend(Application.MainWindow as WinWindow).Where(w => w != null).Distinct().ToList();
+
+        /// <summary>Keeps the window among the shown ones until it is closed.</summary>
+        protected internal void AddWindow(WinWindow window) { base.Windows.Add(window); window.Closed += (s, e) => base.Windows.Remove(window); }
     }
 
     public class ShowInMultipleWindowsStrategy : WinShowViewStrategyBase
@@ -136,7 +229,7 @@ namespace DevExpress.ExpressApp.Win
         public WinWindow GetActiveInspector()
         {
             var active = (Application.MainWindow as WinWindow)?.Form?.ActiveMdiChild;
-            return Windows.FirstOrDefault(w => w.Form == active);
+            return Windows.OfType<WinWindow>().FirstOrDefault(w => w.Form == active);
         }
     }
 
@@ -161,6 +254,38 @@ namespace DevExpress.ExpressApp.Win
 
 namespace DevExpress.ExpressApp.Win.Utils
 {
+    /// <summary>A splash that shows a form of the given type (with the application's name) until it is stopped.</summary>
+    public class DXSplashScreen : ISplash
+    {
+        System.Windows.Forms.Form form;
+        public DXSplashScreen(Type splashFormType) { SplashFormType = splashFormType; }
+        public Type SplashFormType { get; }
+        public bool IsStarted => form != null;
+
+        public void Start()
+        {
+            if (form != null) return;
+            form = (System.Windows.Forms.Form)Activator.CreateInstance(SplashFormType);
+            form.Show();
+            form.Update();
+        }
+
+        public void Stop() { form?.Close(); form = null; }
+    }
+
+    /// <summary>The plain splash form: the product name in the middle of a borderless window.</summary>
+    public class SplashForm : System.Windows.Forms.Form
+    {
+        public SplashForm()
+        {
+            FormBorderStyle = FormBorderStyle.None;
+            StartPosition = FormStartPosition.CenterScreen;
+            ShowInTaskbar = false;
+            Size = new System.Drawing.Size(400, 200);
+            Controls.Add(new Label { Text = System.Windows.Forms.Application.ProductName, Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleCenter });
+        }
+    }
+
     public static class ImageOptionsHelper
     {
         /// <summary>Puts the named image of the application's image loader into the options (an SVG image or a bitmap).</summary>

@@ -22,11 +22,18 @@ namespace DevExpress.XtraBars.Alerter
         public void Show(Form owner, AlertInfo info)
         {
             var form = new AlertForm(this, info) { Owner = owner, ShowInTaskbar = false, FormBorderStyle = FormBorderStyle.FixedToolWindow, Text = info.Caption, StartPosition = FormStartPosition.Manual, Size = new System.Drawing.Size(320, 120) };
-            form.Controls.Add(new Label { Dock = DockStyle.Fill, Text = info.Text });
+            var label = new Label { Dock = DockStyle.Fill, Text = info.Text };
+            if (!string.IsNullOrEmpty(info.HotTrackedText))
+            {
+                label.MouseEnter += (s, e) => label.Text = info.HotTrackedText;
+                label.MouseLeave += (s, e) => label.Text = info.Text;
+            }
+            label.Click += (s, e) => { AlertClick?.Invoke(this, new AlertClickEventArgs(info)); if (info.AutoCloseFormOnClick) form.Close(); };
+            form.Controls.Add(label);
             foreach (var button in Buttons) { button.Owner = form; form.Buttons.Add(button); }
             if (owner != null) form.Location = new System.Drawing.Point(owner.Right - form.Width - 10, owner.Bottom - form.Height - 10);
             BeforeFormShow?.Invoke(this, new AlertFormEventArgs(form));
-            form.Click += (s, e) => AlertClick?.Invoke(this, new AlertClickEventArgs(info));
+            form.Click += (s, e) => { AlertClick?.Invoke(this, new AlertClickEventArgs(info)); if (info.AutoCloseFormOnClick) form.Close(); };
             form.FormClosing += (s, e) => FormClosing?.Invoke(this, new AlertFormClosingEventArgs(form));
             var timer = new System.Windows.Forms.Timer { Interval = Math.Max(1, AutoFormDelay) };
             timer.Tick += (s, e) => { timer.Dispose(); if (!form.IsDisposed) form.Close(); };
@@ -45,6 +52,21 @@ namespace DevExpress.XtraBars.Alerter
     public class AlertInfo
     {
         public AlertInfo(string caption, string text) { Caption = caption; Text = text; }
+
+        public AlertInfo(string caption, string text, string hotTrackedText, System.Drawing.Image image, object tag, bool autoCloseFormOnClick)
+            : this(caption, text)
+        {
+            HotTrackedText = hotTrackedText;
+            ImageOptions.Image = image;
+            Tag = tag;
+            AutoCloseFormOnClick = autoCloseFormOnClick;
+        }
+
+        /// <summary>The text shown instead of Text while the pointer is over the alert; empty: Text stays.</summary>
+        public string HotTrackedText { get; set; }
+
+        /// <summary>Whether a click on the alert closes it.</summary>
+        public bool AutoCloseFormOnClick { get; set; }
         public string Caption { get; set; }
         public string Text { get; set; }
         public object Tag { get; set; }

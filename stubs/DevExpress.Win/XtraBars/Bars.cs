@@ -178,7 +178,8 @@ namespace DevExpress.XtraBars
         public BarSubItemLink(BarSubItem item) : base(item) { }
     }
 
-    public class BarItemLinkCollection : System.Collections.ObjectModel.ObservableCollection<BarItemLink>
+    /// <summary>The links of a bar, menu or group; raises CollectionChanged for each link added or removed.</summary>
+    public class BarItemLinkCollection : Collection<BarItemLink>
     {
         public BarItemLink Insert(int index, BarItem item)
         {
@@ -195,6 +196,41 @@ namespace DevExpress.XtraBars
             item.Links.Add(link);
             return link;
         }
+
+        /// <summary>Adds a link of the item that starts a new group when asked.</summary>
+        public BarItemLink Add(BarItem item, bool beginGroup)
+        {
+            var link = Add(item);
+            link.BeginGroup = beginGroup;
+            return link;
+        }
+
+        protected override void InsertItem(int index, BarItemLink item)
+        {
+            base.InsertItem(index, item);
+            CollectionChanged?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Add, item));
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            var item = this[index];
+            base.RemoveItem(index);
+            CollectionChanged?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Remove, item));
+        }
+
+        protected override void SetItem(int index, BarItemLink item)
+        {
+            base.SetItem(index, item);
+            CollectionChanged?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Refresh, item));
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            CollectionChanged?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Refresh, null));
+        }
+
+        public event CollectionChangeEventHandler CollectionChanged;
     }
 
     public class BarLinkCollection : BarItemLinkCollection { }

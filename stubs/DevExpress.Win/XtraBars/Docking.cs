@@ -16,7 +16,7 @@ namespace DevExpress.XtraBars.Docking
         public BarAndDockingController Controller { get; set; }
         public ContainerControl Form { get; set; }
         public Docking2010.DocumentManager DocumentManager { get; set; }
-        public Collection<string> TopZIndexControls { get; } = new StringCollection();
+        public StringCollection TopZIndexControls { get; } = new StringCollection();
         public void BeginInit() { }
         public void EndInit() { }
     }

@@ -14,6 +14,8 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonBarManager Manager { get; }
         public BarItems Items => Manager.Items;
         public RibbonPageCollection Pages { get; } = new RibbonPageCollection();
+        /// <summary>The links shown in the page header, beside the page tabs.</summary>
+        public BarItemLinkCollection PageHeaderItemLinks { get; } = new BarItemLinkCollection();
         public RibbonStatusBar StatusBar { get; set; }
         public object ApplicationButtonDropDownControl { get; set; }
         public bool AutoHideEmptyItems { get; set; }

@@ -8,8 +8,31 @@ namespace DevExpress.XtraNavBar
 {
     public class NavBarControl : Control
     {
+        NavBarGroup activeGroup;
         public NavBarGroupCollection Groups { get; } = new NavBarGroupCollection();
-        public NavBarGroup ActiveGroup { get; set; }
+
+        /// <summary>The open group; setting another raises ActiveGroupChanged.</summary>
+        public NavBarGroup ActiveGroup
+        {
+            get => activeGroup;
+            set { if (activeGroup == value) return; activeGroup = value; ActiveGroupChanged?.Invoke(this, new NavBarGroupEventArgs(value)); }
+        }
+
+        public event NavBarGroupEventHandler ActiveGroupChanged;
+    }
+
+    public delegate void NavBarGroupEventHandler(object sender, NavBarGroupEventArgs e);
+
+    /// <summary>The control the nav bar adds for a group's container; the container is its first child.</summary>
+    public class NavBarGroupControlContainerWrapper : ContainerControl
+    {
+        public NavBarGroupControlContainerWrapper(NavBarGroupControlContainer controlContainer)
+        {
+            ControlContainer = controlContainer;
+            if (controlContainer != null) { controlContainer.Dock = DockStyle.Fill; Controls.Add(controlContainer); }
+        }
+
+        public NavBarGroupControlContainer ControlContainer { get; }
     }
 
     public class NavBarGroup : Component

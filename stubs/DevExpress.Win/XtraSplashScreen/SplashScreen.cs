@@ -31,6 +31,11 @@ namespace DevExpress.XtraSplashScreen
             return Default = new SplashScreenManager(form);
         }
 
+        /// <summary>Shows the wait form as the five-argument overload does; the stand-in has no second thread to
+        /// delay the form on, so it shows at once whatever the delay.</summary>
+        public static SplashScreenManager ShowForm(Form parentForm, Type waitFormType, bool useFadeIn, bool useFadeOut, bool throwExceptionIfAlreadyOpened, int pendingTimeout)
+            => ShowForm(parentForm, waitFormType, useFadeIn, useFadeOut, throwExceptionIfAlreadyOpened);
+
         public static void CloseForm(bool throwExceptionIfAlreadyClosed)
         {
             if (Default == null) { if (throwExceptionIfAlreadyClosed) throw new InvalidOperationException("No wait form is shown."); return; }

@@ -768,7 +768,7 @@ public class DetailViewDesigner : XafViewDesigner
             case nameof(ICommentsSupported.HasComments):
                 return 10;
 
-            case nameof(IDocumentLinksSupported.HasDocuments):
+            case nameof(IDocumentsSupported.HasDocuments):
                 return 15;
 
             case nameof(INamedObject.Name):

@@ -21,7 +21,7 @@ internal static class DashboardHelper
             return false;
         }
 
-        return currentUser.AccountType >= AccountType.Admin
+        return currentUser.AccountType >= VELTETOR.Enterprise.BusinessModelling.SecurityAccountType.Admin
             || currentUser.HasRole("DASHBOARD_MANAGER");
     }
 }

@@ -133,7 +133,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.StoredObjects
             // Accounts at Admin level or higher skip the visibility filter and can apply any
             // stored view by its Guid. Everyone else needs a view that is both matching and
             // visible to them.
-            CriteriaOperator totalCriteria = (currentUser != null && currentUser.AccountType >= AccountType.Admin) ? currentCriteria : CriteriaOperator.And(currentCriteria, visibilityCriteria);
+            CriteriaOperator totalCriteria = (currentUser != null && currentUser.AccountType >= SecurityAccountType.Admin) ? currentCriteria : CriteriaOperator.And(currentCriteria, visibilityCriteria);
 
             StoredView storedView = SessionExtension.FindObject<StoredView>(session, totalCriteria);
 

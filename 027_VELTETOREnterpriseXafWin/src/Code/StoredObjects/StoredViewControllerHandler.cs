@@ -837,7 +837,7 @@ public class StoredViewControllerHandler : StoredObjectControllerHandler
 
         if (sw.ListView != null)
         {
-            editorType = GetEditorType(sw.ListView.EditorType, nameof(StoredListView), nameof(StoredObject.Name), storedView.Name);
+            editorType = GetEditorType(sw.ListView.EditorType, nameof(StoredListViewData), nameof(StoredView.Name), storedView.Name);
         }
 
         // Columns are restored only when no editor type is stored or the stored type is a grid
@@ -1274,7 +1274,7 @@ public class StoredViewControllerHandler : StoredObjectControllerHandler
             {
                 existingColumn.Width = column.Width.Value;
             }
-            existingColumn.PropertyEditorType = GetEditorType(column.PropertyEditorType, nameof(StoredHeaderColumn), nameof(StoredHeaderColumn.Id), column.Id);
+            existingColumn.PropertyEditorType = GetEditorType(column.PropertyEditorType, nameof(StoredColumnData), nameof(StoredColumnData.Id), column.Id);
             existingColumn.LookupProperty = column.LookupPropertyName;
 
             if (existingColumn is IElrivioModelCommonMemberViewItem g)

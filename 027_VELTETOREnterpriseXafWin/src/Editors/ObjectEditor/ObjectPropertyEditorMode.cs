@@ -11,7 +11,13 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.ObjectEditor
 
         OneToOneAggregation,
         OneToOneAssociation,
-        InfoExtender
+        InfoExtender,
+
+        /// <summary>
+        /// The editor keeps its own buttons; no object buttons are created.
+        /// </summary>
+        NoObjectStorage,
+        None = NoObjectStorage
     }
 
 }

@@ -1,5 +1,4 @@
 using DevExpress.Diagram.Core;
-using DevExpress.Diagram.Core.Native;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Utils;
 using VELTETOR.BOMES.Persistent;
@@ -107,7 +106,7 @@ namespace XAF.Module
 		/// <summary>
 		/// Only the two diagram list views carry a board filter; every other view yields null.
 		/// </summary>
-		public static ViewFilterKey FindFilterKey(ListView listView)
+		public static ViewFilterKey FindFilterKey(this ListView listView)
 		{
 			if (IsDiagramViewId(listView.Id))
 			{
@@ -116,13 +115,13 @@ namespace XAF.Module
 			return null;
 		}
 
-		public static bool IsDiagramViewId(string viewId)
+		public static bool IsDiagramViewId(this string viewId)
 		{
 			return viewId == "ProcessingNode_ListView_Diagram_Board"
 				|| viewId == "ProcessingNode_ListView_Diagram_Instance";
 		}
 
-		public static bool IsDiagramÏnstanceViewId(string viewId)
+		public static bool IsDiagramÏnstanceViewId(this string viewId)
 		{
 			return viewId == "MonitoringBoardInstance_ListView"
 				|| viewId == "MonitoringBoardInstance_DetailView"
@@ -149,7 +148,7 @@ namespace XAF.Module
 			return null;
 		}
 
-		public static ViewFilterKey CreateFilterKey(BaseMonitoringBoard board)
+		public static ViewFilterKey CreateFilterKey(this BaseMonitoringBoard board)
 		{
 			return CreateFilterKey(board.ClassInfo.ClassType.Name, board.Id);
 		}
@@ -165,7 +164,7 @@ namespace XAF.Module
 		/// Always builds a ProcessingNode list in a new object space; the criteria entry keyed by
 		/// the filter id is what FindFilterKey later reads back.
 		/// </summary>
-		public static ListView CreateFilteredView(XafApplication application, ViewFilterKey filterKey)
+		public static ListView CreateFilteredView(this XafApplication application, ViewFilterKey filterKey)
 		{
 			ElrivioArgumentException.ThrowIfNull(application, nameof(application));
 			IElrivioObjectSpace objectSpace = application.CreateElrivioObjectSpace();
@@ -196,7 +195,7 @@ namespace XAF.Module
 		/// With throwException false, a missing filter key or a board that no longer loads both
 		/// return null.
 		/// </summary>
-		public static BaseMonitoringBoard GetBoardObjectFromFilter(ListView listView, bool throwException = true)
+		public static BaseMonitoringBoard GetBoardObjectFromFilter(this ListView listView, bool throwException = true)
 		{
 			ViewFilterKey filterKey = FindFilterKey(listView);
 			if (filterKey is not null)

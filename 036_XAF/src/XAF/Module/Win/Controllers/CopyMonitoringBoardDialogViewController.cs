@@ -1,9 +1,7 @@
 using VELTETOR.Enterprise.Xaf.Actions;
-using VELTETOR.Enterprise.Xaf.Actions.Configuration;
 using VELTETOR.Enterprise.Xaf.Win;
 using VELTETOR.Enterprise.Xaf.Win.Controllers;
 using VELTETOR.BOMES.Persistent.Dialogs;
-using VELTETOR.Enterprise.Base;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp;
 using VELTETOR.Enterprise;

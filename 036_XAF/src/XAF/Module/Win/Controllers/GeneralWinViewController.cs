@@ -7,15 +7,12 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.Xpo;
 using VELTETOR.BOMES.Persistent;
-using VELTETOR.BOMES.Persistent.Extensions.NetworkDiagrams;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.TypeConversion.Assignment;
 using VELTETOR.Enterprise.UI.Alert;
 using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xaf.Actions.Build;
-using VELTETOR.Enterprise.Xaf.Win.ActionDeclaration;
 using VELTETOR.Enterprise.Xaf.Win.Controllers;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
@@ -147,7 +144,7 @@ namespace XAF.Module.Win.Controllers
                 var message = LocalizationResource.DataSourceHasChangedText;
                 var alert = new ElrivioAlertInfo(title, message)
                 {
-                    ImageName = nameof(KnownImageNames.ErrorReporter_Warning)
+                    ImageName = "ErrorReporter_Warning"
                 };
 
                 var application = base.Application;

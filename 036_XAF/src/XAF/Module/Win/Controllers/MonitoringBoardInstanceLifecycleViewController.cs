@@ -1,6 +1,5 @@
 global using DevExpress.Persistent.Base;
 global using VELTETOR.BOMES.Persistent;
-global using VELTETOR.BOMES.Persistent.Services;
 global using VELTETOR.Enterprise.Xaf.Actions;
 global using VELTETOR.Enterprise.Xaf.Controllers;
 global using VELTETOR.Utils;
@@ -10,7 +9,6 @@ global using System.Linq;
 global using XAF.Module.ELRIVIO;
 global using XAF.Module.Win.Localization;
 global using XAF.Module.Win.MonitoringDesigner;
-global using Platform = XAF.Module.Win.Localization.Platform;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using VELTETOR.BOMES;
@@ -60,7 +58,7 @@ public class MonitoringBoardInstanceLifecycleViewController : ElrivioWinViewCont
         // A reload replaces the objects in the space, so the held board is fetched again from the
         // reloaded space. The enabling checks then read current status instead of a stale copy.
         MonitoringBoardInstance = ObjectSpace.GetObject(MonitoringBoardInstance);
-        UpdateActionAvailability();
+        UpdateActionAvailability(ChangeActionAvailabilityInvoker.ObjectSpaceReloaded);
     }
 
     protected override void OnViewControlsCreated()

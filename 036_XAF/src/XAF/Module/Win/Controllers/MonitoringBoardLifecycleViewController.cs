@@ -9,23 +9,18 @@ using VELTETOR.BOMES;
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persistent.Dialogs;
 using VELTETOR.BOMES.Persistent.FactoryData.Json;
-using VELTETOR.BOMES.Persistent.Types;
 using VELTETOR.Enterprise;
-using VELTETOR.Enterprise.Misc;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xaf.Actions.Build;
 using VELTETOR.Enterprise.Xaf.Controllers;
-using VELTETOR.Enterprise.Xaf.Controllers.Build;
 using VELTETOR.Enterprise.Xaf.Win.Controllers;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Enterprise.UI.Dialogs;
 using VELTETOR.Enterprise.UI.Alert;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Exceptions;
-using VELTETOR.Utils.Extensions;
 using VELTETOR.Utils.Metadata;
-using VELTETOR.Utils.Misc;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -33,7 +28,6 @@ using System.Threading.Tasks;
 using MQTTnet;
 using XAF.Module;
 using XAF.Module.ELRIVIO;
-using VELTETOR.Enterprise.Xaf.Helpers;
 using XAF.Module.Win.MonitoringDesigner;
 using XAF.Module.Win.Localization;
 using System.IO;
@@ -329,7 +323,7 @@ public class MonitoringBoardLifecycleViewController : ElrivioWinViewController
             {
                 // No matching window was found, so a new filtered view is opened. This only
                 // happens under the MDI strategy; other strategies open nothing here.
-                var showViewParameters = new ShowViewParameters(filterKey.CreateFilteredView(Application));
+                var showViewParameters = new ShowViewParameters(Application.CreateFilteredView(filterKey));
                 Application.ShowViewStrategy.ShowView(showViewParameters, new ShowViewSource(Frame, DeployMonitoringBoardAction));
             }
         }

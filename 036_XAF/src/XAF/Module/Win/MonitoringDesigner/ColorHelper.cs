@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace XAF.Module.Win.MonitoringDesigner;
+namespace XAF.Module.Win.Controllers.MonitoringDesigner;
 
 public class ColorHelper
 {

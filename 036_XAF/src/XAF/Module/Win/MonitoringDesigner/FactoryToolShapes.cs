@@ -2,7 +2,7 @@ using VELTETOR.BOMES.Persistent;
 using DevExpress.ExpressApp.Xpo;
 using XAF.Module.Win.MonitoringDesigner.DiagramItems;
 
-namespace XAF.Module.Win.MonitoringDesigner;
+namespace XAF.Module.Win.Controllers.MonitoringDesigner;
 
 /// <summary>
 /// Holds the shapes and the connector that are in use while a connection is being drawn between

@@ -1,31 +1,24 @@
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Layout;
-using DevExpress.ExpressApp.ModelAdapter;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Utils;
 using DevExpress.ExpressApp.Win;
 using DevExpress.ExpressApp.Win.SystemModule;
-using VELTETOR.BOMES.Base.Translation;
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persistent.Connectors;
 using VELTETOR.BOMES.Persistent.Dialogs;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.BOMES.Persistent.FactoryData.Diagnostics;
 using VELTETOR.BOMES.Persistent.FactoryData.Interactions;
-using VELTETOR.BOMES.Persistent.Nodes;
 using VELTETOR.BOMES.Persistent.UserInterface.Diagrams;
-using VELTETOR.BOMES.Persistent.UserInterface.Filter;
-using VELTETOR.BOMES.Persistent.UserInterface.Repositories;
 using VELTETOR.Enterprise;
 using VELTETOR.Enterprise.BusinessModelling;
-using VELTETOR.Enterprise.Translation;
 using VELTETOR.Enterprise.Xaf.Actions;
 using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Converters;
 using VELTETOR.Utils.Exceptions;
-using VELTETOR.Utils.Extensions;
 using VELTETOR.Utils.Threading;
 using DevExpress.Diagram.Core;
 using DevExpress.ExpressApp.Actions;
@@ -329,7 +322,7 @@ public class DiagramMonitoringBoardViewController : BaseDiagramViewController
                 // and the action is disabled for it.
                 Type[] possibleInputs = selection[0] is ProcessingFlow
                         ? Array.Empty<Type>()
-                        : ProcessingNodeSetup.GetPossibleInputs(selection[0].GetType(), IgnoreMutablePersistence: true, IgnoredKnownInputs: true).ToArray();
+                        : ProcessingNodeSetup.GetPossibleInputs(selection[0].GetType(), pull: true, push: true).ToArray();
 
                 if (possibleInputs.Length == 0)
                 {

@@ -9,7 +9,6 @@ using VELTETOR.BOMES;
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persistent.Dialogs;
 using VELTETOR.Enterprise;
-using VELTETOR.Enterprise.EntityMarkers;
 using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.Xaf;
 using VELTETOR.Enterprise.Xaf.Actions;
@@ -17,7 +16,6 @@ using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xaf.Win.Controllers;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
-using XAF.Module.BusinessObjects;
 using XAF.Module.Win.Localization;
 
 namespace XAF.Module.Win.Controllers.MonitoringDesigner;

@@ -2,7 +2,6 @@ using System;
 using DevExpress.Data.Filtering;
 using DevExpress.Diagram.Core;
 using DevExpress.Utils;
-using DevExpress.XtraBars.ToolbarForm;
 using DevExpress.XtraDiagram;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.ViewInfo;

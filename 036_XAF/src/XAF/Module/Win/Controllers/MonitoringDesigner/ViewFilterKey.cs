@@ -52,8 +52,8 @@ public class ViewFilterKey
 
         // Id is built from the raw id as passed, not from the parsed value. As a result, 42 and "
         // 42 " give different keys even though they share the same criteria.
-        Id = $"{nameof(DiagramCriteria)}_{typeName}_{id}";
-        Criteria = new BinaryOperator(nameof(BaseMonitoringBoard.MonitoringBoard), ObjectId);
+        Id = $"{DiagramExtensions.CriteriaKey}_{typeName}_{id}";
+        Criteria = new BinaryOperator(nameof(ProcessingNode.MonitoringBoard), ObjectId);
     }
 
     public override string ToString() => Id;
