@@ -58,7 +58,7 @@ public static class ElrivioArgumentException
 		return directory;
 	}
 
-	public static FileInfo ThrowIfFileDoesNotExist([NotNull] string? filePath,
+	public static FileInfo ThrowIfFileDoesNotExist([NotNull] this string? filePath,
 		[CallerArgumentExpression("filePath")] string? paramName = null)
 	{
 		ThrowIfNullOrWhiteSpace(filePath, paramName);

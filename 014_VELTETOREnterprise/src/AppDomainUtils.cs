@@ -22,7 +22,8 @@ namespace VELTETOR.Enterprise
 
                 if (assembly.IsDynamic
                     || !(name.StartsWith("VELTETOR", StringComparison.Ordinal)
-                         || (source.HasFlag(AssemblySource.DevExpress) && name.StartsWith("DevExpress", StringComparison.Ordinal))))
+                         || (source.HasFlag(AssemblySource.DevExpress) && name.StartsWith("DevExpress", StringComparison.Ordinal))
+                         || (source.HasFlag(AssemblySource.Modules) && name.StartsWith("XAF.Module", StringComparison.Ordinal))))
                 {
                     continue;
                 }

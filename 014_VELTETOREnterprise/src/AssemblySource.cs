@@ -11,6 +11,8 @@ namespace VELTETOR.Enterprise
         VELTETOR = 0,
         DevExpress = 1,
         // The project's own assemblies that hold the task-server jobs and notification handlers
-        Notifications = 2
+        Notifications = 2,
+        // The application's XAF module assemblies (XAF.Module, XAF.Module.Win) besides the VELTETOR ones
+        Modules = 4
     }
 }

@@ -15,6 +15,9 @@ namespace VELTETOR.Enterprise
         /// </summary>
         Null = Default,
         True = 1,
-        False = 2
+        False = 2,
+        NoValue = Default,
+        Yes = True,
+        No = False
     }
 }

@@ -14,6 +14,11 @@ public static class SystemSetupExtension
         return SystemSetup.GetAuthenticationConfiguration(accessor);
     }
 
+    public static IDmsConfiguration GetDmsConfiguration(this IElrivioDataAccessor accessor)
+    {
+        return SystemSetup.GetDmsConfiguration(accessor);
+    }
+
     public static IMailConfiguration GetMailConfiguration(this IElrivioDataAccessor accessor)
     {
         return SystemSetup.GetMailConfiguration(accessor);

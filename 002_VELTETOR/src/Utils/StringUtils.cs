@@ -1081,7 +1081,7 @@ public static partial class StringUtils
         return encodedData.DecodeFromBase64();
     }
 
-    public static string CleanFileName(string fileName)
+    public static string CleanFileName(this string fileName)
     {
         // The set of invalid chars depends on the operating system.
         foreach (char c in Path.GetInvalidFileNameChars())

@@ -11,5 +11,6 @@ namespace VELTETOR.Enterprise.BusinessModelling
         First = 0,
         [ImageName("Enum_ElrivioPosition_Last")]
         Last = 1,
+        End = Last,
     }
 }

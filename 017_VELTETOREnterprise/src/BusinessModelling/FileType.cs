@@ -31,6 +31,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ImageName("Enum_FileType_Font")]
         Font = 110,
         [ImageName("Enum_FileType_Other")]
-        Other = 255
+        Other = 255,
+        Unknown = Other
     }
 }

@@ -15,6 +15,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ImageName("Enum_ReleaseMode_ProductionRelease")]
         ProductionRelease = 1,
         [ImageName("Enum_ReleaseMode_TestRelease")]
-        TestRelease = 2
+        TestRelease = 2,
+        Test = TestRelease
     }
 }

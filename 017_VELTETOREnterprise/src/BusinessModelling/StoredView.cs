@@ -47,6 +47,11 @@ public sealed class StoredView : ElrivioBaseObject, IAuditingSupported, IGuidIde
     get => data;
     set => SetPropertyValue( nameof( Data ), ref data, value.TrimToEmptyString() );
   }
+  /// <summary>
+  /// The data set held in Data; validation reports the data set's errors under this name.
+  /// </summary>
+  [Browsable( false ), NonPersistent]
+  public VELTETOR.Enterprise.Persistent.Impl.UI.StoredObjectsInMemory.StoredDataSetData? DataSet => ToStoredDataObject().DataSet;
   bool dataSetCanBeAppliedAsFilter;
   public const string DataSetCanBeAppliedAsFilterPropertyName = $"{nameof( DataSetCanBeAppliedAsFilter )}";
   [Browsable( false ),

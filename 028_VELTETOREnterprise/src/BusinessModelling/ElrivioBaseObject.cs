@@ -38,7 +38,16 @@ public abstract class ElrivioBaseObject :
     /// <summary>
     /// The GCRecord column by the name subclasses pair with their unique indexes (nameof(GCRecord)).
     /// </summary>
-    protected const string GCRecord = GCRecordPropertyName;
+    public const string GCRecord = GCRecordPropertyName;
+
+    /// <summary>
+    /// Names of the locking, type and audit columns the persistent subclasses declare, for criteria and member filters.
+    /// </summary>
+    public const string OptimisticLockField = "OptimisticLockField";
+    public const string ObjectType = "ObjectType";
+    public const string ObjectAuthor = "ObjectAuthor";
+    public const string ObjectOwner = "ObjectOwner";
+    public const string ObjectLastUpdateAuthor = "ObjectLastUpdateAuthor";
 
     /// <summary>
     /// It will be set automatically in the AfterConstruction method and methods OnLoading and OnLoaded.

@@ -7,6 +7,14 @@ namespace VELTETOR.Enterprise.BusinessModelling;
 public static class ElrivioLanguageExtension
 {
     /// <summary>
+    /// The language's name translated into the language of the code given (null: the current one).
+    /// </summary>
+    public static string FindTranslation(this ElrivioLanguage language, string? languageCode)
+    {
+        return VELTETOR.Enterprise.Xpo.XpoCache.FindTranslation(language, languageCode);
+    }
+
+    /// <summary>
     /// Only English and Czech have codes. Any other enum value throws.
     /// </summary>
     public static string ToCode(this ElrivioLanguage language)

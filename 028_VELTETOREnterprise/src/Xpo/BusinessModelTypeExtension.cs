@@ -52,11 +52,11 @@ namespace VELTETOR.Enterprise.Xpo
         }
 
         /// <summary>
-        /// The type itself, then each base type that is a business model type, nearest first.
+        /// The type itself (unless <paramref name="includingSelf"/> is false), then each base type that is a business model type, nearest first.
         /// </summary>
-        public static IEnumerable<BusinessModelType> GetAllParents(this BusinessModelType modelType)
+        public static IEnumerable<BusinessModelType> GetAllParents(this BusinessModelType modelType, bool includingSelf = true)
         {
-            for (var type = modelType.SystemType; type != null; type = type.BaseType)
+            for (var type = includingSelf ? modelType.SystemType : modelType.SystemType?.BaseType; type != null; type = type.BaseType)
             {
                 var parent = type == modelType.SystemType ? modelType : BusinessModelType.Get(type, throwExceptionIfNotFound: false);
                 if (parent != null)
@@ -69,11 +69,11 @@ namespace VELTETOR.Enterprise.Xpo
         /// <summary>
         /// The business model types derived from this one, with or without the type itself.
         /// </summary>
-        public static IEnumerable<BusinessModelType> GetAllChildren(this BusinessModelType modelType, bool includeSelf)
+        public static IEnumerable<BusinessModelType> GetAllChildren(this BusinessModelType modelType, bool includingSelf)
         {
             var systemType = modelType.SystemType;
             return BusinessModelType.GetAll().Where(x => x.SystemType != null && systemType != null
-                && (x.SystemType.IsSubclassOf(systemType) || (includeSelf && x.SystemType == systemType)));
+                && (x.SystemType.IsSubclassOf(systemType) || (includingSelf && x.SystemType == systemType)));
         }
 
         /// <summary>

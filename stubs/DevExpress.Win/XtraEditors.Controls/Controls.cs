@@ -13,7 +13,7 @@ namespace DevExpress.XtraEditors.Controls
     {
         public EditorButton() { }
         public EditorButton(ButtonPredefines kind) { Kind = kind; }
-        public EditorButton(ButtonPredefines kind, string caption, SuperToolTip superTip) : this(kind) { Caption = caption; SuperTip = superTip; }
+        public EditorButton(ButtonPredefines kind, string caption, SuperToolTip superTip = null) : this(kind) { Caption = caption; SuperTip = superTip; }
         public ButtonPredefines Kind { get; set; }
         public string Caption { get; set; }
         public string ToolTip { get; set; }
@@ -86,12 +86,12 @@ namespace DevExpress.XtraEditors.Controls
         public DevExpress.Utils.Menu.DXPopupMenu Menu { get; }
     }
 
-    public class ImageComboBoxItem
+    public class ImageComboBoxItem : ComboBoxItem
     {
-        public ImageComboBoxItem() { }
-        public ImageComboBoxItem(string description, object value, int imageIndex) { Description = description; Value = value; ImageIndex = imageIndex; }
+        public ImageComboBoxItem() : base(null) { }
+        public ImageComboBoxItem(string description, object value) : this(description, value, -1) { }
+        public ImageComboBoxItem(string description, object value, int imageIndex) : base(value) { Description = description; ImageIndex = imageIndex; }
         public string Description { get; set; }
-        public object Value { get; set; }
         public int ImageIndex { get; set; } = -1;
     }
 
@@ -116,9 +116,19 @@ namespace DevExpress.XtraEditors.Controls
         public string Description { get; set; }
         public object Tag { get; set; }
         public System.Windows.Forms.CheckState CheckState { get; set; }
+        public bool Enabled { get; set; } = true;
     }
 
-    public class CheckedListBoxItemCollection : Collection<CheckedListBoxItem> { }
+    public class CheckedListBoxItemCollection : Collection<CheckedListBoxItem>
+    {
+        /// <summary>Adds an item with the value, text, check state and whether the user may change it.</summary>
+        public CheckedListBoxItem Add(object value, string description, System.Windows.Forms.CheckState checkState, bool enabled)
+        {
+            var item = new CheckedListBoxItem(value, description) { CheckState = checkState, Enabled = enabled };
+            Add(item);
+            return item;
+        }
+    }
 
     public class ComboBoxItem
     {

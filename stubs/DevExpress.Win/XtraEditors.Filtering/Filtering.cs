@@ -12,7 +12,11 @@ namespace DevExpress.XtraEditors.Filtering
 
     /// <summary>The node of a condition in the filter editor.</summary>
     public class ClauseNode { }
-    public class ClauseNodeEx : ClauseNode { }
+    public class ClauseNodeEx : ClauseNode
+    {
+        /// <summary>The property the condition is on.</summary>
+        public DevExpress.Data.Filtering.IBoundProperty Property { get; set; }
+    }
 
     public class PopupMenuShowingEventArgs : System.ComponentModel.CancelEventArgs
     {
@@ -26,12 +30,31 @@ namespace DevExpress.XtraEditors.Filtering
     public enum FilterControlMenuType { Group, Value }
 
     /// <summary>The columns the filter editor offers.</summary>
-    public class FilterColumnCollection : System.Collections.ObjectModel.Collection<FilterColumn> { }
+    public class FilterColumnCollection : System.Collections.ObjectModel.Collection<FilterColumn>
+    {
+        /// <summary>The column of the field, or null.</summary>
+        public FilterColumn this[string fieldName] => System.Linq.Enumerable.FirstOrDefault(this, c => c.FieldName == fieldName);
+    }
 
     public class FilterColumn
     {
         public string FieldName { get; set; }
         public Type ColumnType { get; set; }
+    }
+
+    /// <summary>Which comparisons the filter editor offers for a column.</summary>
+    public enum FilterColumnClauseClass { Generic, DateTime }
+
+    /// <summary>A filter column for a grid column that has no property behind it.</summary>
+    public class UnboundFilterColumn : FilterColumn
+    {
+        public UnboundFilterColumn(string caption, string fieldName, Type columnType, DevExpress.XtraEditors.Repository.RepositoryItem columnEditor, FilterColumnClauseClass clauseClass)
+        {
+            ColumnCaption = caption; FieldName = fieldName; ColumnType = columnType; ColumnEditor = columnEditor; ClauseClass = clauseClass;
+        }
+        public string ColumnCaption { get; }
+        public DevExpress.XtraEditors.Repository.RepositoryItem ColumnEditor { get; }
+        public FilterColumnClauseClass ClauseClass { get; }
     }
 }
 
@@ -56,4 +79,11 @@ namespace DevExpress.Utils.Filtering.Internal
     }
 
     public enum CustomUIFilterType { None, NullOrBlankValues }
+
+    /// <summary>The values chosen in a filter popup, handed on as one value.</summary>
+    public class CollectionValueBox<T>
+    {
+        public CollectionValueBox(System.Collections.Generic.IEnumerable<T> values) { Values = new System.Collections.Generic.List<T>(values); }
+        public System.Collections.Generic.IReadOnlyCollection<T> Values { get; }
+    }
 }

@@ -24,6 +24,7 @@ namespace DevExpress.XtraEditors.Repository
         public string Name { get; set; }
         public bool ReadOnly { get => readOnly; set { readOnly = value; OnPropertiesChanged(); } }
         public bool AllowFocused { get; set; } = true;
+        public EditValueChangedFiringMode EditValueChangedFiringMode { get; set; }
         public string NullText { get; set; }
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public FormatInfo EditFormat { get; } = new FormatInfo();
@@ -138,6 +139,9 @@ namespace DevExpress.XtraEditors.Repository
         public decimal MaxValue { get; set; }
     }
 
+    /// <summary>The settings of a time-of-day editor.</summary>
+    public class RepositoryItemTimeEdit : RepositoryItemButtonEdit { }
+
     public class RepositoryItemDateEdit : RepositoryItemPopupBase
     {
         public CalendarView CalendarView { get; set; }
@@ -154,6 +158,12 @@ namespace DevExpress.XtraEditors.Repository
         public bool ShowClearButton { get; set; } = true;
         public bool ShowSearchButton { get; set; } = true;
     }
+
+    /// <summary>The search box's button that empties it.</summary>
+    public class ClearButton : EditorButton { public ClearButton() : base(ButtonPredefines.Delete) { } }
+
+    /// <summary>The search box's button that starts the search.</summary>
+    public class SearchButton : EditorButton { public SearchButton() : base(ButtonPredefines.Glyph) { } }
 
     public class RepositoryItemImageComboBox : RepositoryItemComboBox
     {

@@ -4,19 +4,21 @@ namespace DevExpress.XtraEditors.TableLayout
 {
     public class TableColumnDefinition
     {
-        public TableDefinitionLength Length { get; set; }
+        public TableDefinitionLength Length { get; set; } = new TableDefinitionLength();
     }
 
     public class TableRowDefinition
     {
-        public TableDefinitionLength Length { get; set; }
+        public TableDefinitionLength Length { get; set; } = new TableDefinitionLength();
         public int PaddingTop { get; set; }
         public int PaddingBottom { get; set; }
         public bool AutoHeight { get; set; }
     }
 
-    public struct TableDefinitionLength
+    /// <summary>The size of a row or column; callers set its value and type in place.</summary>
+    public class TableDefinitionLength
     {
+        public TableDefinitionLength() { }
         public TableDefinitionLength(double value, TableDefinitionLengthType type) { Value = value; Type = type; }
         public double Value { get; set; }
         public TableDefinitionLengthType Type { get; set; }

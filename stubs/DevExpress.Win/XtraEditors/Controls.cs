@@ -324,6 +324,14 @@ namespace DevExpress.XtraEditors
         public event EventHandler<DevExpress.XtraEditors.Filtering.PopupMenuShowingEventArgs> PopupMenuShowing;
     }
 
+    /// <summary>The criteria editor: a visual tree or the criteria as text.</summary>
+    public class FilterEditorControl : FilterControl
+    {
+        public FilterEditorViewMode ViewMode { get; set; }
+    }
+
+    public enum FilterEditorViewMode { Visual, Text }
+
     public class HtmlContentControl : Control
     {
         public event EventHandler<DevExpress.Utils.Html.DxHtmlElementMouseEventArgs> ElementMouseDown;
@@ -340,7 +348,7 @@ namespace DevExpress.XtraEditors
         public string Text { get; set; }
         public bool TextVisible { get; set; } = true;
         public bool ImageVisible { get; set; } = true;
-        public bool AnimateTransition { get; set; }
+        public DevExpress.Utils.DefaultBoolean AnimateTransition { get; set; }
         public int ColumnIndex { get; set; }
         public int RowIndex { get; set; }
         public int Width { get; set; }

@@ -68,8 +68,10 @@ namespace DevExpress.XtraEditors
         public XtraInputBoxArgs(UserLookAndFeel lookAndFeel, IWin32Window owner, string prompt, string caption, object defaultResponse,
             DialogResult[] buttons, int defaultButtonIndex, DefaultBoolean allowHtmlText, MessageBeepSound beepSound)
         {
-            Owner = owner; Prompt = prompt; Caption = caption; DefaultResponse = defaultResponse;
+            Owner = owner; Prompt = prompt; Caption = caption; DefaultResponse = defaultResponse; Buttons = buttons; DefaultButtonIndex = defaultButtonIndex;
         }
+        /// <summary>The dialog's buttons; none given means OK and Cancel.</summary>
+        public DialogResult[] Buttons { get; set; }
         public IWin32Window Owner { get; set; }
         public string Prompt { get; set; }
         public string Caption { get; set; }
@@ -86,6 +88,16 @@ namespace DevExpress.XtraEditors
         public static string Show(string prompt, string title, string defaultResponse) =>
             Show(new XtraInputBoxArgs { Prompt = prompt, Caption = title, DefaultResponse = defaultResponse }) as string;
 
+        /// <summary>As above, with the buttons of <paramref name="buttons"/>; OK or Yes accepts the answer.</summary>
+        public static string Show(string prompt, string title, string defaultResponse, MessageBoxButtons buttons) =>
+            Show(new XtraInputBoxArgs { Prompt = prompt, Caption = title, DefaultResponse = defaultResponse, Buttons = buttons switch
+            {
+                MessageBoxButtons.OK => new[] { DialogResult.OK },
+                MessageBoxButtons.YesNo => new[] { DialogResult.Yes, DialogResult.No },
+                MessageBoxButtons.YesNoCancel => new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel },
+                _ => new[] { DialogResult.OK, DialogResult.Cancel }
+            } }) as string;
+
         public static object Show(XtraInputBoxArgs args)
         {
             var editor = args.Editor ?? new TextEdit();
@@ -95,7 +107,8 @@ namespace DevExpress.XtraEditors
             editor.Dock = DockStyle.Top;
             panel.Controls.Add(editor);
             editor.BringToFront();
-            return XtraDialog.Show(new XtraDialogArgs(args.Owner, panel, args.Caption, new[] { DialogResult.OK, DialogResult.Cancel }, 0)) == DialogResult.OK ? editor.EditValue : null;
+            var result = XtraDialog.Show(new XtraDialogArgs(args.Owner, panel, args.Caption, args.Buttons, args.DefaultButtonIndex));
+            return result == DialogResult.OK || result == DialogResult.Yes ? editor.EditValue : null;
         }
     }
 

@@ -7,12 +7,36 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
 {
-    public class TokenEdit : BaseEdit
+    public class TokenEdit : BaseEdit, TextEditController.ITextEditControllerOwner
     {
+        readonly TextEditController editController = new TextEditController();
+        TextEditController TextEditController.ITextEditControllerOwner.EditController => editController;
+
+        /// <summary>Keeps the text typed for the next token: a backspace takes one character back, a separator or
+        /// Enter ends it.</summary>
+        protected override void OnKeyPress(System.Windows.Forms.KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            if (e.Handled) return;
+            var text = editController.Text;
+            if (e.KeyChar == '\b') editController.Text = text.Length > 0 ? text.Substring(0, text.Length - 1) : text;
+            else if (e.KeyChar == '\r' || Properties.Separators.Contains(e.KeyChar.ToString())) editController.Text = "";
+            else if (!char.IsControl(e.KeyChar)) editController.Text = text + e.KeyChar;
+        }
+
         public new RepositoryItemTokenEdit Properties => (RepositoryItemTokenEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemTokenEdit();
         public event EventHandler<TokenEditCustomDrawTokenBackgroundEventArgs> CustomDrawTokenBackground;
-        public event EventHandler SelectedItemsChanged { add => EditValueChanged += value; remove => EditValueChanged -= value; }
+        /// <summary>The selection is the edit value, so every value change reports the selected items as reset.</summary>
+        public event System.ComponentModel.ListChangedEventHandler SelectedItemsChanged;
+        protected override void OnEditValueChanged() { base.OnEditValueChanged(); SelectedItemsChanged?.Invoke(this, new System.ComponentModel.ListChangedEventArgs(System.ComponentModel.ListChangedType.Reset, -1)); }
+    }
+
+    /// <summary>The text an editor is being typed into.</summary>
+    public class TextEditController
+    {
+        public interface ITextEditControllerOwner { TextEditController EditController { get; } }
+        public string Text { get; set; } = "";
     }
 
     public class TokenEditToken

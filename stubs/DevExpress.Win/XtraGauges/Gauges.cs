@@ -34,6 +34,16 @@ namespace DevExpress.XtraGauges.Win.Gauges.Circular
         public ArcScaleRange CreateRange() => new ArcScaleRange();
     }
 
+    public class ArcScaleRange
+    {
+        public float StartValue { get; set; }
+        public float EndValue { get; set; }
+        public float StartThickness { get; set; }
+        public float EndThickness { get; set; }
+        public float ShapeOffset { get; set; }
+        public BaseShapeAppearance AppearanceRange { get; } = new BaseShapeAppearance();
+    }
+
     public class ArcScaleNeedleComponent
     {
         public float ActualValue { get; set; }
@@ -53,16 +63,6 @@ namespace DevExpress.XtraGauges.Win.Gauges.Circular
 
 namespace DevExpress.XtraGauges.Core.Model
 {
-    public class ArcScaleRange
-    {
-        public float StartValue { get; set; }
-        public float EndValue { get; set; }
-        public float StartThickness { get; set; }
-        public float EndThickness { get; set; }
-        public float ShapeOffset { get; set; }
-        public BaseShapeAppearance AppearanceRange { get; } = new BaseShapeAppearance();
-    }
-
     public class BaseShapeAppearance
     {
         public BrushObject ContentBrush { get; set; }

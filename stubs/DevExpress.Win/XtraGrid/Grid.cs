@@ -171,8 +171,8 @@ namespace DevExpress.XtraGrid.Views.Base
 
         public ColumnView() { Columns = new GridColumnCollection(this); }
         public GridColumnCollection Columns { get; }
-        public IEnumerable<GridColumn> VisibleColumns => Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex);
-        public IEnumerable<GridColumn> SortedColumns => Columns.Where(c => c.SortOrder != ColumnSortOrder.None).OrderBy(c => c.SortIndex);
+        public GridColumnReadOnlyCollection VisibleColumns => new GridColumnReadOnlyCollection(Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex));
+        public GridColumnReadOnlyCollection SortedColumns => new GridColumnReadOnlyCollection(Columns.Where(c => c.SortOrder != ColumnSortOrder.None).OrderBy(c => c.SortIndex));
         public string ActiveFilterString { get => ActiveFilterCriteria?.ToString() ?? ""; set => ActiveFilterCriteria = CriteriaOperator.Parse(value); }
 
         CriteriaOperator activeFilterCriteria;
@@ -367,7 +367,15 @@ namespace DevExpress.XtraGrid.Columns
         public DefaultBoolean ImmediateUpdatePopupExcelFilter { get; set; }
     }
 
-    public class GridColumnCollection : Collection<GridColumn>
+    /// <summary>A list of a view's columns taken at one moment (its visible or sorted columns); the view's own
+    /// <see cref="GridColumnCollection"/> is one too.</summary>
+    public class GridColumnReadOnlyCollection : Collection<GridColumn>
+    {
+        public GridColumnReadOnlyCollection() { }
+        public GridColumnReadOnlyCollection(IEnumerable<GridColumn> columns) : base(columns.ToList()) { }
+    }
+
+    public class GridColumnCollection : GridColumnReadOnlyCollection
     {
         readonly ColumnView view;
         public GridColumnCollection(ColumnView view) { this.view = view; }
@@ -383,9 +391,19 @@ namespace DevExpress.XtraGrid.Columns
     {
         public string FieldName { get; set; }
         public IFormatProvider Format { get; set; }
+        public SummaryItemType SummaryType { get; set; }
     }
 
-    public class GridColumnSummaryItemCollection : ObservableCollection<GridColumnSummaryItem> { }
+    /// <summary>A column's summaries; adding or removing one raises CollectionChanged with that item.</summary>
+    public class GridColumnSummaryItemCollection : Collection<GridColumnSummaryItem>
+    {
+        public event CollectionChangeEventHandler CollectionChanged;
+        protected override void InsertItem(int index, GridColumnSummaryItem item) { base.InsertItem(index, item); OnChanged(CollectionChangeAction.Add, item); }
+        protected override void SetItem(int index, GridColumnSummaryItem item) { var old = this[index]; base.SetItem(index, item); OnChanged(CollectionChangeAction.Remove, old); OnChanged(CollectionChangeAction.Add, item); }
+        protected override void RemoveItem(int index) { var old = this[index]; base.RemoveItem(index); OnChanged(CollectionChangeAction.Remove, old); }
+        protected override void ClearItems() { base.ClearItems(); OnChanged(CollectionChangeAction.Refresh, null); }
+        void OnChanged(CollectionChangeAction action, GridColumnSummaryItem item) => CollectionChanged?.Invoke(this, new CollectionChangeEventArgs(action, item));
+    }
 
     public enum FixedStyle { None, Left, Right }
     public enum AutoFilterCondition { Default, Contains }

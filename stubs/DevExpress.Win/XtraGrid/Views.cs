@@ -39,6 +39,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         public string PreviewFieldName { get; set; }
         public int PreviewLineCount { get; set; }
         public int TopRowIndex { get; set; }
+        /// <summary>Row and column header heights in pixels; -1 sizes them from the font.</summary>
+        public int RowHeight { get; set; } = -1;
+        public int ColumnPanelRowHeight { get; set; } = -1;
         public int LeftCoord { get; set; }
         public new DevExpress.XtraGrid.Views.Grid.ViewInfo.GridHitInfo CalcHitInfo(Point point) => new GridHitInfo { HitPoint = point };
         public virtual int GroupCount => Columns.Count(c => c.GroupIndex >= 0);
@@ -50,10 +53,11 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool IsFilterRow(int rowHandle) => rowHandle == GridControl.AutoFilterRowHandle;
         public bool IsNewItemRow(int rowHandle) => rowHandle == GridControl.NewItemRowHandle;
         public GridHitInfo CalcHitInfo(int x, int y) => CalcHitInfo(new Point(x, y));
-        public override object GetViewInfo() => viewInfo ?? (viewInfo = CreateViewInfoCore());
-        object viewInfo;
-        internal virtual GridViewInfo CreateViewInfoCore() => new GridViewInfo(this);
-        protected virtual void CreateViewInfo() { viewInfo = null; }
+        public override object GetViewInfo() { if (fViewInfo == null) CreateViewInfo(); return fViewInfo; }
+        /// <summary>The view's layout information; <see cref="CreateViewInfo"/> puts it here (a derived view its own).</summary>
+        protected GridViewInfo fViewInfo;
+        protected GridViewInfo ViewInfo => (GridViewInfo)GetViewInfo();
+        protected virtual void CreateViewInfo() { fViewInfo = new GridViewInfo(this); }
 
         public void BestFitColumns() { }
         public void CollapseAllGroups() { }
@@ -362,6 +366,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public GridViewInfo(DevExpress.XtraGrid.Views.Grid.GridView view) { View = view; }
         public DevExpress.XtraGrid.Views.Grid.GridView View { get; }
         public virtual int MinRowHeight => 20;
+        public DevExpress.XtraGrid.Drawing.GridFilterPanelInfoArgs FilterPanel { get; } = new DevExpress.XtraGrid.Drawing.GridFilterPanelInfoArgs();
         public DevExpress.Utils.DPI.ScaleHelper ScaleDPI { get; } = new DevExpress.Utils.DPI.ScaleHelper();
         protected virtual void UpdateFilterPanelInfo() { }
         public GridRowInfo GetGridRowInfo(int rowHandle) => new GridRowInfo { RowHandle = rowHandle };

@@ -89,7 +89,8 @@ namespace DevExpress.XtraLayout
     }
 
     public class EmptySpaceItem : BaseLayoutItem { }
-    public class SimpleSeparator : BaseLayoutItem { }
+    /// <summary>A line between items; an item of the layout that holds no control.</summary>
+    public class SimpleSeparator : LayoutControlItem { }
 
     public class SplitterItem : BaseLayoutItem
     {
@@ -109,6 +110,17 @@ namespace DevExpress.XtraLayout
         public DevExpress.XtraLayout.Utils.Padding CaptionImagePadding { get; set; }
         public OptionsItemText OptionsItemText { get; } = new OptionsItemText();
         public T AddItem<T>(T item) where T : BaseLayoutItem { Items.Add(item); return item; }
+
+        /// <summary>Puts the item into this group beside <paramref name="baseItem"/> (before it for Left) and returns it.</summary>
+        public T AddItem<T>(T newItem, BaseLayoutItem baseItem, DevExpress.XtraLayout.Utils.InsertType insertType) where T : BaseLayoutItem
+        {
+            var index = Items.IndexOf(baseItem);
+            Items.Insert(index < 0 ? Items.Count : index, newItem);
+            return newItem;
+        }
+
+        /// <summary>A new control item beside <paramref name="baseItem"/>.</summary>
+        public LayoutControlItem AddItem(BaseLayoutItem baseItem, DevExpress.XtraLayout.Utils.InsertType insertType) => AddItem(new LayoutControlItem(), baseItem, insertType);
 
         internal override void SetOwner(LayoutControl owner) { base.SetOwner(owner); foreach (var child in Items) child.SetOwner(owner); }
         internal IEnumerable<BaseLayoutItem> AllItems() =>

@@ -45,7 +45,7 @@ namespace DevExpress.XtraScheduler
 
     public class TimelineView : SchedulerViewBase
     {
-        public List<TimeScale> Scales { get; } = new List<TimeScale>();
+        public TimeScaleCollection Scales { get; } = new TimeScaleCollection();
         public int ResourceHeight { get; set; }
         public CellsAutoHeightOptions CellsAutoHeightOptions { get; } = new CellsAutoHeightOptions();
         public AppointmentDisplayOptions AppointmentDisplayOptions { get; } = new AppointmentDisplayOptions();
@@ -104,6 +104,14 @@ namespace DevExpress.XtraScheduler
         public bool Visible { get; set; } = true;
         public int Width { get; set; }
         public string DisplayFormat { get; set; }
+    }
+
+    /// <summary>The scales of a view or client; BeginUpdate/EndUpdate bracket a batch of changes.</summary>
+    public class TimeScaleCollection : System.Collections.ObjectModel.Collection<TimeScale>
+    {
+        int updateCount;
+        public void BeginUpdate() => updateCount++;
+        public void EndUpdate() { if (updateCount > 0) updateCount--; }
     }
 
     public class TimeScaleFixedInterval : TimeScale { }
@@ -216,7 +224,7 @@ namespace DevExpress.XtraScheduler
         public int MaxIntervalWidth { get; set; }
         public DateTime RangeMinimum { get; set; }
         public DateTime RangeMaximum { get; set; }
-        public List<TimeScale> Scales { get; } = new List<TimeScale>();
+        public TimeScaleCollection Scales { get; } = new TimeScaleCollection();
     }
 }
 

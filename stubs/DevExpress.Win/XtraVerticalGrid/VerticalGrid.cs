@@ -23,6 +23,7 @@ namespace DevExpress.XtraVerticalGrid
         public VGridOptionsBehavior OptionsBehavior { get; } = new VGridOptionsBehavior();
         public VGridOptionsFind OptionsFind { get; } = new VGridOptionsFind();
         public VGridOptionsSelectionAndFocus OptionsSelectionAndFocus { get; } = new VGridOptionsSelectionAndFocus();
+        public DevExpress.Utils.ToolTipController ToolTipController { get; set; }
 
         /// <summary>Reads the rows again from the selected object's properties.</summary>
         public void RetrieveFields()

@@ -16,6 +16,7 @@ namespace VELTETOR.Enterprise.UI.Dialogs
         Retry = 4,
         Ignore = 5,
         Yes = 6,
-        No = 7
+        No = 7,
+        Ok = OK
     }
 }

@@ -60,6 +60,12 @@ namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents
     {
         Show, // Allows only showing the tree. Filtering does not work
         SingleSelect, // Allows filtering the tree and the records and allows selecting only one record
-        MultiSelect // Allows filtering tree and records and allows selecting multiple records
+        MultiSelect, // Allows filtering tree and records and allows selecting multiple records
+        Select,
+        MultiNodeSelect,
+        Choose,
+        Move,
+        SelectSubset,
+        SingleObject
     }
 }

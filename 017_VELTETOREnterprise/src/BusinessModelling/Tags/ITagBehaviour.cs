@@ -13,7 +13,9 @@ namespace VELTETOR.Enterprise.BusinessModelling.Tags
     {
         Auto,
         AutoWithGroup,
-        Manual
+        Manual,
+        CombineOnly,
+        CreateNewAndCombine
     }
 
     /// <summary>

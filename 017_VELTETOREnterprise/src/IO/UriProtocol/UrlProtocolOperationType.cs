@@ -14,4 +14,15 @@ namespace VELTETOR.Enterprise.IO.UriProtocol
         ExecuteAction,
         GoToNavigationItem
     }
+
+    public static class UrlProtocolOperationTypeExtension
+    {
+        /// <summary>
+        /// True when the link names no operation the application can carry out.
+        /// </summary>
+        public static bool IsNoneOperationType(this UrlProtocolOperationType operationType)
+        {
+            return operationType == UrlProtocolOperationType.NotSupported;
+        }
+    }
 }

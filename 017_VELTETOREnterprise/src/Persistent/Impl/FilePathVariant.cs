@@ -7,6 +7,9 @@ namespace VELTETOR.Enterprise.Persistent.Impl
     {
         LocalPath,
         AbsolutePath,
-        AbsoluteUri
+        AbsoluteUri,
+        Default = LocalPath,
+        OnlyAbsolutePath = AbsolutePath,
+        CompleteAbsoluteURI = AbsoluteUri
     }
 }

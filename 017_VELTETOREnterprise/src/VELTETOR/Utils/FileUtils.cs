@@ -30,4 +30,20 @@ public static class FileUtils
         using var file = File.Create(fileName);
         stream.CopyTo(file);
     }
+
+    /// <summary>
+    /// The full path of a file named after <paramref name="fileName"/> with the extension that does
+    /// not exist yet in the directory: "name.ext", else "name (1).ext", "name (2).ext" and so on.
+    /// </summary>
+    public static string FindAvailableFileNameInDirectory(string directory, string fileName, string extension)
+    {
+        var suffix = string.IsNullOrEmpty(extension) ? string.Empty : "." + extension.TrimStart('.');
+        var path = Path.Combine(directory, fileName + suffix);
+        for (var i = 1; File.Exists(path); i++)
+        {
+            path = Path.Combine(directory, $"{fileName} ({i}){suffix}");
+        }
+
+        return path;
+    }
 }

@@ -42,14 +42,18 @@ public enum ActionToolTipAlignment
 {
     Default,
     Left,
-    Right
+    Right,
+    Bottom,
+    OnRight = Right
 }
 
 public enum XafActionImageSize : byte
 {
     Auto,
     Small,
-    Large
+    Large,
+    Medium,
+    Disabled
 }
 
 public enum ObjectSpaceCommitMode
@@ -62,12 +66,18 @@ public enum ObjectSpaceCommitMode
     /// Object changes will not be committed.
     /// Useful when committing changes earlier than at action's execution.
     /// </summary>
-    None
+    None,
+    Never = None,
+    OnPopupOk,
+    WhenCreatingWindow,
+    IfSourceHasUncommittedChanges
 }
 
 public enum ActionObjectSpaceType : byte
 {
     Nested,
     Root,
-    New
+    New,
+    Filtered,
+    SharedObjectSpace
 }

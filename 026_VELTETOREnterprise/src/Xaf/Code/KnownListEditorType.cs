@@ -10,6 +10,10 @@ namespace VELTETOR.Enterprise.Xaf.Code
         Scheduler = 2,
         Pivot = 3,
         Kanban = 4,
-        Chart = 5
+        Chart = 5,
+        LookupList = 6,
+        GridLike = 7,
+        GridView = Grid,
+        PivotGrid = Pivot
     }
 }

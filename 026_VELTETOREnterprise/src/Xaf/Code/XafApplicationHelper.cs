@@ -25,7 +25,7 @@ namespace VELTETOR.Enterprise.Xaf.Code
         /// Sets the default.
         /// </summary>
         /// <param name="application">The application.</param>
-        public static void SetupDefault<T>(T application) where T : XafApplication, IElrivioXafApplication
+        public static void SetupDefault<T>(this T application) where T : XafApplication, IElrivioXafApplication
         {
             XpoDefault.TrackPropertiesModifications = true; //We need this to track modified properties in every session, so that we can then use validation rules based on property changes.
             XafApplicationExtension.SetupInPlaceReportCache(application, application.UnitOfWorkFactory);
@@ -77,17 +77,17 @@ namespace VELTETOR.Enterprise.Xaf.Code
             return controllers;
         }
 
-        public static void RegisterDefaultDatabaseVersionMismatchHandling(XafApplication application)
+        public static void RegisterDefaultDatabaseVersionMismatchHandling(this XafApplication application)
         {
             application.DatabaseVersionMismatch += Application_DatabaseVersionMismatch;
         }
 
-        public static void RegisterDefaultCheckCompatibilityHandling(XafApplication application)
+        public static void RegisterDefaultCheckCompatibilityHandling(this XafApplication application)
         {
             application.CustomCheckCompatibility += Application_CustomCheckCompatibility;
         }
 
-        public static void RegisterModelDifferenceStore(XafApplication application, string contextId)
+        public static void RegisterModelDifferenceStore(this XafApplication application, string contextId)
         {
             // Model differences are stored in the database only outside development mode; in
             // development mode the framework's default store is used.

@@ -25,7 +25,7 @@ namespace VELTETOR.Enterprise.Xaf.Code
         /// </summary>
         /// <param name="application"></param>
         /// <param name="loadLanguageFromDatabase"></param>
-        public static void HandleLanguage(XafApplication application, bool loadLanguageFromDatabase = false)
+        public static void HandleLanguage(this XafApplication application, bool loadLanguageFromDatabase = false)
         {
             // Runs before the data model is initialized, so the culture has to come from a direct
             // database query.

@@ -10,6 +10,8 @@ namespace VELTETOR.Enterprise.Persistent.Impl.DBUpdater
         /// <summary>
         /// Not an error, so callers must not treat any non-zero code as a failure.
         /// </summary>
-        UpdateNotNeeded = 2
+        UpdateNotNeeded = 2,
+        SuccessWithWarnings = 3,
+        Failure = UpdateError
     }
 }

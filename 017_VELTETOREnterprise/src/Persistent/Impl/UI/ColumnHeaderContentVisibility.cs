@@ -13,6 +13,9 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
         /// </summary>
         Empty,
         All,
-        ShowOnlyImage = ImageOnly
+        ShowOnlyImage = ImageOnly,
+        HeaderOnly,
+        ContentHeaderOnly,
+        ContentHeaderAndText
     }
 }

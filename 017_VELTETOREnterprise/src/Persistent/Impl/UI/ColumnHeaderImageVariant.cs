@@ -8,6 +8,8 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
         BusinessObjectImage,
         CustomImage,
         Gradient,
-        Custom = CustomImage
+        Custom = CustomImage,
+        UseDefault = BusinessObjectImage,
+        UseCustom = CustomImage
     }
 }

@@ -9,6 +9,8 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI
         TextOnly,
         ImageOnly,
         All,
-        ShowAsMuchContentAsPossible = All
+        ShowAsMuchContentAsPossible = All,
+        Image = ImageOnly,
+        NoImage = TextOnly
     }
 }

@@ -36,22 +36,24 @@ public abstract class ActionAdapter
         // alternate mode is set; otherwise CommitMode applies.
         if (objectSpaceWasModifiedBeforeExecution && options.CommitModeWhenObjectSpaceWasModified.HasValue)
         {
-            CommitObjectSpaceCore(objectSpace, options.CommitModeWhenObjectSpaceWasModified.Value);
+            CommitObjectSpaceCore(objectSpace, options.CommitModeWhenObjectSpaceWasModified.Value, objectSpaceWasModifiedBeforeExecution);
         }
         else
         {
-            CommitObjectSpaceCore(objectSpace, options.CommitMode);
+            CommitObjectSpaceCore(objectSpace, options.CommitMode, objectSpaceWasModifiedBeforeExecution);
         }
     }
 
     /// <summary>
     /// Any enum value not handled below throws rather than being silently skipped.
     /// </summary>
-    private static void CommitObjectSpaceCore(IElrivioObjectSpace objectSpace, ObjectSpaceCommitMode commitMode)
+    private static void CommitObjectSpaceCore(IElrivioObjectSpace objectSpace, ObjectSpaceCommitMode commitMode, bool objectSpaceWasModifiedBeforeExecution)
     {
         switch (commitMode)
         {
             case ObjectSpaceCommitMode.CommitOnlyCurrentObjectSpace:
+            case ObjectSpaceCommitMode.OnPopupOk:
+            case ObjectSpaceCommitMode.WhenCreatingWindow:
                 objectSpace.CommitChanges();
 
                 break;
@@ -73,6 +75,15 @@ public abstract class ActionAdapter
 
             case ObjectSpaceCommitMode.None:
                 // nothing to commit
+                break;
+
+            case ObjectSpaceCommitMode.IfSourceHasUncommittedChanges:
+                // Commits only when the workspace held unsaved changes before the action ran.
+                if (objectSpaceWasModifiedBeforeExecution)
+                {
+                    objectSpace.CommitChanges();
+                }
+
                 break;
 
 

@@ -60,9 +60,9 @@ public class ViewActionAdapter : ActionAdapter
         // caller must dispose, per ShouldDisposeObjectSpace.
         return options.ObjectSpaceType switch
         {
-            ActionObjectSpaceType.Root => Controller.ObjectSpace,
+            ActionObjectSpaceType.Root or ActionObjectSpaceType.SharedObjectSpace => Controller.ObjectSpace,
             ActionObjectSpaceType.Nested => Controller.ObjectSpace.CreateNestedObjectSpace(),
-            ActionObjectSpaceType.New => Controller.Application.CreateElrivioObjectSpace(),
+            ActionObjectSpaceType.New or ActionObjectSpaceType.Filtered => Controller.Application.CreateElrivioObjectSpace(),
             _ => throw ElrivioNotSupportedException.Create(options.ObjectSpaceType)
         };
     }
@@ -70,6 +70,6 @@ public class ViewActionAdapter : ActionAdapter
     public override bool ShouldDisposeObjectSpace(ActionOptionsObjectSpace options)
     {
         // Only the Root workspace belongs to the view; disposing it here would break the view.
-        return options.ObjectSpaceType != ActionObjectSpaceType.Root;
+        return options.ObjectSpaceType is not (ActionObjectSpaceType.Root or ActionObjectSpaceType.SharedObjectSpace);
     }
 }

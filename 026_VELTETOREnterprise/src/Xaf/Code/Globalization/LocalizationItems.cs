@@ -15,7 +15,7 @@ namespace VELTETOR.Enterprise.Xaf.Code.Globalization {
         public void SetCaption(string caption) {
             Node.Caption = caption;
         }
-        public LocalizationClassItem Clone(bool excludeTranslationKnownProperties) {
+        public LocalizationClassItem Clone(bool excludeTranslationKnownProperties = false) {
             var newOne = new LocalizationClassItem(Node) {
                 FullName = FullName,
                 LockTranslation = LockTranslation,

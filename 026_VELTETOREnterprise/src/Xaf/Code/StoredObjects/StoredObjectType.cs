@@ -6,6 +6,8 @@ namespace VELTETOR.Enterprise.Xaf.Code.StoredObjects
         /// Explicit values keep the numbers stable if members are reordered.
         /// </summary>
         View = 0,
-        Dashboard = 1
+        Dashboard = 1,
+        StoredView = View,
+        DashboardData = Dashboard
     }
 }
