@@ -171,7 +171,7 @@ namespace DevExpress.ExpressApp
 
         public bool IsViewControllersActivation { get; private set; }
 
-        public IEnumerable<Controller> Controllers => controllers;
+        public FrameControllers Controllers => new FrameControllers(controllers);
 
         public event EventHandler<ViewChangingEventArgs> ViewChanging;
 
@@ -233,9 +233,17 @@ namespace DevExpress.ExpressApp
                 controller.OnViewChangedCore(view);
             }
 
+            if (view != null)
+            {
+                ViewControllersActivated?.Invoke(this, EventArgs.Empty);
+            }
+
             ViewChanged?.Invoke(this, new ViewChangedEventArgs(view, sourceFrame));
             return true;
         }
+
+        /// <summary>Raised when the controllers have been activated for a new view of the frame.</summary>
+        public event EventHandler ViewControllersActivated;
 
         /// <summary>Sets the frame's view again, so that its controllers are activated anew.</summary>
         public void RecreateFrameView()
@@ -266,6 +274,20 @@ namespace DevExpress.ExpressApp
     }
 
     /// <summary>A top-level frame, shown with a template.</summary>
+    /// <summary>The controllers of a frame (enumerated directly or as Values).</summary>
+    public sealed class FrameControllers : IEnumerable<Controller>
+    {
+        private readonly List<Controller> controllers;
+
+        internal FrameControllers(List<Controller> controllers) => this.controllers = controllers;
+
+        public IEnumerable<Controller> Values => controllers;
+
+        public IEnumerator<Controller> GetEnumerator() => controllers.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
     public class Window : Frame
     {
         public Window(XafApplication application, IEnumerable<Controller> controllers = null)

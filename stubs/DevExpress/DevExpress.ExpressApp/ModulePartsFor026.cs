@@ -60,8 +60,19 @@ namespace DevExpress.ExpressApp.Security
     }
 
     /// <summary>The security module: its change-password-on-logon action and the hook to change a password.</summary>
+    /// <summary>Which of its types the security module exports to the application.</summary>
+    public enum UsedExportedTypes
+    {
+        All,
+        None,
+        Custom
+    }
+
     public sealed class SecurityModule : ModuleBase
     {
+        /// <summary>Which of its types the security module exports; set before the application is set up.</summary>
+        public static UsedExportedTypes UsedExportedTypes { get; set; }
+
         public SecurityModule()
         {
             ChangePasswordOnLogonAction = new PopupWindowShowAction { Id = "ChangePasswordOnLogon" };

@@ -127,7 +127,28 @@ namespace DevExpress.ExpressApp
 
         void Rollback();
 
+        /// <summary>Drops the changes (the stand-in asks no confirmation); true when they were dropped.</summary>
+        bool Rollback(bool askConfirmation);
+
         void Refresh();
+
+        /// <summary>Raised before the object space reads its objects anew; a handler can cancel it.</summary>
+        event EventHandler<CancelEventArgs> Refreshing;
+
+        /// <summary>The objects that the next commit saves.</summary>
+        ICollection GetObjectsToSave(bool includeParent);
+
+        /// <summary>Whether the next commit saves the object.</summary>
+        bool IsObjectToSave(object obj);
+
+        /// <summary>Whether the object fits the criteria; null when there is no object.</summary>
+        bool? IsObjectFitForCriteria(object obj, CriteriaOperator criteria);
+
+        /// <summary>Whether changes of non-persistent objects mark the object space as modified.</summary>
+        bool NonPersistentChangesEnabled { get; set; }
+
+        /// <summary>The name of the database the object space works on; null when it works on none.</summary>
+        string Database { get; }
 
         bool CanInstantiate(Type type);
 
@@ -439,8 +460,42 @@ namespace DevExpress.ExpressApp
 
         protected abstract void DoRollback();
 
-        /// <summary>Drops the changes and reads the objects anew.</summary>
-        public void Refresh() => Reload();
+        public bool Rollback(bool askConfirmation)
+        {
+            Rollback();
+            return true;
+        }
+
+        public event EventHandler<CancelEventArgs> Refreshing;
+
+        /// <summary>Drops the changes and reads the objects anew, unless a Refreshing handler cancels.</summary>
+        public void Refresh()
+        {
+            var refreshing = new CancelEventArgs();
+            Refreshing?.Invoke(this, refreshing);
+            if (!refreshing.Cancel)
+            {
+                Reload();
+            }
+        }
+
+        public virtual ICollection GetObjectsToSave(bool includeParent) => ModifiedObjects;
+
+        public virtual bool IsObjectToSave(object obj) => obj != null && modifiedSet.Contains(obj);
+
+        public bool? IsObjectFitForCriteria(object obj, CriteriaOperator criteria)
+        {
+            if (obj == null)
+            {
+                return null;
+            }
+
+            return ReferenceEquals(criteria, null) || GetExpressionEvaluator(obj.GetType(), criteria).Fit(obj);
+        }
+
+        public bool NonPersistentChangesEnabled { get; set; }
+
+        public virtual string Database => null;
 
         public void Reload()
         {

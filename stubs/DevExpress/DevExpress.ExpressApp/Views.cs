@@ -219,10 +219,15 @@ namespace DevExpress.ExpressApp
 
         protected void OnAllowNewChanged() => AllowNewChanged?.Invoke(this, EventArgs.Empty);
 
-        /// <summary>Keeps the view's settings in its model node (the stand-in's views have none of their own).</summary>
+        /// <summary>Keeps the view's settings in its model node (the stand-in's views have none of their own); a
+        /// CustomModelSaving handler that sets Handled saves them itself.</summary>
         public virtual void SaveModel()
         {
+            CustomModelSaving?.Invoke(this, new HandledEventArgs());
         }
+
+        /// <summary>Raised when the view saves its settings to its model node.</summary>
+        public event EventHandler<HandledEventArgs> CustomModelSaving;
 
         public virtual void LoadModel(bool setAsCurrent = true)
         {
@@ -264,6 +269,9 @@ namespace DevExpress.ExpressApp
             Dispose();
             return true;
         }
+
+        /// <summary>Closes the view (the stand-in has no message loop to delay the close to, so it closes at once).</summary>
+        public bool Close(bool isDelayed) => Close();
 
         /// <summary>The frame that shows the view.</summary>
         public Frame Frame { get; internal set; }
@@ -373,6 +381,29 @@ namespace DevExpress.ExpressApp
 
         /// <summary>The item of the id; null when the view has none.</summary>
         public ViewItem FindItem(string id) => Items.FirstOrDefault(i => i.Id == id);
+
+        /// <summary>Runs the action on the control of each item of the type: now for the items whose control exists,
+        /// later for the others when their control is created.</summary>
+        public void CustomizeViewItemControl<T>(Controller controller, Action<T> customizeAction) where T : ViewItem
+        {
+            foreach (var item in GetItems<T>().ToList())
+            {
+                if (item.Control != null)
+                {
+                    customizeAction(item);
+                }
+                else
+                {
+                    void OnControlCreated(object sender, EventArgs e)
+                    {
+                        item.ControlCreated -= OnControlCreated;
+                        customizeAction(item);
+                    }
+
+                    item.ControlCreated += OnControlCreated;
+                }
+            }
+        }
     }
 
     /// <summary>The view of a collection of objects.</summary>
@@ -390,6 +421,21 @@ namespace DevExpress.ExpressApp
         protected override IModelView ModelCore => Model;
 
         public CollectionSourceBase CollectionSource { get; }
+
+        /// <summary>The id of the detail view that shows the list's objects; the model's detail view unless set.</summary>
+        public string DetailViewId
+        {
+            get => detailViewId ?? Model?.DetailView?.Id;
+            set => detailViewId = value;
+        }
+
+        private string detailViewId;
+
+        /// <summary>The detail view shown beside the list (list and detail mode); null when the list shows none.</summary>
+        public DetailView EditView { get; set; }
+
+        /// <summary>Lays out the list and its detail view; null when the list shows no detail view beside it.</summary>
+        public Layout.LayoutManager LayoutManager { get; set; }
 
         private ListEditor editor;
 
@@ -511,11 +557,58 @@ namespace DevExpress.ExpressApp
 
         protected abstract object CreateCollection();
 
-        public void ResetCollection()
+        public void ResetCollection() => ResetCollection(true);
+
+        /// <summary>Drops the read objects, so the next use reads them again; while the criteria are being updated
+        /// (BeginUpdateCriteria) this waits for EndUpdateCriteria.</summary>
+        public void ResetCollection(bool resetCriteria)
         {
+            if (criteriaUpdateCount > 0)
+            {
+                criteriaChangedWhileUpdating = true;
+                return;
+            }
+
             collection = null;
             CollectionChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Reads the objects again and tells that they were reloaded.</summary>
+        public void Reload()
+        {
+            ResetCollection();
+            CollectionReloaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler CollectionReloaded;
+
+        private int criteriaUpdateCount;
+        private bool criteriaChangedWhileUpdating;
+
+        /// <summary>Starts changing several criteria: the collection is read again once, at EndUpdateCriteria.</summary>
+        public void BeginUpdateCriteria() => criteriaUpdateCount++;
+
+        public void EndUpdateCriteria()
+        {
+            if (criteriaUpdateCount > 0 && --criteriaUpdateCount == 0 && criteriaChangedWhileUpdating)
+            {
+                criteriaChangedWhileUpdating = false;
+                ResetCollection();
+            }
+        }
+
+        /// <summary>The number of objects in the collection.</summary>
+        public int GetCount() => Collection is ICollection items ? items.Count : (Collection as IEnumerable)?.Cast<object>().Count() ?? 0;
+
+        /// <summary>Whether objects may be added to the collection (by its editors).</summary>
+        public bool AllowAdd { get; private set; } = true;
+
+        /// <summary>Whether objects may be removed from the collection (by its editors).</summary>
+        public bool AllowRemove { get; private set; } = true;
+
+        public void SetAllowAdd(bool value) => AllowAdd = value;
+
+        public void SetAllowRemove(bool value) => AllowRemove = value;
 
         public event EventHandler CollectionChanged;
 
@@ -562,6 +655,11 @@ namespace DevExpress.ExpressApp
         {
             ObjectType = objectType;
             ObjectTypeInfo = (objectSpace?.TypesInfo ?? XafTypesInfo.Instance).FindTypeInfo(objectType);
+        }
+
+        public CollectionSource(IObjectSpace objectSpace, Type objectType, bool isServerMode)
+            : this(objectSpace, objectType, isServerMode, CollectionSourceMode.Normal)
+        {
         }
 
         public CollectionSource(IObjectSpace objectSpace, Type objectType, bool isServerMode, CollectionSourceMode mode)
@@ -619,13 +717,13 @@ namespace DevExpress.ExpressApp
         protected override object CreateCollection()
         {
             var items = MasterObject == null ? null : MemberInfo.GetValue(MasterObject) as IEnumerable;
-            if (items == null || ReferenceEquals(criteria, null))
+            var evaluator = items == null || ReferenceEquals(criteria, null) ? null : ObjectSpace.GetExpressionEvaluator(MemberInfo.ListElementType, criteria);
+            if (Mode == CollectionSourceMode.Proxy && items != null)
             {
-                return Mode == CollectionSourceMode.Proxy && items != null ? items.Cast<object>().ToList() : items;
+                return new ProxyCollection(items, evaluator);
             }
 
-            var evaluator = ObjectSpace.GetExpressionEvaluator(MemberInfo.ListElementType, criteria);
-            return items.Cast<object>().Where(evaluator.Fit).ToList();
+            return evaluator == null ? items : items.Cast<object>().Where(evaluator.Fit).ToList();
         }
     }
 }
@@ -672,13 +770,10 @@ namespace DevExpress.ExpressApp.Editors
 
         public BoolList AllowEdit { get; } = new BoolList();
 
-        /// <summary>Raised when the editor's control has been created.</summary>
-        public event EventHandler<EventArgs> ControlCreated;
-
         protected override void OnControlCreated()
         {
             ReadValue();
-            ControlCreated?.Invoke(this, EventArgs.Empty);
+            base.OnControlCreated();
         }
     }
 

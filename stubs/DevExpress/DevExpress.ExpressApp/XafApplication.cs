@@ -150,6 +150,10 @@ namespace DevExpress.ExpressApp
     /// <summary>An application that shows a splash screen while it starts.</summary>
     public interface ISupportSplashScreen
     {
+        void StartSplash();
+
+        void StopSplash();
+
         void RemoveSplash();
     }
 
@@ -280,6 +284,12 @@ namespace DevExpress.ExpressApp
     }
 
     /// <summary>The application: its modules, object space providers, model, main window and views.</summary>
+    /// <summary>Gives the language (aspect) the application model is shown in.</summary>
+    public interface ICurrentAspectProvider
+    {
+        string CurrentAspect { get; }
+    }
+
     public abstract class XafApplication : IDisposable
     {
         private readonly List<IObjectSpaceProvider> objectSpaceProviders = new List<IObjectSpaceProvider>();
@@ -338,6 +348,58 @@ namespace DevExpress.ExpressApp
 
         /// <summary>Raised with the messages of the application's long operations (a database update, say).</summary>
         public event EventHandler<StatusUpdatingEventArgs> StatusUpdating;
+
+        /// <summary>Sets the application up with its ApplicationName and ConnectionString.</summary>
+        public void Setup() => Setup(ApplicationName, ConnectionString);
+
+        /// <summary>The connection string that design-time and console tools use; null when none was given.</summary>
+        public static string DesignTimeConnectionString { get; set; }
+
+        /// <summary>The exception types the application does not report to the user.</summary>
+        public List<Type> IgnoredExceptions { get; } = new List<Type>();
+
+        /// <summary>Gives the language (aspect) the model is shown in.</summary>
+        public ICurrentAspectProvider CurrentAspectProvider => currentAspectProvider ??= new ApplicationAspectProvider(this);
+
+        private ICurrentAspectProvider currentAspectProvider;
+
+        private sealed class ApplicationAspectProvider : ICurrentAspectProvider
+        {
+            private readonly XafApplication application;
+
+            public ApplicationAspectProvider(XafApplication application) => this.application = application;
+
+            public string CurrentAspect => application.CurrentAspect;
+        }
+
+        /// <summary>The view a shortcut names: the detail view of its object when it names a key, else the list view.</summary>
+        public View ProcessShortcut(ViewShortcut shortcut)
+        {
+            var modelView = Model?.Views?.FirstOrDefault(v => v.Id == shortcut.ViewId);
+            var typeInfo = (modelView as IModelObjectView)?.ModelClass?.TypeInfo
+                ?? (shortcut.ObjectClassName != null ? TypesInfo.FindTypeInfo(shortcut.ObjectClassName) : null);
+            if (typeInfo == null)
+            {
+                return null;
+            }
+
+            var objectSpace = CreateObjectSpace(typeInfo.Type);
+            if (modelView is IModelListView)
+            {
+                return CreateListView(shortcut.ViewId, CreateCollectionSource(objectSpace, typeInfo.Type, shortcut.ViewId), true);
+            }
+
+            var obj = string.IsNullOrEmpty(shortcut.ObjectKey) ? null : objectSpace.GetObjectByKey(typeInfo.Type, objectSpace.GetObjectKey(typeInfo.Type, shortcut.ObjectKey));
+            return CreateDetailView(objectSpace, shortcut.ViewId ?? FindDetailViewId(typeInfo.Type), true, obj);
+        }
+
+        /// <summary>Whether a detail view opened from the frame is shown beside its list (list and detail mode) in the
+        /// frame's own object space.</summary>
+        public bool ShowDetailViewFrom(Frame sourceFrame) =>
+            sourceFrame?.View is ListView listView && listView.Model?.MasterDetailMode == MasterDetailMode.ListViewAndDetailView;
+
+        /// <summary>An object space nested in the parent one: its changes go to the parent when committed.</summary>
+        public IObjectSpace CreateNestedObjectSpace(IObjectSpace parentObjectSpace) => parentObjectSpace.CreateNestedObjectSpace();
 
         /// <summary>Creates the object space providers (when none were added), sets the modules up and builds the model.</summary>
         public void Setup(string applicationName, string connectionString)
@@ -543,6 +605,12 @@ namespace DevExpress.ExpressApp
 
         public ListView CreateListView(IModelListView modelListView, CollectionSourceBase collectionSource, bool isRoot) =>
             new ListView(modelListView, collectionSource, isRoot);
+
+        /// <summary>The default list view of the type, over all its objects in a new object space.</summary>
+        public ListView CreateListView(Type objectType, bool isRoot) => CreateListView(CreateObjectSpace(objectType), objectType, isRoot);
+
+        public CollectionSourceBase CreateCollectionSource(IObjectSpace objectSpace, Type objectType, string listViewId, bool isServerMode) =>
+            new CollectionSource(objectSpace, objectType, isServerMode);
 
         /// <summary>The default list view of the type, over all its objects in the object space.</summary>
         public ListView CreateListView(IObjectSpace objectSpace, Type objectType, bool isRoot)

@@ -82,6 +82,19 @@ namespace DevExpress.Data
 
     public class ServerModeDataController : ServerModeDataControllerBase
     {
+        /// <summary>Reads the bound columns again from the properties of the list source (when it lists them); unbound columns stay.</summary>
+        public void RePopulateColumns()
+        {
+            if (!(ListSourceEx is ITypedList typedList))
+                return;
+            var unbound = Columns.Where(c => c.Unbound).ToList();
+            Columns.Clear();
+            foreach (PropertyDescriptor property in typedList.GetItemProperties(null))
+                if (unbound.All(c => c.Name != property.Name))
+                    Columns.Add(new DataColumnInfo(property));
+            foreach (var column in unbound)
+                Columns.Add(column);
+        }
     }
 }
 

@@ -128,6 +128,15 @@ namespace DevExpress.ExpressApp.Actions
         /// <summary>The type of the views the action targets (ListView, DetailView...); null: all.</summary>
         public Type TypeOfView { get; set; }
 
+        /// <summary>The action's node in the application model; null before the model is built.</summary>
+        public DevExpress.ExpressApp.Model.IModelAction Model => Application?.Model?.ActionDesign?.Actions?[Id];
+
+        /// <summary>Raised when a control that shows the action has been made, so handlers can adjust it.</summary>
+        public event EventHandler<CustomizeControlEventArgs> CustomizeControl;
+
+        /// <summary>Hands a control made to show the action to the CustomizeControl handlers.</summary>
+        public void OnCustomizeControl(object control) => CustomizeControl?.Invoke(this, new CustomizeControlEventArgs(control));
+
         private int updateCount;
 
         public bool IsUpdating => updateCount > 0;
@@ -445,6 +454,9 @@ namespace DevExpress.ExpressApp.Actions
 
         public ChoiceActionItemCollection Items { get; } = new ChoiceActionItemCollection();
 
+        /// <summary>Whether an item has sub-items.</summary>
+        public bool IsHierarchical() => Items.Any(item => item.Items.Count > 0);
+
         public event EventHandler<ItemsChangedEventArgs> ItemsChanged;
 
         protected void OnItemsChanged() => ItemsChanged?.Invoke(this, new ItemsChangedEventArgs(new Dictionary<object, ChoiceActionItemChangesType> { [this] = ChoiceActionItemChangesType.Items }));
@@ -458,7 +470,10 @@ namespace DevExpress.ExpressApp.Actions
         Items = 1,
         Caption = 2,
         Active = 4,
-        Enabled = 8
+        Enabled = 8,
+        Add = 16,
+        Change = 32,
+        Replace = 64
     }
 
     public class ItemsChangedEventArgs : EventArgs

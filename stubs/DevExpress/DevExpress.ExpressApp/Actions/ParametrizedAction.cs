@@ -28,6 +28,9 @@ namespace DevExpress.ExpressApp.Actions
 
         public string NullValuePrompt { get; set; }
 
+        /// <summary>The short caption shown beside the editor; null shows none.</summary>
+        public string ShortCaption { get; set; }
+
         /// <summary>The value last entered.</summary>
         public object Value { get; set; }
 

@@ -112,6 +112,11 @@ namespace DevExpress.ExpressApp.ConditionalAppearance
 
         public void ResetRulesCache() => rules = null;
 
+        /// <summary>Raised for an item the rules' appearance is applied to, so handlers can apply it themselves.</summary>
+        public event System.EventHandler<ApplyAppearanceEventArgs> CustomApplyAppearance;
+
+        protected virtual void OnCustomApplyAppearance(ApplyAppearanceEventArgs args) => CustomApplyAppearance?.Invoke(this, args);
+
         public void Refresh() => ResetRulesCache();
     }
 }

@@ -33,3 +33,28 @@ namespace DevExpress.ExpressApp.Editors
         }
     }
 }
+
+namespace DevExpress.ExpressApp.Editors
+{
+    /// <summary>A list editor whose control filters its rows by a criteria string.</summary>
+    public interface ISupportFilter
+    {
+        string Filter { get; set; }
+
+        bool FilterEnabled { get; set; }
+    }
+
+    /// <summary>A view item that shows a list editor of its own (not bound to a member of the view's object).</summary>
+    public class ListEditorViewItem : ViewItem
+    {
+        public ListEditorViewItem(Type objectType, string id, ListEditor listEditor)
+            : base(objectType, id)
+        {
+            ListEditor = listEditor;
+        }
+
+        public ListEditor ListEditor { get; }
+
+        protected override object CreateControlCore() => ListEditor?.CreateControls();
+    }
+}

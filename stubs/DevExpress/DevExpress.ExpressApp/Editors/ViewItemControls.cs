@@ -42,9 +42,10 @@ namespace DevExpress.ExpressApp.Editors
         /// <summary>The control of the item; items without one give null.</summary>
         protected virtual object CreateControlCore() => null;
 
-        protected virtual void OnControlCreated()
-        {
-        }
+        /// <summary>Raised when the item's control has been created.</summary>
+        public event EventHandler<EventArgs> ControlCreated;
+
+        protected virtual void OnControlCreated() => ControlCreated?.Invoke(this, EventArgs.Empty);
 
         /// <summary>Called when the view shows another object.</summary>
         protected virtual void OnCurrentObjectChanged()

@@ -46,3 +46,26 @@ namespace DevExpress.ExpressApp.Localization
         }
     }
 }
+
+namespace DevExpress.ExpressApp.Localization
+{
+    /// <summary>The localizers of user-visible exception messages that modules register.</summary>
+    public static class ExceptionLocalizer
+    {
+        private static readonly List<SystemExceptionResourceLocalizer> localizers = new List<SystemExceptionResourceLocalizer>();
+
+        public static IReadOnlyList<SystemExceptionResourceLocalizer> Localizers => localizers;
+
+        /// <summary>Creates a localizer of the type (once) and adds it to the registered ones.</summary>
+        public static void Register(Type localizerType)
+        {
+            lock (localizers)
+            {
+                if (!localizers.Exists(l => l.GetType() == localizerType))
+                {
+                    localizers.Add((SystemExceptionResourceLocalizer)Activator.CreateInstance(localizerType));
+                }
+            }
+        }
+    }
+}

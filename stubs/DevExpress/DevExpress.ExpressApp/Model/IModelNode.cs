@@ -30,6 +30,9 @@ namespace DevExpress.ExpressApp.Model
 
         /// <summary>Removes the node from its parent.</summary>
         void Remove();
+
+        /// <summary>Adds a child node of the model interface with the id.</summary>
+        T AddNode<T>(string id = null) where T : IModelNode;
     }
 
     /// <summary>A node that holds child nodes of one kind, found by id.</summary>

@@ -34,7 +34,7 @@ namespace DevExpress.ExpressApp.Model
     {
     }
 
-    public interface IModelActionDesign : IModelNode
+    public interface IModelActionDesign : IModelNode, SystemModule.IModelActionDesignContainerMapping
     {
         IModelActions Actions { get; }
     }
@@ -59,7 +59,12 @@ namespace DevExpress.ExpressApp.Model
     {
     }
 
-    public interface IModelLayoutViewItem : IModelLayoutElementWithCaption, IModelLayoutElementSizing, IModelLayoutCaptionOptions
+    /// <summary>A layout element that is an item (not a group).</summary>
+    public interface IModelLayoutItem : IModelViewLayoutElement
+    {
+    }
+
+    public interface IModelLayoutViewItem : IModelLayoutItem, IModelLayoutElementWithCaption, IModelLayoutElementSizing, IModelLayoutCaptionOptions
     {
         IModelViewItem ViewItem { get; set; }
     }
@@ -93,7 +98,8 @@ namespace DevExpress.ExpressApp.Model
 
         string Caption { get; set; }
 
-        string PropertyEditorType { get; set; }
+        /// <summary>The property editor class that shows the member.</summary>
+        Type PropertyEditorType { get; set; }
 
         IModelMember ModelMember { get; set; }
     }
@@ -154,6 +160,9 @@ namespace DevExpress.ExpressApp.Model
         FlowDirection Direction { get; set; }
 
         int SplitterPosition { get; set; }
+
+        /// <summary>The splitter's position in percent of the split container.</summary>
+        float RelativePosition { get; set; }
     }
 }
 

@@ -31,6 +31,9 @@ namespace DevExpress.ExpressApp.SystemModule
         string ActionId { get; }
 
         IModelAction Action { get; set; }
+
+        /// <summary>How the container shows the action ("Tabs" for the ribbon's tab items).</summary>
+        string AppearanceItemType { get; set; }
     }
 
     /// <summary>A container (toolbar, menu, ribbon group) and the actions it shows.</summary>

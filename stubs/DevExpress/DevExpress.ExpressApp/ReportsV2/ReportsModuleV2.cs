@@ -25,6 +25,9 @@ namespace DevExpress.ExpressApp.ReportsV2
 
         public ReportStoreModes ReportStoreMode { get; set; }
 
+        /// <summary>Whether reports are also offered from the views of their data type (in-place reports).</summary>
+        public bool EnableInplaceReports { get; set; }
+
         /// <summary>The persistent class the application's reports are stored as.</summary>
         public Type ReportDataType { get; set; }
 

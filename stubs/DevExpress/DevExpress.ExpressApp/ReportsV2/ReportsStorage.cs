@@ -178,6 +178,9 @@ namespace DevExpress.ExpressApp.ReportsV2
     /// <summary>The application's report storage.</summary>
     public static class ReportDataProvider
     {
+        /// <summary>The handle of the report data in the application's report storage.</summary>
+        public static string GetReportContainerHandle(this IReportDataV2 reportData) => ReportsStorage.GetReportContainerHandle(reportData);
+
         private static ReportsStorage reportsStorage;
 
         public static ReportsStorage ReportsStorage

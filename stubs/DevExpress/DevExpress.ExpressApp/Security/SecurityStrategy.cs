@@ -259,6 +259,9 @@ namespace DevExpress.ExpressApp.Security
 
         public object User { get; private set; }
 
+        /// <summary>The logon parameters of the authentication (what the user logged on with).</summary>
+        public object LogonParameters => Authentication?.LogonParameters;
+
         public object UserId { get; private set; }
 
         public string UserName => (User as ISecurityUser)?.UserName;

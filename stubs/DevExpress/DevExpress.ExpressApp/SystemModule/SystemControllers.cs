@@ -294,12 +294,12 @@ namespace DevExpress.ExpressApp.SystemModule
 
     public class CustomProcessListViewSelectedItemEventArgs : HandledEventArgs
     {
-        public CustomProcessListViewSelectedItemEventArgs(ActionBaseEventArgs innerArgs)
+        public CustomProcessListViewSelectedItemEventArgs(SimpleActionExecuteEventArgs innerArgs)
         {
             InnerArgs = innerArgs;
         }
 
-        public ActionBaseEventArgs InnerArgs { get; }
+        public SimpleActionExecuteEventArgs InnerArgs { get; }
     }
 
     /// <summary>Opens the current object of a list view (its detail view), unless a handler does it.</summary>
@@ -329,8 +329,45 @@ namespace DevExpress.ExpressApp.SystemModule
             }
 
             var objectSpace = Application.CreateObjectSpace(args.CurrentObject.GetType());
-            args.ShowViewParameters.CreatedView = Application.CreateDetailView(objectSpace, null, true, objectSpace.GetObject(args.CurrentObject));
+            var prefetchArgs = new ObjectsToPrefetchEventArgs(objectSpace, args.CurrentObject);
+            OnGetObjectsToPrefetch(prefetchArgs);
+            args.ShowViewParameters.CreatedView = ShowObjectCore(args.CurrentObject, Application, View, objectSpace, prefetchArgs.Objects);
         }
+
+        /// <summary>Raised to collect the objects the detail view of the current object will need, so they are read at once.</summary>
+        public event EventHandler<ObjectsToPrefetchEventArgs> GetObjectsToPrefetch;
+
+        protected virtual void OnGetObjectsToPrefetch(ObjectsToPrefetchEventArgs args) => GetObjectsToPrefetch?.Invoke(this, args);
+
+        /// <summary>The detail view of the object in the object space (the prefetched objects are read with it).</summary>
+        private static DetailView ShowObjectCore(object obj, XafApplication application, ListView sourceView, IObjectSpace objectSpace, System.Collections.IList objectsToPrefetch)
+        {
+            if (objectsToPrefetch != null)
+            {
+                foreach (var prefetched in objectsToPrefetch)
+                {
+                    objectSpace.GetObject(prefetched);
+                }
+            }
+
+            return application.CreateDetailView(objectSpace, sourceView?.DetailViewId, true, objectSpace.GetObject(obj));
+        }
+    }
+
+    /// <summary>The objects to read together with the current object of a list view before its detail view opens.</summary>
+    public class ObjectsToPrefetchEventArgs : EventArgs
+    {
+        public ObjectsToPrefetchEventArgs(IObjectSpace objectSpace, object currentObject)
+        {
+            ObjectSpace = objectSpace;
+            CurrentObject = currentObject;
+        }
+
+        public IObjectSpace ObjectSpace { get; }
+
+        public object CurrentObject { get; }
+
+        public System.Collections.IList Objects { get; } = new List<object>();
     }
 
     /// <summary>Prints the selection of a list view as a report.</summary>

@@ -59,3 +59,11 @@ namespace DevExpress.ExpressApp.SystemModule
         public SimpleAction ResetViewSettingsAction { get; }
     }
 }
+
+namespace DevExpress.ExpressApp.SystemModule
+{
+    /// <summary>The dialog controller of a popup that picks objects to link to a collection.</summary>
+    public class LinkDialogController : DialogController
+    {
+    }
+}

@@ -90,3 +90,12 @@ namespace DevExpress.ExpressApp.Templates.ActionContainers
         Accordion
     }
 }
+
+namespace DevExpress.ExpressApp.Templates
+{
+    /// <summary>A template that can show or hide its actions toolbar.</summary>
+    public interface ISupportActionsToolbarVisibility
+    {
+        void SetVisible(bool isVisible);
+    }
+}

@@ -58,6 +58,14 @@ namespace DevExpress.ExpressApp.Xpo
 
         Session ISessionProvider.Session => session;
 
+        /// <summary>The database of the SQL connection the session's data layer works on; null for the in-memory store.</summary>
+        /// <summary>The objects the unit of work saves at the next commit.</summary>
+        public override ICollection GetObjectsToSave(bool includeParent) => session.GetObjectsToSave(includeParent);
+
+        public override bool IsObjectToSave(object obj) => obj != null && session.IsObjectToSave(obj);
+
+        public override string Database => ((session?.DataLayer as BaseDataLayer)?.ConnectionProvider as DevExpress.Xpo.DB.ConnectionProviderSql)?.Connection?.Database;
+
         /// <summary>A new unit of work from the handler given to the constructor; null without one.</summary>
         protected virtual UnitOfWork RecreateUnitOfWork() => createUnitOfWorkDelegate?.Invoke();
 

@@ -131,5 +131,12 @@ namespace DevExpress.ExpressApp.Xpo
 
             return xpoTypeInfoSource;
         }
+
+        /// <summary>The application's types info, with the XPO type info source added.</summary>
+        public static ITypesInfo GetTypesInfo()
+        {
+            GetXpoTypeInfoSource();
+            return XafTypesInfo.Instance;
+        }
     }
 }

@@ -158,6 +158,14 @@ namespace DevExpress.Persistent.Base
 
             return obj.ToString();
         }
+
+        /// <summary>Whether an object of <paramref name="typeInfo"/> may be used where <paramref name="baseTypeInfo"/> is expected.</summary>
+        public static bool IsTypeAssignableFrom(DevExpress.ExpressApp.DC.ITypeInfo baseTypeInfo, DevExpress.ExpressApp.DC.ITypeInfo typeInfo) =>
+            baseTypeInfo != null && typeInfo != null && baseTypeInfo.IsAssignableFrom(typeInfo);
+
+        /// <summary>Throws the InvalidCastException that a <paramref name="type"/> is no <paramref name="expectedType"/>.</summary>
+        public static void ThrowInvalidCastException(Type expectedType, Type type) =>
+            throw new InvalidCastException($"The type '{type?.FullName}' cannot be cast to '{expectedType?.FullName}'.");
     }
 
     /// <summary>
@@ -205,6 +213,9 @@ namespace DevExpress.Persistent.Base
         public virtual void LogError(Exception exception) => System.Diagnostics.Trace.TraceError(exception?.ToString());
 
         public virtual void LogVerboseError(Exception exception) => System.Diagnostics.Trace.TraceError(exception?.ToString());
+
+        /// <summary>Writes a line that starts a part of the log under the given title.</summary>
+        public virtual void LogSubSeparator(string text) => System.Diagnostics.Trace.WriteLine("----- " + text + " -----");
 
         public virtual void LogSetOfStrings(params string[] args) => System.Diagnostics.Trace.WriteLine(string.Join(Environment.NewLine, args ?? Array.Empty<string>()));
 

@@ -14,7 +14,9 @@ namespace DevExpress.Persistent.Validation
     {
         Error,
         Warning,
-        Information
+        Information,
+        /// <summary>A message shown to the user only, less than an information.</summary>
+        SimpleMessage
     }
 
     /// <summary>The state a rule found an object in; the default is <see cref="Valid"/>.</summary>
@@ -178,7 +180,7 @@ namespace DevExpress.Persistent.Validation
                     return ValidationOutcome.Skipped;
                 default:
                     return resultType == ValidationResultType.Warning ? ValidationOutcome.Warning
-                        : resultType == ValidationResultType.Information ? ValidationOutcome.Information
+                        : resultType == ValidationResultType.Information || resultType == ValidationResultType.SimpleMessage ? ValidationOutcome.Information
                         : ValidationOutcome.Error;
             }
         }

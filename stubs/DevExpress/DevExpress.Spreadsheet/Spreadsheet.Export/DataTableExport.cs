@@ -1,21 +1,50 @@
 // Stands in for DevExpress.Spreadsheet.Export (reading a range of a worksheet into a DataTable), written from this
 // project's callers. The columns take their names from the header row and their types from the first data row; each
 // cell is converted to its column's type, and a cell that cannot be (an error value, text in a number column) raises
-// CellValueConversionError and is left null.
+// CellValueConversionError: the handler may give the value to store (null by default), skip the row or stop the export.
 using System;
 using System.Data;
 using System.Globalization;
 
 namespace DevExpress.Spreadsheet.Export
 {
+    /// <summary>How converting a cell value went.</summary>
+    public enum ConversionResult
+    {
+        Success,
+        InvalidValue
+    }
+
+    /// <summary>What the export does after a cell failed to convert.</summary>
+    public enum DataTableExporterAction
+    {
+        Continue,
+        SkipRecord,
+        Stop
+    }
+
+    public class DataTableExportOptions
+    {
+        /// <summary>Whether rows whose cells are all empty are left out.</summary>
+        public bool SkipEmptyRows { get; set; }
+    }
+
     public class CellValueConversionErrorEventArgs : EventArgs
     {
-        internal CellValueConversionErrorEventArgs(Cell cell, CellValue cellValue, DataColumn dataColumn)
+        internal CellValueConversionErrorEventArgs(Cell cell, CellValue cellValue, DataColumn dataColumn, ConversionResult conversionResult)
         {
             Cell = cell;
             CellValue = cellValue;
             DataColumn = dataColumn;
+            ConversionResult = conversionResult;
         }
+
+        public ConversionResult ConversionResult { get; }
+
+        public DataTableExporterAction Action { get; set; } = DataTableExporterAction.Continue;
+
+        /// <summary>The value stored in the table for the cell; null (DBNull) unless the handler sets one.</summary>
+        public object DataTableValue { get; set; }
 
         public Cell Cell { get; }
 
@@ -38,6 +67,8 @@ namespace DevExpress.Spreadsheet.Export
             this.rangeHasHeaders = rangeHasHeaders;
         }
 
+        public DataTableExportOptions Options { get; } = new DataTableExportOptions();
+
         public event EventHandler<CellValueConversionErrorEventArgs> CellValueConversionError;
 
         public void Export()
@@ -48,10 +79,13 @@ namespace DevExpress.Spreadsheet.Export
                 for (int row = rangeHasHeaders ? 1 : 0; row < range.RowCount; row++)
                 {
                     var dataRow = dataTable.NewRow();
+                    var action = DataTableExporterAction.Continue;
+                    bool empty = true;
                     for (int column = 0; column < range.ColumnCount && column < dataTable.Columns.Count; column++)
                     {
                         var cell = range[row, column];
                         var cellValue = cell.Value;
+                        empty &= cellValue.IsEmpty;
                         var dataColumn = dataTable.Columns[column];
                         if (TryConvert(cellValue, dataColumn.DataType, out var value))
                         {
@@ -59,8 +93,24 @@ namespace DevExpress.Spreadsheet.Export
                             continue;
                         }
 
-                        CellValueConversionError?.Invoke(this, new CellValueConversionErrorEventArgs(cell, cellValue, dataColumn));
-                        dataRow[column] = DBNull.Value;
+                        var args = new CellValueConversionErrorEventArgs(cell, cellValue, dataColumn, ConversionResult.InvalidValue);
+                        CellValueConversionError?.Invoke(this, args);
+                        dataRow[column] = args.DataTableValue ?? DBNull.Value;
+                        action = args.Action;
+                        if (action != DataTableExporterAction.Continue)
+                        {
+                            break;
+                        }
+                    }
+
+                    if (action == DataTableExporterAction.Stop)
+                    {
+                        break;
+                    }
+
+                    if (action == DataTableExporterAction.SkipRecord || (empty && Options.SkipEmptyRows))
+                    {
+                        continue;
                     }
 
                     dataTable.Rows.Add(dataRow);

@@ -157,6 +157,40 @@ namespace DevExpress.Spreadsheet
 
         public static implicit operator CellValue(string text) => text == null ? Empty : new CellValue(text);
 
+        public static implicit operator CellValue(double number) => new CellValue(number);
+
+        public static implicit operator CellValue(float number) => new CellValue((double)number);
+
+        public static implicit operator CellValue(decimal number) => new CellValue((double)number);
+
+        public static implicit operator CellValue(int number) => new CellValue((double)number);
+
+        public static implicit operator CellValue(long number) => new CellValue((double)number);
+
+        public static implicit operator CellValue(bool boolean) => new CellValue(boolean);
+
+        public static implicit operator CellValue(DateTime dateTime) => new CellValue(dateTime);
+
+        /// <summary>The cell value of a .NET value: text, a number, a boolean, a date or a time span; the text of any other value.</summary>
+        internal static CellValue FromObject(object value)
+        {
+            switch (value)
+            {
+                case null:
+                case DBNull _:
+                    return Empty;
+                case string _:
+                case bool _:
+                case DateTime _:
+                case TimeSpan _:
+                    return new CellValue(value);
+                case IConvertible convertible when convertible.GetTypeCode() >= TypeCode.SByte && convertible.GetTypeCode() <= TypeCode.Decimal:
+                    return new CellValue(convertible.ToDouble(CultureInfo.InvariantCulture));
+                default:
+                    return new CellValue(Convert.ToString(value, CultureInfo.InvariantCulture));
+            }
+        }
+
         internal static CellValue FromXL(XLCellValue xlValue)
         {
             switch (xlValue.Type)
@@ -253,6 +287,10 @@ namespace DevExpress.Spreadsheet
         public string Formula => worksheet.Cell(firstRow, firstColumn).HasFormula ? "=" + worksheet.Cell(firstRow, firstColumn).FormulaA1 : string.Empty;
 
         public Cell this[int rowOffset, int columnOffset] => new Cell(worksheet.Cell(firstRow + rowOffset, firstColumn + columnOffset));
+
+        /// <summary>The range as a ClosedXML range (null for a range of no cells).</summary>
+        internal IXLRange XLRange() =>
+            RowCount < 1 || ColumnCount < 1 ? null : worksheet.Range(firstRow, firstColumn, firstRow + RowCount - 1, firstColumn + ColumnCount - 1);
     }
 
     /// <summary>A single cell (a range of one cell).</summary>
@@ -280,6 +318,15 @@ namespace DevExpress.Spreadsheet
         {
             set => value?.Apply(cell.Style);
         }
+
+        public SpreadsheetFont Font => new SpreadsheetFont(() => cell.Style);
+
+        /// <summary>The width of the cell's column in characters of the default font.</summary>
+        public double ColumnWidthInCharacters
+        {
+            get => cell.WorksheetColumn().Width;
+            set => cell.WorksheetColumn().Width = value;
+        }
     }
 
     public class Protection
@@ -298,6 +345,15 @@ namespace DevExpress.Spreadsheet
         }
     }
 
+    [Flags]
+    public enum SpreadsheetFontStyle
+    {
+        Regular = 0,
+        Bold = 1,
+        Italic = 2,
+        BoldItalic = Bold | Italic
+    }
+
     public class SpreadsheetFont
     {
         private readonly Func<IXLStyle> style;
@@ -311,6 +367,16 @@ namespace DevExpress.Spreadsheet
         {
             get => style().Font.Bold;
             set => style().Font.Bold = value;
+        }
+
+        public SpreadsheetFontStyle FontStyle
+        {
+            get => (style().Font.Bold ? SpreadsheetFontStyle.Bold : 0) | (style().Font.Italic ? SpreadsheetFontStyle.Italic : 0);
+            set
+            {
+                style().Font.Bold = (value & SpreadsheetFontStyle.Bold) != 0;
+                style().Font.Italic = (value & SpreadsheetFontStyle.Italic) != 0;
+            }
         }
     }
 
@@ -392,7 +458,50 @@ namespace DevExpress.Spreadsheet
             XLWorksheet = worksheet;
             Columns = new ColumnCollection(this);
             Rows = new RowCollection(this);
+            Range = new RangeProvider(worksheet);
         }
+
+        /// <summary>Gives the ranges of the sheet by their bounds.</summary>
+        public RangeProvider Range { get; }
+
+        /// <summary>
+        /// Writes the rows of the table into the sheet from the cell at the zero-based row and column, the column names
+        /// first when <paramref name="addHeader"/> is set.
+        /// </summary>
+        public void Import(System.Data.DataTable dataTable, bool addHeader, int firstRowIndex, int firstColumnIndex)
+        {
+            if (dataTable == null)
+            {
+                throw new ArgumentNullException(nameof(dataTable));
+            }
+
+            int row = firstRowIndex + 1;
+            if (addHeader)
+            {
+                for (int column = 0; column < dataTable.Columns.Count; column++)
+                {
+                    XLWorksheet.Cell(row, firstColumnIndex + 1 + column).Value = dataTable.Columns[column].ColumnName;
+                }
+
+                row++;
+            }
+
+            foreach (System.Data.DataRow dataRow in dataTable.Rows)
+            {
+                for (int column = 0; column < dataTable.Columns.Count; column++)
+                {
+                    XLWorksheet.Cell(row, firstColumnIndex + 1 + column).Value = CellValue.FromObject(dataRow[column]).ToXL();
+                }
+
+                row++;
+            }
+        }
+
+        /// <summary>Clears the values and formats of the cells of the range.</summary>
+        public void Clear(CellRange range) => range?.XLRange()?.Clear();
+
+        /// <summary>Makes the row (zero-based) the first one in view.</summary>
+        public void ScrollToRow(int rowIndex) => XLWorksheet.SheetView.TopLeftCellAddress = XLWorksheet.Cell(rowIndex + 1, 1).Address;
 
         internal Workbook Workbook { get; }
 
@@ -461,6 +570,21 @@ namespace DevExpress.Spreadsheet
         }
     }
 
+    /// <summary>Gives ranges of a sheet.</summary>
+    public class RangeProvider
+    {
+        private readonly IXLWorksheet worksheet;
+
+        internal RangeProvider(IXLWorksheet worksheet)
+        {
+            this.worksheet = worksheet;
+        }
+
+        /// <summary>The range from the left, top to the right, bottom cell (zero-based column and row indexes, bounds included).</summary>
+        public CellRange FromLTRB(int leftColumnIndex, int topRowIndex, int rightColumnIndex, int bottomRowIndex) =>
+            new CellRange(worksheet, topRowIndex + 1, leftColumnIndex + 1, Math.Max(0, bottomRowIndex - topRowIndex + 1), Math.Max(0, rightColumnIndex - leftColumnIndex + 1));
+    }
+
     public class WorksheetCollection : IEnumerable<Worksheet>
     {
         private readonly Workbook workbook;
@@ -486,6 +610,9 @@ namespace DevExpress.Spreadsheet
             return new Worksheet(workbook, workbook.XLWorkbook.AddWorksheet("Sheet" + number.ToString(CultureInfo.InvariantCulture)));
         }
 
+        /// <summary>Adds a sheet of the name at the end.</summary>
+        public Worksheet Add(string name) => new Worksheet(workbook, workbook.XLWorkbook.AddWorksheet(name));
+
         public IEnumerator<Worksheet> GetEnumerator() => workbook.XLWorkbook.Worksheets.Select(w => new Worksheet(workbook, w)).ToList().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -498,6 +625,9 @@ namespace DevExpress.Spreadsheet
         void LoadDocument(Stream stream, DocumentFormat format);
 
         void LoadDocument(byte[] content, DocumentFormat format);
+
+        /// <summary>The document in the format, as bytes.</summary>
+        byte[] SaveDocument(DocumentFormat format);
     }
 
     public class Workbook : IWorkbook
@@ -559,6 +689,18 @@ namespace DevExpress.Spreadsheet
         {
             XLWorkbook.SaveAs(fileName);
         }
+
+        public byte[] SaveDocument(DocumentFormat format)
+        {
+            using (var stream = new MemoryStream())
+            {
+                XLWorkbook.SaveAs(stream);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>Replaces the content with the document of the bytes (xlsx, the one format read).</summary>
+        public void LoadDocument(byte[] content) => LoadDocument(content, DocumentFormat.Xlsx);
 
         // Column widths are kept in characters of the default font (about 7 pixels plus 5 pixels of padding at 96 dpi).
         private double UnitToPixels(double value)

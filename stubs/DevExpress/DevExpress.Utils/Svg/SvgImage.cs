@@ -20,7 +20,22 @@ namespace DevExpress.Utils.Svg
             Root = root;
         }
 
+        /// <summary>Reads an SVG document (UTF-8 text) from the stream.</summary>
+        public SvgImage(Stream stream)
+            : this(FromStream(stream).Root)
+        {
+        }
+
         public SvgRoot Root { get; }
+
+        /// <summary>Reads an SVG file.</summary>
+        public static SvgImage FromFile(string fileName)
+        {
+            using (var stream = File.OpenRead(fileName))
+            {
+                return FromStream(stream);
+            }
+        }
 
         public static SvgImage Create(SvgRoot root) => new SvgImage(root ?? throw new ArgumentNullException(nameof(root)));
 

@@ -46,4 +46,13 @@ namespace DevExpress.Xpo.Exceptions
         {
         }
     }
+
+    /// <summary>Objects could not be loaded (a record to read again is no longer stored).</summary>
+    public class CannotLoadObjectsException : Exception
+    {
+        public CannotLoadObjectsException(string message)
+            : base(message)
+        {
+        }
+    }
 }

@@ -82,6 +82,9 @@ namespace DevExpress.Xpo
 
         public bool IsConnected => dataLayer != null;
 
+        /// <summary>Whether the session is writing its changes (inside a commit).</summary>
+        public bool IsObjectsSaving => committing;
+
         internal bool IsDisposedInternal => disposed;
 
         public AutoCreateOption AutoCreateOption => dataLayer?.AutoCreateOption ?? AutoCreateOption.None;

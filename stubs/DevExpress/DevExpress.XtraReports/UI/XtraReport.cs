@@ -309,6 +309,17 @@ namespace DevExpress.XtraReports.UI
 
         public void SaveLayoutToXml(Stream stream) => ReportLayout.Save(this, stream);
 
+        public void SaveLayoutToXml(string fileName)
+        {
+            using (var stream = File.Create(fileName))
+            {
+                SaveLayoutToXml(stream);
+            }
+        }
+
+        /// <summary>Writes the layout file; the stand-in keeps one layout format, so it is the one SaveLayoutToXml writes.</summary>
+        public void SaveLayout(string fileName) => SaveLayoutToXml(fileName);
+
         /// <summary>The errors of the report's scripts; the stand-in runs no scripts, so it finds none.</summary>
         public ScriptErrorCollection ValidateScripts() => new ScriptErrorCollection();
 

@@ -1,6 +1,7 @@
 // Stands in for DevExpress.XtraScheduler's recurrence (RecurrenceInfo, its enums, the appointment contract and the
 // OccurrenceCalculator), written from this project's callers. The calculator computes the occurrences of a daily,
-// weekly, monthly or yearly rule from its start, periodicity, week days, day number, week of month, month and range.
+// weekly, monthly or yearly rule from its start, periodicity, week days, day number, week of month, month and range,
+// and those of a minutely or hourly rule every periodicity minutes or hours from its start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,7 +14,9 @@ namespace DevExpress.XtraScheduler
         Daily,
         Weekly,
         Monthly,
-        Yearly
+        Yearly,
+        Minutely,
+        Hourly
     }
 
     /// <summary>Where a rule ends.</summary>
@@ -289,6 +292,11 @@ namespace DevExpress.XtraScheduler
         public DateTime FindNextOccurrenceTimeAfter(DateTime date, Appointment appointment)
         {
             int periodicity = Math.Max(1, info.Periodicity);
+            if (info.Type == RecurrenceType.Minutely || info.Type == RecurrenceType.Hourly)
+            {
+                return FindNextTimedOccurrenceAfter(date, appointment, info.Type == RecurrenceType.Minutely ? TimeSpan.FromMinutes(periodicity) : TimeSpan.FromHours(periodicity));
+            }
+
             int index = 0;
             int emptyPeriods = 0;
             for (long period = PeriodOf(info.Start); emptyPeriods < MaxEmptyPeriods; period += periodicity)
@@ -322,6 +330,32 @@ namespace DevExpress.XtraScheduler
                 }
 
                 emptyPeriods = any ? 0 : emptyPeriods + 1;
+            }
+
+            return DateTime.MaxValue;
+        }
+
+        /// <summary>The next occurrence of a rule that recurs every <paramref name="step"/> from its start (the n-th occurrence has recurrence index n).</summary>
+        private DateTime FindNextTimedOccurrenceAfter(DateTime date, Appointment appointment, TimeSpan step)
+        {
+            long index = date < info.Start ? 0 : (date - info.Start).Ticks / step.Ticks + 1;
+            for (; index <= int.MaxValue; index++)
+            {
+                if (index > (DateTime.MaxValue - info.Start).Ticks / step.Ticks)
+                {
+                    return DateTime.MaxValue;
+                }
+
+                var occurrence = info.Start + TimeSpan.FromTicks(step.Ticks * index);
+                if (info.Range == RecurrenceRange.EndByDate && occurrence > info.End)
+                {
+                    return DateTime.MaxValue;
+                }
+
+                if (appointment?.FindException((int)index) == null)
+                {
+                    return occurrence;
+                }
             }
 
             return DateTime.MaxValue;
