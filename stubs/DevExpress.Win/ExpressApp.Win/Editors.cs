@@ -156,12 +156,22 @@ namespace DevExpress.ExpressApp.Win.Editors
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemBooleanEdit();
         protected override void SetupRepositoryItem(RepositoryItem item) { base.SetupRepositoryItem(item); InitializeAppearance(item); }
         protected virtual void InitializeAppearance(RepositoryItem item) { }
+
+        /// <summary>Whether the model names an image for both true and false.</summary>
+        protected bool IsDefinedBoolImages => !string.IsNullOrEmpty(Model?.ImageForTrue) && !string.IsNullOrEmpty(Model?.ImageForFalse);
     }
 
     public class EnumPropertyEditor : DXPropertyEditor
     {
         public EnumPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemEnumEdit(MemberInfo?.MemberType);
+
+        /// <summary>The enum type of the member (the type inside a nullable one).</summary>
+        protected Type GetUnderlyingType()
+        {
+            var type = MemberInfo?.MemberType;
+            return type == null ? null : Nullable.GetUnderlyingType(type) ?? type;
+        }
     }
 
     public class TypePropertyEditor : DXPropertyEditor

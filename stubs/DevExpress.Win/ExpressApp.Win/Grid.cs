@@ -15,10 +15,21 @@ using DevExpress.XtraGrid.Views.Grid;
 
 namespace DevExpress.ExpressApp.Win.Editors
 {
-    public class XafGridView : GridView
+    public class XafGridView : GridView, ICustomizeFilterColumns
     {
         public XafGridView() { }
         public XafGridView(GridControl grid) { GridControl = grid; }
+
+        /// <summary>Raised when the filter editor opens and when it has closed.</summary>
+        public event EventHandler FilterEditorPopup;
+        public event EventHandler FilterEditorClosed;
+    }
+
+    /// <summary>A grid view that tells when its filter editor opens and closes.</summary>
+    public interface ICustomizeFilterColumns
+    {
+        event EventHandler FilterEditorPopup;
+        event EventHandler FilterEditorClosed;
     }
 
     /// <summary>The grid view whose columns stand in bands; the stand-in shows the columns without band headers.</summary>
@@ -62,7 +73,7 @@ namespace DevExpress.ExpressApp.Win.Editors
         {
             var column = new GridColumn { FieldName = columnInfo.PropertyName, Caption = columnInfo.Caption, Visible = true };
             (GridView as ColumnView)?.Columns.Add(column);
-            var wrapper = new XafGridColumnWrapper(column);
+            var wrapper = new XafGridColumnWrapper(column) { GridColumnInfo = new XafGridColumnInfo(columnInfo, ObjectTypeInfo?.FindMember(columnInfo.PropertyName)) };
             ColumnCreated?.Invoke(this, new ColumnCreatedEventArgs(column, columnInfo));
             ColumnAdded?.Invoke(this, EventArgs.Empty);
             return wrapper;
@@ -142,7 +153,15 @@ namespace DevExpress.ExpressApp.Win.Editors
         public override int VisibleIndex { get => Column.VisibleIndex; set => Column.VisibleIndex = value; }
         public override int Width { get => Column.Width; set => Column.Width = value; }
         public override bool Visible { get => Column.Visible; set => Column.Visible = value; }
-        public object GridColumnInfo { get; set; }
+        public XafGridColumnInfo GridColumnInfo { get; set; }
+    }
+
+    /// <summary>What a grid column shows: its model column and the member of the list's objects.</summary>
+    public class XafGridColumnInfo
+    {
+        public XafGridColumnInfo(IModelColumn model, IMemberInfo memberInfo) { Model = model; MemberInfo = memberInfo; }
+        public IModelColumn Model { get; }
+        public IMemberInfo MemberInfo { get; }
     }
 
     public class GridColumnModelSynchronizerParameters

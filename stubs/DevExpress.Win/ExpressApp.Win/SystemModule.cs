@@ -3,6 +3,7 @@
 // from this project's callers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.SystemModule;
@@ -60,37 +61,6 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 
     public class WinExportController : ExportController { }
 
-    /// <summary>Exports the list view of an export controller through the spreadsheet exporter: a header row with
-    /// the captions of the visible columns, then a row per object of the list view's collection.</summary>
-    public class GridListViewControllerExporter
-    {
-        readonly ExportController controller;
-        public GridListViewControllerExporter(ExportController controller) { this.controller = controller; }
-
-        public void ExportToXlsx(System.IO.Stream stream) => Export(stream, DevExpress.Export.Xl.XlDocumentFormat.Xlsx);
-
-        public void ExportToXls(System.IO.Stream stream) => Export(stream, DevExpress.Export.Xl.XlDocumentFormat.Xls);
-
-        void Export(System.IO.Stream stream, DevExpress.Export.Xl.XlDocumentFormat format)
-        {
-            var listView = controller.View as ListView ?? throw new InvalidOperationException("The export controller shows no list view.");
-            var columns = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(
-                System.Linq.Enumerable.Where(listView.Model.Columns, c => c.Index == null || c.Index >= 0), c => c.Index ?? 0));
-            var members = columns.ConvertAll(c => listView.ObjectTypeInfo?.FindMember(c.PropertyName));
-            using (var document = DevExpress.Export.Xl.XlExport.CreateExporter(format).CreateDocument(stream))
-            using (var sheet = document.CreateSheet())
-            {
-                using (var header = sheet.CreateRow())
-                    foreach (var column in columns)
-                        using (var cell = header.CreateCell()) cell.Value = column.Caption ?? column.PropertyName;
-                foreach (var obj in (System.Collections.IEnumerable)listView.CollectionSource.List ?? new object[0])
-                    using (var row = sheet.CreateRow())
-                        foreach (var member in members)
-                            using (var cell = row.CreateCell()) cell.Value = DevExpress.Export.Xl.XlVariantValue.FromObject(member?.GetValue(obj));
-            }
-        }
-    }
-
     /// <summary>Prints the current view; the actions are created here and executed by the application's printing.</summary>
     public class PrintingController : ViewController
     {
@@ -112,8 +82,32 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 
     public class CustomProcessSimultaneousModificationsExceptionEventArgs : System.ComponentModel.HandledEventArgs
     {
-        public CustomProcessSimultaneousModificationsExceptionEventArgs(Exception exception) { Exception = exception; }
-        public Exception Exception { get; }
+        public CustomProcessSimultaneousModificationsExceptionEventArgs(SimultaneousModificationsException exception) { Exception = exception; }
+        public SimultaneousModificationsException Exception { get; }
+    }
+
+    /// <summary>Saving failed because objects were changed elsewhere meanwhile: the changed objects, each with the views that hold it.</summary>
+    public class SimultaneousModificationsException : Exception
+    {
+        public SimultaneousModificationsException(string message, IEnumerable<SimultaneousChange> simultaneousChanges, Exception innerException = null)
+            : base(message, innerException) { SimultaneousChanges = simultaneousChanges.ToList(); }
+        public IList<SimultaneousChange> SimultaneousChanges { get; }
+    }
+
+    /// <summary>An object changed elsewhere, with the entries of the views where it is changed.</summary>
+    public class SimultaneousChange
+    {
+        public SimultaneousChange(object modifiedObject, IEnumerable<SimultaneousChangeEntry> entries) { ModifiedObject = modifiedObject; Entries = entries.ToList(); }
+        public object ModifiedObject { get; }
+        public IList<SimultaneousChangeEntry> Entries { get; }
+    }
+
+    /// <summary>The changed object as one view holds it.</summary>
+    public class SimultaneousChangeEntry
+    {
+        public SimultaneousChangeEntry(View view, object modifiedObject) { View = view; ModifiedObject = modifiedObject; }
+        public View View { get; }
+        public object ModifiedObject { get; }
     }
     public class ChooseSkinController : WindowController { }
     public class ConfigureSkinController : WindowController { }
@@ -223,6 +217,15 @@ namespace DevExpress.ExpressApp.Dashboards.Win
         public WinDashboardViewerViewItem(string id) : base(id) { }
         public DevExpress.DashboardWin.DashboardViewer Viewer { get; } = new DevExpress.DashboardWin.DashboardViewer();
         protected override object CreateControlCore() => Viewer;
+
+        /// <summary>Raised once the viewer is the item's control.</summary>
+        public event EventHandler ControlCreated;
+
+        protected override void OnControlCreated()
+        {
+            base.OnControlCreated();
+            ControlCreated?.Invoke(this, EventArgs.Empty);
+        }
     }
 
     public class WinEditDashboardController : ViewController

@@ -32,6 +32,12 @@ namespace DevExpress.ExpressApp.Win.Templates
         PopupMenu ContextMenu { get; }
     }
 
+    /// <summary>A template with an actions toolbar of its own that can be shown or hidden.</summary>
+    public interface ISupportActionsToolbarVisibility
+    {
+        void SetVisible(bool isVisible);
+    }
+
     public interface ISidePanelHolder
     {
         DevExpress.XtraEditors.SidePanel SidePanel { get; }
@@ -285,6 +291,13 @@ namespace DevExpress.ExpressApp.Win.Controls
     {
         BarManager BarManager { get; }
         event EventHandler BarManagerChanged;
+    }
+
+    /// <summary>A tree list node standing for an object (a member of the column chooser's tree, say).</summary>
+    public class ObjectTreeListNode : DevExpress.XtraTreeList.Nodes.TreeListNode
+    {
+        public ObjectTreeListNode(DevExpress.XtraTreeList.TreeList treeList, DevExpress.XtraTreeList.Nodes.TreeListNode parent, object obj) : base(treeList, parent) { Object = obj; }
+        public object Object { get; }
     }
 
 }

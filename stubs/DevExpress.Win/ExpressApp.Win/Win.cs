@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.ExpressApp.Templates;
+using DevExpress.ExpressApp.Win.Templates;
 
 namespace DevExpress.ExpressApp.Win
 {
@@ -69,22 +70,110 @@ namespace DevExpress.ExpressApp.Win
         public event EventHandler<LoggingOffEventArgs> LoggingOff;
         public event EventHandler<ViewShowingEventArgs> ViewShowing;
 
-        /// <summary>Creates the main window (the modules' controllers, the application window template of the
-        /// FrameTemplateFactory as its form) unless there is one, and runs the message loop on its form.</summary>
+        /// <summary>Logs the user on where the security needs it (Cancel in the logon window ends Start), creates the
+        /// main window (the modules' controllers, the navigation items of the model, the application window template of
+        /// the FrameTemplateFactory as its form) unless there is one, and runs the message loop on its form.</summary>
         public virtual void Start()
         {
+            if (Security?.Authentication != null && !Security.IsAuthenticated && !Logon())
+            {
+                StopSplash();
+                return;
+            }
+
             if (MainWindow == null)
             {
                 var main = new WinWindow(this, TemplateContext.ApplicationWindow, CreateControllers(), true);
                 MainWindow = main;
+                FillNavigationItems(main.GetController<DevExpress.ExpressApp.SystemModule.ShowNavigationItemController>()?.ShowNavigationItemAction);
                 var template = FrameTemplateFactory?.CreateTemplate(TemplateContext.ApplicationWindow);
                 main.Template = template;
                 main.Form = template as Form;
                 (template as IWindowTemplate)?.SetCaption(ApplicationName);
             }
 
-            SplashScreen?.Stop();
+            StopSplash();
             if (MainWindow is WinWindow window && window.Form != null) Application.Run(window.Form);
+        }
+
+        /// <summary>Logs the user on through the security: at once where the authentication asks for no logon
+        /// parameters, else in the logon window (a detail view of the logon parameters with Log On and Cancel; a failed
+        /// logon shows its message there and the user may try again). Raises LoggedOn; false when the user cancelled.</summary>
+        protected virtual bool Logon()
+        {
+            var parameters = Security.Authentication.LogonParameters;
+            if (!Security.Authentication.AskLogonParametersViaUI)
+            {
+                LogonCore(parameters);
+                return true;
+            }
+
+            StopSplash();
+            var controllers = new CreateCustomLogonWindowControllersEventArgs();
+            CreateCustomLogonWindowControllers?.Invoke(this, controllers);
+            // The window goes with its form (closing the form disposes the window, its controllers and view).
+            using (var objectSpace = CreateObjectSpace(parameters?.GetType()))
+            {
+                var window = new WinWindow(this, TemplateContext.LogonWindow, controllers.Controllers, false);
+                var view = CreateDetailView(objectSpace, parameters == null ? null : FindDetailViewId(parameters.GetType()), true, parameters);
+                window.SetView(view);
+                var form = FrameTemplateFactory?.CreateTemplate(TemplateContext.LogonWindow) as LogonPopupForm ?? new LogonPopupForm();
+                form.SetCaption(ApplicationName);
+                window.Template = form;
+                view.CreateControls();
+                form.SetView(view);
+                form.LogonButton.Click += (sender, e) =>
+                {
+                    try
+                    {
+                        form.ErrorMessage = null;
+                        LogonCore(parameters);
+                        form.DialogResult = DialogResult.OK;
+                    }
+                    catch (Exception exception)
+                    {
+                        form.ErrorMessage = exception.Message;
+                    }
+                };
+                window.Form = form;
+                using (form) return form.ShowDialog() == DialogResult.OK;
+            }
+        }
+
+        /// <summary>Authenticates the logon parameters against the users of a new object space (kept as the security's
+        /// logon object space) and raises LoggedOn; throws when the logon fails.</summary>
+        void LogonCore(object logonParameters)
+        {
+            var objectSpace = CreateObjectSpace();
+            try
+            {
+                Security.Logon(objectSpace);
+            }
+            catch
+            {
+                objectSpace.Dispose();
+                throw;
+            }
+
+            OnLoggedOn(logonParameters);
+        }
+
+        /// <summary>Puts the model's navigation items (with their child items) into the navigation action, unless it has items.</summary>
+        void FillNavigationItems(DevExpress.ExpressApp.Actions.SingleChoiceAction action)
+        {
+            if (action == null || action.Items.Count > 0) return;
+            void Add(DevExpress.ExpressApp.Actions.ChoiceActionItemCollection items, IEnumerable<DevExpress.ExpressApp.SystemModule.IModelNavigationItem> nodes)
+            {
+                foreach (var node in nodes.Where(n => n.Visible))
+                {
+                    var item = new DevExpress.ExpressApp.Actions.ChoiceActionItem(node.Id, node.Caption ?? node.Id, node.View == null ? null : new DevExpress.ExpressApp.ViewShortcut((node.View as DevExpress.ExpressApp.Model.IModelObjectView)?.ModelClass?.TypeInfo?.Type, node.ObjectKey, node.View.Id)) { ImageName = node.ImageName };
+                    items.Add(item);
+                    if (node.Items != null) Add(item.Items, node.Items);
+                }
+            }
+
+            var root = (Model as DevExpress.ExpressApp.SystemModule.IModelApplicationNavigationItems)?.NavigationItems?.Items;
+            if (root != null) Add(action.Items, root);
         }
 
         /// <summary>Passes an exception to CustomHandleException; an unhandled one is shown in a message box.</summary>

@@ -207,4 +207,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.NativeMdi
     {
         public NativeMdiView(IContainer container) : base(container) { }
     }
+
+    /// <summary>A child form of the native MDI view.</summary>
+    public class Document : BaseDocument { }
 }
