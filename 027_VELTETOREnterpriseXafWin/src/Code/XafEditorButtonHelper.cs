@@ -7,6 +7,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using VELTETOR.Enterprise;
+using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.UI.Dialogs;
 using VELTETOR.Enterprise.Xaf.Code;
@@ -82,7 +83,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
             return buttonEdit != null && memberInfo != null && !buttonEdit.IsDesignMode && (memberInfo.LookupEditorOptionsAttribute == null || memberInfo.LookupEditorOptionsAttribute.AllowDelete);
         }
 
-        public static void UpdateClearButtonEnabledHandlers(EditorButton clearButton, ButtonEdit buttonOwner, ElrivioMemberInfo memberInfo, bool register, bool? additionalAllowEdit = null)
+        public static void UpdateClearButtonEnabledHandlers(EditorButton clearButton, ButtonEdit buttonOwner, ElrivioMemberInfo memberInfo, bool register = true, bool? additionalAllowEdit = null)
         {
             // Callers must pass register false with the same arguments when tearing down,
             // otherwise the handler keeps the editor, button and member info alive.
@@ -128,7 +129,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
             return false;
         }
 
-        public static bool IsCreateObjectEnabled(IElrivioObjectSpace objectSpace, ElrivioMemberInfo memberInfo, ButtonEdit editor, bool? additionalAllowEdit)
+        public static bool IsCreateObjectEnabled(IElrivioObjectSpace objectSpace, ElrivioMemberInfo memberInfo, ButtonEdit editor, bool? additionalAllowEdit = null)
         {
             // A null additionalAllowEdit counts as allowed, same as for the clear button.
             if (objectSpace != null && editor.EditValue == null && memberInfo != null && !editor.ReadOnly && editor.Enabled)
@@ -163,7 +164,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
             return false;
         }
 
-        public static bool IsDeleteObjectEnabled(IElrivioObjectSpace objectSpace, ElrivioMemberInfo memberInfo, ButtonEdit editor, bool? additionalAllowEdit)
+        public static bool IsDeleteObjectEnabled(IElrivioObjectSpace objectSpace, ElrivioMemberInfo memberInfo, ButtonEdit editor, bool? additionalAllowEdit = null)
         {
             if (objectSpace != null && memberInfo != null)
             {
@@ -392,7 +393,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
             }
         }
 
-        public static EditorButton? ClearAllButtonsAndReturnDropDownButton(ButtonEdit buttonEdit)
+        public static EditorButton? ClearAllButtonsAndReturnDropDownButton(this ButtonEdit buttonEdit)
         {
             EditorButton? result = null;
             // Buttons are removed from the end backwards so the indexes still to visit stay valid

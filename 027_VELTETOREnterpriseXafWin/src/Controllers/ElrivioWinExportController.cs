@@ -9,6 +9,7 @@ using VELTETOR.Enterprise.BusinessModelling.Security;
 using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.Xaf.Controllers;
 using VELTETOR.Enterprise.Xaf.Win.Code.Export;
+using GridListViewControllerExporter = VELTETOR.Enterprise.Xaf.Win.Code.Export.GridListViewControllerExporter;
 using VELTETOR.Enterprise.Xaf.Win.Localization;
 using VELTETOR.Enterprise.Xpo.Export;
 using System;

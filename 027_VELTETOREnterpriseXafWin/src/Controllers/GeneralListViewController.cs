@@ -1074,7 +1074,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
                 && this.ModelListViewWin is not null
                 && this.ModelListViewWin.EnableAppearanceFocusedRow)
             {
-                if (this.ModelListViewWin.FocusedRowAppearanceStyle is FocusedRowAppearanceStyle.None)
+                if (this.ModelListViewWin.FocusedRowAppearanceStyle is FocusedRowAppearanceStyle.IgnoreColor)
                 {
                     foreach (var item in e.AppearanceItems)
                     {

@@ -223,7 +223,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
             var currentItem = sourceItems.Length == 1 ? sourceItems[0] : null;
             // The criteria built from the selected items limit which nodes can be picked as the
             // new parent.
-            var moveCriteria = ElrivioTreeHelper.CreateMoveCriteria(parentMemberInfo, ObjectSpace, sourceItems);
+            var moveCriteria = ElrivioTreeHelper.CreateMoveCriteria(parentMemberInfo, ObjectSpace, sourceItems, false);
 
             // show tree view editor    
             var siblingIds = ElrivioTreeHelper.Move(ElrivioApplication, config, parentMemberInfo, currentItem, sourceItems, moveCriteria);

@@ -298,7 +298,7 @@ public class CustomReportStorageExtension : ReportStorageExtension
             reportData.SetDataType(collectionDataSource.DataType);
         
         else
-            reportData.SetDataType(null);
+            reportData.SetDataType((Type)null);
     }
     /// <summary>
     /// Null unless the data source is a CollectionDataSource; the result feeds the name lookup in

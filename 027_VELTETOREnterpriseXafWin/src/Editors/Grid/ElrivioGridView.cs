@@ -707,11 +707,11 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid
                             {
                                 builder.Append('.');
                             }
-                            builder.Append(memberInfo.Translation.GetCaption(null));
+                            builder.Append(memberInfo.Translation.GetCaption());
                         }
                         return builder.ToString();
                     }
-                    return member.Translation.GetCaption(null);
+                    return member.Translation.GetCaption();
                 }
                 return property.PropertyName;
             }

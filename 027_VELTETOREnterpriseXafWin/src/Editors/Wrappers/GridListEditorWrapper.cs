@@ -512,7 +512,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Wrappers
             {
                 if (GridView is ElrivioGridView elrivioGridView)
                 {
-                    elrivioGridView.UpdateStoredDataSet(null, forceApplyGrouping: true);
+                    elrivioGridView.UpdateStoredDataSet(null, updateActiveFilter: true);
                 }
             }
         }
@@ -530,7 +530,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Wrappers
             {
                 if (GridView is ElrivioGridView elrivioGridView)
                 {
-                    elrivioGridView.UpdateStoredDataSet(null, forceApplyGrouping: true);
+                    elrivioGridView.UpdateStoredDataSet(null, updateActiveFilter: true);
                 }
             }
         }

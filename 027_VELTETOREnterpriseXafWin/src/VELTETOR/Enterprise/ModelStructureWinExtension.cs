@@ -23,7 +23,7 @@ namespace VELTETOR.Enterprise
             IModelDetailView detailView = group.FindParentDetailView() ?? throw new InvalidOperationException($"Could not find parental DetailView to the {group.Id} node.");
             // The custom-properties member gets its group rebuilt from scratch: the editor takes
             // 30% of the height, with at least 600 pixels, and an empty item fills the other 70%.
-            if (member.Name == nameof(Enterprise.DMS.Document.Document.CustomPropertiesJson))
+            if (member.Name == nameof(BusinessModelling.IElrivioCustomAttributes.CustomPropertiesJson))
             {
                 var viewItem = detailView.Items[member.Name];
                 // The existing view item is removed first so that the lookup after this branch
