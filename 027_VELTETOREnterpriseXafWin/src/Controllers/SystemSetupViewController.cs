@@ -648,7 +648,7 @@ public class SystemSetupViewController : ElrivioWinViewController
             .Where(x =>
             {
                 if (x.IsPersistent &&
-                    x.Name != nameof(ElrivioBaseObject.Id) &&
+                    x.Name != nameof(IIntIdentifiedObject.Id) &&
                     x.Name != nameof(ElrivioBaseObject.GCRecord) &&
                     x.Name != nameof(ElrivioBaseObject.OptimisticLockField) &&
                     nameof(ElrivioBaseObject.ObjectType) != x.Name &&

@@ -97,7 +97,7 @@ public class WizardViewController : ElrivioWinViewController
 
         // Validates immediately so rule errors show as soon as the wizard opens, before the user
         // presses Complete.
-        generalWinViewLogic?.ImmediateValidation?.Validate(DefaultContexts.Save);
+        generalWinViewLogic?.ImmediateValidation?.Validate(DefaultContexts.Save.ToString());
         if (Application is ISupportSplashScreen supportSplashScreen)
             supportSplashScreen.StopSplash();
     }

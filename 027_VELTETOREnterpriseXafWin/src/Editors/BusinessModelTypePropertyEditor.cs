@@ -351,9 +351,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
 			{
 				if (LookupEdit != null)
 				{
-					return LookupEdit.Font.Style;
+					return (DevExpress.Drawing.DXFontStyle)LookupEdit.Font.Style;
 				}
-				return DevExpress.Utils.AppearanceObject.DefaultFont.Style;
+				return (DevExpress.Drawing.DXFontStyle)DevExpress.Utils.AppearanceObject.DefaultFont.Style;
 			}
 			set
 			{
@@ -361,7 +361,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
 				// has been created.
 				if (Control != null)
 				{
-					LookupEdit.Font = new System.Drawing.Font(LookupEdit.Font, value);
+					LookupEdit.Font = new System.Drawing.Font(LookupEdit.Font, (System.Drawing.FontStyle)value);
 				}
 			}
 		}

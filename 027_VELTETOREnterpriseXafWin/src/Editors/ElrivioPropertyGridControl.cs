@@ -14,6 +14,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using Point = System.Drawing.Point;
+using ToolTipIconType = DevExpress.Utils.ToolTipIconType;
 using DevExpress.ExpressApp.Win.Editors;
 #if EXL
 using VELTETOR.Utils;

@@ -657,7 +657,7 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 			// The query loads every ancestor on the path plus the direct children of the current
 			// record, combined with Or, so that one round trip gives both the path and the first
 			// visible level below it.
-			InOperator rangeCriteria = new(nameof(ElrivioXPObject.Guid), parsedHierarchicalGuids); // Povinný prvek se vypisuje první, protože se načítají i všichni rodiče kvůli cestě. A pak se větve rozdělují na první úrovni. 
+			InOperator rangeCriteria = new(nameof(IGuidIdentifiedObject.Guid), parsedHierarchicalGuids); // Povinný prvek se vypisuje první, protože se načítají i všichni rodiče kvůli cestě. A pak se větve rozdělují na první úrovni. 
 			BinaryOperator siblingCriteria = new(_treeConrfiguration.ParentPropertyName + ".Guid", DataSource.Record.Guid);
 			var nodes = LoadDictionary(new GroupOperator(GroupOperatorType.Or, siblingCriteria, rangeCriteria));
 
@@ -756,12 +756,12 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 			// several use NOT IN.
 			if (expandedNode.Children.Count == 1)
 			{
-				CriteriaOperator excludeAlreadyLoadedNodesCriteria = new BinaryOperator(nameof(ElrivioXPObject.Guid), expandedNode.Children.Keys.First(), BinaryOperatorType.NotEqual);
+				CriteriaOperator excludeAlreadyLoadedNodesCriteria = new BinaryOperator(nameof(IGuidIdentifiedObject.Guid), expandedNode.Children.Keys.First(), BinaryOperatorType.NotEqual);
 				parentCriteria &= excludeAlreadyLoadedNodesCriteria;
 			}
 			else if (expandedNode.Children.Count > 1)
 			{
-				CriteriaOperator excludeAlreadyLoadedNodesCriteria = new UnaryOperator(UnaryOperatorType.Not, new InOperator(nameof(ElrivioXPObject.Guid), expandedNode.Children.Keys));
+				CriteriaOperator excludeAlreadyLoadedNodesCriteria = new UnaryOperator(UnaryOperatorType.Not, new InOperator(nameof(IGuidIdentifiedObject.Guid), expandedNode.Children.Keys));
 				parentCriteria &= excludeAlreadyLoadedNodesCriteria;
 			}
 			var newNodes = LoadDictionary(parentCriteria);
@@ -860,8 +860,8 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 		ElrivioInvalidOperationException.ThrowIfNull(_objectSpace, nameof(_objectSpace));
 		ElrivioXPView xpView = new(_objectSpace, _underlyingType);
 
-		xpView.AddProperty(nameof(IElrivioDataObject.Guid), nameof(IElrivioDataObject.Guid));
-		xpView.AddProperty("ParentGuid", $"{_treeConrfiguration.ParentPropertyName}.{nameof(IElrivioDataObject.Guid)}");
+		xpView.AddProperty(nameof(IGuidIdentifiedObject.Guid), nameof(IGuidIdentifiedObject.Guid));
+		xpView.AddProperty("ParentGuid", $"{_treeConrfiguration.ParentPropertyName}.{nameof(IGuidIdentifiedObject.Guid)}");
 		xpView.AddProperty("HierarchicalGuid", "HierarchicalGuid");
 		xpView.AddProperty("HasChildren", "HasChildren");
 		xpView.AddProperty(nameof(TreeChooserNode.IsValid), GetIsValidCriteria());
@@ -898,7 +898,7 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 				{
 					TreeChooserNode node = new()
 					{Name = (string)viewRecord[nameof(IHierarchySupported.Name)],
-					Guid = (Guid)viewRecord[nameof(IElrivioDataObject.Guid)],
+					Guid = (Guid)viewRecord[nameof(IGuidIdentifiedObject.Guid)],
 					ParentGuid = (Guid?)viewRecord["ParentGuid"],
 					HierarchicalGuid = (string)viewRecord["HierarchicalGuid"],
 					HasChildren = (bool)viewRecord["HasChildren"],

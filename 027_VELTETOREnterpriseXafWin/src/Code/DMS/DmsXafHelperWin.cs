@@ -238,7 +238,7 @@ public static class DmsXafHelperWin
         bool isDocumentTypeShown = false;
         if (documents?.Length > 0)
         {
-            DmsConfiguration dmsConfiguration = objectSpace.GetDmsConfiguration();
+            IDmsConfiguration dmsConfiguration = objectSpace.GetDmsConfiguration();
             if (dmsConfiguration.ShowDocumentTypeSelection)
             {
                 isDocumentTypeShown = true;

@@ -347,7 +347,7 @@ public class StoredViewControllerHandler : StoredObjectControllerHandler
     public void SaveAs(SingleChoiceActionExecuteEventArgs args)
     {
         var userId = ViewController.ObjectSpace.GetCurrentUserId();
-        var userCriteria = new BinaryOperator($"{nameof(ElrivioBaseObject.ObjectOwner)}.{nameof(ElrivioGuidBaseObject.Id)}", userId);
+        var userCriteria = new BinaryOperator($"{nameof(ElrivioBaseObject.ObjectOwner)}.{nameof(IIntIdentifiedObject.Id)}", userId);
 
         var targetType = new BinaryOperator(nameof(StoredView.TargetType), ListView.ObjectTypeInfo.ToBusinessModelType().Key);
 
@@ -532,7 +532,7 @@ public class StoredViewControllerHandler : StoredObjectControllerHandler
                 // the criteria. A failing criteria throws here and the error is shown to the user.
                 using (var view = new ElrivioXPView(popupObjectSpace, settings.SystemType))
                 {
-                    view.AddProperty(nameof(ElrivioBaseObject.Id));
+                    view.AddProperty(nameof(IIntIdentifiedObject.Id));
                     view.Criteria = popupObjectSpace.ElrivioSession.ParseCriteriaSafely(filter.DataSet.Filter);
                     view.TopReturnedRecords = 1;
 

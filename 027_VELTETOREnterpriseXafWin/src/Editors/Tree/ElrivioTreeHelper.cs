@@ -83,8 +83,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Tree
                 {
                     using (var view = new ElrivioXPView(session, typeInfo.Type))
                     {
-                        view.AddProperty(nameof(ElrivioEntity.FullHierarchy), nameof(ElrivioEntity.FullHierarchy));
-                        view.Sorting.Add(new SortProperty(nameof(ElrivioEntity.FullHierarchy),
+                        view.AddProperty(nameof(IHierarchySupported.FullHierarchy), nameof(IHierarchySupported.FullHierarchy));
+                        view.Sorting.Add(new SortProperty(nameof(IHierarchySupported.FullHierarchy),
                             DevExpress.Xpo.DB.SortingDirection.Ascending));
                         view.TopReturnedRecords = MESSAGE_LIMIT;
                         // Matches the selected records and every record that has one of them among
@@ -108,7 +108,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Tree
                         sb2.AppendLine();
                         foreach (ViewRecord objectRecord in view)
                         {
-                            var name = (string)objectRecord[nameof(ElrivioEntity.FullHierarchy)];
+                            var name = (string)objectRecord[nameof(IHierarchySupported.FullHierarchy)];
                             sb2.AppendLine($" - {name}");
                         }
 

@@ -762,7 +762,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.DMS.Controls {
             case VELTETOR.Enterprise.Xaf.Win.Editors.DMS.Core.DmsGroupProperty.None:
                 break;
             default:
-                throw VELTETOR.Utils.ElrivioNotSupportedException.Create(prop);
+                throw VELTETOR.ElrivioNotSupportedException.Create(prop);
             }
             foreach (var gridColumn in columns.UnboundGroupingColumns) {
                 if (groupingColumn?.FieldName == gridColumn.FieldName) {
@@ -1393,7 +1393,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.DMS.Controls {
                                     // with the origin column. If no object is found or its text is
                                     // blank, the Guid itself is shown.
                                     if (!this._customDisplayTextCacheOrigin.TryGetValue(guid, out string? cachedDisplayKey)) {
-                                        DevExpress.Data.Filtering.CriteriaOperator criteria = new DevExpress.Data.Filtering.BinaryOperator(nameof(VELTETOR.Enterprise.BusinessModelling.DataEntity.Guid), guid);
+                                        DevExpress.Data.Filtering.CriteriaOperator criteria = new DevExpress.Data.Filtering.BinaryOperator(nameof(VELTETOR.Enterprise.BusinessModelling.IGuidIdentifiedObject.Guid), guid);
                                         cachedDisplayKey = this.ListEditor!.CollectionSource.ObjectSpace.ToElrivioObjectSpace().FindObjectInMemory(sourceType, criteria, false)?.ToString();
                                         if (string.IsNullOrWhiteSpace(cachedDisplayKey)) {
                                             cachedDisplayKey = guid.ToString();
@@ -1635,7 +1635,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.DMS.Controls {
                 // The origin object's type is read from a document link in memory that has this
                 // OriginObjectId, and the object is then looked up by Guid within that type.
                 if (!this._customDisplayTextCacheOrigin.TryGetValue(guid, out string? cachedDisplayKey)) {
-                    DevExpress.Data.Filtering.CriteriaOperator criteria = new DevExpress.Data.Filtering.BinaryOperator(nameof(VELTETOR.Enterprise.BusinessModelling.DataEntity.Guid), guid);
+                    DevExpress.Data.Filtering.CriteriaOperator criteria = new DevExpress.Data.Filtering.BinaryOperator(nameof(VELTETOR.Enterprise.BusinessModelling.IGuidIdentifiedObject.Guid), guid);
                     var docLink = this.ListEditor!.CollectionSource.ObjectSpace.ToElrivioObjectSpace().FindObjectInMemory<VELTETOR.Enterprise.BusinessModelling.DocumentLink>(x => x.OriginObjectId == guid, false);
                     var o = this.ListEditor!.CollectionSource.ObjectSpace.ToElrivioObjectSpace().FindObjectInMemory(docLink.OriginObjectType.SystemType, criteria, false);
                     cachedDisplayKey = o?.ToString();
