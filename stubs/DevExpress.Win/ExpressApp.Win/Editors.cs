@@ -211,20 +211,32 @@ namespace DevExpress.ExpressApp.Win.Editors
         protected override void SetupRepositoryItem(RepositoryItem item)
         {
             base.SetupRepositoryItem(item);
+            FillDataSource(item);
+        }
+
+        /// <summary>Lists the objects of the edited reference's type in the lookup.</summary>
+        void FillDataSource(RepositoryItem item)
+        {
             if (item is RepositoryItemLookupEdit lookup && lookupObjectSpace != null && MemberInfo?.MemberType != null)
                 lookup.DataSource = lookupObjectSpace.GetObjects(MemberInfo.MemberType, null);
         }
+
         public new LookupEdit Control => (LookupEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookupEdit();
 
-        protected override object CreateControlCore()
+        protected override void OnControlCreated()
         {
-            var control = base.CreateControlCore();
-            if (control is LookupEdit edit) edit.QueryPopUp += (s, e) => OnQueryPopUp(e);
-            return control;
+            base.OnControlCreated();
+            if (base.Control is LookupEdit edit) edit.QueryPopUp += (s, e) => OnQueryPopUp(e);
         }
 
-        protected virtual void OnQueryPopUp(System.ComponentModel.CancelEventArgs e) { }
+        /// <summary>Raised before the lookup's list opens; cancelling keeps it closed.</summary>
+        public event System.ComponentModel.CancelEventHandler QueryPopUp;
+
+        protected virtual void OnQueryPopUp(System.ComponentModel.CancelEventArgs e) => QueryPopUp?.Invoke(this, e);
+
+        /// <summary>Reads the lookup's objects again.</summary>
+        public void Refresh() => FillDataSource((base.Control as BaseEdit)?.Properties);
     }
 
     public class ImagePropertyEditor : DXPropertyEditor
@@ -240,6 +252,27 @@ namespace DevExpress.ExpressApp.Win.Editors
     {
         public PopupCriteriaPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemPopupCriteriaEdit();
+    }
+
+    /// <summary>Edits a criteria string in a filter editor control (as text, the criteria string itself).</summary>
+    public class AdvancedCriteriaPropertyEditor : WinPropertyEditor
+    {
+        public AdvancedCriteriaPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { ControlBindingProperty = "Text"; }
+        public new FilterEditorControl Control => (FilterEditorControl)base.Control;
+
+        protected override object CreateControlCore()
+        {
+            var control = new FilterEditorControl();
+            control.TextChanged += (s, e) => OnControlValueChanged();
+            return control;
+        }
+
+        protected override object GetControlValueCore() => Control?.Text;
+
+        protected override void ReadValueCore()
+        {
+            if (Control != null) Control.Text = PropertyValue as string;
+        }
     }
 
     public class StringEdit : ButtonEdit

@@ -164,28 +164,28 @@ namespace DevExpress.ExpressApp.Win.Editors
         public IMemberInfo MemberInfo { get; }
     }
 
+    /// <summary>What a column's synchronizer works on: the grid column, its model and the view's data access mode.</summary>
     public class GridColumnModelSynchronizerParameters
     {
-        public GridColumnModelSynchronizerParameters(GridListEditor listEditor, IModelListView model) { ListEditor = listEditor; Model = model; }
-        public WinColumnsListEditor ListEditor { get; }
-        public IModelListView Model { get; }
+        public GridColumnModelSynchronizerParameters(GridColumn column, IModelColumn model, CollectionSourceDataAccessMode dataAccessMode) { Column = column; Model = model; DataAccessMode = dataAccessMode; }
+        public GridColumn Column { get; }
+        public IModelColumn Model { get; }
+        public CollectionSourceDataAccessMode DataAccessMode { get; }
     }
 
-    /// <summary>Writes the model's column settings to the grid columns and reads them back.</summary>
+    /// <summary>Writes the model's settings of a column to the grid column and reads them back, through the
+    /// synchronizer CreateModelSynchronizer makes for the column.</summary>
     public class GridColumnModelSynchronizer : ModelSynchronizer
     {
         readonly GridColumnModelSynchronizerParameters parameters;
-        protected IModelListView Model => parameters.Model;
-        protected CollectionSourceDataAccessMode DataAccessMode => parameters.Model?.DataAccessMode ?? CollectionSourceDataAccessMode.Client;
+        protected IModelColumn Model => parameters.Model;
+        protected CollectionSourceDataAccessMode DataAccessMode => parameters.DataAccessMode;
         protected bool IsProtectedContentColumn => false;
         protected XafGridColumnWrapper CreateColumnWrapper(GridColumn column) => new XafGridColumnWrapper(column);
-        public GridColumnModelSynchronizer(GridColumnModelSynchronizerParameters parameters) : base(parameters.ListEditor, parameters.Model) { this.parameters = parameters; }
-        protected virtual ModelSynchronizer CreateModelSynchronizer(GridColumn column) => null;
-        protected override void ApplyModelCore()
-        {
-            foreach (var column in parameters.ListEditor.GridView?.Columns.ToList() ?? new List<GridColumn>()) CreateModelSynchronizer(column)?.ApplyModel();
-        }
-        public override void SynchronizeModel() { }
+        public GridColumnModelSynchronizer(GridColumnModelSynchronizerParameters parameters) : base(parameters.Column, parameters.Model) { this.parameters = parameters; }
+        protected virtual ModelSynchronizer CreateModelSynchronizer(GridColumn column) => new ColumnWrapperModelSynchronizer(CreateColumnWrapper(column), Model, DataAccessMode, IsProtectedContentColumn);
+        protected override void ApplyModelCore() => CreateModelSynchronizer(parameters.Column)?.ApplyModel();
+        public override void SynchronizeModel() => CreateModelSynchronizer(parameters.Column)?.SynchronizeModel();
     }
 
     public class ColumnWrapperModelSynchronizer : ModelSynchronizer<XafGridColumnWrapper, IModelColumn>

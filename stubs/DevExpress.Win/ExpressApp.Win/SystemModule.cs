@@ -26,6 +26,14 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 {
     public sealed class SystemWindowsFormsModule : ModuleBase { }
 
+    /// <summary>The property editor types and whether the model's mask settings apply to them.</summary>
+    public static class MaskSettingsHelper
+    {
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<Type, bool> editors = new System.Collections.Concurrent.ConcurrentDictionary<Type, bool>();
+
+        public static void RegisterEditor(Type editorType, bool supportsMask) => editors[editorType] = supportsMask;
+    }
+
     public interface IDockManagerHolder
     {
         DockManager DockManager { get; }
@@ -128,7 +136,7 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 
     public class NestedViewInModelController : ViewInModelController { }
     public class ListViewFocusedElementToClipboardController : ViewController { }
-    public class GridEditorColumnChooserController : ViewController
+    public class GridEditorColumnChooserController : ViewController<ListView>
     {
         protected virtual DevExpress.ExpressApp.Win.Editors.GridListEditorColumnChooserExtender CreateColumnChooserExtenderCore() => null;
     }
@@ -174,6 +182,15 @@ namespace DevExpress.ExpressApp.ReportsV2.Win
     public class WinReportServiceController : ReportServiceController
     {
         protected virtual void OnCustomizePrintTool(CustomizePrintToolEventArgs e) => CustomizePrintTool?.Invoke(this, e);
+
+        /// <summary>Shows the report of the handle in a print preview form, after CustomizePrintTool.</summary>
+        public override void ShowPreview(string reportContainerHandle)
+        {
+            base.ShowPreview(reportContainerHandle);
+            var printTool = new DevExpress.XtraReports.UI.ReportPrintTool(DevExpress.ExpressApp.ReportsV2.ReportDataProvider.ReportsStorage.GetReportContainerByHandle(reportContainerHandle).Report);
+            OnCustomizePrintTool(new CustomizePrintToolEventArgs(printTool));
+            printTool.ShowRibbonPreview();
+        }
         protected virtual void OnDesignFormCreated(DevExpress.XtraReports.UserDesigner.IDesignForm designForm, DevExpress.XtraReports.UI.XtraReport report) { }
         public event EventHandler<CustomizePrintToolEventArgs> CustomizePrintTool;
         /// <summary>Raised before the wizard of a new report is shown, with the wizard's settings.</summary>
@@ -193,8 +210,8 @@ namespace DevExpress.ExpressApp.ReportsV2.Win
 
     public class CustomizePrintToolEventArgs : EventArgs
     {
-        public CustomizePrintToolEventArgs(object printTool) { PrintTool = printTool; }
-        public object PrintTool { get; }
+        public CustomizePrintToolEventArgs(DevExpress.XtraReports.UI.ReportPrintTool printTool) { PrintTool = printTool; }
+        public DevExpress.XtraReports.UI.ReportPrintTool PrintTool { get; }
     }
 
     public class WinReportsController : ViewController

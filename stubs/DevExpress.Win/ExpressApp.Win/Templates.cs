@@ -32,12 +32,6 @@ namespace DevExpress.ExpressApp.Win.Templates
         PopupMenu ContextMenu { get; }
     }
 
-    /// <summary>A template with an actions toolbar of its own that can be shown or hidden.</summary>
-    public interface ISupportActionsToolbarVisibility
-    {
-        void SetVisible(bool isVisible);
-    }
-
     public interface ISidePanelHolder
     {
         DevExpress.XtraEditors.SidePanel SidePanel { get; }
@@ -269,6 +263,44 @@ namespace DevExpress.ExpressApp.Win.Templates.Navigation
         public void SynchronizeModel() { }
         public void BeginInit() { }
         public void EndInit() { }
+
+        /// <summary>Shows the items of the navigation action (with their child items) as a tree in the side panel;
+        /// clicking an item executes the action with it, and the view the action creates is shown.</summary>
+        public void SetupAction(DevExpress.ExpressApp.Actions.SingleChoiceAction action, Frame frame)
+        {
+            if (SidePanel == null || action == null || ActionControls.Any(c => c.ActionId == action.Id)) return;
+            var tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false, Name = action.Id };
+            void Add(TreeNodeCollection nodes, IEnumerable<DevExpress.ExpressApp.Actions.ChoiceActionItem> items)
+            {
+                foreach (var item in items)
+                {
+                    var node = nodes.Add(item.Caption);
+                    node.Tag = item;
+                    Add(node.Nodes, item.Items);
+                }
+            }
+
+            Add(tree.Nodes, action.Items);
+            tree.NodeMouseClick += (sender, e) =>
+            {
+                if (e.Node.Tag is DevExpress.ExpressApp.Actions.ChoiceActionItem item && item.Items.Count == 0) action.DoExecute(item);
+            };
+            action.ExecuteCompleted += (sender, e) =>
+            {
+                if (e.ShowViewParameters.CreatedView == null || frame?.Application?.ShowViewStrategy == null) return;
+                frame.Application.ShowViewStrategy.ShowView(e.ShowViewParameters, new ShowViewSource(frame, action));
+                e.ShowViewParameters.CreatedView = null;
+            };
+            SidePanel.Controls.Add(tree);
+            ActionControls.Add(new NavigationActionControl(action.Id, tree));
+        }
+
+        sealed class NavigationActionControl : IActionControl
+        {
+            public NavigationActionControl(string actionId, Control control) { ActionId = actionId; NativeControl = control; }
+            public string ActionId { get; }
+            public object NativeControl { get; }
+        }
     }
 
     public class XafNavBarControl : DevExpress.XtraNavBar.NavBarControl

@@ -90,6 +90,11 @@ namespace DevExpress.ExpressApp.Win
                 main.Template = template;
                 main.Form = template as Form;
                 (template as IWindowTemplate)?.SetCaption(ApplicationName);
+                // The window's controllers are activated for the template; the navigation containers show the navigation.
+                main.SetView(null);
+                var actions = main.Controllers.SelectMany(c => c.Actions).OfType<DevExpress.ExpressApp.Actions.SingleChoiceAction>().ToList();
+                foreach (var container in (template as IActionControlsSite)?.ActionContainers.OfType<DevExpress.ExpressApp.Win.Templates.Navigation.SidePanelActionControlContainer>() ?? Enumerable.Empty<DevExpress.ExpressApp.Win.Templates.Navigation.SidePanelActionControlContainer>())
+                    foreach (var action in actions.Where(a => a.Category == container.ActionCategory)) container.SetupAction(action, main);
             }
 
             StopSplash();

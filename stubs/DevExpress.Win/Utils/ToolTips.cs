@@ -157,7 +157,8 @@ namespace DevExpress.Utils
     /// <summary>Fonts and colours of a visual element; a value set is marked used in <see cref="Options"/>.</summary>
     public class AppearanceObject
     {
-        public static Font DefaultFont => SystemFonts.DefaultFont;
+        /// <summary>The system's default font, as a DX font.</summary>
+        public static DevExpress.Drawing.DXFont DefaultFont => new DevExpress.Drawing.DXFont(SystemFonts.DefaultFont.Name, SystemFonts.DefaultFont.SizeInPoints, (DevExpress.Drawing.DXFontStyle)SystemFonts.DefaultFont.Style, DevExpress.Drawing.DXGraphicsUnit.Point);
         Font font;
         public Font Font { get => font ?? DefaultFont; set { font = value; Options.UseFont = value != null; } }
         public int FontSizeDelta { get; set; }
@@ -200,8 +201,23 @@ namespace DevExpress.Utils
     public class ImageCollection : Component
     {
         public Size ImageSize { get; set; } = new Size(16, 16);
-        public List<Image> Images { get; } = new List<Image>();
+        public ImageCollectionImages Images { get; } = new ImageCollectionImages();
         public void AddImage(Image image) => Images.Add(image);
+    }
+
+    /// <summary>The images of an image collection, by index or by name.</summary>
+    public class ImageCollectionImages : System.Collections.ObjectModel.Collection<Image>
+    {
+        readonly Dictionary<string, Image> byName = new Dictionary<string, Image>();
+
+        /// <summary>Adds the image and returns its index.</summary>
+        public new int Add(Image image) { base.Add(image); return Count - 1; }
+
+        /// <summary>Adds the image under a name and returns its index.</summary>
+        public int Add(Image image, string name) { byName[name] = image; return Add(image); }
+
+        /// <summary>The image added under the name; null when there is none.</summary>
+        public Image this[string name] => name != null && byName.TryGetValue(name, out var image) ? image : null;
     }
 
     /// <summary>SVG images by name, in the order added.</summary>

@@ -96,6 +96,8 @@ namespace DevExpress.XtraBars
         public BarItemLinkAlignment Alignment { get; set; }
         public BarItemEventFireMode ItemClickFireMode { get; set; }
         public DefaultBoolean CloseSubMenuOnClickMode { get; set; }
+        /// <summary>How the item shows on a ribbon: large, or small with or without its caption.</summary>
+        public DevExpress.XtraBars.Ribbon.RibbonItemStyles RibbonStyle { get; set; }
         public void Refresh() { }
 
         public event ItemClickEventHandler ItemClick;

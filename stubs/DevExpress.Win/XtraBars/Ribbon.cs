@@ -91,6 +91,7 @@ namespace DevExpress.XtraBars.Ribbon
         public bool AllowMinimize { get; set; } = true;
         public bool AllowTextClipping { get; set; } = true;
         public bool ShowCaptionButton { get; set; } = true;
+        public bool Visible { get; set; } = true;
         public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
     }
 
@@ -145,6 +146,8 @@ namespace DevExpress.XtraBars.Ribbon
 
 namespace DevExpress.XtraBars.Ribbon
 {
+    [Flags]
+    public enum RibbonItemStyles { Default = 0, Large = 1, SmallWithText = 2, SmallWithoutText = 4 }
     public enum RibbonItemPanelStyle { Default, Flat, ColoredBorder }
     public enum DefaultRibbonControlStyle { Default, Office2019 }
 }

@@ -28,8 +28,16 @@ namespace DevExpress.XtraEditors
         public string Caption { get; set; }
         public DialogResult[] Buttons { get; set; }
         public int DefaultButtonIndex { get; set; }
-        public event EventHandler Showing;
-        internal void OnShowing(object sender) => Showing?.Invoke(sender, EventArgs.Empty);
+        /// <summary>Raised with the dialog's form before it shows.</summary>
+        public event EventHandler<XtraMessageShowingArgs> Showing;
+        internal void OnShowing(XtraForm form) => Showing?.Invoke(this, new XtraMessageShowingArgs(form));
+    }
+
+    public class XtraMessageShowingArgs : System.EventArgs
+    {
+        public XtraMessageShowingArgs(XtraForm messageBoxForm) { MessageBoxForm = messageBoxForm; }
+        /// <summary>The form about to show; its size limits, say, can still be changed.</summary>
+        public XtraForm MessageBoxForm { get; }
     }
 
     /// <summary>Shows a control in a modal dialog with the asked buttons.</summary>
