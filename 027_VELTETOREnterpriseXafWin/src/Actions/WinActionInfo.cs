@@ -42,7 +42,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Actions
             ResetSuperToolTipToDefault();
         }
 
-        public void UpdateSuperToolTip(string contentText, ImageInfo? contentImage, ActionToolTipAlignment contentImageAlignment, ChoiceActionItem item)
+        public void UpdateSuperToolTip(string contentText, ImageInfo? contentImage, ActionToolTipAlignment contentImageAlignment, ChoiceActionItem item = null)
         {
             SuperToolTipSetupArgs args = new SuperToolTipSetupArgs();
             // Title and footer come from the defaults; content is always taken from the arguments.

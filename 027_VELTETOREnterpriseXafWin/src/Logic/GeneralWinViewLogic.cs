@@ -31,6 +31,7 @@ using DevExpress.ExpressApp.Xpo;
 using DevExpress.XtraTab;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.Filtering;
 using VELTETOR.Enterprise.Xaf.ApplicationModelSettings.ListAndDetailView;
+using VELTETOR.Enterprise.UI.ApplicationModelling.Layout;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
 using VELTETOR.Enterprise.Xaf.Win.Editors.TokenEditor;
 using System.ComponentModel;
@@ -222,12 +223,12 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
 
                         if (modelListView != null)
                         {
-                            var modelSource = modelListView.SplitLayout as IModelListViewListAndDetailViewSplitFixedPanelModeOptions;
+                            var modelSource = modelListView.SplitLayout as IModelListAndDetailViewSplitFixedPanelMode;
                             if (modelSource != null)
                             {
                                 // The fixed panel is taken from the model, so resizing the window
                                 // keeps the configured side at a constant size.
-                                splitContainer.FixedPanel = modelSource.SplitFixedPanelMode;
+                                splitContainer.FixedPanel = modelSource.SplitFixedPanelMode == GeneralSplitFixedPanel.BothPanels ? System.Windows.Forms.FixedPanel.None : (System.Windows.Forms.FixedPanel)modelSource.SplitFixedPanelMode;
                             }
                         }
                     }
