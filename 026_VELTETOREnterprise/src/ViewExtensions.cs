@@ -129,7 +129,7 @@ namespace VELTETOR.Enterprise
         /// For a nested member path, walks every segment except the last from the collection's
         /// master. For a path A.B.Items, the master's A.B is returned.
         /// </summary>
-        public static object FindMasterObject(PropertyCollectionSource collectionSource, IElrivioObjectSpace objectSpace = null)
+        public static object FindMasterObject(this PropertyCollectionSource collectionSource, IElrivioObjectSpace objectSpace = null)
         {
             if (collectionSource == null)
                 return null;

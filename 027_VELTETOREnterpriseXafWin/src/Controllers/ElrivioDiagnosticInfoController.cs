@@ -121,7 +121,7 @@ public class ElrivioDiagnosticInfoController : DiagnosticInfoController, IElrivi
     {
         // if diagnot info is not visible using config setting "EnableDiagnosticActions"
         this.DiagnosticInfo.Active.SetItemValue("EnableDiagnosticActions in appsettings",
-            AppConfigManager.GetAppSettings(readOnly: true).GetBoolean("EnableDiagnosticActions", true));
+            AppConfigManager.GetAppSettings(true).GetBoolean("EnableDiagnosticActions", true));
 
         // if application model setting "IsDiagnosticInfoEnabled" is false
         this.DiagnosticInfo.Active.SetItemValue("IModelDiagnosticInfo.IsDiagnosticInfoEnabled",

@@ -427,7 +427,7 @@ public class IFavoriteObjectViewController : ElrivioWinViewController
             {
                 // The value is read per row on demand; it changes only after ClearMyFavoriteCache
                 // is called and the grid refreshes.
-                e.Value = favoriteObject.IsMyFavorite();
+                e.Value = FavoriteObjectManager.IsMyFavorite(favoriteObject);
             }
         }
     }
@@ -516,7 +516,7 @@ public class IFavoriteObjectViewController : ElrivioWinViewController
             var current = this.GetCurrentObject<IFavoriteObject>();
             // With no current object both actions end up inactive; otherwise exactly one of mark
             // or remove is active.
-            var containsObject = (current != null) && current.IsMyFavorite();
+            var containsObject = (current != null) && FavoriteObjectManager.IsMyFavorite(current);
 
             this.MarkAsFavoriteAction.Active["Object is already my favorite"] =
                 (current != null) && (containsObject == false);
@@ -626,7 +626,7 @@ public class IFavoriteObjectViewController : ElrivioWinViewController
     {
         // Dashboards are reloaded with force, and subscribers of FavoriteObjectChanged are told to
         // reload their favorite lists.
-        Application.MainWindow.GetController<GeneralWinMainWindowController>().ReloadDashboardItems(forceReload: true);
+        Application.MainWindow.GetController<GeneralWinMainWindowController>().ReloadDashboardItems(forceDatabaseReload: true);
         FavoriteObjectChanged?.Invoke(this, EventArgs.Empty);
     }
 

@@ -310,12 +310,11 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 
             var ids = ElrivioTreeHelper.ShowInTree(
                     application: ElrivioApplication,
-                    config: config,
-                    selectedObject: currentItem,
+                    treeConfiguration: config,
+                    initialSelectedRecord: currentItem,
                     mode: TreeMode.SingleObject,
-                    onlyClassType: null,
-                    openCaption: Localization.LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Modules_DocumentManagementV2_Win_Editors_DocumentLookupPropertyEditor_SetRepositoryItemReadOnly_OpenCaption,
-                    closeCaption: Localization.LocalizationResource.ShowInHierarchyActionOnExecute_Close);
+                    okCaption: Localization.LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Modules_DocumentManagementV2_Win_Editors_DocumentLookupPropertyEditor_SetRepositoryItemReadOnly_OpenCaption,
+                    cancelCaption: Localization.LocalizationResource.ShowInHierarchyActionOnExecute_Close);
 
             // marking newly loaded object for the code in the Executed event
             if ((ids != null) && (ids.Count == 1))

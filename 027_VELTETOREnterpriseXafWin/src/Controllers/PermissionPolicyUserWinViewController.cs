@@ -193,7 +193,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
                     // Linking only applies to the FavoriteForUsers collection of a favorite master
                     // object. Every other property collection hides both link actions.
                     if ((propertyCollectionSource.MasterObjectType != null) && typeof(IFavoriteObject).IsAssignableFrom(propertyCollectionSource.MasterObjectType)
-                        && (propertyCollectionSource.MemberInfo.Name == nameof(IFavoriteObject.FavoriteForUsers)))
+                        && (propertyCollectionSource.MemberInfo.Name == DashboardData.FavoriteForUsersPropertyName))
                     {
                         // The controller is looked up once and reused on later activations of the
                         // same frame.

@@ -59,7 +59,7 @@ public class WizardViewController : ElrivioWinViewController
     /// </summary>
     private void CompleteWizardActionOnExecute(SimpleExecuteContext context)
     {
-        ObjectSpace.ElrivioUnitOfWork.ValidateTargetObjects([View.CurrentObject], DefaultContexts.Save, useBaseObjectsProvider: true, executeComparisonForModifiedProperties: true, isProcessingRequired: true);
+        ObjectSpace.ElrivioUnitOfWork.ValidateTargetObjects([View.CurrentObject], DefaultContexts.Save.ToString());
         GetCurrentObject<ElrivioStartupWizard>().Execute(ObjectSpace);
         ObjectSpace.CommitChanges();
 

@@ -423,7 +423,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
 
 				if (toolTipOptions.ToolTipIconType != DevExpress.Persistent.Base.ToolTipIconType.None)
 				{
-					control.ToolTipIconType = toolTipOptions.ToolTipIconType;
+					control.ToolTipIconType = (DevExpress.Utils.ToolTipIconType)toolTipOptions.ToolTipIconType;
 				}
 			}
 		}

@@ -451,7 +451,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
 
                     // The chosen tags become an OR of Contains checks, so a row matches when it
                     // carries any one of them.
-                    e.FilterCriteria = CriteriaOperator.Or(tags.Select(x => new FunctionOperator(FunctionOperatorType.Contains, operand, x)));
+                    e.FilterCriteria = CriteriaOperator.Or(tags.Select(x => new FunctionOperator(FunctionOperatorType.Contains, operand, new OperandValue(x))));
                     // The "no tag" choice shows up as an IsNullOrEmpty call in the criteria text
                     // and is kept here as an extra OR branch.
                     if (critieriaString.Contains("IsNullOrEmpty"))

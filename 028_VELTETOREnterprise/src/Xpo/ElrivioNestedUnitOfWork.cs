@@ -184,7 +184,7 @@ internal sealed partial class ElrivioNestedUnitOfWork : NestedUnitOfWork, IElriv
         return Extender.ValidatePersistentObjectsToSave(validationContext, throwExceptionIfInvalid, includeCheckModel, includeAggregatedObjects, minimalValidationResultType);
     }
 
-    public RuleSetValidationResult ValidateTargetObjects(IEnumerable<object?> targetObjects, string validationContext, bool throwExceptionIfInvalid, bool includeAggregatedObjects = true, bool includeCheckModel = true, ValidationResultType minimalValidationResultType = ValidationResultType.Error)
+    public RuleSetValidationResult ValidateTargetObjects(IEnumerable<object?> targetObjects, string validationContext, bool throwExceptionIfInvalid = true, bool includeAggregatedObjects = true, bool includeCheckModel = true, ValidationResultType minimalValidationResultType = ValidationResultType.Error)
     {
         return Extender.ValidateTargetObjects(targetObjects, validationContext, throwExceptionIfInvalid, includeAggregatedObjects, includeCheckModel, minimalValidationResultType);
     }

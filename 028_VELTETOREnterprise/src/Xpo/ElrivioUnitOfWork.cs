@@ -174,7 +174,7 @@ namespace VELTETOR.Enterprise.Xpo {
             return Extender.ValidatePersistentObjectsToSave(validationContext, throwExceptionIfInvalid, includeCheckModel, includeAggregatedObjects, minimalValidationResultType);
         }
 
-        public RuleSetValidationResult ValidateTargetObjects(IEnumerable<object> targetObjects, string validationContext, bool throwExceptionIfInvalid,             
+        public RuleSetValidationResult ValidateTargetObjects(IEnumerable<object> targetObjects, string validationContext, bool throwExceptionIfInvalid = true,             
             bool includeAggregatedObjects = true,bool includeCheckModel = true, ValidationResultType minimalValidationResultType = ValidationResultType.Error) {
             return Extender.ValidateTargetObjects(targetObjects, validationContext, throwExceptionIfInvalid, includeAggregatedObjects, includeCheckModel, minimalValidationResultType);
         }

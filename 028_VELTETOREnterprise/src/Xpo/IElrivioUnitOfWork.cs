@@ -119,7 +119,7 @@ namespace VELTETOR.Enterprise.Xpo
         /// Not all of the rules within the specified context/s are satisfied by the target (ValidationResultType.ValidationError).
         /// </exception>
         RuleSetValidationResult ValidateTargetObjects(
-            IEnumerable<object> targetObjects, string validationContext, bool throwExceptionIfInvalid,
+            IEnumerable<object> targetObjects, string validationContext, bool throwExceptionIfInvalid = true,
 			bool includeAggregatedObjects = true, bool includeCheckModel = true,
             ValidationResultType minimalValidationResultType = ValidationResultType.Error);
 

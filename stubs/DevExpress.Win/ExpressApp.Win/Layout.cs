@@ -19,7 +19,7 @@ namespace DevExpress.ExpressApp.Win.Layout
 
     public class XafLayoutControlGroup : LayoutControlGroup
     {
-        public IModelViewLayoutElement Model { get; set; }
+        public IModelLayoutGroup Model { get; set; }
     }
 
     /// <summary>Builds the layout control of a detail view: a group per layout group node and an item per view item.</summary>

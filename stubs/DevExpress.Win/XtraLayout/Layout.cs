@@ -37,6 +37,32 @@ namespace DevExpress.XtraLayout
         public event LayoutGroupEventHandler GroupExpandChanged;
         public void BeginInit() { }
         public void EndInit() { }
+
+        /// <summary>Suspends the layout until EndUpdate.</summary>
+        public void BeginUpdate() => SuspendLayout();
+        public void EndUpdate() => ResumeLayout();
+
+        /// <summary>The item that holds <paramref name="control"/>, or null.</summary>
+        public LayoutControlItem GetItemByControl(Control control) => Items.OfType<LayoutControlItem>().FirstOrDefault(i => i.Control == control);
+
+        public LayoutFocusHelper FocusHelper => new LayoutFocusHelper(this);
+    }
+
+    /// <summary>Brings layout items into view.</summary>
+    public class LayoutFocusHelper
+    {
+        readonly LayoutControl owner;
+        public LayoutFocusHelper(LayoutControl owner) => this.owner = owner;
+
+        /// <summary>Expands the groups above the item and scrolls its control into view.</summary>
+        public void PlaceItemIntoView(BaseLayoutItem item)
+        {
+            for (var group = item?.Parent; group != null; group = group.Parent)
+            {
+                group.Expanded = true;
+            }
+            if (item is LayoutControlItem { Control: not null } controlItem) owner.ScrollControlIntoView(controlItem.Control);
+        }
     }
 
     public class OptionsCustomizationForm

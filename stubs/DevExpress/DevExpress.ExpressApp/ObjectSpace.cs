@@ -90,6 +90,15 @@ namespace DevExpress.ExpressApp
 
         IList GetObjects(Type type, CriteriaOperator criteria);
 
+        /// <summary>How many objects of the type fit the criteria.</summary>
+        int GetObjectsCount(Type type, CriteriaOperator criteria);
+
+        /// <summary>The object of this space read anew from the store (its unsaved changes dropped); null when it has none here.</summary>
+        object ReloadObject(object obj);
+
+        /// <summary>Reads criteria text into criteria.</summary>
+        CriteriaOperator ParseCriteria(string criteria);
+
         IList<T> GetObjects<T>(CriteriaOperator criteria);
 
         IList<T> GetObjects<T>();
@@ -315,6 +324,8 @@ namespace DevExpress.ExpressApp
 
         public abstract IList GetObjects(Type type, CriteriaOperator criteria);
 
+        public virtual CriteriaOperator ParseCriteria(string criteria) => CriteriaOperator.Parse(criteria);
+
         public IList<T> GetObjects<T>(CriteriaOperator criteria) => GetObjects(typeof(T), criteria).Cast<T>().ToList();
 
         public IList<T> GetObjects<T>() => GetObjects<T>(null);
@@ -478,6 +489,10 @@ namespace DevExpress.ExpressApp
                 Reload();
             }
         }
+
+        public virtual int GetObjectsCount(Type type, CriteriaOperator criteria) => GetObjects(type, criteria).Count;
+
+        public virtual object ReloadObject(object obj) => GetObject(obj);
 
         public virtual ICollection GetObjectsToSave(bool includeParent) => ModifiedObjects;
 

@@ -73,6 +73,16 @@ namespace DevExpress.ExpressApp
 
         public bool Contains(string key) => items.ContainsKey(key);
 
+        /// <summary>Removes every reason.</summary>
+        public void Clear()
+        {
+            if (items.Count > 0)
+            {
+                items.Clear();
+                OnChanged();
+            }
+        }
+
         /// <summary>The keys of the reasons set.</summary>
         public IEnumerable<string> GetKeys() => items.Keys.ToList();
 
@@ -465,6 +475,10 @@ namespace DevExpress.ExpressApp
 
         public BoolList AllowLink { get; } = new BoolList();
 
+        /// <summary>The view items of the type the list shows: those of the detail view shown beside it (its list editor's
+        /// columns are no view items); none while it shows no detail view.</summary>
+        public IEnumerable<T> GetItems<T>() => EditView?.GetItems<T>() ?? Enumerable.Empty<T>();
+
         public BoolList AllowUnlink { get; } = new BoolList();
 
         public override void Dispose()
@@ -769,6 +783,19 @@ namespace DevExpress.ExpressApp.Editors
         public IMemberInfo MemberInfo { get; }
 
         public BoolList AllowEdit { get; } = new BoolList();
+
+        /// <summary>The member's type, a nullable type's underlying type.</summary>
+        public Type GetUnderlyingType() => MemberInfo == null ? null : Nullable.GetUnderlyingType(MemberInfo.MemberType) ?? MemberInfo.MemberType;
+
+        private bool? immediatePostData;
+
+        /// <summary>Whether an edited value is posted to the object at once; unless set, as the model member or the member's
+        /// ImmediatePostData attribute says.</summary>
+        public bool ImmediatePostData
+        {
+            get => immediatePostData ?? (Model?.ModelMember?.ImmediatePostData == true || MemberInfo?.FindAttribute<DevExpress.Persistent.Base.ImmediatePostDataAttribute>()?.Value == true);
+            set => immediatePostData = value;
+        }
 
         protected override void OnControlCreated()
         {

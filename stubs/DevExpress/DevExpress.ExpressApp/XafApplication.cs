@@ -300,6 +300,9 @@ namespace DevExpress.ExpressApp
 
         public ModuleList Modules { get; } = new ModuleList();
 
+        /// <summary>The localizer types whose texts the application puts in its model, beside those of its modules.</summary>
+        public List<Type> ResourcesExportedToModel { get; } = new List<Type>();
+
         /// <summary>The security strategy of the application; null without security.</summary>
         public Security.SecurityStrategy Security
         {
@@ -577,6 +580,13 @@ namespace DevExpress.ExpressApp
         public IObjectSpace CreateObjectSpace() => CreateObjectSpace((Type)null);
 
         public IObjectSpace CreateObjectSpace<T>() => CreateObjectSpace(typeof(T));
+
+        /// <summary>
+        /// The detail view of an object made in an object space before: the space it links to or whose unit of work holds
+        /// it (a new object space of its type when there is none).
+        /// </summary>
+        public DetailView CreateDetailView(object obj) =>
+            CreateDetailView((obj as IObjectSpaceLink)?.ObjectSpace ?? Xpo.XPObjectSpace.FindObjectSpaceByObject(obj) ?? CreateObjectSpace(obj?.GetType()), obj);
 
         /// <summary>The detail view of the object (its type's default detail view).</summary>
         public DetailView CreateDetailView(IObjectSpace objectSpace, object obj, bool isRoot = true) =>

@@ -10,6 +10,13 @@ namespace VELTETOR.Enterprise.Validation.Results
         /// Faulted means the check itself failed to run, unlike Invalid.
         /// </summary>
         Faulted,
-        Invalid
+        Invalid,
+        /// <summary>
+        /// Names the Win callers use: Success and Ok for Valid, Error and Fatal for Invalid.
+        /// </summary>
+        Success = Valid,
+        Ok = Valid,
+        Error = Invalid,
+        Fatal = Invalid
     }
 }

@@ -468,7 +468,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl
 		}
 		//--------------------------------------------------------------------------------
 
-		public static bool HasActionPermission(ActionBase action)
+		public static bool HasActionPermission(this ActionBase action)
 		{
 			ElrivioArgumentException.ThrowIfNull(action, nameof(action));
 			if (action is IElrivioXafAction Xaf_action)

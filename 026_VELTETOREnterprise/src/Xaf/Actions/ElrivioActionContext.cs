@@ -138,7 +138,7 @@ public class PopupWindowExecuteContext : ActionContext<ElrivioPopupWindowAction>
 	/// Returns null when there is no popup view or no current object. A current object of another
 	/// type throws instead of returning null.
 	/// </summary>
-	public T? GetPopupWindowCurrentObject<T>() where T : class, IElrivioObject
+	public T? GetPopupWindowCurrentObject<T>() where T : class
 	{
 		object? currentObject = Args.PopupWindowView?.GetCurrentObject();
 		if (currentObject is not null)

@@ -88,7 +88,7 @@ public class WorkflowExecuteContext : ActionContext<ElrivioWorkflowAction>
 	/// Returns null with no view or no current object, and throws on a type mismatch.
 	/// </summary>
 	public T? GetPopupWindowCurrentObject<T>()
-		where T : class, IElrivioObject
+		where T : class
 	{
 		object? currentObject = PopupWindow?.GetCurrentObject();
 		if (currentObject is not null)

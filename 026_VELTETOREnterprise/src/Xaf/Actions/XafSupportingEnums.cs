@@ -53,7 +53,9 @@ public enum XafActionImageSize : byte
     Small,
     Large,
     Medium,
-    Disabled
+    Disabled,
+    /// <summary>Large image in the ribbon, small elsewhere.</summary>
+    LargeAndSmall
 }
 
 public enum ObjectSpaceCommitMode

@@ -9,6 +9,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
         DetailViewCurrentObjectChanged = 1,
         ObjectSpaceCommited = 2,
         ListViewSelectionChanged = 3,
-        FrameViewChanged = 4
+        FrameViewChanged = 4,
+        ObjectSpaceReloaded = 5
     }
 }

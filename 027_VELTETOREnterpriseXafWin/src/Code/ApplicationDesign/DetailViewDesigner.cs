@@ -130,7 +130,7 @@ public class DetailViewDesigner : XafViewDesigner
 
         this.IsCommentTabSupported = typeof(ICommentsSupported).IsAssignableFrom(this.ObjectType);
         this.IsCustomPropertiesTabSupported = typeof(ICustomPropertiesSupported).IsAssignableFrom(this.ObjectType);
-        var documentLinksProp = this.TypeInfo.FindMember(nameof(Document.XafDocumentLinks), false);
+        var documentLinksProp = this.TypeInfo.FindMember(nameof(EmailMessage.XafDocumentLinks), false);
         this.IsDocumentTabSupported = documentLinksProp is not null
             && documentLinksProp.IsList
             && documentLinksProp.ListElementTypeInfo.Type == typeof(DocumentLink);
@@ -774,7 +774,7 @@ public class DetailViewDesigner : XafViewDesigner
             case nameof(INamedObject.Name):
                 return 50;
 
-            case nameof(INamedObject.Description):
+            case nameof(IElrivioApplicationObject.Description):
                 return 1000;
         }
 
@@ -1172,7 +1172,7 @@ public class DetailViewDesigner : XafViewDesigner
             throw ResponsibleActorException.User($"Type '{this.ObjectType}' does not have XafDocumentLinks collection of type XPCollection<DocumentLink>!");
         }
 
-        var linksMemberInfo = this.TypeInfo.FindMember(nameof(Document.XafDocumentLinks), false);
+        var linksMemberInfo = this.TypeInfo.FindMember(nameof(EmailMessage.XafDocumentLinks), false);
 
         if (linksMemberInfo is null)
         {
@@ -1261,7 +1261,7 @@ public class DetailViewDesigner : XafViewDesigner
             throw ResponsibleActorException.User($"Type '{this.ObjectType}' does not implement the ICustomPropertiesSupported interface!");
         }
 
-        var customPropertiesMemberInfo = this.TypeInfo.FindMember(nameof(ICustomPropertiesSupported.CustomPropertiesJson), false);
+        var customPropertiesMemberInfo = this.TypeInfo.FindMember(nameof(IElrivioCustomAttributes.CustomPropertiesJson), false);
 
         if (customPropertiesMemberInfo is null)
         {

@@ -43,7 +43,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.Export
                     // The lambda captures gridRow itself, so it reads the row current at call
                     // time; it must be used before the loop moves on.
                     var dataRow = new ExportDataRow(settings,
-                        propertyValueGetter: (string fieldName) => groupMembers[fieldName].GetValue(gridRow));
+                        getGroupValueDelegate: (string fieldName) => groupMembers[fieldName].GetValue(gridRow));
                     var groupRootRow = ExportDataGroupRow.CreateGroupsIfNotExists(rootGroups, settings, dataRow);
 
                     // A new run starts when the root group's identification value or parent
@@ -87,8 +87,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.Export
                     // Each yielded row captures the same gridRow variable, so its getters must be
                     // used before the next row is requested.
                     yield return new ExportDataRow(settings, 
-                        propertyValueGetter: (string fieldName) => groupMembers[fieldName].GetValue(gridRow),
-                        groupPropertyValueGetter: (string fieldName) => rowMembers[fieldName].GetValue(gridRow));
+                        getGroupValueDelegate: (string fieldName) => groupMembers[fieldName].GetValue(gridRow),
+                        getRowValueDelegate: (string fieldName) => rowMembers[fieldName].GetValue(gridRow));
                 }
             }
         }

@@ -36,7 +36,7 @@ public class ElrivioGridListEditor : GridListEditor, IComplexListEditor
     /// <summary>
     /// The type of the listed objects: the collection source's, else the model class's.
     /// </summary>
-    public ITypeInfo TypeInfo => collectionSource?.ObjectTypeInfo ?? Model?.ModelClass?.TypeInfo;
+    public ElrivioTypeInfo TypeInfo => (collectionSource?.ObjectTypeInfo ?? Model?.ModelClass?.TypeInfo) is { } typeInfo ? XpoCache.FindTypeInfo(typeInfo.Type) : null;
 
     public void Setup(CollectionSourceBase collectionSource, XafApplication application)
     {

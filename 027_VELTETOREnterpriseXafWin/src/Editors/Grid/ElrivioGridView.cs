@@ -692,7 +692,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid
             }
             public string GetDisplayPropertyName(OperandProperty property)
             {
-                var member = this.TypeInfo.FindMember(property.PropertyName, throwIfNotFound: false);
+                var member = this.TypeInfo.FindMember(property.PropertyName, throwExceptionIfNotFound: false);
                 if (member != null)
                 {
                     // For path members, the caption of each segment is joined with dots, so a path

@@ -90,7 +90,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Tree
                         // Matches the selected records and every record that has one of them among
                         // its parents, meaning everything a move would affect.
                         view.Criteria = CriteriaOperator.Parse(
-                            $"[{nameof(IGuidIdentifiedObject.Guid)}] IN ({criteria}) OR [{nameof(IHierarchySupported.AllParentReferences)}][{nameof(IHierarchyRelation.Parent)}.{nameof(IGuidIdentifiedObject.Guid)} IN ({criteria})]"
+                            $"[{nameof(IGuidIdentifiedObject.Guid)}] IN ({criteria}) OR [AllParentReferences][{nameof(ITreeReference.Parent)}.{nameof(IGuidIdentifiedObject.Guid)} IN ({criteria})]"
                         );
 
                         int count = view.Count;
@@ -190,7 +190,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Tree
                         objectSpace.Dispose();
                         throw ModelValidationException.User(
                             string.Format(LocalizationResource.TheRecord0WasDeletedByAnotherUser,
-                                caption), timestampToWait: 1000);
+                                caption));
                     }
 
                     chooser.Record = default;
@@ -340,7 +340,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Tree
                     var parentGuid = existingParentOidSet.First();
                     commonParentsCriteria =
                         CriteriaOperator.Parse($"{nameof(IGuidIdentifiedObject.Guid)} != ?"
-                                               + $" AND [{nameof(IHierarchySupported.AllParentReferences)}][{nameof(IHierarchyRelation.Parent)}.{nameof(IGuidIdentifiedObject.Guid)} = ?] = {false}"
+                                               + $" AND [AllParentReferences][{nameof(ITreeReference.Parent)}.{nameof(IGuidIdentifiedObject.Guid)} = ?] = {false}"
                             , parentGuid, parentGuid);
                 }
                 else
@@ -359,7 +359,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Tree
                     var strParents = strOids.ToString();
                     commonParentsCriteria = CriteriaOperator.Parse(
                         $"([{nameof(IGuidIdentifiedObject.Guid)}] IN ({strParents})) = {false}"
-                        + $" AND [{nameof(IHierarchySupported.AllParentReferences)}][{nameof(IHierarchyRelation.Parent)}.{nameof(IGuidIdentifiedObject.Guid)} IN ({strParents})] = {false}"
+                        + $" AND [AllParentReferences][{nameof(ITreeReference.Parent)}.{nameof(IGuidIdentifiedObject.Guid)} IN ({strParents})] = {false}"
                     );
                 }
             }

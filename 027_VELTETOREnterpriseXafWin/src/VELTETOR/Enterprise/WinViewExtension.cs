@@ -60,7 +60,7 @@ public static class WinViewExtension
             return;
 
         if (ElrivioEditorManagerWin.GetListEditorWrapper(listView) is IActiveFilteringEditor wrapper)
-            wrapper.SetFilter(filter);
+            wrapper.SetFilter(CriteriaOperator.Parse(filter));
         else
             throw new NotSupportedException($"'{listView.Editor}' is not supported for method ListView.SetActiveFilter()");
     }

@@ -2,6 +2,7 @@ namespace VELTETOR.Enterprise.Xpo.Validation
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using DevExpress.Persistent.Validation;
 
     /// <summary>
@@ -11,7 +12,7 @@ namespace VELTETOR.Enterprise.Xpo.Validation
     /// </summary>
     public class SessionValidatedArgs : EventArgs, IDisposable
     {
-        private readonly List<Action> _registeredActions = new List<Action>();
+        private readonly List<ValidatedAction> _registeredActions = new List<ValidatedAction>();
 
         public SessionValidatedArgs(RuleSetValidationResult result, ValidationRequestTrigger trigger)
         {
@@ -37,21 +38,21 @@ namespace VELTETOR.Enterprise.Xpo.Validation
         /// <summary>
         /// Defers an action until every handler of the event was called.
         /// </summary>
-        public void RegisterAction(Action action)
+        public void RegisterAction(ValidatedAction action)
         {
             _registeredActions.Add(action);
         }
 
         /// <summary>
-        /// Runs the registered actions in the order they were registered, each once.
+        /// Runs the registered actions by their order index, each once.
         /// </summary>
         public void ExecuteRegisteredActions()
         {
-            var actions = _registeredActions.ToArray();
+            var actions = _registeredActions.OrderBy(x => x.OrderIndex).ToArray();
             _registeredActions.Clear();
             foreach (var action in actions)
             {
-                action();
+                action.Execute(this);
             }
         }
 

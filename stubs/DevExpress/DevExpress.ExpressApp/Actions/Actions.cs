@@ -382,7 +382,8 @@ namespace DevExpress.ExpressApp.Actions
 
         public ChoiceActionItemCollection Items { get; }
 
-        public object Model { get; set; }
+        /// <summary>The model node the item was made from (a navigation item's node); null for items made in code.</summary>
+        public Model.IModelBaseChoiceActionItem Model { get; set; }
 
         public override string ToString() => Caption;
     }
@@ -663,6 +664,24 @@ namespace DevExpress.ExpressApp.Actions
             var args = new CustomizePopupWindowParamsEventArgs(Application, this);
             CustomizePopupWindowParams?.Invoke(this, args);
             return new Window(Application, args.DialogController == null ? null : new Controller[] { args.DialogController }, args.View);
+        }
+
+        /// <summary>
+        /// Asks the handlers for the popup's view and dialog controller, for a caller that shows them itself: accepting
+        /// that dialog runs the action with the dialog's window, cancelling it cancels the action.
+        /// </summary>
+        public CustomizePopupWindowParamsEventArgs GetPopupWindowParams()
+        {
+            var args = new CustomizePopupWindowParamsEventArgs(Application, this);
+            CustomizePopupWindowParams?.Invoke(this, args);
+            var dialogController = args.DialogController;
+            if (dialogController != null)
+            {
+                dialogController.Accepting += (sender, e) => DoExecute(dialogController.Frame as Window ?? new Window(Application, null, args.View));
+                dialogController.Cancelling += (sender, e) => DoCancel();
+            }
+
+            return args;
         }
 
         /// <summary>Runs the action as when its popup is accepted.</summary>

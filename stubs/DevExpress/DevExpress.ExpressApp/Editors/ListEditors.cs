@@ -23,6 +23,9 @@ namespace DevExpress.ExpressApp.Editors
         /// <summary>The list view's node of the model.</summary>
         public IModelListView Model { get; private set; }
 
+        /// <summary>The type of the objects the editor shows: the class of its model's list view.</summary>
+        public DC.ITypeInfo ObjectTypeInfo => Model?.ModelClass?.TypeInfo;
+
         /// <summary>The objects the editor shows.</summary>
         public IList List { get; private set; }
 

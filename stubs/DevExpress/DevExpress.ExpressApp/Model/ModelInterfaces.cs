@@ -164,6 +164,16 @@ namespace DevExpress.ExpressApp.Model
         /// <summary>The splitter's position in percent of the split container.</summary>
         float RelativePosition { get; set; }
     }
+
+    /// <summary>The model node a choice action item is made from: its id, caption and image.</summary>
+    public interface IModelBaseChoiceActionItem : IModelNode
+    {
+        string Id { get; set; }
+
+        string Caption { get; set; }
+
+        string ImageName { get; set; }
+    }
 }
 
 namespace DevExpress.ExpressApp.SystemModule
@@ -186,18 +196,13 @@ namespace DevExpress.ExpressApp.SystemModule
         IModelColumn PreviewColumnName { get; set; }
     }
 
-    public interface IModelNavigationItem : IModelNode
+    public interface IModelNavigationItem : IModelBaseChoiceActionItem
     {
-        string Id { get; set; }
-
-        string Caption { get; set; }
-
-        string ImageName { get; set; }
-
         IModelView View { get; set; }
 
         string ObjectKey { get; set; }
 
+        [System.ComponentModel.DefaultValue(true)]
         bool Visible { get; set; }
 
         IModelNavigationItems Items { get; }

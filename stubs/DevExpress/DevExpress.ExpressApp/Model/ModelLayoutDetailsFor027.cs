@@ -136,7 +136,19 @@ namespace DevExpress.ExpressApp.Model
 
     public interface IModelColumnSummaryItem : IModelNode
     {
-        DevExpress.Data.SummaryItemType SummaryType { get; set; }
+        SummaryType SummaryType { get; set; }
+    }
+
+    /// <summary>The kind of a column summary of the model.</summary>
+    public enum SummaryType
+    {
+        Sum,
+        Min,
+        Max,
+        Count,
+        Average,
+        Custom,
+        None
     }
 
     public interface IModelMemberFormat

@@ -7,6 +7,9 @@ namespace DevExpress.ExpressApp.Model
     public interface IModelToolTipOptions : IModelNode
     {
         string ToolTipTitle { get; set; }
+
+        /// <summary>The icon the tool tip shows beside its title.</summary>
+        DevExpress.Persistent.Base.ToolTipIconType ToolTipIconType { get; set; }
     }
 
     /// <summary>A view item that shows the actions of an action container.</summary>

@@ -13,7 +13,7 @@ namespace DevExpress.ExpressApp.Model
     }
 
     /// <summary>Moves values between a control and its model node.</summary>
-    public abstract class ModelSynchronizer : IModelSynchronizable
+    public abstract class ModelSynchronizer : IModelSynchronizable, System.IDisposable
     {
         protected ModelSynchronizer(object control, IModelNode model)
         {
@@ -38,6 +38,11 @@ namespace DevExpress.ExpressApp.Model
 
         /// <summary>Saves the control's state into the model.</summary>
         public abstract void SynchronizeModel();
+
+        /// <summary>Ends the synchronizer's use; it holds nothing of its own, a subclass that hooks its control's events unhooks them here.</summary>
+        public virtual void Dispose()
+        {
+        }
     }
 
     /// <summary>A synchronizer of a control of one type and a node of one model interface.</summary>

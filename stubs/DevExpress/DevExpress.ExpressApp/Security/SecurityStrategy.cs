@@ -241,6 +241,17 @@ namespace DevExpress.ExpressApp.Security
 
         public PermissionsReloadMode PermissionsReloadMode { get; set; }
 
+        /// <summary>Whether the application may be used without a logged-on user.</summary>
+        public bool AllowAnonymousAccess { get; set; }
+
+        /// <summary>Whether permission requests go through the optimized request processor (the stand-in has one processor,
+        /// reading the user's permissions at every request).</summary>
+        public bool UseOptimizedPermissionRequestProcessor { get; set; }
+
+        /// <summary>Whether a navigation item that no navigation permission rule decides is granted by the navigate permission of its
+        /// object type.</summary>
+        public bool SupportNavigationPermissionsForTypes { get; set; } = true;
+
         private AuthenticationBase authentication;
 
         /// <summary>How users log on; it authenticates users of the strategy's user type.</summary>
@@ -373,7 +384,7 @@ namespace DevExpress.ExpressApp.Security
             }
         }
 
-        private static bool IsNavigationGranted(IPermissionPolicyRole role, NavigationPermissionRequest request)
+        private bool IsNavigationGranted(IPermissionPolicyRole role, NavigationPermissionRequest request)
         {
             if (!string.IsNullOrEmpty(request.ItemPath) && role is INavigationPermissions navigation)
             {
@@ -390,7 +401,7 @@ namespace DevExpress.ExpressApp.Security
                 }
             }
 
-            if (request.ObjectType != null)
+            if (request.ObjectType != null && SupportNavigationPermissionsForTypes)
             {
                 return IsGranted(role, new PermissionRequest(request.ObjectType, SecurityOperations.Navigate));
             }

@@ -502,6 +502,43 @@ namespace DevExpress.ExpressApp.SystemModule
         /// <summary>The views of the application model.</summary>
         protected IModelViews GetModelViews() => Application?.Model?.Views;
 
+        /// <summary>Builds the action's items from the model's navigation items.</summary>
+        protected override void OnActivated()
+        {
+            base.OnActivated();
+            ShowNavigationItemAction.Items.Clear();
+            var modelItems = (Application?.Model as IModelApplicationNavigationItems)?.NavigationItems?.Items;
+            if (modelItems != null)
+            {
+                AddNavigationItems(modelItems, ShowNavigationItemAction.Items, GetModelViews());
+                NavigationItemsInitializedHandler();
+            }
+        }
+
+        /// <summary>
+        /// Adds an item for each visible model item in index order: one with a view (a shortcut to it) when the user has
+        /// rights to it, a group when any of its items was added.
+        /// </summary>
+        private void AddNavigationItems(IModelNavigationItems modelItems, ChoiceActionItemCollection items, IModelViews views)
+        {
+            foreach (var modelItem in modelItems.Where(i => i.Visible).OrderBy(i => i.Index ?? 0))
+            {
+                var view = modelItem.View;
+                var shortcut = view == null ? null : new ViewShortcut((view as IModelObjectView)?.ModelClass?.TypeInfo?.Type, modelItem.ObjectKey, view.Id);
+                var item = new ChoiceActionItem(modelItem.Id, modelItem.Caption, shortcut) { Model = modelItem, ImageName = modelItem.ImageName };
+                if (modelItem.Items != null)
+                {
+                    AddNavigationItems(modelItem.Items, item.Items, views);
+                }
+
+                if (view != null ? HasRights(item, views) : item.Items.Count > 0)
+                {
+                    items.Add(item);
+                    OnNavigationItemCreated(modelItem, item);
+                }
+            }
+        }
+
         /// <summary>Whether the user may open the item's view.</summary>
         protected virtual bool HasRights(ChoiceActionItem item, IModelViews views) => IsGranted(item);
 

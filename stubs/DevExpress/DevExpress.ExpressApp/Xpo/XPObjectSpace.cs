@@ -97,6 +97,9 @@ namespace DevExpress.ExpressApp.Xpo
             return objectSession != null && spacesBySession.TryGetValue(objectSession, out var space) && !space.IsDisposed ? space : null;
         }
 
+        /// <summary>Reads criteria text as the unit of work does (the objects it names are looked up there).</summary>
+        public override CriteriaOperator ParseCriteria(string criteria) => ActiveSession.ParseCriteria(criteria);
+
         private void Session_ObjectChanged(object sender, ObjectChangeEventArgs e)
         {
             if (!IsDisposed && e.Object != null)
@@ -131,6 +134,17 @@ namespace DevExpress.ExpressApp.Xpo
             var result = classInfo.CreateNewObject(ActiveSession);
             AcceptNewObject(result);
             return result;
+        }
+
+        public override object ReloadObject(object obj)
+        {
+            var own = GetObject(obj);
+            if (own != null)
+            {
+                session.Reload(own);
+            }
+
+            return own;
         }
 
         /// <summary>The objects of the type; those of a type XPO does not store come from the additional object space that knows it.</summary>

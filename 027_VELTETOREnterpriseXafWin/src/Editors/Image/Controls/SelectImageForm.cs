@@ -150,7 +150,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Image.Controls
                         if (!knownImageSet.Add(imageName))
                             continue;
 
-                        var so = new BusinessModelling.UI.KnownImage(imageName, SvgImageColor.Empty);
+                        var so = new BusinessModelling.UI.KnownImage(imageName, SvgImageColor.Default);
                         var image = so.CreateSvgImage();
                         if (image == null)
                             continue;
