@@ -39,11 +39,21 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
     /// </summary>
     public BaseWinApplication()
     {
+        InitializeXafComponents();
         LoggedOn += (sender, e) =>
         {
             using IElrivioObjectSpace objectSpace = this.CreateElrivioObjectSpace();
             ReloadActionRules(objectSpace);
         };
+    }
+
+    /// <summary>
+    /// Sets the application-wide parts of the Win application: the action manager that knows the ribbon and bar
+    /// actions.
+    /// </summary>
+    protected virtual void InitializeXafComponents()
+    {
+        VELTETOR.Enterprise.Xaf.Actions.ActionManager.ChangeInstance(new WinActionManager(this));
     }
 
     /// <inheritdoc />

@@ -550,6 +550,12 @@ namespace DevExpress.ExpressApp
 
         internal override void OnViewChangedCore(View view)
         {
+            // A frame without a view (the main window) has nothing for view controllers.
+            if (view == null)
+            {
+                return;
+            }
+
             OnViewChanged();
             base.OnViewChangedCore(view);
             if (IsActive)
