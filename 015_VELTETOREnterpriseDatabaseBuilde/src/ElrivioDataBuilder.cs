@@ -206,7 +206,7 @@ public class ElrivioDataBuilder
 
 			using (IElrivioUnitOfWork uow = UnitOfWorkFactory.CreateUnitOfWork())
 			{
-				var generalSystemInfo = GeneralSystemInfo.Get(uow);
+				var generalSystemInfo = GeneralSystemInfo.Create(uow, false);
 				generalSystemInfo.IsStartupConfigurationExecuted = startupComplete;
 
 				uow.CommitChanges();

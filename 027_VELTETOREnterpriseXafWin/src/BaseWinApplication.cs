@@ -16,6 +16,7 @@ using VELTETOR.Enterprise.Xaf.Code.ContextHelp;
 using VELTETOR.Enterprise.Xaf.Code.Globalization;
 using VELTETOR.Enterprise.Xaf.Modules;
 using VELTETOR.Enterprise.Xaf.Win.Actions;
+using VELTETOR.Enterprise.Xaf.Win.Templates;
 using VELTETOR.Enterprise.Xaf.Win.Editors.Tree;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
@@ -49,10 +50,11 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
 
     /// <summary>
     /// Sets the application-wide parts of the Win application: the action manager that knows the ribbon and bar
-    /// actions.
+    /// actions, and the factory of its window templates.
     /// </summary>
     protected virtual void InitializeXafComponents()
     {
+        FrameTemplateFactory = new TemplateFactory(this);
         VELTETOR.Enterprise.Xaf.Actions.ActionManager.ChangeInstance(new WinActionManager(this));
     }
 

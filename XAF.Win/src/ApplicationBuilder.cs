@@ -5,12 +5,13 @@ using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Configuration;
 using XAF.Module;
+using XAF.Module.Win;
 
 namespace XAF.Win;
 
 /// <summary>
 /// Builds the BOMES Win application: the system, security, appearance, pivot grid, dashboard, report and general
-/// modules with the BOMES module, the security strategy and the shared database.
+/// modules with the BOMES modules, the security strategy and the shared database.
 /// </summary>
 public class ApplicationBuilder : XafApplicationBuilder
 {
@@ -36,7 +37,8 @@ public class ApplicationBuilder : XafApplicationBuilder
             .AddDashboards(_ => { })
             .AddReports(_ => { })
             .AddElrivioGeneral()
-            .Add<XAFModule>();
+            .Add<XAFModule>()
+            .Add<XAFWindowsFormsModule>();
         builder.UseXafSecurity(null);
         builder.ConfigureSetup(options =>
         {

@@ -23,6 +23,7 @@ namespace DevExpress.XtraDiagram
         public DiagramController Controller { get; } = new DiagramController();
         public IReadOnlyList<DiagramItem> SelectedItems => selection;
         IDiagramItem IDiagramControl.PrimarySelection => selection.FirstOrDefault();
+        DevExpress.XtraDiagram.Adorners.IAdornerFactory IDiagramControl.CreateAdornerFactory() => new DevExpress.XtraDiagram.Adorners.DiagramAdornerFactory(this);
         public DiagramOptionsView OptionsView { get; } = new DiagramOptionsView();
         public DiagramOptionsBehavior OptionsBehavior { get; } = new DiagramOptionsBehavior();
         public DiagramOptionsProtection OptionsProtection { get; } = new DiagramOptionsProtection();
@@ -33,12 +34,15 @@ namespace DevExpress.XtraDiagram
         public ToolTipController ToolTipController { get; set; }
         public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
 
-        public void BeginUpdate() { }
-        public void EndUpdate() { }
+        int loadCount;
+        /// <summary>Whether the control is being initialized or its items built in a batch (between Begin/EndInit or Begin/EndUpdate).</summary>
+        public bool IsLoading => loadCount > 0;
+        public void BeginUpdate() => loadCount++;
+        public void EndUpdate() { if (loadCount > 0) loadCount--; }
 
         /// <summary>The topmost item whose bounds hold the point (in control coordinates, one to one with the document).</summary>
         public DiagramItem CalcHitItem(Point point) => Items.LastOrDefault(i => i.Bounds.Contains(point.X, point.Y));
-        public PointFloat PointToDocument(PointFloat point) => new PointFloat(point.X / (float)OptionsView.ZoomFactor, point.Y / (float)OptionsView.ZoomFactor);
+        public PointFloat PointToDocument(PointFloat point) => new PointFloat(point.X / OptionsView.ZoomFactor, point.Y / OptionsView.ZoomFactor);
 
         public void SelectItem(DiagramItem item, ModifySelectionMode mode = ModifySelectionMode.ReplaceSelection)
         {
@@ -51,7 +55,7 @@ namespace DevExpress.XtraDiagram
         public void BringSelectionIntoView() { }
         public void BringItemsIntoView(IEnumerable<DiagramItem> items) { }
         public void FitToItems(IEnumerable<DiagramItem> items) { OptionsView.ZoomFactor = 1; }
-        public void ZoomOut() { OptionsView.ZoomFactor = Math.Max(0.1, OptionsView.ZoomFactor / 1.25); }
+        public void ZoomOut() { OptionsView.ZoomFactor = Math.Max(0.1f, OptionsView.ZoomFactor / 1.25f); }
         public void ScrollToPoint(PointFloat point, HorzAlignment horizontal, VertAlignment vertical) => Controller.LayersHost.Controller.VisibleArea.TopLeft = point;
 
         /// <summary>Places the subordinates of the given items as a tree: each level one spacing further in the layout direction.</summary>
@@ -76,8 +80,8 @@ namespace DevExpress.XtraDiagram
         internal void RaiseItemsChanged(DiagramItem item, ItemsChangedAction action) => ItemsChanged?.Invoke(this, new DiagramItemsChangedEventArgs(item, action));
         internal void RaiseItemBoundsChanged(DiagramItem item) => ItemBoundsChanged?.Invoke(this, new DiagramItemBoundsChangedEventArgs(item));
 
-        public void BeginInit() { }
-        public void EndInit() { }
+        public void BeginInit() => loadCount++;
+        public void EndInit() { if (loadCount > 0) loadCount--; }
 
         public event EventHandler<DiagramSelectionChangedEventArgs> SelectionChanged;
         public event EventHandler<DiagramAddingNewItemEventArgs> AddingNewItem;
@@ -127,7 +131,7 @@ namespace DevExpress.XtraDiagram
         public CanvasSizeMode CanvasSizeMode { get; set; }
         public bool ShowPanAndZoomPanel { get; set; }
         public ToolboxVisibility ToolboxVisibility { get; set; }
-        public double ZoomFactor { get; set; } = 1;
+        public float ZoomFactor { get; set; } = 1;
         public DiagramTheme Theme { get; } = new DiagramTheme();
     }
 
@@ -430,7 +434,7 @@ namespace DevExpress.XtraDiagram.Adorners
         IAdorner<T> Create<T>(Func<IAdornerController, T> create) where T : class;
     }
 
-    public interface IAdorner<T> { }
+    public interface IAdorner<out T> { }
     public interface IGlueToPointAdorner { }
     public interface IConnectionPointsAdorner { }
 
@@ -442,12 +446,15 @@ namespace DevExpress.XtraDiagram.Adorners
     }
 
     /// <summary>Creates the adorners of a diagram through its controller.</summary>
-    public class DiagramAdornerFactory
+    public class DiagramAdornerFactory : IAdornerFactory
     {
         readonly AdornerController controller = new AdornerController();
         public DiagramAdornerFactory(DiagramControl diagram) { Diagram = diagram; }
         public DiagramControl Diagram { get; }
         protected IAdornerController GetController() => controller;
+        IAdorner<IGlueToPointAdorner> IAdornerFactory.CreateGlueToPointAdorner() => controller.Create(c => new DiagramGlueToPointAdorner(new SizeF(6, 6), c));
+        IAdorner<IGlueToPointAdorner> IAdornerFactory.CreateGlueToItemAdorner() => controller.Create(c => new DiagramGlueToItemAdorner(c));
+        IAdorner<IConnectionPointsAdorner> IAdornerFactory.CreateConnectionPointsAdorner() => controller.Create(c => new DiagramConnectionPointsAdorner(new SizeF(6, 6), c));
 
         class AdornerController : IAdornerController
         {

@@ -11,5 +11,8 @@ namespace DevExpress.XtraEditors.Events
         public DevExpress.Utils.Menu.DXPopupMenu Menu { get; }
         public Point Point { get; }
         public bool Allow { get; set; } = true;
+        public DevExpress.Utils.Menu.DXPopupMenu PopupMenu => Menu;
+        /// <summary>Whether the menu is not to be shown (the opposite of Allow).</summary>
+        public bool Cancel { get => !Allow; set => Allow = !value; }
     }
 }

@@ -27,6 +27,7 @@ namespace DevExpress.XtraScheduler
         public SchedulerAppearance Appearance { get; } = new SchedulerAppearance();
         public DateNavigationBar DateNavigationBar { get; } = new DateNavigationBar();
         public SchedulerGroupType GroupType { get; set; }
+        public SchedulerViewType ActiveViewType { get; set; } = SchedulerViewType.Day;
         public DefaultBoolean UseDirectXPaint { get; set; }
 
         public void AddService(Type serviceType, object service) => services[serviceType] = service;
@@ -90,7 +91,103 @@ namespace DevExpress.XtraScheduler
         public bool ShowViewSelectorButton { get; set; } = true;
     }
 
-    public class SchedulerDataStorage : Component { }
+    /// <summary>The scheduler's storage: its resources and appointments (unbound: added by hand when the mappings are empty).</summary>
+    public class SchedulerDataStorage : Component
+    {
+        public ResourceStorage Resources { get; } = new ResourceStorage();
+        public AppointmentStorage Appointments { get; } = new AppointmentStorage();
+        public Resource CreateResource(object id, string caption) => new Resource(id, caption);
+        public Appointment CreateAppointment(AppointmentType type, DateTime start, DateTime end, string subject) => new StorageAppointment(type) { Start = start, End = end, Subject = subject };
+    }
+
+    public class ResourceStorage : System.Collections.ObjectModel.Collection<Resource>
+    {
+        public ResourceMappingInfo Mappings { get; } = new ResourceMappingInfo();
+    }
+
+    public class AppointmentStorage : System.Collections.ObjectModel.Collection<Appointment>
+    {
+        public AppointmentMappingInfo Mappings { get; } = new AppointmentMappingInfo();
+    }
+
+    /// <summary>The data source columns the storage reads its objects from; empty names leave it unbound.</summary>
+    public class ResourceMappingInfo
+    {
+        public string Id { get; set; }
+        public string Caption { get; set; }
+    }
+
+    public class AppointmentMappingInfo
+    {
+        public string AppointmentId { get; set; }
+        public string ResourceId { get; set; }
+    }
+
+    /// <summary>A resource (row) of the scheduler's timeline.</summary>
+    public class Resource
+    {
+        public Resource(object id, string caption) { Id = id; Caption = caption; }
+        public object Id { get; }
+        public string Caption { get; set; }
+        public CustomFieldCollection CustomFields { get; } = new CustomFieldCollection();
+    }
+
+    /// <summary>An appointment the storage made: a plain holder of its values; it has no recurrence.</summary>
+    sealed class StorageAppointment : Appointment
+    {
+        public StorageAppointment(AppointmentType type) { Type = type; }
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
+        public TimeSpan Duration { get => End - Start; set => End = Start + value; }
+        public bool AllDay { get; set; }
+        public string Subject { get; set; }
+        public string Description { get; set; }
+        public string Location { get; set; }
+        public object LabelKey { get; set; }
+        public object StatusKey { get; set; }
+        public int LabelId { get; set; }
+        public int StatusId { get; set; }
+        public string TimeZoneId { get; set; }
+        public object ResourceId { get => ResourceIds.Count == 0 ? null : ResourceIds[0]; set { ResourceIds.Clear(); if (value != null) ResourceIds.Add(value); } }
+        public AppointmentResourceIdCollection ResourceIds { get; } = new AppointmentResourceIdCollection();
+        public bool LongerThanADay => Duration > TimeSpan.FromDays(1);
+        public AppointmentType Type { get; }
+        public int PercentComplete { get; set; }
+        public bool SameDay => Start.Date == End.Date;
+        public Appointment RecurrencePattern => null;
+        public IRecurrenceInfo RecurrenceInfo => null;
+        public bool IsBase => true;
+        public bool HasExceptions => false;
+        public bool IsRecurring => false;
+        public int RecurrenceIndex => -1;
+        public bool IsOccurrence => false;
+        public DateTime OriginalOccurrenceStart => Start;
+        public DateTime OriginalOccurrenceEnd => End;
+        public bool IsException => false;
+        public bool HasReminder { get => Reminders.Count > 0; set { if (!value) Reminders.Clear(); else if (Reminders.Count == 0) Reminders.Add(new Reminder()); } }
+        public Reminder Reminder => Reminders.Count == 0 ? null : Reminders[0];
+        public ReminderCollection Reminders { get; } = new ReminderCollection();
+        public void Assign(Appointment src) { Start = src.Start; End = src.End; AllDay = src.AllDay; Subject = src.Subject; Description = src.Description; Location = src.Location; ResourceId = src.ResourceId; }
+        public Appointment Copy() { var copy = new StorageAppointment(Type); copy.Assign(this); return copy; }
+        public Appointment CreateException(AppointmentType type, int recurrenceIndex) => throw new InvalidOperationException("The appointment does not recur.");
+        public Reminder CreateNewReminder() => new Reminder();
+        public void DeleteExceptions() { }
+        public Appointment FindException(int recurrenceIndex) => null;
+        public AppointmentBaseCollection GetExceptions() => new AppointmentBaseCollection();
+        public Appointment GetOccurrence(int recurrenceIndex) => null;
+        public void RestoreOccurrence() { }
+        public object Id { get; private set; }
+        public object RowHandle { get; set; }
+        public bool IsDisposed { get; private set; }
+        public bool IsUpdateLocked => false;
+        public CustomFieldCollection CustomFields { get; } = new CustomFieldCollection();
+        public void Assign(IPersistentObject source) { if (source is Appointment appointment) Assign(appointment); }
+        public void Delete() => IsDisposed = true;
+        public object GetRow(ISchedulerStorageBase storage) => null;
+        public object GetSourceObject(ISchedulerStorageBase storage) => null;
+        public object GetValue(ISchedulerStorageBase storage, string columnName) => CustomFields[columnName];
+        public void SetValue(ISchedulerStorageBase storage, string columnName, object val) => CustomFields[columnName] = val;
+    }
 
     public class AppointmentViewInfoCustomizingEventArgs : EventArgs
     {
@@ -144,6 +241,7 @@ namespace DevExpress.XtraScheduler
     }
 
     public enum SchedulerGroupType { None, Resource }
+    public enum SchedulerViewType { Day, Week, Month, Timeline, WorkWeek, FullWeek, Gantt, Agenda, Year }
     public enum AppointmentSnapToCellsMode { Auto, Never }
     public enum SchedulerCellAutoHeightMode { None, FitResourceContents }
     public enum RangeControlDataDisplayType { Auto, Number }
@@ -250,9 +348,10 @@ namespace DevExpress.XtraScheduler.Drawing
 
     public enum ScaleBasedRangeControlHitTest { None, Ruler }
 
-    /// <summary>How an appointment is drawn (its Appointment waits for the non-UI scheduler core).</summary>
+    /// <summary>How an appointment is drawn.</summary>
     public class AppointmentViewInfo
     {
+        public Appointment Appointment { get; set; }
         public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
     }
 }

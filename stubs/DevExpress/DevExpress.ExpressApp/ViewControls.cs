@@ -26,6 +26,27 @@ namespace DevExpress.ExpressApp
         public event System.EventHandler ControlsCreated;
 
         protected virtual object CreateControlsCore() => null;
+
+        /// <summary>The shortcut that reopens the view (its id and, for a detail view, its object's key), as handlers customize it.</summary>
+        public ViewShortcut CreateShortcut()
+        {
+            var shortcut = new ViewShortcut(Id, !(this is DetailView) || CurrentObject == null ? null : ObjectSpace?.GetKeyValueAsString(CurrentObject));
+            CustomizeViewShortcut?.Invoke(this, new CustomizeViewShortcutArgs(shortcut));
+            return shortcut;
+        }
+
+        /// <summary>Raised by CreateShortcut so handlers can add their values to the shortcut.</summary>
+        public event System.EventHandler<CustomizeViewShortcutArgs> CustomizeViewShortcut;
+    }
+
+    public class CustomizeViewShortcutArgs : System.EventArgs
+    {
+        public CustomizeViewShortcutArgs(ViewShortcut viewShortcut)
+        {
+            ViewShortcut = viewShortcut;
+        }
+
+        public ViewShortcut ViewShortcut { get; }
     }
 
     public partial class ListView

@@ -197,6 +197,9 @@ namespace DevExpress.ExpressApp
         /// <summary>The localizer types whose texts the module puts in the application model.</summary>
         public List<Type> ResourcesExportedToModel { get; } = new List<Type>();
 
+        /// <summary>The localizer types of the module: by default those it puts in the model.</summary>
+        public virtual ICollection<Type> GetXafResourceLocalizerTypes() => ResourcesExportedToModel;
+
         /// <summary>The business types of the module: its declared and additional exported types.</summary>
         public IEnumerable<Type> GetExportedTypes() => (GetDeclaredExportedTypes() ?? Type.EmptyTypes).Concat(AdditionalExportedTypes).Distinct();
 
@@ -441,6 +444,14 @@ namespace DevExpress.ExpressApp
             }
 
             Model = ModelBuilder.Build(TypesInfo, extenders, updaters);
+            // The application's own model differences (navigation, captions...) in Model.xafml beside the program.
+            var applicationDifferences = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Model.xafml");
+            if (System.IO.File.Exists(applicationDifferences))
+            {
+                ((Model.Core.ModelNode)Model).ApplyDifferences(System.Xml.Linq.XElement.Load(applicationDifferences));
+                ((Model.Core.ModelNode)Model).MarkGenerated();
+            }
+
             Utils.CaptionHelper.ApplicationModel = Model;
         }
 
@@ -597,6 +608,13 @@ namespace DevExpress.ExpressApp
 
         public DetailView CreateDetailView(IObjectSpace objectSpace, string detailViewId, bool isRoot, object obj) =>
             new DetailView(FindView<IModelDetailView>(detailViewId), objectSpace, obj, isRoot) { LayoutManager = CreateLayoutManager(false) };
+
+        /// <summary>The detail view of the object with the given model node.</summary>
+        public DetailView CreateDetailView(IObjectSpace objectSpace, IModelDetailView modelDetailView, bool isRoot, object obj) =>
+            CreateDetailView(objectSpace, modelDetailView?.Id, isRoot, obj);
+
+        /// <summary>The model node of the view with the id; null when the model has none.</summary>
+        public IModelView FindModelView(string viewId) => FindView<IModelView>(viewId);
 
         /// <summary>The layout manager of a new detail view; none unless the platform's application gives one.</summary>
         protected virtual Layout.LayoutManager CreateLayoutManager(bool simple) => null;

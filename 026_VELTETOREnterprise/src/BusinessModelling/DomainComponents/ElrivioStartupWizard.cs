@@ -87,7 +87,7 @@ public class ElrivioStartupWizard : BaseNonPersistentClass, IDisabledRefreshActi
     {
         // Marks the startup configuration as done before the user is changed; both go through the
         // same unit of work.
-        GeneralSystemInfo.Get(objectSpace.ElrivioUnitOfWork).IsStartupConfigurationExecuted = true;
+        GeneralSystemInfo.Create(objectSpace.ElrivioUnitOfWork, false).IsStartupConfigurationExecuted = true;
         // The current user is loaded into this object space so the name and password changes are
         // saved with it.
         PermissionPolicyUser currentUser = objectSpace.GetObject(ElrivioSecuritySystemImpl.GetCurrentUserFromDatabase(objectSpace.ElrivioUnitOfWork, true))!;

@@ -73,7 +73,12 @@ public enum ObjectSpaceCommitMode
     Never = None,
     OnPopupOk,
     WhenCreatingWindow,
-    IfSourceHasUncommittedChanges
+    IfSourceHasUncommittedChanges,
+
+    /// <summary>
+    /// The action's (nested) object space applies its modified objects to its parent; the parent is not committed.
+    /// </summary>
+    ApplyModifiedObjects
 }
 
 public enum ActionObjectSpaceType : byte

@@ -84,14 +84,14 @@ namespace DevExpress.DashboardCommon
         public override IList<Measure> GetMeasures() => Measures.Concat(Metadata?.GetDataItems().OfType<Measure>() ?? Enumerable.Empty<Measure>()).ToList();
     }
 
-    /// <summary>The bindable properties of a custom item, kept by name.</summary>
+    /// <summary>The bindable properties of a custom item, kept by name (the calling property's, unless given).</summary>
     public abstract class CustomItemMetadata
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        protected T GetPropertyValue<T>(string propertyName) => values.TryGetValue(propertyName, out var value) && value is T typed ? typed : default;
+        protected T GetPropertyValue<T>([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) => values.TryGetValue(propertyName, out var value) && value is T typed ? typed : default;
 
-        protected void SetPropertyValue<T>(T value, string propertyName) => values[propertyName] = value;
+        protected void SetPropertyValue<T>(T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) => values[propertyName] = value;
 
         internal IEnumerable<DataItem> GetDataItems() => values.Values.OfType<DataItem>();
     }

@@ -44,11 +44,14 @@ namespace DevExpress.ExpressApp.Editors
             if (Control == null)
             {
                 Control = CreateControlsCore();
-                ControlsCreated?.Invoke(this, EventArgs.Empty);
+                OnControlsCreated();
             }
 
             return Control;
         }
+
+        /// <summary>Called when CreateControls has made the control; raises ControlsCreated.</summary>
+        protected virtual void OnControlsCreated() => ControlsCreated?.Invoke(this, EventArgs.Empty);
 
         /// <summary>Shows the collection source's objects.</summary>
         public void SetDataSource(IList list)

@@ -200,6 +200,38 @@ namespace DevExpress.ExpressApp.Model.Core
             return element;
         }
 
+        /// <summary>Sets the values and adds the child nodes an element of model differences names (as a Model.xafml file
+        /// holds them: an element per node, its id and values as attributes); a child is found by its id or made with the
+        /// list's item interface or the node property of the element's name. A node value is the id of a view.</summary>
+        public void ApplyDifferences(System.Xml.Linq.XElement element)
+        {
+            var properties = NodeInterface == null ? new System.Reflection.PropertyInfo[0] : NodeInterface.GetInterfaces().Concat(new[] { NodeInterface }).SelectMany(i => i.GetProperties()).ToArray();
+            foreach (var attribute in element.Attributes().Where(a => a.Name.LocalName != "Id"))
+            {
+                var type = properties.FirstOrDefault(p => p.Name == attribute.Name.LocalName)?.PropertyType ?? typeof(string);
+                type = Nullable.GetUnderlyingType(type) ?? type;
+                values[attribute.Name.LocalName] =
+                    typeof(IModelNode).IsAssignableFrom(type) ? (object)Application?.Views?[attribute.Value]
+                    : type.IsEnum ? Enum.Parse(type, attribute.Value)
+                    : Convert.ChangeType(attribute.Value, type, System.Globalization.CultureInfo.InvariantCulture);
+            }
+
+            foreach (var child in element.Elements())
+            {
+                var id = (string)child.Attribute("Id") ?? child.Name.LocalName;
+                var node = nodes.FirstOrDefault(n => n.Id == id);
+                if (node == null)
+                {
+                    var itemInterface = GetType().BaseType is { IsGenericType: true } list && list.GetGenericTypeDefinition() == typeof(ModelNodeList<>)
+                        ? list.GetGenericArguments()[0]
+                        : properties.FirstOrDefault(p => p.Name == child.Name.LocalName && typeof(IModelNode).IsAssignableFrom(p.PropertyType))?.PropertyType;
+                    node = itemInterface == null ? null : AddNode(itemInterface, id);
+                }
+
+                node?.ApplyDifferences(child);
+            }
+        }
+
         public void Remove()
         {
             Parent?.nodes.Remove(this);

@@ -21,6 +21,7 @@ namespace DevExpress.ExpressApp.SystemModule
     {
         public const string Edit = "Edit";
         public const string Export = "Export";
+        public const string PopupActions = "PopupActions";
         public const string Print = "Print";
         public const string RecordEdit = "RecordEdit";
         public const string Save = "Save";
@@ -176,7 +177,7 @@ namespace DevExpress.ExpressApp.SystemModule
                 OnCustomAddObjectToCollection(new ProcessNewObjectEventArgs(created, creating.ObjectSpace, collectionSource, args.ShowViewParameters));
             }
 
-            args.ShowViewParameters.CreatedView = Application?.CreateDetailView(creating.ObjectSpace, null, true, created);
+            args.ShowViewParameters.CreatedView = Application?.CreateDetailView(creating.ObjectSpace, (string)null, true, created);
         }
 
         /// <summary>The object space the new object is made in; the view's own object space by default.</summary>
@@ -332,7 +333,11 @@ namespace DevExpress.ExpressApp.SystemModule
             var prefetchArgs = new ObjectsToPrefetchEventArgs(objectSpace, args.CurrentObject);
             OnGetObjectsToPrefetch(prefetchArgs);
             args.ShowViewParameters.CreatedView = ShowObjectCore(args.CurrentObject, Application, View, objectSpace, prefetchArgs.Objects);
+            CustomizeShowViewParameters?.Invoke(this, new CustomizeShowViewParametersEventArgs(args.ShowViewParameters));
         }
+
+        /// <summary>Raised with the parameters the current object's detail view is shown with.</summary>
+        public event EventHandler<CustomizeShowViewParametersEventArgs> CustomizeShowViewParameters;
 
         /// <summary>Raised to collect the objects the detail view of the current object will need, so they are read at once.</summary>
         public event EventHandler<ObjectsToPrefetchEventArgs> GetObjectsToPrefetch;
@@ -502,10 +507,41 @@ namespace DevExpress.ExpressApp.SystemModule
         /// <summary>The views of the application model.</summary>
         protected IModelViews GetModelViews() => Application?.Model?.Views;
 
+        /// <summary>Raised before the item of the window's new view is selected; a handler may change it or do it itself.</summary>
+        public event EventHandler<CustomUpdateSelectedItemEventArgs> CustomUpdateSelectedItem;
+
+        /// <summary>Selects the navigation item whose shortcut opens the shortcut's view, unless a handler handles it.</summary>
+        public void UpdateSelectedItem(ViewShortcut viewShortcut)
+        {
+            var viewId = viewShortcut?.ViewId;
+            var args = new CustomUpdateSelectedItemEventArgs(viewId == null ? null : FindItem(ShowNavigationItemAction.Items, viewId));
+            CustomUpdateSelectedItem?.Invoke(this, args);
+            if (!args.Handled && args.ProposedSelectedItem != null)
+            {
+                ShowNavigationItemAction.SelectedItem = args.ProposedSelectedItem;
+            }
+        }
+
+        private static ChoiceActionItem FindItem(ChoiceActionItemCollection items, string viewId)
+        {
+            foreach (var item in items)
+            {
+                var found = (item.Data as ViewShortcut)?.ViewId == viewId ? item : FindItem(item.Items, viewId);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+
+            return null;
+        }
+
         /// <summary>Builds the action's items from the model's navigation items.</summary>
         protected override void OnActivated()
         {
             base.OnActivated();
+            Frame.ViewChanged -= Frame_ViewChanged;
+            Frame.ViewChanged += Frame_ViewChanged;
             ShowNavigationItemAction.Items.Clear();
             var modelItems = (Application?.Model as IModelApplicationNavigationItems)?.NavigationItems?.Items;
             if (modelItems != null)
@@ -544,6 +580,8 @@ namespace DevExpress.ExpressApp.SystemModule
 
         protected virtual bool IsGranted(ChoiceActionItem item) => true;
 
+        private void Frame_ViewChanged(object sender, ViewChangedEventArgs e) => UpdateSelectedItem(e.View?.CreateShortcut());
+
         protected virtual void OnNavigationItemCreated(IModelNavigationItem item, ChoiceActionItem navigationItem)
         {
         }
@@ -551,6 +589,16 @@ namespace DevExpress.ExpressApp.SystemModule
         protected virtual void NavigationItemsInitializedHandler()
         {
         }
+    }
+
+    public class CustomUpdateSelectedItemEventArgs : HandledEventArgs
+    {
+        public CustomUpdateSelectedItemEventArgs(ChoiceActionItem proposedSelectedItem)
+        {
+            ProposedSelectedItem = proposedSelectedItem;
+        }
+
+        public ChoiceActionItem ProposedSelectedItem { get; set; }
     }
 
     public class CustomShowNavigationItemEventArgs : HandledEventArgs
@@ -757,5 +805,19 @@ namespace DevExpress.ExpressApp
         }
 
         public override string ToString() => string.Join(", ", this.Select(pair => pair.Key + "=" + pair.Value));
+    }
+}
+
+namespace DevExpress.ExpressApp
+{
+    /// <summary>The parameters a view is shown with, for handlers to change before it is shown.</summary>
+    public class CustomizeShowViewParametersEventArgs : EventArgs
+    {
+        public CustomizeShowViewParametersEventArgs(ShowViewParameters showViewParameters)
+        {
+            ShowViewParameters = showViewParameters;
+        }
+
+        public ShowViewParameters ShowViewParameters { get; }
     }
 }

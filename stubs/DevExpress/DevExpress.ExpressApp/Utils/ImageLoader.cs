@@ -45,8 +45,14 @@ namespace DevExpress.ExpressApp.Utils
             }
         }
 
+        /// <summary>The SVG image of the bytes; null for an empty image (no image of the name).</summary>
         public SvgImage CreateSvgImage()
         {
+            if (IsEmpty)
+            {
+                return null;
+            }
+
             if (!IsSvgImage)
             {
                 throw new InvalidOperationException($"The image '{ImageName}' is no SVG image.");

@@ -129,9 +129,17 @@ namespace DevExpress.XtraScheduler
         void SetId(object id);
     }
 
-    /// <summary>The custom fields of a persistent scheduler object.</summary>
+    /// <summary>The custom fields of a persistent scheduler object, also kept by name.</summary>
     public class CustomFieldCollection : List<object>
     {
+        private readonly Dictionary<string, object> named = new Dictionary<string, object>();
+
+        /// <summary>The value of the named field; null when it has none.</summary>
+        public object this[string name]
+        {
+            get => named.TryGetValue(name, out var value) ? value : null;
+            set => named[name] = value;
+        }
     }
 
     /// <summary>An object a scheduler storage keeps (an appointment, say).</summary>
@@ -177,7 +185,7 @@ namespace DevExpress.XtraScheduler
     }
 
     /// <summary>An appointment of a scheduler.</summary>
-    public interface Appointment
+    public interface Appointment : IPersistentObject
     {
         DateTime Start { get; set; }
 

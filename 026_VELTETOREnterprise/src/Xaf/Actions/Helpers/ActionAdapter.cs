@@ -54,6 +54,7 @@ public abstract class ActionAdapter
             case ObjectSpaceCommitMode.CommitOnlyCurrentObjectSpace:
             case ObjectSpaceCommitMode.OnPopupOk:
             case ObjectSpaceCommitMode.WhenCreatingWindow:
+            case ObjectSpaceCommitMode.ApplyModifiedObjects:
                 objectSpace.CommitChanges();
 
                 break;

@@ -4,6 +4,7 @@ using VELTETOR.Enterprise.Xaf.Win.Controllers;
 using VELTETOR.BOMES.Persistent.Dialogs;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.SystemModule;
 using VELTETOR.Enterprise;
 
 namespace XAF.Module.Win.Controllers {

@@ -158,8 +158,8 @@ namespace XAF.Module.Win.Controllers
                 }, false);
                 alert.Buttons.Add(linkAction);
 
-                // This call waits until the user closes the alert.
-                application.ShowAlert(alert, waitForClosing: true);
+                // The alert templates show an alert without waiting for it to be closed.
+                application.ShowAlert(alert);
             }
         }
         private IMetricsProvider[] GetSelectedMetrics()

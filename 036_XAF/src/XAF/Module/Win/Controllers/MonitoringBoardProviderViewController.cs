@@ -51,7 +51,7 @@ public class MonitoringBoardProviderViewController : ElrivioWinViewController
             if (!View.Id.IsDiagramViewId())
             {
                 // Everything else than the Diagram is dependent on selected items => adjust action
-                ShowBoardDesignerAction.SetSelectionDependency(action: SelectionDependencyType.RequireSingleObject);
+                ShowBoardDesignerAction.SetSelectionDependency(selectionType: SelectionDependencyType.RequireSingleObject);
             }
             
             if (View.Id == "ProcessingNode_ListView_Diagram_Board")

@@ -26,6 +26,7 @@ using System.Windows.Forms;
 using XAF.Module.ELRIVIO;
 using XAF.Module.Win.Controllers.MonitoringDesigner;
 using XAF.Module.Win.MonitoringDesigner.DiagramItems;
+using ToolTipIconType = DevExpress.Utils.ToolTipIconType;
 
 namespace XAF.Module.Win.MonitoringDesigner
 {

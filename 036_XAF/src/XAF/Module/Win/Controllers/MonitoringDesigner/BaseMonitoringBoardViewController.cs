@@ -82,7 +82,7 @@ public class BaseMonitoringBoardViewController : ElrivioWinViewController
             .SetSelectionDependency(SelectionDependencyType.RequireMultipleObjects)
             .WithoutSavedObjectSpaceCriteria()
             .OnExecute(SetMonitoringBoardStartupTypeActionOnExecute)
-            .SetItemType(itemType:SingleChoiceActionItemType.ItemIsOperation)
+            .SetItemType(type: SingleChoiceActionItemType.ItemIsOperation)
             .ShowItemsOnClick()
             .Build();
     }

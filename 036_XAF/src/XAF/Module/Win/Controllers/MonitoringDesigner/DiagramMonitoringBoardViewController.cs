@@ -348,7 +348,7 @@ public class DiagramMonitoringBoardViewController : BaseDiagramViewController
                     string imagePath = $"BO_{item.Name}";
                     // The Type is stored as item data because the execute handler reads it back
                     // through GetSelectedItemData and pattern-matches on Type.
-                    AttachProcessingNodeInputAction.AddItem(item.FullName, caption, item, includeInItemWhenDisabled: false, imageName: imagePath);
+                    AttachProcessingNodeInputAction.AddItem(item.FullName, caption, item, imageName: imagePath);
                 }
             }
         }
@@ -395,7 +395,7 @@ public class DiagramMonitoringBoardViewController : BaseDiagramViewController
 
                     string caption = XpoCache.FindTranslation(item);
                     string imagePath = $"BO_{item.Name}";
-                    AttachProcessingNodeOutputAction.AddItem(item.FullName, caption, item, includeInItemWhenDisabled: false, imageName: imagePath);
+                    AttachProcessingNodeOutputAction.AddItem(item.FullName, caption, item, imageName: imagePath);
                 }
             }
         }

@@ -135,7 +135,7 @@ public class MonitoringBoardViewController : ElrivioWinViewController
     private ElrivioPopupWindowAction CreateReplicateMonitoringBoardAction(XafActionFactory factory) =>
         factory
             .CreatePopupWindowAction(nameof(ReplicateMonitoringBoardAction), SecurityMode.Unsecured)
-            .SetSelectionDependency(action: SelectionDependencyType.RequireSingleObject)
+            .SetSelectionDependency(selectionType: SelectionDependencyType.RequireSingleObject)
             .WithoutWaitForm()
             .WithoutSavedObjectSpaceCriteria()
             .OnCreatePopupWindow(context =>

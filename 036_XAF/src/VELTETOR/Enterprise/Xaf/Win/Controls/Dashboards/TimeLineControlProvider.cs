@@ -107,7 +107,7 @@ public class TimeLineControlProvider : CustomControlProviderBase
         this.Localizations = new Dictionary<string, string>();
         // Stays null unless the item is bound to an object data source whose DataSource is a Type.
         var type = (this.DashboardItem?.DataSource as DevExpress.DataAccess.ObjectBinding.ObjectDataSource)?.DataSource as Type;
-        this.ElrivioTypeInfo = type == null ? null : type.FindTypeInfo();
+        this.ElrivioTypeInfo = type == null ? null : XpoCache.FindTypeInfo(type);
         this.SchedulerControl.AppointmentViewInfoCustomizing += this.SchedulerControl_AppointmentViewInfoCustomizing;
     }
 
