@@ -1,6 +1,7 @@
 using DevExpress.Data.Filtering;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Model;
+using DevExpress.ExpressApp.Model.Core;
 using DevExpress.ExpressApp.Win;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
@@ -41,6 +42,7 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
     public BaseWinApplication()
     {
         InitializeXafComponents();
+        SetupComplete += (sender, e) => WriteFinalizedApplicationFiles();
         LoggedOn += (sender, e) =>
         {
             using IElrivioObjectSpace objectSpace = this.CreateElrivioObjectSpace();
@@ -50,11 +52,12 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
 
     /// <summary>
     /// Sets the application-wide parts of the Win application: the action manager that knows the ribbon and bar
-    /// actions, and the factory of its window templates.
+    /// actions, the factory of the views' Win tags and the factory of its window templates.
     /// </summary>
     protected virtual void InitializeXafComponents()
     {
         FrameTemplateFactory = new TemplateFactory(this);
+        VELTETOR.Enterprise.Xaf.Code.Tags.ViewTagManager.ChangeFactory(new VELTETOR.Enterprise.Xaf.Win.ViewManagement.WinViewTagFactory());
         VELTETOR.Enterprise.Xaf.Actions.ActionManager.ChangeInstance(new WinActionManager(this));
     }
 
@@ -106,6 +109,27 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
     /// The directory of the application the finalizing writes its files for; null for the running one.
     /// </summary>
     public string? CustomModuleDirectory { get; set; }
+
+    /// <summary>
+    /// When finalizing (<see cref="CustomModuleDirectory"/> set), writes the files of the set-up application into that
+    /// directory: the model's node classes (ModelAssembly.dll), the modules with their versions (ModulesVersionInfo)
+    /// and, with <see cref="ForceModelCacheCreation"/>, the generated model (Model.Cache.xafml).
+    /// </summary>
+    private void WriteFinalizedApplicationFiles()
+    {
+        if (CustomModuleDirectory == null)
+        {
+            return;
+        }
+
+        Directory.CreateDirectory(CustomModuleDirectory);
+        ModelNodeFactory.SaveModelAssembly(Path.Combine(CustomModuleDirectory, "ModelAssembly.dll"));
+        File.WriteAllLines(Path.Combine(CustomModuleDirectory, "ModulesVersionInfo"), Modules.Select(module => $"{module.Name} {module.Version}"));
+        if (ForceModelCacheCreation)
+        {
+            ((ModelNode)Model).GetDifferences(withGeneratedValues: true).Save(Path.Combine(CustomModuleDirectory, "Model.Cache.xafml"));
+        }
+    }
 
     /// <inheritdoc />
     public ElrivioXafModules ElrivioModules { get; } = new ElrivioXafModules();

@@ -453,7 +453,11 @@ namespace DevExpress.ExpressApp
             }
 
             Utils.CaptionHelper.ApplicationModel = Model;
+            SetupComplete?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Raised when Setup has set the modules up and built the model.</summary>
+        public event EventHandler<EventArgs> SetupComplete;
 
         /// <summary>Adds the modules the modules require (their types made with their parameterless constructors), each before its first user.</summary>
         private void AddRequiredModules()

@@ -184,11 +184,11 @@ namespace DevExpress.ExpressApp.Model.Core
             nodes.ForEach(n => n.MarkGenerated());
         }
 
-        /// <summary>The values set since the model was generated, in an element per node (as the node's id and interface name); null without any.</summary>
-        public System.Xml.Linq.XElement GetDifferences()
+        /// <summary>The values set since the model was generated (with <paramref name="withGeneratedValues"/> all values), in an element per node (as the node's id and interface name); null without any.</summary>
+        public System.Xml.Linq.XElement GetDifferences(bool withGeneratedValues = false)
         {
-            var changed = values.Where(v => v.Key != "Id" && (generated == null || !generated.TryGetValue(v.Key, out var old) || !Equals(old, v.Value))).ToList();
-            var children = nodes.Select(n => n.GetDifferences()).Where(e => e != null).ToList();
+            var changed = values.Where(v => v.Key != "Id" && (withGeneratedValues || generated == null || !generated.TryGetValue(v.Key, out var old) || !Equals(old, v.Value))).ToList();
+            var children = nodes.Select(n => n.GetDifferences(withGeneratedValues)).Where(e => e != null).ToList();
             if (changed.Count == 0 && children.Count == 0)
             {
                 return null;
@@ -205,7 +205,7 @@ namespace DevExpress.ExpressApp.Model.Core
         /// list's item interface or the node property of the element's name. A node value is the id of a view.</summary>
         public void ApplyDifferences(System.Xml.Linq.XElement element)
         {
-            var properties = NodeInterface == null ? new System.Reflection.PropertyInfo[0] : NodeInterface.GetInterfaces().Concat(new[] { NodeInterface }).SelectMany(i => i.GetProperties()).ToArray();
+            var properties = GetType().GetInterfaces().SelectMany(i => i.GetProperties()).ToArray();
             foreach (var attribute in element.Attributes().Where(a => a.Name.LocalName != "Id"))
             {
                 var type = properties.FirstOrDefault(p => p.Name == attribute.Name.LocalName)?.PropertyType ?? typeof(string);
@@ -351,8 +351,14 @@ namespace DevExpress.ExpressApp.Model.Core
                     interfaces.Remove(i);
                 }
 
+#if NETFRAMEWORK
+                // kept so that SaveModelAssembly can write the node classes to a file
+                module ??= AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ModelAssembly"), AssemblyBuilderAccess.RunAndSave, savedDirectory)
+                    .DefineDynamicModule("ModelAssembly", "ModelAssembly.dll");
+#else
                 module ??= AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("DevExpress.ExpressApp.ModelNodes"), AssemblyBuilderAccess.Run)
                     .DefineDynamicModule("DevExpress.ExpressApp.ModelNodes");
+#endif
                 var builder = module.DefineType("ModelNodes." + nodeInterface.FullName + "_" + NodeTypes.Count, TypeAttributes.Public | TypeAttributes.Class, baseType);
                 foreach (var i in interfaces)
                 {
@@ -368,6 +374,36 @@ namespace DevExpress.ExpressApp.Model.Core
                 return type;
             }
         }
+
+#if NETFRAMEWORK
+        private static readonly string savedDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ModelAssembly_" + Guid.NewGuid().ToString("N"));
+        private static byte[] saved;
+
+        /// <summary>
+        /// Writes the node classes made so far to <paramref name="path"/> (the assembly is saved once a process: a later
+        /// call writes the same bytes).
+        /// </summary>
+        public static void SaveModelAssembly(string path)
+        {
+            lock (Sync)
+            {
+                if (module == null)
+                {
+                    GetNodeType(typeof(IModelApplication));
+                }
+
+                if (saved == null)
+                {
+                    System.IO.Directory.CreateDirectory(savedDirectory);
+                    ((AssemblyBuilder)module.Assembly).Save("ModelAssembly.dll");
+                    saved = System.IO.File.ReadAllBytes(System.IO.Path.Combine(savedDirectory, "ModelAssembly.dll"));
+                    System.IO.Directory.Delete(savedDirectory, true);
+                }
+
+                System.IO.File.WriteAllBytes(path, saved);
+            }
+        }
+#endif
 
         private static readonly MethodInfo GetValueMethod = typeof(ModelNode).GetMethods().Single(m => m.Name == "GetValue" && m.IsGenericMethod);
         private static readonly MethodInfo SetValueMethod = typeof(ModelNode).GetMethod("SetValue");

@@ -156,6 +156,15 @@ namespace DevExpress.ExpressApp.Xpo
         /// <summary>The objects of the type that fit the criteria: as stored, or with the space's changes when <paramref name="inTransaction"/>.</summary>
         protected virtual IList CreateCollection(Type objectType, CriteriaOperator criteria, IList<SortProperty> sorting, bool inTransaction)
         {
+            if (objectType.IsInterface && FindClassInfo(objectType) == null)
+            {
+                // An interface: the objects of the XPO classes implementing it (the topmost ones, so that none comes twice).
+                return TypesInfo.FindTypeInfo(objectType).Implementors
+                    .Where(t => FindClassInfo(t.Type) != null && (t.Type.BaseType == null || !objectType.IsAssignableFrom(t.Type.BaseType)))
+                    .SelectMany(t => CreateCollection(t.Type, criteria, sorting, inTransaction).Cast<object>())
+                    .ToList();
+            }
+
             var classInfo = FindClassInfo(objectType) ?? throw new InvalidOperationException($"The type '{objectType.FullName}' is no XPO class the object space knows.");
             ICollection found;
             if (inTransaction)
