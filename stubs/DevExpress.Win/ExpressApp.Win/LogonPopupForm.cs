@@ -72,8 +72,12 @@ namespace DevExpress.ExpressApp.Win.Templates
                 box.TextChanged += (sender, e) => property.SetValue(obj, box.Text);
                 table.Controls.Add(new Label { Text = System.Text.RegularExpressions.Regex.Replace(property.Name, "(?<=[a-z])(?=[A-Z])", " ") + ":", AutoSize = true, Anchor = AnchorStyles.Left });
                 table.Controls.Add(box);
+                table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
             }
 
+            // The rows keep their height; what is left of the form stays below them.
+            table.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
+            table.RowCount = table.RowStyles.Count;
             site.Controls.Add(table);
         }
 
