@@ -29,7 +29,34 @@ namespace DevExpress.XtraGrid
         object dataSource;
         BaseView mainView;
 
-        public GridControl() { ViewCollection = new ViewRepositoryCollection(); }
+        public GridControl()
+        {
+            ViewCollection = new ViewRepositoryCollection();
+            // the rows of the main view as a plain list: a row per object, a column per visible grid column
+            rows = new System.Windows.Forms.ListView { Dock = DockStyle.Fill, View = System.Windows.Forms.View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false };
+            rows.SelectedIndexChanged += (sender, e) => { if (mainView is ColumnView view && rows.SelectedIndices.Count > 0) view.FocusedRowHandle = rows.SelectedIndices[0]; };
+            rows.DoubleClick += (sender, e) => mainView?.RaiseDoubleClick();
+            Controls.Add(rows);
+        }
+
+        readonly System.Windows.Forms.ListView rows;
+
+        /// <summary>Lists the main view's rows again with the display texts of its visible columns.</summary>
+        internal void ShowRows()
+        {
+            if (!(mainView is ColumnView view)) return;
+            var columns = view.VisibleColumns.ToList();
+            rows.BeginUpdate();
+            rows.Items.Clear();
+            rows.Columns.Clear();
+            foreach (var column in columns) rows.Columns.Add(column.GetCaption(), column.Width > 0 ? column.Width : 120);
+            for (int i = 0; i < view.RowCount; i++)
+            {
+                var cells = columns.Select(c => c.DisplayFormat.GetDisplayText(view.GetRowCellValue(i, c)) ?? "").ToArray();
+                rows.Items.Add(new ListViewItem(cells.Length > 0 ? cells : new[] { "" }) { Selected = i == view.FocusedRowHandle });
+            }
+            rows.EndUpdate();
+        }
 
         public object DataSource
         {
@@ -156,6 +183,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public event MouseEventHandler MouseUp;
         public event MouseEventHandler MouseWheel;
         public event EventHandler DoubleClick;
+        internal void RaiseDoubleClick() => DoubleClick?.Invoke(this, EventArgs.Empty);
     }
 
     public class ViewPrintOptionsBase
@@ -242,7 +270,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public void BeginSelection() { }
         public void EndSelection() { }
         public void ClearSorting() { foreach (var c in Columns) c.SortOrder = ColumnSortOrder.None; }
-        public void RefreshData() { if (FocusedRowHandle >= RowCount) FocusedRowHandle = RowCount - 1; }
+        public void RefreshData() { if (FocusedRowHandle >= RowCount) FocusedRowHandle = RowCount - 1; GridControl?.ShowRows(); }
         public virtual void ApplyFindFilter(string text) { }
         public virtual object GetGroupRowValue(int rowHandle, GridColumn column) => GetRowCellValue(rowHandle, column);
         void OnSelectionChanged() => SelectionChanged?.Invoke(this, new DevExpress.Data.SelectionChangedEventArgs());

@@ -54,6 +54,7 @@ namespace DevExpress.ExpressApp
         /// <summary>The list editor's control, showing the collection source's objects.</summary>
         protected override object CreateControlsCore()
         {
+            Editor ??= CreateEditor();
             if (Editor == null)
             {
                 return null;
@@ -61,6 +62,27 @@ namespace DevExpress.ExpressApp
 
             Editor.SetDataSource(CollectionSource?.List);
             return Editor.CreateControls();
+        }
+    }
+
+    public partial class ListView
+    {
+        /// <summary>The list editor of the model (its editor type, else the default editor registered for the list's type)
+        /// from the application of the view's frame; it gets the collection source and the application, and the view
+        /// follows its focused object.</summary>
+        private Editors.ListEditor CreateEditor()
+        {
+            var application = Frame?.Application;
+            var type = (Model as Model.IModelListViewOptions)?.EditorType ?? application?.EditorDescriptorsFactory.FindListEditorType(ObjectTypeInfo?.Type ?? typeof(object));
+            if (type == null || Model == null)
+            {
+                return null;
+            }
+
+            var editor = (Editors.ListEditor)System.Activator.CreateInstance(type, Model);
+            (editor as Editors.IComplexListEditor)?.Setup(CollectionSource, application);
+            editor.FocusedObjectChanged += (sender, e) => CurrentObject = editor.FocusedObject;
+            return editor;
         }
     }
 

@@ -310,7 +310,28 @@ namespace DevExpress.ExpressApp.SystemModule
         {
             ProcessCurrentObjectAction = new SimpleAction(this, "ListViewShowObject", "ListView") { SelectionDependencyType = SelectionDependencyType.RequireSingleObject };
             ProcessCurrentObjectAction.Execute += (sender, e) => ProcessCurrentObject(e);
+            // the detail view of the current object is shown from the list view's frame
+            ProcessCurrentObjectAction.ExecuteCompleted += (sender, e) =>
+            {
+                if (e.ShowViewParameters.CreatedView != null && Application?.ShowViewStrategy != null)
+                    Application.ShowViewStrategy.ShowView(e.ShowViewParameters, new ShowViewSource(Frame, ProcessCurrentObjectAction));
+            };
         }
+
+        /// <summary>The list view's request to open its focused object runs the action.</summary>
+        protected override void OnActivated()
+        {
+            base.OnActivated();
+            View.ProcessSelectedItem += View_ProcessSelectedItem;
+        }
+
+        protected override void OnDeactivated()
+        {
+            View.ProcessSelectedItem -= View_ProcessSelectedItem;
+            base.OnDeactivated();
+        }
+
+        private void View_ProcessSelectedItem(object sender, EventArgs e) => ProcessCurrentObjectAction.DoExecute();
 
         public SimpleAction ProcessCurrentObjectAction { get; }
 
