@@ -28,7 +28,7 @@ public class ApplicationBuilder : XafApplicationBuilder
 
     private static ApplicationBuilder Create()
     {
-        var builder = new ApplicationBuilder().UseApplication(() => new BaseWinApplication());
+        var builder = new ApplicationBuilder().UseApplication(() => new XAF.Module.Win.Messaging.MqttWinApplication());
         builder.Modules
             .AddSystem()
             .AddSecurity()

@@ -23,7 +23,7 @@ namespace DevExpress.ExpressApp.Win
     /// exceptions through CustomHandleException.</summary>
     public abstract class WinApplication : XafApplication, ISupportSplashScreen
     {
-        protected WinApplication() { ShowViewStrategy = new ShowInMultipleWindowsStrategy(this); }
+        protected WinApplication() { ShowViewStrategy = new MdiShowViewStrategy(this); }
 
         protected override DevExpress.ExpressApp.Layout.LayoutManager CreateLayoutManager(bool simple) => new DevExpress.ExpressApp.Win.Layout.WinLayoutManager();
 
@@ -314,7 +314,7 @@ namespace DevExpress.ExpressApp.Win
         public ShowInMultipleWindowsStrategy(XafApplication application) : base(application) { }
     }
 
-    /// <summary>Shows views as MDI documents of the main form.</summary>
+    /// <summary>Shows views as documents of the main form (the stand-in: in windows of their own); the active one is the inspector.</summary>
     public class MdiShowViewStrategy : WinShowViewStrategyBase
     {
         public MdiShowViewStrategy(XafApplication application) : base(application) { }
@@ -322,7 +322,7 @@ namespace DevExpress.ExpressApp.Win
         /// <summary>The window of the active MDI child form.</summary>
         public WinWindow GetActiveInspector()
         {
-            var active = (Application.MainWindow as WinWindow)?.Form?.ActiveMdiChild;
+            var active = (Application.MainWindow as WinWindow)?.Form?.ActiveMdiChild ?? Form.ActiveForm;
             return Windows.OfType<WinWindow>().FirstOrDefault(w => w.Form == active);
         }
     }

@@ -208,7 +208,12 @@ namespace DevExpress.ExpressApp
         /// <summary>The controllers of the module: its declared and additional controller types.</summary>
         public IEnumerable<Type> GetControllerTypes() => (GetDeclaredControllerTypes() ?? Type.EmptyTypes).Concat(AdditionalControllerTypes).Distinct();
 
-        protected virtual IEnumerable<Type> GetDeclaredControllerTypes() => Type.EmptyTypes;
+        /// <summary>By default the public controller types (with a parameterless constructor) of the module's own assembly;
+        /// the stand-in's own modules add theirs as additional controller types.</summary>
+        protected virtual IEnumerable<Type> GetDeclaredControllerTypes() =>
+            GetType().Assembly == typeof(ModuleBase).Assembly || GetType().Assembly.GetName().Name == "DevExpress.Win"
+                ? Type.EmptyTypes
+                : GetType().Assembly.GetExportedTypes().Where(t => typeof(Controller).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters && t.GetConstructor(Type.EmptyTypes) != null);
 
         public virtual IEnumerable<ModuleUpdater> GetModuleUpdaters(IObjectSpace objectSpace, Version versionFromDB) => new ModuleUpdater[0];
 
