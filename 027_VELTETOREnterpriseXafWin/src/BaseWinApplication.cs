@@ -19,6 +19,7 @@ using VELTETOR.Enterprise.Xaf.Modules;
 using VELTETOR.Enterprise.Xaf.Win.Actions;
 using VELTETOR.Enterprise.Xaf.Win.Templates;
 using VELTETOR.Enterprise.Xaf.Win.Editors.Tree;
+using VELTETOR.Enterprise.UI.Dialogs;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Logging;
@@ -31,7 +32,7 @@ namespace VELTETOR.Enterprise.Xaf.Win;
 /// <see cref="IElrivioXafApplication"/>. Its object spaces come from the <see cref="UnitOfWorkFactory"/> the launcher
 /// sets from the data layer; the application link it was started with is kept until the main window handles it.
 /// </summary>
-public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
+public class BaseWinApplication : WinApplication, IXafApplicationUriHandler, IMessageDialogSupported
 {
     private ApplicationUri? _applicationUriOnStartUp;
     private XafTreeConfiguration? _xafTreeConfiguration;
@@ -45,6 +46,8 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
         SetupComplete += (sender, e) => WriteFinalizedApplicationFiles();
         LoggedOn += (sender, e) =>
         {
+            // the factory shares the application's security: its sessions now act for the user the logon authenticated
+            UnitOfWorkFactory.LoginUser(SecuritySystem.CurrentUserName, null);
             using IElrivioObjectSpace objectSpace = this.CreateElrivioObjectSpace();
             ReloadActionRules(objectSpace);
         };
@@ -60,6 +63,24 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler
         VELTETOR.Enterprise.Xaf.Code.Tags.ViewTagManager.ChangeFactory(new VELTETOR.Enterprise.Xaf.Win.ViewManagement.WinViewTagFactory());
         VELTETOR.Enterprise.Xaf.Actions.ActionManager.ChangeInstance(new WinActionManager(this));
     }
+
+    /// <inheritdoc />
+    public void ShowInfo(string text, string caption) =>
+        DevExpress.XtraEditors.XtraMessageBox.Show(text, caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+
+    /// <inheritdoc />
+    public void ShowWarning(string text, string caption) =>
+        DevExpress.XtraEditors.XtraMessageBox.Show(text, caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+
+    /// <inheritdoc />
+    public GeneralDialogResult ShowQuestion(string text, string caption, MessageDialogButtons buttons = MessageDialogButtons.YesNo) =>
+        (GeneralDialogResult)DevExpress.XtraEditors.XtraMessageBox.Show(text, caption, buttons switch
+        {
+            MessageDialogButtons.OK => System.Windows.Forms.MessageBoxButtons.OK,
+            MessageDialogButtons.OKCancel => System.Windows.Forms.MessageBoxButtons.OKCancel,
+            MessageDialogButtons.YesNoCancel => System.Windows.Forms.MessageBoxButtons.YesNoCancel,
+            _ => System.Windows.Forms.MessageBoxButtons.YesNo,
+        }, System.Windows.Forms.MessageBoxIcon.Question);
 
     /// <inheritdoc />
     public ILogger Logger { get; } = ElrivioLogger.Get(typeof(BaseWinApplication));

@@ -10,9 +10,6 @@ namespace XAF.Win.Tests;
 
 public sealed partial class WinApplicationTests
 {
-    private static IEnumerable<Control> ControlsOf(Control control) =>
-        control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(ControlsOf(child)));
-
     [Fact]
     public void Start_refuses_a_wrong_password_then_logs_admin_on_and_opens_the_navigation_and_a_list_view()
     {

@@ -24,7 +24,11 @@ namespace DevExpress.ExpressApp.Win.Core
 
 namespace DevExpress.ExpressApp.Win.SystemModule
 {
-    public sealed class SystemWindowsFormsModule : ModuleBase { }
+    public sealed class SystemWindowsFormsModule : ModuleBase
+    {
+        /// <summary>Gives the model's options their WinForms settings.</summary>
+        public override void ExtendModelInterfaces(ModelInterfaceExtenders extenders) => extenders.Add<IModelOptions, IModelOptionsWin>();
+    }
 
     /// <summary>The property editor types and whether the model's mask settings apply to them.</summary>
     public static class MaskSettingsHelper

@@ -14,7 +14,7 @@ using DevExpress.XtraEditors.Mask;
 
 namespace DevExpress.XtraEditors.Repository
 {
-    public class RepositoryItem : Component
+    public class RepositoryItem : Component, ISupportInitialize
     {
         bool readOnly;
         int updateLevel;
@@ -36,6 +36,8 @@ namespace DevExpress.XtraEditors.Repository
 
         public void BeginUpdate() => updateLevel++;
         public void EndUpdate() { if (--updateLevel == 0) OnPropertiesChanged(); }
+        public void BeginInit() => BeginUpdate();
+        public void EndInit() => EndUpdate();
 
         protected virtual void OnPropertiesChanged() { if (updateLevel == 0) PropertiesChanged?.Invoke(this, EventArgs.Empty); }
 

@@ -100,6 +100,8 @@ public static class AppConfigManager
         }
 
         _configuration = configuration;
+        // connection strings read from a previous configuration no longer apply
+        _connectionStringCache = null;
     }
 
     /// <summary>

@@ -219,6 +219,12 @@ namespace DevExpress.ExpressApp.Actions
 
             OnExecuted(args);
             OnExecuteCompleted(args);
+            // a view the work made is shown from the action's frame (unless a handler of ExecuteCompleted showed it)
+            if (args.ShowViewParameters.CreatedView != null && Application?.ShowViewStrategy != null)
+            {
+                Application.ShowViewStrategy.ShowView(args.ShowViewParameters, new ShowViewSource(Controller.Frame, this));
+                args.ShowViewParameters.CreatedView = null;
+            }
         }
 
         protected virtual void OnExecuting(CancelEventArgs e) => Executing?.Invoke(this, e);

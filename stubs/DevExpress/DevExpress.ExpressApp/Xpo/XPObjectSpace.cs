@@ -373,6 +373,7 @@ namespace DevExpress.ExpressApp.Xpo
         protected override void DoReload()
         {
             ActiveSession.DropChanges();
+            ActiveSession.ReloadLoadedObjects();
         }
 
         protected override void DisposeCore()

@@ -342,6 +342,23 @@ namespace DevExpress.Xpo
 
         public void Reload(object theObject, bool forceAggregatesReload) => Reload(theObject);
 
+        /// <summary>Reads the stored values of all loaded objects without unsaved changes again, one query per class hierarchy.</summary>
+        internal void ReloadLoadedObjects()
+        {
+            var loaded = GetLoadedObjects().OfType<PersistentBase>().Where(o => !IsNewObject(o) && !objectsToSave.Contains(o)).ToList();
+            if (this is NestedUnitOfWork)
+            {
+                loaded.ForEach(ReloadFromSource);
+                return;
+            }
+
+            foreach (var hierarchy in loaded.GroupBy(o => o.ClassInfo.IdClass).Where(g => g.Key?.KeyProperty != null))
+            {
+                var keys = hierarchy.Select(o => NormalizeKey(o.ClassInfo, o.ClassInfo.GetId(o))).Where(k => k != null).Distinct().Select(k => new OperandValue(k));
+                LoadStored(hierarchy.Key, new InOperator(new QueryOperand(hierarchy.Key.KeyProperty.MappingField, "N0"), keys), false, true);
+            }
+        }
+
         #region object types
 
         private XPClassInfo XPObjectTypeClassInfo => dictionary.GetClassInfo(typeof(XPObjectType));

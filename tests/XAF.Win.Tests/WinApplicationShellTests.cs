@@ -1,0 +1,256 @@
+using System.Windows.Forms;
+using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.Actions;
+using DevExpress.ExpressApp.Win;
+using DevExpress.ExpressApp.Win.Templates;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.Xaf.Win.Controllers;
+using VELTETOR.Enterprise.Xaf.Win.Templates.Forms;
+using Xunit;
+
+namespace XAF.Win.Tests;
+
+public sealed partial class WinApplicationTests
+{
+    // the user logs admin on, then acts in the running main window once; what the act throws fails the test
+    private void RunAsAdmin(Action<XafApplication> act)
+    {
+        var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
+        Exception? failure = null;
+        var done = false;
+        // an exception the application handles (it would show it in a message box) fails the test with its details
+        ((WinApplication)launcher.Application).CustomHandleException += (sender, e) => failure ??= e.Exception;
+        System.Threading.ThreadExceptionEventHandler threadException = (sender, e) => failure ??= e.Exception;
+        Application.ThreadException += threadException;
+        var timer = new System.Windows.Forms.Timer { Interval = 300 };
+        timer.Tick += (sender, e) =>
+        {
+            var forms = Application.OpenForms.Cast<Form>().ToList();
+            if (forms.OfType<LogonPopupForm>().FirstOrDefault() is { } logon)
+            {
+                var boxes = ControlsOf(logon).OfType<TextBox>().ToList();
+                boxes[0].Text = "admin";
+                boxes[1].Text = "";
+                ControlsOf(logon).OfType<Button>().First(b => b.Text == "Log On").PerformClick();
+            }
+            else if (!done && forms.FirstOrDefault(f => f.Modal) is { } box)
+            {
+                // a message the start showed instead of the logon window: the test fails with its text
+                failure ??= new InvalidOperationException($"{box.GetType().Name} {box.Text}: {MessageOf(box)}");
+                box.Close();
+            }
+            else if (!done && forms.OfType<MainRibbonForm>().Any())
+            {
+                done = true;
+                timer.Stop();
+                try { act(launcher.Application); }
+                catch (Exception exception) { failure = exception; }
+                foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+            }
+        };
+        timer.Start();
+        var exitCode = launcher.Start([]);
+        timer.Dispose();
+        Application.ThreadException -= threadException;
+        if (failure != null) throw new Xunit.Sdk.XunitException(failure.ToString());
+        Assert.Equal(0, exitCode);
+        Assert.True(done);
+    }
+
+    // the user's answer to the first modal dialog of the type the action opens, then it is closed
+    private static System.Windows.Forms.Timer CloseWhenShown<TForm>(Action<TForm> seen) where TForm : Form
+    {
+        var closer = new System.Windows.Forms.Timer { Interval = 300 };
+        closer.Tick += (sender, e) =>
+        {
+            if (Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Modal) is { } form)
+            {
+                closer.Stop();
+                seen(form);
+                form.Close();
+            }
+        };
+        closer.Start();
+        return closer;
+    }
+
+    [Fact]
+    public void Shell_main_window_actions_store_the_tab_layout_open_the_dashboards_and_the_feedback_form()
+    {
+        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        string? dashboards = null, feedback = null, user = null;
+        bool? diagnosticInfo = null, diagnosticInfoAfter = null;
+        var tabItems = new List<string>();
+        RunAsAdmin(app =>
+        {
+            var controller = app.MainWindow.GetController<GeneralWinMainWindowController>();
+            user = ((VELTETOR.Enterprise.Xaf.IElrivioXafApplication)app).GetCurrentUserFromSecurity()?.UserName;
+            tabItems.AddRange(controller.TabHeaderLocationAction.Items.Select(i => i.Caption));
+
+            // the tab layout: each choice is stored on the logged-on user
+            controller.TabHeaderLocationAction.DoExecute(controller.TabHeaderLocationAction.Items.First(i => Equals(i.Data, ElrivioLayoutLocation.Right)));
+            controller.TabHeaderOrientationAction.DoExecute(controller.TabHeaderOrientationAction.Items.First(i => Equals(i.Data, ElrivioOrientation.Vertical)));
+            controller.NewTabPositionAction.DoExecute(controller.NewTabPositionAction.Items.First(i => Equals(i.Data, ElrivioPosition.First)));
+
+            // the dashboard menu's first item opens the dashboards' list in a new window
+            controller.DashboardAction.DoExecute(controller.DashboardAction.Items[0]);
+            dashboards = app.ShowViewStrategy.Windows.Last().View?.Id;
+
+            // the feedback form (modal) opens with its title; the user closes it
+            using (CloseWhenShown<VELTETOR.Enterprise.Xaf.Win.ExceptionHandling.ExceptionReporter>(form => feedback = form.Text))
+                ((SimpleAction)controller.Actions["FeedbackFormAction"]).DoExecute();
+
+            // the desktop settings: the popup shows the model's options, accepting it writes the changed one back
+            var settings = controller.ShowDesktopApplicationSettingsAction;
+            var popup = settings.ShowPopupWindow();
+            var options = (VELTETOR.Enterprise.Xaf.ApplicationModelSettings.ModelOptions.IModelDiagnosticInfo)app.Model.Options;
+            diagnosticInfo = options.IsDiagnosticInfoEnabled;
+            var shown = (VELTETOR.Enterprise.BusinessModelling.DomainComponents.DesktopApplicationSettings)popup.View.CurrentObject;
+            Assert.Equal(diagnosticInfo, shown.IsDiagnosticInfoEnabled);
+            shown.IsDiagnosticInfoEnabled = !shown.IsDiagnosticInfoEnabled;
+            settings.DoExecute(popup);
+            diagnosticInfoAfter = options.IsDiagnosticInfoEnabled;
+        });
+
+        Assert.Equal("admin", user);
+        Assert.Equal(new[] { "Left", "Right", "Top", "Bottom" }, tabItems);
+        Assert.Equal($"{(int)ElrivioLayoutLocation.Right} {(int)ElrivioOrientation.Vertical} {(int)ElrivioPosition.First}",
+            Execute(database, "select \"TabHeaderLocation\" || ' ' || \"TabHeaderOrientation\" || ' ' || \"NewTabPosition\" from \"PermissionPolicyUser\" where \"UserName\" = 'admin'"));
+        Assert.Equal("DashboardData_ListView", dashboards);
+        Assert.False(string.IsNullOrEmpty(feedback));
+        Assert.Equal(!diagnosticInfo, diagnosticInfoAfter);
+    }
+}
+
+public sealed partial class WinApplicationTests
+{
+    // shows the detail view of the first object of the type in a new window, as opening it from its list does
+    private static Frame ShowDetailView<T>(XafApplication app)
+    {
+        var objectSpace = app.CreateObjectSpace(typeof(T));
+        var view = app.CreateDetailView(objectSpace, objectSpace.GetObjects<T>().First());
+        app.ShowViewStrategy.ShowView(new ShowViewParameters(view) { TargetWindow = TargetWindow.NewWindow }, new ShowViewSource(app.MainWindow, null));
+        return app.ShowViewStrategy.Windows.Last();
+    }
+
+    [Fact]
+    public void Rename_from_its_action_renames_a_board_in_the_database()
+    {
+        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        string? asked = null, shown = null, name = null;
+        RunAsAdmin(app =>
+        {
+            var frame = ShowDetailView<VELTETOR.BOMES.Persistent.MonitoringBoard>(app);
+            name = ((VELTETOR.BOMES.Persistent.MonitoringBoard)frame.View.CurrentObject).Name;
+            var rename = frame.GetController<NamingSupportedController>().RenameObjectAction;
+            // the user types the new name into the input box and accepts it
+            using (CloseWhenShown<DevExpress.XtraEditors.XtraForm>(form =>
+            {
+                var editor = ControlsOf(form).OfType<DevExpress.XtraEditors.TextEdit>().Single();
+                asked = form.Text + ": " + editor.EditValue;
+                editor.EditValue = "Line 2";
+                ControlsOf(form).OfType<Button>().First(b => b.DialogResult == DialogResult.OK).PerformClick();
+            }))
+                rename.DoExecute();
+            shown = ((VELTETOR.BOMES.Persistent.MonitoringBoard)frame.View.CurrentObject).Name;
+        });
+
+        Assert.Equal($"Rename Record: {name}", asked);
+        Assert.Equal("Line 2", shown);
+        Assert.Equal(1L, Execute(database, "select count(*) from \"MonitoringBoard\" where \"Name\" = 'Line 2'"));
+        Assert.Equal(0L, Execute(database, $"select count(*) from \"MonitoringBoard\" where \"Name\" = '{name}'"));
+    }
+}
+
+public sealed partial class WinApplicationTests
+{
+    /// <summary>An SMTP server on 127.0.0.1 that speaks enough of the protocol for a client to connect and send.</summary>
+    private sealed class SmtpListener : IDisposable
+    {
+        private readonly System.Net.Sockets.TcpListener listener = new(System.Net.IPAddress.Loopback, 0);
+
+        public SmtpListener()
+        {
+            listener.Start();
+            Port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            Task.Run(ServeAsync);
+        }
+
+        public int Port { get; }
+
+        public List<string> Commands { get; } = [];
+
+        private async Task ServeAsync()
+        {
+            try
+            {
+                while (true)
+                {
+                    using var client = await listener.AcceptTcpClientAsync();
+                    using var stream = client.GetStream();
+                    var reader = new StreamReader(stream, System.Text.Encoding.ASCII);
+                    var writer = new StreamWriter(stream, System.Text.Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+                    await writer.WriteLineAsync("220 localhost ready");
+                    string? line;
+                    while ((line = await reader.ReadLineAsync()) != null)
+                    {
+                        lock (Commands) Commands.Add(line);
+                        var verb = line.Split(' ')[0].ToUpperInvariant();
+                        if (verb == "EHLO") { await writer.WriteLineAsync("250-localhost"); await writer.WriteLineAsync("250 8BITMIME"); }
+                        else if (verb == "DATA")
+                        {
+                            await writer.WriteLineAsync("354 go ahead");
+                            while ((line = await reader.ReadLineAsync()) != null && line != ".") lock (Commands) Commands.Add(line);
+                            await writer.WriteLineAsync("250 queued");
+                        }
+                        else if (verb == "QUIT") { await writer.WriteLineAsync("221 bye"); break; }
+                        else await writer.WriteLineAsync("250 OK");
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // the listener stopped
+            }
+        }
+
+        public void Dispose() => listener.Stop();
+    }
+
+    // the text of a message box (Mono's message box form keeps it in a field of its own)
+    private static string MessageOf(Form form) =>
+        form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(form) as string ?? form.Text;
+
+    [Fact]
+    public void SystemSetup_smtp_test_connects_to_the_configured_server_and_warns_when_it_refuses()
+    {
+        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        var server = new SmtpListener();
+        string? connected = null, refused = null;
+        RunAsAdmin(app =>
+        {
+            // the administrator enters the SMTP server into the system setup and tests it
+            var frame = ShowDetailView<SystemSetup>(app);
+            var setup = (SystemSetup)frame.View.CurrentObject;
+            setup.Mail_HostName = "127.0.0.1";
+            setup.Mail_Port = server.Port;
+            setup.Mail_SecureSocketOptions = VELTETOR.Enterprise.BusinessModelling.ElrivioSecureSocketOptions.None;
+            setup.Mail_UseAuthentication = false;
+            var test = frame.GetController<VELTETOR.Enterprise.Xaf.Win.Controllers.SystemSetupViewController>().TestSmtpConfigurationAction;
+            Assert.False(test.Enabled, "the test needs the record saved first");
+            frame.GetController<DevExpress.ExpressApp.SystemModule.ModificationsController>().SaveAction.DoExecute();
+            using (CloseWhenShown<Form>(form => connected = form.Text + ": " + MessageOf(form)))
+                test.DoExecute();
+
+            // the server goes away: the same test now warns
+            server.Dispose();
+            using (CloseWhenShown<Form>(form => refused = form.Text + ": " + MessageOf(form)))
+                test.DoExecute();
+        });
+
+        Assert.Equal("Info: The connection with the SMTP server was successfully established.", connected);
+        Assert.Contains(server.Commands, c => c.StartsWith("EHLO"));
+        Assert.Contains("The connection to the SMTP server could not be established", refused);
+        Assert.Equal($"127.0.0.1:{server.Port}", Execute(database, "select \"Mail_HostName\" || ':' || \"Mail_Port\" from \"SystemSetup\""));
+    }
+}
