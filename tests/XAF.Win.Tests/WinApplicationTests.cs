@@ -11,7 +11,8 @@ namespace XAF.Win.Tests;
 
 /// <summary>
 /// The Win application as XAF.Win's builder makes it (its start in this process; another test host of the same name
-/// may run beside it, so the configuration allows concurrent execution), and its two console commands as the Tools
+/// may run beside it, so the configuration allows concurrent execution; the output holds the console's
+/// appsettings.json or the application's, so it also names the error reporter's section), and its two console commands as the Tools
 /// console runs them (its net48 exe): the Win
 /// application of XAF.Win's builder is set up and its database updater run, on a PostgreSQL database of the test's own
 /// that the console's RecreateDatabase creates, dropped afterwards.
@@ -27,7 +28,7 @@ public sealed partial class WinApplicationTests : IDisposable
     {
         Directory.CreateDirectory(directory);
         File.WriteAllText(localConfiguration,
-            $"{{ \"ConnectionString\": {{ \"ConnectionString\": \"XpoProvider=ElrivioPostgres;{Server};Database={database}\" }}, \"AppSettings\": {{ \"AllowConcurrentExecution\": true }} }}");
+            $"{{ \"ConnectionString\": {{ \"ConnectionString\": \"XpoProvider=ElrivioPostgres;{Server};Database={database}\" }}, \"AppSettings\": {{ \"AllowConcurrentExecution\": true }}, \"ExceptionReporter\": {{ \"Email.To\": \"support@contoso.example\" }} }}");
     }
 
     public void Dispose()
