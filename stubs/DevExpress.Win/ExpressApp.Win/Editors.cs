@@ -294,7 +294,7 @@ namespace DevExpress.ExpressApp.Win.Editors
     public class EnumEdit : ImageComboBoxEdit
     {
         readonly Type enumType;
-        public EnumEdit(Type type) { enumType = type; }
+        public EnumEdit(Type type) { enumType = type; Properties.SetupEnum(type); }
         public new RepositoryItemEnumEdit Properties => (RepositoryItemEnumEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemEnumEdit(enumType);
     }
@@ -309,7 +309,7 @@ namespace DevExpress.ExpressApp.Win.Editors
 
         public void SetupEnum(Type type)
         {
-            EnumType = Nullable.GetUnderlyingType(type) ?? type;
+            EnumType = type == null ? null : Nullable.GetUnderlyingType(type) ?? type;
             Items.Clear();
             if (EnumType != null && EnumType.IsEnum)
                 foreach (var value in Enum.GetValues(EnumType)) Items.Add(new ImageComboBoxItem(value.ToString(), value, -1));

@@ -38,6 +38,25 @@ namespace DevExpress.ExpressApp.Win.Layout
             return item;
         }
 
+        /// <summary>An item per view item that has a control, one under the other, its caption on a label beside it.</summary>
+        public override object LayoutControls(IModelNode layoutInfo, System.Collections.Generic.IEnumerable<DevExpress.ExpressApp.Editors.ViewItem> items)
+        {
+            var top = 8;
+            foreach (var viewItem in items.Where(i => i.Control is Control))
+            {
+                var control = (Control)viewItem.Control;
+                var caption = (viewItem as DevExpress.ExpressApp.Editors.PropertyEditor)?.Caption ?? viewItem.Id;
+                var item = AddItem((layoutInfo as IModelViewLayout)?.OfType<IModelLayoutViewItem>().FirstOrDefault(e => e.ViewItem?.Id == viewItem.Id), control);
+                item.Name = item.Text = caption;
+                Container.Controls.Add(new Label { Text = caption + ":", Bounds = new System.Drawing.Rectangle(8, top + 3, 160, 20) });
+                control.Bounds = new System.Drawing.Rectangle(172, top, 400, Math.Max(control.Height, 24));
+                top = control.Bottom + 6;
+            }
+
+            Container.AutoScroll = true;
+            return Container;
+        }
+
         bool htmlFormatting;
         public void SetHtmlFormattingEnabled(bool enabled) => htmlFormatting = enabled;
         public event EventHandler<ItemCreatedEventArgs> ItemCreated;

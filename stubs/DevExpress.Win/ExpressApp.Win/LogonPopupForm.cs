@@ -52,13 +52,13 @@ namespace DevExpress.ExpressApp.Win.Templates
         /// <summary>The form's font changes (a size delta, say), applied when the form loads.</summary>
         public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
 
-        /// <summary>Shows the view's control; a view without one (the stand-in has no detail view editors) gets a text
-        /// box per visible, writable string member of its object, masked where the model marks it as a password.</summary>
+        /// <summary>Shows the view's object: a text box per visible, writable string member of its object, masked where
+        /// the model marks it as a password (the stand-in's editor controls take no typing); a view of no object shows its control.</summary>
         public override void SetView(View view)
         {
-            base.SetView(view);
             var obj = (view as ObjectView)?.CurrentObject;
-            if (view?.Control != null || obj == null || !(ViewSiteControl is Control site)) return;
+            if (obj == null || !(ViewSiteControl is Control site)) { base.SetView(view); return; }
+            site.Controls.Clear();
             var table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(8) };
             table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));

@@ -18,6 +18,12 @@ namespace DevExpress.Skins
         public SkinColor Color { get; } = new SkinColor();
     }
 
+    /// <summary>A skin's named colours; a name the skin lacks gives Color.Empty.</summary>
+    public class SkinColors : Dictionary<string, Color>
+    {
+        public new Color this[string name] { get => TryGetValue(name, out var color) ? color : Color.Empty; set => base[name] = value; }
+    }
+
     public class SkinSvgPalettes
     {
         readonly Dictionary<string, SvgPalette> palettes = new Dictionary<string, SvgPalette>();
@@ -32,7 +38,7 @@ namespace DevExpress.Skins
 
         public SkinElement this[string name] => elements.TryGetValue(name, out var e) ? e : null;
         public Dictionary<string, object> Properties { get; } = new Dictionary<string, object>();
-        public Dictionary<string, Color> Colors { get; } = new Dictionary<string, Color>();
+        public SkinColors Colors { get; } = new SkinColors();
         public SkinSvgPalettes SvgPalettes { get; } = new SkinSvgPalettes();
 
         public Color GetSystemColor(Color color) => color;

@@ -21,7 +21,7 @@ namespace DevExpress.XtraEditors.Registrator
         public EditorClassInfo(string name, Type editorType, Type propertiesType, Type viewInfoType, BaseEditPainter painter,
             bool designTimeVisible, EditImageIndexes imageIndex, Type accessibleType)
         {
-            Name = name; EditorType = editorType; PropertiesType = propertiesType;
+            Name = name; EditorType = editorType; PropertiesType = propertiesType; ViewInfoType = viewInfoType;
         }
 
         public EditorClassInfo(string name, Type editorType, Type propertiesType, Type viewInfoType, BaseEditPainter painter, bool designTimeVisible)
@@ -30,6 +30,7 @@ namespace DevExpress.XtraEditors.Registrator
         public string Name { get; }
         public Type EditorType { get; }
         public Type PropertiesType { get; }
+        public Type ViewInfoType { get; }
     }
 
     public class EditorClassInfoCollection : KeyedCollection<string, EditorClassInfo>

@@ -32,7 +32,11 @@ namespace DevExpress.XtraEditors.Repository
         public AppearanceObject AppearanceReadOnly { get; } = new AppearanceObject();
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public virtual string EditorTypeName => GetType().Name.Replace("RepositoryItem", "");
-        public virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo() => new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo(this);
+        // the view info kind registered under this item's editor name (EditorRegistrationInfo), else the plain one
+        public virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo() =>
+            DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors.Contains(EditorTypeName) && DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors[EditorTypeName].ViewInfoType is Type type
+                && typeof(DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo).IsAssignableFrom(type) && type.GetConstructor(new[] { typeof(RepositoryItem) }) != null
+                ? (DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo)Activator.CreateInstance(type, this) : new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo(this);
 
         public void BeginUpdate() => updateLevel++;
         public void EndUpdate() { if (--updateLevel == 0) OnPropertiesChanged(); }

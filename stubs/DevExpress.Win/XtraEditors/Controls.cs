@@ -35,7 +35,17 @@ namespace DevExpress.XtraEditors
         object editValue;
         RepositoryItem properties;
 
-        public BaseEdit() { properties = CreateRepositoryItemCore(); properties.OwnerEdit = this; }
+        public BaseEdit() { properties = CreateRepositoryItem(); properties.OwnerEdit = this; }
+
+        // the repository item registered under this editor's name (EditorRegistrationInfo), else the editor's own kind
+        RepositoryItem CreateRepositoryItem()
+        {
+            var name = EditorTypeName;
+            var info = name != null && Registrator.EditorRegistrationInfo.Default.Editors.Contains(name) ? Registrator.EditorRegistrationInfo.Default.Editors[name] : null;
+            var core = CreateRepositoryItemCore();
+            return info?.PropertiesType != null && core.GetType().IsAssignableFrom(info.PropertiesType) && info.PropertiesType.GetConstructor(Type.EmptyTypes) != null
+                ? (RepositoryItem)Activator.CreateInstance(info.PropertiesType) : core;
+        }
 
         public virtual string EditorTypeName => GetType().Name;
 

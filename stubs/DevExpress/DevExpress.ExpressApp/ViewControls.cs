@@ -1,6 +1,9 @@
 // Stands in for the control side of DevExpress.ExpressApp's views (View.Control made by CreateControls; a list view's
 // control is its list editor's, over the collection source's list), written from this project's callers (the
 // WinForms templates place View.Control in their view site).
+using System;
+using System.Linq;
+
 namespace DevExpress.ExpressApp
 {
     public abstract partial class View
@@ -83,6 +86,44 @@ namespace DevExpress.ExpressApp
             (editor as Editors.IComplexListEditor)?.Setup(CollectionSource, application);
             editor.FocusedObjectChanged += (sender, e) => CurrentObject = editor.FocusedObject;
             return editor;
+        }
+    }
+
+    public partial class DetailView
+    {
+        /// <summary>Makes the view's items from its model: a property editor per member item, of the item's editor type,
+        /// else of the editor the application registered for the member's editor alias or type (collections get none);
+        /// complex items get the view's object space and the application.</summary>
+        internal DetailView CreateItems(XafApplication application)
+        {
+            foreach (var model in Model?.Items?.OfType<Model.IModelPropertyEditor>() ?? Enumerable.Empty<Model.IModelPropertyEditor>())
+            {
+                var member = model.ModelMember?.MemberInfo ?? ObjectTypeInfo?.FindMember(model.PropertyName);
+                var type = model.PropertyEditorType ?? (member == null || member.IsList ? null : FindPropertyEditorType(application, member));
+                if (type == null || ObjectTypeInfo == null)
+                    continue;
+                var item = (Editors.ViewItem)Activator.CreateInstance(type, ObjectTypeInfo.Type, model);
+                (item as Editors.IComplexViewItem)?.Setup(ObjectSpace, application);
+                AddItem(item);
+            }
+
+            return this;
+        }
+
+        private static Type FindPropertyEditorType(XafApplication application, DC.IMemberInfo member)
+        {
+            var type = Nullable.GetUnderlyingType(member.MemberType) ?? member.MemberType;
+            var alias = member.FindAttribute<DevExpress.Persistent.Base.EditorAliasAttribute>()?.Alias;
+            var factory = application?.EditorDescriptorsFactory;
+            return (alias == null ? null : factory?.FindPropertyEditorType(type, alias)) ?? factory?.FindPropertyEditorType(type);
+        }
+
+        /// <summary>The items' controls laid out by the view's layout manager.</summary>
+        protected override object CreateControlsCore()
+        {
+            foreach (var item in Items)
+                item.CreateControl();
+            return LayoutManager?.LayoutControls(Model?.Layout, Items);
         }
     }
 

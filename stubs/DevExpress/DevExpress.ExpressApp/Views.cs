@@ -371,7 +371,7 @@ namespace DevExpress.ExpressApp
     }
 
     /// <summary>The view of one object.</summary>
-    public class DetailView : CompositeView
+    public partial class DetailView : CompositeView
     {
         public DetailView(IModelDetailView model, IObjectSpace objectSpace, object obj, bool isRoot)
             : base(objectSpace, model?.ModelClass?.TypeInfo ?? (obj == null ? null : XafTypesInfo.Instance.FindTypeInfo(obj.GetType())), model?.Id, isRoot)

@@ -229,9 +229,17 @@ namespace DevExpress.ExpressApp
         {
         }
 
-        /// <summary>Registers the module's list and property editors (and their aliases).</summary>
+        /// <summary>Registers the module's list and property editors (and their aliases): here the editor classes of the
+        /// module's assembly that name what they edit by PropertyEditor and ListEditor attributes.</summary>
         protected virtual void RegisterEditorDescriptors(Editors.EditorDescriptorsFactory editorDescriptorsFactory)
         {
+            foreach (var type in GetType().Assembly.GetExportedTypes().Where(t => !t.IsAbstract))
+            {
+                foreach (Editors.PropertyEditorAttribute attribute in type.GetCustomAttributes(typeof(Editors.PropertyEditorAttribute), false))
+                    editorDescriptorsFactory.RegisterPropertyEditor(attribute.Alias, attribute.PropertyType, type, attribute.IsDefaultEditor);
+                foreach (Editors.ListEditorAttribute attribute in type.GetCustomAttributes(typeof(Editors.ListEditorAttribute), false))
+                    editorDescriptorsFactory.RegisterListEditor(null, attribute.ListElementType, type, attribute.IsDefault);
+            }
         }
 
         internal void RegisterEditors(Editors.EditorDescriptorsFactory editorDescriptorsFactory) => RegisterEditorDescriptors(editorDescriptorsFactory);
@@ -616,7 +624,7 @@ namespace DevExpress.ExpressApp
             new DatabaseUpdater(objectSpaceProvider, Modules, ApplicationName);
 
         public DetailView CreateDetailView(IObjectSpace objectSpace, string detailViewId, bool isRoot, object obj) =>
-            new DetailView(FindView<IModelDetailView>(detailViewId), objectSpace, obj, isRoot) { LayoutManager = CreateLayoutManager(false) };
+            new DetailView(FindView<IModelDetailView>(detailViewId), objectSpace, obj, isRoot) { LayoutManager = CreateLayoutManager(false) }.CreateItems(this);
 
         /// <summary>The detail view of the object with the given model node.</summary>
         public DetailView CreateDetailView(IObjectSpace objectSpace, IModelDetailView modelDetailView, bool isRoot, object obj) =>

@@ -11,5 +11,8 @@ namespace DevExpress.ExpressApp.Layout
         public object Container => container ??= CreateContainerCore();
 
         protected abstract object CreateContainerCore();
+
+        /// <summary>Places the items' controls in the container and gives it.</summary>
+        public virtual object LayoutControls(DevExpress.ExpressApp.Model.IModelNode layoutInfo, System.Collections.Generic.IEnumerable<DevExpress.ExpressApp.Editors.ViewItem> items) => Container;
     }
 }

@@ -339,8 +339,10 @@ namespace DevExpress.ExpressApp.Model
                     column.PropertyName = member.Name;
                     column.Caption = member.Caption;
                     column.ModelMember = member;
-                    var item = detailView.Items.AddNode<IModelViewItem>(member.Name);
+                    var item = detailView.Items.AddNode<IModelPropertyEditor>(member.Name);
                     item.Caption = member.Caption;
+                    item.PropertyName = member.Name;
+                    item.ModelMember = member;
                 }
 
                 updaters.Update<NodeGenerators.ModelListViewColumnsNodesGenerator>((ModelNode)listView.Columns);
