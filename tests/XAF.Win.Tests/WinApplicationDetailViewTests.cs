@@ -12,11 +12,12 @@ namespace XAF.Win.Tests;
 public sealed partial class WinApplicationTests
 {
     [Fact]
-    public void A_detail_view_shows_its_property_editors_and_saves_a_changed_value()
+    public void A_navigation_item_lists_its_objects_in_the_grid_list_editor_and_their_detail_view_saves_a_changed_value()
     {
         Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
         var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
         var items = new List<string>();
+        string? listEditor = null;
         var step = 0;
 
         var timer = new System.Windows.Forms.Timer { Interval = 500 };
@@ -41,6 +42,7 @@ public sealed partial class WinApplicationTests
             {
                 step = 2;
                 var listView = (DevExpress.ExpressApp.ListView)launcher.Application.ShowViewStrategy.Windows.Last().View!;
+                listEditor = listView.Editor?.GetType().Name;
                 var list = ControlsOf((Control)listView.Control!).OfType<System.Windows.Forms.ListView>().Single();
                 var admin = list.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(s => s.Text.Contains("admin")));
                 admin.Selected = true;
@@ -82,6 +84,7 @@ public sealed partial class WinApplicationTests
         timer.Start();
 
         Assert.Equal(0, launcher.Start([]));
+        Assert.Equal("ElrivioGridListEditor", listEditor);
         Assert.Contains("UserName:StringPropertyEditor:StringEdit:admin", items);
         Assert.Contains("Language:ElrivioEnumPropertyEditor:ElrivioEnumEdit:EN", items);
         Assert.Contains(items, i => i.StartsWith("DateInsert:DateTimePropertyEditor:ElrivioDateTimeEdit:"));
