@@ -12,68 +12,6 @@ namespace XAF.Win.Tests;
 
 public sealed partial class WinApplicationTests
 {
-    // the user logs admin on, then acts in the running main window once; what the act throws fails the test
-    private void RunAsAdmin(Action<XafApplication> act)
-    {
-        var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
-        Exception? failure = null;
-        var done = false;
-        // an exception the application handles (it would show it in a message box) fails the test with its details
-        ((WinApplication)launcher.Application).CustomHandleException += (sender, e) => failure ??= e.Exception;
-        System.Threading.ThreadExceptionEventHandler threadException = (sender, e) => failure ??= e.Exception;
-        Application.ThreadException += threadException;
-        var timer = new System.Windows.Forms.Timer { Interval = 300 };
-        timer.Tick += (sender, e) =>
-        {
-            var forms = Application.OpenForms.Cast<Form>().ToList();
-            if (forms.OfType<LogonPopupForm>().FirstOrDefault() is { } logon)
-            {
-                var boxes = ControlsOf(logon).OfType<TextBox>().ToList();
-                boxes[0].Text = "admin";
-                boxes[1].Text = "";
-                ControlsOf(logon).OfType<Button>().First(b => b.Text == "Log On").PerformClick();
-            }
-            else if (!done && forms.FirstOrDefault(f => f.Modal) is { } box)
-            {
-                // a message the start showed instead of the logon window: the test fails with its text
-                failure ??= new InvalidOperationException($"{box.GetType().Name} {box.Text}: {MessageOf(box)}");
-                box.Close();
-            }
-            else if (!done && forms.OfType<MainRibbonForm>().Any())
-            {
-                done = true;
-                timer.Stop();
-                try { act(launcher.Application); }
-                catch (Exception exception) { failure = exception; }
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
-            }
-        };
-        timer.Start();
-        var exitCode = launcher.Start([]);
-        timer.Dispose();
-        Application.ThreadException -= threadException;
-        if (failure != null) throw new Xunit.Sdk.XunitException(failure.ToString());
-        Assert.Equal(0, exitCode);
-        Assert.True(done);
-    }
-
-    // the user's answer to the first modal dialog of the type the action opens, then it is closed
-    private static System.Windows.Forms.Timer CloseWhenShown<TForm>(Action<TForm> seen) where TForm : Form
-    {
-        var closer = new System.Windows.Forms.Timer { Interval = 300 };
-        closer.Tick += (sender, e) =>
-        {
-            if (Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Modal) is { } form)
-            {
-                closer.Stop();
-                seen(form);
-                form.Close();
-            }
-        };
-        closer.Start();
-        return closer;
-    }
-
     [Fact]
     public void Shell_main_window_actions_store_the_tab_layout_open_the_dashboards_and_the_feedback_form()
     {
@@ -124,15 +62,6 @@ public sealed partial class WinApplicationTests
 
 public sealed partial class WinApplicationTests
 {
-    // shows the detail view of the first object of the type in a new window, as opening it from its list does
-    private static Frame ShowDetailView<T>(XafApplication app)
-    {
-        var objectSpace = app.CreateObjectSpace(typeof(T));
-        var view = app.CreateDetailView(objectSpace, objectSpace.GetObjects<T>().First());
-        app.ShowViewStrategy.ShowView(new ShowViewParameters(view) { TargetWindow = TargetWindow.NewWindow }, new ShowViewSource(app.MainWindow, null));
-        return app.ShowViewStrategy.Windows.Last();
-    }
-
     [Fact]
     public void Rename_from_its_action_renames_a_board_in_the_database()
     {
@@ -216,10 +145,6 @@ public sealed partial class WinApplicationTests
 
         public void Dispose() => listener.Stop();
     }
-
-    // the text of a message box (Mono's message box form keeps it in a field of its own)
-    private static string MessageOf(Form form) =>
-        form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(form) as string ?? form.Text;
 
     [Fact]
     public void SystemSetup_smtp_test_connects_to_the_configured_server_and_warns_when_it_refuses()
