@@ -18,6 +18,7 @@ using VELTETOR.Enterprise.Xaf.Code.Globalization;
 using VELTETOR.Enterprise.Xaf.Modules;
 using VELTETOR.Enterprise.Xaf.Win.Actions;
 using VELTETOR.Enterprise.Xaf.Win.Templates;
+using VELTETOR.Enterprise.Xaf.Win.UI.Dialogs;
 using VELTETOR.Enterprise.Xaf.Win.Editors.Tree;
 using VELTETOR.Enterprise.UI.Dialogs;
 using VELTETOR.Enterprise.Xpo;
@@ -32,7 +33,8 @@ namespace VELTETOR.Enterprise.Xaf.Win;
 /// <see cref="IElrivioXafApplication"/>. Its object spaces come from the <see cref="UnitOfWorkFactory"/> the launcher
 /// sets from the data layer; the application link it was started with is kept until the main window handles it.
 /// </summary>
-public class BaseWinApplication : WinApplication, IXafApplicationUriHandler, IMessageDialogSupported
+public class BaseWinApplication : WinApplication, IXafApplicationUriHandler, IMessageDialogSupported, IOpenFileDialogSupported,
+    ISaveFileDialogSupported, IFolderBrowserDialogSupported
 {
     private ApplicationUri? _applicationUriOnStartUp;
     private XafTreeConfiguration? _xafTreeConfiguration;
@@ -81,6 +83,15 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler, IMe
             MessageDialogButtons.YesNoCancel => System.Windows.Forms.MessageBoxButtons.YesNoCancel,
             _ => System.Windows.Forms.MessageBoxButtons.YesNo,
         }, System.Windows.Forms.MessageBoxIcon.Question);
+
+    /// <inheritdoc />
+    public IOpenFileDialog CreateOpenFileDialog() => new WinOpenFileDialog();
+
+    /// <inheritdoc />
+    public ISaveFileDialog CreateSaveFileDialog() => new WinSaveFileDialog();
+
+    /// <inheritdoc />
+    public IFolderBrowserDialog CreateFolderBrowserDialog() => new WinFolderBrowserDialog();
 
     /// <inheritdoc />
     public ILogger Logger { get; } = ElrivioLogger.Get(typeof(BaseWinApplication));

@@ -37,6 +37,7 @@ public class ApplicationBuilder : XafApplicationBuilder
             .AddDashboards(_ => { })
             .AddReports(_ => { })
             .AddElrivioGeneral()
+            .AddLocalization()
             .Add<XAFModule>()
             .Add<XAFWindowsFormsModule>();
         builder.UseXafSecurity(null);

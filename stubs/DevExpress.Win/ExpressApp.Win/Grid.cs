@@ -65,6 +65,7 @@ namespace DevExpress.ExpressApp.Win.Editors
             Grid.MainView = view;
             // the focused row is the list view's object; a double click opens it
             view.FocusedRowChanged += (sender, e) => { OnFocusedObjectChanged(); OnSelectionChanged(); };
+            view.SelectionChanged += (sender, e) => OnSelectionChanged();
             view.DoubleClick += (sender, e) => OnProcessSelectedItem();
             if (Model?.Columns != null)
                 foreach (var column in Model.Columns.Where(c => c.Index == null || c.Index >= 0)) AddColumn(column);

@@ -26,7 +26,20 @@ namespace DevExpress.Skins
 
     public class SkinSvgPalettes
     {
-        readonly Dictionary<string, SvgPalette> palettes = new Dictionary<string, SvgPalette>();
+        readonly Dictionary<string, SvgPalette> palettes = new Dictionary<string, SvgPalette> { [Skin.DefaultSkinPaletteName] = DefaultPalette() };
+
+        /// <summary>The skin's default palette: its basic named colours.</summary>
+        static SvgPalette DefaultPalette()
+        {
+            var palette = new SvgPalette();
+            palette.Colors.Add(new SvgColor("Blue", Color.RoyalBlue));
+            palette.Colors.Add(new SvgColor("Red", Color.Firebrick));
+            palette.Colors.Add(new SvgColor("Green", Color.ForestGreen));
+            palette.Colors.Add(new SvgColor("Yellow", Color.Gold));
+            palette.Colors.Add(new SvgColor("Black", Color.Black));
+            palette.Colors.Add(new SvgColor("White", Color.White));
+            return palette;
+        }
         public int Count => palettes.Count;
         public SvgPalette this[string name] => palettes.TryGetValue(name, out var p) ? p : null;
     }

@@ -40,9 +40,71 @@ namespace DevExpress.XtraDiagram
         public void BeginUpdate() => loadCount++;
         public void EndUpdate() { if (loadCount > 0) loadCount--; }
 
-        /// <summary>The topmost item whose bounds hold the point (in control coordinates, one to one with the document).</summary>
-        public DiagramItem CalcHitItem(Point point) => Items.LastOrDefault(i => i.Bounds.Contains(point.X, point.Y));
-        public PointFloat PointToDocument(PointFloat point) => new PointFloat(point.X / OptionsView.ZoomFactor, point.Y / OptionsView.ZoomFactor);
+        /// <summary>The topmost item whose bounds hold the point (in control coordinates).</summary>
+        public DiagramItem CalcHitItem(Point point)
+        {
+            var document = PointToDocument(new PointFloat(point.X, point.Y));
+            return Items.LastOrDefault(i => i.Bounds.Contains(document.X, document.Y));
+        }
+
+        /// <summary>The document point shown at the control point: the visible area's top left plus the point unzoomed.</summary>
+        public PointFloat PointToDocument(PointFloat point)
+        {
+            var topLeft = Controller.LayersHost.Controller.VisibleArea.TopLeft;
+            return new PointFloat(topLeft.X + point.X / OptionsView.ZoomFactor, topLeft.Y + point.Y / OptionsView.ZoomFactor);
+        }
+
+        DiagramConnector drawnConnector;
+
+        /// <summary>On Windows the WinForms message loop also runs the work queued on the WPF dispatcher of the thread
+        /// (the diagram is a WPF control inside); under Mono it does not, so the diagram runs that work when the
+        /// application is idle.</summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            Application.Idle -= RunDispatcherQueue;
+            Application.Idle += RunDispatcherQueue;
+        }
+
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            Application.Idle -= RunDispatcherQueue;
+            base.OnHandleDestroyed(e);
+        }
+
+        static void RunDispatcherQueue(object sender, EventArgs e)
+        {
+            var frame = new System.Windows.Threading.DispatcherFrame();
+            System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.SystemIdle, new Action(() => frame.Continue = false));
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
+        }
+
+        /// <summary>With a connector tool active, a press starts a connector from the tool's factory.</summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            if (e.Button == MouseButtons.Left && OptionsBehavior.ActiveTool is FactoryConnectorTool tool)
+                drawnConnector = tool.CreateItem(this) as DiagramConnector;
+        }
+
+        /// <summary>The release ends a connector being drawn: its free end is glued to the item under the pointer, it is
+        /// added (AddingNewItem may refuse it) and, once in the diagram, its connection is reported.</summary>
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            var connector = drawnConnector;
+            drawnConnector = null;
+            if (connector == null || e.Button != MouseButtons.Left)
+                return;
+            var hit = CalcHitItem(e.Location);
+            if (connector.EndItem == null && hit != connector.BeginItem) connector.EndItem = hit;
+            else if (connector.BeginItem == null && hit != connector.EndItem) connector.BeginItem = hit;
+            // AddingNewItem is raised for the items the user adds (not for those the code adds to Items)
+            if (!RaiseAddingNewItem(connector))
+                return;
+            Items.Add(connector);
+            ConnectionChanged?.Invoke(this, new DiagramConnectionChangedEventArgs(connector));
+        }
 
         public void SelectItem(DiagramItem item, ModifySelectionMode mode = ModifySelectionMode.ReplaceSelection)
         {
@@ -310,7 +372,6 @@ namespace DevExpress.XtraDiagram
 
         protected override void InsertItem(int index, DiagramItem item)
         {
-            if (owner != null && !owner.RaiseAddingNewItem(item)) return;
             item.DiagramControl = owner;
             base.InsertItem(index, item);
             owner?.RaiseItemsChanged(item, ItemsChangedAction.Insert);

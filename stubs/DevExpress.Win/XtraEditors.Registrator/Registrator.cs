@@ -36,6 +36,13 @@ namespace DevExpress.XtraEditors.Registrator
     public class EditorClassInfoCollection : KeyedCollection<string, EditorClassInfo>
     {
         protected override string GetKeyForItem(EditorClassInfo item) => item.Name;
+
+        // an editor registered again (its editor's and its repository item's static constructors both register it) replaces its entry
+        protected override void InsertItem(int index, EditorClassInfo item)
+        {
+            if (Contains(item.Name)) SetItem(IndexOf(this[item.Name]), item);
+            else base.InsertItem(index, item);
+        }
     }
 
     public class EditorRegistrationInfo

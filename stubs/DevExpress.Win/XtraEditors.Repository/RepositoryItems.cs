@@ -200,7 +200,7 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemGridLookUpEditBase : RepositoryItemLookUpEditBase
     {
-        public DevExpress.XtraGrid.Views.Grid.GridView PopupView { get; set; }
+        public DevExpress.XtraGrid.Views.Grid.GridView PopupView { get; set; } = new DevExpress.XtraGrid.Views.Grid.GridView();
     }
 
     public class RepositoryItemSearchLookUpEdit : RepositoryItemGridLookUpEditBase

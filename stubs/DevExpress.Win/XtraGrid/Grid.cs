@@ -251,6 +251,9 @@ namespace DevExpress.XtraGrid.Views.Base
                 if (focusedRowHandle == value) return;
                 var previous = focusedRowHandle;
                 focusedRowHandle = value;
+                // the row the user moves to is the one selected row
+                selectedRows.Clear();
+                if (value >= 0) selectedRows.Add(value);
                 FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(previous, value));
                 FocusedRowObjectChanged?.Invoke(this, new FocusedRowObjectChangedEventArgs(value, GetRow(value)));
             }
@@ -262,7 +265,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public GridState State { get; internal set; }
         public object GetRowCellValue(int rowHandle, GridColumn column) => column?.GetValue(GetRow(rowHandle));
         public object GetRowCellValue(int rowHandle, string fieldName) => GetRowCellValue(rowHandle, Columns.ColumnByFieldName(fieldName) ?? new GridColumn { FieldName = fieldName });
-        public int[] GetSelectedRows() => selectedRows.Count > 0 ? selectedRows.ToArray() : (FocusedRowHandle >= 0 ? new[] { FocusedRowHandle } : new int[0]);
+        public int[] GetSelectedRows() => selectedRows.ToArray();
         public void SelectRow(int rowHandle) { if (!selectedRows.Contains(rowHandle)) { selectedRows.Add(rowHandle); OnSelectionChanged(); } }
         public void UnselectRow(int rowHandle) { if (selectedRows.Remove(rowHandle)) OnSelectionChanged(); }
         public void ClearSelection() { selectedRows.Clear(); OnSelectionChanged(); }

@@ -226,6 +226,8 @@ namespace DevExpress.ExpressApp
             if (view != null)
             {
                 view.Frame = this;
+                // a list view's editor exists before its controllers are activated (they look at it)
+                if (view is ListView listView) listView.Editor ??= listView.CreateEditor();
             }
 
             foreach (var controller in controllers)
@@ -305,9 +307,11 @@ namespace DevExpress.ExpressApp
         }
 
         public Window(XafApplication application, TemplateContext context, IEnumerable<Controller> controllers, bool isMain)
-            : base(application, context, controllers)
+            : base(application, context)
         {
+            // the controllers get the window once it knows whether it is the main one (OnWindowChanging asks)
             IsMain = isMain;
+            RegisterController(controllers ?? Enumerable.Empty<Controller>());
         }
 
         public bool IsMain { get; }

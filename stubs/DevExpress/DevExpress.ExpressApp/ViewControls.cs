@@ -73,9 +73,28 @@ namespace DevExpress.ExpressApp
         /// <summary>The list editor of the model (its editor type, else the default editor registered for the list's type)
         /// from the application of the view's frame; it gets the collection source and the application, and the view
         /// follows its focused object.</summary>
-        private Editors.ListEditor CreateEditor()
+        internal Editors.ListEditor CreateEditor() => CreateEditor(Frame?.Application);
+
+        /// <summary>The current object, focused in the list editor too (as the user would focus its row).</summary>
+        public override object CurrentObject
         {
-            var application = Frame?.Application;
+            get => base.CurrentObject;
+            set
+            {
+                base.CurrentObject = value;
+                if (Editor != null && !ReferenceEquals(Editor.FocusedObject, value)) Editor.FocusedObject = value;
+            }
+        }
+
+        /// <summary>The view with its list editor made by the application that creates it (as XAF makes it with the view).</summary>
+        internal ListView WithEditor(XafApplication application)
+        {
+            Editor ??= CreateEditor(application);
+            return this;
+        }
+
+        private Editors.ListEditor CreateEditor(XafApplication application)
+        {
             var type = (Model as Model.IModelListViewOptions)?.EditorType ?? application?.EditorDescriptorsFactory.FindListEditorType(ObjectTypeInfo?.Type ?? typeof(object));
             if (type == null || Model == null)
             {
@@ -84,7 +103,9 @@ namespace DevExpress.ExpressApp
 
             var editor = (Editors.ListEditor)System.Activator.CreateInstance(type, Model);
             (editor as Editors.IComplexListEditor)?.Setup(CollectionSource, application);
-            editor.FocusedObjectChanged += (sender, e) => CurrentObject = editor.FocusedObject;
+            // an editor that keeps no focused object of its own focuses its single selected object
+            editor.FocusedObjectChanged += (sender, e) => CurrentObject = editor.FocusedObject ?? (editor.GetSelectedObjects() is { Count: 1 } selected ? selected[0] : null);
+            editor.SelectionChanged += (sender, e) => OnSelectionChanged();
             return editor;
         }
     }

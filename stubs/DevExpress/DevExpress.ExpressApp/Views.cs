@@ -475,6 +475,9 @@ namespace DevExpress.ExpressApp
 
         public BoolList AllowLink { get; } = new BoolList();
 
+        /// <summary>The objects selected in the list editor.</summary>
+        public override IList SelectedObjects => Editor?.GetSelectedObjects() ?? base.SelectedObjects;
+
         /// <summary>The view items of the type the list shows: those of the detail view shown beside it (its list editor's
         /// columns are no view items); none while it shows no detail view.</summary>
         public IEnumerable<T> GetItems<T>() => EditView?.GetItems<T>() ?? Enumerable.Empty<T>();
@@ -590,7 +593,24 @@ namespace DevExpress.ExpressApp
         /// <summary>Reads the objects again and tells that they were reloaded.</summary>
         public void Reload()
         {
-            ResetCollection();
+            // a binding list is filled again in place (as XPO reloads its collection), so its users keep it
+            if (collection is System.ComponentModel.BindingList<object> list && criteriaUpdateCount == 0)
+            {
+                collection = null;
+                var objects = ((IEnumerable)Collection)?.Cast<object>().ToList() ?? new List<object>();
+                list.RaiseListChangedEvents = false;
+                list.Clear();
+                objects.ForEach(list.Add);
+                list.RaiseListChangedEvents = true;
+                collection = list;
+                list.ResetBindings();
+                CollectionChanged?.Invoke(this, EventArgs.Empty);
+            }
+            else
+            {
+                ResetCollection();
+            }
+
             CollectionReloaded?.Invoke(this, EventArgs.Empty);
         }
 

@@ -637,7 +637,7 @@ namespace DevExpress.ExpressApp
         protected virtual Layout.LayoutManager CreateLayoutManager(bool simple) => null;
 
         public ListView CreateListView(string listViewId, CollectionSourceBase collectionSource, bool isRoot) =>
-            new ListView(FindView<IModelListView>(listViewId), collectionSource, isRoot);
+            new ListView(FindView<IModelListView>(listViewId), collectionSource, isRoot).WithEditor(this);
 
         public CollectionSourceBase CreateCollectionSource(IObjectSpace objectSpace, Type objectType, string listViewId) =>
             new CollectionSource(objectSpace, objectType);
@@ -649,7 +649,7 @@ namespace DevExpress.ExpressApp
             new CollectionSource(objectSpace, objectType, isServerMode, mode);
 
         public ListView CreateListView(IModelListView modelListView, CollectionSourceBase collectionSource, bool isRoot) =>
-            new ListView(modelListView, collectionSource, isRoot);
+            new ListView(modelListView, collectionSource, isRoot).WithEditor(this);
 
         /// <summary>The default list view of the type, over all its objects in a new object space.</summary>
         public ListView CreateListView(Type objectType, bool isRoot) => CreateListView(CreateObjectSpace(objectType), objectType, isRoot);

@@ -36,7 +36,7 @@ public enum SecurityMode
     Configurable = SecuritySystem,
     Asking = SecuritySystem,
     AllAccessPermissions = SecuritySystem,
-    IDE = SysAdmin,
+    IDE = SecuritySystem,
 }
 
 public enum ActionToolTipAlignment

@@ -38,7 +38,7 @@ using View = DevExpress.ExpressApp.View;
 namespace VELTETOR.Enterprise.Xaf.Win.Templates.Forms {
   public partial class MainRibbonForm : RibbonForm, IActionControlsSite, IContextMenuHolder, IWindowTemplate, IFrameTemplate, IDockManagerHolder, IBarManagerHolder, ISupportViewChanged,
     IXafDocumentsHostWindow, DevExpress.XtraBars.Docking2010.IDocumentsHostWindow, ISupportUpdate, IViewSiteTemplate, ISupportStoreSettings, IViewHolder, ISidePanelHolder, IImportFrameTemplate,
-    IMainRibbonFormTemplate, IDocumentTransferTemplate {
+    IMainRibbonFormTemplate, IDocumentTransferTemplate, IAlertControlSupported {
     #region Variable
 
     UIType uiType;

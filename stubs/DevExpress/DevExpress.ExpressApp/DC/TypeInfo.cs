@@ -196,10 +196,16 @@ namespace DevExpress.ExpressApp.DC
             }
         }
 
+        // the members before a refresh: a refresh keeps their instances (what types and callers hold of them stays the same)
+        private Dictionary<string, IMemberInfo> formerMembers;
+
+        private IMemberInfo Former(string name) => formerMembers != null && formerMembers.TryGetValue(name, out var member) && member is XafMemberInfo ? member : null;
+
         internal void Refresh()
         {
             lock (sync)
             {
+                formerMembers = ownMembers ?? formerMembers;
                 ownMembers = null;
                 allMembers = null;
             }
@@ -229,7 +235,7 @@ namespace DevExpress.ExpressApp.DC
                         continue;
                     }
 
-                    own[property.Name] = new XafMemberInfo(this, property, null);
+                    own[property.Name] = Former(property.Name) ?? new XafMemberInfo(this, property, null);
                 }
 
                 if (Type.IsInterface)
@@ -253,7 +259,7 @@ namespace DevExpress.ExpressApp.DC
                     {
                         if (!own.ContainsKey(xpMember.Name) && !(xpMember is ReflectionMemberInfo))
                         {
-                            own[xpMember.Name] = new XafMemberInfo(this, null, xpMember);
+                            own[xpMember.Name] = Former(xpMember.Name) ?? new XafMemberInfo(this, null, xpMember);
                         }
                     }
                 }

@@ -44,6 +44,8 @@ namespace DevExpress.ExpressApp.Editors
             if (Control == null)
             {
                 Control = CreateControlsCore();
+                if (List != null)
+                    AssignDataSourceToControls(List);
                 OnControlsCreated();
             }
 
@@ -57,7 +59,9 @@ namespace DevExpress.ExpressApp.Editors
         public void SetDataSource(IList list)
         {
             List = list;
-            AssignDataSourceToControls(list);
+            // a control made later gets the list when it is made
+            if (Control != null)
+                AssignDataSourceToControls(list);
         }
 
         protected virtual void AssignDataSourceToControls(IList dataSource) => AssignDataSourceToControl(dataSource);

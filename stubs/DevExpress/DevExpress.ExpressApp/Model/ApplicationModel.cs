@@ -333,7 +333,8 @@ namespace DevExpress.ExpressApp.Model
                 foreach (var member in modelClass.OwnMembers)
                 {
                     var column = listView.Columns.AddNode<IModelColumn>(member.Name);
-                    column.Index = columnIndex++;
+                    // a collection member's column stays hidden (its detail view shows it as a nested list)
+                    column.Index = member.MemberInfo?.IsList == true ? -1 : columnIndex++;
                     column.SortIndex = -1;
                     column.GroupIndex = -1;
                     column.PropertyName = member.Name;

@@ -211,7 +211,9 @@ namespace DevExpress.ExpressApp.Model.Core
                 var type = properties.FirstOrDefault(p => p.Name == attribute.Name.LocalName)?.PropertyType ?? typeof(string);
                 type = Nullable.GetUnderlyingType(type) ?? type;
                 values[attribute.Name.LocalName] =
-                    typeof(IModelNode).IsAssignableFrom(type) ? (object)Application?.Views?[attribute.Value]
+                    type == typeof(IModelClass) ? (object)Application?.BOModel?[attribute.Value]
+                    : typeof(IModelNode).IsAssignableFrom(type) ? (object)Application?.Views?[attribute.Value]
+                    : type == typeof(Type) ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(attribute.Value)).FirstOrDefault(t => t != null)
                     : type.IsEnum ? Enum.Parse(type, attribute.Value)
                     : Convert.ChangeType(attribute.Value, type, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -225,6 +227,9 @@ namespace DevExpress.ExpressApp.Model.Core
                     var itemInterface = GetType().BaseType is { IsGenericType: true } list && list.GetGenericTypeDefinition() == typeof(ModelNodeList<>)
                         ? list.GetGenericArguments()[0]
                         : properties.FirstOrDefault(p => p.Name == child.Name.LocalName && typeof(IModelNode).IsAssignableFrom(p.PropertyType))?.PropertyType;
+                    // a list item of a derived kind named by the element (a ListView among the Views)
+                    var named = itemInterface?.Assembly.GetType($"{itemInterface.Namespace}.IModel{child.Name.LocalName}");
+                    itemInterface = named != null && itemInterface.IsAssignableFrom(named) ? named : itemInterface;
                     node = itemInterface == null ? null : AddNode(itemInterface, id);
                 }
 

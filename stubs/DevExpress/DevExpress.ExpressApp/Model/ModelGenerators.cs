@@ -54,8 +54,15 @@ namespace DevExpress.ExpressApp.Model.Core
 
         public string CurrentAspect => currentAspect;
 
-        /// <summary>Gives the current aspect from outside (a language provider); null: the application's own.</summary>
-        public ICurrentAspectProvider CurrentAspectProvider { get; set; }
+        /// <summary>Gives the current aspect from outside (a language provider); by default the model's own.</summary>
+        public ICurrentAspectProvider CurrentAspectProvider { get => currentAspectProvider ??= new OwnAspectProvider(this); set => currentAspectProvider = value; }
+
+        private ICurrentAspectProvider currentAspectProvider;
+
+        private sealed class OwnAspectProvider(ModelApplicationBase model) : ICurrentAspectProvider
+        {
+            public string CurrentAspect { get => model.currentAspect; set => model.SetCurrentAspect(value); }
+        }
 
         public IEnumerable<string> GetAspectNames() => aspects;
 

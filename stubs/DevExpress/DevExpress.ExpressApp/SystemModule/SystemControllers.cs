@@ -13,6 +13,9 @@ namespace DevExpress.ExpressApp.SystemModule
     /// <summary>The system module every application requires.</summary>
     public sealed class SystemModule : ModuleBase
     {
+        /// <summary>Declares the system controllers the project's code looks up in its frames.</summary>
+        public SystemModule() => AdditionalControllerTypes.Add(typeof(RefreshController));
+
         /// <summary>Gives the application model its navigation.</summary>
         public override void ExtendModelInterfaces(ModelInterfaceExtenders extenders) => extenders.Add<IModelApplication, IModelApplicationNavigationItems>();
     }
@@ -177,7 +180,8 @@ namespace DevExpress.ExpressApp.SystemModule
                 OnCustomAddObjectToCollection(new ProcessNewObjectEventArgs(created, creating.ObjectSpace, collectionSource, args.ShowViewParameters));
             }
 
-            args.ShowViewParameters.CreatedView = Application?.CreateDetailView(creating.ObjectSpace, (string)null, true, created);
+            if (creating.ShowDetailView)
+                args.ShowViewParameters.CreatedView = Application?.CreateDetailView(creating.ObjectSpace, (string)null, true, created);
         }
 
         /// <summary>The object space the new object is made in; the view's own object space by default.</summary>

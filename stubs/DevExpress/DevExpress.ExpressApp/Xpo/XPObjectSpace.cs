@@ -189,7 +189,8 @@ namespace DevExpress.ExpressApp.Xpo
                 result.Add(item);
             }
 
-            return result;
+            // a binding list, as XPO's collections are: its users see objects added to it
+            return new System.ComponentModel.BindingList<object>(result);
         }
 
         public override object FindObject(Type type, CriteriaOperator criteria) => FindObject(type, criteria, false);

@@ -1,0 +1,165 @@
+using System.Windows.Forms;
+using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.Actions;
+using DevExpress.ExpressApp.SystemModule;
+using DevExpress.ExpressApp.Win.Templates;
+using VELTETOR.BOMES.Persistent;
+using VELTETOR.BOMES.Persistent.Dialogs;
+using XAF.Module.Win.Controllers.MonitoringDesigner;
+using XAF.Module.Win.MonitoringDesigner;
+using Xunit;
+using ListView = DevExpress.ExpressApp.ListView;
+
+namespace XAF.Win.Tests;
+
+/// <summary>
+/// The board designer of 036 (issue 17 job 1) in the Win application: a new board from the boards' list, nodes and
+/// connectors added in its designer and laid out; replicate board.
+/// </summary>
+public sealed partial class WinApplicationTests
+{
+    // the list view of a navigation item, as the user opens it from the navigation
+    private static Frame Navigate(XafApplication app, string viewId)
+    {
+        var navigation = app.MainWindow.GetController<ShowNavigationItemController>().ShowNavigationItemAction;
+        navigation.DoExecute(navigation.Items.SelectMany(i => i.Items).First(i => (i.Data as ViewShortcut)?.ViewId == viewId));
+        return app.ShowViewStrategy.Windows.Last();
+    }
+
+    // the user's answer to the dialog window the action opens: its object set up, then its accept action
+    private static System.Windows.Forms.Timer Accept<T>(XafApplication app, Action<T> fill) => CloseWhenShown<Form>(form =>
+    {
+        var window = app.ShowViewStrategy.Windows.Last(w => w.Template == form);
+        fill((T)window.View!.CurrentObject);
+        window.GetController<DialogController>().AcceptAction.DoExecute();
+    });
+
+    // logs admin on, then runs the steps in the main window one per tick of the user's time (the application idles
+    // between them, as it does between the user's clicks); what a step throws fails the test
+    private void RunStepsAsAdmin(params Action<XafApplication>[] steps)
+    {
+        var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
+        Exception? failure = null;
+        var next = -1;
+        ((DevExpress.ExpressApp.Win.WinApplication)launcher.Application).CustomHandleException += (sender, e) => failure ??= e.Exception;
+        var timer = new System.Windows.Forms.Timer { Interval = 300 };
+        timer.Tick += (sender, e) =>
+        {
+            var forms = Application.OpenForms.Cast<Form>().ToList();
+            if (forms.OfType<LogonPopupForm>().FirstOrDefault() is { } logon)
+            {
+                ControlsOf(logon).OfType<TextBox>().First().Text = "admin";
+                ControlsOf(logon).OfType<Button>().First(b => b.Text == "Log On").PerformClick();
+                return;
+            }
+            if (next < 0 && !forms.OfType<VELTETOR.Enterprise.Xaf.Win.Templates.Forms.MainRibbonForm>().Any())
+                return;
+            timer.Stop();
+            try { steps[++next](launcher.Application); }
+            catch (Exception exception) { failure = exception; }
+            if (failure == null && next + 1 < steps.Length)
+                timer.Start();
+            else
+                foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+        };
+        timer.Start();
+        Assert.Equal(0, launcher.Start([]));
+        timer.Dispose();
+        if (failure != null) throw new Xunit.Sdk.XunitException(failure.ToString());
+        Assert.Equal(steps.Length, next + 1);
+    }
+
+    private static IEnumerable<DevExpress.XtraDiagram.DiagramShape> Shapes(MonitoringDiagramControl diagram) => diagram.Items.OfType<DevExpress.XtraDiagram.DiagramShape>();
+
+    // the control point that shows the document point
+    private static System.Drawing.Point ToControl(MonitoringDiagramControl diagram, float x, float y)
+    {
+        var topLeft = diagram.Controller.LayersHost.Controller.VisibleArea.TopLeft;
+        return new System.Drawing.Point((int)((x - topLeft.X) * diagram.OptionsView.ZoomFactor), (int)((y - topLeft.Y) * diagram.OptionsView.ZoomFactor));
+    }
+
+    // the user's mouse on the diagram
+    private static void Mouse(Control control, string what, MouseButtons buttons, System.Drawing.Point point) =>
+        typeof(Control).GetMethod(what, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.Invoke(control, new object[] { new MouseEventArgs(buttons, 1, point.X, point.Y, 0) });
+
+    private string Scalar(string sql) => Convert.ToString(Execute(database, sql))!;
+
+    [Fact]
+    public void A_new_board_gets_nodes_and_connectors_in_its_designer_and_a_layout()
+    {
+        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        Frame designer = null!;
+        MonitoringDiagramControl diagram = null!;
+        var designed = new List<string>();
+        var positions = new List<(float X, float Y)>();
+        RunStepsAsAdmin(app =>
+        {
+            // the boards' New action asks for the board's name, saves the board and opens it in the designer
+            var boards = Navigate(app, "MonitoringBoard_ListView");
+            using (Accept<NewBoardComponent>(app, dialog => dialog.Name = "Designed"))
+                boards.GetController<MonitoringBoardViewController>().NewMonitoringBoardAction.DoExecute();
+            designer = app.ShowViewStrategy.Windows.Last();
+            var editor = (DiagramListPropertyEditor)((ListView)designer.View!).Editor!;
+            designed.Add($"{designer.View.Id} {editor.MonitoringBoard}");
+            diagram = editor.DiagramControl;
+        }, app =>
+        {
+            // a reader from the New action's types, placed on the board (and selected)
+            designer.GetController<NewObjectViewController>().NewObjectAction.DoExecute(new ChoiceActionItem("SqlReader", typeof(SqlReader)));
+        }, app =>
+        {
+            // a storage attached to the selected reader as its output from the designer's action
+            var attach = designer.GetController<DiagramMonitoringBoardViewController>().AttachProcessingNodeOutputAction;
+            attach.DoExecute(attach.Items.First(i => Equals(i.Data, typeof(SignalStorage))));
+        }, app =>
+        {
+            designer.GetController<NewObjectViewController>().NewObjectAction.DoExecute(new ChoiceActionItem("SignalStorage", typeof(SignalStorage)));
+        }, app =>
+        {
+            // the second storage dragged aside, then a connector drawn from the reader's push handle onto it
+            var reader = Shapes(diagram).Single(i => i.Content.StartsWith("sql-"));
+            var storage = Shapes(diagram).Single(i => i.Content.StartsWith("sst-") && !i.IncomingConnectors.Any());
+            storage.Position = new DevExpress.Utils.PointFloat(reader.X + 400, reader.Y + 300);
+            var from = ToControl(diagram, reader.X + reader.Width - 10, reader.Y + reader.Height / 2);
+            var to = ToControl(diagram, storage.X + storage.Width / 2, storage.Y + storage.Height / 2);
+            Mouse(diagram, "OnMouseMove", MouseButtons.None, from);
+            Mouse(diagram, "OnMouseDown", MouseButtons.Left, from);
+            Mouse(diagram, "OnMouseMove", MouseButtons.Left, to);
+            Mouse(diagram, "OnMouseUp", MouseButtons.Left, to);
+            designed.AddRange(diagram.Items.OfType<DevExpress.XtraDiagram.DiagramConnector>()
+                .Select(c => $"{((DevExpress.XtraDiagram.DiagramShape)c.BeginItem).Content} -> {((DevExpress.XtraDiagram.DiagramShape)c.EndItem).Content}"));
+        }, app =>
+        {
+            // the layout action places the reader's outputs as a tree beside it
+            var layout = designer.GetController<DiagramViewController>().LayoutBoardAction;
+            layout.DoExecute(layout.Items.First(i => Equals(i.Data, DiagramLayout.TreeLeftToRight)));
+            positions.AddRange(Shapes(diagram).Select(i => (i.X, i.Y)));
+        });
+
+        Assert.Equal("ProcessingNode_ListView_Diagram_Board Designed-v0", designed[0]);
+        Assert.Equal(2, designed.Count(c => c.StartsWith("sql-") && c.Contains(" -> ") && c.Contains("sst-")));
+        Assert.Equal(3, positions.Distinct().Count());
+        Assert.True(positions.Skip(1).All(p => p.X > positions[0].X));
+        // the board, and the nodes the New action saves at once
+        Assert.Equal("6,19", Scalar("select string_agg(n.\"ProcessingNodeType\"::text, ',' order by n.\"Id\") from \"ProcessingNode\" n join \"MonitoringBoard\" b on b.\"Id\" = n.\"MonitoringBoard\" where b.\"Name\" = 'Designed'"));
+    }
+
+    [Fact]
+    public void Replicate_board_copies_the_selected_board_with_its_nodes_under_the_new_name()
+    {
+        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RunStepsAsAdmin(app =>
+        {
+            // the Sine board selected in the boards' list, its popup answered with the copy's name
+            var boards = Navigate(app, "MonitoringBoard_ListView");
+            boards.View!.CurrentObject = boards.View.ObjectSpace.GetObjects<MonitoringBoard>().Single(b => b.Name == "Sine");
+            var replicate = boards.GetController<MonitoringBoardViewController>().ReplicateMonitoringBoardAction;
+            var popup = replicate.ShowPopupWindow();
+            ((CopyMonitoringBoardDialog)popup.View!.CurrentObject).NewBoardName = "Sine copy";
+            replicate.DoExecute(popup);
+        });
+        const string nodes = "select count(*) from \"ProcessingNode\" n join \"MonitoringBoard\" b on b.\"Id\" = n.\"MonitoringBoard\" where n.\"GCRecord\" is null and b.\"Name\" = ";
+        Assert.Equal(Scalar(nodes + "'Sine'"), Scalar(nodes + "'Sine copy'"));
+        Assert.NotEqual("0", Scalar(nodes + "'Sine copy'"));
+    }
+}
