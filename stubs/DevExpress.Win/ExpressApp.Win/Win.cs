@@ -325,6 +325,15 @@ namespace DevExpress.ExpressApp.Win
             var active = (Application.MainWindow as WinWindow)?.Form?.ActiveMdiChild ?? Form.ActiveForm;
             return Windows.OfType<WinWindow>().FirstOrDefault(w => w.Form == active);
         }
+
+        /// <summary>A view shown in a window (not modal) is a document of the main form's document manager.</summary>
+        public override void ShowView(ShowViewParameters parameters, ShowViewSource showViewSource)
+        {
+            base.ShowView(parameters, showViewSource);
+            if (parameters?.TargetWindow != TargetWindow.NewModalWindow && Windows.LastOrDefault() is { Form: { } form } window && window.View == parameters?.CreatedView
+                && ((Application.MainWindow as WinWindow)?.Form as DevExpress.XtraBars.Docking2010.IDocumentsHostWindow)?.DocumentManager?.View is DevExpress.XtraBars.Docking2010.Views.Tabbed.TabbedView tabs)
+                tabs.AddDocument(form);
+        }
     }
 
     public static class ShortcutHelper

@@ -484,6 +484,9 @@ namespace DevExpress.ExpressApp
 
         public BoolList AllowUnlink { get; } = new BoolList();
 
+        /// <summary>Reads the list's objects again from its object space.</summary>
+        public override void RefreshDataSource() => CollectionSource?.Reload();
+
         public override void Dispose()
         {
             base.Dispose();
@@ -825,24 +828,55 @@ namespace DevExpress.ExpressApp.Editors
     }
 
     /// <summary>Shows a collection member as a nested list view.</summary>
-    public class ListPropertyEditor : PropertyEditor
+    public class ListPropertyEditor : PropertyEditor, IComplexViewItem
     {
+        private XafApplication application;
+
         public ListPropertyEditor(IMemberInfo memberInfo)
             : base(memberInfo)
         {
         }
 
+        public ListPropertyEditor(Type objectType, Model.IModelMemberViewItem model)
+            : base(objectType, model)
+        {
+        }
+
+        public void Setup(IObjectSpace objectSpace, XafApplication application) => this.application = application;
+
         public ListView ListView { get; private set; }
+
+        /// <summary>The frame of the nested list view, with the application's controllers (made with the control).</summary>
+        public NestedFrame Frame { get; private set; }
+
+        /// <summary>The nested list view's control, in its nested frame.</summary>
+        protected override object CreateControlCore()
+        {
+            Frame = application?.CreateNestedFrame(this, TemplateContext.NestedFrame);
+            RecreateView();
+            ListView?.CreateControls();
+            return ListView?.Control;
+        }
 
         /// <summary>Builds the nested list view again over the member's collection of the view's current object.</summary>
         public void RecreateView()
         {
             var oldView = ListView;
             var objectSpace = View?.ObjectSpace;
-            ListView = objectSpace == null
+            var source = objectSpace == null ? null : new PropertyCollectionSource(objectSpace, View.ObjectTypeInfo?.Type, View.CurrentObject, MemberInfo, CollectionSourceMode.Normal);
+            // the nested list view of the item's model, else the element type's default one (none without one in the model)
+            var listViewId = Model?.View?.Id ?? application?.FindListViewId(MemberInfo.ListElementType);
+            var model = listViewId == null ? null : application?.FindModelView(listViewId) as Model.IModelListView;
+            ListView = source == null
                 ? null
-                : new ListView(null, new PropertyCollectionSource(objectSpace, View.ObjectTypeInfo?.Type, View.CurrentObject, MemberInfo, CollectionSourceMode.Normal), false);
-            oldView?.Dispose();
+                : application == null ? new ListView(null, source, false)
+                : model == null ? null
+                : application.CreateListView(model, source, false);
+            if (Frame != null) Frame.SetView(ListView);
+            else oldView?.Dispose();
+            if (Control == null) return;
+            ListView?.CreateControls();
+            Control = ListView?.Control;
             OnControlCreated();
         }
 
