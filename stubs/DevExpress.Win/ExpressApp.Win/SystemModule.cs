@@ -27,7 +27,11 @@ namespace DevExpress.ExpressApp.Win.SystemModule
     public sealed class SystemWindowsFormsModule : ModuleBase
     {
         /// <summary>Gives the model's options their WinForms settings.</summary>
-        public override void ExtendModelInterfaces(ModelInterfaceExtenders extenders) => extenders.Add<IModelOptions, IModelOptionsWin>();
+        public override void ExtendModelInterfaces(ModelInterfaceExtenders extenders)
+        {
+            extenders.Add<IModelOptions, IModelOptionsWin>();
+            extenders.Add<IModelOptions, IModelOptionsSkin>();
+        }
     }
 
     /// <summary>The property editor types and whether the model's mask settings apply to them.</summary>
@@ -121,8 +125,48 @@ namespace DevExpress.ExpressApp.Win.SystemModule
         public View View { get; }
         public object ModifiedObject { get; }
     }
-    public class ChooseSkinController : WindowController { }
-    public class ConfigureSkinController : WindowController { }
+    /// <summary>The skin the user chose, kept in the model's options (with the user's model differences).</summary>
+    public interface IModelOptionsSkin : IModelOptions
+    {
+        string Skin { get; set; }
+    }
+
+    /// <summary>Chooses the application's skin in the main window: the chosen skin is stored in the model's options
+    /// and applied to the default look and feel; the stored one is applied when the main window opens.</summary>
+    public class ChooseSkinController : WindowController
+    {
+        public ChooseSkinController() : this("ChooseSkin") { }
+
+        protected ChooseSkinController(string id)
+        {
+            TargetWindowType = WindowType.Main;
+            SkinAction = new SingleChoiceAction(this, id, id);
+            foreach (var skin in DevExpress.LookAndFeel.UserLookAndFeel.SkinNames) SkinAction.Items.Add(new ChoiceActionItem(skin, skin, skin));
+            SkinAction.Execute += (sender, e) => ApplySkin(((IModelOptionsSkin)Application.Model.Options).Skin = (string)e.SelectedChoiceActionItem.Data);
+        }
+
+        protected SingleChoiceAction SkinAction { get; }
+        public SingleChoiceAction ChooseSkinAction => SkinAction;
+
+        protected override void OnActivated()
+        {
+            base.OnActivated();
+            ApplySkin((Application.Model.Options as IModelOptionsSkin)?.Skin ?? DevExpress.LookAndFeel.UserLookAndFeel.Default.ActiveSkinName);
+        }
+
+        void ApplySkin(string skin)
+        {
+            DevExpress.LookAndFeel.UserLookAndFeel.Default.SetSkinStyle(skin);
+            SkinAction.SelectedItem = SkinAction.Items.FirstOrDefault(i => (string)i.Data == skin);
+        }
+    }
+
+    /// <summary>The skin drop-down of the ribbon (its palette gallery beside it): chooses the skin as ChooseSkinController does.</summary>
+    public class ConfigureSkinController : ChooseSkinController
+    {
+        public ConfigureSkinController() : base("ConfigureSkin") { }
+        public SingleChoiceAction ConfigureSkinAction => SkinAction;
+    }
     public class ToolbarVisibilityController : ViewController { }
 
     public class EditModelController : WindowController

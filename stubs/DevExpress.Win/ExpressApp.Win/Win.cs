@@ -55,12 +55,23 @@ namespace DevExpress.ExpressApp.Win
             System.Runtime.ProfileOptimization.StartProfile(profileName);
         }
 
-        /// <summary>Raises LoggingOff; a handler that cancels (where cancelling is allowed) keeps the user logged on.</summary>
+        bool startAgain;
+
+        /// <summary>Raises LoggingOff; a handler that cancels (where cancelling is allowed) keeps the user logged on.
+        /// Else the main window closes (its closing can be cancelled too), the user is logged off, and when its message
+        /// loop has ended Start runs again: the logon (without the window where no parameters are asked), a new main window.</summary>
         public override void LogOff()
         {
             var args = new LoggingOffEventArgs(Security?.Authentication?.LogonParameters, true);
             LoggingOff?.Invoke(this, args);
             if (args.Cancel) return;
+            if (MainWindow is WinWindow main && main.Form != null)
+            {
+                foreach (var window in ShowViewStrategy.Windows.OfType<WinWindow>().Where(w => w != main).ToList()) window.Close();
+                if (!main.Close()) return;
+                MainWindow = null;
+                startAgain = true;
+            }
             base.LogOff();
         }
 
@@ -99,6 +110,7 @@ namespace DevExpress.ExpressApp.Win
 
             StopSplash();
             if (MainWindow is WinWindow window && window.Form != null) Application.Run(window.Form);
+            if (startAgain) { startAgain = false; Start(); }
         }
 
         /// <summary>Logs the user on through the security: at once where the authentication asks for no logon
