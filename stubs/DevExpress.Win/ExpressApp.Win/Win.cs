@@ -100,6 +100,8 @@ namespace DevExpress.ExpressApp.Win
                 var template = FrameTemplateFactory?.CreateTemplate(TemplateContext.ApplicationWindow);
                 main.Template = template;
                 main.Form = template as Form;
+                // The MDI strategy's main form hosts the views as tabbed documents.
+                if (ShowViewStrategy is MdiShowViewStrategy && template is IXafDocumentsHostWindow host) host.UIType = UIType.TabbedMDI;
                 (template as IWindowTemplate)?.SetCaption(ApplicationName);
                 // The window's controllers are activated for the template; the navigation containers show the navigation.
                 main.SetView(null);
@@ -251,10 +253,9 @@ namespace DevExpress.ExpressApp.Win
 
         void OnFormClosing(object sender, FormClosingEventArgs e)
         {
-            var args = new CancelEventArgs();
-            Closing?.Invoke(this, args);
-            e.Cancel = args.Cancel;
-            IsClosing = !args.Cancel;
+            // The handlers get the form's closing arguments (they read its CloseReason).
+            Closing?.Invoke(this, e);
+            IsClosing = !e.Cancel;
         }
 
         /// <summary>The form is gone: the window raises Closed and disposes its controllers and view.</summary>
@@ -307,8 +308,14 @@ namespace DevExpress.ExpressApp.Win
             if (!(template is Form form)) return;
             window.Form = form;
             (template as IWindowTemplate)?.SetCaption(view.Caption);
-            if (parameters.TargetWindow == TargetWindow.NewModalWindow) form.ShowDialog((Application.MainWindow as WinWindow)?.Form);
-            else form.Show();
+            var mainForm = (Application.MainWindow as WinWindow)?.Form;
+            if (parameters.TargetWindow == TargetWindow.NewModalWindow) form.ShowDialog(mainForm);
+            else
+            {
+                // The MDI strategy shows the view as a document (MDI child) of the main form when it hosts documents.
+                if (this is MdiShowViewStrategy && mainForm != null && mainForm.IsMdiContainer && form != mainForm) form.MdiParent = mainForm;
+                form.Show();
+            }
         }
 
         /// <summary>The shown windows that are not closed.</summary>
@@ -326,7 +333,7 @@ namespace DevExpress.ExpressApp.Win
         public ShowInMultipleWindowsStrategy(XafApplication application) : base(application) { }
     }
 
-    /// <summary>Shows views as documents of the main form (the stand-in: in windows of their own); the active one is the inspector.</summary>
+    /// <summary>Shows views as documents (MDI children) of the main form, modal ones in forms of their own; the active one is the inspector.</summary>
     public class MdiShowViewStrategy : WinShowViewStrategyBase
     {
         public MdiShowViewStrategy(XafApplication application) : base(application) { }

@@ -44,7 +44,9 @@ namespace DevExpress.XtraBars.Docking2010
             set { if (view == value) return; view = value; if (value != null) value.Manager = this; ViewChanged?.Invoke(this, new ViewEventArgs(value)); }
         }
         public ViewCollection ViewCollection { get; } = new ViewCollection();
-        public Form MdiParent { get; set; }
+        Form mdiParent;
+        /// <summary>The form that hosts the documents: it becomes an MDI container.</summary>
+        public Form MdiParent { get => mdiParent; set { mdiParent = value; if (value != null) value.IsMdiContainer = true; } }
         public event ViewEventHandler ViewChanged;
         public void BeginInit() { }
         public void EndInit() { }

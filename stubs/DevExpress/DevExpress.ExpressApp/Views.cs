@@ -516,6 +516,8 @@ namespace DevExpress.ExpressApp
             ObjectSpace = objectSpace;
             Mode = mode;
             Criteria.Changed += (sender, e) => ResetCollection();
+            // the objects the object space read anew are shown anew
+            if (objectSpace != null) objectSpace.Reloaded += (sender, e) => Reload();
         }
 
         /// <summary>Raised before the criteria are applied to the collection.</summary>
