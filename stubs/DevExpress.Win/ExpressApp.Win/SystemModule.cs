@@ -274,22 +274,61 @@ namespace DevExpress.ExpressApp.Dashboards.Win
     public sealed class DashboardsWindowsFormsModule : ModuleBase
     {
         public DevExpress.XtraBars.Ribbon.RibbonControlStyle? DesignerFormStyle { get; set; }
+
+        protected override void RegisterEditorDescriptors(DevExpress.ExpressApp.Editors.EditorDescriptorsFactory editorDescriptorsFactory)
+        {
+            base.RegisterEditorDescriptors(editorDescriptorsFactory);
+            editorDescriptorsFactory.RegisterViewItem(typeof(IModelDashboardViewItem), typeof(WinDashboardViewerViewItem));
+        }
     }
 
-    /// <summary>The view item showing a dashboard in a DashboardViewer.</summary>
+    /// <summary>The view item showing the dashboard stored in the view's object in a DashboardViewer; the objects of its
+    /// object data sources come from the dashboards module's fill service.</summary>
     public class WinDashboardViewerViewItem : DevExpress.ExpressApp.Editors.ViewItem
     {
-        public WinDashboardViewerViewItem(string id) : base(id) { }
-        public DevExpress.DashboardWin.DashboardViewer Viewer { get; } = new DevExpress.DashboardWin.DashboardViewer();
+        public WinDashboardViewerViewItem(DevExpress.ExpressApp.Model.IModelViewItem model, Type objectType) : base(objectType, model?.Id)
+        {
+            Viewer.DataLoading += Viewer_DataLoading;
+        }
+
+        public DevExpress.DashboardWin.DashboardViewer Viewer { get; } = new DevExpress.DashboardWin.DashboardViewer { Height = 400 };
         protected override object CreateControlCore() => Viewer;
 
         /// <summary>Raised once the viewer is the item's control.</summary>
         public event EventHandler ControlCreated;
 
+        /// <summary>Tells that the viewer exists, then loads the dashboard into it.</summary>
         protected override void OnControlCreated()
         {
             base.OnControlCreated();
             ControlCreated?.Invoke(this, EventArgs.Empty);
+            LoadDashboard();
+        }
+
+        protected override void OnCurrentObjectChanged()
+        {
+            base.OnCurrentObjectChanged();
+            if (Control != null)
+                LoadDashboard();
+        }
+
+        private void LoadDashboard()
+        {
+            var content = (CurrentObject as DevExpress.Persistent.Base.IDashboardData)?.Content;
+            DevExpress.DashboardCommon.Dashboard dashboard = null;
+            if (!string.IsNullOrEmpty(content))
+            {
+                dashboard = new DevExpress.DashboardCommon.Dashboard();
+                dashboard.LoadFromXDocument(System.Xml.Linq.XDocument.Parse(content));
+            }
+            Viewer.Dashboard = dashboard;
+        }
+
+        private void Viewer_DataLoading(object sender, DevExpress.DashboardCommon.DataLoadingEventArgs e)
+        {
+            var source = Viewer.Dashboard?.DataSources.OfType<DevExpress.DataAccess.ObjectBinding.ObjectDataSource>().FirstOrDefault(d => d.Name == e.DataSourceName);
+            if (source?.DataSource is Type type)
+                e.Data = DashboardsModule.DataProvider.GetService((DevExpress.Persistent.Base.IDashboardData)CurrentObject, false).GetData(type, new ObjectDataSourceFillParameters { DataMember = source.DataMember });
         }
     }
 

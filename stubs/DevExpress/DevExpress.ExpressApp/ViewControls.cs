@@ -128,6 +128,14 @@ namespace DevExpress.ExpressApp
                 AddItem(item);
             }
 
+            // the other items: of the view item type registered for their model's interface
+            foreach (var model in Model?.Items?.Where(i => !(i is Model.IModelPropertyEditor)) ?? Enumerable.Empty<Model.IModelViewItem>())
+            {
+                var type = application?.EditorDescriptorsFactory?.ViewItems.FirstOrDefault(r => r.Key.IsInstanceOfType(model)).Value;
+                if (type != null)
+                    AddItem((Editors.ViewItem)Activator.CreateInstance(type, model, ObjectTypeInfo?.Type));
+            }
+
             return this;
         }
 

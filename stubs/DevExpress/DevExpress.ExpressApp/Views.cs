@@ -731,6 +731,14 @@ namespace DevExpress.ExpressApp
             MemberInfo = memberInfo;
         }
 
+        /// <summary>In server mode the objects are read from the data store by the criteria (and the association's
+        /// reference to the master), not from the member.</summary>
+        public PropertyCollectionSource(IObjectSpace objectSpace, Type masterObjectType, object masterObject, IMemberInfo memberInfo, bool isServerMode, CollectionSourceMode mode)
+            : this(objectSpace, masterObjectType, masterObject, memberInfo, mode)
+        {
+            IsServerMode = isServerMode;
+        }
+
         public Type MasterObjectType { get; }
 
         private object masterObject;
@@ -755,6 +763,12 @@ namespace DevExpress.ExpressApp
 
         protected override object CreateCollection()
         {
+            if (IsServerMode)
+            {
+                var owner = MemberInfo.IsAssociation && MemberInfo.AssociatedMemberInfo != null ? new BinaryOperator(MemberInfo.AssociatedMemberInfo.Name, MasterObject) : null;
+                return MasterObject == null ? null : ObjectSpace.GetObjects(MemberInfo.ListElementType, CriteriaOperator.And(owner, criteria));
+            }
+
             var items = MasterObject == null ? null : MemberInfo.GetValue(MasterObject) as IEnumerable;
             var evaluator = items == null || ReferenceEquals(criteria, null) ? null : ObjectSpace.GetExpressionEvaluator(MemberInfo.ListElementType, criteria);
             if (Mode == CollectionSourceMode.Proxy && items != null)
@@ -865,10 +879,10 @@ namespace DevExpress.ExpressApp.Editors
         {
             var oldView = ListView;
             var objectSpace = View?.ObjectSpace;
-            var source = objectSpace == null ? null : new PropertyCollectionSource(objectSpace, View.ObjectTypeInfo?.Type, View.CurrentObject, MemberInfo, CollectionSourceMode.Normal);
             // the nested list view of the item's model, else the element type's default one (none without one in the model)
             var listViewId = Model?.View?.Id ?? application?.FindListViewId(MemberInfo.ListElementType);
             var model = listViewId == null ? null : application?.FindModelView(listViewId) as Model.IModelListView;
+            var source = objectSpace == null ? null : new PropertyCollectionSource(objectSpace, View.ObjectTypeInfo?.Type, View.CurrentObject, MemberInfo, model?.DataAccessMode == CollectionSourceDataAccessMode.Server, CollectionSourceMode.Normal);
             ListView = source == null
                 ? null
                 : application == null ? new ListView(null, source, false)

@@ -303,7 +303,6 @@ namespace DevExpress.ExpressApp.Model
                 }
             }
 
-            updaters.Update<NodeGenerators.ModelBOModelClassNodesGenerator>((ModelNode)application.BOModel);
             foreach (var modelClass in application.BOModel)
             {
                 updaters.Update<NodeGenerators.ModelBOModelMemberNodesGenerator>((ModelNode)modelClass.OwnMembers);
@@ -363,6 +362,8 @@ namespace DevExpress.ExpressApp.Model
                 updaters.Update<NodeGenerators.ModelDetailViewItemsNodesGenerator>((ModelNode)detailView.Items);
             }
 
+            // the classes' updaters after the views are made: they may point a class at other views (XAF makes the views when first read)
+            updaters.Update<NodeGenerators.ModelBOModelClassNodesGenerator>((ModelNode)application.BOModel);
             updaters.Update<NodeGenerators.ModelViewsNodesGenerator>((ModelNode)application.Views);
             ((ModelNode)application).MarkGenerated();
             return application;

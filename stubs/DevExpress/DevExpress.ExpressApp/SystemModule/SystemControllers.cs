@@ -318,7 +318,10 @@ namespace DevExpress.ExpressApp.SystemModule
             ProcessCurrentObjectAction.ExecuteCompleted += (sender, e) =>
             {
                 if (e.ShowViewParameters.CreatedView != null && Application?.ShowViewStrategy != null)
+                {
                     Application.ShowViewStrategy.ShowView(e.ShowViewParameters, new ShowViewSource(Frame, ProcessCurrentObjectAction));
+                    e.ShowViewParameters.CreatedView = null;
+                }
             };
         }
 
