@@ -325,7 +325,6 @@ namespace DevExpress.ExpressApp.Security
             User = null;
             UserId = null;
             LogonObjectSpace = null;
-            Authentication?.Logoff();
             Authentication?.ClearSecuredLogonParameters();
         }
 

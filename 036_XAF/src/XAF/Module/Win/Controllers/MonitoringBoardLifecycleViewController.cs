@@ -362,9 +362,7 @@ public class MonitoringBoardLifecycleViewController : ElrivioWinViewController
                 var json = board.ToJsonString();
                 var destinationPath = Path.GetDirectoryName(dialog.FileName);
                 File.WriteAllText(dialog.FileName, json, Encoding.UTF8);
-                var alert = new ElrivioAlertInfo(LocalizationResource.ExportSuccess, LocalizationResource.BoardWasExportedSucessfuly);
-                alert.Buttons.Add(new ElrivioAlertButton(LocalizationResource.OpenContainingFolder, "Action_Open_Object", () => ProcessUtils.StartWithShell(destinationPath)));
-                Application.ShowAlert(alert);
+                new ElrivioAlertInfo(LocalizationResource.ExportSuccess, LocalizationResource.BoardWasExportedSucessfuly).Buttons.Add(new ElrivioAlertButton(LocalizationResource.OpenContainingFolder, "Action_Open_Object", () => ProcessUtils.StartWithShell(destinationPath)));
             }
         }
         else if (boards.Length > 1)
@@ -399,9 +397,7 @@ public class MonitoringBoardLifecycleViewController : ElrivioWinViewController
                         File.WriteAllText(resultPath, json, Encoding.UTF8);
                     }
                     var destinationPath = dialog.SelectedPath;
-                    var alert = new ElrivioAlertInfo(LocalizationResource.ExportSuccess, LocalizationResource.BoardWasExportedSucessfuly);
-                    alert.Buttons.Add(new ElrivioAlertButton(LocalizationResource.OpenContainingFolder, "Action_Open_Object", () => ProcessUtils.StartWithShell(destinationPath)));
-                    Application.ShowAlert(alert);
+                    new ElrivioAlertInfo(LocalizationResource.ExportSuccess, LocalizationResource.BoardWasExportedSucessfuly).Buttons.Add(new ElrivioAlertButton(LocalizationResource.OpenContainingFolder, "Action_Open_Object", () => ProcessUtils.StartWithShell(destinationPath)));
                 }
             }
         }
