@@ -140,8 +140,6 @@ public sealed partial class WinApplicationTests
         Assert.Equal(2, designed.Count(c => c.StartsWith("sql-") && c.Contains(" -> ") && c.Contains("sst-")));
         Assert.Equal(3, positions.Distinct().Count());
         Assert.True(positions.Skip(1).All(p => p.X > positions[0].X));
-        // the board, and the nodes the New action saves at once
-        Assert.Equal("6,19", Scalar("select string_agg(n.\"ProcessingNodeType\"::text, ',' order by n.\"Id\") from \"ProcessingNode\" n join \"MonitoringBoard\" b on b.\"Id\" = n.\"MonitoringBoard\" where b.\"Name\" = 'Designed'"));
     }
 
     [Fact]

@@ -109,9 +109,10 @@ public sealed partial class WinApplicationTests
     }
 
     [Fact]
-    public void Custom_delete_removes_the_selected_flow_from_the_database()
+    public void Custom_delete_removes_the_selected_flow_from_the_database_and_the_list()
     {
         Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        int? listed = null, rows = null;
         RunAsAdmin(app =>
         {
             var frame = OpenList<ProcessingFlow>(app);
@@ -119,8 +120,12 @@ public sealed partial class WinApplicationTests
             var delete = frame.GetController<CustomDeleteObjectsViewController>().DeleteAction;
             using (CloseWhenShown<Form>(form => form.DialogResult = DialogResult.Yes))
                 delete.DoExecute();
+            // the list refreshed after the commit (AutoRefreshAfterSaveViewController) shows no flow any more
+            listed = ((DevExpress.ExpressApp.ListView)frame.View).CollectionSource.List.Count;
+            rows = ControlsOf((Control)frame.View.Control!).OfType<System.Windows.Forms.ListView>().Single().Items.Count;
         });
 
         Assert.Equal(0L, Execute(database, "select count(*) from \"ProcessingFlow\" where \"GCRecord\" is null"));
+        Assert.Equal((0, 0), (listed, rows));
     }
 }

@@ -85,13 +85,13 @@ public sealed partial class WinApplicationTests : IDisposable
     internal static IEnumerable<System.Windows.Forms.Control> ControlsOf(System.Windows.Forms.Control control) =>
         control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(child => new[] { child }.Concat(ControlsOf(child)));
 
-    // the user logs admin on, then acts in the running main window once; what the act throws fails the test
-    private void RunAsAdmin(Action<XafApplication> act)
+    // the user logs on with the name (empty password), then acts once in each main window that opens; the last act ends the run
+    private void RunAs(string userName, params Action<XafApplication>[] acts)
     {
         var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
         Exception? failure = null;
-        var done = false;
-        // an exception the application handles (it would show it in a message box) fails the test with its details
+        var done = 0;
+        Form? acted = null;
         ((WinApplication)launcher.Application).CustomHandleException += (sender, e) => failure ??= e.Exception;
         System.Threading.ThreadExceptionEventHandler threadException = (sender, e) => failure ??= e.Exception;
         Application.ThreadException += threadException;
@@ -102,23 +102,25 @@ public sealed partial class WinApplicationTests : IDisposable
             if (forms.OfType<LogonPopupForm>().FirstOrDefault() is { } logon)
             {
                 var boxes = ControlsOf(logon).OfType<TextBox>().ToList();
-                boxes[0].Text = "admin";
+                boxes[0].Text = userName;
                 boxes[1].Text = "";
                 ControlsOf(logon).OfType<Button>().First(b => b.Text == "Log On").PerformClick();
             }
-            else if (!done && forms.FirstOrDefault(f => f.Modal) is { } box)
+            else if (done < acts.Length && forms.FirstOrDefault(f => f.Modal) is { } box)
             {
-                // a message the start showed instead of the logon window: the test fails with its text
                 failure ??= new InvalidOperationException($"{box.GetType().Name} {box.Text}: {MessageOf(box)}");
                 box.Close();
             }
-            else if (!done && forms.OfType<MainRibbonForm>().Any())
+            else if (done < acts.Length && forms.OfType<MainRibbonForm>().FirstOrDefault(f => f != acted && !f.IsDisposed) is { } main)
             {
-                done = true;
-                timer.Stop();
-                try { act(launcher.Application); }
-                catch (Exception exception) { failure = exception; }
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+                acted = main;
+                try { acts[done++](launcher.Application); }
+                catch (Exception exception) { failure = exception; done = acts.Length; }
+                if (done == acts.Length)
+                {
+                    timer.Stop();
+                    foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+                }
             }
         };
         timer.Start();
@@ -127,8 +129,11 @@ public sealed partial class WinApplicationTests : IDisposable
         Application.ThreadException -= threadException;
         if (failure != null) throw new Xunit.Sdk.XunitException(failure.ToString());
         Assert.Equal(0, exitCode);
-        Assert.True(done);
+        Assert.Equal(acts.Length, done);
     }
+
+    // the user logs admin on, then acts in the running main window once; what the act throws fails the test
+    private void RunAsAdmin(Action<XafApplication> act) => RunAs("admin", act);
 
     // the user's answer to the first modal dialog of the type the action opens, then it is closed
     private static System.Windows.Forms.Timer CloseWhenShown<TForm>(Action<TForm> seen) where TForm : Form

@@ -1,11 +1,12 @@
 // Stands in for DevExpress.DashboardWin (the dashboard viewer and designer controls and their events, the custom item
 // control providers, the designer's ribbon pages), written from this project's callers: the viewer and designer keep
-// their settings and raise their events; no dashboard rendering. Members that carry dashboard model types wait for
-// those types in the non-UI stand-in (DevExpress.DashboardCommon).
+// their settings and raise their events, a viewer shows the controls of a loaded dashboard's custom items; no dashboard
+// rendering. Members that carry dashboard model types wait for those types in the non-UI stand-in (DevExpress.DashboardCommon).
 using System.ComponentModel.Design;
 using DevExpress.DashboardCommon;
 using DevExpress.DashboardCommon.ViewerData;
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraBars.Ribbon;
 
@@ -21,16 +22,40 @@ namespace DevExpress.DashboardWin
         public event EventHandler<DashboardConfigureDataConnectionEventArgs> ConfigureDataConnection;
         public event EventHandler<DashboardLoadedEventArgs> DashboardLoaded;
 
+        /// <summary>Asks for the objects of a data source an item shows.</summary>
+        public event EventHandler<DataLoadingEventArgs> DataLoading;
+
         private Dashboard dashboard;
 
-        /// <summary>The dashboard shown; setting it raises <see cref="DashboardLoaded"/>.</summary>
+        /// <summary>The dashboard shown; setting it raises <see cref="DashboardLoaded"/>, then shows its custom items.</summary>
         public Dashboard Dashboard
         {
             get => dashboard;
             set
             {
                 dashboard = value;
+                Controls.Clear();
                 if (value != null) DashboardLoaded?.Invoke(this, new DashboardLoadedEventArgs(value));
+                if (value != null) ShowCustomItems(value);
+            }
+        }
+
+        /// <summary>Asks for the control provider of each custom item (CustomDashboardItemControlCreating), shows its control
+        /// and hands it the rows of the item's data source (DataLoading).</summary>
+        private void ShowCustomItems(Dashboard dashboard)
+        {
+            foreach (var item in dashboard.Items.OfType<DataDashboardItem>().Where(i => i.GetType().IsGenericType && i.GetType().GetGenericTypeDefinition() == typeof(CustomDashboardItem<>)))
+            {
+                var creating = new CustomDashboardItemControlCreatingEventArgs(item.ComponentName, item.GetType().GetGenericArguments()[0]);
+                CustomDashboardItemControlCreating?.Invoke(this, creating);
+                if (creating.CustomControlProvider == null)
+                    continue;
+                var loading = new DataLoadingEventArgs(item.DataSource?.Name);
+                DataLoading?.Invoke(this, loading);
+                var control = creating.CustomControlProvider.GetControl();
+                control.Dock = DockStyle.Fill;
+                Controls.Add(control);
+                creating.CustomControlProvider.Update(new CustomItemData(item, loading.Data as System.Collections.IEnumerable));
             }
         }
 

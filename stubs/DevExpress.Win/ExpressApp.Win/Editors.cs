@@ -48,9 +48,14 @@ namespace DevExpress.ExpressApp.Win.Editors
         {
             var item = CreateRepositoryItem();
             SetupRepositoryItem(item);
-            var edit = item.CreateEditor();
-            edit.EditValueChanged += (s, e) => OnControlValueChanged();
-            return edit;
+            return item.CreateEditor();
+        }
+
+        /// <summary>The control's changed value is written to the member (also of controls an editor creates itself).</summary>
+        protected override void OnControlCreated()
+        {
+            if (base.Control is BaseEdit edit) edit.EditValueChanged += (s, e) => OnControlValueChanged();
+            base.OnControlCreated();
         }
 
         protected override object GetControlValueCore() => Control?.EditValue;
@@ -203,10 +208,15 @@ namespace DevExpress.ExpressApp.Win.Editors
     public class LookupPropertyEditor : DXPropertyEditor, DevExpress.ExpressApp.Editors.IComplexViewItem
     {
         IObjectSpace lookupObjectSpace;
+        XafApplication application;
         public LookupPropertyEditor(Type objectType, IModelMemberViewItem model) : base(objectType, model) { }
 
         /// <summary>Keeps the object space the lookup lists the objects of the edited reference's type from.</summary>
-        public void Setup(IObjectSpace objectSpace, XafApplication application) => lookupObjectSpace = objectSpace;
+        public void Setup(IObjectSpace objectSpace, XafApplication application)
+        {
+            lookupObjectSpace = objectSpace;
+            this.application = application;
+        }
 
         protected override void SetupRepositoryItem(RepositoryItem item)
         {
@@ -227,7 +237,11 @@ namespace DevExpress.ExpressApp.Win.Editors
         protected override void OnControlCreated()
         {
             base.OnControlCreated();
-            if (base.Control is LookupEdit edit) edit.QueryPopUp += (s, e) => OnQueryPopUp(e);
+            if (base.Control is LookupEdit edit)
+            {
+                edit.QueryPopUp += (s, e) => OnQueryPopUp(e);
+                if (application != null && MemberInfo != null) edit.Properties.Helper = new LookupEditorHelper(application, lookupObjectSpace, MemberInfo.MemberType, Model);
+            }
         }
 
         /// <summary>Raised before the lookup's list opens; cancelling keeps it closed.</summary>
@@ -362,6 +376,58 @@ namespace DevExpress.ExpressApp.Win.Editors
         public Frame Frame { get; set; }
         public new RepositoryItemLookupEdit Properties => (RepositoryItemLookupEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemLookupEdit();
+
+        /// <summary>The drop-down of the helper's lookup list view; none without a helper.</summary>
+        protected override DevExpress.XtraEditors.Popup.PopupBaseForm CreatePopupForm() =>
+            Properties.Helper is LookupEditorHelper helper ? PopupForm = new LookupEditPopupForm(this) { ListView = helper.CreateListView() } : null;
+
+        /// <summary>Drops the lookup list view down under the editor; the object the user clicks in it becomes the value.</summary>
+        public override void ShowPopup()
+        {
+            var args = new System.ComponentModel.CancelEventArgs();
+            OnQueryPopUp(args);
+            if (args.Cancel || !(CreatePopupForm() is LookupEditPopupForm form) || form.ListView == null) return;
+            var listView = form.ListView;
+            listView.CreateControls();
+            var control = (Control)listView.Control;
+            control.Dock = DockStyle.Fill;
+            form.Controls.Add(control);
+            form.FormBorderStyle = FormBorderStyle.None;
+            form.ShowInTaskbar = false;
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = PointToScreen(new System.Drawing.Point(0, Height));
+            form.Size = new System.Drawing.Size(Math.Max(Width, 300), 250);
+            listView.SelectionChanged += (s, e) =>
+            {
+                if (listView.CurrentObject != null) { EditValue = listView.CurrentObject; form.Close(); }
+            };
+            form.FormClosed += (s, e) => listView.Dispose();
+            form.Show(FindForm());
+        }
+    }
+
+    /// <summary>What the lookup editor lists: the lookup list view of the reference's type over the editor's object space.</summary>
+    public class LookupEditorHelper
+    {
+        readonly XafApplication application;
+        readonly IObjectSpace objectSpace;
+        readonly Type lookupObjectType;
+        readonly IModelMemberViewItem model;
+
+        public LookupEditorHelper(XafApplication application, IObjectSpace objectSpace, Type lookupObjectType, IModelMemberViewItem model)
+        {
+            this.application = application;
+            this.objectSpace = objectSpace;
+            this.lookupObjectType = lookupObjectType;
+            this.model = model;
+        }
+
+        /// <summary>The list view the model names for the member, else the type's default lookup list view.</summary>
+        public ListView CreateListView()
+        {
+            var listViewId = (model?.View as IModelListView)?.Id ?? application.FindLookupListViewId(lookupObjectType);
+            return application.CreateListView(listViewId, application.CreateCollectionSource(objectSpace, lookupObjectType, listViewId), false);
+        }
     }
 
     public class RepositoryItemLookupEdit : RepositoryItemLookUpEditBase

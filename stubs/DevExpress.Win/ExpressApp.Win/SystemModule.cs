@@ -27,7 +27,11 @@ namespace DevExpress.ExpressApp.Win.SystemModule
     public sealed class SystemWindowsFormsModule : ModuleBase
     {
         /// <summary>Gives the model's options their WinForms settings.</summary>
-        public override void ExtendModelInterfaces(ModelInterfaceExtenders extenders) => extenders.Add<IModelOptions, IModelOptionsWin>();
+        public override void ExtendModelInterfaces(ModelInterfaceExtenders extenders)
+        {
+            extenders.Add<IModelOptions, IModelOptionsWin>();
+            extenders.Add<IModelOptions, IModelOptionsSkin>();
+        }
     }
 
     /// <summary>The property editor types and whether the model's mask settings apply to them.</summary>
@@ -121,8 +125,48 @@ namespace DevExpress.ExpressApp.Win.SystemModule
         public View View { get; }
         public object ModifiedObject { get; }
     }
-    public class ChooseSkinController : WindowController { }
-    public class ConfigureSkinController : WindowController { }
+    /// <summary>The skin the user chose, kept in the model's options (with the user's model differences).</summary>
+    public interface IModelOptionsSkin : IModelOptions
+    {
+        string Skin { get; set; }
+    }
+
+    /// <summary>Chooses the application's skin in the main window: the chosen skin is stored in the model's options
+    /// and applied to the default look and feel; the stored one is applied when the main window opens.</summary>
+    public class ChooseSkinController : WindowController
+    {
+        public ChooseSkinController() : this("ChooseSkin") { }
+
+        protected ChooseSkinController(string id)
+        {
+            TargetWindowType = WindowType.Main;
+            SkinAction = new SingleChoiceAction(this, id, id);
+            foreach (var skin in DevExpress.LookAndFeel.UserLookAndFeel.SkinNames) SkinAction.Items.Add(new ChoiceActionItem(skin, skin, skin));
+            SkinAction.Execute += (sender, e) => ApplySkin(((IModelOptionsSkin)Application.Model.Options).Skin = (string)e.SelectedChoiceActionItem.Data);
+        }
+
+        protected SingleChoiceAction SkinAction { get; }
+        public SingleChoiceAction ChooseSkinAction => SkinAction;
+
+        protected override void OnActivated()
+        {
+            base.OnActivated();
+            ApplySkin((Application.Model.Options as IModelOptionsSkin)?.Skin ?? DevExpress.LookAndFeel.UserLookAndFeel.Default.ActiveSkinName);
+        }
+
+        void ApplySkin(string skin)
+        {
+            DevExpress.LookAndFeel.UserLookAndFeel.Default.SetSkinStyle(skin);
+            SkinAction.SelectedItem = SkinAction.Items.FirstOrDefault(i => (string)i.Data == skin);
+        }
+    }
+
+    /// <summary>The skin drop-down of the ribbon (its palette gallery beside it): chooses the skin as ChooseSkinController does.</summary>
+    public class ConfigureSkinController : ChooseSkinController
+    {
+        public ConfigureSkinController() : base("ConfigureSkin") { }
+        public SingleChoiceAction ConfigureSkinAction => SkinAction;
+    }
     public class ToolbarVisibilityController : ViewController { }
 
     public class EditModelController : WindowController
@@ -230,22 +274,61 @@ namespace DevExpress.ExpressApp.Dashboards.Win
     public sealed class DashboardsWindowsFormsModule : ModuleBase
     {
         public DevExpress.XtraBars.Ribbon.RibbonControlStyle? DesignerFormStyle { get; set; }
+
+        protected override void RegisterEditorDescriptors(DevExpress.ExpressApp.Editors.EditorDescriptorsFactory editorDescriptorsFactory)
+        {
+            base.RegisterEditorDescriptors(editorDescriptorsFactory);
+            editorDescriptorsFactory.RegisterViewItem(typeof(IModelDashboardViewItem), typeof(WinDashboardViewerViewItem));
+        }
     }
 
-    /// <summary>The view item showing a dashboard in a DashboardViewer.</summary>
+    /// <summary>The view item showing the dashboard stored in the view's object in a DashboardViewer; the objects of its
+    /// object data sources come from the dashboards module's fill service.</summary>
     public class WinDashboardViewerViewItem : DevExpress.ExpressApp.Editors.ViewItem
     {
-        public WinDashboardViewerViewItem(string id) : base(id) { }
-        public DevExpress.DashboardWin.DashboardViewer Viewer { get; } = new DevExpress.DashboardWin.DashboardViewer();
+        public WinDashboardViewerViewItem(DevExpress.ExpressApp.Model.IModelViewItem model, Type objectType) : base(objectType, model?.Id)
+        {
+            Viewer.DataLoading += Viewer_DataLoading;
+        }
+
+        public DevExpress.DashboardWin.DashboardViewer Viewer { get; } = new DevExpress.DashboardWin.DashboardViewer { Height = 400 };
         protected override object CreateControlCore() => Viewer;
 
         /// <summary>Raised once the viewer is the item's control.</summary>
         public event EventHandler ControlCreated;
 
+        /// <summary>Tells that the viewer exists, then loads the dashboard into it.</summary>
         protected override void OnControlCreated()
         {
             base.OnControlCreated();
             ControlCreated?.Invoke(this, EventArgs.Empty);
+            LoadDashboard();
+        }
+
+        protected override void OnCurrentObjectChanged()
+        {
+            base.OnCurrentObjectChanged();
+            if (Control != null)
+                LoadDashboard();
+        }
+
+        private void LoadDashboard()
+        {
+            var content = (CurrentObject as DevExpress.Persistent.Base.IDashboardData)?.Content;
+            DevExpress.DashboardCommon.Dashboard dashboard = null;
+            if (!string.IsNullOrEmpty(content))
+            {
+                dashboard = new DevExpress.DashboardCommon.Dashboard();
+                dashboard.LoadFromXDocument(System.Xml.Linq.XDocument.Parse(content));
+            }
+            Viewer.Dashboard = dashboard;
+        }
+
+        private void Viewer_DataLoading(object sender, DevExpress.DashboardCommon.DataLoadingEventArgs e)
+        {
+            var source = Viewer.Dashboard?.DataSources.OfType<DevExpress.DataAccess.ObjectBinding.ObjectDataSource>().FirstOrDefault(d => d.Name == e.DataSourceName);
+            if (source?.DataSource is Type type)
+                e.Data = DashboardsModule.DataProvider.GetService((DevExpress.Persistent.Base.IDashboardData)CurrentObject, false).GetData(type, new ObjectDataSourceFillParameters { DataMember = source.DataMember });
         }
     }
 

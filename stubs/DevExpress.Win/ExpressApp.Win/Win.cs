@@ -55,12 +55,23 @@ namespace DevExpress.ExpressApp.Win
             System.Runtime.ProfileOptimization.StartProfile(profileName);
         }
 
-        /// <summary>Raises LoggingOff; a handler that cancels (where cancelling is allowed) keeps the user logged on.</summary>
+        bool startAgain;
+
+        /// <summary>Raises LoggingOff; a handler that cancels (where cancelling is allowed) keeps the user logged on.
+        /// Else the main window closes (its closing can be cancelled too), the user is logged off, and when its message
+        /// loop has ended Start runs again: the logon (without the window where no parameters are asked), a new main window.</summary>
         public override void LogOff()
         {
             var args = new LoggingOffEventArgs(Security?.Authentication?.LogonParameters, true);
             LoggingOff?.Invoke(this, args);
             if (args.Cancel) return;
+            if (MainWindow is WinWindow main && main.Form != null)
+            {
+                foreach (var window in ShowViewStrategy.Windows.OfType<WinWindow>().Where(w => w != main).ToList()) window.Close();
+                if (!main.Close()) return;
+                MainWindow = null;
+                startAgain = true;
+            }
             base.LogOff();
         }
 
@@ -89,6 +100,8 @@ namespace DevExpress.ExpressApp.Win
                 var template = FrameTemplateFactory?.CreateTemplate(TemplateContext.ApplicationWindow);
                 main.Template = template;
                 main.Form = template as Form;
+                // The MDI strategy's main form hosts the views as tabbed documents.
+                if (ShowViewStrategy is MdiShowViewStrategy && template is IXafDocumentsHostWindow host) host.UIType = UIType.TabbedMDI;
                 (template as IWindowTemplate)?.SetCaption(ApplicationName);
                 // The window's controllers are activated for the template; the navigation containers show the navigation.
                 main.SetView(null);
@@ -99,6 +112,7 @@ namespace DevExpress.ExpressApp.Win
 
             StopSplash();
             if (MainWindow is WinWindow window && window.Form != null) Application.Run(window.Form);
+            if (startAgain) { startAgain = false; Start(); }
         }
 
         /// <summary>Logs the user on through the security: at once where the authentication asks for no logon
@@ -239,10 +253,9 @@ namespace DevExpress.ExpressApp.Win
 
         void OnFormClosing(object sender, FormClosingEventArgs e)
         {
-            var args = new CancelEventArgs();
-            Closing?.Invoke(this, args);
-            e.Cancel = args.Cancel;
-            IsClosing = !args.Cancel;
+            // The handlers get the form's closing arguments (they read its CloseReason).
+            Closing?.Invoke(this, e);
+            IsClosing = !e.Cancel;
         }
 
         /// <summary>The form is gone: the window raises Closed and disposes its controllers and view.</summary>
@@ -295,8 +308,14 @@ namespace DevExpress.ExpressApp.Win
             if (!(template is Form form)) return;
             window.Form = form;
             (template as IWindowTemplate)?.SetCaption(view.Caption);
-            if (parameters.TargetWindow == TargetWindow.NewModalWindow) form.ShowDialog((Application.MainWindow as WinWindow)?.Form);
-            else form.Show();
+            var mainForm = (Application.MainWindow as WinWindow)?.Form;
+            if (parameters.TargetWindow == TargetWindow.NewModalWindow) form.ShowDialog(mainForm);
+            else
+            {
+                // The MDI strategy shows the view as a document (MDI child) of the main form when it hosts documents.
+                if (this is MdiShowViewStrategy && mainForm != null && mainForm.IsMdiContainer && form != mainForm) form.MdiParent = mainForm;
+                form.Show();
+            }
         }
 
         /// <summary>The shown windows that are not closed.</summary>
@@ -314,7 +333,7 @@ namespace DevExpress.ExpressApp.Win
         public ShowInMultipleWindowsStrategy(XafApplication application) : base(application) { }
     }
 
-    /// <summary>Shows views as documents of the main form (the stand-in: in windows of their own); the active one is the inspector.</summary>
+    /// <summary>Shows views as documents (MDI children) of the main form, modal ones in forms of their own; the active one is the inspector.</summary>
     public class MdiShowViewStrategy : WinShowViewStrategyBase
     {
         public MdiShowViewStrategy(XafApplication application) : base(application) { }
@@ -324,6 +343,15 @@ namespace DevExpress.ExpressApp.Win
         {
             var active = (Application.MainWindow as WinWindow)?.Form?.ActiveMdiChild ?? Form.ActiveForm;
             return Windows.OfType<WinWindow>().FirstOrDefault(w => w.Form == active);
+        }
+
+        /// <summary>A view shown in a window (not modal) is a document of the main form's document manager.</summary>
+        public override void ShowView(ShowViewParameters parameters, ShowViewSource showViewSource)
+        {
+            base.ShowView(parameters, showViewSource);
+            if (parameters?.TargetWindow != TargetWindow.NewModalWindow && Windows.LastOrDefault() is { Form: { } form } window && window.View == parameters?.CreatedView
+                && ((Application.MainWindow as WinWindow)?.Form as DevExpress.XtraBars.Docking2010.IDocumentsHostWindow)?.DocumentManager?.View is DevExpress.XtraBars.Docking2010.Views.Tabbed.TabbedView tabs)
+                tabs.AddDocument(form);
         }
     }
 

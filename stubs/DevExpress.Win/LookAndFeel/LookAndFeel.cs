@@ -21,6 +21,16 @@ namespace DevExpress.LookAndFeel
         public string ActiveSkinName => UseDefaultLookAndFeel && this != Default ? Default.ActiveSkinName : skinName;
         public UserLookAndFeel ActiveLookAndFeel => UseDefaultLookAndFeel && this != Default ? Default : this;
 
+        /// <summary>The skins there are to choose from.</summary>
+        public static string[] SkinNames { get; } = { "Basic", "WXI" };
+
+        /// <summary>Uses the skin of the given name (this look and feel's own from now on).</summary>
+        public void SetSkinStyle(string skinName)
+        {
+            this.skinName = skinName; style = LookAndFeelStyle.Skin; UseDefaultLookAndFeel = false;
+            OnStyleChanged();
+        }
+
         public void Assign(UserLookAndFeel source)
         {
             style = source.style; skinName = source.skinName; UseDefaultLookAndFeel = source.UseDefaultLookAndFeel;

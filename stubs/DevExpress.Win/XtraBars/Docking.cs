@@ -44,7 +44,9 @@ namespace DevExpress.XtraBars.Docking2010
             set { if (view == value) return; view = value; if (value != null) value.Manager = this; ViewChanged?.Invoke(this, new ViewEventArgs(value)); }
         }
         public ViewCollection ViewCollection { get; } = new ViewCollection();
-        public Form MdiParent { get; set; }
+        Form mdiParent;
+        /// <summary>The form that hosts the documents: it becomes an MDI container.</summary>
+        public Form MdiParent { get => mdiParent; set { mdiParent = value; if (value != null) value.IsMdiContainer = true; } }
         public event ViewEventHandler ViewChanged;
         public void BeginInit() { }
         public void EndInit() { }
@@ -98,6 +100,7 @@ namespace DevExpress.XtraBars.Docking2010.Views
         internal void OnDocumentActivated(BaseDocument document) { ActiveDocument = document; DocumentActivated?.Invoke(this, new DocumentEventArgs(document)); }
         internal void OnDocumentDeactivated(BaseDocument document) => DocumentDeactivated?.Invoke(this, new DocumentEventArgs(document));
         internal void OnDocumentRemoved(BaseDocument document) => DocumentRemoved?.Invoke(this, new DocumentEventArgs(document));
+        internal void OnDocumentAdded(BaseDocument document) => DocumentAdded?.Invoke(this, new DocumentEventArgs(document));
 
         public event DocumentEventHandler DocumentActivated;
         public event DocumentEventHandler DocumentDeactivated;
@@ -168,6 +171,30 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         public DocumentGroupProperties DocumentGroupProperties { get; } = new DocumentGroupProperties();
         public BaseViewOptionsLayout OptionsLayout { get; } = new BaseViewOptionsLayout();
         public System.Windows.Forms.Padding Padding { get; set; }
+
+        /// <summary>Shows the form as a tab: a document added (DocumentAdded), active whenever the form is
+        /// (DocumentActivated/Deactivated), removed when the form is closed (DocumentRemoved).</summary>
+        public Document AddDocument(Form form)
+        {
+            var document = new Document { Control = form, Caption = form.Text };
+            Documents.Add(document);
+            OnDocumentAdded(document);
+            void Activate()
+            {
+                if (ActiveDocument == document || !Documents.Contains(document)) return;
+                if (ActiveDocument != null) OnDocumentDeactivated(ActiveDocument);
+                OnDocumentActivated(document);
+            }
+            form.Activated += (sender, e) => Activate();
+            form.FormClosed += (sender, e) =>
+            {
+                if (!Documents.Remove(document)) return;
+                if (ActiveDocument == document) ActiveDocument = null;
+                OnDocumentRemoved(document);
+            };
+            Activate();
+            return document;
+        }
     }
 
     public class TabbedViewPageAppearance

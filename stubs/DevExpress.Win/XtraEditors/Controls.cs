@@ -111,6 +111,9 @@ namespace DevExpress.XtraEditors
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemButtonEdit();
         public event ButtonPressedEventHandler ButtonClick { add => Properties.ButtonClick += value; remove => Properties.ButtonClick -= value; }
         public event ButtonPressedEventHandler ButtonPressed { add => Properties.ButtonPressed += value; remove => Properties.ButtonPressed -= value; }
+
+        /// <summary>Clicks the editor's button.</summary>
+        public void PerformClick(EditorButton button) => Properties.RaiseButtonClick(this, button);
     }
 
     public class PopupBaseEdit : ButtonEdit
@@ -170,7 +173,7 @@ namespace DevExpress.XtraEditors
 
     public class LookUpEditBase : PopupBaseEdit
     {
-        public DevExpress.XtraEditors.Popup.PopupBaseForm PopupForm { get; private set; }
+        public DevExpress.XtraEditors.Popup.PopupBaseForm PopupForm { get; protected set; }
         protected virtual DevExpress.XtraEditors.Popup.PopupBaseForm CreatePopupForm() => PopupForm = new DevExpress.XtraEditors.Popup.PopupLookUpEditForm();
         protected virtual System.Drawing.Size CalcPopupFormSize() => PopupForm?.Size ?? new System.Drawing.Size(Width, 200);
     }

@@ -61,8 +61,17 @@ namespace DevExpress.XtraGrid
         public object DataSource
         {
             get => dataSource;
-            set { dataSource = value; DataSourceChanged?.Invoke(this, EventArgs.Empty); (mainView as ColumnView)?.RefreshData(); }
+            set
+            {
+                // the rows follow the changes a binding list tells (objects added, removed, the list reloaded)
+                if (dataSource is System.ComponentModel.IBindingList old) old.ListChanged -= OnListChanged;
+                dataSource = value;
+                if (value is System.ComponentModel.IBindingList list) list.ListChanged += OnListChanged;
+                DataSourceChanged?.Invoke(this, EventArgs.Empty); (mainView as ColumnView)?.RefreshData();
+            }
         }
+
+        void OnListChanged(object sender, System.ComponentModel.ListChangedEventArgs e) => (mainView as ColumnView)?.RefreshData();
 
         public BaseView MainView
         {

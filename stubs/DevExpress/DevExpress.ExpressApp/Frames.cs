@@ -235,6 +235,8 @@ namespace DevExpress.ExpressApp
                 controller.OnViewChangedCore(view);
             }
 
+            // the view's controls are created once all its controllers are active (they read what the others set up)
+            controllers.OfType<ViewController>().ToList().ForEach(c => c.RaiseViewControlsCreated(view));
             if (view != null)
             {
                 ViewControllersActivated?.Invoke(this, EventArgs.Empty);
@@ -260,6 +262,8 @@ namespace DevExpress.ExpressApp
             {
                 controller.OnViewChangedCore(view);
             }
+
+            controllers.OfType<ViewController>().ToList().ForEach(c => c.RaiseViewControlsCreated(view));
         }
 
         public virtual void Dispose()
@@ -537,6 +541,7 @@ namespace DevExpress.ExpressApp
             if (View != null)
             {
                 View.SelectionChanged -= View_SelectionChanged;
+                Frame.TemplateChanged -= Frame_TemplateChanged;
             }
 
             base.OnViewChangingCore(view);
@@ -565,9 +570,24 @@ namespace DevExpress.ExpressApp
             if (IsActive)
             {
                 view.SelectionChanged += View_SelectionChanged;
-                OnViewControlsCreated();
-                ViewControlsCreated?.Invoke(this, EventArgs.Empty);
             }
+        }
+
+        internal void RaiseViewControlsCreated(View view)
+        {
+            if (view != null && IsActive)
+            {
+                // A window being shown gets its template after its view: the view's controls are created in it.
+                if (Frame is Window && Frame.Template == null) Frame.TemplateChanged += Frame_TemplateChanged;
+                else Frame_TemplateChanged(Frame, EventArgs.Empty);
+            }
+        }
+
+        private void Frame_TemplateChanged(object sender, EventArgs e)
+        {
+            ((Frame)sender).TemplateChanged -= Frame_TemplateChanged;
+            OnViewControlsCreated();
+            ViewControlsCreated?.Invoke(this, EventArgs.Empty);
         }
 
         protected virtual void OnViewControlsCreated()

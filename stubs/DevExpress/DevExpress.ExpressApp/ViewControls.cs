@@ -113,19 +113,27 @@ namespace DevExpress.ExpressApp
     public partial class DetailView
     {
         /// <summary>Makes the view's items from its model: a property editor per member item, of the item's editor type,
-        /// else of the editor the application registered for the member's editor alias or type (collections get none);
+        /// else of the editor the application registered for the member's editor alias or type (collections a nested list);
         /// complex items get the view's object space and the application.</summary>
         internal DetailView CreateItems(XafApplication application)
         {
             foreach (var model in Model?.Items?.OfType<Model.IModelPropertyEditor>() ?? Enumerable.Empty<Model.IModelPropertyEditor>())
             {
                 var member = model.ModelMember?.MemberInfo ?? ObjectTypeInfo?.FindMember(model.PropertyName);
-                var type = model.PropertyEditorType ?? (member == null || member.IsList ? null : FindPropertyEditorType(application, member));
+                var type = model.PropertyEditorType ?? (member == null ? null : member.IsList ? typeof(Editors.ListPropertyEditor) : FindPropertyEditorType(application, member));
                 if (type == null || ObjectTypeInfo == null)
                     continue;
                 var item = (Editors.ViewItem)Activator.CreateInstance(type, ObjectTypeInfo.Type, model);
                 (item as Editors.IComplexViewItem)?.Setup(ObjectSpace, application);
                 AddItem(item);
+            }
+
+            // the other items: of the view item type registered for their model's interface
+            foreach (var model in Model?.Items?.Where(i => !(i is Model.IModelPropertyEditor)) ?? Enumerable.Empty<Model.IModelViewItem>())
+            {
+                var type = application?.EditorDescriptorsFactory?.ViewItems.FirstOrDefault(r => r.Key.IsInstanceOfType(model)).Value;
+                if (type != null)
+                    AddItem((Editors.ViewItem)Activator.CreateInstance(type, model, ObjectTypeInfo?.Type));
             }
 
             return this;

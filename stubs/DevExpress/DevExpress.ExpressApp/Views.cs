@@ -484,6 +484,9 @@ namespace DevExpress.ExpressApp
 
         public BoolList AllowUnlink { get; } = new BoolList();
 
+        /// <summary>Reads the list's objects again from its object space.</summary>
+        public override void RefreshDataSource() => CollectionSource?.Reload();
+
         public override void Dispose()
         {
             base.Dispose();
@@ -513,6 +516,8 @@ namespace DevExpress.ExpressApp
             ObjectSpace = objectSpace;
             Mode = mode;
             Criteria.Changed += (sender, e) => ResetCollection();
+            // the objects the object space read anew are shown anew
+            if (objectSpace != null) objectSpace.Reloaded += (sender, e) => Reload();
         }
 
         /// <summary>Raised before the criteria are applied to the collection.</summary>
@@ -726,6 +731,14 @@ namespace DevExpress.ExpressApp
             MemberInfo = memberInfo;
         }
 
+        /// <summary>In server mode the objects are read from the data store by the criteria (and the association's
+        /// reference to the master), not from the member.</summary>
+        public PropertyCollectionSource(IObjectSpace objectSpace, Type masterObjectType, object masterObject, IMemberInfo memberInfo, bool isServerMode, CollectionSourceMode mode)
+            : this(objectSpace, masterObjectType, masterObject, memberInfo, mode)
+        {
+            IsServerMode = isServerMode;
+        }
+
         public Type MasterObjectType { get; }
 
         private object masterObject;
@@ -750,6 +763,12 @@ namespace DevExpress.ExpressApp
 
         protected override object CreateCollection()
         {
+            if (IsServerMode)
+            {
+                var owner = MemberInfo.IsAssociation && MemberInfo.AssociatedMemberInfo != null ? new BinaryOperator(MemberInfo.AssociatedMemberInfo.Name, MasterObject) : null;
+                return MasterObject == null ? null : ObjectSpace.GetObjects(MemberInfo.ListElementType, CriteriaOperator.And(owner, criteria));
+            }
+
             var items = MasterObject == null ? null : MemberInfo.GetValue(MasterObject) as IEnumerable;
             var evaluator = items == null || ReferenceEquals(criteria, null) ? null : ObjectSpace.GetExpressionEvaluator(MemberInfo.ListElementType, criteria);
             if (Mode == CollectionSourceMode.Proxy && items != null)
@@ -825,24 +844,55 @@ namespace DevExpress.ExpressApp.Editors
     }
 
     /// <summary>Shows a collection member as a nested list view.</summary>
-    public class ListPropertyEditor : PropertyEditor
+    public class ListPropertyEditor : PropertyEditor, IComplexViewItem
     {
+        private XafApplication application;
+
         public ListPropertyEditor(IMemberInfo memberInfo)
             : base(memberInfo)
         {
         }
 
+        public ListPropertyEditor(Type objectType, Model.IModelMemberViewItem model)
+            : base(objectType, model)
+        {
+        }
+
+        public void Setup(IObjectSpace objectSpace, XafApplication application) => this.application = application;
+
         public ListView ListView { get; private set; }
+
+        /// <summary>The frame of the nested list view, with the application's controllers (made with the control).</summary>
+        public NestedFrame Frame { get; private set; }
+
+        /// <summary>The nested list view's control, in its nested frame.</summary>
+        protected override object CreateControlCore()
+        {
+            Frame = application?.CreateNestedFrame(this, TemplateContext.NestedFrame);
+            RecreateView();
+            ListView?.CreateControls();
+            return ListView?.Control;
+        }
 
         /// <summary>Builds the nested list view again over the member's collection of the view's current object.</summary>
         public void RecreateView()
         {
             var oldView = ListView;
             var objectSpace = View?.ObjectSpace;
-            ListView = objectSpace == null
+            // the nested list view of the item's model, else the element type's default one (none without one in the model)
+            var listViewId = Model?.View?.Id ?? application?.FindListViewId(MemberInfo.ListElementType);
+            var model = listViewId == null ? null : application?.FindModelView(listViewId) as Model.IModelListView;
+            var source = objectSpace == null ? null : new PropertyCollectionSource(objectSpace, View.ObjectTypeInfo?.Type, View.CurrentObject, MemberInfo, model?.DataAccessMode == CollectionSourceDataAccessMode.Server, CollectionSourceMode.Normal);
+            ListView = source == null
                 ? null
-                : new ListView(null, new PropertyCollectionSource(objectSpace, View.ObjectTypeInfo?.Type, View.CurrentObject, MemberInfo, CollectionSourceMode.Normal), false);
-            oldView?.Dispose();
+                : application == null ? new ListView(null, source, false)
+                : model == null ? null
+                : application.CreateListView(model, source, false);
+            if (Frame != null) Frame.SetView(ListView);
+            else oldView?.Dispose();
+            if (Control == null) return;
+            ListView?.CreateControls();
+            Control = ListView?.Control;
             OnControlCreated();
         }
 

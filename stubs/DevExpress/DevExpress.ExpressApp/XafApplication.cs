@@ -535,10 +535,15 @@ namespace DevExpress.ExpressApp
             return window;
         }
 
+        /// <summary>A frame for a view item's nested view, with the modules' controllers.</summary>
+        public NestedFrame CreateNestedFrame(Editors.ViewItem viewItem, TemplateContext context) => new NestedFrame(this, viewItem, CreateControllers()) { Context = context };
+
         /// <summary>The id of the type's default list view; null when the model has no class for it.</summary>
         public string FindListViewId(Type type) => FindModelClass(type)?.DefaultListView?.Id;
 
         public string FindDetailViewId(Type type) => FindModelClass(type)?.DefaultDetailView?.Id;
+
+        public string FindLookupListViewId(Type type) => FindModelClass(type)?.DefaultLookupListView?.Id;
 
         /// <summary>Writes the model's differences to the user's store a CreateCustomUserModelDifferenceStore handler gives; without one the model lives in memory only.</summary>
         public virtual void SaveModelChanges()

@@ -1,11 +1,12 @@
 // Stands in for DevExpress.DashboardCommon (a dashboard's items, their dimensions and measures, the custom item
 // metadata with its binding attributes, the flat and multi-dimensional data an item shows), written from this
 // project's callers (027/036 dashboard items, the Gantt and TimeLine custom items, DashboardExtension). Nothing is
-// drawn: items hold their bindings and the data a viewer hands them.
+// drawn: items hold their bindings and the data a viewer hands them; a dashboard is read from its stored XML.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace DevExpress.DashboardCommon
 {
@@ -21,6 +22,33 @@ namespace DevExpress.DashboardCommon
 
         /// <summary>The metadata types of the custom items the designer offers.</summary>
         public static CustomItemMetadataTypeCollection CustomItemMetadataTypes { get; } = new CustomItemMetadataTypeCollection();
+
+        /// <summary>Reads a stored dashboard: its object data sources (Name, DataSource: the bound type's assembly-qualified
+        /// name) and its custom items (ComponentName, Name, DataSource: a data source's name, CustomItemType: the name of a
+        /// registered metadata type; each element under CustomMetadata binds the metadata property of its name to the
+        /// DataMember it names).</summary>
+        public void LoadFromXDocument(XDocument document)
+        {
+            foreach (var source in document.Root.Elements("DataSources").Elements("ObjectDataSource"))
+                DataSources.Add(new DashboardObjectDataSource { Name = (string)source.Attribute("Name"), DataSource = Type.GetType((string)source.Attribute("DataSource")) });
+            foreach (var element in document.Root.Elements("Items").Elements("CustomItem"))
+            {
+                var metadataType = CustomItemMetadataTypes.FirstOrDefault(t => t.Name == (string)element.Attribute("CustomItemType"));
+                if (metadataType == null)
+                    continue;
+                var item = (DataDashboardItem)Activator.CreateInstance(typeof(CustomDashboardItem<>).MakeGenericType(metadataType));
+                item.ComponentName = (string)element.Attribute("ComponentName");
+                item.Name = (string)element.Attribute("Name");
+                item.DataSource = DataSources.OfType<IDashboardDataSource>().FirstOrDefault(d => d.Name == (string)element.Attribute("DataSource"));
+                var metadata = item.GetType().GetProperty("Metadata").GetValue(item);
+                foreach (var binding in element.Elements("CustomMetadata").Elements())
+                {
+                    var property = metadataType.GetProperty(binding.Name.LocalName);
+                    property?.SetValue(metadata, Activator.CreateInstance(property.PropertyType, (string)binding.Attribute("DataMember")));
+                }
+                Items.Add(item);
+            }
+        }
     }
 
     public class CustomItemMetadataTypeCollection : IEnumerable<Type>
@@ -70,6 +98,9 @@ namespace DevExpress.DashboardCommon
         public List<Dimension> Dimensions { get; } = new List<Dimension>();
 
         public virtual IList<Measure> GetMeasures() => Measures;
+
+        /// <summary>The data items the item is bound to.</summary>
+        internal virtual IEnumerable<DataItem> DataItems => Dimensions.Concat<DataItem>(Measures);
     }
 
     public class GaugeDashboardItem : DataDashboardItem
@@ -82,6 +113,8 @@ namespace DevExpress.DashboardCommon
         public TMetadata Metadata { get; set; } = new TMetadata();
 
         public override IList<Measure> GetMeasures() => Measures.Concat(Metadata?.GetDataItems().OfType<Measure>() ?? Enumerable.Empty<Measure>()).ToList();
+
+        internal override IEnumerable<DataItem> DataItems => base.DataItems.Concat(Metadata?.GetDataItems() ?? Enumerable.Empty<DataItem>());
     }
 
     /// <summary>The bindable properties of a custom item, kept by name (the calling property's, unless given).</summary>
@@ -202,7 +235,30 @@ namespace DevExpress.DashboardCommon
 
         public CustomItemData(DashboardFlatDataSource flatData) { this.flatData = flatData ?? new DashboardFlatDataSource(); }
 
+        /// <summary>A row per object, holding the value of each data item's data member (a dotted path) under its unique id.</summary>
+        public CustomItemData(DataDashboardItem item, IEnumerable objects)
+            : this(new DashboardFlatDataSource())
+        {
+            foreach (var obj in objects ?? new object[0])
+                flatData.AddRow(item.DataItems.ToDictionary(dataItem => dataItem.UniqueId, dataItem => ValueOf(obj, dataItem.DataMember)));
+        }
+
+        private static object ValueOf(object obj, string dataMember)
+        {
+            foreach (var name in (dataMember ?? string.Empty).Split('.'))
+                obj = obj?.GetType().GetProperty(name)?.GetValue(obj);
+            return obj;
+        }
+
         public DashboardFlatDataSource GetFlatData() => flatData;
+    }
+
+    /// <summary>Asks for the objects of a dashboard's data source.</summary>
+    public class DataLoadingEventArgs : EventArgs
+    {
+        public DataLoadingEventArgs(string dataSourceName) { DataSourceName = dataSourceName; }
+        public string DataSourceName { get; }
+        public object Data { get; set; }
     }
 
     public class DashboardLoadedEventArgs : EventArgs

@@ -173,8 +173,8 @@ namespace DevExpress.ExpressApp.Actions
         {
             var view = SelectionContext;
             var selected = view?.SelectedObjects ?? new object[0];
-            Enabled["RequireSingleObject"] = SelectionDependencyType != SelectionDependencyType.RequireSingleObject || selected.Count == 1;
-            Enabled["RequireMultipleObjects"] = SelectionDependencyType != SelectionDependencyType.RequireMultipleObjects || selected.Count > 0;
+            Enabled["ByContext_RequireSingleObject"] = SelectionDependencyType != SelectionDependencyType.RequireSingleObject || selected.Count == 1;
+            Enabled["ByContext_RequireMultipleObjects"] = SelectionDependencyType != SelectionDependencyType.RequireMultipleObjects || selected.Count > 0;
             if (!string.IsNullOrEmpty(TargetObjectsCriteria) && view?.ObjectSpace != null && selected.Count > 0)
             {
                 var criteria = CriteriaOperator.Parse(TargetObjectsCriteria);

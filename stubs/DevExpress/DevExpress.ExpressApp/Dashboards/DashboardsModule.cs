@@ -12,14 +12,47 @@ namespace DevExpress.ExpressApp.Dashboards
         /// <summary>The persistent type that stores the dashboards (an <see cref="DevExpress.Persistent.Base.IDashboardData"/>).</summary>
         public Type DashboardDataType { get; set; }
 
-        /// <summary>Supplies the fill services of all dashboards of the process.</summary>
-        public static DashboardDataProvider DataProvider { get; set; } = new DashboardDataProvider();
+        private static DashboardDataProvider dataProvider = new DashboardDataProvider();
+        private static XafApplication setupApplication;
+
+        /// <summary>Supplies the fill services of all dashboards of the process; one set after the module's setup gets its application.</summary>
+        public static DashboardDataProvider DataProvider
+        {
+            get => dataProvider;
+            set
+            {
+                dataProvider = value;
+                if (value != null && value.Application == null) value.Application = setupApplication;
+            }
+        }
 
         public override void Setup(XafApplication application)
         {
             base.Setup(application);
+            setupApplication = application;
             DataProvider.Application = application;
         }
+
+        public override void AddGeneratorUpdaters(Model.Core.ModelNodesGeneratorUpdaters updaters)
+        {
+            base.AddGeneratorUpdaters(updaters);
+            updaters.Add(new DashboardViewerItemUpdater());
+        }
+
+        /// <summary>Gives the detail view of a stored dashboard type its "DashboardViewer" item.</summary>
+        private sealed class DashboardViewerItemUpdater : Model.Core.ModelNodesGeneratorUpdater<Model.NodeGenerators.ModelDetailViewItemsNodesGenerator>
+        {
+            public override void UpdateNode(Model.Core.ModelNode node)
+            {
+                if (typeof(DevExpress.Persistent.Base.IDashboardData).IsAssignableFrom(((Model.IModelDetailView)node.Parent).ModelClass?.TypeInfo?.Type))
+                    node.AddNode<IModelDashboardViewItem>("DashboardViewer");
+            }
+        }
+    }
+
+    /// <summary>The model of the view item that shows the dashboard of a detail view's object.</summary>
+    public interface IModelDashboardViewItem : Model.IModelViewItem
+    {
     }
 
     /// <summary>What a fill service is asked to load.</summary>

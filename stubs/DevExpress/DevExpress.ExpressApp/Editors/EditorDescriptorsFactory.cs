@@ -59,6 +59,11 @@ namespace DevExpress.ExpressApp.Editors
 
         public Type FindPropertyEditorType(Type propertyType, string alias = null) => Find(false, propertyType, alias);
 
+        /// <summary>The view item types registered for model item interfaces (other than property editors).</summary>
+        public Dictionary<Type, Type> ViewItems { get; } = new Dictionary<Type, Type>();
+
+        public void RegisterViewItem(Type modelType, Type viewItemType) => ViewItems[modelType] = viewItemType;
+
         private Type Find(bool list, Type type, string alias)
         {
             var editors = List.Where(d => d.IsListEditor == list && d.EditorType != null && d.RegistrationParams != null).Reverse().ToList();

@@ -303,7 +303,6 @@ namespace DevExpress.ExpressApp.Model
                 }
             }
 
-            updaters.Update<NodeGenerators.ModelBOModelClassNodesGenerator>((ModelNode)application.BOModel);
             foreach (var modelClass in application.BOModel)
             {
                 updaters.Update<NodeGenerators.ModelBOModelMemberNodesGenerator>((ModelNode)modelClass.OwnMembers);
@@ -322,13 +321,19 @@ namespace DevExpress.ExpressApp.Model
                 listView.SetValue<IModelObjectView>("AsObjectView", listView);
                 modelClass.DefaultDetailView = detailView;
                 modelClass.DefaultListView = listView;
-                modelClass.DefaultLookupListView = listView;
-                foreach (var view in new IModelView[] { detailView, listView })
+                // the list the lookup editors of the class's references drop down: the list view's columns
+                var lookupListView = application.Views.AddNode<IModelListView>(modelClass.TypeInfo.Name + "_LookupListView");
+                lookupListView.ModelClass = modelClass;
+                lookupListView.Caption = modelClass.Caption;
+                lookupListView.DetailView = detailView;
+                lookupListView.SetValue<IModelObjectView>("AsObjectView", lookupListView);
+                modelClass.DefaultLookupListView = lookupListView;
+                foreach (var view in new IModelView[] { detailView, listView, lookupListView })
                 {
                     view.AllowEdit = view.AllowNew = view.AllowDelete = true;
                 }
 
-                listView.MasterDetailMode = MasterDetailMode.ListViewOnly;
+                listView.MasterDetailMode = lookupListView.MasterDetailMode = MasterDetailMode.ListViewOnly;
                 var columnIndex = 0;
                 foreach (var member in modelClass.OwnMembers)
                 {
@@ -340,6 +345,12 @@ namespace DevExpress.ExpressApp.Model
                     column.PropertyName = member.Name;
                     column.Caption = member.Caption;
                     column.ModelMember = member;
+                    var lookupColumn = lookupListView.Columns.AddNode<IModelColumn>(member.Name);
+                    lookupColumn.Index = column.Index;
+                    lookupColumn.SortIndex = lookupColumn.GroupIndex = -1;
+                    lookupColumn.PropertyName = member.Name;
+                    lookupColumn.Caption = member.Caption;
+                    lookupColumn.ModelMember = member;
                     var item = detailView.Items.AddNode<IModelPropertyEditor>(member.Name);
                     item.Caption = member.Caption;
                     item.PropertyName = member.Name;
@@ -347,9 +358,12 @@ namespace DevExpress.ExpressApp.Model
                 }
 
                 updaters.Update<NodeGenerators.ModelListViewColumnsNodesGenerator>((ModelNode)listView.Columns);
+                updaters.Update<NodeGenerators.ModelListViewColumnsNodesGenerator>((ModelNode)lookupListView.Columns);
                 updaters.Update<NodeGenerators.ModelDetailViewItemsNodesGenerator>((ModelNode)detailView.Items);
             }
 
+            // the classes' updaters after the views are made: they may point a class at other views (XAF makes the views when first read)
+            updaters.Update<NodeGenerators.ModelBOModelClassNodesGenerator>((ModelNode)application.BOModel);
             updaters.Update<NodeGenerators.ModelViewsNodesGenerator>((ModelNode)application.Views);
             ((ModelNode)application).MarkGenerated();
             return application;

@@ -218,6 +218,10 @@ namespace DevExpress.ExpressApp.Model.Core
                     : Convert.ChangeType(attribute.Value, type, System.Globalization.CultureInfo.InvariantCulture);
             }
 
+            // a view the differences add gets the items or columns of its class's default view first (as XAF generates them)
+            if (generated == null && nodes.Count == 0 && this is IModelObjectView { ModelClass: { } modelClass })
+                CopyChildren((ModelNode)(this is IModelListView ? modelClass.DefaultListView : (IModelNode)modelClass.DefaultDetailView));
+
             foreach (var child in element.Elements())
             {
                 var id = (string)child.Attribute("Id") ?? child.Name.LocalName;
@@ -234,6 +238,17 @@ namespace DevExpress.ExpressApp.Model.Core
                 }
 
                 node?.ApplyDifferences(child);
+            }
+        }
+
+        private void CopyChildren(ModelNode source)
+        {
+            foreach (var child in source?.nodes ?? new List<ModelNode>())
+            {
+                var copy = AddNode(child.NodeInterface, child.Id);
+                foreach (var value in child.values.Where(v => v.Key != "Id"))
+                    copy.values[value.Key] = value.Value;
+                copy.CopyChildren(child);
             }
         }
 

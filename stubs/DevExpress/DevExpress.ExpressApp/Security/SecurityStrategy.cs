@@ -325,6 +325,7 @@ namespace DevExpress.ExpressApp.Security
             User = null;
             UserId = null;
             LogonObjectSpace = null;
+            Authentication?.Logoff();
             Authentication?.ClearSecuredLogonParameters();
         }
 

@@ -181,7 +181,7 @@ namespace DevExpress.ExpressApp.SystemModule
             }
 
             if (creating.ShowDetailView)
-                args.ShowViewParameters.CreatedView = Application?.CreateDetailView(creating.ObjectSpace, (string)null, true, created);
+                args.ShowViewParameters.CreatedView = Application?.CreateDetailView(creating.ObjectSpace, Application.FindDetailViewId(type), true, created);
         }
 
         /// <summary>The object space the new object is made in; the view's own object space by default.</summary>
@@ -318,7 +318,10 @@ namespace DevExpress.ExpressApp.SystemModule
             ProcessCurrentObjectAction.ExecuteCompleted += (sender, e) =>
             {
                 if (e.ShowViewParameters.CreatedView != null && Application?.ShowViewStrategy != null)
+                {
                     Application.ShowViewStrategy.ShowView(e.ShowViewParameters, new ShowViewSource(Frame, ProcessCurrentObjectAction));
+                    e.ShowViewParameters.CreatedView = null;
+                }
             };
         }
 

@@ -5,5 +5,8 @@ namespace DevExpress.Persistent.Base
     {
         /// <summary>Whether the dashboard's title follows the name of its record.</summary>
         bool SynchronizeTitle { get; set; }
+
+        /// <summary>The dashboard as stored XML.</summary>
+        string Content { get; set; }
     }
 }

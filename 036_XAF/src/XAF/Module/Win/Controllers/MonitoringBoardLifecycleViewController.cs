@@ -362,7 +362,9 @@ public class MonitoringBoardLifecycleViewController : ElrivioWinViewController
                 var json = board.ToJsonString();
                 var destinationPath = Path.GetDirectoryName(dialog.FileName);
                 File.WriteAllText(dialog.FileName, json, Encoding.UTF8);
-                new ElrivioAlertInfo(LocalizationResource.ExportSuccess, LocalizationResource.BoardWasExportedSucessfuly).Buttons.Add(new ElrivioAlertButton(LocalizationResource.OpenContainingFolder, "Action_Open_Object", () => ProcessUtils.StartWithShell(destinationPath)));
+                var alert = new ElrivioAlertInfo(LocalizationResource.ExportSuccess, LocalizationResource.BoardWasExportedSucessfuly);
+                alert.Buttons.Add(new ElrivioAlertButton(LocalizationResource.OpenContainingFolder, "Action_Open_Object", () => ProcessUtils.StartWithShell(destinationPath)));
+                Application.ShowAlert(alert);
             }
         }
         else if (boards.Length > 1)
@@ -397,7 +399,9 @@ public class MonitoringBoardLifecycleViewController : ElrivioWinViewController
                         File.WriteAllText(resultPath, json, Encoding.UTF8);
                     }
                     var destinationPath = dialog.SelectedPath;
-                    new ElrivioAlertInfo(LocalizationResource.ExportSuccess, LocalizationResource.BoardWasExportedSucessfuly).Buttons.Add(new ElrivioAlertButton(LocalizationResource.OpenContainingFolder, "Action_Open_Object", () => ProcessUtils.StartWithShell(destinationPath)));
+                    var alert = new ElrivioAlertInfo(LocalizationResource.ExportSuccess, LocalizationResource.BoardWasExportedSucessfuly);
+                    alert.Buttons.Add(new ElrivioAlertButton(LocalizationResource.OpenContainingFolder, "Action_Open_Object", () => ProcessUtils.StartWithShell(destinationPath)));
+                    Application.ShowAlert(alert);
                 }
             }
         }

@@ -581,7 +581,9 @@ public class DiagramMonitoringBoardViewController : BaseDiagramViewController
                 }
                 else if (row.Action == GenerateOutputsRowAction.AddNewOutput)
                 {
-                    SignalStorage newOutput = reader.AttachOutputProcessingNode<SignalStorage>();
+                    // Attached as an existing node: attaching a new storage would already link it to a metric of its own generated code.
+                    SignalStorage newOutput = new(reader.Session);
+                    reader.AttachExistingProcessingNode(newOutput, ProcessingFlowDirection.Output, out _);
                     newOutput.EnsureMetric(row.Output, reader.Resource, reader.MeasurementUnit);
                     // Each new output is offset diagonally from the reader's position. For
                     // example, a reader at (100, 200) places outputs at (150, 230), (200, 260) and

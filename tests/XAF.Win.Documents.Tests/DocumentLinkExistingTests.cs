@@ -1,0 +1,43 @@
+using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.Editors;
+using VELTETOR.BOMES.Persistent;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.Xaf.Win.Controllers;
+using Xunit;
+
+namespace XAF.Win.Tests;
+
+/// <summary>
+/// Issue 16 job 4, DMS: a document stored before is linked to an object from its documents' nested list.
+/// </summary>
+public sealed partial class WinApplicationTests
+{
+    [Fact]
+    public void A_stored_document_is_linked_to_an_organization_unit_from_the_documents_list_of_its_detail_view()
+    {
+        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        string? nestedView = null;
+        RunAsAdmin(app =>
+        {
+            var objectSpace = app.CreateObjectSpace(typeof(OrganizationUnit));
+            objectSpace.CreateObject<OrganizationUnit>().Name = "Plant";
+            var manual = objectSpace.CreateObject<Document>();
+            manual.Name = manual.OriginalName = "Manual";
+            manual.IsLink = true;
+            manual.Url = "https://intranet.contoso.example/manual";
+            objectSpace.CommitChanges();
+
+            // the unit's detail view: its documents' nested list in its own frame, with the link action
+            var unit = ShowDetailView<OrganizationUnit>(app);
+            var documents = ((DetailView)unit.View!).GetItems<ListPropertyEditor>().Single(e => e.MemberInfo.Name == "DocumentLinks");
+            nestedView = documents.ListView?.Id;
+            var link = documents.Frame.GetController<IDocumentProviderWinViewController>().LinkDocumentAction;
+            // the document chooser (a modal window): the user picks the stored document and accepts
+            using (CloseWhenShown<System.Windows.Forms.Form>(form => ChooseAndAccept<Document>(app, d => d.Name == "Manual")))
+                link.DoExecute();
+        });
+
+        Assert.Equal("DocumentLink_ListView", nestedView);
+        Assert.Equal("Plant Manual", Execute(database, "select p.\"Name\" || ' ' || d.\"Name\" from \"DocumentLink\" l join \"Party\" p on p.\"Id\" = l.\"Party\" join \"Document\" d on d.\"Id\" = l.\"Document\""));
+    }
+}
