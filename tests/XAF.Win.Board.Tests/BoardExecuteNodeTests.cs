@@ -19,7 +19,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Execute_node_on_the_instance_diagram_runs_the_node_in_the_TaskServer_over_MQTT()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         Succeeds("UpdateMqttBrokerConfiguration", $"-p={FreePort()}", "-h=127.0.0.1");
         Succeeds("DeployMonitoringBoards");
         var sine = Convert.ToInt64(Execute(database, SineInstance));

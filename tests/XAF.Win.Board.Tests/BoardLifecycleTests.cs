@@ -107,7 +107,7 @@ public sealed partial class WinApplicationTests
     public void Board_lifecycle_actions_reach_the_TaskServer_over_MQTT_and_the_board_status_follows()
     {
         var port = FreePort();
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         Succeeds("UpdateMqttBrokerConfiguration", $"-p={port}", "-h=127.0.0.1");
         Succeeds("DeployMonitoringBoards");
         var sine = Convert.ToInt64(Execute(database, SineInstance));
@@ -158,7 +158,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Board_start_without_a_TaskServer_fails_with_the_unavailable_MQTT_client()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         Succeeds("UpdateMqttBrokerConfiguration", $"-p={FreePort()}", "-h=127.0.0.1");
         Succeeds("DeployMonitoringBoards");
         var sine = Convert.ToInt64(Execute(database, SineInstance));

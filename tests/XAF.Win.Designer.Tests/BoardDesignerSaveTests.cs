@@ -18,7 +18,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void The_designer_saves_a_new_board_with_its_nodes_where_the_layout_placed_them()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         Frame designer = null!;
         MonitoringDiagramControl diagram = null!;
         var positions = new List<string>();

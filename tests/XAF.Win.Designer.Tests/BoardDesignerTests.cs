@@ -87,7 +87,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void A_new_board_gets_nodes_and_connectors_in_its_designer_and_a_layout()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         Frame designer = null!;
         MonitoringDiagramControl diagram = null!;
         var designed = new List<string>();
@@ -145,7 +145,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Replicate_board_copies_the_selected_board_with_its_nodes_under_the_new_name()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         RunStepsAsAdmin(app =>
         {
             // the Sine board selected in the boards' list, its popup answered with the copy's name

@@ -34,7 +34,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void A_board_exported_to_JSON_from_the_boards_list_is_imported_back_as_a_new_board_with_its_nodes()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var file = Path.Combine(directory, "exported.json");
         var offered = new List<string>();
         var alerts = new List<string>();
@@ -62,7 +62,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Generate_outputs_by_SQL_query_adds_a_storage_per_new_code_of_the_readers_result_and_removes_the_missing_one()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         // a board with a reader of this database whose one storage holds a code its query no longer returns
         var board = Path.Combine(directory, "query.json");
         File.WriteAllText(board, """

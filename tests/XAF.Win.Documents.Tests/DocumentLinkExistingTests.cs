@@ -15,7 +15,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void A_stored_document_is_linked_to_an_organization_unit_from_the_documents_list_of_its_detail_view()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? nestedView = null;
         RunAsAdmin(app =>
         {

@@ -30,7 +30,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void A_file_added_to_the_documents_list_gets_the_document_type_the_user_chooses()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         Execute(database, "update \"SystemSetup\" set \"Dms_ShowDocumentTypeSelection\" = true");
         var file = Path.Combine(directory, "offer.txt");
         File.WriteAllText(file, "the offer");

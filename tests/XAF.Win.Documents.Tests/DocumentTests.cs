@@ -47,7 +47,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Documents_are_added_to_an_organization_unit_from_its_action_stored_in_the_DMS_database_and_opened()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         // the administrator has switched the document type question off (its chooser view is not in the model)
         Execute(database, "update \"SystemSetup\" set \"Dms_ShowDocumentTypeSelection\" = false");
         var file = Path.Combine(directory, "offer.txt");
@@ -106,7 +106,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Detach_from_hierarchy_makes_an_organization_unit_a_root_and_is_refused_for_a_root()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         bool? rootEnabled = null, childEnabled = null;
         string? reason = null;
         RunAsAdmin(app =>
@@ -144,7 +144,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void A_web_link_document_is_added_from_the_documents_list_with_the_copied_address()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? prefilled = null;
         RunAsAdmin(app =>
         {

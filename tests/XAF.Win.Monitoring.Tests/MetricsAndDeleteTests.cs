@@ -16,7 +16,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Metric_values_added_in_the_modal_modify_view_are_saved_when_it_is_accepted()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? shown = null;
         int metricId = 0;
         RunAsAdmin(app =>

@@ -32,7 +32,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Script_test_compiles_a_stored_function_and_reports_success_and_is_off_for_an_empty_script()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? success = null;
         string? emptyRefusedBy = null;
         RunAsAdmin(app =>
@@ -65,7 +65,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Processing_flow_output_opens_in_a_popup_whose_accepted_edit_is_saved_with_the_flow()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? shown = null;
         RunAsAdmin(app =>
         {
@@ -88,7 +88,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Grafana_link_is_off_until_grafana_is_configured_and_on_after_the_reload()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? refusedBy = null;
         bool? enabled = null;
         RunAsAdmin(app =>
@@ -111,7 +111,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Custom_delete_removes_the_selected_flow_from_the_database_and_the_list()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         int? listed = null, rows = null;
         RunAsAdmin(app =>
         {

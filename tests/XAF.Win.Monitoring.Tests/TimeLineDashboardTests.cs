@@ -17,7 +17,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Dashboard_with_a_time_line_item_opened_from_its_list_shows_the_scheduler_with_an_appointment_per_row()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string[]? expected = null;
         string[]? shown = null;
         string? view = null;

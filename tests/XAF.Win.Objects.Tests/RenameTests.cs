@@ -9,7 +9,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Rename_from_its_action_renames_a_board_in_the_database()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? asked = null, shown = null, name = null;
         RunAsAdmin(app =>
         {

@@ -56,7 +56,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Favourites_a_stored_view_marked_from_its_action_is_stored_for_the_user_and_offered_in_its_list_until_unmarked()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var actions = new List<string>();
         List<string>? shown = null, shownAfter = null;
         object? links = null, linksAfter = null;
@@ -97,7 +97,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Json_export_writes_the_stored_view_through_the_save_dialog_and_import_from_the_open_dialog_creates_or_updates_it()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var file = Path.Combine(directory, "active users.json");
         string? offered = null, alert = null, exported = null, created = null, updated = null;
         RunAsAdmin(app =>

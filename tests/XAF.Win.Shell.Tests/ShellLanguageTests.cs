@@ -11,7 +11,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Language_and_regional_format_actions_store_the_choice_on_the_user_and_apply_it()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var languages = new List<string>();
         string? aspect = null, language = null, culture = null, statusBefore = null, statusAfter = null;
         ElrivioRegionalFormat? format = null;

@@ -17,7 +17,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Skin_actions_of_the_appearance_group_store_the_chosen_skin_in_the_model_and_apply_it()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var skins = new List<string>();
         string? chosen = null, stored = null, configured = null;
         RunAs("sysadmin", app =>
@@ -42,7 +42,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Sysadmin_impersonates_a_user_from_the_user_list_and_the_application_logs_on_again_as_that_user()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         // the seeded users are not active; the sysadmin has activated admin
         Execute(database, "update \"PermissionPolicyUser\" set \"IsActive\" = true where \"UserName\" = 'admin'");
         string? before = null, after = null, disabledOnSelf = null;

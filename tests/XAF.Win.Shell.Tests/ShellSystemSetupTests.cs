@@ -27,7 +27,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void SystemSetup_ldap_test_names_what_the_configuration_lacks_and_that_the_directory_cannot_be_reached()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var missing = new List<string>();
         var unreachable = new List<string>();
         RunAsAdmin(app =>

@@ -15,7 +15,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Shell_main_window_actions_store_the_tab_layout_open_the_dashboards_and_the_feedback_form()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? dashboards = null, feedback = null, user = null;
         bool? diagnosticInfo = null, diagnosticInfoAfter = null;
         var tabItems = new List<string>();
@@ -118,7 +118,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void SystemSetup_smtp_test_connects_to_the_configured_server_and_warns_when_it_refuses()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var server = new SmtpListener();
         string? connected = null, refused = null;
         RunAsAdmin(app =>

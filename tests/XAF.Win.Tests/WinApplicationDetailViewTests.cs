@@ -14,7 +14,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void A_navigation_item_lists_its_objects_in_the_grid_list_editor_and_their_detail_view_saves_a_changed_value()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
         var items = new List<string>();
         string? listEditor = null;

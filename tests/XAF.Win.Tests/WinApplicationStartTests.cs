@@ -13,7 +13,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Start_refuses_a_wrong_password_then_logs_admin_on_and_opens_the_navigation_and_a_list_view()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
         string? refused = null, opened = null;
         var navigation = new List<string>();

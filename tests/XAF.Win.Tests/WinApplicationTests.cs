@@ -32,8 +32,30 @@ public sealed partial class WinApplicationTests : IDisposable
     public WinApplicationTests()
     {
         Directory.CreateDirectory(directory);
+        Configure(database);
+    }
+
+    private void Configure(string databaseName) =>
         File.WriteAllText(localConfiguration,
-            $"{{ \"ConnectionString\": {{ \"ConnectionString\": \"XpoProvider=ElrivioPostgres;{Server};Database={database}\" }}, \"AppSettings\": {{ \"AllowConcurrentExecution\": true }}, \"ExceptionReporter\": {{ \"Email.To\": \"support@contoso.example\" }} }}");
+            $"{{ \"ConnectionString\": {{ \"ConnectionString\": \"XpoProvider=ElrivioPostgres;{Server};Database={databaseName}\" }}, \"AppSettings\": {{ \"AllowConcurrentExecution\": true }}, \"ExceptionReporter\": {{ \"Email.To\": \"support@contoso.example\" }} }}");
+
+    // the database (and its DMS database) that the console's RecreateDatabase made with the startup configuration, once
+    // in this process, copied for each test: a console run takes seconds, and the tests that start the application
+    // must fit into the launcher's 120 seconds (see ConsoleCommandsFirst); one per test project, made again by its next run
+    private static string? template;
+
+    private void RecreateDatabase()
+    {
+        if (template == null)
+        {
+            var name = "vt_xafwin_template_" + typeof(WinApplicationTests).Assembly.GetName().Name!.Replace('.', '_').ToLowerInvariant();
+            Configure(name);
+            try { Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc"); }
+            finally { Configure(database); }
+            template = name;
+        }
+        foreach (var suffix in new[] { "", "_dms" })
+            Execute("postgres", $"CREATE DATABASE \"{database}{suffix}\" TEMPLATE \"{template}{suffix}\"");
     }
 
     public void Dispose()

@@ -29,7 +29,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void An_open_list_with_auto_refresh_shows_a_row_changed_in_the_database_while_it_is_the_active_document_and_waits_behind_another()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         var name = (string)Execute(database, "select min(\"Name\") from \"TaskJob\"")!;
         bool isDocument = false, shownAtOnce = true, shownInBackground = true, shownActive = false;
         RunAsAdmin(app =>

@@ -25,7 +25,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void The_grid_list_actions_select_all_invert_clear_sorting_copy_and_multi_edit_the_selected_rows()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         // the seeded task jobs are system objects, which no user may change: here they are the user's own
         Execute(database, "update \"TaskJob\" set \"IsSystemObject\" = false");
         int selected = 0, inverted = -1, sortedAfterClear = -1;
@@ -76,7 +76,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Multi_edit_leaves_system_users_unchanged_with_the_code_s_refusal()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         string? refused = null;
         RunAsAdmin(app =>
         {

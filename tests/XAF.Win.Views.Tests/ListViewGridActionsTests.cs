@@ -9,7 +9,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void Multi_edit_needs_two_selected_rows_and_changes_only_the_selected_ones()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         Execute(database, "update \"TaskJob\" set \"IsSystemObject\" = false");
         bool enabledForOne = true, enabledForTwo = false;
         var edited = new List<string>();

@@ -22,7 +22,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void The_code_cron_and_lookup_editors_set_their_values_as_the_user_picks_them_and_the_detail_views_save_them()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         // the seeded links of jobs to triggers are system objects, which no user may change: here they are the user's own
         Execute(database, "update \"TaskJobToTriggerLink\" set \"IsSystemObject\" = false");
         // one job without its link to the trigger, for another link to take
@@ -79,7 +79,7 @@ public sealed partial class WinApplicationTests
     [Fact]
     public void The_cron_owner_action_takes_the_accepted_template_and_custom_property_schemas_stay_hidden_without_their_module()
     {
-        Succeeds("RecreateDatabase", "-m=DropDatabase", "-l=en", "-sc");
+        RecreateDatabase();
         CronExpressionTemplate? template = null;
         ScheduledNotificationTemplate? notification = null;
         List<string?> listed = new();
