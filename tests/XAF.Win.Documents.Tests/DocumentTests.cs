@@ -45,13 +45,14 @@ public sealed partial class WinApplicationTests
     }
 
     [Fact]
-    public void Documents_are_added_to_an_organization_unit_from_its_action_stored_in_the_DMS_database_and_opened()
+    public void Documents_are_added_to_an_organization_unit_from_its_action_stored_in_the_DMS_database_opened_and_saved_as_a_file()
     {
         RecreateDatabase();
         // the administrator has switched the document type question off (its chooser view is not in the model)
         Execute(database, "update \"SystemSetup\" set \"Dms_ShowDocumentTypeSelection\" = false");
         var file = Path.Combine(directory, "offer.txt");
         File.WriteAllText(file, "the offer");
+        var saved = Path.Combine(directory, "offer copy.txt");
         string? listEditor = null, opened = null, refusal = null;
         string? content = null;
         ProcessUtilsOpened opening = (fileName, arguments, exception, e) => { opened = fileName; content = File.ReadAllText(fileName); };
@@ -78,6 +79,9 @@ public sealed partial class WinApplicationTests
                 // no program opens a text file here: the application says so in its message box, which the user closes
                 using (CloseWhenShown<DevExpress.ExpressApp.Win.Templates.PopupForm>(form => refusal = (app.ShowViewStrategy.Windows.Last().View?.CurrentObject as VELTETOR.Enterprise.BusinessModelling.DomainComponents.IndependentMessageBox)?.Message))
                     documents.GetController<IDocumentProviderWinViewController>().OpenDocumentAction.DoExecute();
+                // the user saves the document as another file: the save dialog is answered with its path
+                using (CloseWhenShown<Form>(dialog => AnswerFile(dialog, saved, "Save")))
+                    documents.GetController<IDocumentProviderWinViewController>().SaveDocumentAsAction.DoExecute();
             });
         }
         finally
@@ -98,6 +102,7 @@ public sealed partial class WinApplicationTests
         Assert.EndsWith("offer.txt", opened);
         Assert.Equal("the offer", content);
         Assert.False(string.IsNullOrEmpty(refusal));
+        Assert.Equal("the offer", File.ReadAllText(saved));
     }
 }
 
@@ -142,10 +147,10 @@ public sealed partial class WinApplicationTests
 public sealed partial class WinApplicationTests
 {
     [Fact]
-    public void A_web_link_document_is_added_from_the_documents_list_with_the_copied_address()
+    public void A_web_link_document_is_added_from_the_documents_list_with_the_copied_address_and_its_address_copied_from_its_row()
     {
         RecreateDatabase();
-        string? prefilled = null;
+        string? prefilled = null, copied = null;
         RunAsAdmin(app =>
         {
             // the user has copied an address, then adds a new web link in the documents' list
@@ -162,9 +167,16 @@ public sealed partial class WinApplicationTests
                 dialog.GetController<DevExpress.ExpressApp.SystemModule.DialogController>().AcceptAction.DoExecute();
             }))
                 add.DoExecute(add.Items.First(i => i.Id == "NewWebLink"));
+
+            // later the user copies the link's address from its row
+            Clipboard.Clear();
+            SelectRow(documents, documents.View!.ObjectSpace.GetObjects<Document>().Single());
+            documents.GetController<IDocumentProviderWinViewController>().CopyLinkAddressAction.DoExecute();
+            copied = Clipboard.GetText();
         });
 
         Assert.Equal("https://intranet.contoso.example/offer", prefilled);
         Assert.Equal("Offer https://intranet.contoso.example/offer true", Execute(database, "select \"Name\" || ' ' || \"Url\" || ' ' || \"IsLink\" from \"Document\""));
+        Assert.Equal("https://intranet.contoso.example/offer", copied);
     }
 }
