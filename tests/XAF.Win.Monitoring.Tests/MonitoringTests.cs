@@ -11,7 +11,7 @@ namespace XAF.Win.Tests;
 /// <summary>
 /// The BOMES Win module's tools on the seeded Sine board's objects (issue 17 job 3), each from its action in a list
 /// opened in the running application: script test, processing-flow I/O, Grafana link (its
-/// configuration), custom delete.
+/// configuration and the dashboard URL it opens), custom delete.
 /// </summary>
 public sealed partial class WinApplicationTests
 {
@@ -86,15 +86,23 @@ public sealed partial class WinApplicationTests
     }
 
     [Fact]
-    public void Grafana_link_is_off_until_grafana_is_configured_and_on_after_the_reload()
+    public void Grafana_link_is_off_until_grafana_is_configured_and_after_the_reload_opens_the_selected_metric_on_the_dashboard()
     {
         RecreateDatabase();
         string? refusedBy = null;
         bool? enabled = null;
+        string? expected = null;
+        // Mono's shell-execute start first runs the URL itself as a program found on PATH (the desktop URL opener it looks
+        // for next, xdg-open, gnome-open or kfmclient, Mono 6.8 finds but never runs): the dashboard URL the link must
+        // open, as a program in the test's directory, writes the name it is started by
+        var opened = Path.Combine(directory, "opened");
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", directory + Path.PathSeparator + path);
         RunAsAdmin(app =>
         {
             var frame = OpenList<Metric>(app);
-            SelectRow(frame, ((DevExpress.ExpressApp.ListView)frame.View).CollectionSource.List[0]);
+            var metric = (Metric)((DevExpress.ExpressApp.ListView)frame.View).CollectionSource.List[0]!;
+            SelectRow(frame, metric);
             var grafana = frame.GetController<GeneralWinViewController>().OpenGrafanaDashboardAction;
             refusedBy = string.Join(",", grafana.Enabled.GetKeys().Where(k => !grafana.Enabled[k]));
 
@@ -102,10 +110,21 @@ public sealed partial class WinApplicationTests
             Execute(database, "update \"SystemSetup\" set \"Grafana_BaseUrl\" = 'http://127.0.0.1:3000/', \"Grafana_MetricDashboard\" = 'd/metrics?orgId=1'");
             frame.View.ObjectSpace.Refresh();
             enabled = grafana.Enabled;
+
+            // the dashboard reloading every 5 s, with the metric's code as its variable
+            expected = "http://127.0.0.1:3000/d/metrics?orgId=1&refresh=5s&var-metric_code=" + metric.Code;
+            var program = directory + "/" + expected;
+            Directory.CreateDirectory(Path.GetDirectoryName(program)!);
+            File.WriteAllText(program, $"#!/bin/sh\nprintf '%s' \"$0\" > '{opened}.tmp' && mv '{opened}.tmp' '{opened}'\n");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("chmod", $"+x \"{program}\"") { UseShellExecute = false })!.WaitForExit();
+            grafana.DoExecute();
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(opened), 10000));
         });
+        Environment.SetEnvironmentVariable("PATH", path);
 
         Assert.Equal("Grafana integration is configured", refusedBy);
         Assert.True(enabled);
+        Assert.Equal(directory + "/" + expected, File.ReadAllText(opened));
     }
 
     [Fact]
