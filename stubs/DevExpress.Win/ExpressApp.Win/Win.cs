@@ -309,7 +309,7 @@ namespace DevExpress.ExpressApp.Win
             window.Form = form;
             (template as IWindowTemplate)?.SetCaption(view.Caption);
             var mainForm = (Application.MainWindow as WinWindow)?.Form;
-            if (parameters.TargetWindow == TargetWindow.NewModalWindow) form.ShowDialog(mainForm);
+            if (parameters.TargetWindow == TargetWindow.NewModalWindow || (parameters.TargetWindow == TargetWindow.Current && showViewSource?.SourceFrame == null && controllers.OfType<DevExpress.ExpressApp.SystemModule.DialogController>().Any())) form.ShowDialog(mainForm);
             else
             {
                 // The MDI strategy shows the view as a document (MDI child) of the main form when it hosts documents.

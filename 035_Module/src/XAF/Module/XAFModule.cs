@@ -64,6 +64,7 @@ namespace XAF.Module
             AdditionalExportedTypes.Add(typeof(VELTETOR.BOMES.Persistent.Dialogs.DeployBoardComponent));
             AdditionalExportedTypes.Add(typeof(VELTETOR.BOMES.Persistent.Dialogs.NewBoardComponent));
             AdditionalExportedTypes.Add(typeof(VELTETOR.BOMES.Persistent.Dialogs.GenerateOutputsRow));
+            AdditionalExportedTypes.Add(typeof(VELTETOR.BOMES.Persistent.Dialogs.OrganizationUnitTreeChooser));
         }
 
         void RegisterEnums()

@@ -582,6 +582,7 @@ namespace DevExpress.Xpo
 
             // deletions
             var gcValues = new List<(PersistentBase Object, int Value)>();
+            var physicalDeletes = 0;
             foreach (var obj in deletedObjects)
             {
                 var classInfo = obj.ClassInfo;
@@ -633,7 +634,7 @@ namespace DevExpress.Xpo
                 {
                     foreach (var owner in TableOwnersOf(classInfo).Reverse())
                     {
-                        statements.Add(new DeleteStatement(owner.Table, "N0")
+                        statements.Insert(physicalDeletes++, new DeleteStatement(owner.Table, "N0")
                         {
                             RecordsAffected = 1,
                             Condition = ReferenceEquals(owner, root) ? rootCondition : keyCondition

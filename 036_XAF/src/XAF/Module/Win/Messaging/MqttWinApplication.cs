@@ -1,6 +1,9 @@
 using MQTTnet;
 using MQTTnet.Extensions.ManagedClient;
+using VELTETOR.BOMES.Persistent.Dialogs;
+using VELTETOR.BOMES.Persistent;
 using VELTETOR.Enterprise.Xaf.Win;
+using VELTETOR.Enterprise.Xaf.Win.Editors.Tree;
 using VELTETOR.Utils;
 using XAF.Module.ELRIVIO;
 
@@ -26,6 +29,15 @@ namespace XAF.Module.Win.Messaging
 		public IManagedMqttClient MqttClient => Mqtt4Xaf.MqttClient;
 
 		public MqttFactory MqttFactory => Mqtt4Xaf.MqttFactory;
+
+		protected override XafTreeConfiguration CreateXafTreeConfiguration()
+		{
+			var configuration = base.CreateXafTreeConfiguration();
+			var organizationUnits = configuration.FindOrCreateTypeConfiguration<OrganizationUnit>();
+			organizationUnits.ParentPropertyName = OrganizationUnit.ParentItemPropertyName;
+			organizationUnits.InitTreeChooser(session => new OrganizationUnitTreeChooser(session));
+			return configuration;
+		}
 
 		public override void Start()
 		{
