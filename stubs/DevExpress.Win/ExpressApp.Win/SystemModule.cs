@@ -31,6 +31,8 @@ namespace DevExpress.ExpressApp.Win.SystemModule
         {
             extenders.Add<IModelOptions, IModelOptionsWin>();
             extenders.Add<IModelOptions, IModelOptionsSkin>();
+            extenders.Add<IModelLayoutGroup, Layout.IModelWinLayoutGroup>();
+            extenders.Add<IModelLayoutViewItem, Layout.IModelWinLayoutItem>();
         }
     }
 

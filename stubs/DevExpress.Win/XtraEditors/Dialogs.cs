@@ -116,7 +116,7 @@ namespace DevExpress.XtraEditors
             panel.Controls.Add(editor);
             editor.BringToFront();
             var result = XtraDialog.Show(new XtraDialogArgs(args.Owner, panel, args.Caption, args.Buttons, args.DefaultButtonIndex));
-            return result == DialogResult.OK || result == DialogResult.Yes ? editor.EditValue : null;
+            return result == DialogResult.OK || result == DialogResult.Yes ? (editor is SpinEdit spin ? spin.Value : editor.EditValue) : null;
         }
     }
 

@@ -218,7 +218,8 @@ namespace DevExpress.ExpressApp
             }
 
             View = view;
-            if (oldView != null && !ReferenceEquals(oldView, view))
+            // a view only taken out of the frame (SetView(null)) is kept: the caller may set it again once its model changed
+            if (oldView != null && view != null && !ReferenceEquals(oldView, view))
             {
                 oldView.Dispose();
             }

@@ -124,7 +124,7 @@ namespace DevExpress.ExpressApp.Model
         IModelClass ModelClass { get; set; }
     }
 
-    public interface IModelColumn : IModelNode, IModelColumnOptions
+    public interface IModelColumn : IModelNode, IModelColumnOptions, IModelMemberViewItem
     {
         string Id { get; set; }
 
@@ -144,6 +144,11 @@ namespace DevExpress.ExpressApp.Model
         int GroupIndex { get; set; }
 
         DevExpress.Data.ColumnSortOrder SortOrder { get; set; }
+
+        /// <summary>The column's own format and editor (a column is a member view item too).</summary>
+        new string DisplayFormat { get; set; }
+
+        new Type PropertyEditorType { get; set; }
     }
 
     public interface IModelColumns : IModelNode, IModelList<IModelColumn>
@@ -188,7 +193,7 @@ namespace DevExpress.ExpressApp.Model
     {
     }
 
-    public interface IModelViewItem : IModelNode
+    public interface IModelViewItem : IModelNode, IModelLayoutElement
     {
         string Id { get; set; }
 

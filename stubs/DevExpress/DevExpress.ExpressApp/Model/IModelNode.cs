@@ -144,8 +144,9 @@ namespace DevExpress.ExpressApp.Model.Core
 
         public void ClearValue(string name) => values.Remove(name);
 
-        /// <summary>The value a property has while none was set: its [DefaultValue].</summary>
+        /// <summary>The value a property has while none was set: its [DefaultValue]; a view item's member is its view's class's member of its property name.</summary>
         protected virtual object DefaultValue(string name) =>
+            name == "ModelMember" && values.TryGetValue("PropertyName", out var property) && (Parent?.Parent as IModelObjectView)?.ModelClass is { } modelClass ? modelClass.FindMember((string)property) :
             NodeInterface?.GetInterfaces().Concat(new[] { NodeInterface }).Select(i => i.GetProperty(name)).FirstOrDefault(p => p != null)
                 ?.GetCustomAttributes(typeof(DefaultValueAttribute), true).Cast<DefaultValueAttribute>().FirstOrDefault()?.Value;
 
