@@ -93,6 +93,7 @@ public sealed partial class WinApplicationTests
         string? translateRefused = null, tooltip = null, unlocked = null, wizard = null, errorReport = null, refreshTimes = null, columns = null, tips = null, columnsBefore = null, columnsAfter = null;
         bool layoutBefore = true, layoutAfter = false, lockedAfterLock = false, frozenAfterLock = false, lockedAfterUnlock = true;
         string? tabImage = null;
+        bool? listedLayout = null;
         RunAs("sysadmin", app =>
         {
             var tools = app.MainWindow.GetController<SysAdminWinWindowController>();
@@ -154,6 +155,10 @@ public sealed partial class WinApplicationTests
             frozenAfterLock = model.FreezeLayout;
             view.UnlockLayoutAction.DoExecute();
             lockedAfterUnlock = ((IModelLayoutLocking)model).LockLayout;
+            // the detail views to lay out are listed with their layout state; the user closes the list
+            using (CloseWhenShown<Form>(dialog => listedLayout = ((DevExpress.ExpressApp.ListView)app.ShowViewStrategy.Windows.Last().View!).CollectionSource.List
+                .Cast<VELTETOR.Enterprise.BusinessModelling.DomainComponents.XafViewInfo>().SingleOrDefault(v => v.Name == model.Id)?.HasNewLayout))
+                view.ShowDetailViewsToLayoutAction.DoExecute();
 
             // the refresh performance test shows the times of ten refreshes
             using (CloseWhenShown<DevExpress.ExpressApp.Win.Templates.PopupForm>(box => refreshTimes = ControlsOf(box).OfType<StringEdit>().First().Text))
@@ -187,6 +192,7 @@ public sealed partial class WinApplicationTests
         Assert.True(lockedAfterLock);
         Assert.True(frozenAfterLock);
         Assert.False(lockedAfterUnlock);
+        Assert.True(listedLayout);
         Assert.Equal(10, refreshTimes!.Split('\n').Count(l => l.StartsWith("TEST ")));
         Assert.StartsWith("History,", columnsBefore);
         Assert.Equal("MonitoringBoard,ProcessingFlowInput,ProcessingFlowOutput,IsActive,IsLastProcessingCompleted,IsPullMethodSupported,IsPushMethodSupported,FlowType,LastProcessingDateFrom,LastProcessingDateTo,History,LastProcessingSavingFrequency,SourceGuid", columnsAfter);

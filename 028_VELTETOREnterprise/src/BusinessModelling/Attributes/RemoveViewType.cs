@@ -17,11 +17,12 @@ namespace VELTETOR.Enterprise.BusinessModelling.Attributes
         /// Every object view (detail, list and lookup list).
         /// </summary>
         AllViewTypes = All,
-        ObjectView = All,
 
         /// <summary>
-        /// Flags of non-persistent dialogs that name no view type; they remove no view.
+        /// Flags that name no view type (ObjectView stands beside DetailView and ListView, and XafViewInfo, shown in
+        /// its list view, carries it alone); they remove no view.
         /// </summary>
+        ObjectView = 256,
         New = 8,
         Delete = 16,
         ShowInDashboard = 32,
