@@ -38,13 +38,18 @@ public sealed partial class WinApplicationTests
             attach.DoExecute(attach.Items.First(i => Equals(i.Data, typeof(SignalStorage))));
         }, app =>
         {
+            // a second reader attached to the new storage (selected) as its input
+            var attach = designer.GetController<DiagramMonitoringBoardViewController>().AttachProcessingNodeInputAction;
+            attach.DoExecute(attach.Items.First(i => Equals(i.Data, typeof(SqlReader))));
+        }, app =>
+        {
             var layout = designer.GetController<DiagramViewController>().LayoutBoardAction;
             layout.DoExecute(layout.Items.First(i => Equals(i.Data, DiagramLayout.TreeLeftToRight)));
             positions.AddRange(Shapes(diagram).OrderBy(s => s.Content).Select(s => $"{s.X:0} {s.Y:0}"));
             designer.GetController<ModificationsController>().SaveAction.DoExecute();
         });
 
-        Assert.Equal(2, positions.Distinct().Count());
-        Assert.Equal(string.Join(",", positions), Scalar("select string_agg(round(i.\"PositionX\")::text || ' ' || round(i.\"PositionY\")::text, ',' order by n.\"ProcessingNodeType\") from \"ProcessingNode\" n join \"MonitoringBoard\" b on b.\"Id\" = n.\"MonitoringBoard\" join \"ProcessingNodeInfo\" i on i.\"Id\" = n.\"ProcessingNodeInfo\" where b.\"Name\" = 'Saved'"));
+        Assert.Equal(3, positions.Distinct().Count());
+        Assert.Equal(positions.OrderBy(p => p, StringComparer.Ordinal), Scalar("select string_agg(round(i.\"PositionX\")::text || ' ' || round(i.\"PositionY\")::text, ',' order by n.\"ProcessingNodeType\") from \"ProcessingNode\" n join \"MonitoringBoard\" b on b.\"Id\" = n.\"MonitoringBoard\" join \"ProcessingNodeInfo\" i on i.\"Id\" = n.\"ProcessingNodeInfo\" where b.\"Name\" = 'Saved'").Split(',').OrderBy(p => p, StringComparer.Ordinal));
     }
 }
