@@ -4,19 +4,23 @@ using System.Net.Sockets;
 using System.Windows.Forms;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
+using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Win.Templates;
 using VELTETOR.BOMES.Exceptions;
 using VELTETOR.BOMES.Persistent;
+using VELTETOR.BOMES.Persistent.Dialogs;
 using VELTETOR.Enterprise.Xaf.Win.Templates.Forms;
 using XAF.Module.Win.Controllers;
+using XAF.Module.Win.Controllers.MonitoringDesigner;
 using Xunit;
 
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// The board lifecycle of 036 (issue 17 job 2): the actions of a deployed board's detail view send their requests over
-/// MQTT to the TaskServer (007, its net10.0 build run as a process from its output folder on the test's database and a
-/// free port), and the board's status follows its responses; without a TaskServer the action fails with the code's error.
+/// The board lifecycle of 036 (issue 17 job 2): the deploy action of a board's detail view (its Advanced dialog) and the
+/// actions of its instance's detail view send their requests over MQTT to the TaskServer (007, its net10.0 build run as
+/// a process from its output folder on the test's database and a free port), and the board's status follows its
+/// responses; without a TaskServer the action fails with the code's error.
 /// </summary>
 public sealed partial class WinApplicationTests
 {
@@ -58,8 +62,9 @@ public sealed partial class WinApplicationTests
         File.Delete(Path.Combine(Path.GetDirectoryName(taskServer.StartInfo.WorkingDirectory + "/")!, "Config", Path.GetFileName(localConfiguration)));
     }
 
-    // logs admin on, opens the deployed Sine board's detail view and hands each later tick its window until it says done
-    private void RunOnSineBoard(long sine, Func<Window, bool> step)
+    // logs admin on, opens the deployed Sine board's detail view (or the detail view of the type's object) and hands
+    // each later tick its window until it says done
+    private void RunOnSineBoard(long sine, Func<Window, bool> step, Type? type = null)
     {
         var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
         Window? window = null;
@@ -79,7 +84,7 @@ public sealed partial class WinApplicationTests
                 {
                     var application = launcher.Application;
                     var objectSpace = application.CreateObjectSpace(typeof(MonitoringBoardInstance));
-                    var view = application.CreateDetailView(objectSpace, objectSpace.GetObjectByKey<MonitoringBoardInstance>(sine));
+                    var view = application.CreateDetailView(objectSpace, objectSpace.GetObjectByKey(type ?? typeof(MonitoringBoardInstance), sine));
                     application.ShowViewStrategy.ShowView(new ShowViewParameters(view), new ShowViewSource(application.MainWindow, null));
                     window = application.ShowViewStrategy.Windows.Cast<Window>().Last(w => w.View == view);
                     return;
@@ -109,30 +114,74 @@ public sealed partial class WinApplicationTests
         var port = FreePort();
         RecreateDatabase();
         Succeeds("UpdateMqttBrokerConfiguration", $"-p={port}", "-h=127.0.0.1");
-        Succeeds("DeployMonitoringBoards");
-        var sine = Convert.ToInt64(Execute(database, SineInstance));
+        var board = Convert.ToInt64(Execute(database, "select \"Id\" from \"MonitoringBoard\" where \"Name\" = 'Sine'"));
         var taskServer = StartTaskServer();
         try
         {
-            for (var i = 0; i < 120 && BoardStatus(sine) != 2; i++)
-                Thread.Sleep(500);
-            Assert.Equal(2, BoardStatus(sine));
-
             // each action, its request answered (the status in the database), the view refreshed, then the next one
+            long sine = 0;
             var steps = new (Func<MonitoringBoardInstanceLifecycleViewController, ActionBase> Action, Func<bool> Answered, MonitoringBoardStatus Status)[]
             {
                 (c => c.PauseMonitoringBoardAction, () => BoardStatus(sine) == 5, MonitoringBoardStatus.Paused),
                 (c => c.StartMonitoringBoardAction, () => BoardStatus(sine) == 2, MonitoringBoardStatus.Running),
-                (c => c.EnableBoardDiagnosticAction, () => BoardDiagnostic(sine), MonitoringBoardStatus.Running),
                 (c => c.DisableBoardDiagnosticAction, () => !BoardDiagnostic(sine), MonitoringBoardStatus.Running),
+                (c => c.EnableBoardDiagnosticAction, () => BoardDiagnostic(sine), MonitoringBoardStatus.Running),
                 (c => c.StopMonitoringBoardAction, () => BoardStatus(sine) == 0, MonitoringBoardStatus.Stopped),
             };
             var next = 0;
             var waited = 0;
-            var seen = new List<MonitoringBoardStatus?>();
-            RunOnSineBoard(sine, window =>
+            var seen = new List<string>();
+            Window? instance = null;
+            Exception? dialogFailure = null;
+            RunOnSineBoard(board, window =>
             {
-                var controller = window.GetController<MonitoringBoardInstanceLifecycleViewController>();
+                var application = window.Application;
+                if (sine == 0)
+                {
+                    // the board, not deployed yet, set to start disabled, then deployed with the Advanced dialog, whose
+                    // user starts it at boot with diagnostics on
+                    var startupType = window.GetController<BaseMonitoringBoardViewController>().SetMonitoringBoardStartupTypeAction;
+                    startupType.DoExecute(startupType.Items.First(i => i.Id == nameof(MonitoringBoardStartupType.Disabled)));
+                    using var accept = CloseWhenShown<Form>(form =>
+                    {
+                        try
+                        {
+                            var dialog = application.ShowViewStrategy.Windows.Last();
+                            var deployment = (DeployBoardComponent)dialog.View!.CurrentObject;
+                            seen.Add($"{deployment.MonitoringService?.Code} {deployment.StartupType}");
+                            deployment.StartupType = MonitoringBoardStartupType.Boot;
+                            deployment.EnableDiagnosticOnStartup = true;
+                            dialog.GetController<DialogController>().AcceptAction.DoExecute();
+                        }
+                        catch (Exception exception)
+                        {
+                            dialogFailure = exception;
+                        }
+                    });
+                    var deploy = window.GetController<MonitoringBoardLifecycleViewController>().DeployMonitoringBoardAction;
+                    deploy.DoExecute(deploy.Items.First(i => i.Id == "Advanced"));
+                    if (dialogFailure != null)
+                        throw dialogFailure;
+                    seen.Add(application.ShowViewStrategy.Windows.Last().View!.Id);
+                    sine = Convert.ToInt64(Execute(database, SineInstance));
+                    return false;
+                }
+                if (instance == null)
+                {
+                    // the deployed instance, started by the TaskServer, opened in its detail view
+                    Assert.True(++waited < 60, $"the deployed board did not start (seen {string.Join(", ", seen)})");
+                    if (BoardStatus(sine) != 2)
+                        return false;
+                    var objectSpace = application.CreateObjectSpace(typeof(MonitoringBoardInstance));
+                    var view = application.CreateDetailView(objectSpace, objectSpace.GetObjectByKey<MonitoringBoardInstance>(sine));
+                    application.ShowViewStrategy.ShowView(new ShowViewParameters(view), new ShowViewSource(application.MainWindow, null));
+                    instance = application.ShowViewStrategy.Windows.Last(w => w.View == view);
+                    var deployed = (MonitoringBoardInstance)view.CurrentObject;
+                    seen.Add($"{deployed.MonitoringBoardStartupType} {deployed.MonitoringBoardInstanceInfo?.MonitoringBoardStatus} diagnostic {BoardDiagnostic(sine)}");
+                    waited = 0;
+                    return false;
+                }
+                var controller = instance.GetController<MonitoringBoardInstanceLifecycleViewController>();
                 if (waited == 0)
                     ((SimpleAction)steps[next].Action(controller)).DoExecute();
                 if (!steps[next].Answered())
@@ -142,12 +191,13 @@ public sealed partial class WinApplicationTests
                         $"refused by {string.Join(", ", action.Enabled.GetKeys().Where(k => !action.Enabled[k]).Concat(action.Active.GetKeys().Where(k => !action.Active[k])))})");
                     return false;
                 }
-                window.View.ObjectSpace.Refresh();
-                seen.Add(((MonitoringBoardInstance)window.View.CurrentObject).MonitoringBoardInstanceInfo?.MonitoringBoardStatus);
+                instance.View!.ObjectSpace.Refresh();
+                seen.Add($"{((MonitoringBoardInstance)instance.View.CurrentObject).MonitoringBoardInstanceInfo?.MonitoringBoardStatus}");
                 waited = 0;
                 return ++next == steps.Length;
-            });
-            Assert.Equal(steps.Select(s => (MonitoringBoardStatus?)s.Status), seen);
+            }, typeof(MonitoringBoard));
+            Assert.Equal(new[] { "DEFAULT Disabled", "ProcessingNode_ListView_Diagram_Instance", $"Boot {MonitoringBoardStatus.Running} diagnostic True" }
+                .Concat(steps.Select(s => $"{s.Status}")), seen);
         }
         finally
         {
