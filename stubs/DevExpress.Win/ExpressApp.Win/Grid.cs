@@ -93,10 +93,10 @@ namespace DevExpress.ExpressApp.Win.Editors
         public override object FocusedObject
         {
             get => GridView?.GetFocusedRow();
-            set { if (GridView != null && List != null) GridView.FocusedRowHandle = List.IndexOf(value); }
+            set { if (GridView != null && List != null) GridView.FocusedRowHandle = GridView.GetRowHandle(List.IndexOf(value)); }
         }
 
-        public int GetIndexByObject(object obj) => List?.IndexOf(obj) ?? -1;
+        public int GetIndexByObject(object obj) => GridView?.GetRowHandle(List?.IndexOf(obj) ?? -1) ?? -1;
         public string Filter { get => GridView?.ActiveFilterString; set { if (GridView != null) GridView.ActiveFilterString = value; } }
         public void BeginUpdate() => GridView?.BeginUpdate();
         public void EndUpdate() => GridView?.EndUpdate();

@@ -26,13 +26,14 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 {
     public sealed class SystemWindowsFormsModule : ModuleBase
     {
-        /// <summary>Gives the model's options their WinForms settings.</summary>
+        /// <summary>Gives the model's options their WinForms settings, and list views their preview column.</summary>
         public override void ExtendModelInterfaces(ModelInterfaceExtenders extenders)
         {
             extenders.Add<IModelOptions, IModelOptionsWin>();
             extenders.Add<IModelOptions, IModelOptionsSkin>();
             extenders.Add<IModelLayoutGroup, Layout.IModelWinLayoutGroup>();
             extenders.Add<IModelLayoutViewItem, Layout.IModelWinLayoutItem>();
+            extenders.Add<IModelListView, IModelListViewPreviewColumn>();
         }
     }
 

@@ -1,6 +1,7 @@
 // Stands in for DevExpress.XtraGrid and its views (GridControl showing a list through a GridView, columns, the view
 // events and option enums), written from this project's callers. The grid is a plain WinForms control holding its
-// data source and views; a view reads its rows from the grid's data source (a list); no drawing engine.
+// data source and views; a view reads its rows from the grid's data source (a list), those its active filter lets
+// through; no drawing engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -223,8 +224,15 @@ namespace DevExpress.XtraGrid.Views.Base
                 var args = new DevExpress.Data.SubstituteFilterEventArgs(value);
                 SubstituteFilter?.Invoke(this, args);
                 activeFilterCriteria = args.Filter;
+                OnActiveFilterCriteriaChanged();
+                OnActiveFilterChanged(this, EventArgs.Empty);
+                RefreshData();
             }
         }
+
+        protected virtual void OnActiveFilterChanged(object sender, EventArgs e) { }
+        protected virtual void OnActiveFilterCriteriaChanged() { }
+        protected virtual void OnActiveFilterEnabledChanged() { }
 
         public event EventHandler<DevExpress.Data.SubstituteFilterEventArgs> SubstituteFilter;
 
@@ -246,10 +254,15 @@ namespace DevExpress.XtraGrid.Views.Base
             public string Caption => column.Caption;
             public Type FieldType => column.ColumnType;
         }
-        public bool ActiveFilterEnabled { get; set; } = true;
+        bool activeFilterEnabled = true;
+        public bool ActiveFilterEnabled { get => activeFilterEnabled; set { if (activeFilterEnabled == value) return; activeFilterEnabled = value; OnActiveFilterEnabledChanged(); RefreshData(); } }
         public GridColumn FocusedColumn { get; set; }
 
-        IList Rows => GridControl?.DataSource as IList ?? (GridControl?.DataSource as IListSource)?.GetList();
+        IList DataRows => GridControl?.DataSource as IList ?? (GridControl?.DataSource as IListSource)?.GetList();
+        IList filteredRows;
+        /// <summary>The data source's objects that the active filter lets through (all of them while it is off).</summary>
+        IList Rows => ReferenceEquals(activeFilterCriteria, null) || !activeFilterEnabled || DataRows == null ? DataRows
+            : filteredRows ??= DataRows.Cast<object>().Where(new DevExpress.Data.Filtering.Helpers.ExpressionEvaluator(new DevExpress.Data.Filtering.Helpers.EvaluatorContextDescriptorDefault(typeof(object)), activeFilterCriteria).Fit).ToList();
         public int RowCount => Rows?.Count ?? 0;
 
         public int FocusedRowHandle
@@ -270,7 +283,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
         public object GetRow(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount ? Rows[rowHandle] : null;
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
-        public int GetRowHandle(int dataSourceIndex) => dataSourceIndex;
+        public int GetRowHandle(int dataSourceIndex) => dataSourceIndex < 0 || Rows == DataRows ? dataSourceIndex : Rows.IndexOf(DataRows[dataSourceIndex]);
         public GridState State { get; internal set; }
         public object GetRowCellValue(int rowHandle, GridColumn column) => column?.GetValue(GetRow(rowHandle));
         public object GetRowCellValue(int rowHandle, string fieldName) => GetRowCellValue(rowHandle, Columns.ColumnByFieldName(fieldName) ?? new GridColumn { FieldName = fieldName });
@@ -282,7 +295,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public void BeginSelection() { }
         public void EndSelection() { }
         public void ClearSorting() { foreach (var c in Columns) c.SortOrder = ColumnSortOrder.None; }
-        public void RefreshData() { if (FocusedRowHandle >= RowCount) FocusedRowHandle = RowCount - 1; GridControl?.ShowRows(); }
+        public void RefreshData() { filteredRows = null; if (FocusedRowHandle >= RowCount) FocusedRowHandle = RowCount - 1; GridControl?.ShowRows(); }
         public virtual void ApplyFindFilter(string text) { }
         public virtual object GetGroupRowValue(int rowHandle, GridColumn column) => GetRowCellValue(rowHandle, column);
         void OnSelectionChanged() => SelectionChanged?.Invoke(this, new DevExpress.Data.SelectionChangedEventArgs());
@@ -357,7 +370,9 @@ namespace DevExpress.XtraGrid.Columns
         public int Width { get; set; } = 75;
         public int MinWidth { get; set; }
         public int MaxWidth { get; set; }
-        public int GroupIndex { get; set; } = -1;
+        int groupIndex = -1;
+        /// <summary>The column's place among the grouping columns (-1: not grouped); a change tells the view that grouping starts.</summary>
+        public int GroupIndex { get => groupIndex; set { if (groupIndex == value) return; groupIndex = value; (View as DevExpress.XtraGrid.Views.Grid.GridView)?.RaiseStartGrouping(); } }
         public int SortIndex { get; set; } = -1;
         public ColumnSortOrder SortOrder { get; set; }
         public ColumnSortMode SortMode { get; set; }

@@ -97,10 +97,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         protected virtual void OnColumnVisibleIndexChangedEx(GridColumn column) => ColumnPositionChanged?.Invoke(column, EventArgs.Empty);
         protected virtual void OnColumnDeleted(GridColumn column) { }
         protected virtual void UpdateEditorProperties(DevExpress.XtraEditors.BaseEdit editor) { }
-        protected virtual void OnActiveFilterChanged(object sender, EventArgs e) { }
-        protected virtual void OnActiveFilterCriteriaChanged() { }
-        protected virtual void OnActiveFilterEnabledChanged() { }
         public event EventHandler StartGrouping;
+        internal void RaiseStartGrouping() => StartGrouping?.Invoke(this, EventArgs.Empty);
 
         public event PopupMenuShowingEventHandler PopupMenuShowing;
         public event RowCellClickEventHandler RowCellClick;
