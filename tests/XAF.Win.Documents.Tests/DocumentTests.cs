@@ -45,7 +45,7 @@ public sealed partial class WinApplicationTests
     }
 
     [Fact]
-    public void Documents_are_added_to_an_organization_unit_from_its_action_stored_in_the_DMS_database_opened_and_saved_as_a_file()
+    public void Documents_are_added_to_an_organization_unit_from_its_action_stored_in_the_DMS_database_opened_saved_as_a_file_and_replaced()
     {
         RecreateDatabase();
         // the administrator has switched the document type question off (its chooser view is not in the model)
@@ -53,6 +53,8 @@ public sealed partial class WinApplicationTests
         var file = Path.Combine(directory, "offer.txt");
         File.WriteAllText(file, "the offer");
         var saved = Path.Combine(directory, "offer copy.txt");
+        var replacement = Path.Combine(directory, "offer 2.txt");
+        File.WriteAllText(replacement, "the new offer");
         string? listEditor = null, opened = null, refusal = null;
         string? content = null;
         ProcessUtilsOpened opening = (fileName, arguments, exception, e) => { opened = fileName; content = File.ReadAllText(fileName); };
@@ -82,6 +84,9 @@ public sealed partial class WinApplicationTests
                 // the user saves the document as another file: the save dialog is answered with its path
                 using (CloseWhenShown<Form>(dialog => AnswerFile(dialog, saved, "Save")))
                     documents.GetController<IDocumentProviderWinViewController>().SaveDocumentAsAction.DoExecute();
+                // the user replaces the document's content with another file: the open dialog is answered with its path
+                using (CloseWhenShown<Form>(dialog => OpenFile(dialog, replacement)))
+                    documents.GetController<IDocumentProviderWinViewController>().ReplaceDocumentContentAction.DoExecute();
             });
         }
         finally
@@ -96,9 +101,11 @@ public sealed partial class WinApplicationTests
         }
 
         Assert.Equal("DocumentListEditor", listEditor);
-        Assert.Equal("offer.txt 9", Execute(database, "select \"Name\" || ' ' || \"Size\" from \"Document\""));
+        Assert.Equal("offer.txt 13", Execute(database, "select \"Name\" || ' ' || \"Size\" from \"Document\""));
         Assert.Equal(1L, Execute(database, "select count(*) from \"DocumentLink\" l join \"Party\" p on p.\"Id\" = l.\"Party\" join \"Document\" d on d.\"Id\" = l.\"Document\" where p.\"Name\" = 'Plant'"));
-        Assert.Equal("the offer", System.Text.Encoding.UTF8.GetString((byte[])Execute(database + "_dms", "select \"Content\" from \"DMS_Storage_FileData\"")!));
+        // the first content stays stored beside the one that replaced it, which the document names
+        Assert.Equal("the new offer, the offer", Execute(database + "_dms", "select string_agg(convert_from(\"Content\", 'UTF8'), ', ' order by \"Content\") from \"DMS_Storage_FileData\""));
+        Assert.Equal("the new offer", System.Text.Encoding.UTF8.GetString((byte[])Execute(database + "_dms", $"select \"Content\" from \"DMS_Storage_FileData\" where \"Id\" = '{Execute(database, "select \"ContentHash\" from \"Document\"")}'")!));
         Assert.EndsWith("offer.txt", opened);
         Assert.Equal("the offer", content);
         Assert.False(string.IsNullOrEmpty(refusal));
@@ -147,7 +154,7 @@ public sealed partial class WinApplicationTests
 public sealed partial class WinApplicationTests
 {
     [Fact]
-    public void A_web_link_document_is_added_from_the_documents_list_with_the_copied_address_and_its_address_copied_from_its_row()
+    public void A_web_link_document_is_added_from_the_documents_list_with_the_copied_address_made_valid_and_its_address_copied_from_its_row()
     {
         RecreateDatabase();
         string? prefilled = null, copied = null;
@@ -164,6 +171,9 @@ public sealed partial class WinApplicationTests
                 var link = (VELTETOR.Enterprise.BusinessModelling.DomainComponents.NewLinkDialog)dialog.View!.CurrentObject;
                 prefilled = link.TargetLink;
                 link.Name = "Offer";
+                // the user has typed a character no address holds; the dialog's action makes it a valid link
+                link.TargetLink += "|";
+                dialog.GetController<NewLinkDialogDetailViewController>().ConvertToValidLinkAction.DoExecute();
                 dialog.GetController<DevExpress.ExpressApp.SystemModule.DialogController>().AcceptAction.DoExecute();
             }))
                 add.DoExecute(add.Items.First(i => i.Id == "NewWebLink"));

@@ -94,6 +94,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.ViewManagement
             {
                 this.listEditorWrapper.Dispose();
                 this.listEditorWrapper = null;
+                this.listEditorSearched = false;
             }
 
             base.Dispose();
