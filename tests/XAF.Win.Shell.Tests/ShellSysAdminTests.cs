@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
+using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Model;
 using DevExpress.XtraBars.Alerter;
 using DevExpress.XtraEditors;
@@ -84,7 +85,7 @@ public sealed partial class WinApplicationTests
     }
 
     [Fact]
-    public void Sysadmin_tools_generate_tags_save_localizations_load_tooltips_and_lay_out_lock_and_test_a_view()
+    public void Sysadmin_tools_generate_tags_save_and_load_localizations_load_tooltips_and_lay_out_lock_and_test_a_view()
     {
         RecreateDatabase();
         var folder = Path.Combine(Path.GetTempPath(), "resx-" + Guid.NewGuid().ToString("N"));
@@ -92,7 +93,9 @@ public sealed partial class WinApplicationTests
         var messages = new List<string>();
         string? translateRefused = null, tooltip = null, unlocked = null, wizard = null, errorReport = null, refreshTimes = null, columns = null, tips = null, columnsBefore = null, columnsAfter = null;
         bool layoutBefore = true, layoutAfter = false, lockedAfterLock = false, frozenAfterLock = false, lockedAfterUnlock = true;
-        string? tabImage = null;
+        string? tabImage = null, ruleLoaded = null, tabs = null, tabsRefused = null, translateViewRefused = null, infoGroup = null, hasColumnsBefore = null, hasColumnsAfter = null;
+        var alerts = new List<string>();
+        var tabImagesMessages = new List<string>();
         bool? listedLayout = null;
         RunAs("sysadmin", app =>
         {
@@ -134,6 +137,18 @@ public sealed partial class WinApplicationTests
             }))
                 tools.ResxFilesAction.DoExecute(tools.ResxFilesAction.Items.Single(i => i.Id == "SaveLocalizations"));
 
+            // and loaded again from the file the user opens: a changed rule message gets the saved one back
+            var rule = ((IElrivioModelClass)app.Model.BOModel.GetClass(typeof(VELTETOR.BOMES.Persistent.ExchangeRate))).ValidationRules
+                .Cast<DevExpress.ExpressApp.Model.Core.ModelNode>().Single(r => r.Id == "VR_ExchangeRate_SourceCurrency_RequiredField");
+            ((VELTETOR.Enterprise.Xaf.ApplicationModelSettings.Validation.IModelValidationRule)rule).MessageTemplate = "changed";
+            using (CloseWhenShown<Form>(dialog =>
+            {
+                ControlsOf(dialog).OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(folder, "GeneratedLocalization.resx");
+                ControlsOf(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+            }))
+                tools.ResxFilesAction.DoExecute(tools.ResxFilesAction.Items.Single(i => i.Id == "LoadLocalizations"));
+            ruleLoaded = ((VELTETOR.Enterprise.Xaf.ApplicationModelSettings.Validation.IModelValidationRule)rule).MessageTemplate;
+
             // a BOMES detail view: laid out, put into columns, given a tips group and tab images, locked and unlocked
             var frame = ShowDetailView<VELTETOR.BOMES.Persistent.ProcessingFlow>(app);
             var view = frame.GetController<SysAdminWinViewController>();
@@ -172,6 +187,64 @@ public sealed partial class WinApplicationTests
             ((SimpleAction)app.ShowViewStrategy.Windows.Last().GetController<SysAdminWinViewController>().Actions["LayoutCurrentListViewAction"]).DoExecute();
             columnsAfter = Columns();
 
+            // an organization unit (comments, documents, collections): laid out, its tabs updated; custom properties it has none
+            var objectSpace = app.CreateObjectSpace(typeof(VELTETOR.BOMES.Persistent.OrganizationUnit));
+            objectSpace.CreateObject<VELTETOR.BOMES.Persistent.OrganizationUnit>().Name = "Plant";
+            objectSpace.CommitChanges();
+            var unit = ShowDetailView<VELTETOR.BOMES.Persistent.OrganizationUnit>(app);
+            var unitActions = unit.GetController<SysAdminWinViewController>();
+            var unitModel = (IModelDetailView)unit.View!.Model;
+            ((SimpleAction)unitActions.Actions["LayoutCurrentDetailViewAction"]).DoExecute();
+            foreach (var tab in new[] { unitActions.UpdateCommentTabAction, unitActions.UpdateDocumentTabAction, unitActions.UpdateOtherRelationsTabAction })
+            {
+                tab.DoExecute();
+                alerts.Add(ControlsOf(Application.OpenForms.OfType<AlertForm>().Last()).OfType<Label>().Single().Text);
+            }
+            tabs = string.Join(",", unitModel.Layout.GetNode("Main").GetNodes<IModelLayoutGroup>().Select(g => g.Id));
+            tabsRefused = string.Join("|", unitActions.UpdateCustomPropertiesTabAction.Enabled.GetKeys().Where(k => !unitActions.UpdateCustomPropertiesTabAction.Enabled[k]));
+            translateViewRefused = string.Join("|", unitActions.TranslateViewAction.Enabled.GetKeys().Where(k => !unitActions.TranslateViewAction.Enabled[k]));
+
+            // opened again with its new layout, the first property gets an info group with a text in each language
+            unit = ShowDetailView<VELTETOR.BOMES.Persistent.OrganizationUnit>(app);
+            System.Windows.Forms.Timer? infoDialog = null;
+            using (CloseWhenShown<Form>(form =>
+            {
+                var items = app.ShowViewStrategy.Windows.Last();
+                ControlsOf((Control)items.View!.Control!).OfType<System.Windows.Forms.ListView>().Single().Items[0].Selected = true;
+                infoGroup = ((VELTETOR.Enterprise.BusinessModelling.DomainComponents.InfoGroupLayoutItem)items.View.SelectedObjects[0]).Item.PropertyEditorModel.PropertyName + "_InfoGroup";
+                infoDialog = CloseWhenShown<Form>(texts =>
+                {
+                    var dialog = app.ShowViewStrategy.Windows.Last();
+                    foreach (var language in ((VELTETOR.Enterprise.BusinessModelling.DomainComponents.InfoGroupLayoutDialog)dialog.View!.CurrentObject).SupportedLanguages)
+                        language.Text = "Info " + language.Name;
+                    dialog.GetController<DialogController>().AcceptAction.DoExecute();
+                });
+                items.GetController<DialogController>().AcceptAction.DoExecute();
+            }))
+                unit.GetController<SysAdminWinViewController>().InfoDetailViewAction.DoExecute(unit.GetController<SysAdminWinViewController>().InfoDetailViewAction.Items.Single(i => i.Id == "CreateInfoItem"));
+            infoDialog?.Dispose();
+            infoGroup = Nodes((DevExpress.ExpressApp.Model.Core.ModelNode)unitModel.Layout).OfType<IModelLayoutGroup>().SingleOrDefault(g => g.Id == infoGroup)?.Id;
+
+            // tab images for all detail views: the user confirms, the views not laid out yet are skipped
+            System.Windows.Forms.Timer? skipped = null;
+            using (CloseWhenShown<Form>(box =>
+            {
+                tabImagesMessages.Add(MessageOf(box));
+                box.DialogResult = DialogResult.Yes;
+                skipped = CloseWhenShown<Form>(done => tabImagesMessages.Add(MessageOf(done)));
+            }))
+                ((SimpleAction)unitActions.Actions["SetTabImagesOfAllDetailViewsAction"]).DoExecute();
+            skipped?.Dispose();
+
+            // the units' list gets its comment and document columns first
+            var units = app.CreateListView(typeof(VELTETOR.BOMES.Persistent.OrganizationUnit), true);
+            app.ShowViewStrategy.ShowView(new ShowViewParameters(units) { TargetWindow = TargetWindow.NewWindow }, new ShowViewSource(app.MainWindow, null));
+            string UnitColumns() => string.Join(",", units.Model.Columns.Where(c => c.Index >= 0).OrderBy(c => c.Index).Select(c => c.Id).Take(3));
+            units.Model.Columns.Single(c => c.Id == "HasComments").Index = 100;
+            hasColumnsBefore = UnitColumns();
+            app.ShowViewStrategy.Windows.Last().GetController<SysAdminWinViewController>().UpdateHasCommentDocumentColumnsAction.DoExecute();
+            hasColumnsAfter = UnitColumns();
+
             // the startup wizard opens in a popup; the error report action throws for the error report to show
             wizard = ((PopupWindowShowAction)view.Actions["ShowStartupWizardAction"]).ShowPopupWindow().View.Id;
             errorReport = Assert.Throws<InvalidOperationException>(() => ((PopupWindowShowAction)view.Actions["ShowErrorReportAction"]).ShowPopupWindow()).Message;
@@ -198,6 +271,16 @@ public sealed partial class WinApplicationTests
         Assert.Equal("MonitoringBoard,ProcessingFlowInput,ProcessingFlowOutput,IsActive,IsLastProcessingCompleted,IsPullMethodSupported,IsPushMethodSupported,FlowType,LastProcessingDateFrom,LastProcessingDateTo,History,LastProcessingSavingFrequency,SourceGuid", columnsAfter);
         Assert.Equal("ElrivioStartupWizard_DetailView", wizard);
         Assert.Equal("Error occurred ...", errorReport);
+        Assert.Equal("The source currency must be entered on the exchange rate.", ruleLoaded);
+        Assert.Equal(new[] { "Comment tab was UPDATED.", "Document tab was UPDATED.", "Other Relations tab was UPDATED." }, alerts);
+        Assert.Equal("Tab_Main,Tab_Comments,Tab_Documents,Tab_OtherRelations", tabs);
+        Assert.Equal("Must be of type ICustomPropertiesSupported or the Custom properties Tab must already exist.", tabsRefused);
+        Assert.StartsWith("The IElrivioXafApplication.GetTranslationOptions is not implemented", translateViewRefused);
+        Assert.EndsWith("_InfoGroup", infoGroup);
+        var views = int.Parse(System.Text.RegularExpressions.Regex.Match(tabImagesMessages[0], @"Number of detail views: (\d+)\.").Groups[1].Value);
+        Assert.Equal($"Number of skipped detail views: {views - 2}.", tabImagesMessages[1]);
+        Assert.DoesNotContain("HasComments", hasColumnsBefore);
+        Assert.Equal("HasComments,HasDocuments,Description", hasColumnsAfter);
         Directory.Delete(folder, true);
     }
 }

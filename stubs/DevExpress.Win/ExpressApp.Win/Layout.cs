@@ -46,7 +46,7 @@ namespace DevExpress.ExpressApp.Win.Layout
             {
                 var control = (Control)viewItem.Control;
                 var caption = (viewItem as DevExpress.ExpressApp.Editors.PropertyEditor)?.Caption ?? viewItem.Id;
-                var item = AddItem((layoutInfo as IModelViewLayout)?.OfType<IModelLayoutViewItem>().FirstOrDefault(e => e.ViewItem?.Id == viewItem.Id), control);
+                var item = AddItem(Nodes(layoutInfo).OfType<IModelLayoutViewItem>().FirstOrDefault(e => e.ViewItem?.Id == viewItem.Id), control);
                 item.Name = item.Text = caption;
                 Container.Controls.Add(new Label { Text = caption + ":", Bounds = new System.Drawing.Rectangle(8, top + 3, 160, 20) });
                 control.Bounds = new System.Drawing.Rectangle(172, top, 400, Math.Max(control.Height, 24));
@@ -56,6 +56,10 @@ namespace DevExpress.ExpressApp.Win.Layout
             Container.AutoScroll = true;
             return Container;
         }
+
+        // the layout's nodes at every depth (the items stand in the groups and tabs a designed layout has)
+        static System.Collections.Generic.IEnumerable<IModelNode> Nodes(IModelNode node) =>
+            (node as System.Collections.IEnumerable)?.OfType<IModelNode>().SelectMany(n => new[] { n }.Concat(Nodes(n))) ?? Enumerable.Empty<IModelNode>();
 
         bool htmlFormatting;
         public void SetHtmlFormattingEnabled(bool enabled) => htmlFormatting = enabled;

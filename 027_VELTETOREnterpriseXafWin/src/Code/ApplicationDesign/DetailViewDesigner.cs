@@ -185,7 +185,7 @@ public class DetailViewDesigner : XafViewDesigner
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public bool SetTabImagesOfCurrentDetailView(bool throwExceptionIfMainGroupNotFound = true)
     {
-        IModelTabbedGroup? mainGroup = this.FindOrCreateMainTabbedGroup();
+        IModelTabbedGroup? mainGroup = throwExceptionIfMainGroupNotFound ? this.FindOrCreateMainTabbedGroup() : this.FindMainGroup();
 
         if (mainGroup is null)
         {
