@@ -39,8 +39,8 @@ public sealed partial class WinApplicationTests
 
         Assert.Equal("ElrivioGridListEditor", listEditor);
         Assert.Contains("UserName:StringPropertyEditor:StringEdit:admin", items);
-        Assert.Contains("Language:ElrivioEnumPropertyEditor:ElrivioEnumEdit:EN", items);
-        Assert.Contains(items, i => i.StartsWith("DateInsert:DateTimePropertyEditor:ElrivioDateTimeEdit:"));
+        Assert.Contains(items, i => i.StartsWith("TabHeaderLocation:ElrivioEnumPropertyEditor:ElrivioEnumEdit:"));
+        Assert.Contains(items, i => i.StartsWith("DateInsert:DateTimePropertyEditor:"));
         Assert.Equal(1L, Execute(database, "select count(*) from \"PermissionPolicyUser\" where \"UserName\" = 'admin2'"));
     }
 }

@@ -302,8 +302,9 @@ namespace DevExpress.ExpressApp.Win
             // The view first, so that the window's controllers are active when its template arrives.
             window.SetView(view, showViewSource?.SourceFrame);
             var template = (Application as WinApplication)?.FrameTemplateFactory?.CreateTemplate(context);
-            window.Template = template;
+            // The view's controls exist when the template arrives (its controllers' ViewControlsCreated works on them).
             view.CreateControls();
+            window.Template = template;
             template?.SetView(view);
             if (!(template is Form form)) return;
             window.Form = form;

@@ -18,7 +18,7 @@ using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 
 namespace DevExpress.XtraGrid.Views.Grid
 {
-    public class GridView : ColumnView
+    public partial class GridView : ColumnView
     {
         public GridView() { }
         public GridView(GridControl ownerGrid) { GridControl = ownerGrid; }

@@ -236,6 +236,13 @@ namespace DevExpress.ExpressApp
                 controller.OnViewChangedCore(view);
             }
 
+            // a frame shown already shows its new view (its controls created) once its controllers are active
+            if (view != null && Template != null)
+            {
+                view.CreateControls();
+                Template.SetView(view);
+            }
+
             // the view's controls are created once all its controllers are active (they read what the others set up)
             controllers.OfType<ViewController>().ToList().ForEach(c => c.RaiseViewControlsCreated(view));
             if (view != null)
@@ -542,6 +549,7 @@ namespace DevExpress.ExpressApp
             if (View != null)
             {
                 View.SelectionChanged -= View_SelectionChanged;
+                View.ControlsCreated -= View_ControlsCreated;
                 Frame.TemplateChanged -= Frame_TemplateChanged;
             }
 
@@ -580,8 +588,16 @@ namespace DevExpress.ExpressApp
             {
                 // A window being shown gets its template after its view: the view's controls are created in it.
                 if (Frame is Window && Frame.Template == null) Frame.TemplateChanged += Frame_TemplateChanged;
+                // A view in another frame (a nested list) gets its controls from its editor after it is set.
+                else if (!(Frame is Window) && !view.IsControlCreated) view.ControlsCreated += View_ControlsCreated;
                 else Frame_TemplateChanged(Frame, EventArgs.Empty);
             }
+        }
+
+        private void View_ControlsCreated(object sender, EventArgs e)
+        {
+            ((View)sender).ControlsCreated -= View_ControlsCreated;
+            if (ReferenceEquals(sender, View)) Frame_TemplateChanged(Frame, EventArgs.Empty);
         }
 
         private void Frame_TemplateChanged(object sender, EventArgs e)

@@ -150,7 +150,8 @@ namespace DevExpress.ExpressApp
         /// <summary>The items' controls laid out by the view's layout manager.</summary>
         protected override object CreateControlsCore()
         {
-            foreach (var item in Items)
+            // a value hidden from detail views shows no control (a hidden collection still shows its nested list)
+            foreach (var item in Items.Where(i => !(i is Editors.PropertyEditor { MemberInfo: { IsList: false } member } && member.FindAttribute<DevExpress.Persistent.Base.VisibleInDetailViewAttribute>()?.Value == false)))
                 item.CreateControl();
             return LayoutManager?.LayoutControls(Model?.Layout, Items);
         }

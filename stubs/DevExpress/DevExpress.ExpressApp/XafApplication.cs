@@ -457,6 +457,10 @@ namespace DevExpress.ExpressApp
             }
 
             Model = ModelBuilder.Build(TypesInfo, extenders, updaters);
+            // The action design maps each category to a container listing the controllers' actions of that category.
+            var mapping = ((SystemModule.IModelActionDesignContainerMapping)Model.ActionDesign).ActionToContainerMapping;
+            foreach (var action in CreateControllers().SelectMany(c => c.Actions).Where(a => a.Category != null))
+                (mapping[action.Category] ?? mapping.AddNode<SystemModule.IModelActionContainer>(action.Category)).AddNode<SystemModule.IModelActionLink>(action.Id).SetValue("ActionId", action.Id);
             // The application's own model differences (navigation, captions...) in Model.xafml beside the program.
             var applicationDifferences = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Model.xafml");
             if (System.IO.File.Exists(applicationDifferences))

@@ -144,11 +144,26 @@ namespace DevExpress.ExpressApp.Model.Core
 
         public void ClearValue(string name) => values.Remove(name);
 
-        /// <summary>The value a property has while none was set: its [DefaultValue]; a view item's member is its view's class's member of its property name.</summary>
+        /// <summary>The value a property has while none was set: its [ModelValueCalculator]'s value, else its [DefaultValue]; a view item's member is its view's class's member of its property name.</summary>
         protected virtual object DefaultValue(string name) =>
             name == "ModelMember" && values.TryGetValue("PropertyName", out var property) && (Parent?.Parent as IModelObjectView)?.ModelClass is { } modelClass ? modelClass.FindMember((string)property) :
+            GetType().GetInterfaces().Select(i => i.GetProperty(name)?.GetCustomAttribute<ModelValueCalculatorAttribute>()).FirstOrDefault(c => c?.NodeExpression != null) is { } calculator ? Calculate(calculator) :
             NodeInterface?.GetInterfaces().Concat(new[] { NodeInterface }).Select(i => i.GetProperty(name)).FirstOrDefault(p => p != null)
                 ?.GetCustomAttributes(typeof(DefaultValueAttribute), true).Cast<DefaultValueAttribute>().FirstOrDefault()?.Value;
+
+        /// <summary>The calculator's property of the node its path names (from the application, else from this node; a
+        /// path the stand-in can't walk gives null); unset there, the default the calculator's node type gives it.</summary>
+        private object Calculate(ModelValueCalculatorAttribute calculator)
+        {
+            var path = (calculator.NodeExpression + "." + calculator.PropertyName).Split('.');
+            object node = path[0] == "Application" ? Root : this;
+            foreach (var part in path.Skip(path[0] == "Application" ? 1 : 0).Take(path.Length - (path[0] == "Application" ? 2 : 1)))
+                node = node?.GetType().GetInterfaces().Select(i => i.GetProperty(part)).FirstOrDefault(p => p != null)?.GetValue(node);
+            var last = path[path.Length - 1];
+            return node is ModelNode target && !target.HasValue(last) && calculator.NodeType?.GetProperty(last)?.GetCustomAttribute<DefaultValueAttribute>() is { } defaultValue
+                ? defaultValue.Value
+                : node?.GetType().GetInterfaces().Select(i => i.GetProperty(last)).FirstOrDefault(p => p != null)?.GetValue(node);
+        }
 
         /// <summary>Adds a child node of the model interface with the id.</summary>
         public T AddNode<T>(string id = null) where T : IModelNode => (T)(object)AddNode(typeof(T), id);
