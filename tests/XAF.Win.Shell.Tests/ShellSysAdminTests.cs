@@ -252,7 +252,7 @@ public sealed partial class WinApplicationTests
 
         Assert.Equal(new[] { "Tags were synchronized", "Tag generation was completed." }, messages);
         Assert.Equal("test_tag_0,test_tag_1,test_tag_2", Execute(database, "select string_agg(\"Name\", ',' order by \"Name\") from \"Tag\" where \"Name\" like 'test_tag_%'"));
-        Assert.Equal("Unlock Nested List Views: Success! View count: 16", unlocked);
+        Assert.Equal("Unlock Nested List Views: Success! View count: 17", unlocked);
         Assert.Equal("The IElrivioXafApplication.GetTranslationOptions is not implemented in your XafApplication instance (or options are not initialized properly)!|Current localization aspect must not be 'default' or 'en'. Change language of your application.", translateRefused);
         Assert.StartsWith("This field displays a sample of how the code from SQL query will be transformed", tooltip);
         var resx = Path.Combine(folder, "GeneratedLocalization.resx");
