@@ -589,7 +589,7 @@ namespace DevExpress.ExpressApp
                 // A window being shown gets its template after its view: the view's controls are created in it.
                 if (Frame is Window && Frame.Template == null) Frame.TemplateChanged += Frame_TemplateChanged;
                 // A view in another frame (a nested list) gets its controls from its editor after it is set.
-                else if (!(Frame is Window) && !view.IsControlCreated) view.ControlsCreated += View_ControlsCreated;
+                else if (Frame is NestedFrame && !view.IsControlCreated) view.ControlsCreated += View_ControlsCreated;
                 else Frame_TemplateChanged(Frame, EventArgs.Empty);
             }
         }
