@@ -14,7 +14,7 @@ namespace XAF.Win.Tests;
 
 /// <summary>
 /// The board designer of 036 (issue 17 job 1) in the Win application: a new board from the boards' list, nodes and
-/// connectors added in its designer and laid out; replicate board.
+/// connectors added in its designer and laid out, its details pane shown and hidden; replicate board.
 /// </summary>
 public sealed partial class WinApplicationTests
 {
@@ -84,6 +84,16 @@ public sealed partial class WinApplicationTests
 
     private string Scalar(string sql) => Convert.ToString(Execute(database, sql))!;
 
+    // the shown designer's shapes, then the user's click on its details action
+    private static void ToggleDetails(Frame designer, List<string> toggled, List<DevExpress.ExpressApp.View> views)
+    {
+        var view = (ListView)designer.View!;
+        var details = designer.GetController<DiagramViewController>().ShowOrHideDiagramDetailsAction;
+        toggled.Add($"{view.Id} {view.Model.MasterDetailMode} {details.Caption}: {Shapes(((DiagramListPropertyEditor)view.Editor!).DiagramControl).Count()}");
+        views.Add(view);
+        details.DoExecute();
+    }
+
     [Fact]
     public void A_new_board_gets_nodes_and_connectors_in_its_designer_and_a_layout()
     {
@@ -92,6 +102,8 @@ public sealed partial class WinApplicationTests
         MonitoringDiagramControl diagram = null!;
         var designed = new List<string>();
         var positions = new List<(float X, float Y)>();
+        var toggled = new List<string>();
+        var views = new List<DevExpress.ExpressApp.View>();
         RunStepsAsAdmin(app =>
         {
             // the boards' New action asks for the board's name, saves the board and opens it in the designer
@@ -134,12 +146,27 @@ public sealed partial class WinApplicationTests
             var layout = designer.GetController<DiagramViewController>().LayoutBoardAction;
             layout.DoExecute(layout.Items.First(i => Equals(i.Data, DiagramLayout.TreeLeftToRight)));
             positions.AddRange(Shapes(diagram).Select(i => (i.X, i.Y)));
+        }, app =>
+        {
+            // the board saved, its details pane shown and hidden again: each time the designer's view is rebuilt in the
+            // other mode, with the board's nodes
+            designer.GetController<ModificationsController>().SaveAction.DoExecute();
+            ToggleDetails(designer, toggled, views);
+        }, app =>
+        {
+            ToggleDetails(designer, toggled, views);
+        }, app =>
+        {
+            ToggleDetails(designer, toggled, views);
         });
 
         Assert.Equal("ProcessingNode_ListView_Diagram_Board Designed-v0", designed[0]);
         Assert.Equal(2, designed.Count(c => c.StartsWith("sql-") && c.Contains(" -> ") && c.Contains("sst-")));
         Assert.Equal(3, positions.Distinct().Count());
         Assert.True(positions.Skip(1).All(p => p.X > positions[0].X));
+        // the detail pane's mode and the action's caption switch, each time in a new view showing the board's three nodes
+        Assert.Equal(["ProcessingNode_ListView_Diagram_Board ListViewOnly Show details: 3", "ProcessingNode_ListView_Diagram_Board ListViewAndDetailView Hide details: 3", "ProcessingNode_ListView_Diagram_Board ListViewOnly Show details: 3"], toggled);
+        Assert.Equal(3, views.Distinct().Count());
     }
 
     [Fact]

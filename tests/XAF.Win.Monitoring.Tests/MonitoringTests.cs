@@ -63,7 +63,7 @@ public sealed partial class WinApplicationTests
 public sealed partial class WinApplicationTests
 {
     [Fact]
-    public void Processing_flow_output_opens_in_a_popup_whose_accepted_edit_is_saved_with_the_flow()
+    public void Processing_flow_output_and_input_open_in_a_popup_whose_accepted_edit_is_saved_with_the_flow()
     {
         RecreateDatabase();
         string? shown = null;
@@ -79,10 +79,19 @@ public sealed partial class WinApplicationTests
             open.DoExecute(popup);
             Assert.Equal("edited in the popup", flow.ProcessingFlowOutput.IdOriginal);
             frame.GetController<ModificationsController>().SaveAction.DoExecute();
+
+            // the flow's input the same way
+            var openInput = frame.GetController<ProcessingFlowViewController>().OpenProcessingFlowInputAction;
+            popup = openInput.ShowPopupWindow();
+            shown += ", " + popup.View.Id + ": " + ((ProcessingFlowInput)popup.View.CurrentObject).InputToNode?.Code;
+            ((ProcessingFlowInput)popup.View.CurrentObject).IdOriginal = "input edited in the popup";
+            openInput.DoExecute(popup);
+            frame.GetController<ModificationsController>().SaveAction.DoExecute();
         });
 
-        Assert.Equal("ProcessingFlowOutput_DetailView: SINE-PROVIDER", shown);
+        Assert.Equal("ProcessingFlowOutput_DetailView: SINE-PROVIDER, ProcessingFlowInput_DetailView: SINE", shown);
         Assert.Equal("edited in the popup", Execute(database, "select \"IdOriginal\" from \"ProcessingFlowOutput\""));
+        Assert.Equal("input edited in the popup", Execute(database, "select \"IdOriginal\" from \"ProcessingFlowInput\""));
     }
 
     [Fact]

@@ -60,7 +60,7 @@ namespace XAF.Module.Win.Controllers
             // code, a hyphen and the source's identifier matches, for example "DEFAULT-42" when
             // the code is "DEFAULT" and the identifier is 42.
             var metric = ObjectSpace.GetObjectsQuery<Metric>().FirstOrDefault(x =>
-                x.MetricType == MetricType.SoftwareAvailability && x.SystemIdentificator == systemIdentificator &&
+                x.MetricType == MetricType.Availability && x.SystemIdentificator == systemIdentificator &&
                 x.DateSafelyDeleted == null);
             if (metric == null)
             {
