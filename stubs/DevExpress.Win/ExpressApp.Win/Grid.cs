@@ -75,8 +75,9 @@ namespace DevExpress.ExpressApp.Win.Editors
 
         protected override ColumnWrapper AddColumnCore(IModelColumn columnInfo)
         {
-            var column = new GridColumn { FieldName = columnInfo.PropertyName, Caption = columnInfo.Caption, Visible = true };
+            var column = new GridColumn { FieldName = columnInfo.PropertyName, Caption = columnInfo.Caption };
             (GridView as ColumnView)?.Columns.Add(column);
+            column.Visible = true; // in the view first: it takes the next visible index
             var wrapper = new XafGridColumnWrapper(column) { GridColumnInfo = new XafGridColumnInfo(columnInfo, ObjectTypeInfo?.FindMember(columnInfo.PropertyName)) };
             ColumnCreated?.Invoke(this, new ColumnCreatedEventArgs(column, columnInfo));
             ColumnAdded?.Invoke(this, EventArgs.Empty);
