@@ -33,6 +33,9 @@ public sealed partial class WinApplicationTests : IDisposable
     {
         Directory.CreateDirectory(directory);
         Configure(database);
+        // Mono's file dialogs keep the files chosen before in ~/.recently-used; once those point into the removed folders
+        // of earlier tests, the next file dialog does not return
+        File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".recently-used"));
     }
 
     private void Configure(string databaseName) =>
