@@ -97,6 +97,8 @@ public sealed partial class WinApplicationTests
         var alerts = new List<string>();
         var tabImagesMessages = new List<string>();
         bool? listedLayout = null;
+        bool readerLayoutBefore = true, readerLayoutAfter = false;
+        string? containers = null, layoutApplication = null;
         RunAs("sysadmin", app =>
         {
             var tools = app.MainWindow.GetController<SysAdminWinWindowController>();
@@ -245,6 +247,18 @@ public sealed partial class WinApplicationTests
             app.ShowViewStrategy.Windows.Last().GetController<SysAdminWinViewController>().UpdateHasCommentDocumentColumnsAction.DoExecute();
             hasColumnsAfter = UnitColumns();
 
+            // the action containers of the model that no template shows are listed
+            var modelActions = (SingleChoiceAction)tools.Actions["XafActionsApplicationModelAction"];
+            using (CloseWhenShown<DevExpress.ExpressApp.Win.Templates.PopupForm>(form => containers = (app.ShowViewStrategy.Windows.Last().View!.CurrentObject as VELTETOR.Enterprise.BusinessModelling.DomainComponents.IndependentMessageBox)?.Message))
+                modelActions.DoExecute(modelActions.Items.Single(i => i.Id == "ShowActionsWithoutValidContainer"));
+
+            // the whole application is laid out: a detail view not laid out yet gets the new layout
+            var reader = app.Model.BOModel.GetClass(typeof(VELTETOR.BOMES.Persistent.SqlReader)).DefaultDetailView;
+            readerLayoutBefore = new DetailViewDesigner(reader).HasNewLayout();
+            ((SimpleAction)tools.Actions["LayoutApplicationAction"]).DoExecute();
+            readerLayoutAfter = new DetailViewDesigner(reader).HasNewLayout();
+            layoutApplication = ControlsOf(Application.OpenForms.OfType<AlertForm>().Last()).OfType<Label>().Single().Text;
+
             // the startup wizard opens in a popup; the error report action throws for the error report to show
             wizard = ((PopupWindowShowAction)view.Actions["ShowStartupWizardAction"]).ShowPopupWindow().View.Id;
             errorReport = Assert.Throws<InvalidOperationException>(() => ((PopupWindowShowAction)view.Actions["ShowErrorReportAction"]).ShowPopupWindow()).Message;
@@ -281,6 +295,13 @@ public sealed partial class WinApplicationTests
         Assert.Equal($"Number of skipped detail views: {views - 2}.", tabImagesMessages[1]);
         Assert.DoesNotContain("HasComments", hasColumnsBefore);
         Assert.Equal("HasComments,HasDocuments,Description", hasColumnsAfter);
+        Assert.StartsWith("Mapped containers in AM that has no cotainer in template:", containers);
+        Assert.Contains("GlobalLayout" + Environment.NewLine + "  - RefactoringAction", containers);
+        Assert.DoesNotContain("PopupActions", containers);
+        Assert.DoesNotContain("ViewLayout", containers);
+        Assert.False(readerLayoutBefore);
+        Assert.True(readerLayoutAfter);
+        Assert.Matches(@"^Success! Detail View count: [1-9]\d*, List View count: [1-9]\d*$", layoutApplication);
         Directory.Delete(folder, true);
     }
 }

@@ -245,8 +245,11 @@ namespace DevExpress.ExpressApp.Model
 
     public class ModelClassNode : ModelNode
     {
+        /// <summary>The member of the name; of a dotted path, the last member's, found in the class of the member before it.</summary>
         public IModelMember FindMember(string name) =>
-            GetNodes<IModelBOModelClassMembers>().SelectMany(m => m).FirstOrDefault(m => m.Name == name);
+            GetNodes<IModelBOModelClassMembers>().SelectMany(m => m).FirstOrDefault(m => m.Name == name) ??
+            (name.IndexOf('.') is var dot && dot > 0 && FindMember(name.Substring(0, dot))?.MemberInfo?.MemberTypeInfo is { } typeInfo
+                ? Application.BOModel.GetClass(typeInfo.Type)?.FindMember(name.Substring(dot + 1)) : null);
     }
 
     /// <summary>Builds the model of the types info's visible types.</summary>
