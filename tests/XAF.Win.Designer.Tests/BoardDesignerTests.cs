@@ -14,7 +14,7 @@ namespace XAF.Win.Tests;
 
 /// <summary>
 /// The board designer of 036 (issue 17 job 1) in the Win application: a new board from the boards' list, nodes and
-/// connectors added in its designer and laid out, its details pane shown and hidden; replicate board.
+/// connectors added in its designer and laid out, its details pane shown and hidden; replicate board, its JSON transformed.
 /// </summary>
 public sealed partial class WinApplicationTests
 {
@@ -179,12 +179,25 @@ public sealed partial class WinApplicationTests
             var boards = Navigate(app, "MonitoringBoard_ListView");
             boards.View!.CurrentObject = boards.View.ObjectSpace.GetObjects<MonitoringBoard>().Single(b => b.Name == "Sine");
             var replicate = boards.GetController<MonitoringBoardViewController>().ReplicateMonitoringBoardAction;
-            var popup = replicate.ShowPopupWindow();
-            ((CopyMonitoringBoardDialog)popup.View!.CurrentObject).NewBoardName = "Sine copy";
-            replicate.DoExecute(popup);
+            // the popup in a window with the application's controllers, as the action's button shows it; there the user
+            // transforms the copy's JSON (the provider's code and the flow's link to it: "PROVIDER" replaced by "SOURCE"; a
+            // storage's code follows its metric's, which the transform does not relink), names the copy and accepts
+            var popup = replicate.GetPopupWindowParams();
+            app.ShowViewStrategy.ShowView(new ShowViewParameters(popup.View) { Controllers = { popup.DialogController }, TargetWindow = TargetWindow.NewWindow }, new ShowViewSource(boards, replicate));
+        }, app =>
+        {
+            var window = app.ShowViewStrategy.Windows.Last();
+            var transform = window.GetController<XAF.Module.Win.Controllers.CopyMonitoringBoardDialogViewController>().TransformJsonAction;
+            var transformPopup = transform.ShowPopupWindow();
+            var transformDialog = (TransformJsonDialog)transformPopup.View!.CurrentObject;
+            (transformDialog.OldValue, transformDialog.NewValue) = ("PROVIDER", "SOURCE");
+            transform.DoExecute(transformPopup);
+            ((CopyMonitoringBoardDialog)window.View!.CurrentObject).NewBoardName = "Sine copy";
+            window.GetController<DialogController>().AcceptAction.DoExecute();
         });
         const string nodes = "select count(*) from \"ProcessingNode\" n join \"MonitoringBoard\" b on b.\"Id\" = n.\"MonitoringBoard\" where n.\"GCRecord\" is null and b.\"Name\" = ";
         Assert.Equal(Scalar(nodes + "'Sine'"), Scalar(nodes + "'Sine copy'"));
         Assert.NotEqual("0", Scalar(nodes + "'Sine copy'"));
+        Assert.Equal("SINE,SINE-SOURCE", Scalar("select string_agg(n.\"Code\", ',' order by n.\"Code\") from \"ProcessingNode\" n join \"MonitoringBoard\" b on b.\"Id\" = n.\"MonitoringBoard\" where n.\"GCRecord\" is null and b.\"Name\" = 'Sine copy'"));
     }
 }
