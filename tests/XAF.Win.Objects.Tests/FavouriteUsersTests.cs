@@ -9,7 +9,7 @@ namespace XAF.Win.Tests;
 /// <summary>
 /// Issue 16 job 4, favourites of other users: a stored view is made a favourite of another user and taken from it from
 /// the stored views' list, the list's favourite column is shown and hidden and its favourites' management view switched
-/// on and off, each from its action.
+/// on and off, in which users are linked to the stored view shown beside the list and unlinked from it, each from its action.
 /// </summary>
 public sealed partial class WinApplicationTests
 {
@@ -17,7 +17,7 @@ public sealed partial class WinApplicationTests
     private static void SelectRows(Frame frame, params object[] objects)
     {
         var listView = (DevExpress.ExpressApp.ListView)frame.View!;
-        var rows = ControlsOf((Control)listView.Control!).OfType<System.Windows.Forms.ListView>().Single();
+        var rows = ControlsOf((Control)listView.Editor!.Control!).OfType<System.Windows.Forms.ListView>().Single();
         foreach (var obj in objects)
             rows.Items[listView.CollectionSource.List.IndexOf(obj)].Selected = true;
     }
@@ -34,12 +34,12 @@ public sealed partial class WinApplicationTests
     }
 
     [Fact]
-    public void Favourite_users_assigned_and_removed_from_the_stored_views_list_its_favourite_column_shown_and_hidden_and_its_management_view_switched()
+    public void Favourite_users_assigned_and_removed_from_the_stored_views_list_its_favourite_column_shown_and_hidden_and_its_management_view_switched_users_linked_and_unlinked()
     {
         RecreateDatabase();
         List<string> columns = new(), management = new();
-        List<string> offered = new(), offeredForRemoval = new();
-        object? assigned = null, removed = null;
+        List<string> offered = new(), offeredForRemoval = new(), offeredForLink = new();
+        object? assigned = null, removed = null, linked = null, unlinked = null;
         RunAsAdmin(app =>
         {
             var guid = SaveStoredView(app, "Active users");
@@ -66,6 +66,18 @@ public sealed partial class WinApplicationTests
             // the favourites' management: the list switched to list and detail mode (its management detail view), then back
             favorites.FavoriteManagementViewAction.DoExecute();
             management.Add($"{((DevExpress.ExpressApp.ListView)frame.View!).Model.MasterDetailMode} {favorites.FavoriteManagementViewAction.ImageName}");
+
+            // in it the user picks the stored view, links sysadmin to it in the users' list of the detail view beside it
+            // (choosing sysadmin among the users), then selects sysadmin there and unlinks it (answering yes)
+            SelectRows(frame, frame.View!.ObjectSpace.GetObjects<StoredView>().Single(v => v.Guid == guid));
+            var users = ((DevExpress.ExpressApp.ListView)frame.View).EditView!.GetItems<DevExpress.ExpressApp.Editors.ListPropertyEditor>().Single(e => e.PropertyName == StoredView.FavoriteForUsersPropertyName).Frame!;
+            var links = users.GetController<PermissionPolicyUserWinViewController>();
+            ChooseUser(links.LinkFavoriteUserAction, "sysadmin", offeredForLink);
+            linked = Execute(database, Links());
+            SelectRows(users, ((DevExpress.ExpressApp.ListView)users.View!).CollectionSource.List.Cast<PermissionPolicyUser>().Single(u => u.UserName == "sysadmin"));
+            using (CloseWhenShown<Form>(form => form.DialogResult = DialogResult.Yes))
+                links.UnlinkFavoriteUserAction.DoExecute();
+            unlinked = Execute(database, Links());
             favorites.FavoriteManagementViewAction.DoExecute();
             management.Add($"{((DevExpress.ExpressApp.ListView)frame.View!).Model.MasterDetailMode} {favorites.FavoriteManagementViewAction.ImageName}");
 
@@ -82,6 +94,9 @@ public sealed partial class WinApplicationTests
 
         Assert.Equal(new[] { "show True, hide False, column False", "show False, hide True, column True", "show True, hide False, column False" }, columns);
         Assert.Equal(new[] { "ListViewAndDetailView Action_FavoriteManagementView;Yellow", "ListViewOnly Action_FavoriteManagementView;Black" }, management);
+        Assert.Contains("admin", offeredForLink);
+        Assert.Equal("sysadmin", linked);
+        Assert.Equal(DBNull.Value, unlinked);
         Assert.Contains("admin", offered);
         Assert.Equal("sysadmin", assigned);
         Assert.Equal(new[] { "sysadmin" }, offeredForRemoval);

@@ -74,6 +74,21 @@ namespace DevExpress.ExpressApp.Win.Layout
         public DevExpress.ExpressApp.Editors.ViewItem ViewItem { get; }
     }
 
+    /// <summary>Lays out a list view shown with its detail view: the list's control and the detail view's beside it, in
+    /// the split container.</summary>
+    public class WinSimpleLayoutManager : LayoutManager
+    {
+        protected override object CreateContainerCore() => new SplitContainer { Dock = DockStyle.Fill };
+
+        public override object LayoutControls(IModelNode splitLayout, object listControl, object detailControl)
+        {
+            var container = (SplitContainer)Container;
+            foreach (var (panel, control) in new[] { (container.Panel1, listControl as Control), (container.Panel2, detailControl as Control) })
+                if (control != null) { control.Dock = DockStyle.Fill; panel.Controls.Add(control); }
+            return container;
+        }
+    }
+
     /// <summary>Holds a list view and, beside it, the detail view of its current object.</summary>
     public class SplitContainer : SplitContainerControl { }
 

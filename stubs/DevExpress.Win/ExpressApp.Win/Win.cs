@@ -25,7 +25,7 @@ namespace DevExpress.ExpressApp.Win
     {
         protected WinApplication() { ShowViewStrategy = new MdiShowViewStrategy(this); }
 
-        protected override DevExpress.ExpressApp.Layout.LayoutManager CreateLayoutManager(bool simple) => new DevExpress.ExpressApp.Win.Layout.WinLayoutManager();
+        protected override DevExpress.ExpressApp.Layout.LayoutManager CreateLayoutManager(bool simple) => simple ? new DevExpress.ExpressApp.Win.Layout.WinSimpleLayoutManager() : new DevExpress.ExpressApp.Win.Layout.WinLayoutManager();
 
         public ISplash SplashScreen { get; set; }
         public new WinShowViewStrategyBase ShowViewStrategy { get => base.ShowViewStrategy as WinShowViewStrategyBase; set => base.ShowViewStrategy = value; }

@@ -228,7 +228,7 @@ namespace DevExpress.ExpressApp
             {
                 view.Frame = this;
                 // a list view's editor exists before its controllers are activated (they look at it)
-                if (view is ListView listView) listView.Editor ??= listView.CreateEditor();
+                if (view is ListView listView) { listView.Editor ??= listView.CreateEditor(); listView.UpdateEditView(Application); }
             }
 
             foreach (var controller in controllers)
@@ -264,6 +264,13 @@ namespace DevExpress.ExpressApp
             foreach (var controller in controllers)
             {
                 controller.OnViewChangingCore(null);
+            }
+
+            // a list switched into or out of list and detail mode shows (or drops) the detail view beside it
+            if ((view as ListView)?.UpdateEditView(Application) == true && view.IsControlCreated)
+            {
+                view.RecreateControls();
+                Template?.SetView(view);
             }
 
             foreach (var controller in controllers)

@@ -25,6 +25,13 @@ namespace DevExpress.ExpressApp
             return Control;
         }
 
+        /// <summary>Makes the view's control anew (a list that shows or drops the detail view beside it).</summary>
+        internal void RecreateControls()
+        {
+            Control = null;
+            CreateControls();
+        }
+
         /// <summary>Raised when CreateControls has made the view's control.</summary>
         public event System.EventHandler ControlsCreated;
 
@@ -64,7 +71,7 @@ namespace DevExpress.ExpressApp
             }
 
             Editor.SetDataSource(CollectionSource?.List);
-            return Editor.CreateControls();
+            return EditView == null || LayoutManager == null ? Editor.CreateControls() : LayoutManager.LayoutControls(Model?.SplitLayout, Editor.CreateControls(), EditView.CreateControls());
         }
     }
 

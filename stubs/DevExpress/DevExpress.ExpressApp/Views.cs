@@ -424,6 +424,8 @@ namespace DevExpress.ExpressApp
         {
             Model = model;
             CollectionSource = collectionSource;
+            // the detail view beside the list shows the list's current object
+            CurrentObjectChanged += (sender, e) => { if (EditView != null) EditView.CurrentObject = CurrentObject; };
         }
 
         public new IModelListView Model { get; }
@@ -446,6 +448,20 @@ namespace DevExpress.ExpressApp
 
         /// <summary>Lays out the list and its detail view; null when the list shows no detail view beside it.</summary>
         public Layout.LayoutManager LayoutManager { get; set; }
+
+        /// <summary>Makes the detail view beside the list while its model's mode is list and detail (the model's master
+        /// detail view of the current object, in the list's object space, laid out with the list by the application's
+        /// simple layout manager), else drops it; whether that changed.</summary>
+        internal bool UpdateEditView(XafApplication application)
+        {
+            var show = application != null && Model?.MasterDetailMode == MasterDetailMode.ListViewAndDetailView;
+            if (show == (EditView != null))
+                return false;
+            EditView?.Dispose();
+            EditView = show ? application.CreateDetailView(ObjectSpace, Model.MasterDetailView?.Id ?? DetailViewId, false, CurrentObject) : null;
+            LayoutManager = show ? application.CreateLayoutManager(true) : null;
+            return true;
+        }
 
         private ListEditor editor;
 
@@ -894,6 +910,17 @@ namespace DevExpress.ExpressApp.Editors
             ListView?.CreateControls();
             Control = ListView?.Control;
             OnControlCreated();
+        }
+
+        /// <summary>The nested list shows the member's collection of the view's new current object.</summary>
+        protected override void OnCurrentObjectChanged()
+        {
+            base.OnCurrentObjectChanged();
+            if (ListView?.CollectionSource is PropertyCollectionSource source)
+            {
+                source.SetMasterObject(CurrentObject);
+                ListView.Editor?.SetDataSource(source.List);
+            }
         }
 
         /// <summary>Reads the nested list's objects again.</summary>

@@ -642,8 +642,9 @@ namespace DevExpress.ExpressApp
         /// <summary>The model node of the view with the id; null when the model has none.</summary>
         public IModelView FindModelView(string viewId) => FindView<IModelView>(viewId);
 
-        /// <summary>The layout manager of a new detail view; none unless the platform's application gives one.</summary>
-        protected virtual Layout.LayoutManager CreateLayoutManager(bool simple) => null;
+        /// <summary>The layout manager of a new detail view (simple: of a list shown with its detail view); none unless the
+        /// platform's application gives one.</summary>
+        protected internal virtual Layout.LayoutManager CreateLayoutManager(bool simple) => null;
 
         public ListView CreateListView(string listViewId, CollectionSourceBase collectionSource, bool isRoot) =>
             new ListView(FindView<IModelListView>(listViewId), collectionSource, isRoot).WithEditor(this);

@@ -14,5 +14,8 @@ namespace DevExpress.ExpressApp.Layout
 
         /// <summary>Places the items' controls in the container and gives it.</summary>
         public virtual object LayoutControls(DevExpress.ExpressApp.Model.IModelNode layoutInfo, System.Collections.Generic.IEnumerable<DevExpress.ExpressApp.Editors.ViewItem> items) => Container;
+
+        /// <summary>Places a list's control and its detail view's control beside it in the container and gives it.</summary>
+        public virtual object LayoutControls(DevExpress.ExpressApp.Model.IModelNode splitLayout, object listControl, object detailControl) => Container;
     }
 }
