@@ -526,6 +526,7 @@ namespace DevExpress.ExpressApp
     public abstract partial class CollectionSourceBase : IDisposable
     {
         private object collection;
+        private bool applyingCriteria;
 
         protected CollectionSourceBase(IObjectSpace objectSpace, CollectionSourceMode mode)
         {
@@ -574,14 +575,16 @@ namespace DevExpress.ExpressApp
             }
         }
 
-        /// <summary>The objects, read when first asked for after a change of the criteria.</summary>
+        /// <summary>The objects, read when first asked for after a change of the criteria (null while CriteriaApplying's
+        /// handlers run: they are read after them).</summary>
         public object Collection
         {
             get
             {
-                if (collection == null)
+                if (collection == null && !applyingCriteria)
                 {
-                    CriteriaApplying?.Invoke(this, EventArgs.Empty);
+                    applyingCriteria = true;
+                    try { CriteriaApplying?.Invoke(this, EventArgs.Empty); } finally { applyingCriteria = false; }
                     ApplyCriteriaCore(CriteriaOperator.And(Criteria.Values.ToArray()));
                     collection = CreateCollection();
                 }
