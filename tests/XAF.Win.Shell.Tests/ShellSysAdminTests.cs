@@ -98,7 +98,7 @@ public sealed partial class WinApplicationTests
         var tabImagesMessages = new List<string>();
         bool? listedLayout = null;
         bool readerLayoutBefore = true, readerLayoutAfter = false;
-        string? containers = null, layoutApplication = null;
+        string? containers = null, layoutApplication = null, printInContextMenu = null;
         RunAs("sysadmin", app =>
         {
             var tools = app.MainWindow.GetController<SysAdminWinWindowController>();
@@ -252,6 +252,11 @@ public sealed partial class WinApplicationTests
             using (CloseWhenShown<DevExpress.ExpressApp.Win.Templates.PopupForm>(form => containers = (app.ShowViewStrategy.Windows.Last().View!.CurrentObject as VELTETOR.Enterprise.BusinessModelling.DomainComponents.IndependentMessageBox)?.Message))
                 modelActions.DoExecute(modelActions.Items.Single(i => i.Id == "ShowActionsWithoutValidContainer"));
 
+            // the actions are moved to their default containers: Print leaves the context menu, its preview stays in it
+            modelActions.DoExecute(modelActions.Items.Single(i => i.Id == "MoveActionsToDefaultContainers"));
+            bool InContextMenu(string id) => ((VELTETOR.Enterprise.Xaf.ApplicationModelSettings.ActionVisibility.IModelActionVisibility)app.Model.ActionDesign.Actions[id]).IsVisibleInContextMenu;
+            printInContextMenu = $"{InContextMenu("Print")},{InContextMenu("PrintPreview")}";
+
             // the whole application is laid out: a detail view not laid out yet gets the new layout
             var reader = app.Model.BOModel.GetClass(typeof(VELTETOR.BOMES.Persistent.SqlReader)).DefaultDetailView;
             readerLayoutBefore = new DetailViewDesigner(reader).HasNewLayout();
@@ -299,6 +304,7 @@ public sealed partial class WinApplicationTests
         Assert.Contains("GlobalLayout" + Environment.NewLine + "  - RefactoringAction", containers);
         Assert.DoesNotContain("PopupActions", containers);
         Assert.DoesNotContain("ViewLayout", containers);
+        Assert.Equal("False,True", printInContextMenu);
         Assert.False(readerLayoutBefore);
         Assert.True(readerLayoutAfter);
         Assert.Matches(@"^Success! Detail View count: [1-9]\d*, List View count: [1-9]\d*$", layoutApplication);

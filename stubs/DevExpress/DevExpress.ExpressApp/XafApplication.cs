@@ -457,10 +457,17 @@ namespace DevExpress.ExpressApp
             }
 
             Model = ModelBuilder.Build(TypesInfo, extenders, updaters);
-            // The action design maps each category to a container listing the controllers' actions of that category.
+            // The action design holds a node per action of the controllers and maps each category to a container listing the actions of that category.
             var mapping = ((SystemModule.IModelActionDesignContainerMapping)Model.ActionDesign).ActionToContainerMapping;
-            foreach (var action in CreateControllers().SelectMany(c => c.Actions).Where(a => a.Category != null))
-                (mapping[action.Category] ?? mapping.AddNode<SystemModule.IModelActionContainer>(action.Category)).AddNode<SystemModule.IModelActionLink>(action.Id).SetValue("ActionId", action.Id);
+            foreach (var action in CreateControllers().SelectMany(c => c.Actions))
+            {
+                var modelAction = Model.ActionDesign.Actions[action.Id] ?? Model.ActionDesign.Actions.AddNode<IModelAction>(action.Id);
+                (modelAction.Caption, modelAction.ImageName, modelAction.ToolTip, modelAction.Shortcut) = (action.Caption, action.ImageName, action.ToolTip, action.Shortcut);
+                if (action.Category != null)
+                    (mapping[action.Category] ?? mapping.AddNode<SystemModule.IModelActionContainer>(action.Category)).AddNode<SystemModule.IModelActionLink>(action.Id);
+            }
+
+            ((Model.Core.ModelNode)Model.ActionDesign).MarkGenerated();
             // The application's own model differences (navigation, captions...) in Model.xafml beside the program.
             var applicationDifferences = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Model.xafml");
             if (System.IO.File.Exists(applicationDifferences))

@@ -243,6 +243,18 @@ namespace DevExpress.ExpressApp.Model
             items == null ? Enumerable.Empty<DevExpress.ExpressApp.SystemModule.IModelNavigationItem>() : items.SelectMany(i => new DevExpress.ExpressApp.SystemModule.IModelNavigationItem[] { i }.Concat(All(i.Items)));
     }
 
+    /// <summary>An action link's node: its action is the action design's action of its id.</summary>
+    public class ModelActionLinkNode : ModelNode
+    {
+        public string ActionId => Id;
+
+        public IModelAction Action
+        {
+            get => GetValue<IModelAction>("Action") ?? Application?.ActionDesign?.Actions?[ActionId];
+            set => SetValue("Action", value);
+        }
+    }
+
     public class ModelClassNode : ModelNode
     {
         /// <summary>The member of the name; of a dotted path, the last member's, found in the class of the member before it.</summary>
@@ -263,6 +275,7 @@ namespace DevExpress.ExpressApp.Model
             ModelNodeFactory.NodeBaseTypes[typeof(IModelClass)] = typeof(ModelClassNode);
             ModelNodeFactory.NodeBaseTypes[typeof(DevExpress.ExpressApp.SystemModule.IModelRootNavigationItems)] = typeof(ModelRootNavigationItemsNode);
             ModelNodeFactory.NodeBaseTypes[typeof(IModelPropertyEditor)] = typeof(ModelPropertyEditorNode);
+            ModelNodeFactory.NodeBaseTypes[typeof(DevExpress.ExpressApp.SystemModule.IModelActionLink)] = typeof(ModelActionLinkNode);
             extenders ??= new ModelInterfaceExtenders();
             extenders.Add<IModelClass, IModelConditionalAppearance>();
             ModelNodeFactory.Extenders = extenders;
