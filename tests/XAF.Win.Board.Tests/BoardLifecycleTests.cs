@@ -99,7 +99,7 @@ public sealed partial class WinApplicationTests
             if (failure != null || window != null)
             {
                 timer.Stop();
-                forms.ForEach(f => f.Close());
+                CloseForms(forms);
             }
         };
         timer.Start();

@@ -60,7 +60,7 @@ public sealed partial class WinApplicationTests
             if (failure == null && next + 1 < steps.Length)
                 timer.Start();
             else
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+                CloseForms(Application.OpenForms.Cast<Form>());
         };
         timer.Start();
         Assert.Equal(0, launcher.Start([]));

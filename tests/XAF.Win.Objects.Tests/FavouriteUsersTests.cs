@@ -54,14 +54,15 @@ public sealed partial class WinApplicationTests
             string Column(Frame list) => $"show {(bool)favorites.ShowFavoriteColumnAction.Active}, hide {(bool)favorites.HideFavoriteColumnAction.Active}, column {HasColumn(list)}";
             string Links() => $"select string_agg(u.\"UserName\", ',' order by u.\"UserName\") from \"UserToFavoriteObjectLink\" l join \"PermissionPolicyUser\" u on u.\"Id\" = l.\"UserId\" where l.\"ObjectGuid\" = '{guid}'";
 
-            // the favourite column: shown in the list, then hidden (a list opened afterwards has none)
+            // the favourite column: shown in the list by default, then hidden and shown again (seen in a list opened afterwards)
             columns.Add(Column(frame));
-            favorites.ShowFavoriteColumnAction.DoExecute();
-            columns.Add(Column(frame));
-            favorites.HideFavoriteColumnAction.DoExecute();
-            var reopened = OpenList();
-            columns.Add(Column(reopened));
-            reopened.Close();
+            foreach (var action in new[] { favorites.HideFavoriteColumnAction, favorites.ShowFavoriteColumnAction })
+            {
+                action.DoExecute();
+                var reopened = OpenList();
+                columns.Add(Column(reopened));
+                reopened.Close();
+            }
 
             // the favourites' management: the list switched to list and detail mode (its management detail view), then back
             favorites.FavoriteManagementViewAction.DoExecute();
@@ -92,7 +93,7 @@ public sealed partial class WinApplicationTests
             removed = Execute(database, Links());
         });
 
-        Assert.Equal(new[] { "show True, hide False, column False", "show False, hide True, column True", "show True, hide False, column False" }, columns);
+        Assert.Equal(new[] { "show False, hide True, column True", "show True, hide False, column False", "show False, hide True, column True" }, columns);
         Assert.Equal(new[] { "ListViewAndDetailView Action_FavoriteManagementView;Yellow", "ListViewOnly Action_FavoriteManagementView;Black" }, management);
         Assert.Contains("admin", offeredForLink);
         Assert.Equal("sysadmin", linked);

@@ -184,7 +184,7 @@ public sealed partial class WinApplicationTests
             if (step == 2)
             {
                 timer.Stop();
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+                CloseForms(Application.OpenForms.Cast<Form>());
             }
         };
         timer.Start();

@@ -50,7 +50,7 @@ public sealed partial class WinApplicationTests
             {
                 opened = launcher.Application.ShowViewStrategy.Windows.Last().View?.Id;
                 timer.Stop();
-                forms.ForEach(f => f.Close());
+                CloseForms(forms);
             }
         };
         timer.Start();

@@ -61,8 +61,27 @@ public sealed partial class WinApplicationTests : IDisposable
             Execute("postgres", $"CREATE DATABASE \"{database}{suffix}\" TEMPLATE \"{template}{suffix}\"");
     }
 
+    // closes the application's forms; the main form asks whether to exit (the model's prompt on exit), the user answers Yes
+    private void CloseForms(IEnumerable<Form> forms)
+    {
+        if (exitAnswer == null)
+        {
+            exitAnswer = new System.Windows.Forms.Timer { Interval = 300 };
+            exitAnswer.Tick += (sender, e) =>
+            {
+                if (Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal) is { } question)
+                    ControlsOf(question).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes")?.PerformClick();
+            };
+            exitAnswer.Start();
+        }
+        foreach (var form in forms.ToList()) form.Close();
+    }
+
+    private System.Windows.Forms.Timer? exitAnswer;
+
     public void Dispose()
     {
+        exitAnswer?.Dispose();
         File.Delete(localConfiguration);
         Directory.Delete(directory, true);
         NpgsqlConnection.ClearAllPools();
@@ -144,7 +163,7 @@ public sealed partial class WinApplicationTests : IDisposable
                 if (done == acts.Length)
                 {
                     timer.Stop();
-                    foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+                    CloseForms(Application.OpenForms.Cast<Form>());
                 }
             }
         };

@@ -144,11 +144,11 @@ namespace DevExpress.ExpressApp.Model.Core
 
         public void ClearValue(string name) => values.Remove(name);
 
-        /// <summary>The value a property has while none was set: its [ModelValueCalculator]'s value, else its [DefaultValue]; a view item's member is its view's class's member of its property name.</summary>
+        /// <summary>The value a property has while none was set: its [ModelValueCalculator]'s value, else its [DefaultValue] (of its interface or an extender); a view item's member is its view's class's member of its property name.</summary>
         protected virtual object DefaultValue(string name) =>
             name == "ModelMember" && values.TryGetValue("PropertyName", out var property) && (Parent?.Parent as IModelObjectView)?.ModelClass is { } modelClass ? modelClass.FindMember((string)property) :
             GetType().GetInterfaces().Select(i => i.GetProperty(name)?.GetCustomAttribute<ModelValueCalculatorAttribute>()).FirstOrDefault(c => c?.NodeExpression != null) is { } calculator ? Calculate(calculator) :
-            NodeInterface?.GetInterfaces().Concat(new[] { NodeInterface }).Select(i => i.GetProperty(name)).FirstOrDefault(p => p != null)
+            GetType().GetInterfaces().Select(i => i.GetProperty(name)).FirstOrDefault(p => p != null)
                 ?.GetCustomAttributes(typeof(DefaultValueAttribute), true).Cast<DefaultValueAttribute>().FirstOrDefault()?.Value;
 
         /// <summary>The calculator's property of the node its path names (from the application, else from this node; a
