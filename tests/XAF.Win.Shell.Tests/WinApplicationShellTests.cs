@@ -18,6 +18,7 @@ public sealed partial class WinApplicationTests
         RecreateDatabase();
         string? dashboards = null, feedback = null, user = null;
         bool? diagnosticInfo = null, diagnosticInfoAfter = null;
+        System.Drawing.Size? size = null;
         var tabItems = new List<string>();
         RunAsAdmin(app =>
         {
@@ -29,6 +30,10 @@ public sealed partial class WinApplicationTests
             controller.TabHeaderLocationAction.DoExecute(controller.TabHeaderLocationAction.Items.First(i => Equals(i.Data, ElrivioLayoutLocation.Right)));
             controller.TabHeaderOrientationAction.DoExecute(controller.TabHeaderOrientationAction.Items.First(i => Equals(i.Data, ElrivioOrientation.Vertical)));
             controller.NewTabPositionAction.DoExecute(controller.NewTabPositionAction.Items.First(i => Equals(i.Data, ElrivioPosition.First)));
+
+            // the window menu sizes the main form to the chosen item
+            controller.ResizeWindowAction.DoExecute(controller.ResizeWindowAction.Items.First(i => Equals(i.Data, "800x600")));
+            size = ((Form)app.MainWindow.Template).Size;
 
             // the dashboard menu's first item opens the dashboards' list in a new window
             controller.DashboardAction.DoExecute(controller.DashboardAction.Items[0]);
@@ -54,6 +59,7 @@ public sealed partial class WinApplicationTests
         Assert.Equal(new[] { "Left", "Right", "Top", "Bottom" }, tabItems);
         Assert.Equal($"{(int)ElrivioLayoutLocation.Right} {(int)ElrivioOrientation.Vertical} {(int)ElrivioPosition.First}",
             Execute(database, "select \"TabHeaderLocation\" || ' ' || \"TabHeaderOrientation\" || ' ' || \"NewTabPosition\" from \"PermissionPolicyUser\" where \"UserName\" = 'admin'"));
+        Assert.Equal(new System.Drawing.Size(800, 600), size);
         Assert.Equal("DashboardData_ListView", dashboards);
         Assert.False(string.IsNullOrEmpty(feedback));
         Assert.Equal(!diagnosticInfo, diagnosticInfoAfter);
