@@ -38,24 +38,42 @@ namespace DevExpress.ExpressApp.Win.Layout
             return item;
         }
 
-        /// <summary>An item per view item that has a control, one under the other, its caption on a label beside it.</summary>
+        /// <summary>An item per view item that has a control, one under the other, its caption on a label beside it (the
+        /// labels as wide as the widest caption); a nested list (or another grid) under its caption, across the layout and
+        /// high enough to show its rows. The editors are anchored left and right: they take the layout's width, so it
+        /// scrolls only up and down.</summary>
         public override object LayoutControls(IModelNode layoutInfo, System.Collections.Generic.IEnumerable<DevExpress.ExpressApp.Editors.ViewItem> items)
         {
+            var shown = items.Where(i => i.Control is Control)
+                .Select(i => (ViewItem: i, Caption: (i as DevExpress.ExpressApp.Editors.PropertyEditor)?.Caption ?? i.Id)).ToList();
+            var labelWidth = shown.Select(i => TextRenderer.MeasureText(i.Caption + ":", Control.DefaultFont).Width + 4).DefaultIfEmpty().Max();
+            var left = Math.Max(labelWidth, 160) + 12;
+            var width = left + 400 + 8; // the labels, an editor's 400 px and a margin
+            Container.Size = new System.Drawing.Size(width, Container.Height); // the anchors keep the margin to the right edge
             var top = 8;
-            foreach (var viewItem in items.Where(i => i.Control is Control))
+            foreach (var (viewItem, caption) in shown)
             {
                 var control = (Control)viewItem.Control;
-                var caption = (viewItem as DevExpress.ExpressApp.Editors.PropertyEditor)?.Caption ?? viewItem.Id;
                 var item = AddItem(Nodes(layoutInfo).OfType<IModelLayoutViewItem>().FirstOrDefault(e => e.ViewItem?.Id == viewItem.Id), control);
                 item.Name = item.Text = caption;
-                Container.Controls.Add(new Label { Text = caption + ":", Bounds = new System.Drawing.Rectangle(8, top + 3, 160, 20) });
-                control.Bounds = new System.Drawing.Rectangle(172, top, 400, Math.Max(control.Height, 24));
+                Container.Controls.Add(new Label { Text = caption + ":", Bounds = new System.Drawing.Rectangle(8, top + 3, left - 12, 20) });
+                control.Dock = DockStyle.None;
+                control.Bounds = IsList(viewItem, control)
+                    ? new System.Drawing.Rectangle(8, top + 26, width - 16, 200)
+                    : new System.Drawing.Rectangle(left, top, 400, Math.Max(control.Height, 24));
+                control.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+                item.Location = new System.Drawing.Point(8, top);
+                item.Size = new System.Drawing.Size(width - 16, control.Bottom - top);
                 top = control.Bottom + 6;
             }
 
             Container.AutoScroll = true;
             return Container;
         }
+
+        // a nested list view's editor, or a control that shows a grid
+        static bool IsList(DevExpress.ExpressApp.Editors.ViewItem viewItem, Control control) =>
+            viewItem is DevExpress.ExpressApp.Editors.ListPropertyEditor || control is DevExpress.XtraGrid.GridControl || control.Controls.Cast<Control>().Any(c => IsList(null, c));
 
         // the layout's nodes at every depth (the items stand in the groups and tabs a designed layout has)
         static System.Collections.Generic.IEnumerable<IModelNode> Nodes(IModelNode node) =>

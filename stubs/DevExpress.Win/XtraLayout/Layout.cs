@@ -1,6 +1,6 @@
 // Stands in for DevExpress.XtraLayout (the layout control arranging controls in groups, items, tabs, separators and
 // empty space), written from this project's callers: items and groups form a tree under the layout control's Root;
-// the controls they hold are added to the layout control. No layout engine.
+// the controls they hold are added to the layout control, whose preferred size holds the items. No layout engine.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -46,6 +46,16 @@ namespace DevExpress.XtraLayout
         public LayoutControlItem GetItemByControl(Control control) => Items.OfType<LayoutControlItem>().FirstOrDefault(i => i.Control == control);
 
         public LayoutFocusHelper FocusHelper => new LayoutFocusHelper(this);
+
+        /// <summary>The size that holds every item (its Location and Size) with a margin of 8 px; without sized items,
+        /// the control's own.</summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            var items = Items.Where(i => i != root && !i.Size.IsEmpty).ToList();
+            return items.Count == 0
+                ? base.GetPreferredSize(proposedSize)
+                : new Size(items.Max(i => i.Location.X + i.Size.Width) + 8, items.Max(i => i.Location.Y + i.Size.Height) + 8);
+        }
     }
 
     /// <summary>Brings layout items into view.</summary>
