@@ -58,7 +58,17 @@ namespace DevExpress.ExpressApp.Win.Editors
             base.OnControlCreated();
         }
 
-        protected override object GetControlValueCore() => Control?.EditValue;
+        /// <summary>The control's value; a number of another type (a typed number of a member without a value yet)
+        /// converted to the member's number type.</summary>
+        protected override object GetControlValueCore()
+        {
+            var value = Control?.EditValue;
+            var type = MemberInfo?.MemberType == null ? null : Nullable.GetUnderlyingType(MemberInfo.MemberType) ?? MemberInfo.MemberType;
+            return value != null && type != null && value.GetType() != type && IsNumber(value.GetType()) && IsNumber(type)
+                ? Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture) : value;
+        }
+
+        static bool IsNumber(Type type) => type == typeof(decimal) || type.IsPrimitive && type != typeof(bool) && type != typeof(char) && type != typeof(IntPtr) && type != typeof(UIntPtr);
 
         protected override void ReadValueCore()
         {
@@ -100,6 +110,15 @@ namespace DevExpress.ExpressApp.Win.Editors
         public new TextEdit Control => (TextEdit)base.Control;
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemStringEdit();
         protected override object CreateControlCore() => base.CreateControlCore();
+
+        /// <summary>A password member ([PasswordPropertyText(true)] or the model's IsPassword) shows its text masked.</summary>
+        protected override void SetupRepositoryItem(RepositoryItem item)
+        {
+            base.SetupRepositoryItem(item);
+            var isPassword = MemberInfo?.FindAttribute<System.ComponentModel.PasswordPropertyTextAttribute>()?.Password == true
+                || MemberInfo?.FindAttributes<ModelDefaultAttribute>().Any(a => a.PropertyName == "IsPassword" && string.Equals(a.PropertyValue, "True", StringComparison.OrdinalIgnoreCase)) == true;
+            if (isPassword && item is RepositoryItemTextEdit text) text.PasswordChar = '*';
+        }
     }
 
     public class DefaultPropertyEditor : StringPropertyEditor
@@ -352,7 +371,10 @@ namespace DevExpress.ExpressApp.Win.Editors
         public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
     }
 
-    public class IntegerEdit : SpinEdit { }
+    public class IntegerEdit : SpinEdit
+    {
+        internal override Type ValueType => typeof(int);
+    }
 
     public class RepositoryItemIntegerEdit : RepositoryItemSpinEdit
     {
@@ -404,6 +426,14 @@ namespace DevExpress.ExpressApp.Win.Editors
             form.FormClosed += (s, e) => listView.Dispose();
             form.Show(FindForm());
         }
+
+        /// <summary>The data source's objects; without one, the helper's objects when the user drops the list down.</summary>
+        internal override IEnumerable<object> ListValues(bool opening) =>
+            Properties.DataSource == null && opening && Properties.Helper is LookupEditorHelper helper ? helper.GetObjects().Cast<object>() : base.ListValues(opening);
+
+        /// <summary>An object's text: its type's default member (as XAF shows a referenced object).</summary>
+        internal override string ListText(object value) =>
+            XafTypesInfo.Instance.FindTypeInfo(value.GetType())?.DefaultMember?.GetValue(value)?.ToString() ?? base.ListText(value);
     }
 
     /// <summary>What the lookup editor lists: the lookup list view of the reference's type over the editor's object space.</summary>
@@ -421,6 +451,9 @@ namespace DevExpress.ExpressApp.Win.Editors
             this.lookupObjectType = lookupObjectType;
             this.model = model;
         }
+
+        /// <summary>The objects of the reference's type in the editor's object space.</summary>
+        internal IEnumerable GetObjects() => objectSpace.GetObjects(lookupObjectType, null);
 
         /// <summary>The list view the model names for the member, else the type's default lookup list view.</summary>
         public ListView CreateListView()

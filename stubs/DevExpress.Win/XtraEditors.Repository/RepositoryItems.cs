@@ -51,6 +51,7 @@ namespace DevExpress.XtraEditors.Repository
         {
             var edit = (BaseEdit)Activator.CreateInstance(EditorType(EditorTypeName));
             edit.Properties.Assign(this);
+            edit.UpdateInner();
             return edit;
         }
 
@@ -79,6 +80,7 @@ namespace DevExpress.XtraEditors.Repository
 
         internal void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);
         internal void RaiseEditValueChanging(object sender, ChangingEventArgs e) => EditValueChanging?.Invoke(sender, e);
+        internal void RaiseParseEditValue(object sender, ConvertEditValueEventArgs e) => ParseEditValue?.Invoke(sender, e);
 
         public event EventHandler PropertiesChanged;
         public event CustomDisplayTextEventHandler CustomDisplayText;
@@ -111,6 +113,15 @@ namespace DevExpress.XtraEditors.Repository
         public event EventHandler<DevExpress.XtraEditors.Controls.BeforeShowMenuEventArgs> BeforeShowMenu;
         public event EventHandler<DevExpress.XtraEditors.TextEditCustomHighlightTextEventArgs> CustomHighlightText;
         public Padding TextPadding { get; set; }
+
+        /// <summary>The character shown for each typed one (a password); '\0' shows the text.</summary>
+        public char PasswordChar { get; set; }
+
+        public override void Assign(RepositoryItem item)
+        {
+            base.Assign(item);
+            if (item is RepositoryItemTextEdit text) { MaxLength = text.MaxLength; PasswordChar = text.PasswordChar; }
+        }
     }
 
     public class RepositoryItemButtonEdit : RepositoryItemTextEdit
@@ -163,6 +174,12 @@ namespace DevExpress.XtraEditors.Repository
         public object Client { get; set; }
         public bool ShowClearButton { get; set; } = true;
         public bool ShowSearchButton { get; set; } = true;
+
+        public override void Assign(RepositoryItem item)
+        {
+            base.Assign(item);
+            if (item is RepositoryItemComboBox combo && !(this is RepositoryItemImageComboBox)) { var items = combo.Items.ToArray(); Items.Clear(); Items.AddRange(items); }
+        }
     }
 
     /// <summary>The search box's button that empties it.</summary>
@@ -176,6 +193,12 @@ namespace DevExpress.XtraEditors.Repository
         readonly ImageComboBoxItemCollection imageItems = new ImageComboBoxItemCollection();
         public new virtual ImageComboBoxItemCollection Items => imageItems;
         public object SmallImages { get; set; }
+
+        public override void Assign(RepositoryItem item)
+        {
+            base.Assign(item);
+            if (item is RepositoryItemImageComboBox combo) { var items = combo.Items.ToArray(); Items.Clear(); Items.AddRange(items); }
+        }
     }
 
     public class RepositoryItemPopupContainerEdit : RepositoryItemPopupBase { }
@@ -194,6 +217,12 @@ namespace DevExpress.XtraEditors.Repository
         public string ValueMember { get; set; }
         protected virtual void OnDataSourceChanged() { }
         protected virtual void RaiseBeforePopup(EventArgs e) { }
+
+        public override void Assign(RepositoryItem item)
+        {
+            base.Assign(item);
+            if (item is RepositoryItemLookUpEditBase lookup) { DataSource = lookup.DataSource; DisplayMember = lookup.DisplayMember; ValueMember = lookup.ValueMember; }
+        }
     }
 
     public class RepositoryItemLookUpEdit : RepositoryItemLookUpEditBase { }

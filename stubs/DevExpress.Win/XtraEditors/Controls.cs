@@ -1,7 +1,11 @@
 // Stands in for the DevExpress.XtraEditors controls (editors, buttons, labels, panels, forms) as plain WinForms
-// controls, written from this project's callers: the members they use, no skinning or painting.
+// controls, written from this project's callers: the members they use, no skinning or painting. Editors show their
+// value and take input with the plain WinForms control of their kind (text box, check box, drop-down list, buttons).
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
@@ -29,13 +33,56 @@ namespace DevExpress.XtraEditors
 
     public class BaseStyleControl : BaseControl { }
 
-    /// <summary>An editor: the value lives in <see cref="EditValue"/>; its settings in <see cref="Properties"/>.</summary>
+    /// <summary>An editor: the value lives in <see cref="EditValue"/>; its settings in <see cref="Properties"/>. A plain
+    /// WinForms control of the editor's kind, docked inside, shows the value and gives the user's input to EditValue.</summary>
     public class BaseEdit : BaseControl
     {
         object editValue;
         RepositoryItem properties;
+        readonly Control inner;
+        bool showingValue, takingValue;
 
-        public BaseEdit() { properties = CreateRepositoryItem(); properties.OwnerEdit = this; }
+        public BaseEdit()
+        {
+            properties = CreateRepositoryItem(); properties.OwnerEdit = this;
+            inner = CreateInnerControl();
+            if (inner != null) { inner.Dock = DockStyle.Fill; Controls.Add(inner); }
+            properties.PropertiesChanged += (s, e) => UpdateInner();
+        }
+
+        protected override System.Drawing.Size DefaultSize => new System.Drawing.Size(150, 24);
+
+        /// <summary>The WinForms control showing the value; none for editors without one.</summary>
+        internal virtual Control CreateInnerControl() => null;
+
+        /// <summary>Shows the value and the settings (read-only...) in the inner control.</summary>
+        internal virtual void ShowValue(Control inner) { }
+
+        /// <summary>Shows the editor's buttons as they are now (button editors).</summary>
+        internal virtual void UpdateButtons() { }
+
+        /// <summary>Shows the value, the settings and the buttons, without taking the shown value back as the user's.</summary>
+        internal void UpdateInner()
+        {
+            if (inner != null && !showingValue)
+            {
+                showingValue = true;
+                try { ShowValue(inner); } finally { showingValue = false; }
+            }
+            UpdateButtons();
+        }
+
+        /// <summary>The user's value from the inner control becomes EditValue (unless EditValueChanging cancels it:
+        /// then a list or check box shows the kept value again; a text box does when it is left).</summary>
+        internal void TakeValue(object value)
+        {
+            if (showingValue) return;
+            takingValue = true;
+            try { EditValue = value; } finally { takingValue = false; }
+            if (!Equals(editValue, value) && !(inner is TextBoxBase)) UpdateInner();
+        }
+
+        protected override void OnCreateControl() { base.OnCreateControl(); UpdateInner(); }
 
         // the repository item registered under this editor's name (EditorRegistrationInfo), else the editor's own kind
         RepositoryItem CreateRepositoryItem()
@@ -63,7 +110,9 @@ namespace DevExpress.XtraEditors
                 Properties.RaiseEditValueChanging(this, args);
                 if (args.Cancel) return;
                 editValue = value;
+                if (!takingValue) UpdateInner();
                 OnEditValueChanged();
+                UpdateButtons();
             }
         }
 
@@ -103,6 +152,50 @@ namespace DevExpress.XtraEditors
 
         public override string Text { get => EditValue?.ToString() ?? ""; set => EditValue = value; }
         protected override void OnEditValueChanged() { base.OnEditValueChanged(); OnTextChanged(EventArgs.Empty); }
+
+        /// <summary>The type a typed text becomes where the editor has no value yet (a string here; numbers, dates...).</summary>
+        internal virtual Type ValueType => typeof(string);
+
+        /// <summary>A text box; each typed change that parses becomes EditValue (so a value is kept when a tool strip
+        /// button is clicked next, which takes no focus); leaving it shows the value's text again.</summary>
+        internal override Control CreateInnerControl()
+        {
+            var box = new TextBox();
+            box.TextChanged += (s, e) => { if (TryParse(box.Text, out var value)) TakeValue(value); };
+            box.Leave += (s, e) => UpdateInner();
+            return box;
+        }
+
+        internal override void ShowValue(Control inner)
+        {
+            var box = (TextBox)inner;
+            box.ReadOnly = Properties.ReadOnly;
+            box.MaxLength = Properties.MaxLength > 0 ? Properties.MaxLength : 32767;
+            box.PasswordChar = Properties.PasswordChar;
+            var text = Properties.GetDisplayText(EditValue);
+            if (box.Text != text) box.Text = text;
+        }
+
+        /// <summary>The value of a typed text: ParseEditValue's, else the text converted to the type of the value
+        /// (invalid text gives none: the value is kept).</summary>
+        bool TryParse(string text, out object value)
+        {
+            value = null;
+            try
+            {
+                var args = new ConvertEditValueEventArgs(text);
+                Properties.RaiseParseEditValue(this, args);
+                if (!args.Handled)
+                {
+                    var type = EditValue?.GetType() ?? ValueType;
+                    args.Value = type == typeof(string) ? text : string.IsNullOrWhiteSpace(text) ? null
+                        : TypeDescriptor.GetConverter(type).ConvertFromString(null, CultureInfo.CurrentCulture, text);
+                }
+                value = ExtractParsedValue(args);
+                return true;
+            }
+            catch (Exception) { return false; }
+        }
     }
 
     public class ButtonEdit : TextEdit
@@ -114,6 +207,37 @@ namespace DevExpress.XtraEditors
 
         /// <summary>Clicks the editor's button.</summary>
         public void PerformClick(EditorButton button) => Properties.RaiseButtonClick(this, button);
+
+        readonly List<(EditorButton Button, Button Control)> shownButtons = new List<(EditorButton, Button)>();
+
+        /// <summary>A small button right of the value for each visible editor button; a click raises ButtonClick.</summary>
+        internal override void UpdateButtons()
+        {
+            var visible = Properties.Buttons.Where(b => b.Visible).ToList();
+            if (!visible.SequenceEqual(shownButtons.Select(b => b.Button)))
+            {
+                foreach (var shown in shownButtons) { Controls.Remove(shown.Control); shown.Control.Dispose(); }
+                shownButtons.Clear();
+                foreach (var button in visible)
+                {
+                    var control = new Button { Dock = DockStyle.Right, TabStop = false, Text = ButtonText(button) };
+                    control.Width = button.Width > 0 ? button.Width : Math.Max(24, TextRenderer.MeasureText(control.Text, control.Font).Width + 10);
+                    control.Click += (s, e) => PerformClick(button);
+                    Controls.Add(control);
+                    shownButtons.Add((button, control));
+                }
+            }
+            foreach (var shown in shownButtons) shown.Control.Enabled = shown.Button.Enabled;
+        }
+
+        static string ButtonText(EditorButton button) => !string.IsNullOrEmpty(button.Caption) ? button.Caption : button.Kind switch
+        {
+            ButtonPredefines.Close => "x",
+            ButtonPredefines.Delete => "x",
+            ButtonPredefines.Plus => "+",
+            ButtonPredefines.Combo => "v",
+            _ => "..."
+        };
     }
 
     public class PopupBaseEdit : ButtonEdit
@@ -129,12 +253,73 @@ namespace DevExpress.XtraEditors
         public event EventHandler Popup;
         public event CancelEventHandler QueryPopUp;
         public event EventHandler SelectedValueChanged { add => EditValueChanged += value; remove => EditValueChanged -= value; }
+
+        /// <summary>Whether the editor chooses its value from a list (a drop-down list) rather than a text box.</summary>
+        internal virtual bool IsList => false;
+
+        /// <summary>Whether the list offers an empty entry even when there is a value.</summary>
+        internal virtual bool AllowsNull => false;
+
+        /// <summary>The values the list offers (opening: when the user drops the list down).</summary>
+        internal virtual IEnumerable<object> ListValues(bool opening) => Enumerable.Empty<object>();
+
+        /// <summary>The text the list shows for a value.</summary>
+        internal virtual string ListText(object value) => Properties.GetDisplayText(value);
+
+        /// <summary>A list entry: a value and its text.</summary>
+        sealed class ListEntry
+        {
+            public object Value;
+            public string Text;
+            public override string ToString() => Text;
+        }
+
+        /// <summary>List editors: a drop-down list of their values; the chosen entry's value becomes EditValue.</summary>
+        internal override Control CreateInnerControl()
+        {
+            if (!IsList) return base.CreateInnerControl();
+            var box = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+            box.SelectedIndexChanged += (s, e) => { if (box.SelectedItem is ListEntry entry) TakeValue(entry.Value); };
+            box.DropDown += (s, e) => ShowList(box, true);
+            return box;
+        }
+
+        internal override void ShowValue(Control inner)
+        {
+            if (inner is ComboBox box) ShowList(box, false); else base.ShowValue(inner);
+        }
+
+        // the entries (an empty one where the value may be null, the value itself even when the list lacks it), the value selected
+        void ShowList(ComboBox box, bool opening)
+        {
+            box.Enabled = !Properties.ReadOnly;
+            var values = new List<object>();
+            if (AllowsNull || EditValue == null) values.Add(null);
+            foreach (var value in ListValues(opening)) if (value != null && !values.Contains(value)) values.Add(value);
+            if (EditValue != null && !values.Contains(EditValue)) values.Add(EditValue);
+            box.BeginUpdate();
+            box.Items.Clear();
+            foreach (var value in values) box.Items.Add(new ListEntry { Value = value, Text = value == null ? "" : ListText(value) });
+            box.SelectedIndex = values.IndexOf(EditValue);
+            box.EndUpdate();
+        }
     }
 
     public class MemoEdit : TextEdit
     {
         public new RepositoryItemMemoEdit Properties => (RepositoryItemMemoEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemMemoEdit();
+        protected override System.Drawing.Size DefaultSize => new System.Drawing.Size(150, 72);
+
+        /// <summary>A multiline text box.</summary>
+        internal override Control CreateInnerControl()
+        {
+            var box = (TextBox)base.CreateInnerControl();
+            box.Multiline = true;
+            box.AcceptsReturn = true;
+            box.ScrollBars = ScrollBars.Vertical;
+            return box;
+        }
     }
 
     public class SpinEdit : ButtonEdit
@@ -142,12 +327,14 @@ namespace DevExpress.XtraEditors
         public new RepositoryItemSpinEdit Properties => (RepositoryItemSpinEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemSpinEdit();
         public decimal Value { get => Convert.ToDecimal(EditValue ?? 0m); set => EditValue = value; }
+        internal override Type ValueType => typeof(decimal);
     }
 
     public class DateEdit : PopupBaseEdit
     {
         public new RepositoryItemDateEdit Properties => (RepositoryItemDateEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemDateEdit();
+        internal override Type ValueType => typeof(DateTime);
     }
 
     public class ComboBoxEdit : PopupBaseEdit
@@ -155,12 +342,16 @@ namespace DevExpress.XtraEditors
         public new RepositoryItemComboBox Properties => (RepositoryItemComboBox)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemComboBox();
         public object SelectedItem { get => EditValue; set => EditValue = value; }
+        internal override bool IsList => true;
+        internal override IEnumerable<object> ListValues(bool opening) => Properties.Items;
     }
 
     public class ImageComboBoxEdit : ComboBoxEdit
     {
         public new RepositoryItemImageComboBox Properties => (RepositoryItemImageComboBox)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemImageComboBox();
+        internal override IEnumerable<object> ListValues(bool opening) => Properties.Items.Select(i => i.Value);
+        internal override string ListText(object value) => Properties.Items.GetItem(value)?.Description ?? base.ListText(value);
     }
 
     public class PopupContainerEdit : PopupBaseEdit { }
@@ -169,6 +360,9 @@ namespace DevExpress.XtraEditors
     {
         public new RepositoryItemCheckedComboBoxEdit Properties => (RepositoryItemCheckedComboBoxEdit)base.Properties;
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemCheckedComboBoxEdit();
+        internal override bool IsList => true;
+        internal override IEnumerable<object> ListValues(bool opening) => Properties.Items.Select(i => i.Value);
+        internal override string ListText(object value) => Properties.Items.FirstOrDefault(i => Equals(i.Value, value))?.Description ?? base.ListText(value);
     }
 
     public class LookUpEditBase : PopupBaseEdit
@@ -176,6 +370,29 @@ namespace DevExpress.XtraEditors
         public DevExpress.XtraEditors.Popup.PopupBaseForm PopupForm { get; protected set; }
         protected virtual DevExpress.XtraEditors.Popup.PopupBaseForm CreatePopupForm() => PopupForm = new DevExpress.XtraEditors.Popup.PopupLookUpEditForm();
         protected virtual System.Drawing.Size CalcPopupFormSize() => PopupForm?.Size ?? new System.Drawing.Size(Width, 200);
+
+        internal override bool IsList => true;
+        internal override bool AllowsNull => true;
+
+        /// <summary>The data source's rows (their ValueMember where one is named).</summary>
+        internal override IEnumerable<object> ListValues(bool opening) => Rows().Select(ValueOf);
+
+        /// <summary>The DisplayMember of the value's row, else the value's text.</summary>
+        internal override string ListText(object value)
+        {
+            var properties = (RepositoryItemLookUpEditBase)Properties;
+            var row = Rows().FirstOrDefault(r => Equals(ValueOf(r), value));
+            return row != null && !string.IsNullOrEmpty(properties.DisplayMember)
+                ? Convert.ToString(TypeDescriptor.GetProperties(row)[properties.DisplayMember]?.GetValue(row)) : base.ListText(value);
+        }
+
+        IEnumerable<object> Rows() => (((RepositoryItemLookUpEditBase)Properties).DataSource as System.Collections.IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
+
+        object ValueOf(object row)
+        {
+            var member = ((RepositoryItemLookUpEditBase)Properties).ValueMember;
+            return string.IsNullOrEmpty(member) ? row : TypeDescriptor.GetProperties(row)[member]?.GetValue(row);
+        }
     }
 
     public class LookUpEdit : LookUpEditBase
@@ -207,6 +424,22 @@ namespace DevExpress.XtraEditors
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemCheckEdit();
         public bool Checked { get => EditValue is bool b && b; set => EditValue = value; }
         public event EventHandler CheckedChanged { add => EditValueChanged += value; remove => EditValueChanged -= value; }
+
+        /// <summary>A check box; ticking it sets EditValue to true or false.</summary>
+        internal override Control CreateInnerControl()
+        {
+            var box = new CheckBox();
+            box.CheckedChanged += (s, e) => TakeValue(box.Checked);
+            return box;
+        }
+
+        internal override void ShowValue(Control inner)
+        {
+            var box = (CheckBox)inner;
+            box.Enabled = !Properties.ReadOnly;
+            box.Text = Properties.Caption ?? "";
+            box.Checked = Checked;
+        }
     }
 
     public class PictureEdit : BaseEdit, IPictureMenu
@@ -241,7 +474,11 @@ namespace DevExpress.XtraEditors
         protected override RepositoryItem CreateRepositoryItemCore() => new RepositoryItemProgressBar();
     }
 
-    public class MRUEdit : ComboBoxEdit { }
+    /// <summary>A combo box whose text is typed (a text box here).</summary>
+    public class MRUEdit : ComboBoxEdit
+    {
+        internal override bool IsList => false;
+    }
 
     public class SearchControl : MRUEdit
     {
