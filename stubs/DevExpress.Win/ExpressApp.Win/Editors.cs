@@ -181,6 +181,19 @@ namespace DevExpress.ExpressApp.Win.Editors
         protected override void SetupRepositoryItem(RepositoryItem item) { base.SetupRepositoryItem(item); InitializeAppearance(item); }
         protected virtual void InitializeAppearance(RepositoryItem item) { }
 
+        /// <summary>The check box is enabled as AllowEdit says: one that cannot be changed shows greyed.</summary>
+        protected override void OnControlCreated()
+        {
+            base.OnControlCreated();
+            if (base.Control is Control control) control.Enabled = AllowEdit;
+        }
+
+        protected override void OnAllowEditChanged()
+        {
+            base.OnAllowEditChanged();
+            if (base.Control is Control control) control.Enabled = AllowEdit;
+        }
+
         /// <summary>Whether the model names an image for both true and false.</summary>
         protected bool IsDefinedBoolImages => !string.IsNullOrEmpty(Model?.ImageForTrue) && !string.IsNullOrEmpty(Model?.ImageForFalse);
     }

@@ -253,6 +253,13 @@ namespace DevExpress.XtraEditors.Repository
         public bool AllowGrayed { get; set; }
         public AppearanceObject AppearanceDisabled { get; } = new AppearanceObject();
         public CheckBoxOptions CheckBoxOptions { get; } = new CheckBoxOptions();
+
+        /// <summary>A check editor's view info, unless another kind is registered for it.</summary>
+        public override DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo()
+        {
+            var info = base.CreateViewInfo();
+            return info.GetType() == typeof(DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo) ? new DevExpress.XtraEditors.ViewInfo.CheckEditViewInfo(this) : info;
+        }
     }
 
     public class CheckBoxOptions
