@@ -115,7 +115,7 @@ namespace DevExpress.XtraEditors.Repository
         public Padding TextPadding { get; set; }
 
         /// <summary>The character shown for each typed one (a password); '\0' shows the text.</summary>
-        public char PasswordChar { get; set; }
+        internal char PasswordChar { get; set; }
 
         public override void Assign(RepositoryItem item)
         {
