@@ -70,19 +70,59 @@ namespace DevExpress.ExpressApp.Win.Templates
         protected override IFrameTemplate CreateViewTemplate() => new DevExpress.ExpressApp.Win.Templates.Ribbon.DetailRibbonForm();
     }
 
-    /// <summary>A form template showing one view.</summary>
-    public class XafFormTemplate : DevExpress.XtraEditors.XtraForm, IFrameTemplate, IWindowTemplate, IViewSiteTemplate
+    /// <summary>A form template showing one view, with a tool bar of the frame's actions at its top (the actions of
+    /// every category but "PopupActions") and the "PopupActions" (a dialog's OK and Cancel) at its bottom; each bar
+    /// is a tool strip, hidden while it shows no action.</summary>
+    public class XafFormTemplate : DevExpress.XtraEditors.XtraForm, IFrameTemplate, IWindowTemplate, IViewSiteTemplate, IActionControlsSite
     {
         readonly Panel viewSite = new Panel { Dock = DockStyle.Fill };
-        public XafFormTemplate() { Controls.Add(viewSite); }
+        readonly DevExpress.ExpressApp.Win.Templates.Bars.XafBarManagerV2 barManager = new DevExpress.ExpressApp.Win.Templates.Bars.XafBarManagerV2();
+        readonly IActionControlContainer toolBarContainer;
+
+        public XafFormTemplate()
+        {
+            Controls.Add(viewSite);
+            barManager.Form = this;
+            IActionControlContainer AddBar(string name, BarDockStyle dock, string category)
+            {
+                var bar = new Bar { BarName = name, Text = name, DockStyle = dock };
+                var item = new BarLinkContainerItem { Name = name, Manager = barManager };
+                bar.ItemLinks.Add(item);
+                barManager.Bars.Add(bar);
+                var container = new DevExpress.ExpressApp.Win.Templates.Bars.ActionControls.BarLinkActionControlContainer(category, item);
+                barManager.ActionContainers.Add(container);
+                return container;
+            }
+
+            toolBarContainer = AddBar("ToolBar", BarDockStyle.Top, "Unspecified");
+            AddBar("PopupActions", BarDockStyle.Bottom, "PopupActions");
+            barManager.ShowBars();
+        }
+
         public object ViewSiteControl => viewSite;
         public IActionContainer DefaultContainer => null;
         public ICollection<IActionContainer> GetContainers() => new List<IActionContainer>();
+        IEnumerable<IActionControlContainer> IActionControlsSite.ActionContainers => barManager.ActionContainers.ToList();
+        IEnumerable<IActionControl> IActionControlsSite.ActionControls => barManager.ActionContainers.SelectMany(c => c.ActionControls).ToList();
+        IActionControlContainer IActionControlsSite.DefaultContainer => toolBarContainer;
 
+        /// <summary>Shows the view's control; the form grows to the control's preferred size (and its bars), within
+        /// the screen's working area.</summary>
         public virtual void SetView(View view)
         {
             viewSite.Controls.Clear();
-            if (view?.Control is Control control) { control.Dock = DockStyle.Fill; viewSite.Controls.Add(control); }
+            if (view?.Control is Control control)
+            {
+                control.Dock = DockStyle.Fill;
+                viewSite.Controls.Add(control);
+                var preferred = control.PreferredSize;
+                var bars = Controls.OfType<ToolStrip>().Sum(s => s.Height); // shown or not: they show once filled
+                var area = Screen.FromControl(this).WorkingArea;
+                var frame = Size - ClientSize;
+                ClientSize = new System.Drawing.Size(
+                    Math.Min(Math.Max(ClientSize.Width, preferred.Width), area.Width - frame.Width),
+                    Math.Min(Math.Max(ClientSize.Height, preferred.Height + bars), area.Height - frame.Height));
+            }
         }
 
         public void SetCaption(string caption) => Text = caption;
@@ -90,7 +130,11 @@ namespace DevExpress.ExpressApp.Win.Templates
         public bool IsSizeable { get => FormBorderStyle == FormBorderStyle.Sizable; set => FormBorderStyle = value ? FormBorderStyle.Sizable : FormBorderStyle.FixedDialog; }
     }
 
-    public class PopupForm : XafFormTemplate { }
+    /// <summary>A popup window (a dialog), shown over the middle of its owner.</summary>
+    public class PopupForm : XafFormTemplate
+    {
+        public PopupForm() { StartPosition = FormStartPosition.CenterParent; }
+    }
     public class LookupForm : PopupForm, ILookupPopupFrameTemplate { }
 
     public class LookupControlTemplate : UserControl, ILookupPopupFrameTemplate
@@ -222,6 +266,21 @@ namespace DevExpress.ExpressApp.Win.Templates.Bars.ActionControls
         public string ActionCategory { get; set; }
         public BarLinkContainerItem BarContainerItem { get; set; }
         public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
+
+        /// <summary>Links the bar items of the action into the container's bar item.</summary>
+        public IActionControl AddActionControl(DevExpress.ExpressApp.Actions.ActionBase action) => BarActionControls.Add(this, action, BarContainerItem?.ItemLinks);
+    }
+
+    /// <summary>Adds an action's bar items to a container's links.</summary>
+    static class BarActionControls
+    {
+        public static IActionControl Add(IActionControlContainer container, DevExpress.ExpressApp.Actions.ActionBase action, BarItemLinkCollection links)
+        {
+            var control = new BarActionControl(action);
+            if (links != null) foreach (var item in control.BarItems) links.Add(item);
+            container.ActionControls.Add(control);
+            return control;
+        }
     }
 
     public class BarConfigureSkinActionControl : IActionControl, ISupportInitialize
@@ -244,6 +303,9 @@ namespace DevExpress.ExpressApp.Win.Templates.Ribbon.ActionControls
         public string ActionCategory { get; set; }
         public RibbonPageGroup Group { get; }
         public List<IActionControl> ActionControls { get; } = new List<IActionControl>();
+
+        /// <summary>Links the bar items of the action into the group.</summary>
+        public IActionControl AddActionControl(DevExpress.ExpressApp.Actions.ActionBase action) => DevExpress.ExpressApp.Win.Templates.Bars.ActionControls.BarActionControls.Add(this, action, Group?.ItemLinks);
     }
 }
 
@@ -263,6 +325,13 @@ namespace DevExpress.ExpressApp.Win.Templates.Navigation
         public void SynchronizeModel() { }
         public void BeginInit() { }
         public void EndInit() { }
+
+        /// <summary>Shows a navigation (single choice) action in the side panel; other actions are not shown here.</summary>
+        public IActionControl AddActionControl(DevExpress.ExpressApp.Actions.ActionBase action)
+        {
+            if (action is DevExpress.ExpressApp.Actions.SingleChoiceAction navigation) SetupAction(navigation, action.Controller?.Frame);
+            return this.FindActionControl(action.Id);
+        }
 
         /// <summary>Shows the items of the navigation action (with their child items) as a tree in the side panel;
         /// clicking an item executes the action with it, and the view the action creates is shown.</summary>

@@ -13,9 +13,46 @@ namespace DevExpress.XtraBars
 {
     public class BarManager : Component, ISupportInitialize
     {
+        Control form;
+        readonly Dictionary<Bar, LinksToolStrip> toolStrips = new Dictionary<Bar, LinksToolStrip>();
         public BarManager() { }
         public BarManager(IContainer container) { container?.Add(this); }
-        public Control Form { get; set; }
+
+        /// <summary>The control the bars are shown in: once it has a window, each bar is a tool strip docked in it.</summary>
+        public Control Form
+        {
+            get => form;
+            set
+            {
+                if (form != null) form.HandleCreated -= OnFormHandleCreated;
+                form = value;
+                if (form != null) form.HandleCreated += OnFormHandleCreated;
+            }
+        }
+
+        /// <summary>The form has its window: its bars' tool strips show their items.</summary>
+        void OnFormHandleCreated(object sender, EventArgs e)
+        {
+            ShowBars();
+            foreach (var links in toolStrips.Values) links.Build();
+        }
+
+        /// <summary>Adds a tool strip for each visible bar to the form, docked at its top (or bottom for a bar docked
+        /// there), showing the bar's links once the form has its window; a strip with no item shown is hidden.</summary>
+        public void ShowBars()
+        {
+            if (form == null) return;
+            foreach (var bar in Bars.Where(b => b.Visible && !toolStrips.ContainsKey(b)))
+            {
+                var bottom = bar.DockStyle == BarDockStyle.Bottom;
+                var strip = new ToolStrip { Name = bar.BarName, Text = bar.Text, Dock = bottom ? DockStyle.Bottom : DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, Visible = false };
+                var links = new LinksToolStrip(strip, () => new[] { bar.ItemLinks.Concat(bar.LinksPersistInfo.Select(i => new BarItemLink(i.Item) { BeginGroup = i.BeginGroup })) }, bottom);
+                links.Updated += shown => strip.Visible = shown;
+                toolStrips[bar] = links;
+                form.Controls.Add(strip);
+                if (form.IsHandleCreated) links.Build();
+            }
+        }
         public List<Bar> Bars { get; } = new List<Bar>();
         public BarItems Items { get; } = new BarItems();
         public BarAndDockingController Controller { get; set; }
@@ -45,6 +82,8 @@ namespace DevExpress.XtraBars
     public class Bar
     {
         public string BarName { get; set; }
+        /// <summary>Where the bar is docked in the manager's form (top unless bottom).</summary>
+        public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
         public string Text { get; set; }
         public bool Visible { get; set; } = true;
         public int DockCol { get; set; }
@@ -78,12 +117,20 @@ namespace DevExpress.XtraBars
 
     public class BarItem : Component
     {
+        string caption;
+        bool enabled = true;
+        BarItemVisibility visibility;
         public int Id { get; set; }
-        public string Caption { get; set; }
+        public string Caption { get => caption; set { if (caption != value) { caption = value; OnStateChanged(); } } }
         public string Name { get; set; }
         public object Tag { get; set; }
-        public bool Enabled { get; set; } = true;
-        public BarItemVisibility Visibility { get; set; }
+        public bool Enabled { get => enabled; set { if (enabled != value) { enabled = value; OnStateChanged(); } } }
+        public BarItemVisibility Visibility { get => visibility; set { if (visibility != value) { visibility = value; OnStateChanged(); } } }
+
+        /// <summary>Raised when the caption, enabled state, visibility or value changes: the tool strips showing the item follow it.</summary>
+        internal event EventHandler StateChanged;
+
+        internal void OnStateChanged() => StateChanged?.Invoke(this, EventArgs.Empty);
         public BarManager Manager { get; set; }
         public BarItemLinkCollection Links { get; } = new BarItemLinkCollection();
         public string Hint { get; set; }
@@ -131,8 +178,9 @@ namespace DevExpress.XtraBars
 
     public class BarEditItem : BarItem
     {
+        object editValue;
         public DevExpress.XtraEditors.Repository.RepositoryItem Edit { get; set; }
-        public object EditValue { get; set; }
+        public object EditValue { get => editValue; set { if (!Equals(editValue, value)) { editValue = value; OnStateChanged(); } } }
     }
 
     public class BarLinkContainerItem : BarItem
@@ -267,11 +315,8 @@ namespace DevExpress.XtraBars
         public void ShowPopup(System.Drawing.Point screenPoint)
         {
             var strip = new ContextMenuStrip();
-            foreach (var link in ItemLinks.Concat(LinksPersistInfo.Select(i => new BarItemLink(i.Item))).Where(l => l.Visible && l.Item.Visibility != BarItemVisibility.Never))
-            {
-                var item = link.Item;
-                strip.Items.Add(new ToolStripMenuItem(item.Caption, null, (s, e) => item.PerformClick()) { Enabled = item.Enabled });
-            }
+            new LinksToolStrip(strip, () => new[] { ItemLinks.Concat(LinksPersistInfo.Select(i => new BarItemLink(i.Item) { BeginGroup = i.BeginGroup })) }).Build();
+            strip.Closed += (s, e) => strip.BeginInvoke(new Action(strip.Dispose));
             strip.Show(screenPoint);
         }
     }
@@ -293,6 +338,7 @@ namespace DevExpress.XtraBars
     }
 
     public enum BarItemVisibility { Always, Never, OnlyIcon }
+    public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
     public enum BarItemLinkAlignment { Default, Left, Right }
     public enum BarMenuMerge { Add, MergeItems }
     public enum BarItemEventFireMode { Default, Immediate }

@@ -1,5 +1,6 @@
 // Stands in for DevExpress.XtraBars.Ribbon (the ribbon control, its pages, groups and status bar, and the ribbon
-// form), written from this project's callers: pages and groups hold item links; no ribbon painting.
+// form), written from this project's callers: pages and groups hold item links; no ribbon painting: the ribbon shows
+// its groups' links as one plain tool strip.
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -10,7 +11,22 @@ namespace DevExpress.XtraBars.Ribbon
 {
     public class RibbonControl : Control, ISupportInitialize
     {
-        public RibbonControl() { Manager = new RibbonBarManager(this); }
+        readonly ToolStrip toolStrip = new ToolStrip { Name = "ribbonToolStrip", Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, LayoutStyle = ToolStripLayoutStyle.Flow };
+
+        /// <summary>The ribbon is a tool strip of its pages' groups' links (page by page, in their order, each group
+        /// separated), then its page header links, wrapped onto rows as needed; its items follow the bar items and are made again when a link is
+        /// added or removed.</summary>
+        public RibbonControl()
+        {
+            Manager = new RibbonBarManager(this);
+            Controls.Add(toolStrip);
+            // The items wrap onto more rows as needed; the ribbon is as high as they are.
+            Height = toolStrip.Height;
+            toolStrip.SizeChanged += (sender, e) => Height = toolStrip.Height;
+            new LinksToolStrip(toolStrip, () => Pages.Concat(PageCategories.SelectMany(c => c.Pages)).SelectMany(p => p.Groups).Where(g => g.Visible)
+                .Select(g => (System.Collections.Generic.IEnumerable<BarItemLink>)g.ItemLinks).Append(PageHeaderItemLinks));
+        }
+
         public RibbonBarManager Manager { get; }
         public BarItems Items => Manager.Items;
         public RibbonPageCollection Pages { get; } = new RibbonPageCollection();

@@ -70,6 +70,11 @@ namespace DevExpress.ExpressApp.Templates.ActionControls
         string ActionCategory { get; }
 
         System.Collections.Generic.List<IActionControl> ActionControls { get; }
+
+        /// <summary>Adds the container's own control for the action, made by the action's kind (simple, single choice,
+        /// parametrized, popup window), which follows the action's state and runs it when used; returns it (null when
+        /// the container shows no such action).</summary>
+        IActionControl AddActionControl(ActionBase action);
     }
 
     public static class ActionControlContainerExtensions
