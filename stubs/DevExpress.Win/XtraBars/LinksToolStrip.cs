@@ -125,9 +125,18 @@ namespace DevExpress.XtraBars
             item.StateChanged += OnItemChanged;
         }
 
-        /// <summary>The links of a container item: its item links, then those its persisted links name.</summary>
-        static IEnumerable<BarItemLink> LinksOf(BarLinkContainerItem container) =>
-            container.ItemLinks.Concat(container.LinksPersistInfo.Select(i => new BarItemLink(i.Item) { BeginGroup = i.BeginGroup }));
+        /// <summary>The links of a container item (of its popup menu for a menu item): its item links, then those its
+        /// persisted links name.</summary>
+        IEnumerable<BarItemLink> LinksOf(BarLinkContainerItem container)
+        {
+            if (container is PopupMenuItem menuItem)
+            {
+                Watch(menuItem.Menu.ItemLinks);
+                return menuItem.Menu.ItemLinks.Concat(menuItem.Menu.LinksPersistInfo.Select(i => new BarItemLink(i.Item) { BeginGroup = i.BeginGroup }));
+            }
+
+            return container.ItemLinks.Concat(container.LinksPersistInfo.Select(i => new BarItemLink(i.Item) { BeginGroup = i.BeginGroup }));
+        }
 
         /// <summary>Adds the items of the links; in a menu buttons are menu items.</summary>
         void Add(List<ToolStripItem> target, IEnumerable<BarItemLink> links, bool inMenu)
@@ -196,5 +205,18 @@ namespace DevExpress.XtraBars
                 }
             }
         }
+    }
+
+    /// <summary>A drop-down of a popup menu's links (the ribbon's application menu).</summary>
+    internal sealed class PopupMenuItem : BarSubItem
+    {
+        public PopupMenuItem(PopupMenu menu, string caption)
+        {
+            Menu = menu;
+            Caption = caption;
+            HideWhenEmpty = true;
+        }
+
+        public PopupMenu Menu { get; }
     }
 }

@@ -13,8 +13,8 @@ namespace DevExpress.XtraBars.Ribbon
     {
         readonly ToolStrip toolStrip = new ToolStrip { Name = "ribbonToolStrip", Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, LayoutStyle = ToolStripLayoutStyle.Flow };
 
-        /// <summary>The ribbon is a tool strip of its pages' groups' links (page by page, in their order, each group
-        /// separated), then its page header links, wrapped onto rows as needed; its items follow the bar items and are made again when a link is
+        /// <summary>The ribbon is a tool strip of its application menu (a "File" drop-down), its pages' groups' links
+        /// (page by page, in their order, each group separated), then its page header links, wrapped onto rows as needed; its items follow the bar items and are made again when a link is
         /// added or removed.</summary>
         public RibbonControl()
         {
@@ -24,7 +24,8 @@ namespace DevExpress.XtraBars.Ribbon
             Height = toolStrip.Height;
             toolStrip.SizeChanged += (sender, e) => Height = toolStrip.Height;
             new LinksToolStrip(toolStrip, () => Pages.Concat(PageCategories.SelectMany(c => c.Pages)).SelectMany(p => p.Groups).Where(g => g.Visible)
-                .Select(g => (System.Collections.Generic.IEnumerable<BarItemLink>)g.ItemLinks).Append(PageHeaderItemLinks));
+                .Select(g => (System.Collections.Generic.IEnumerable<BarItemLink>)g.ItemLinks).Append(PageHeaderItemLinks)
+                .Prepend(ApplicationButtonDropDownControl is PopupMenu menu ? new[] { new BarItemLink(new PopupMenuItem(menu, "File")) } : new BarItemLink[0]));
         }
 
         public RibbonBarManager Manager { get; }
