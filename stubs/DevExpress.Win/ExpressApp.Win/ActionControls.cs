@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors.Repository;
@@ -129,8 +130,11 @@ namespace DevExpress.ExpressApp.Templates.ActionControls
             Add(choices.ItemLinks, action.Items);
         }
 
+        /// <summary>Runs the action by its kind, once the user agreed to its confirmation message where it has one.</summary>
         void Execute()
         {
+            if (!string.IsNullOrEmpty(Action.ConfirmationMessage)
+                && MessageBox.Show(Action.ConfirmationMessage, Action.Application?.ApplicationName, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
             switch (Action)
             {
                 case SimpleAction simple:

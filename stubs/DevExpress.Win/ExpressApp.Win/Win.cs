@@ -34,6 +34,8 @@ namespace DevExpress.ExpressApp.Win
         /// <summary>Creates the templates (forms and controls) the windows and frames are shown in.</summary>
         public IFrameTemplateFactory FrameTemplateFactory { get; set; } = new DevExpress.ExpressApp.Win.Templates.DefaultLightStyleFrameTemplateFactory();
 
+        protected override IFrameTemplate CreateFrameTemplate(TemplateContext context) => FrameTemplateFactory?.CreateTemplate(context);
+
         /// <summary>The splash shown while the application starts: a plain form with the application's name.</summary>
         public virtual ISplash CreateSplashScreenCore() => new DevExpress.ExpressApp.Win.Utils.DXSplashScreen(typeof(DevExpress.ExpressApp.Win.Utils.SplashForm));
 
@@ -86,7 +88,7 @@ namespace DevExpress.ExpressApp.Win
         /// the FrameTemplateFactory as its form) unless there is one, and runs the message loop on its form.</summary>
         public virtual void Start()
         {
-            if (Security?.Authentication != null && !Security.IsAuthenticated && !Logon())
+            if (Security?.Authentication != null && !Security.IsAuthenticated && (!Logon() || !ChangePasswordOnLogon()))
             {
                 StopSplash();
                 return;
@@ -157,6 +159,28 @@ namespace DevExpress.ExpressApp.Win
                 window.Form = form;
                 using (form) return form.ShowDialog() == DialogResult.OK;
             }
+        }
+
+        /// <summary>A user who must change the password (ChangePasswordOnFirstLogon) gives a new one in the popup of the
+        /// security module's action (its handlers build the view and save the password); false when the popup asked the
+        /// application to exit.</summary>
+        bool ChangePasswordOnLogon()
+        {
+            var action = (Modules.FindModule(typeof(DevExpress.ExpressApp.Security.SecurityModule)) as DevExpress.ExpressApp.Security.SecurityModule)?.ChangePasswordOnLogonAction;
+            if (action == null || (Security.User as DevExpress.Persistent.Base.Security.IAuthenticationStandardUser)?.ChangePasswordOnFirstLogon != true) return true;
+            var exiting = false;
+            void OnExiting(object sender, EventArgs e) => exiting = true;
+            Exiting += OnExiting;
+            var args = action.GetPopupWindowParams();
+            if (args.View != null)
+            {
+                var parameters = new ShowViewParameters(args.View) { Context = TemplateContext.PopupWindow, TargetWindow = TargetWindow.NewModalWindow };
+                parameters.Controllers.Add(args.DialogController);
+                ShowViewStrategy.ShowView(parameters, new ShowViewSource(null, action));
+            }
+
+            Exiting -= OnExiting;
+            return !exiting;
         }
 
         /// <summary>Authenticates the logon parameters against the users of a new object space (kept as the security's

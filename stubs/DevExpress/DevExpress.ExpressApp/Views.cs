@@ -884,13 +884,13 @@ namespace DevExpress.ExpressApp.Editors
         /// <summary>The frame of the nested list view, with the application's controllers (made with the control).</summary>
         public NestedFrame Frame { get; private set; }
 
-        /// <summary>The nested list view's control, in its nested frame.</summary>
+        /// <summary>The nested frame's template showing the list view (its actions above it), else the list view's control.</summary>
         protected override object CreateControlCore()
         {
             Frame = application?.CreateNestedFrame(this, TemplateContext.NestedFrame);
             RecreateView();
             ListView?.CreateControls();
-            return ListView?.Control;
+            return (object)Frame?.Template ?? ListView?.Control;
         }
 
         /// <summary>Builds the nested list view again over the member's collection of the view's current object.</summary>
@@ -911,7 +911,7 @@ namespace DevExpress.ExpressApp.Editors
             else oldView?.Dispose();
             if (Control == null) return;
             ListView?.CreateControls();
-            Control = ListView?.Control;
+            Control = (object)Frame?.Template ?? ListView?.Control;
             OnControlCreated();
         }
 

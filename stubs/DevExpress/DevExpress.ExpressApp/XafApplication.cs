@@ -546,8 +546,16 @@ namespace DevExpress.ExpressApp
             return window;
         }
 
-        /// <summary>A frame for a view item's nested view, with the modules' controllers.</summary>
-        public NestedFrame CreateNestedFrame(Editors.ViewItem viewItem, TemplateContext context) => new NestedFrame(this, viewItem, CreateControllers()) { Context = context };
+        /// <summary>A frame for a view item's nested view, with the modules' controllers, shown in the template of its context.</summary>
+        public NestedFrame CreateNestedFrame(Editors.ViewItem viewItem, TemplateContext context)
+        {
+            var frame = new NestedFrame(this, viewItem, CreateControllers()) { Context = context };
+            frame.Template = CreateFrameTemplate(context);
+            return frame;
+        }
+
+        /// <summary>The template a frame of the context is shown in; none without a user interface.</summary>
+        protected virtual Templates.IFrameTemplate CreateFrameTemplate(TemplateContext context) => null;
 
         /// <summary>The id of the type's default list view; null when the model has no class for it.</summary>
         public string FindListViewId(Type type) => FindModelClass(type)?.DefaultListView?.Id;

@@ -85,9 +85,10 @@ namespace DevExpress.ExpressApp.Actions
 
         public string Id { get; set; }
 
+        /// <summary>The caption set, else the id with spaces before its inner capitals.</summary>
         public string Caption
         {
-            get => caption ?? Id;
+            get => caption ?? (Id == null ? null : DevExpress.ExpressApp.Model.ModelBuilder.Caption(Id));
             set => caption = value;
         }
 
@@ -674,7 +675,7 @@ namespace DevExpress.ExpressApp.Actions
 
         /// <summary>
         /// Asks the handlers for the popup's view and dialog controller, for a caller that shows them itself: accepting
-        /// that dialog runs the action with the dialog's window, cancelling it cancels the action.
+        /// that dialog runs the action with the dialog's window (unless an Accepting handler cancelled), cancelling it cancels the action.
         /// </summary>
         public CustomizePopupWindowParamsEventArgs GetPopupWindowParams()
         {
@@ -683,7 +684,7 @@ namespace DevExpress.ExpressApp.Actions
             var dialogController = args.DialogController;
             if (dialogController != null)
             {
-                dialogController.Accepting += (sender, e) => DoExecute(dialogController.Frame as Window ?? new Window(Application, null, args.View));
+                dialogController.Accepting += (sender, e) => { if (!e.Cancel) DoExecute(dialogController.Frame as Window ?? new Window(Application, null, args.View)); };
                 dialogController.Cancelling += (sender, e) => DoCancel();
             }
 

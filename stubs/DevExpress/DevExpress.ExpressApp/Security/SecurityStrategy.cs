@@ -201,8 +201,11 @@ namespace DevExpress.ExpressApp.Security
     }
 
     /// <summary>The logged-on user and the decision of permission requests.</summary>
-    public abstract class SecurityStrategy : IRequestSecurity, IDisposable
+    public abstract class SecurityStrategy : IRequestSecurity, IDisposable, ISupportChangePasswordOption
     {
+        /// <summary>Whether users may change their passwords: as the authentication says, where it tells.</summary>
+        public bool IsSupportChangePassword => (Authentication as ISupportChangePasswordOption)?.IsSupportChangePassword == true;
+
         private static readonly List<Type> additionalSecuredTypes = new List<Type>();
 
         protected SecurityStrategy(ITypesInfo typesInfo)

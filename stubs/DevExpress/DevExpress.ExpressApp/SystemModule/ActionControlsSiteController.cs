@@ -61,7 +61,7 @@ namespace DevExpress.ExpressApp.SystemModule
         public IActionControl ActionControl { get; }
     }
 
-    public class ActionControlsSiteController : WindowController
+    public class ActionControlsSiteController : Controller
     {
         public event EventHandler<CustomizeContainerActionsEventArgs> CustomizeContainerActions;
         public event EventHandler<CustomAddActionControlEventArgs> CustomAddActionControlToContainer;
