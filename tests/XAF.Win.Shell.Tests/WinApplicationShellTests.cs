@@ -121,6 +121,10 @@ public sealed partial class WinApplicationTests
         public void Dispose() => listener.Stop();
     }
 
+    // the user types the text into the text box of the member's editor
+    private static void TypeInto(Frame frame, string member, string text) =>
+        ControlsOf((Control)((DetailView)frame.View!).FindItem(member).Control).OfType<TextBox>().Single().Text = text;
+
     [Fact]
     public void SystemSetup_smtp_test_connects_to_the_configured_server_and_warns_when_it_refuses()
     {
@@ -129,16 +133,18 @@ public sealed partial class WinApplicationTests
         string? connected = null, refused = null;
         RunAsAdmin(app =>
         {
-            // the administrator enters the SMTP server into the system setup and tests it
+            // the administrator types the SMTP server into the system setup's editors, saves it from the window's tool
+            // strip and tests it
             var frame = ShowDetailView<SystemSetup>(app);
             var setup = (SystemSetup)frame.View.CurrentObject;
-            setup.Mail_HostName = "127.0.0.1";
-            setup.Mail_Port = server.Port;
+            TypeInto(frame, nameof(SystemSetup.Mail_HostName), "127.0.0.1");
+            TypeInto(frame, nameof(SystemSetup.Mail_Port), server.Port.ToString());
             setup.Mail_SecureSocketOptions = VELTETOR.Enterprise.BusinessModelling.ElrivioSecureSocketOptions.None;
             setup.Mail_UseAuthentication = false;
             var test = frame.GetController<VELTETOR.Enterprise.Xaf.Win.Controllers.SystemSetupViewController>().TestSmtpConfigurationAction;
             Assert.False(test.Enabled, "the test needs the record saved first");
-            frame.GetController<DevExpress.ExpressApp.SystemModule.ModificationsController>().SaveAction.DoExecute();
+            ControlsOf(((WinWindow)frame).Form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>())
+                .First(item => item.Text == "Save" && item.Available).PerformClick();
             using (CloseWhenShown<Form>(form => connected = form.Text + ": " + MessageOf(form)))
                 test.DoExecute();
 
