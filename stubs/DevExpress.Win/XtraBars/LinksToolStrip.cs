@@ -21,6 +21,7 @@ namespace DevExpress.XtraBars
         readonly List<BarItemLinkCollection> watchedLinks = new List<BarItemLinkCollection>();
         readonly List<BarItem> watchedItems = new List<BarItem>();
         readonly List<Action> updates = new List<Action>();
+        readonly Dictionary<ToolStripDropDownItem, ToolStripItem[]> unfilled = new Dictionary<ToolStripDropDownItem, ToolStripItem[]>();
         bool pending;
 
         /// <param name="strip">The tool strip or menu that shows the links.</param>
@@ -58,6 +59,7 @@ namespace DevExpress.XtraBars
             var old = strip.Items.Cast<ToolStripItem>().ToList();
             strip.Items.Clear();
             foreach (var item in old) item.Dispose();
+            unfilled.Clear();
             var made = new List<ToolStripItem>();
             foreach (var group in groups())
             {
@@ -83,6 +85,7 @@ namespace DevExpress.XtraBars
             }
 
             strip.Items.AddRange(made.ToArray());
+            if (strip is ToolStripDropDown) foreach (var item in made.OfType<ToolStripDropDownItem>()) Fill(item);
             strip.ResumeLayout();
             Update();
         }
@@ -91,7 +94,9 @@ namespace DevExpress.XtraBars
         void Update()
         {
             if (Gone) { Unwatch(); return; }
+            strip.SuspendLayout(); // laid out once, not once per item changed
             foreach (var update in updates) update();
+            strip.ResumeLayout();
             Updated?.Invoke(strip.Items.Cast<ToolStripItem>().Any(i => i.Available && !(i is ToolStripSeparator)));
         }
 
@@ -138,6 +143,15 @@ namespace DevExpress.XtraBars
             return container.ItemLinks.Concat(container.LinksPersistInfo.Select(i => new BarItemLink(i.Item) { BeginGroup = i.BeginGroup }));
         }
 
+        /// <summary>Gives the drop-down its items, and its sub drop-downs theirs (a menu item opens only when it has items).</summary>
+        void Fill(ToolStripDropDownItem dropDown)
+        {
+            if (!unfilled.TryGetValue(dropDown, out var items)) return;
+            unfilled.Remove(dropDown);
+            dropDown.DropDownItems.AddRange(items);
+            foreach (var item in items.OfType<ToolStripDropDownItem>()) Fill(item);
+        }
+
         /// <summary>Adds the items of the links; in a menu buttons are menu items.</summary>
         void Add(List<ToolStripItem> target, IEnumerable<BarItemLink> links, bool inMenu)
         {
@@ -153,7 +167,9 @@ namespace DevExpress.XtraBars
                     var children = new List<ToolStripItem>();
                     Add(children, LinksOf(sub), true);
                     ToolStripDropDownItem dropDown = inMenu ? new ToolStripMenuItem() : (ToolStripDropDownItem)new ToolStripDropDownButton();
-                    dropDown.DropDownItems.AddRange(children.ToArray());
+                    // A drop-down is a window of its own, made once it has items: they are given when it opens.
+                    unfilled[dropDown] = children.ToArray();
+                    if (!inMenu) dropDown.DropDownOpening += (sender, e) => Fill(dropDown);
                     updates.Add(() =>
                     {
                         dropDown.Text = item.Caption;
