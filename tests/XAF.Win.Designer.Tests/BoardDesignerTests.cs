@@ -58,7 +58,11 @@ public sealed partial class WinApplicationTests
             try { steps[++next](launcher.Application); }
             catch (Exception exception) { failure = exception; }
             if (failure == null && next + 1 < steps.Length)
-                timer.Start();
+            {
+                // the next tick counts from the application's next idle (the work the step queued is done by then)
+                void Idled(object? s, EventArgs a) { Application.Idle -= Idled; timer.Start(); }
+                Application.Idle += Idled;
+            }
             else
                 CloseForms(Application.OpenForms.Cast<Form>());
         };
