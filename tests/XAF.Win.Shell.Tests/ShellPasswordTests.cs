@@ -13,7 +13,7 @@ namespace XAF.Win.Tests;
 public sealed partial class WinApplicationTests
 {
     [Fact]
-    public void Change_my_password_logs_off_and_the_next_logon_takes_the_new_password_in_the_popup()
+    public void Change_my_password_logs_off_and_the_next_logon_takes_the_new_password_in_the_popup_after_showing_a_mismatch()
     {
         RecreateDatabase();
         var launcher = ApplicationBuilder.CreateDefault().BuildLauncher();
@@ -22,7 +22,8 @@ public sealed partial class WinApplicationTests
         app.CustomHandleException += (sender, e) => failure ??= e.Exception;
         Form? acted = null;
         var mainWindows = 0;
-        var answered = false;
+        var answers = 0;
+        var mismatchShown = false;
         var timer = new System.Windows.Forms.Timer { Interval = 300 };
         timer.Tick += (sender, e) =>
         {
@@ -34,10 +35,13 @@ public sealed partial class WinApplicationTests
             }
             else if (app.ShowViewStrategy.Windows.FirstOrDefault(w => w.View?.CurrentObject is ElrivioChangePasswordParameters) is { Form: { } popup })
             {
-                // the user types the new password twice and accepts it with the popup's OK
-                if (answered) { failure ??= new InvalidOperationException("the popup refused the new password"); popup.Close(); return; }
-                answered = true;
-                foreach (var box in ControlsOf(popup).OfType<TextBox>().Take(2)) box.Text = "Secret#2026pass";
+                // the user first types two different passwords: OK keeps the popup open and its Validation Message tells why;
+                // then the new password twice, which OK accepts
+                var boxes = ControlsOf(popup).OfType<TextBox>().ToList();
+                if (answers == 2) { failure ??= new InvalidOperationException("the popup refused the new password"); popup.Close(); return; }
+                if (answers == 1) mismatchShown = boxes.Any(box => box.Text.Contains("Passwords Do Not Match"));
+                boxes[0].Text = "Secret#2026pass";
+                boxes[1].Text = answers++ == 0 ? "Secret#2026other" : "Secret#2026pass";
                 ControlsOf(popup).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text == "OK").PerformClick();
             }
             else if (forms.OfType<MainRibbonForm>().FirstOrDefault(f => f != acted && !f.IsDisposed) is { } main)
@@ -74,6 +78,7 @@ public sealed partial class WinApplicationTests
         if (failure != null) throw new Xunit.Sdk.XunitException(failure.ToString());
 
         Assert.Equal(2, mainWindows);
+        Assert.True(mismatchShown);
         Assert.Equal("false,true", Execute(database, "select \"ChangePasswordOnFirstLogon\"::text || ',' || (length(\"StoredPassword\") > 0)::text from \"PermissionPolicyUser\" where \"UserName\" = 'admin'"));
     }
 }

@@ -1,8 +1,10 @@
 // Stands in for the control side of DevExpress.ExpressApp.Editors' view items (ViewItem.CreateControl, the property
 // editor's read/write cycle between its control and the edited object, StaticText, EditMaskType), written from this
 // project's callers (the WinForms property editors and view items). An item makes its control once; a property editor
-// reads the member's value into the control and writes the control's value back to the member when it changes.
+// reads the member's value into the control, again when the shown object reports that member changed, and writes the
+// control's value back to the member when it changes.
 using System;
+using System.ComponentModel;
 using DevExpress.ExpressApp.Model;
 
 namespace DevExpress.ExpressApp.Editors
@@ -86,6 +88,8 @@ namespace DevExpress.ExpressApp.Editors
     public abstract partial class PropertyEditor
     {
         private bool isReading;
+        private bool isWriting;
+        private INotifyPropertyChanged watchedObject;
 
         protected PropertyEditor(Type objectType, IModelMemberViewItem model)
             : base(objectType, model?.Id)
@@ -134,6 +138,7 @@ namespace DevExpress.ExpressApp.Editors
         /// <summary>Shows the member's value in the control.</summary>
         public void ReadValue()
         {
+            WatchCurrentObject();
             if (Control == null)
             {
                 return;
@@ -157,7 +162,16 @@ namespace DevExpress.ExpressApp.Editors
         {
             if (Control != null && AllowEdit && IsMemberSetterRequired())
             {
-                WriteValueCore();
+                isWriting = true;
+                try
+                {
+                    WriteValueCore();
+                }
+                finally
+                {
+                    isWriting = false;
+                }
+
                 OnValueStored();
             }
         }
@@ -181,6 +195,42 @@ namespace DevExpress.ExpressApp.Editors
         {
             base.OnCurrentObjectChanged();
             ReadValue();
+        }
+
+        /// <summary>Follows the PropertyChanged of the view's current object, so that a value code sets is shown.</summary>
+        private void WatchCurrentObject()
+        {
+            var current = IsDisposed ? null : CurrentObject as INotifyPropertyChanged;
+            if (current == watchedObject)
+            {
+                return;
+            }
+
+            if (watchedObject != null)
+            {
+                watchedObject.PropertyChanged -= WatchedObject_PropertyChanged;
+            }
+
+            watchedObject = current;
+            if (watchedObject != null)
+            {
+                watchedObject.PropertyChanged += WatchedObject_PropertyChanged;
+            }
+        }
+
+        /// <summary>Shows the member again when the object says it changed, unless the editor is writing it.</summary>
+        private void WatchedObject_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (!isWriting && !isReading && e.PropertyName == PropertyName)
+            {
+                ReadValue();
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            WatchCurrentObject();
+            base.Dispose(disposing);
         }
 
         protected virtual void WriteValueCore() => PropertyValue = GetControlValueCore();
