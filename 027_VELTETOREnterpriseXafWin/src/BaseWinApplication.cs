@@ -13,6 +13,7 @@ using VELTETOR.Enterprise.Persistent.Impl;
 using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling.UI;
 using VELTETOR.Enterprise.Persistent.Impl.DBUpdater;
 using VELTETOR.Enterprise.Xaf;
+using VELTETOR.Enterprise.Xaf.Code;
 using VELTETOR.Enterprise.Xaf.Code.ContextHelp;
 using VELTETOR.Enterprise.Xaf.Code.Globalization;
 using VELTETOR.Enterprise.Xaf.Modules;
@@ -330,6 +331,13 @@ public class BaseWinApplication : WinApplication, IXafApplicationUriHandler, IMe
 
         return exitCode;
     }
+
+    /// <summary>
+    /// Each new frame's controllers pass the platform's filter: excluded controllers are not created for anyone, and
+    /// system-administrator ones only for a user with a System account.
+    /// </summary>
+    public override List<Controller> CreateFrameControllers(IEnumerable<Controller> controllers, bool createAllControllers) =>
+        XafApplicationHelper.FilterXafControllers(this, base.CreateFrameControllers(controllers, createAllControllers), null);
 
     /// <summary>
     /// Object spaces are made over the application's unit of work factory.

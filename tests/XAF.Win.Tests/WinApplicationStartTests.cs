@@ -57,7 +57,7 @@ public sealed partial class WinApplicationTests
 
         Assert.Equal(0, launcher.Start([]));
         Assert.Contains("Login failed. Make sure your user name and password are correct.", refused);
-        Assert.Equal(new[] { "Monitoring", "Administration", "Reports" }, navigation);
+        Assert.Equal(new[] { "Monitoring", "Administration", "My Space", "Reports" }, navigation);
         Assert.Equal("MonitoringBoard_ListView", opened);
     }
 }

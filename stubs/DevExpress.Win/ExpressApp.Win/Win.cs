@@ -96,7 +96,7 @@ namespace DevExpress.ExpressApp.Win
 
             if (MainWindow == null)
             {
-                var main = new WinWindow(this, TemplateContext.ApplicationWindow, CreateControllers(), true);
+                var main = new WinWindow(this, TemplateContext.ApplicationWindow, CreateFrameControllers(null, true), true);
                 MainWindow = main;
                 FillNavigationItems(main.GetController<DevExpress.ExpressApp.SystemModule.ShowNavigationItemController>()?.ShowNavigationItemAction);
                 var template = FrameTemplateFactory?.CreateTemplate(TemplateContext.ApplicationWindow);
@@ -307,9 +307,7 @@ namespace DevExpress.ExpressApp.Win
             var view = parameters?.CreatedView;
             if (view == null) return;
             var context = parameters.Context == default(TemplateContext) ? TemplateContext.View : parameters.Context;
-            var controllers = parameters.Controllers.ToList();
-            if (parameters.CreateAllControllers)
-                controllers.AddRange(Application.CreateControllers().Where(c => controllers.All(a => a.GetType() != c.GetType())));
+            var controllers = Application.CreateFrameControllers(parameters.Controllers, parameters.CreateAllControllers);
             var window = new WinWindow(Application, context, controllers, false);
             (Application as WinApplication)?.OnViewShowing(window, view, showViewSource?.SourceFrame);
             AddWindow(window);

@@ -531,13 +531,7 @@ namespace DevExpress.ExpressApp
         /// <summary>A window with the given controllers and, when asked, all the modules' controllers; the first main window is the application's MainWindow.</summary>
         public Window CreateWindow(TemplateContext context, IEnumerable<Controller> controllers, bool createAllControllers, bool isMain = false)
         {
-            var all = (controllers ?? Enumerable.Empty<Controller>()).ToList();
-            if (createAllControllers)
-            {
-                all.AddRange(CreateControllers().Where(c => all.All(a => a.GetType() != c.GetType())));
-            }
-
-            var window = new Window(this, context, all, isMain);
+            var window = new Window(this, context, CreateFrameControllers(controllers, createAllControllers), isMain);
             if (isMain && MainWindow == null)
             {
                 MainWindow = window;
@@ -546,10 +540,23 @@ namespace DevExpress.ExpressApp
             return window;
         }
 
+        /// <summary>The controllers a new frame gets: the given ones and, when asked, all the modules' controllers; an
+        /// application may drop some before the frame gets them.</summary>
+        public virtual List<Controller> CreateFrameControllers(IEnumerable<Controller> controllers, bool createAllControllers)
+        {
+            var all = (controllers ?? Enumerable.Empty<Controller>()).ToList();
+            if (createAllControllers)
+            {
+                all.AddRange(CreateControllers().Where(c => all.All(a => a.GetType() != c.GetType())));
+            }
+
+            return all;
+        }
+
         /// <summary>A frame for a view item's nested view, with the modules' controllers, shown in the template of its context.</summary>
         public NestedFrame CreateNestedFrame(Editors.ViewItem viewItem, TemplateContext context)
         {
-            var frame = new NestedFrame(this, viewItem, CreateControllers()) { Context = context };
+            var frame = new NestedFrame(this, viewItem, CreateFrameControllers(null, true)) { Context = context };
             frame.Template = CreateFrameTemplate(context);
             return frame;
         }

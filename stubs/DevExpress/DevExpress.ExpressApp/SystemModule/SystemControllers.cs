@@ -507,6 +507,9 @@ namespace DevExpress.ExpressApp.SystemModule
 
         public SingleChoiceAction ShowNavigationItemAction { get; }
 
+        /// <summary>Raised when the action's items were built from the model's navigation items.</summary>
+        public event EventHandler ItemsInitialized;
+
         public event EventHandler<CustomShowNavigationItemEventArgs> CustomShowNavigationItem;
 
         protected virtual void ShowNavigationItem(SingleChoiceActionExecuteEventArgs args)
@@ -519,18 +522,8 @@ namespace DevExpress.ExpressApp.SystemModule
             }
         }
 
-        /// <summary>The view of the shortcut: a list view of its object type.</summary>
-        protected virtual View ProcessShortcut(ViewShortcut viewShortcut)
-        {
-            var type = viewShortcut?.ObjectClassName == null ? null : XafTypesInfo.Instance.FindTypeInfo(viewShortcut.ObjectClassName)?.Type;
-            if (type == null || Application == null)
-            {
-                return null;
-            }
-
-            var objectSpace = Application.CreateObjectSpace(type);
-            return Application.CreateListView(viewShortcut.ViewId, Application.CreateCollectionSource(objectSpace, type, viewShortcut.ViewId), true);
-        }
+        /// <summary>The view of the shortcut: the list view, or the detail view of the object its key names.</summary>
+        protected virtual View ProcessShortcut(ViewShortcut viewShortcut) => viewShortcut == null ? null : Application?.ProcessShortcut(viewShortcut);
 
         /// <summary>The views of the application model.</summary>
         protected IModelViews GetModelViews() => Application?.Model?.Views;
@@ -576,6 +569,7 @@ namespace DevExpress.ExpressApp.SystemModule
             {
                 AddNavigationItems(modelItems, ShowNavigationItemAction.Items, GetModelViews());
                 NavigationItemsInitializedHandler();
+                ItemsInitialized?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -731,6 +725,7 @@ namespace DevExpress.ExpressApp.SystemModule
         public MyDetailsController()
         {
             MyDetailsAction = new SimpleAction(this, "MyDetails", "Security");
+            MyDetailsAction.Execute += (sender, e) => e.ShowViewParameters.CreatedView = MyDetailsViewShortcut == null ? null : ProcessShortcut(MyDetailsViewShortcut);
         }
 
         public SimpleAction MyDetailsAction { get; }
@@ -738,8 +733,26 @@ namespace DevExpress.ExpressApp.SystemModule
         /// <summary>The shortcut of the current user's detail view, found among the navigation items.</summary>
         protected ViewShortcut MyDetailsViewShortcut { get; set; }
 
-        /// <summary>The detail view of the current user's object.</summary>
-        protected virtual View ProcessShortcut(ViewShortcut viewShortcut) => null;
+        /// <summary>The detail view of the current user's object: the view the shortcut names, as the navigation makes it.</summary>
+        protected virtual View ProcessShortcut(ViewShortcut viewShortcut) => Application?.ProcessShortcut(viewShortcut);
+
+        /// <summary>Takes the window's navigation items each time they are built (already, or later).</summary>
+        protected override void OnActivated()
+        {
+            base.OnActivated();
+            var navigation = Frame.GetController<ShowNavigationItemController>();
+            if (navigation != null)
+            {
+                navigation.ItemsInitialized -= Navigation_ItemsInitialized;
+                navigation.ItemsInitialized += Navigation_ItemsInitialized;
+                if (navigation.IsActive)
+                {
+                    NavigationItemsInitializedHandler();
+                }
+            }
+        }
+
+        private void Navigation_ItemsInitialized(object sender, EventArgs e) => NavigationItemsInitializedHandler();
 
         /// <summary>The items of the window's navigation action; empty without one.</summary>
         protected ChoiceActionItemCollection GetShowNavigationItemActionItems() =>
