@@ -293,9 +293,9 @@ namespace Installer.Controls
                     tb_dbServer.Text = server;
                     isLocalhostOnly = NetworkHelper.IsLocalHost(tb_dbServer.Text);
 
-                    // The port from Data Source is used only while the port box is empty. An
+                    // The port from Data Source is used whenever it is present. An
                     // explicit Port key below overrides it in every case.
-                    if (parts.Length == 2 && string.IsNullOrWhiteSpace(tb_dbPort.Text))
+                    if (parts.Length == 2)
                     {
                         tb_dbPort.Text = parts[1];
                     }
@@ -637,12 +637,22 @@ namespace Installer.Controls
             string connectionString = connectionType switch
             {
                 WINDOWS_AUTH => $"XpoProvider=ElrivioMSSqlServer;Data Source={server}{(!string.IsNullOrEmpty(tb_dbPort.Text) && !tb_dbPort.Text.Trim().Equals("1433") ? ("," + tb_dbPort.Text) : string.Empty)};Initial Catalog={tb_dbName.Text};Integrated Security=true;Encrypt=False",
-                SQL_AUTH => $"XpoProvider=ElrivioMSSqlServer;Data Source={server}{(!string.IsNullOrEmpty(tb_dbPort.Text) && !tb_dbPort.Text.Trim().Equals("1433") ? ("," + tb_dbPort.Text) : string.Empty)};Initial Catalog={tb_dbName.Text};User Id={tb_dbUser.Text};Password={tb_dbPassword.Text};Encrypt=False",
-                POSTGRESQL => $"XpoProvider=ElrivioPostgres;Server={server};Port={tb_dbPort.Text};User Id={tb_dbUser.Text};Password={tb_dbPassword.Text};Database={tb_dbName.Text};Encoding=UTF8",
+                SQL_AUTH => $"XpoProvider=ElrivioMSSqlServer;Data Source={server}{(!string.IsNullOrEmpty(tb_dbPort.Text) && !tb_dbPort.Text.Trim().Equals("1433") ? ("," + tb_dbPort.Text) : string.Empty)};Initial Catalog={tb_dbName.Text};User Id={tb_dbUser.Text};Password={QuoteValue(tb_dbPassword.Text)};Encrypt=False",
+                POSTGRESQL => $"XpoProvider=ElrivioPostgres;Server={server};Port={tb_dbPort.Text};User Id={tb_dbUser.Text};Password={QuoteValue(tb_dbPassword.Text)};Database={tb_dbName.Text};Encoding=UTF8",
                 _ => string.Empty,
             };
 
             return connectionString;
+        }
+
+        /// <summary>
+        /// Quotes a connection string value when it contains characters that need it.
+        /// </summary>
+        private static string QuoteValue(string value)
+        {
+            System.Text.StringBuilder sb = new();
+            System.Data.Common.DbConnectionStringBuilder.AppendKeyValuePair(sb, "k", value);
+            return sb.ToString()[2..];
         }
 
         /// <summary>
