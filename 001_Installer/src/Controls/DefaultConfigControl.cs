@@ -228,21 +228,21 @@ namespace Installer.Controls
 
             // This check shares the error slot with the validity check above, so when both fail
             // only this message shows.
-            if (PathTools.GetTypeDirectoryPath(tb_location.Text) != PathTools.PathType.Local)
+            if (isLocalhostOnly && PathTools.GetTypeDirectoryPath(tb_location.Text) != PathTools.PathType.Local)
             {
                 isValid = false;
                 errorProvider.SetError(tb_location, LocalizationResource.PathMustBeLocalWhenUsingLocalhost);
                 errorProvider.SetIconPadding(tb_location, -20);
             }
 
-            if (PathTools.GetTypeDirectoryPath(tb_desktopApi.Text) != PathTools.PathType.Local)
+            if (isLocalhostOnly && PathTools.GetTypeDirectoryPath(tb_desktopApi.Text) != PathTools.PathType.Local)
             {
                 isValid = false;
                 errorProvider.SetError(tb_desktopApi, LocalizationResource.PathMustBeLocalWhenUsingLocalhost);
                 errorProvider.SetIconPadding(tb_desktopApi, -20);
             }
 
-            if (PathTools.GetTypeDirectoryPath(tb_taskServer.Text) != PathTools.PathType.Local)
+            if (isLocalhostOnly && PathTools.GetTypeDirectoryPath(tb_taskServer.Text) != PathTools.PathType.Local)
             {
                 isValid = false;
                 errorProvider.SetError(tb_taskServer, LocalizationResource.PathMustBeLocalWhenUsingLocalhost);
@@ -431,8 +431,11 @@ namespace Installer.Controls
             }
 
             //admin console
-            var adminconsoleDir = Path.GetFileName(adminconsoleOutputDir.TrimEnd(Path.DirectorySeparatorChar));
-            adminconsoleOutputDir = Path.Combine(tb_location.Text, adminconsoleDir);
+            if (!string.IsNullOrEmpty(oldLocation) && IsPathPrefix(oldLocation, adminconsoleOutputDir))
+            {
+                var adminconsoleDir = Path.GetFileName(adminconsoleOutputDir.TrimEnd(Path.DirectorySeparatorChar));
+                adminconsoleOutputDir = Path.Combine(tb_location.Text, adminconsoleDir);
+            }
         }
 
         #region TaskServerService
