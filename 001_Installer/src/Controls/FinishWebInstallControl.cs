@@ -159,7 +159,7 @@ namespace Installer.Controls
             {
                 Cursor = Cursors.WaitCursor;
                 // Both wizard buttons stay disabled while links open, which blocks a second
-                // Finish; Next is re-enabled only on success.
+                // Finish; Next is re-enabled once the attempt ends.
                 wizardCahngeForm.PreviousButton.Enabled = false;
                 wizardCahngeForm.NextButton.Enabled = false;
 
@@ -178,6 +178,8 @@ namespace Installer.Controls
                 catch (Exception ex)
                 {
                     OnTaskFailed(ex);
+                    wizardCahngeForm.NextButton.Enabled = true;
+                    wizardCahngeForm.CloseButton.Enabled = true;
                 }
                 finally
                 {
