@@ -320,9 +320,8 @@ namespace Installer.Controls
 
         private async Task<string> RunInstallAsync(CancellationToken cancellationToken)
         {
-            // Task.Run checks the token only before the delegate starts. Once the copy is running,
-            // the steps inside never look at the token, so a cancel after that point does not stop
-            // them.
+            // Task.Run checks the token before the delegate starts, and the delegate checks it
+            // again between steps. A cancel during the copy takes effect once the copy returns.
             return await Task.Run(() =>
             {
                 // Progress runs like this: 2 at start, then +1 for every 5 copy log lines (capped
@@ -342,6 +341,7 @@ namespace Installer.Controls
                     Directory.CreateDirectory(target);
 
                 PathTools.CopyDirectory(sourcePath, target, UpdateInstallLog);
+                cancellationToken.ThrowIfCancellationRequested();
                 // Fixed progress checkpoints after the copy are 96 (files copied), 98 (uninstall
                 // files) and 100 (registry entry).
                 UpdateProgressBar(96);
@@ -363,6 +363,7 @@ namespace Installer.Controls
 
                 UpdateProgressBar(98);
 
+                cancellationToken.ThrowIfCancellationRequested();
                 // ADD REGISTRY ENTRY
                 RegistryManager.AddToInstalledPrograms(target, "cs");
                 UpdateProgressBar(100);                
@@ -386,6 +387,7 @@ namespace Installer.Controls
                 // cleanup and 100 after the shortcuts.
                 UpdateProgressBar(80);
 
+                cancellationToken.ThrowIfCancellationRequested();
                 // eliminar las entradas de registro
                 UpdateLog(LocalizationResource.UninstallRemovingRegistry);
                 // The registry entries are removed after the files, so an interrupted delete still
