@@ -314,6 +314,8 @@ namespace Installer.Controls
 					// Each copied item is reported through UpdateInstallLog, which advances the
 					// progress bar.
 					PathTools.CopyDirectory(webapiInputDir, txtInstalWebApiPath.Text, UpdateInstallLog);
+					File.Delete(Path.Combine(txtInstalWebApiPath.Text, "App_Offline.htm"));
+					cancellationToken.ThrowIfCancellationRequested();
 				}
 
 				if (portalEnabled)
@@ -329,6 +331,7 @@ namespace Installer.Controls
 					}
 
 					PathTools.CopyDirectory(portalInputDir, txtPortalPath.Text, UpdateInstallLog);
+					cancellationToken.ThrowIfCancellationRequested();
 
 					// This must come after the copy, because the copied config.js would otherwise
 					// overwrite the updated address.
