@@ -139,9 +139,8 @@ namespace Installer.Controls
 
         if (PropertiesYaml.TryGetValue("portal-outputdir", out object? portalOutputDirValue))
         {
-          // A YAML null here throws NullReferenceException, which aborts the rest of the load and
-          // only gets logged.
-          tb_portalOutputDir.Text = portalOutputDirValue.ToString();
+          // A YAML null here leaves the box empty, so SetDefaultOutputDir can fill it later.
+          tb_portalOutputDir.Text = portalOutputDirValue?.ToString() ?? string.Empty;
         }
 
         if (PropertiesYaml.TryGetValue("portal-odata", out object? portalOdataValue) && portalOdataValue != null)
@@ -305,10 +304,9 @@ namespace Installer.Controls
         }
 
 
-        // Overwritten by the next assignment, so only the application result decides validity.
         result = IISTools.CreateApplicationPool(iisWebApiPool, UpdateLogInfo);
         var (success, portalUrl) = IISTools.CreateApplication(iisWebApiSiteName!, tb_iisAppName.Text, iisWebApiPool, tb_portalOutputDir.Text, UpdateLogInfo);
-        result = success;
+        result = result && success;
 
         if (!string.IsNullOrEmpty(portalUrl))
         {
