@@ -736,8 +736,15 @@ public class ValidationOSControl : UserControl, IWizardControl
             UpdateLog(LocalizationResource.ValidationOSControl_Log_CheckingWinRM, LogMessageType.Info);
             // Re-runs all four checks, not just WinRM, and saves the results to the YAML file
             // again.
-            string result = await RunTestAsync().ConfigureAwait(true);
-            OnTaskCompleted(result);
+            try
+            {
+                string result = await RunTestAsync().ConfigureAwait(true);
+                OnTaskCompleted(result);
+            }
+            catch (Exception ex)
+            {
+                OnTaskFailed(ex);
+            }
         }
         else
         {
@@ -760,8 +767,15 @@ public class ValidationOSControl : UserControl, IWizardControl
             UpdateLog(LocalizationResource.ValidationOSControl_Log_CheckingCoreRuntimeInstallation, LogMessageType.Info);
             // A successful install is followed by a full re-check, so the flags come from
             // detection, not from the installer's result.
-            string result = await RunTestAsync().ConfigureAwait(true);
-            OnTaskCompleted(result);
+            try
+            {
+                string result = await RunTestAsync().ConfigureAwait(true);
+                OnTaskCompleted(result);
+            }
+            catch (Exception ex)
+            {
+                OnTaskFailed(ex);
+            }
         }
         else
         {
@@ -780,8 +794,15 @@ public class ValidationOSControl : UserControl, IWizardControl
         if (PromptAndEnableNETWindowsDesktopApp())
         {
             UpdateLog(LocalizationResource.ValidationOSControl_Log_CheckingDesktopRuntimeInstallation, LogMessageType.Info);
-            string result = await RunTestAsync().ConfigureAwait(true);
-            OnTaskCompleted(result);
+            try
+            {
+                string result = await RunTestAsync().ConfigureAwait(true);
+                OnTaskCompleted(result);
+            }
+            catch (Exception ex)
+            {
+                OnTaskFailed(ex);
+            }
         }
         else
         {
@@ -800,8 +821,15 @@ public class ValidationOSControl : UserControl, IWizardControl
         if (PromptAndEnableNETxAspNetCoreApp())
         {
             UpdateLog(LocalizationResource.ValidationOSControl_Log_CheckingAspNetCoreHostingBundle, LogMessageType.Info);
-            string result = await RunTestAsync().ConfigureAwait(true);
-            OnTaskCompleted(result);
+            try
+            {
+                string result = await RunTestAsync().ConfigureAwait(true);
+                OnTaskCompleted(result);
+            }
+            catch (Exception ex)
+            {
+                OnTaskFailed(ex);
+            }
         }
         else
         {
