@@ -431,9 +431,17 @@ namespace Installer.Controls
             PromptAndEnableNETCoreApp();
             if (this.ParentForm is WizardSharedInstalationForm wizardForm)
             {
-                await RunTestAsync().ConfigureAwait(true);
-                OnUpdateUI();
-                wizardForm.NextButton.Enabled = IsCorrectDBConnection;
+                try
+                {
+                    await RunTestAsync().ConfigureAwait(true);
+                    OnUpdateUI();
+                    wizardForm.NextButton.Enabled = IsCorrectDBConnection;
+                }
+                catch (Exception ex)
+                {
+                    OnTaskFailed(ex);
+                    wizardForm.NextButton.Enabled = false;
+                }
             }
         }
 
@@ -443,9 +451,17 @@ namespace Installer.Controls
             PromptAndEnableNETWindowsDesktopApp();
             if (this.ParentForm is WizardSharedInstalationForm wizardForm)
             {
-                await RunTestAsync().ConfigureAwait(true);
-                OnUpdateUI();
-                wizardForm.NextButton.Enabled = IsCorrectDBConnection;
+                try
+                {
+                    await RunTestAsync().ConfigureAwait(true);
+                    OnUpdateUI();
+                    wizardForm.NextButton.Enabled = IsCorrectDBConnection;
+                }
+                catch (Exception ex)
+                {
+                    OnTaskFailed(ex);
+                    wizardForm.NextButton.Enabled = false;
+                }
             }
         }
         #endregion
