@@ -348,7 +348,9 @@ namespace Installer.Controls
                         UpdateLog(LocalizationResource.ValidationOSControl_Log_CheckingCoreRuntimeInstallation, LogMessageType.Info);
 
                         // Run the same test as if the user pressed the test button
-                        RunTestAsync().Wait();
+                        Task coreTest = RunTestAsync();
+                        while (!coreTest.IsCompleted) { Application.DoEvents(); }
+                        coreTest.Wait();
 
                         // Update UI based on test results
                         OnUpdateUI();
@@ -400,7 +402,9 @@ namespace Installer.Controls
                         UpdateLog(LocalizationResource.ValidationOSControl_Log_CheckingAspNetCoreHostingBundle, LogMessageType.Info);
 
                         // Run the same test as if the user pressed the test button
-                        RunTestAsync().Wait();
+                        Task aspTest = RunTestAsync();
+                        while (!aspTest.IsCompleted) { Application.DoEvents(); }
+                        aspTest.Wait();
 
                         // Update UI based on test results
                         OnUpdateUI();
@@ -564,8 +568,15 @@ namespace Installer.Controls
                 UpdateLog(LocalizationResource.ValidationOSControl_Log_CheckingWinRM, LogMessageType.Info);
                 // A successful enable starts a full test again, which also saves the YAML and
                 // shows lblOK.
-                string result = await RunTestAsync().ConfigureAwait(true);
-                OnTaskCompleted(result);
+                try
+                {
+                    string result = await RunTestAsync().ConfigureAwait(true);
+                    OnTaskCompleted(result);
+                }
+                catch (Exception ex)
+                {
+                    OnTaskFailed(ex);
+                }
             }
             else
             {
@@ -753,9 +764,17 @@ namespace Installer.Controls
             Form parentForm = ParentForm;
             if (parentForm is WizardSharedInstalationForm wizardForm)
             {
-                await RunTestAsync().ConfigureAwait(true);
-                OnUpdateUI();
-                wizardForm.NextButton.Enabled = AreAllChecksPassed();
+                try
+                {
+                    await RunTestAsync().ConfigureAwait(true);
+                    OnUpdateUI();
+                    wizardForm.NextButton.Enabled = AreAllChecksPassed();
+                }
+                catch (Exception ex)
+                {
+                    OnTaskFailed(ex);
+                    wizardForm.NextButton.Enabled = false;
+                }
             }
 
         }
@@ -769,9 +788,17 @@ namespace Installer.Controls
             Form parentForm = ParentForm;
             if (parentForm is WizardSharedInstalationForm wizardForm)
             {
-                await RunTestAsync().ConfigureAwait(true);
-                OnUpdateUI();
-                wizardForm.NextButton.Enabled = AreAllChecksPassed();
+                try
+                {
+                    await RunTestAsync().ConfigureAwait(true);
+                    OnUpdateUI();
+                    wizardForm.NextButton.Enabled = AreAllChecksPassed();
+                }
+                catch (Exception ex)
+                {
+                    OnTaskFailed(ex);
+                    wizardForm.NextButton.Enabled = false;
+                }
             }
         }
     }
