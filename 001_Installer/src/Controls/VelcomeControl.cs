@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -47,11 +48,11 @@ namespace Installer.Controls
             // RTF. The link handler reverses this.
             string pdfPath = Path.Combine(Utils.GetInstallerFolderPath(), appManualPdfName).Replace('\\', '/');
             string welcomeRtf = welcomeRtfTemplate
-                .Replace("{0}", SettingInstaller.AppName ?? "")
-                .Replace("{1}", SettingInstaller.AppWebSiteSupport ?? "")
-                .Replace("{2}", SettingInstaller.AppEmailSupport ?? "")
-                .Replace("{3}", pdfPath)
-                .Replace("{4}", appManualPdfName);
+                .Replace("{0}", EscapeRtf(SettingInstaller.AppName ?? ""))
+                .Replace("{1}", EscapeRtf(SettingInstaller.AppWebSiteSupport ?? ""))
+                .Replace("{2}", EscapeRtf(SettingInstaller.AppEmailSupport ?? ""))
+                .Replace("{3}", EscapeRtf(pdfPath))
+                .Replace("{4}", EscapeRtf(appManualPdfName));
             lblWelcomeText.Rtf = welcomeRtf;
 
             logoPictureBox.Image = SettingInstaller.AppLogo;
@@ -110,6 +111,21 @@ namespace Installer.Controls
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Error);
             }
+        }
+
+        private static string EscapeRtf(string value)
+        {
+            var sb = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                if (c == '\\' || c == '{' || c == '}')
+                    sb.Append('\\').Append(c);
+                else if (c > 127)
+                    sb.Append("\\u").Append(((short)c).ToString(CultureInfo.InvariantCulture)).Append('?');
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
         }
 
         private void BtnLanguageCs_Click(object sender, EventArgs e)
