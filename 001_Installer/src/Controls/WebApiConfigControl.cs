@@ -335,7 +335,7 @@ namespace Installer.Controls
 
                 iisInstallSuccess = IISTools.CreateApplicationPool(this.tb_iisAppPool.Text, this.UpdateLogInfo);
                 (bool IsSuccess, string ServiceUrl) resultIIS = IISTools.CreateApplication(this.tb_iisSiteName.Text, this.tb_iisAppName.Text, tb_iisAppPool.Text, tb_iisSitePath.Text, this.UpdateLogInfo);
-                iisInstallSuccess = resultIIS.IsSuccess;
+                iisInstallSuccess = iisInstallSuccess && resultIIS.IsSuccess;
                 if (!string.IsNullOrEmpty(resultIIS.ServiceUrl))
                 {
                     var kraceUrl = NetworkHelper.NormalizeUrlHost(resultIIS.ServiceUrl, this.isLocalhostOnly);
