@@ -71,15 +71,35 @@ namespace Installer.Forms
             // children.
             try
             {
-                resources.ApplyResources(control, control.Name);
+                resources.ApplyResources(control, "$this");
             }
             catch (System.Resources.MissingManifestResourceException)
             {
             }
 
-            foreach (Control subControl in control.Controls)
+            ApplyResourcesToChildren(resources, control);
+        }
+
+        private void ApplyResourcesToChildren(ComponentResourceManager resources, Control parent)
+        {
+            foreach (Control subControl in parent.Controls)
             {
-                ApplyResourcesToControl(subControl);
+                if (subControl.GetType().Namespace == "System.Windows.Forms")
+                {
+                    try
+                    {
+                        resources.ApplyResources(subControl, subControl.Name);
+                    }
+                    catch (System.Resources.MissingManifestResourceException)
+                    {
+                    }
+
+                    ApplyResourcesToChildren(resources, subControl);
+                }
+                else
+                {
+                    ApplyResourcesToControl(subControl);
+                }
             }
         }
 
