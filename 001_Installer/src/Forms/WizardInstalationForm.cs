@@ -73,25 +73,46 @@ namespace Installer.Forms
                 return;
             }
 
+            ComponentResourceManager resources = null;
             try
             {
                 if (controlType != null)
                 {
-                    ComponentResourceManager resources = new ComponentResourceManager(controlType);
-                    // Each custom control reads resources for its own type, keyed by its Name.
-                    // Renaming a control breaks the lookup.
-                    resources.ApplyResources(control, control.Name);
+                    resources = new ComponentResourceManager(controlType);
+                    // Each custom control reads resources for its own type: its own properties
+                    // under "$this" and its standard children keyed by their Name.
+                    // Renaming a child control breaks the lookup.
+                    resources.ApplyResources(control, "$this");
                 }
             }
             catch (MissingManifestResourceException)
             {
                 // Ignoramos controles que no tienen recursos en el manifiesto
+                resources = null;
             }
 
             // Aplicar a controles hijos recursivamente
-            foreach (Control childControl in control.Controls)
+            ApplyResourcesToChildren(control, resources);
+        }
+
+        private void ApplyResourcesToChildren(Control parent, ComponentResourceManager resources)
+        {
+            foreach (Control childControl in parent.Controls)
             {
-                ApplyResourcesToControl(childControl);
+                Type childType = childControl.GetType();
+                if (childType.Namespace == "System.Windows.Forms" &&
+                    !childType.FullName.StartsWith("Installer."))
+                {
+                    if (resources != null)
+                    {
+                        resources.ApplyResources(childControl, childControl.Name);
+                    }
+                    ApplyResourcesToChildren(childControl, resources);
+                }
+                else
+                {
+                    ApplyResourcesToControl(childControl);
+                }
             }
         }
 
