@@ -191,8 +191,9 @@ namespace Installer.Framework
                     byte[] bytes = Convert.FromBase64String(logoObj.ToString()!);
                     using var ms = new System.IO.MemoryStream(bytes);
                     // Bitmap built from a stream generally needs that stream kept open for the
-                    // image's lifetime, while this using disposes it when Init returns.
-                    AppLogo = new Bitmap(ms);
+                    // image's lifetime, so the decoded image is copied before this using disposes it.
+                    using var decoded = new Bitmap(ms);
+                    AppLogo = new Bitmap(decoded);
                 }
                 else
                 {
