@@ -212,10 +212,6 @@ try {
 
                 if (process != null)
                 {
-                    // Calling Start on an already started Process returns false and launches
-                    // nothing new; the script runs only once.
-                    process.Start();
-
                     // Both streams are read to the end before waiting; this must happen before
                     // WaitForExit or a full pipe could hang the child.
                     string output = process.StandardOutput.ReadToEnd();
