@@ -163,7 +163,7 @@ namespace Installer.Framework
 
         public static void SetYamlValue(Dictionary<string, object> properties, string yamlFilePath)
         {
-            var expandoObject = DeserializeYaml(yamlFilePath);
+            var expandoObject = DeserializeYaml(yamlFilePath) ?? new ExpandoObject();
             IDictionary<string, object> expandoDict = expandoObject;
 
             // A missing or empty file still gets a "properties" list, so new keys are written
