@@ -133,9 +133,9 @@ namespace VELTETOR.Enterprise.Utils.File
                 builder.Append('-');
             else
                 builder.Append('+');
-            builder.Append(date.Offset.Hours.ToString("00"));
+            builder.Append(Math.Abs(date.Offset.Hours).ToString("00"));
             builder.Append(':');
-            builder.Append(date.Offset.Minutes.ToString("00"));
+            builder.Append(Math.Abs(date.Offset.Minutes).ToString("00"));
             builder.Append(')');
         }
 
