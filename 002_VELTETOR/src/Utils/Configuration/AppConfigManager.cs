@@ -126,7 +126,7 @@ public static class AppConfigManager
         ApplicationName = GetAppSettings().GetString("ApplicationName", null);
         if (string.IsNullOrWhiteSpace(ApplicationName))
         {
-            ApplicationName = Assembly.GetExecutingAssembly().GetName().Name;
+            ApplicationName = Assembly.GetEntryAssembly()?.GetName().Name;
         }
 
         ApplicationName ??= "veltetor-unknown";
