@@ -230,7 +230,14 @@ public partial class ConnectionString
                 }
                 else
                 {
-                    parser.SetPart("Data Source", "CDB$ROOT", insertIfNotFound: true);
+                    // Easy connect form [//]host[:port]/service: only the service part is replaced.
+                    // A TNS alias carries no service to rewrite and is kept as it is.
+                    int start = dataSource.StartsWith("//", StringComparison.Ordinal) ? 2 : 0;
+                    int slash = dataSource.IndexOf('/', start);
+                    if (slash >= 0)
+                    {
+                        parser.SetPart("Data Source", dataSource[..(slash + 1)] + "CDB$ROOT", insertIfNotFound: true);
+                    }
                 }
             }
 
@@ -439,8 +446,14 @@ public partial class ConnectionString
             //We want to autodetect database provider
             if (string.IsNullOrWhiteSpace(xpoProvider))
             {
+                var maskedParser = ConnectionStringParser.Create(connectionString);
+                if (maskedParser.HasPart(_psw))
+                {
+                    maskedParser.SetPart(_psw, "***");
+                }
+
                 throw new InvalidOperationException(
-                    "Cannot determine database provider from provided parameters. You must specify ProviderName, DatabaseProvider or send connection string with XPO provider! ConnectionString: " + connectionString);
+                    "Cannot determine database provider from provided parameters. You must specify ProviderName, DatabaseProvider or send connection string with XPO provider! ConnectionString: " + maskedParser.GetConnectionString());
             }
 
             databaseProvider = GetDatabaseProviderFromXpoProvider(xpoProvider);
