@@ -167,6 +167,10 @@ public class ConnectionStringParser
 
                     partStartIndex = i + 1;
                 }
+                else if (!atQuotes && character == ';')
+                {
+                    partStartIndex = i + 1;
+                }
             }
         }
 
