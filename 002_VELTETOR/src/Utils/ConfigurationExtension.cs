@@ -502,10 +502,9 @@ namespace VELTETOR.Utils
         {
             ElrivioArgumentException.ThrowIfNull(configuration, nameof(configuration));
 
-            // Formatted with the current culture, while the format-based GetDateTime parses with
-            // the invariant culture. A round trip needs a format whose output does not depend on
-            // culture.
-            var strValue = value.ToString(dateTimeFormat);
+            // Formatted with the invariant culture, matching the format-based GetDateTime, which
+            // parses with the invariant culture.
+            var strValue = value.ToString(dateTimeFormat, CultureInfo.InvariantCulture);
             configuration.Set(key, strValue);
         }
 
