@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Diagnostics.CodeAnalysis;
 
@@ -103,6 +104,7 @@ namespace VELTETOR.Utils
                     Tables = { pDT }
                 };
                 dt.WriteXml(stream);
+                dt.Tables.Remove(pDT);
 
                 return ByteArrayToStr(stream.ToArray());
             }
@@ -141,9 +143,8 @@ namespace VELTETOR.Utils
             }
             else if (value is ICollection)
             {
-                // Only exact array types listed here take this path. The cast to Object[] succeeds
-                // only for reference element types; arrays of value types throw
-                // InvalidCastException.
+                // Only exact array types listed here take this path. Elements are copied into an
+                // Object[], so arrays of value types are boxed.
                 if (value is Array[]
                     || value.GetType() == typeof(Boolean[])
                     || value.GetType() == typeof(Object[])
@@ -161,7 +162,7 @@ namespace VELTETOR.Utils
                     || value.GetType() == typeof(Char[])
                     || value.GetType() == typeof(String[]))
                 {
-                    dataTable = ConvertOneDimensionalArrayToDataTable((Object[])value);
+                    dataTable = ConvertOneDimensionalArrayToDataTable(((Array)value).Cast<Object>().ToArray());
                 }
                 else if (value is Array[][]
                     || value.GetType() == typeof(Boolean[][])
@@ -284,8 +285,12 @@ namespace VELTETOR.Utils
         {
             System.Data.DataTable table = new System.Data.DataTable("DataTable");
 
-            // LoadDataRow needs at least as many columns as values; the table is created with
-            // none, so any non-empty array fails here.
+            // LoadDataRow needs at least as many columns as values, so one column is added per
+            // value.
+            for (int i = 0; i < array.Length; i++)
+            {
+                table.Columns.Add(new System.Data.DataColumn(string.Format("Value{0}", i), typeof(Object)));
+            }
             table.LoadDataRow(array, true);
 
             return table;
