@@ -24,9 +24,9 @@ namespace VELTETOR.Utils.Intervals
 
     public static bool Contains(this IDateTimeInterval thisInterval, IDateTimeInterval interval, bool includeLowerBound, bool includeUpperBound)
     {
-      // Both ends are compared inclusively, so an interval identical to this one counts as
-      // contained.
-      if (thisInterval.From <= interval.From && thisInterval.To >= interval.To) return true;
+      // Each end is compared inclusively only when its bound flag is set.
+      if ((includeLowerBound ? thisInterval.From <= interval.From : thisInterval.From < interval.From)
+        && (includeUpperBound ? thisInterval.To >= interval.To : thisInterval.To > interval.To)) return true;
       else return false;
     }
 
