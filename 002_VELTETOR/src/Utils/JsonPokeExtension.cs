@@ -105,9 +105,9 @@ public static class JsonPokeExtension
     /// <param name="pokeContent">Content.</param>
     public static void PokeValueFromString(this JsonObject obj, string pokeContent)
     {
-        // Lines are split on Environment.NewLine only. A file with different line endings stays
-        // one line on this platform, or keeps a stray '\r' that TrimToNull removes.
-        string[] lines = pokeContent.Split(Environment.NewLine);
+        // Lines are split on '\n', so a file with CRLF endings keeps a stray '\r' that TrimToNull
+        // removes.
+        string[] lines = pokeContent.Split('\n');
         if (lines != null && lines.Length > 0)
         {
             for (int i = 0; i < lines.Length; i++)
@@ -366,6 +366,14 @@ public static class JsonPokeExtension
                                         jsonNode = newObject;
                                     }
                                 }
+                                else if (item.Contains('[')
+                                    && jsonNode is JsonArray deleteArray
+                                    && GetArrayProperty(item).ArrayItemIndex is int deleteIndex
+                                    && deleteIndex >= 0
+                                    && deleteIndex < deleteArray.Count)
+                                {
+                                    jsonNode = deleteArray[deleteIndex];
+                                }
                                 else
                                 {
                                     i = pathItems.Length;
@@ -378,10 +386,21 @@ public static class JsonPokeExtension
                     {
                         if (value.Type == JsonPokeValueType.JsonValue)
                         {
-                            // The last item is written on parent by its plain name. An index on
-                            // the last segment, as in "a[0]", is not resolved, so the bracketed
-                            // text becomes the property name.
-                            parent[item] = value.JsonValue;
+                            // An index on the last segment, as in "a[0]", sets an existing array
+                            // element. Otherwise the last item is written on parent by its name.
+                            (string PathItemName, int ArrayItemIndex) lastProperty = item.Contains('[')
+                                ? GetArrayProperty(item)
+                                : (item, -1);
+                            if (lastProperty.ArrayItemIndex >= 0
+                                && parent[lastProperty.PathItemName] is JsonArray lastArray
+                                && lastProperty.ArrayItemIndex < lastArray.Count)
+                            {
+                                lastArray[lastProperty.ArrayItemIndex] = value.JsonValue;
+                            }
+                            else
+                            {
+                                parent[item] = value.JsonValue;
+                            }
                         }
                         else if (value.Type == JsonPokeValueType.DeleteNode)
                         {
