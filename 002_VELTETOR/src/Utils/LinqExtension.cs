@@ -56,8 +56,8 @@ public static class LinqExtension
             throw new ArgumentNullException(nameof(source), "Argument 'source' must not be null.");
         }
 
-        // Do not dispose as it makes this method unusable!
-        IEnumerator<T> sourceEnum = source.GetEnumerator();
+        // Disposed only when enumeration of the batches ends or is stopped.
+        using IEnumerator<T> sourceEnum = source.GetEnumerator();
         
         while (true)
         {
