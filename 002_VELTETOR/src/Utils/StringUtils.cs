@@ -1114,11 +1114,11 @@ public static partial class StringUtils
             return inputString;
         }
 
-        return inputString.Replace("&amp;", "&")
-            .Replace("&lt;", "<")
+        return inputString.Replace("&lt;", "<")
             .Replace("&gt;", ">")
             .Replace("&quot;", "\"")
-            .Replace("&apos;", "'");
+            .Replace("&apos;", "'")
+            .Replace("&amp;", "&");
     }
 
     [return: NotNullIfNotNull(nameof(inputString))]
