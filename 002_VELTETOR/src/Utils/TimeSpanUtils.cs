@@ -406,9 +406,9 @@ public static class TimeSpanUtils
         switch (floorToSegment)
         {
             case TimeSpanRoundSegments.Seconds:
-                // Only the component directly below the segment is checked. For example, -5h 0m
-                // 30s floored to hours gives -5h, not -6h.
-                if (timeSpan.Milliseconds != 0)
+                // Every component below the segment is checked. For example, -5h 0m 30s floored
+                // to hours gives -6h.
+                if (timeSpan.Ticks % TimeSpan.TicksPerSecond != 0)
                 {
                     //negative
                     return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes,
@@ -417,7 +417,7 @@ public static class TimeSpanUtils
 
                 return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, 0);
             case TimeSpanRoundSegments.Minutes:
-                if (timeSpan.Seconds != 0)
+                if (timeSpan.Ticks % TimeSpan.TicksPerMinute != 0)
                 {
                     //negative
                     return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes + getValueToAdd(), 0, 0);
@@ -425,7 +425,7 @@ public static class TimeSpanUtils
 
                 return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, 0, 0);
             case TimeSpanRoundSegments.Hours:
-                if (timeSpan.Minutes != 0)
+                if (timeSpan.Ticks % TimeSpan.TicksPerHour != 0)
                 {
                     //negative
                     return new TimeSpan(timeSpan.Days, timeSpan.Hours + getValueToAdd(), 0, 0, 0);
@@ -433,7 +433,7 @@ public static class TimeSpanUtils
 
                 return new TimeSpan(timeSpan.Days, timeSpan.Hours, 0, 0, 0);
             case TimeSpanRoundSegments.Days:
-                if (timeSpan.Hours != 0)
+                if (timeSpan.Ticks % TimeSpan.TicksPerDay != 0)
                 {
                     //negative
                     return new TimeSpan(timeSpan.Days + getValueToAdd(), 0, 0, 0, 0);
@@ -478,9 +478,9 @@ public static class TimeSpanUtils
             switch (floorToSegment)
             {
                 case TimeSpanRoundSegments.Seconds:
-                    // As in Floor, only the component directly below the segment decides whether
-                    // to round up. For example, 1m 0s 500ms rounded to minutes stays 1m.
-                    if (timeSpan.Milliseconds != 0)
+                    // As in Floor, every component below the segment decides whether to round
+                    // up. For example, 1m 0s 500ms rounded to minutes gives 2m.
+                    if (timeSpan.Ticks % TimeSpan.TicksPerSecond != 0)
                     {
                         return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes,
                                             timeSpan.Seconds + getValueToAdd(), 0);
@@ -488,21 +488,21 @@ public static class TimeSpanUtils
 
                     return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, 0);
                 case TimeSpanRoundSegments.Minutes:
-                    if (timeSpan.Seconds != 0)
+                    if (timeSpan.Ticks % TimeSpan.TicksPerMinute != 0)
                     {
                         return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes + getValueToAdd(), 0, 0);
                     }
 
                     return new TimeSpan(timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, 0, 0);
                 case TimeSpanRoundSegments.Hours:
-                    if (timeSpan.Minutes != 0)
+                    if (timeSpan.Ticks % TimeSpan.TicksPerHour != 0)
                     {
                         return new TimeSpan(timeSpan.Days, timeSpan.Hours + getValueToAdd(), 0, 0, 0);
                     }
 
                     return new TimeSpan(timeSpan.Days, timeSpan.Hours, 0, 0, 0);
                 case TimeSpanRoundSegments.Days:
-                    if (timeSpan.Hours != 0)
+                    if (timeSpan.Ticks % TimeSpan.TicksPerDay != 0)
                     {
                         return new TimeSpan(timeSpan.Days + getValueToAdd(), 0, 0, 0, 0);
                     }
