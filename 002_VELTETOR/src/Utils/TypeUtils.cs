@@ -146,8 +146,12 @@ public static class TypeUtils
     {
         // Type.GetType alone finds only types in mscorlib or the calling assembly, so if it fails
         // every loaded assembly is searched in load order and the first match wins.
+        int separatorIndex = simplifiedAssemblyQualifiedName.LastIndexOf(',');
+        string typeName = separatorIndex > simplifiedAssemblyQualifiedName.LastIndexOf(']')
+            ? simplifiedAssemblyQualifiedName.Substring(0, separatorIndex).Trim()
+            : simplifiedAssemblyQualifiedName;
         return Type.GetType(simplifiedAssemblyQualifiedName) ??
-               AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(simplifiedAssemblyQualifiedName)).FirstOrDefault(t => t != null);
+               AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
     }
 
     [RequiresUnreferencedCode("This member requires dynamic access to the unreferenced code, which is not supported by AOT compilation.")]
