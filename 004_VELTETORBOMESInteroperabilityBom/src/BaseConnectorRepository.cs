@@ -32,14 +32,31 @@ public abstract class BaseConnectorRepository<DeviceParameters, Connector>
     #region Properties
 
     /// <summary>
-    /// Dictionary is not thread-safe; the lookups outside the semaphore are only a fast path and
-    /// are repeated inside it.
+    /// Dictionary is not thread-safe; every lookup and change holds the semaphore.
     /// </summary>
     private Dictionary<string, Connector> Connectors { get; } = [];
 
     #endregion
 
     #region Methods
+
+    #region Private Methods
+
+    private bool TryGetConnector(string deviceId, out Connector connector)
+    {
+        this._semaphore.Wait();
+
+        try
+        {
+            return this.Connectors.TryGetValue(deviceId, out connector);
+        }
+        finally
+        {
+            this._semaphore.Release();
+        }
+    }
+
+    #endregion
 
     #region Protected Methods
 
@@ -55,9 +72,9 @@ public abstract class BaseConnectorRepository<DeviceParameters, Connector>
 
     public Connector GetConnector(DeviceParameters parameters)
     {
-        // Fast path without the lock; the second lookup under the semaphore keeps two callers from
-        // both creating a connector.
-        if (!this.Connectors.TryGetValue(parameters.DeviceId, out var connector))
+        // Quick lookup under a short hold of the semaphore; the second lookup under the semaphore
+        // keeps two callers from both creating a connector.
+        if (!this.TryGetConnector(parameters.DeviceId, out var connector))
         {
             try
             {
@@ -82,7 +99,7 @@ public abstract class BaseConnectorRepository<DeviceParameters, Connector>
     public void UpdateConnectors(DeviceParameters parameters)
     {
         // Only connectors that already exist are reinitialised; an unknown id is ignored.
-        if (this.Connectors.TryGetValue(parameters.DeviceId, out var connector))
+        if (this.TryGetConnector(parameters.DeviceId, out var connector))
         {
             try
             {
@@ -121,7 +138,7 @@ public abstract class BaseConnectorRepository<DeviceParameters, Connector>
 
     public void CleanConnectors(DeviceParameters parameters)
     {
-        if (this.Connectors.TryGetValue(parameters.DeviceId, out var connector))
+        if (this.TryGetConnector(parameters.DeviceId, out var connector))
         {
             try
             {
