@@ -25,6 +25,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.IEC104
         private static EcdacConnection? Connection { get; set; }
         private static bool IsLoggingEnabled { get; set; }
         private static ILogger? EcdacLogger { get; set; }
+        private static ConcurrentDictionary<IEC104Connector, byte> ActiveConnectors { get; } = new ConcurrentDictionary<IEC104Connector, byte>();
 
         private ILogger Logger { get; }
 
@@ -94,8 +95,9 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.IEC104
 
         /// <summary>
         /// Removes the listener. When this instance has no listeners left, its device and link are
-        /// deleted. When the shared connection has no IEC104 link left, it is removed and its event
-        /// unhooked. Connection must be non-null on entry.
+        /// deleted unless another active connector still uses them. When the shared connection has
+        /// no IEC104 link left, it is removed and its event unhooked. Connection must be non-null
+        /// on entry.
         /// </summary>
         private void UnsubscribeCore(int listenerId)
         {
@@ -105,16 +107,29 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.IEC104
 
                 SubscribedListeners.TryRemove(listenerId, out _);
 
+                if (SubscribedListeners.IsEmpty)
+                {
+                    ActiveConnectors.TryRemove(this, out _);
+                    Connection.ChannelStateChanged -= Connection_ChannelStateChanged;
+                }
+
                 if (link is not null && SubscribedListeners.IsEmpty)
                 {
-                    if (Connection.IsChangeHandlerRegistered(CHANGE_HANDLER_ID))
+                    if (ActiveConnectors.IsEmpty && Connection.IsChangeHandlerRegistered(CHANGE_HANDLER_ID))
                     {
                         Connection.RemoveChangeHandler(CHANGE_HANDLER_ID, false);
                     }
 
+                    var others = ActiveConnectors.Keys.Where(c => Equals(c.Parameters.Host, Parameters.Host) && Equals(c.Parameters.Port, Parameters.Port)).ToArray();
                     Device = null;
-                    link.DeleteDevice(Parameters.Address);
-                    Connection.Delete104Link(link);
+                    if (others.Any(c => Equals(c.Parameters.Address, Parameters.Address)) == false)
+                    {
+                        link.DeleteDevice(Parameters.Address);
+                    }
+                    if (others.Length == 0)
+                    {
+                        Connection.Delete104Link(link);
+                    }
                 }
 
                 if (Connection.HasIEC104Link() == false)
@@ -145,8 +160,9 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.IEC104
             if (Connection is null)
             {
                 Connection = EcdacClient.CreateConnection();
-                Connection.ChannelStateChanged += Connection_ChannelStateChanged;
             }
+            Connection.ChannelStateChanged -= Connection_ChannelStateChanged;
+            Connection.ChannelStateChanged += Connection_ChannelStateChanged;
 
             var options = new IEC104LinkOptions
             {
@@ -177,17 +193,26 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.IEC104
                 AvailabilityManager = availabilityManager,
                 BoardDiagnostics = diagnostics!
             };
+            ActiveConnectors[this] = 0;
 
             // Registration is keyed by CHANGE_HANDLER_ID, so repeated subscriptions do not add
             // more handlers.
             if (Connection.IsChangeHandlerRegistered(CHANGE_HANDLER_ID) == false)
             {
-                Connection.RegisterChangeHandler(CHANGE_HANDLER_ID, HandleChangesForConnectionAsync);
+                Connection.RegisterChangeHandler(CHANGE_HANDLER_ID, HandleChangesForAllConnectorsAsync);
             }
 
             // Started only after the listener entry and change handler exist, so arriving values
             // have somewhere to go.
             Connection.StartCommunication();
+        }
+
+        private static async Task HandleChangesForAllConnectorsAsync(EcdacChange change, CancellationToken cancellationToken)
+        {
+            foreach (var connector in ActiveConnectors.Keys.ToArray())
+            {
+                await connector.HandleChangesForConnectionAsync(change, cancellationToken);
+            }
         }
 
         /// <summary>
