@@ -144,22 +144,24 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.MQTT
             }
 
             var factory = new MqttClientFactory();
-            MQTTClient = factory.CreateManagedMqttClient();
+            var client = factory.CreateManagedMqttClient();
             // The handler is attached before StartAsync so that messages arriving right after the
             // connection are not lost.
-            MQTTClient.ApplicationMessageReceivedAsync += MQTTClient_ApplicationMessageReceivedAsync;
+            client.ApplicationMessageReceivedAsync += MQTTClient_ApplicationMessageReceivedAsync;
             StartClient = DateTimeProvider.UtcNow;
             var options = GetOptionsClient();
             ElrivioArgumentException.ThrowIfNull(options, nameof(options));
 
             try
             {
-                await MQTTClient.StartAsync(options);
+                await client.StartAsync(options);
             }
             catch (Exception ex)
             {
                 throw new DeviceCommunicationException($"Unable to connect MQTT device ({Parameters.Host}:{Parameters.Port}).", ex);
             }
+
+            MQTTClient = client;
         }
 
         /// <summary>
@@ -329,7 +331,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.MQTT
                 await _semaphore.WaitAsync();
                 await ConnectAsync();
                 // Each subscription should be unsubscribed only once.
-                foreach (var subscription in SubscribedTopics.Where(x => x.MqttListenerProviderId == listenerId))
+                foreach (var subscription in SubscribedTopics.Where(x => x.MqttListenerProviderId == listenerId).ToList())
                 {
                     SubscribedTopics.Remove(subscription);
                     if (SubscribedTopics.All(i => i.Topic != subscription.Topic))
@@ -369,10 +371,10 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.MQTT
                 await MQTTClient.EnqueueAsync(applicationMessage);
 
                 // Wait fot the message to be send.
-                while (MQTTClient.PendingApplicationMessagesCount > 0)
+                while (MQTTClient.PendingApplicationMessagesCount > 0 && MQTTClient.IsConnected)
                 {
-                    // Returns only once the managed client's queue is empty, checking every 15 ms
-                    // while holding _semaphore.
+                    // Returns once the managed client's queue is empty or the client is not
+                    // connected, checking every 15 ms while holding _semaphore.
                     await Task.Delay(15);
                 }
             }
