@@ -122,7 +122,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snmp
             catch (Exception ex)
             {
                 // The reachability check runs only after a failed read; when the host still
-                // answers, the error is swallowed and results stays null.
+                // answers, availability is recorded and the original error is rethrown.
                 if (!await PingAsync())
                 {
                     manager.EnqueueAvailability(false);
@@ -131,6 +131,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snmp
                 else
                 {
                     manager.EnqueueAvailability(true);
+                    throw;
                 }
             }
 
@@ -245,11 +246,11 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snmp
             ISnmpPdu? response = null;
             try
             {
-                // Unlike GetAsync, a zero Timeout here is not treated as unlimited.
-                timeoutSource = new CancellationTokenSource(Parameters.Timeout);
+                // As in GetAsync, a zero Timeout means no time limit rather than an immediate cancel.
+                timeoutSource = Parameters.Timeout == TimeSpan.Zero ? null : new CancellationTokenSource(Parameters.Timeout);
 
                 message = await (new GetNextRequestMessage(requestId, ToVersionCode(Parameters.SnmpVersion), new OctetString(snmpCommunity), variables))
-                                    .GetResponseAsync(new IPEndPoint(ip, Parameters.Port), timeoutSource.Token);
+                                    .GetResponseAsync(new IPEndPoint(ip, Parameters.Port), timeoutSource?.Token ?? CancellationToken.None);
 
 
                 response = message.Pdu();
