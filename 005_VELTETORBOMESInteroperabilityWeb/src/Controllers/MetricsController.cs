@@ -55,7 +55,7 @@ public class MetricsController : ControllerBase
     }
 
     [HttpPost("SetMetricValue")]
-    [AllowAnonymous]
+    [Authorize]
     public async Task<IActionResult> SetMetricValue(
         int metricId,
         int value,
