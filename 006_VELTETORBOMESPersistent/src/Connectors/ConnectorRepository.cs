@@ -219,12 +219,15 @@ namespace VELTETOR.BOMES.Persistent.Connectors {
 				LastWrittenValue = lastRecordedValue.Value ? 1 : 0;
 			}
 
-			// The executor is bound to the metric id given here; UpdateMetric changes MetricId but
-			// not this executor.
+			// The executor is bound to the metric id given here; UpdateMetric replaces it together
+			// with MetricId.
 			_signalStorageExecutor = new(metricId);
 		}
 
 		public void UpdateMetric(int metricId) {
+			if (MetricId != metricId) {
+				_signalStorageExecutor = new(metricId);
+			}
 			MetricId = metricId;
 		}
 
