@@ -233,7 +233,7 @@ namespace VELTETOR.BOMES.Persistent
         {
             base.LoadFromJsonNode(jsonNode);
             // A missing property falls back to One. A present but unknown name makes Enum.Parse
-            // throw. OutputDataType is not read here.
+            // throw. A missing OutputDataType keeps the current value.
             this.TransformedValue = Enum.Parse<DigitalSignalTransformationValue>(
                 (jsonNode[TransformedValuePropertyName]?.GetValue<string>()
                             ?? DigitalSignalTransformationValue.One.ToString()));
@@ -241,18 +241,21 @@ namespace VELTETOR.BOMES.Persistent
             this.AggregationLevel = Enum.Parse<AggregationLevel>(
                 (jsonNode[AggregationLevelPropertyName]?.GetValue<string>()
                             ?? AggregationLevel.Day.ToString()));
+            if(jsonNode[OutputDataTypePropertyName]?.GetValue<string>() is string outputDataType) {
+                this.OutputDataType = Enum.Parse<DigitalSignalTransformationOutput>(outputDataType);
+            }
 
         }
 
         /// <summary>
-        /// Writes only TransformedValue and AggregationLevel on top of the base object.
-        /// OutputDataType is not included, so it does not survive a JSON round trip.
+        /// Writes TransformedValue, AggregationLevel and OutputDataType on top of the base object.
         /// </summary>
         public override JsonObject ToJsonObject()
         {
             var result = base.ToJsonObject();
             result[TransformedValuePropertyName] = this.TransformedValue.ToString();
             result[AggregationLevelPropertyName] = this.AggregationLevel.ToString();
+            result[OutputDataTypePropertyName] = this.OutputDataType.ToString();
             return result;
         }
     }
