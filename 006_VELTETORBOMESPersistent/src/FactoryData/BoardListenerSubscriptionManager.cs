@@ -1,4 +1,6 @@
 using VELTETOR.BOMES.Persistent.Connectors;
+using VELTETOR.Utils.Logging;
+using Microsoft.Extensions.Logging;
 
 namespace VELTETOR.BOMES.Persistent.FactoryData;
 
@@ -11,6 +13,8 @@ public class BoardListenerSubscriptionManager : IDisposable
     public HashSet<IListener> ListenersToSubscribe { get; } = new();
 
     private readonly object _lock = new();
+
+    private int _ticking;
 
     private Timer? Timer { get; set; }
 
@@ -34,6 +38,8 @@ public class BoardListenerSubscriptionManager : IDisposable
 
     private async void Timer_Tick(object? state)
     {
+        if (Interlocked.Exchange(ref _ticking, 1) == 1)
+            return;
         try
         {
             if (ListenersToSubscribe.Count > 0)
@@ -51,7 +57,17 @@ public class BoardListenerSubscriptionManager : IDisposable
                 {
                     // A listener is removed only when SubscribeAsync returns true; false keeps it
                     // for the next tick.
-                    if (await v.SubscribeAsync())
+                    bool subscribed;
+                    try
+                    {
+                        subscribed = await v.SubscribeAsync();
+                    }
+                    catch (Exception ex)
+                    {
+                        ElrivioLogger.Get(typeof(BoardListenerSubscriptionManager)).LogError(ex, "Subscribing listener {Listener} failed!", v);
+                        continue;
+                    }
+                    if (subscribed)
                     {
                         lock (_lock)
                         {
@@ -73,6 +89,11 @@ public class BoardListenerSubscriptionManager : IDisposable
         }
         catch (Exception x)
         {
+            ElrivioLogger.Get(typeof(BoardListenerSubscriptionManager)).LogError(x, "Listener subscription round failed!");
+        }
+        finally
+        {
+            Interlocked.Exchange(ref _ticking, 0);
         }
     }
 
