@@ -155,7 +155,7 @@ namespace VELTETOR.BOMES.Persistent.FactoryData
             DateTime loggingDate = FirstDate;
             // Steps one aggregation span from FirstDate and adds each missing interval start,
             // valued with the last earlier reading or zero when none exists.
-            while(loggingDate <= LastDate)
+            while(loggingDate.GetBoundary(AggregationLevel, BoundaryType.Down) <= LastDate)
             {
                 // With includeFirstLowerBoundary false, the interval containing FirstDate gets no
                 // synthetic start value.
