@@ -60,6 +60,7 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Interactions
         public PushResponse BuildResponse()
         {
             PushResponse pushResponse = new PushResponse(PushRequest);
+            pushResponse.IsComplete = Response.IsComplete;
             foreach (PushResponseItem responseItem in Response.Items)
             {
                 pushResponse.AddItem(responseItem);
