@@ -329,7 +329,7 @@ public class SignalDataLoader : ISignalDataLoader
 
                     if (request.IsAggregated)
                     {
-                        query = query.Where(x => x.Timestamp <= to);
+                        query = query.Where(x => x.Timestamp < to);
                     }
                     else
                     {
