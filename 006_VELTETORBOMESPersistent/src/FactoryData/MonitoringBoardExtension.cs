@@ -257,12 +257,12 @@ public static class MonitoringBoardExtension
     /// </summary>
     public static void EnsureCode(this IPrioritizedProcessingFlowInput flowInput)
     {
-        flowInput.ProcessingNode.GetInputs(true).Cast<IPrioritizedProcessingFlowEnd>().SetDefaultCodes("In-");
+        flowInput.ProcessingNode.GetInputs(false).Cast<IPrioritizedProcessingFlowEnd>().SetDefaultCodes("In-");
     }
 
     public static void EnsureCode(this IPrioritizedProcessingFlowOutput flowOutput)
     {
-        flowOutput.ProcessingNode.GetOutputs(true).Cast<IPrioritizedProcessingFlowEnd>().SetDefaultCodes("Out-");
+        flowOutput.ProcessingNode.GetOutputs(false).Cast<IPrioritizedProcessingFlowEnd>().SetDefaultCodes("Out-");
     }
 
     /// <summary>
@@ -287,6 +287,8 @@ public static class MonitoringBoardExtension
                 idsInUsed.Add(id);
 
         int idNumber = 1;
+        while (idsInUsed.Contains(idNumber))
+            idNumber++;
 
         // Blank priorities are set before this in the callers' flow, and the order decides which
         // blank end gets the lower number.
@@ -391,8 +393,8 @@ public static class MonitoringBoardExtension
 
         ElrivioUpdateStatement updateStatement = ElrivioUpdateStatement.Create(classInfo)
             .WithRecordsAffected(recordsAffected)
-            .WithProperty("Timestamp", signalValue.Timestamp)
-            .WithProperty("DateRecorded", dateRecorded)
+            .WithProperty("Timestamp", signalValue.Timestamp.ToUniversalTime())
+            .WithProperty("DateRecorded", dateRecorded.ToUniversalTime())
             .WithProperty("Value", signalValue.Value)
             .WithProperty("Metric", metricId);
         // The row is matched on metric and UTC timestamp, which together act as the key for the
@@ -409,7 +411,7 @@ public static class MonitoringBoardExtension
         processingNode.VisitAllRelatedNodes(i =>
         {
             if (i is T node)
-                return foundNodes.Add(node);
+                foundNodes.Add(node);
             return true;
         }, visitorMode);
         return foundNodes;
