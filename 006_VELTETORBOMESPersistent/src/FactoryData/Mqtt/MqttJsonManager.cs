@@ -392,9 +392,9 @@ public class MqttJsonManager
                 }
                 else
                 {
-                    // Lines that start at or under a non-indexed array are skipped here and left
+                    // Lines that pass through a non-indexed array are skipped here and left
                     // to the per-element check.
-                    if (pathItemStart.InArray > MqttJsonArrayType.IndexedArray ||
+                    if (filterItem.Path.LastPart.InArray > MqttJsonArrayType.IndexedArray ||
                         pathItemStart.IsArray)
                         continue;
                 }
