@@ -108,7 +108,7 @@ public class MqttJsonPathItem
 
             // Passing through both an indexed and a non-indexed array gives MixedArrays. For
             // example, in "a[].b[0].c", b is Array and c is MixedArrays.
-            if (parentPart.IsArray)
+            if (parentPart.IsArray && parentPart.InArray != MqttJsonArrayType.MixedArrays)
             {
                 if (parentPart.ArrayIndex != null)
                 {
