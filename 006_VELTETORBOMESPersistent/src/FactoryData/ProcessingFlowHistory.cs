@@ -79,12 +79,12 @@ namespace VELTETOR.BOMES.Persistent.FactoryData
 		{
 			lock( _lock )
 			{
-				// The progress is reset to what was saved; changes after the state was read are
-				// overwritten here.
-				LastProcessingChange = null;
-				LastProcessingDateFrom = writeState.DateFrom;
-				LastProcessingDateTo = writeState.DateTo;
-				IsLastProcessingCompleted = writeState.IsCompleted;
+				// The saved state becomes the baseline; changes after the state was read stay pending.
+				LastProcessingDateFromWritten = writeState.DateFrom;
+				LastProcessingDateToWritten = writeState.DateTo;
+				IsLastProcessingCompletedWritten = writeState.IsCompleted;
+				if( LastProcessingDateFrom == writeState.DateFrom && LastProcessingDateTo == writeState.DateTo && IsLastProcessingCompleted == writeState.IsCompleted )
+					LastProcessingChange = null;
 			}
 		}
 
