@@ -66,9 +66,8 @@ public class FunctionNodeInputParameter(string code)
       var result = Values.Select(i => i.Value);
       if (includePreceding && PrecedingValue is not null)
       {
-         // Union drops duplicates, so a preceding value equal to one already in Values, or repeats
-         // within Values, appear once in the result.
-         result = result.Union(PrecedingValue.ToEnumerable().Select(i => i.Value));
+         // The preceding value is appended after Values; repeated readings are all kept.
+         result = result.Concat(PrecedingValue.ToEnumerable().Select(i => i.Value));
       }
 
       return result;
