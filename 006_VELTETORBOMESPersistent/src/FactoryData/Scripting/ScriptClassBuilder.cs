@@ -106,6 +106,7 @@ public class ScriptClassBuilder(bool useGuids = false)
             builder.AppendLine($$"""        var Diagnostics = parameter.Diagnostics;""");
             builder.AppendLine($$"""        var MainInput = parameter.MainInput;""");
             builder.AppendLine($$"""        var Input = parameter.Input;""");
+            builder.AppendLine($$"""        var DateIfNotSetByUser = parameter.DateIfNotSetByUser;""");
 
             builder.AppendLine();
             var normalizedScript = NormalizeScript(item.Script!);
