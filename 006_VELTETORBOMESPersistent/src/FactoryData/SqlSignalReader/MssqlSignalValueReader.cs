@@ -58,10 +58,10 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.SqlSignalReader
                     }
 
                     // A failure to open is rethrown as an unavailable-data-source error carrying
-                    // the engine name and the connection string.
+                    // the engine name and the connection string without its password.
                     throw UnavailableDataSourceException.Create(ex, new string[]
                     {
-                  "Engine: MSSQL", "ConnectionString: " + ConnectionString
+                  "Engine: MSSQL", "ConnectionString: " + ConnectionStringWithoutPassword()
                     });
                 }
 
@@ -108,6 +108,20 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.SqlSignalReader
 
 #pragma warning restore CA2100 // informace z konfigurace
 #pragma warning restore CA1862 // Use the 'StringComparison' method overloads to perform case-insensitive string comparisons
+        }
+
+        private string ConnectionStringWithoutPassword()
+        {
+            try
+            {
+                var builder = new SqlConnectionStringBuilder(ConnectionString);
+                builder.Remove("Password");
+                return builder.ConnectionString;
+            }
+            catch
+            {
+                return string.Empty;
+            }
         }
 
     }
