@@ -61,11 +61,23 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.SqlSignalReader
                     }
 
                     // A failure to open is rethrown as an unavailable-data-source error carrying
-                    // the engine name and the connection string.
+                    // the engine name and the connection string without its password.
+                    string safeConnectionString;
+                    try
+                    {
+                        var safeCsb = new NpgsqlConnectionStringBuilder(ConnectionString);
+                        safeCsb.Password = null;
+                        safeConnectionString = safeCsb.ConnectionString;
+                    }
+                    catch
+                    {
+                        safeConnectionString = "(unparsable)";
+                    }
+
                     throw UnavailableDataSourceException.Create(ex, new string[]
                     {
                   "Engine: Postgre SQL",
-                  "ConnectionString: " + ConnectionString
+                  "ConnectionString: " + safeConnectionString
                     });
                 }
 
