@@ -29,7 +29,7 @@ public class MetricBatch
 		var count = Values.Count;
 		Values[value.Timestamp] = value;
 		// LastValue starts as default, so the first value with any later timestamp replaces it.
-		if (LastValue.Timestamp < value.Timestamp) {
+		if (LastValue.Timestamp <= value.Timestamp) {
 			LastValue = value;
 		}
 
