@@ -58,7 +58,7 @@ public abstract class MetricStorage : IDisposable
 			if (_processingTask == null || _processingTask.IsCompleted) {
 				// Started under the lock, so it runs synchronously until its first await and takes
 				// the lock again on the same thread, which the reentrant lock allows.
-				_processingTask = ProcessQueueAsync(cancellationToken);
+				_processingTask = ProcessQueueAsync(CancellationToken.None);
 			}
 
 			return tcs.Task;
@@ -94,12 +94,19 @@ public abstract class MetricStorage : IDisposable
 				// batch the loop would miss.
 				if (batch == null) {
 					EndProcessing();
+					_processingTask = null;
 					break;
 				}
 			}
 
 			// Preparation runs once; only the save is retried.
-			await PrepareAsync(batch, cancellationToken).ConfigureAwait(false);
+			try {
+				await PrepareAsync(batch, cancellationToken).ConfigureAwait(false);
+			}
+			catch (Exception e) {
+				batch.TaskCompletionSource.SetException(e);
+				continue;
+			}
 			
 			// Up to 3 save attempts; the caller sees only the exception of the third failure,
 			// earlier ones are swallowed.
@@ -245,7 +252,7 @@ public class MetricStorageInMemory : MetricStorage
 			foreach (var newValue in metricBatch.Values.Values)
 			{
 				ModificationStatement statement = null;
-				if (existingValues.TryGetValue(newValue.Timestamp.Ticks, out var existingValueId))
+				if (existingValues.TryGetValue(newValue.Timestamp.ToUniversalTime().Ticks, out var existingValueId))
 				{
 					statement = CreateMetricValueUpdateStatement(newValue, 1, classInfoMetricValue, metricBatch.MetricId, newValue.DateRecorded);
 				}
@@ -333,15 +340,15 @@ public class MetricStorageInMemory : MetricStorage
 		ElrivioArgumentException.ThrowIfNull(classInfo, nameof(classInfo));
 		var updateStatement = ElrivioUpdateStatement.Create(classInfo)
 			.WithRecordsAffected(recordsAffected)
-			.WithProperty(nameof(MetricValue.Timestamp), signalValue.Timestamp)
-			.WithProperty(nameof(MetricValue.DateRecorded), dateRecorded)
+			.WithProperty(nameof(MetricValue.Timestamp), signalValue.Timestamp.ToUniversalTime())
+			.WithProperty(nameof(MetricValue.DateRecorded), dateRecorded.ToUniversalTime())
 			.WithProperty(nameof(MetricValue.Value), signalValue.Value)
 			.WithProperty(nameof(MetricValue.IsUserChange), false)
 			.WithProperty(nameof(MetricValue.IsValid), true)
 			.WithProperty(nameof(MetricValue.Metric), metricId);
 		
-		// Matches the row by UTC timestamp and metric id, while the new timestamp value is written
-		// unconverted.
+		// Matches the row by UTC timestamp and metric id, and the new timestamp value is written
+		// in UTC.
 		updateStatement.Condition = CriteriaOperator.And(
 			new BinaryOperator(new QueryOperand(nameof(MetricValue.Timestamp), null, DBColumnType.DateTime), new OperandValue(signalValue.Timestamp.ToUniversalTime())),
 			new BinaryOperator(new QueryOperand(nameof(MetricValue.Metric), null, DBColumnType.Int32), new OperandValue(metricId)));
