@@ -236,7 +236,7 @@ public sealed partial class FilterNode :
 
 		// A zero first value skips the division in percentage mode. The result then depends only
 		// on the sign of secondValue and the change mode.
-		if (firstValue == 0)
+		if (firstValue == 0 && this.FilterDifferenceMode is FilterDifferenceMode.Percentage)
 		{
 			var resultIfFirstValueIsZero = this.FilterChangeMode switch
 			{
