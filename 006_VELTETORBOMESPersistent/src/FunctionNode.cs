@@ -587,9 +587,9 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
                 }
                 else
                 {
-                    // On a miss, valueIndex becomes the insertion point. The floating window and
-                    // preceding-value scans below then start from the first entry later than the
-                    // main timestamp.
+                    // On a miss, valueIndex becomes the insertion point, the first entry later than
+                    // the main timestamp. The floating window and preceding-value scans below then
+                    // start from the entry before it.
                     valueIndex = ~valueIndex;
                 }
             }
@@ -600,9 +600,10 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
 
                 ISignalValue lastAdded = null;
 
-                // This walks backward from the matched or insertion index and stops at the first
-                // value older than the window start. It collects values in descending time order.
-                for (int i = valueIndex; i >= 0; i--)
+                // This walks backward from the matched index, or from the entry before the insertion
+                // index, and stops at the first value older than the window start. It collects
+                // values in descending time order.
+                for (int i = (invokedInputValue == null ? valueIndex - 1 : valueIndex); i >= 0; i--)
                 {
                     var floatingValue = item.SignalData.Values.Values[i];
 
@@ -732,9 +733,9 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
             {
                 var floatingWindowLowerBound = lowerBoundary.Add(item.Input.FloatingWindowAsTimeSpan().ToNegative());
 
-                // The window scan starts at searchStartIndex but skips an entry exactly at
-                // lowerBoundary, because that entry already belongs to the period's own values.
-                for (int i = searchStartIndex; i >= 0; i--)
+                // The window scan starts just before searchStartIndex and skips any entry exactly at
+                // lowerBoundary, because such entries already belong to the period's own values.
+                for (int i = (searchStartIndex - 1); i >= 0; i--)
                 {
                     var floatingValue = item.SignalData.Values.Values[i];
                     if (floatingValue.Timestamp != lowerBoundary)
