@@ -33,15 +33,16 @@ public sealed partial class FunctionNodeInput
     }
 
     /// <summary>
-    /// Only Code and Priority are added on top of the base JSON; FloatingWindow and
-    /// ForcePrecedingValue are not written here, so they do not round-trip through this pair of
-    /// methods.
+    /// Code, Priority, FloatingWindow and ForcePrecedingValue are added on top of the base JSON,
+    /// so they round-trip through this pair of methods.
     /// </summary>
     public override JsonObject ToJsonObject()
     {
         var jsonObject = base.ToJsonObject();
         jsonObject[CodePropertyName] = Code;
         jsonObject[PriorityPropertyName] = Priority;
+        jsonObject[FloatingWindowPropertyName] = FloatingWindow;
+        jsonObject[ForcePrecedingValuePropertyName] = ForcePrecedingValue;
         return jsonObject;
     }
 
@@ -52,6 +53,10 @@ public sealed partial class FunctionNodeInput
         // "Priority" fails here rather than keeping the current value.
         Code = jsonNode[CodePropertyName].GetValue<string>();
         Priority = jsonNode[PriorityPropertyName].GetValue<int>();
+        if (jsonNode[FloatingWindowPropertyName] is { } floatingWindowNode)
+            FloatingWindow = floatingWindowNode.GetValue<double>();
+        if (jsonNode[ForcePrecedingValuePropertyName] is { } forcePrecedingValueNode)
+            ForcePrecedingValue = forcePrecedingValueNode.GetValue<bool>();
     }
 
     #region Model
