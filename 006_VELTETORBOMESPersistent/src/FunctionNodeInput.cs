@@ -23,7 +23,7 @@ namespace VELTETOR.BOMES.Persistent;
     Criteria = "ProcessingFlow.FlowType = 'Push'",
     TargetItems = "AggregationLevel, FloatingWindow, ForcePrecedingValue",
     Context = "DetailView",
-    Visibility = ViewItemVisibility.Show
+    Visibility = ViewItemVisibility.Hide
 )]
 [AppearanceRule(
     "CA: Main TransformationInput in bold",
