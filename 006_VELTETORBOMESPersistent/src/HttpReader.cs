@@ -79,10 +79,9 @@ namespace VELTETOR.BOMES.Persistent
 			var instance = MonitoringBoard as MonitoringBoardInstance ?? throw new InvalidOperationException("Execute can be callend only on MqttReader node with MonitoringBoardInstance!");
 			
 			var client = instance.GetHttpClient() ?? throw new InvalidOperationException($"No HttpClient found!");
-			// DefaultRequestHeaders belongs to the client returned by the instance, so this Accept
-			// value is added every time the node runs. The request below clears its own Accept
-			// header and sets its own values.
-			client.DefaultRequestHeaders.Add("Accept", "application/json, application/xml");
+			// DefaultRequestHeaders belongs to the client that the instance shares between runs, so
+			// it is left unchanged. The request below clears its own Accept header and sets its own
+			// values.
 
 			if (context.Diagnostics.IsDiagnosticEnabled)
 			{
