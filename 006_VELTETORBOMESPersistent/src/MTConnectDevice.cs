@@ -47,12 +47,13 @@ namespace VELTETOR.BOMES.Persistent
         }
 
         /// <summary>
-        /// Only DeviceUrl is reported as relevant to the monitoring service; changing DeviceCode
-        /// alone does not show up through this list.
+        /// DeviceUrl and DeviceCode are reported as relevant to the monitoring service; changing
+        /// either one shows up through this list.
         /// </summary>
         protected override System.Collections.Generic.IEnumerable<string> GetMonitoringServiceRelevantProperties()
         {
             yield return DeviceUrlPropertyName;
+            yield return DeviceCodePropertyName;
         }
 
         /// <summary>
