@@ -209,8 +209,8 @@ public sealed class ModbusDevice : DataSource
 
         jsonObject[HostPropertyName] = Host;
         jsonObject[KeepConnectionPropertyName] = KeepConnection;
-        // DeviceEndianness is not written or read here, so a JSON round trip leaves the device's
-        // current endianness unchanged.
+        // DeviceEndianness is written by name so that a JSON round trip keeps the byte order.
+        jsonObject[DeviceEndiannessPropertyName] = DeviceEndianness.ToString();
         jsonObject[PortPropertyName] = Port;
 
         return jsonObject;
@@ -226,6 +226,10 @@ public sealed class ModbusDevice : DataSource
         Host = (string)jsonNode[HostPropertyName];
         KeepConnection = (bool?)jsonNode[KeepConnectionPropertyName] ?? KeepConnectionDefaultValue;
         Port = (int?)jsonNode[PortPropertyName] ?? PortDefaultValue;
+        if (Enum.TryParse((string)jsonNode[DeviceEndiannessPropertyName], out DeviceEndianness endianness))
+        {
+            DeviceEndianness = endianness;
+        }
     }
 
     #endregion
