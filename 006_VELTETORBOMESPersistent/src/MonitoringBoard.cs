@@ -259,6 +259,7 @@ namespace VELTETOR.BOMES.Persistent
         protected override void OnSavedInternal()
         {
             base.OnSavedInternal();
+            SaveAsNewVersion = false;
         }
         
         protected override void OnDeletingInternal()
