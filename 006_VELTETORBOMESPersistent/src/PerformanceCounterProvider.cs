@@ -151,6 +151,14 @@ namespace VELTETOR.BOMES.Persistent
         /// </summary>
         protected override async Task ExecuteAsyncCore(NodeExecutionContext context, CancellationToken cancellationToken = default)
         {
+            var counterKey = CreatePerformanceCounterKey();
+            if (!PerformanceCounters.ContainsKey(counterKey.ToString()))
+            {
+                GetPerformanceCounter(counterKey);
+                var warmUp = WarmUpTimeAsTimeSpan();
+                if (warmUp > TimeSpan.Zero)
+                    await Task.Delay(warmUp, cancellationToken);
+            }
             var value = GetSignalValue(context.Diagnostics, context.StartDate);
 
 			await NodeRunner.PushValuesToAllOutputsAsync(value, context.Diagnostics, cancellationToken);
