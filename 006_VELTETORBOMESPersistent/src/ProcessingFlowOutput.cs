@@ -451,7 +451,7 @@ namespace VELTETOR.BOMES.Persistent
 
 		IProcessingNode IProcessingFlowEnd.ProcessingNode => OutputFromNode;
 
-		ProcessingFlowDirection IProcessingFlowEnd.Direction => ProcessingFlowDirection.Input;
+		ProcessingFlowDirection IProcessingFlowEnd.Direction => ProcessingFlowDirection.Output;
 
 		BaseMonitoringBoard IMonitoringBoardMember.MonitoringBoard => OutputFromNode?.MonitoringBoard;
 
