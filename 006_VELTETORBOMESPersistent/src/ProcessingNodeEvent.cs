@@ -129,7 +129,7 @@ namespace VELTETOR.BOMES.Persistent
         }
 
         [EditorAlias("ELRIVIO DoubleAsJiraTimeSpanPropertyEditor")]
-        [TimeSpanEditorOptions(24, TimeSpanUnit.Milisecond, "10000000d", "0h", "d|h|m", "0h", false)]
+        [TimeSpanEditorOptions(24, TimeSpanUnit.Second, "10000000d", "0h", "d|h|m", "0h", false)]
         public double Duration
         {
             get { return duration; }
