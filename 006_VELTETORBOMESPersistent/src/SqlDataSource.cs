@@ -67,14 +67,13 @@ namespace VELTETOR.BOMES.Persistent
         #region Persistent Property Declaration
 
         /// <summary>
-        /// Built from the resolved engine-independent connection string, but the engine passed is
-        /// the stored DatabaseEngine, not GetDatabaseEngine, so with the application connection
-        /// reused the two can disagree.
+        /// Built from the resolved engine-independent connection string and the engine from
+        /// GetDatabaseEngine, so with the application connection reused the two agree.
         /// </summary>
         public override DataSourceParameters ToDataSourceParamters()
         {
             var connectionString = this.GetConnectionString();
-            return new SqlDataSourceParameters(this.DatabaseEngine, connectionString, this.Id, this.ConnectionTimeoutAsTimeSpan());
+            return new SqlDataSourceParameters(this.GetDatabaseEngine(), connectionString, this.Id, this.ConnectionTimeoutAsTimeSpan());
         }
 
         /// <summary>
