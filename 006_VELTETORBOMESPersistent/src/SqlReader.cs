@@ -100,6 +100,7 @@ public sealed class SqlReader : ExecutableNode, IProcessingNodeWithPrioritizedOu
 		jsonObject[TimeoutPropertyName] = Timeout;
 		jsonObject[OutputCompletionModePropertyName] = OutputCompletionMode.ToString();
 		jsonObject[SqlDataSourcePropertyName] = SqlDataSource?.Code;
+		jsonObject[MeasurementUnitPropertyName] = MeasurementUnit?.Code;
 		return jsonObject;
 	}
 
