@@ -30,7 +30,7 @@ namespace VELTETOR.BOMES.Persistent
     [ModelDefault("IsVisibleInDashboards", "True")]
     [AppearanceRule("StoredFunction_Hidden_StoredFunctionType",
                     Enabled = DefaultBoolean.True,
-                    Visibility = ViewItemVisibility.Show,
+                    Visibility = ViewItemVisibility.Hide,
                     TargetItems = nameof(StoredFunctionType))]
     public sealed class StoredFunction : ElrivioBaseObject, IScriptObject, IInt32IdentifiedObject, IBomesCodeIdentifiedObject, ICodeIdentifiedEditableObject, IInt32ApplicationObject, IAuditingSupported, IDateInsertUpdate, IGuidIdentifiedEditableObject, IIdOriginalSupported, INotificationSupported, IObjectOwnerAndLastAuthor, INamingSupported
     {
