@@ -48,7 +48,7 @@ namespace VELTETOR.BOMES.Persistent
         {
             // LDAP-synchronized users must always get the GUEST role; without it the sync fails
             // instead of creating a user with no role.
-            var r = ElrivioSession.FindObjectInTransaction<Role>(x => x.IdOriginal == "GUEST", "GUEST");
+            var r = ElrivioSession.FindObjectInTransaction<Role>(x => x.Code == "GUEST", "GUEST");
 
             if (r == null)
             {
