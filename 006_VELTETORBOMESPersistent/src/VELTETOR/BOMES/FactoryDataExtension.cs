@@ -417,6 +417,19 @@ public static class FactoryDataExtension
             return date.FloorToMonth();
         }
 
+        if (aggregationLevel == AggregationLevel.Quarter) {
+            var quarterStart = DateTime.SpecifyKind(date.GetFirstDayOfQuarter(), date.Kind);
+            if (boundaryType != BoundaryType.Down) {
+                if (!alwayReturnNextUpperBoundary && date == quarterStart) {
+                    return date;
+                }
+
+                return DateTime.SpecifyKind(date.GetLastDayOfQuarter(true), date.Kind);
+            }
+
+            return quarterStart;
+        }
+
         if (aggregationLevel == AggregationLevel.Year) {
             if (boundaryType != BoundaryType.Down) {
                 return date.CeilingToYear(alwayReturnNextUpperBoundary);
@@ -425,7 +438,7 @@ public static class FactoryDataExtension
             return date.FloorToYear();
         }
 
-        // Only None, Second, Minute, Hour, Day, Week, Month and Year produce a boundary here. Any
+        // Only None, Second, Minute, Hour, Day, Week, Month, Quarter and Year produce a boundary here. Any
         // other level throws.
         throw new NotSupportedException("AggregationLevel " + aggregationLevel + " is not supported.");
     }
