@@ -23,7 +23,7 @@ public class DataLayerFactory : ElrivioDataLayerFactoryImpl
         base.DataLayerInitialized();
         ModelInfo.InitializeModel();
         ApplicationUri.ChangeUrlProtocol("BOMES");
-        ScriptPermissionManager.GlobalInstance = new ScriptPermissionManager(DevExpress.XtraReports.Security.ExecutionMode.Unrestricted);
+        ScriptPermissionManager.GlobalInstance = new ScriptPermissionManager(DevExpress.XtraReports.Security.ExecutionMode.Deny);
     }
 
     public override IUnitOfWorkFactory CreateUnitOfWorkFactoryCore()
