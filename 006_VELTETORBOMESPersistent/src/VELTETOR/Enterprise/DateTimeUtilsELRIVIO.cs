@@ -13,9 +13,12 @@ namespace VELTETOR.Enterprise {
                 timeZoneInfo = TimeZoneInfo.Local;
             }
 
-            // Adjustment rules are scanned for the date's own year; the first rule whose gap
-            // contains the date decides.
+            // Only the adjustment rules in force on the date are scanned, for the date's own year;
+            // the first rule whose gap contains the date decides.
             foreach (TimeZoneInfo.AdjustmentRule rule in timeZoneInfo.GetAdjustmentRules()) {
+                if (date.Date < rule.DateStart || date.Date > rule.DateEnd) {
+                    continue;
+                }
                 // With a positive daylight delta, clocks jump forward at the transition start.
                 // With a negative one, the jump happens at the transition end.
                 DateTime potentiallyAffectedDateTimePeriodStart = (rule.DaylightDelta.Ticks > 0 ? rule.DaylightTransitionStart : rule.DaylightTransitionEnd).TransitionTimeToDateTime(date.Year);
