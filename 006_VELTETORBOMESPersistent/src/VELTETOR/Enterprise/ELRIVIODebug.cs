@@ -215,14 +215,14 @@ namespace VELTETOR.Enterprise {
 
         /// <summary>
         /// One watch per name per session, stored in the session metadata. A missing watch is
-        /// created and started immediately.
+        /// created and started immediately when createAndStartIfNotPresent is true.
         /// </summary>
         public static SmartWatch GetSmartWatch(this Enterprise.Xpo.IElrivioSession elrivioSession, string watchName, bool createAndStartIfNotPresent = true) {
 
             SmartWatch watch = null;
             if (elrivioSession.TryGetMetadataValue<SmartWatch>(watchName, out var obj)) {
                 watch = obj;
-            } else {
+            } else if (createAndStartIfNotPresent) {
                 watch = SmartWatch.StartNew(watchName);
                 elrivioSession.SetMetadataValue(watchName, watch);
             }
@@ -236,7 +236,7 @@ namespace VELTETOR.Enterprise {
         /// The checkpoint carries no detail text.
         /// </summary>
         public static SmartCheckpoint AddCheckpoint(this Enterprise.Xpo.IElrivioSession elrivioSession, string code, string watchName, bool createAndStartIfWatchNotPresent = true) {
-            return elrivioSession.GetSmartWatch(watchName, createAndStartIfWatchNotPresent).AddCheckpoint(code);
+            return elrivioSession.GetSmartWatch(watchName, createAndStartIfWatchNotPresent)?.AddCheckpoint(code);
         }
     }
 }
