@@ -194,11 +194,11 @@ namespace VELTETOR.BOMES.TaskServer.MQTT
 
                 // Every loaded entry whose MonitoringBoard has this id is stopped before the board
                 // is read again; ToArray takes a snapshot so the stop calls cannot change the
-                // collection while it is enumerated. The stop tasks are not awaited, so they may
-                // still be running when the new start begins.
+                // collection while it is enumerated. Each stop is awaited, so it has finished
+                // before the new start begins.
                 foreach (var p in MonitoringBoardRunner.Instance.MonitoringBoards.Values.Where(x => x.MonitoringBoard is not null && x.MonitoringBoard.Id == boardId).ToArray())
                 {
-                    MonitoringBoardRunner.Instance.StopMonitoringBoardAsync(p.Id);
+                    await MonitoringBoardRunner.Instance.StopMonitoringBoardAsync(p.Id);
                 }
 
                 MonitoringBoardTransitionResponse result = null;
