@@ -66,9 +66,8 @@ namespace VELTETOR.BOMES.Tools.AdminConsole.Commands.Simulators
 			}
 			else if (Listen == MQTTListen.WebSockets || Listen == MQTTListen.TcpAndWebSockets)
 			{
-				// The WebSocket paths ignore the Port and PortWebSockets options and always bind
-				// 1883 and 1884.
-				await RunMqttBrokerSimulatorCommand.ServerWebSockets(Listen);
+				// The WebSocket paths bind the Port and PortWebSockets options.
+				await RunMqttBrokerSimulatorCommand.ServerWebSockets(Listen, Port, PortWebSockets);
 			}
 
 			// Keeps the command alive until cancellation; the only way out is the exception thrown
@@ -113,16 +112,19 @@ namespace VELTETOR.BOMES.Tools.AdminConsole.Commands.Simulators
         /// then.
         /// </summary>
         public static Task ServerWebSockets(MQTTListen listen) =>
+            ServerWebSockets(listen, 1883, 1884);
+
+        private static Task ServerWebSockets(MQTTListen listen, int port, int portWebSockets) =>
             Host.CreateDefaultBuilder()
                 .ConfigureWebHostDefaults(webBuilder =>
                 {
                     webBuilder.UseKestrel(o =>
                     {
                         if (listen == MQTTListen.TcpAndWebSockets)
-                            o.ListenAnyIP(1883, l => l.UseMqtt());
-                        // Port 1884 has no MQTT handler attached here, so it serves the HTTP
+                            o.ListenAnyIP(port, l => l.UseMqtt());
+                        // The WebSocket port has no MQTT handler attached here, so it serves the HTTP
                         // pipeline set up by StartupMqttServer.
-                        o.ListenAnyIP(1884);
+                        o.ListenAnyIP(portWebSockets);
                     });
 
                     webBuilder.UseStartup<StartupMqttServer>();
