@@ -1,6 +1,7 @@
 using VELTETOR.BOMES.Persistent;
 using VELTETOR.BOMES.Persistent.FactoryData;
 using VELTETOR.Utils;
+using System.Globalization;
 using System.Net;
 using System.Text;
 
@@ -64,7 +65,7 @@ public class RunZapsiSimulatorCommand : BaseSimulationForDeviceCommand
                 }
 
                 // analogMessage always ends with ';', so the timestamp becomes the last field.
-                var out_message = analogMessage + DateTime.Now.ToString(DATETIME_FORMAT);
+                var out_message = analogMessage + DateTime.Now.ToString(DATETIME_FORMAT, CultureInfo.InvariantCulture);
                 data = Encoding.ASCII.GetBytes(out_message);
             }
             else if (request.Url.ToString().ToUpperInvariant().EndsWith(listenerDict[listener][2], StringComparison.InvariantCultureIgnoreCase))
@@ -76,7 +77,7 @@ public class RunZapsiSimulatorCommand : BaseSimulationForDeviceCommand
                     lastTimeDigital = DateTimeProvider.Now;
                 }
 
-                var out_message = digitalMessage + DateTime.Now.ToString(DATETIME_FORMAT);
+                var out_message = digitalMessage + DateTime.Now.ToString(DATETIME_FORMAT, CultureInfo.InvariantCulture);
                 data = Encoding.ASCII.GetBytes(out_message);
             }
             else if (request.Url.ToString().ToUpperInvariant().EndsWith(listenerDict[listener][3], StringComparison.InvariantCultureIgnoreCase))
@@ -187,7 +188,7 @@ public class RunZapsiSimulatorCommand : BaseSimulationForDeviceCommand
             if (AnalogPins.Contains(i + 1))
             {
                 var value = CreateSignalValue(StartDate, ExpressionEvaluator);
-                stringBuilder.Append($"{value.Value.ToString("F3")};");
+                stringBuilder.Append($"{value.Value.ToString("F3", CultureInfo.InvariantCulture)};");
             }
             else
             {
