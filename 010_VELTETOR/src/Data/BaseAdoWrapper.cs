@@ -340,10 +340,9 @@ namespace VELTETOR.Data
                         {
                             progressByGoClausuleHandler?.Invoke(i + 1, queries.Count);
                             string query = queries[i];
-                            // This overload creates its command without setting Transaction, so
-                            // whether the batch joins the open transaction depends on the
-                            // provider.
-                            int result = ExecuteNonQuery(query, commandTimeout);
+                            // The command is created on the cached connection with Transaction
+                            // set, so the batch joins the open transaction.
+                            int result = ExecuteNonQuery(GetConnection(), query, commandTimeout, transaction);
                             results.Add(result);
                         }
                         transaction.Commit();
@@ -375,9 +374,11 @@ namespace VELTETOR.Data
                         {
                             progressByGoClausuleHandler?.Invoke(i + 1, sqlQueries.Count);
                             string query = sqlQueries[i];
-                            // As in the sync version, the command is created without the
-                            // transaction being set on it.
-                            int result = await ExecuteNonQueryAsync(query, commandTimeout, cancellationToken).ConfigureAwait(false);
+                            // As in the sync version, the command is created with the
+                            // transaction set on it.
+                            using CommandType command = await CreateCommandAsync(query, commandTimeout, cancellationToken).ConfigureAwait(false);
+                            command.Transaction = transaction;
+                            int result = await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
                             results.Add(result);
                         }
                         await transaction.CommitAsync(cancellationToken).ConfigureAwait(false);
@@ -406,9 +407,8 @@ namespace VELTETOR.Data
             {
                 StringBuilder sb = new(sqlQuery.Length);
                 const string GO_COMMAND = "GO";
-                // Lines are split only on Environment.NewLine, so a script with other line endings
-                // may stay as one line and its GO is not found. Empty lines are removed.
-                string[] lines = sqlQuery.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+                // Lines are split on CRLF, CR and LF line endings. Empty lines are removed.
+                string[] lines = sqlQuery.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string line in lines)
                 {
                     if (line.Trim().Equals(GO_COMMAND, StringComparison.InvariantCultureIgnoreCase))
