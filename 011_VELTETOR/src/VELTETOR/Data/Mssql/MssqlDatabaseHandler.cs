@@ -58,12 +58,12 @@ namespace VELTETOR.Data.Mssql
                 }
                 sqlSb.AppendFormat("RESTORE DATABASE [{0}] FROM DISK='{1}' WITH REPLACE", MssqlAdoWrapper.EscapeIdentifier(databaseName), MssqlAdoWrapper.EscapeLiteral(backupFilePath));
                 if(!string.IsNullOrWhiteSpace(logicalNameMdf)) {
-                    // MOVE places the restored files at the main database's current physical
-                    // paths, which are queried again here.
-                    sqlSb.AppendFormat(",MOVE '{0}' TO '{1}'", MssqlAdoWrapper.EscapeLiteral(logicalNameMdf), MssqlAdoWrapper.EscapeLiteral(GetMSSqlLogicalInfoMdf().Value.ToString()));
+                    // MOVE places the restored files at paths derived from the main database's
+                    // current physical paths, which are queried again here.
+                    sqlSb.AppendFormat(",MOVE '{0}' TO '{1}'", MssqlAdoWrapper.EscapeLiteral(logicalNameMdf), MssqlAdoWrapper.EscapeLiteral(GetRestoreFilePath(GetMSSqlLogicalInfoMdf().Value.ToString(), databaseName, dataDirectoryPath)));
                 }
                 if(!string.IsNullOrWhiteSpace(logicalNameLdf)) {
-                    sqlSb.AppendFormat(",MOVE '{0}' TO '{1}'", MssqlAdoWrapper.EscapeLiteral(logicalNameLdf), MssqlAdoWrapper.EscapeLiteral(GetMSSqlLogicalInfoLdf().Value.ToString()));
+                    sqlSb.AppendFormat(",MOVE '{0}' TO '{1}'", MssqlAdoWrapper.EscapeLiteral(logicalNameLdf), MssqlAdoWrapper.EscapeLiteral(GetRestoreFilePath(GetMSSqlLogicalInfoLdf().Value.ToString(), databaseName, dataDirectoryPath)));
                 }
                 if (isDbExists) {
                     sqlSb.AppendLine();
@@ -172,11 +172,21 @@ namespace VELTETOR.Data.Mssql
             if (IsMSSqlDatabaseExists(databaseName)) {
                 using (var wrap = CreateAdoWrapper()) {
                     var sqlStr = new StringBuilder();
+                    sqlStr.Append("USE master;");
                     sqlStr.AppendFormat("ALTER DATABASE [{0}] SET SINGLE_USER WITH ROLLBACK IMMEDIATE;", MssqlAdoWrapper.EscapeIdentifier(databaseName));
                     sqlStr.AppendFormat("DROP DATABASE [{0}]", MssqlAdoWrapper.EscapeIdentifier(databaseName));
                     wrap.ExecuteNonQuery(sqlStr.ToString());
                 }
             }
+        }
+
+        private static string GetRestoreFilePath(string mainFilePath, string databaseName, string dataDirectoryPath) {
+            var mainDatabase = AppConfigManager.GetMainDatabaseConnectionString().Database;
+            if (string.Equals(databaseName, mainDatabase, StringComparison.OrdinalIgnoreCase)) {
+                return mainFilePath;
+            }
+            var directory = string.IsNullOrWhiteSpace(dataDirectoryPath) ? Path.GetDirectoryName(mainFilePath) : dataDirectoryPath;
+            return Path.Combine(directory, databaseName + "_" + Path.GetFileName(mainFilePath));
         }
 
         private static void GuardBackupFilePath(string backupFilePath) {
