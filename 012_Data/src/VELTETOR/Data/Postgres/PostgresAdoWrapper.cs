@@ -102,7 +102,8 @@ namespace VELTETOR.Data.Postgres
       using (var connection = new NpgsqlConnection(ConnectionString.ValueWithoutXpoProvider))
       {
         connection.Open();
-        // Up to ten attempts, 50 ms apart; a failure reopens the connection before the next try.
+        // Up to ten attempts, 50 ms apart; a failure reopens a closed connection before the
+        // next try.
         for(int i = 0; i < 10; i++)
         {
           try
@@ -112,7 +113,10 @@ namespace VELTETOR.Data.Postgres
           }
           catch
           {
-            connection.Open();
+            if (connection.State != System.Data.ConnectionState.Open)
+            {
+              connection.Open();
+            }
             System.Threading.Thread.Sleep(50);
           }
         }
