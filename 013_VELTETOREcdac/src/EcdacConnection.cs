@@ -187,7 +187,14 @@ public partial class EcdacConnection : IDisposable
             // Iterates a snapshot so a handler can unregister itself during the loop.
             foreach (var handler in downloadedFile.RegisteredFileHandlers.ToArray())
             {
-                handler.Value.HandleFile(file);
+                try
+                {
+                    handler.Value.HandleFile(file);
+                }
+                catch (Exception e)
+                {
+                    EcdacClient.Logger?.Log(LoggingLevel.Error, $"Error occured while handling downloaded file in {this}", this, e, LoggingSource.ELRIVIO);
+                }
             }
         }
     }
@@ -604,6 +611,15 @@ public partial class EcdacConnection : IDisposable
                         }
                     }
 
+                    // The in-flight write also times out when no change arrives at all.
+                    if (WaitingValue != null && DateTime.Now - WaitingValue.DateInsert > WaitingValue.Timeout)
+                    {
+                        EcdacClient.Logger?.Log(LoggingLevel.Error, $"Write -> ERROR | timeouted -> no confirmation from device | {WaitingValue}", this, null, LoggingSource.ELRIVIO);
+
+                        WaitingValue.Complete(WriteResult.Timeouted);
+                        WaitingValue = null;
+                    }
+
                     // zapisu dalsi value z fronty
                     // pokud je nejaka hodnota v rade na zapis
                     // Under _lock like EnqueueWriteAsync, which enumerates WriteBuffer meanwhile.
@@ -661,6 +677,7 @@ public partial class EcdacConnection : IDisposable
                     // handlers are dropped, and closed channels are skipped to the next file.
                     var ignoreFirstNonRegistered = false;
                     FileToDownload? firstChecked = null;
+                    lock (_lock)
                     if (Files.Count > 0 && fileCallback != IntPtr.Zero)
                     {
                         do
