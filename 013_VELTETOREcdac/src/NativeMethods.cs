@@ -12,8 +12,7 @@ internal static class NativeMethods
 
     public static nint LoadEcdacDll()
     {
-        // Checks the absolute path under the application base, but the load itself uses a relative
-        // path, so both must point at the same file.
+        // Checks and loads the same absolute path under the application base.
         var ecdacFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ecdac", "libecdac.dll");
 
         if (!File.Exists(ecdacFile))
@@ -21,7 +20,7 @@ internal static class NativeMethods
 
         try
         {
-            return NativeLibrary.Load("Ecdac/libecdac.dll");
+            return NativeLibrary.Load(ecdacFile);
         }
         catch (Exception e)
         {
