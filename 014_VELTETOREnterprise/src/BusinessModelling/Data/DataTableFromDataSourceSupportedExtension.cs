@@ -38,14 +38,13 @@ namespace VELTETOR.Enterprise.BusinessModelling.Data
                 //header, zda prvni radek obsahuje/neobsahuje hlavicku, je potreba
                 //v aplikacni/prezentacni vrstve zjistit a nastavit
                 var dt = new DataTable();
-                // The first line always defines the column count. When it is data, the columns are
-                // named by its own values, and a repeated value makes Columns.Add throw.
+                // The first line always defines the column count. When it is data, the columns get
+                // default names; when it is a header, a repeated value makes Columns.Add throw.
                 foreach (string val in values)
                 {
-                    dt.Columns.Add(val);
+                    dt.Columns.Add(isFirstRowHeader ? val : string.Empty);
                 }
-                // Without a header, the first line is added as a data row as well as naming the
-                // columns.
+                // Without a header, the first line is added as a data row.
                 if (!isFirstRowHeader)
                 {
                     dt.Rows.Add(values);
