@@ -46,11 +46,11 @@ public static class ElrivioInfo
     {
         get
         {
-            // Version.Parse throws if the string is not purely numeric, e.g. when it carries a
-            // "-suffix" part as the summary describes.
+            // Only the prefix is parsed, since Version.Parse throws if the string is not purely
+            // numeric, e.g. when it carries a "-suffix" part as the summary describes.
             if (VersionString == null)
                 return null;
-            return Version.Parse(VersionString);
+            return Version.Parse(VersionString.Split('-')[0]);
         }
     }
 
