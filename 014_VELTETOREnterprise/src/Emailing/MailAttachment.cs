@@ -133,7 +133,7 @@ namespace VELTETOR.Enterprise.Emailing
             }
             else
             {
-                using(var fileStream = new FileStream(FilePath, FileMode.Open))
+                using(var fileStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     return fileStream.ToByteArray();
                 }
