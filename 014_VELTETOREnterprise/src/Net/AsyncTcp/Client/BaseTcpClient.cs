@@ -336,6 +336,7 @@ namespace VELTETOR.Enterprise.Net.AsyncTcp.Client
                 OnBeforeDisconnectClient(new ClientConnectionArgs(TcpClient));
                 this.TcpClient!.Close();
                 this.tcpClient = null;
+                this.networkStream = null;
                 OnLogMessage(Types.LogType.Info, LocalizationResource.VELTETOR_ELRIVIO_Net_AsyncTcp_Client_BaseTcpCient_Disconnect_ClientDisconnected);
             }
         }
@@ -481,13 +482,13 @@ namespace VELTETOR.Enterprise.Net.AsyncTcp.Client
                         OnLogMessage(Types.LogType.Error, ex);
                     }
                     // A read of 0 bytes means the remote side closed its end. Unless the flag is
-                    // set, the loop starts another read anyway.
+                    // set, the loop stops without closing the connection.
                     if (IsCloseClientConnectionOnEmptyRead && receivedBufferLength == 0)
                     {
                         Disconnect();
                         OnLogMessage(Types.LogType.Info, null, LocalizationResource.VELTETOR_ELRIVIO_Net_AsyncTcp_Client_BaseTcpCient_ReadCallback_ConnectionClosed);
                     }
-                    else
+                    else if (receivedBufferLength > 0)
                     {
                         NetworkStream!.BeginRead(ReceiveBuffer, 0, ReceiveBuffer.Length, new AsyncCallback(ReadCallback), null);
                     }
