@@ -51,8 +51,8 @@ namespace VELTETOR.Enterprise.Net
         /// <param name="isDisposingManagedResourcesEnabled">if set to <c>true</c> to also dispose managed resources.</param>
         protected virtual void Dispose(bool isDisposingManagedResourcesEnabled)
         {
-            // Only sets the stop flag. Nothing in this class clears isStopped, so after Stop or
-            // Dispose every later download on this instance ends after its first chunk.
+            // Sets the stop flag for good; after Stop alone a new download clears it again.
+            isDisposed = true;
             Stop();
         }
 
@@ -93,6 +93,8 @@ namespace VELTETOR.Enterprise.Net
         private bool isPaused;
 
         private bool isStopped;
+
+        private bool isDisposed;
 
         #endregion
 
@@ -199,6 +201,10 @@ namespace VELTETOR.Enterprise.Net
         /// <param name="uri">Uri from which data will be downloaded.</param>
         public void BeginDowload(Uri uri)
         {
+            lock (lockObject)
+            {
+                isStopped = isDisposed;
+            }
             Thread t = new Thread(new ThreadStart(delegate
                 {
                     try
@@ -320,6 +326,10 @@ namespace VELTETOR.Enterprise.Net
             // take effect when called from another thread. The process-shutdown check in
             // BeginDowload is not made here.
             byte[]? result = null;
+            lock (lockObject)
+            {
+                isStopped = isDisposed;
+            }
             WebResponse webResp = GetWebRequest(uri).GetResponse();
             using (MemoryStream memStrm = new MemoryStream())
             {
