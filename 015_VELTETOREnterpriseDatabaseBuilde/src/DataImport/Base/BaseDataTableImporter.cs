@@ -416,7 +416,7 @@ public abstract class BaseDataTableImporter : IDisposable
         {
             var idOriginal = dataRow.GetFieldValue<string>(MainCache.IdOriginalSourceColumnName)?.TrimToNull();
             context.CurrentIdOriginalValue = idOriginal;
-            bool? isSystemObject = false;
+            bool? isSystemObject = null;
 
             if (importOptions.ForceSystemObjects)
             {
@@ -484,6 +484,11 @@ public abstract class BaseDataTableImporter : IDisposable
                             break;
                         }
                 }
+            }
+
+            if (idOriginal == null)
+            {
+                continue;
             }
 
             if (!MainCache.Objects.TryGetValue(idOriginal.ToLowerInvariant(), out ElrivioBaseObject obj))
@@ -1201,8 +1206,7 @@ public abstract class BaseDataTableImporter : IDisposable
         
         if (MainCache.IsSystemObject && importOptions.DeleteLegacySystemObjects)
         {
-            if (!(importOptions.ImportMode == SystemObjectImportMode.UserObjects &&
-                  !importOptions.ForceSystemObjects))
+            if (importOptions.ImportMode != SystemObjectImportMode.UserObjects)
             {
                 DeleteLegacySystemObjects(Session, systemObjectIdOriginals);
             }
@@ -1513,8 +1517,8 @@ public abstract class BaseDataTableImporter : IDisposable
                 }
                 else
                 {
-                    memberInfo = TypeInfo.FindMember(columnName) ?? findMember(publicMembers, columnName) ??
-                                  findMember(privateMembers, columnName);
+                    memberInfo = TypeInfo.FindMember(columnName) ?? findMember(publicMembers, columnName.ToUpperInvariant()) ??
+                                  findMember(privateMembers, columnName.ToUpperInvariant());
                     if (memberInfo != null)
                     {
                         Columns[column.ColumnName] = new ImportColumn(columnName, memberInfo);
@@ -1556,8 +1560,8 @@ public abstract class BaseDataTableImporter : IDisposable
                 string memberName = columnName.Substring(dotIndex + 1);
 
                 ElrivioMemberInfo referenceMemberInfo = TypeInfo.FindMember(memberNameType) ??
-                                                    findMember(publicMembers, memberNameType) ??
-                                                    findMember(privateMembers, memberNameType);
+                                                    findMember(publicMembers, memberNameType.ToUpperInvariant()) ??
+                                                    findMember(privateMembers, memberNameType.ToUpperInvariant());
                 ElrivioMemberInfo memberInfo = null;
                 if (referenceMemberInfo != null)
                 {
