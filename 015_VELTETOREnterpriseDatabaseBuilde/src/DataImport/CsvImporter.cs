@@ -90,7 +90,7 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport
             var config = new CsvConfiguration(CultureInfo.InvariantCulture)
             {
                 Delimiter = Delimeter,
-                HasHeaderRecord = HasHeaderRecord,
+                HasHeaderRecord = true,
                 IgnoreBlankLines = true,
                 TrimOptions = TrimOptions.Trim
             };
