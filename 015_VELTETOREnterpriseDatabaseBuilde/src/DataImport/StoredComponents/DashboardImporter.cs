@@ -141,7 +141,7 @@ public class DashboardImporter : BaseImporter
         {
             // In a pure user-object import no system objects were imported, so every stored system
             // object would look unused; deletion is skipped to keep them.
-            if (importOptions.ImportMode == SystemObjectImportMode.UserObjects && !importOptions.ForceSystemObjects)
+            if (importOptions.ImportMode == SystemObjectImportMode.UserObjects)
             { return; }
 
             var unusedSOs = new List<VELTETOR.Enterprise.BusinessModelling.DashboardData>(15);
