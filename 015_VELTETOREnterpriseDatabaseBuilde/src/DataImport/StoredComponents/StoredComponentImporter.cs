@@ -142,7 +142,7 @@ public class StoredComponentImporter : BaseImporter
         {
             // A user-only import touches no system views, so deleting would remove them all;
             // deletion is skipped.
-            if (importOptions.ImportMode == SystemObjectImportMode.UserObjects && !importOptions.ForceSystemObjects)
+            if (importOptions.ImportMode == SystemObjectImportMode.UserObjects)
             { return; }
 
             var unusedSOs = new List<VELTETOR.Enterprise.BusinessModelling.StoredView>(15);
