@@ -246,6 +246,17 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.SyncUnit
                 if (idsKeyErrors.Length > 0)
                 {
                     Logger.LogDebug("GetDataTableErrorRows() Param(idsKeyError): " + idsKeyError);
+                    if (SourceWorkbookData != null)
+                    {
+                        var idsKeyErrorSet = new HashSet<string>(idsKeyErrors);
+                        DataTable dataTableWorkbook = GetDataTableInWorkbook();
+                        dataTable = dataTableWorkbook.Clone();
+                        foreach (DataRow row_Imp in dataTableWorkbook.Rows)
+                            if (idsKeyErrorSet.Contains(Convert.ToString(row_Imp["IdOriginal"])))
+                                dataTable.ImportRow(row_Imp);
+                        return dataTable;
+                    }
+
                     int loop = 0;
                     do
                     {
@@ -554,10 +565,10 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.SyncUnit
             for (int col = 0; col < workSheetRange.ColumnCount; col++)
             {
                 // Row 0 of the range is the header row, so this compares the data cells against
-                // the header cell type. A column whose cells differ in type is widened to nullable
+                // the first data cell type. A column whose cells differ in type is widened to nullable
                 // string so that the export does not fail.
-                var dataType = workSheetRange[0, col].Value.Type;
-                for (int row = 1; row < workSheetRange.RowCount; row++)
+                var dataType = workSheetRange[Math.Min(1, workSheetRange.RowCount - 1), col].Value.Type;
+                for (int row = 2; row < workSheetRange.RowCount; row++)
                 {
                     var dataTypeRow = workSheetRange[row, col].Value.Type;
                     if (dataType != dataTypeRow)
@@ -599,7 +610,7 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.SyncUnit
         }
 
         /// <summary>
-        /// An empty sheet makes CopyToDataTable throw because it has no rows.
+        /// An empty sheet yields no batches.
         /// </summary>
         private List<DataTable> GetBatchDataTableInWorkbook(int batchSize)
         {
@@ -609,6 +620,9 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.SyncUnit
             int caRowProcessing = 0;
             do
             {
+                if (dataTableData.Rows.Count == 0)
+                    break;
+
                 DataTable dtCopySheet = dataTableData.Rows.Cast<DataRow>().Skip(caRowProcessing).Take(batchSize).CopyToDataTable();
                 batchTables.Add(dtCopySheet);
                 caRowProcessing += batchSize;
@@ -669,8 +683,8 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.SyncUnit
 
             for (int col = 0; col < workSheetRange.ColumnCount; col++)
             {
-                var dataType = workSheetRange[0, col].Value.Type;
-                for (int row = 1; row < workSheetRange.RowCount; row++)
+                var dataType = workSheetRange[Math.Min(1, workSheetRange.RowCount - 1), col].Value.Type;
+                for (int row = 2; row < workSheetRange.RowCount; row++)
                 {
                     var dataTypeRow = workSheetRange[row, col].Value.Type;
                     if (dataType != dataTypeRow)
