@@ -1778,7 +1778,7 @@ public class ElrivioDataBuilder
 				string dataSourcePath = Path.Combine(directoryInfo.FullName, "Dashboards");
 				if (Directory.Exists(dataSourcePath))
 				{
-					ImportStoredViewsFromDirectory(dataSourcePath);
+					ImportDashboardsFromDirectory(dataSourcePath);
 					WriteSeparator(true, true);
 				}
 			}
