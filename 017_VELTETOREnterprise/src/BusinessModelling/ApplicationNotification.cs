@@ -371,9 +371,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
         Type General.IElrivioLinkedObject.LinkedObjectType
         {
             // LinkedObjectType and LinkedObjectId together identify the record this notification
-            // points to; ObjectType is dereferenced without a null check here, unlike in
-            // ObjectTypeFullName.
-            get { return ObjectType.GetSystemType(); }
+            // points to; as in ObjectTypeFullName, a null ObjectType yields null here.
+            get { return ObjectType?.GetSystemType(); }
         }
 
         object General.IElrivioLinkedObject.LinkedObjectId
