@@ -336,8 +336,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 // The number is one more than the matches found. Example: two earlier copies give
                 // "[3]". Deleted gaps are not refilled, so uniqueness still relies on the code's
                 // unique rule when the report is saved.
-                var code = string.Format($"{cloneReportCode}[{count + 1}]");
-                var displayName = string.Format($"{name}-{cloneLocalized}[{count + 1}]");
+                var code = $"{cloneReportCode}[{count + 1}]";
+                var displayName = $"{name}-{cloneLocalized}[{count + 1}]";
                 
                 _targetObj.SetDisplayName(displayName);
                 _targetObj.Code = code;
