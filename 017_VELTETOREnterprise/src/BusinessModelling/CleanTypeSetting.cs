@@ -22,7 +22,7 @@ using VELTETOR.Utils.Converters;
 /// CleanTypeSetting
 /// </summary>
 [RuleCriteria("VR_CleanTypeSetting_CriteriaString", DefaultContexts.Save, "IsNullOrEmpty(CriteriaString)", TargetCriteria = "UseDeleteByDirectSql=True", CustomMessageTemplate = "Criteria cannot be used in direct SQL delete")]
-[RuleCriteria("VR_CleanTypeSetting_IsDataArchivingEnabled_Supported", DefaultContexts.Save, "IsDataArchivingEnabled = False", TargetCriteria = "IsDataArchivingEnabled = False", CustomMessageTemplate = "Data archiving is not supported for the selected type")]
+[RuleCriteria("VR_CleanTypeSetting_IsDataArchivingEnabled_Supported", DefaultContexts.Save, "IsDataArchivingEnabled = False", TargetCriteria = "IsDataArchivingSupported = False", CustomMessageTemplate = "Data archiving is not supported for the selected type")]
 [RuleCriteria("VR_CleanTypeSetting_PersistentType_Selected", DefaultContexts.Save, "IsSelectedPersistentType = True", CustomMessageTemplate = "Selected type is not persistent")]
 [RuleCriteria("VR_CleanTypeSetting_RemoveBatchItemCount_Bigger_Than_Zero", DefaultContexts.Save, "RemoveBatchItemCount > 0", CustomMessageTemplate = "Remove Batch Item Count must be greater than zero.")]
 [RuleCriteria("VR_CleanTypeSetting_UseDeleteByDirectSql_Supported", DefaultContexts.Save, "UseDeleteByDirectSql = False", TargetCriteria = "IsDeleteByDirectSqlSupported = False", CustomMessageTemplate = "Delete by direct SQL is not supported for the selected type")]
