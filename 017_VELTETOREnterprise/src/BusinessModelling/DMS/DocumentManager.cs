@@ -540,6 +540,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.DMS
             fileMetadata.Name = fileName;
             // Length requires a seekable stream; a non-seekable one throws here.
             fileMetadata.Size = stream.Length;
+            stream.Seek(0, SeekOrigin.Begin);
             using (var hashAlgorithm = SHA512.Create())
             {
                 var hash = hashAlgorithm.ComputeHash(stream);
