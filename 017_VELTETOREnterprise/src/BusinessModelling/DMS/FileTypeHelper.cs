@@ -29,7 +29,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.DMS
                     // fails with a NullReferenceException.
                     if (JsonNode.Parse(reader.ReadToEnd()) is JsonObject jsonObject)
                     {
-                        _cache = new Dictionary<string, FileTypeInfo>();
+                        var cache = new Dictionary<string, FileTypeInfo>();
                         foreach (var kvp in jsonObject)
                         {
                             string key = kvp.Key;
@@ -44,9 +44,11 @@ namespace VELTETOR.Enterprise.BusinessModelling.DMS
                                 };
                                 // Keys are lowercased so lookups are case-insensitive; on
                                 // duplicate keys differing only in case the later entry wins.
-                                _cache[key.ToLowerInvariant()] = fti;
+                                cache[key.ToLowerInvariant()] = fti;
                             }
                         }
+
+                        _cache = cache;
                     }
                 }
             }
