@@ -66,7 +66,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
     public sealed partial class Document : ElrivioBaseObject, IDocumentProvider, IElrivioToolTipProvider
     {
         /// <summary>Lists characters that are a valid part of an URL address!</summary>
-        public const string VALID_LINK_CHARACTERS = @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789 -._~:\/?#[]@!$&'()*+,;=";
+        public const string VALID_LINK_CHARACTERS = @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789 -._~:\/?#[]@!$&'()*+,;=%";
 
         // Thumbnail cache for the detail view, filled once by LoadDetailViewThumbnail. Later
         // changes to ContentHash or HasThumbnail do not reload it.
