@@ -272,7 +272,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents
         {
             var user = session.FindObjectInTransaction((PermissionPolicyUser i) => i.UserName == ldapUser.UserName, ldapUser.UserName);
 
-            if (user == null)
+            if (user == null && !string.IsNullOrEmpty(ldapUser.UserPrincipalName))
             {
                 user = session.FindObjectInTransaction((PermissionPolicyUser i) => i.UserPrincipalName == ldapUser.UserPrincipalName, ldapUser.UserPrincipalName);
             }
