@@ -594,7 +594,7 @@ WHERE rowid IN (
        OR ""ObjectGuid"" = '00000000-0000-0000-0000-000000000000'  
        OR ""ObjectType"" IS NULL  
        OR ""ObjectType"" = 0  
-       OR NOT EXISTS (SELECT 1 FROM ""{userTableName}"" WHERE ""{userTableName}"".""Id"" = ""{linkTableName}"".""UserId"" AND ""GCRecord"" IS NULL)  
+       OR NOT EXISTS (SELECT 1 FROM ""{userTableName}"" WHERE ""{userTableName}"".""{keyColumnName}"" = ""{linkTableName}"".""UserId"" AND ""GCRecord"" IS NULL)  
     LIMIT {batchSize}  
 );  ";
             }
