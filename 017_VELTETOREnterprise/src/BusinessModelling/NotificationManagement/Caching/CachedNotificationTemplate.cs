@@ -192,7 +192,7 @@ public class CachedNotificationTemplate
             {
                 // The match is exact and case-sensitive through List.Contains.
                 if (NotificationProperties.TryGetValue(string.Empty, out List<string> properties))
-                    result = properties.Contains(propertyName);
+                    result = properties.Contains(propertyName) || properties.Contains("*");
             }
             // Checking properties only for the specific Extender.
             // Except of the '*' wildcard that is valid only for missing/null extenderName variable.
@@ -221,7 +221,7 @@ public class CachedNotificationTemplate
     {
         // A blank source is cached as Empty so it is not checked and parsed again.
         if (template == Empty)
-            return null;
+            return template;
         if (template is not null)
             return template;
 
