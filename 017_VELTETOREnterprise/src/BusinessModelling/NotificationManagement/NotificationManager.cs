@@ -91,7 +91,7 @@ public class NotificationManager : INotificationService
     // Matches per concrete type are built lazily and kept until the next refresh or update clears
     // the dictionary. Templates declared on a base type also apply to its subclasses through
     // IsAssignableFrom.
-    if (!CachedTemplatesInDictionaryByType.TryGetValue(notificationObjectType, out var templates))
+    CachedNotificationTemplate[] templates;
     {
       lock (_lock)
       {
@@ -163,6 +163,7 @@ public class NotificationManager : INotificationService
   /// </summary>
   public static void UpdateNotificationCache(TriggeredNotificationTemplate? template)
   {
+    lock (_lock)
     if (template != null)
     {
       // removing
@@ -223,10 +224,8 @@ public class NotificationManager : INotificationService
         #region PersistentObjectsToDelete - documents and comments
         foreach (var item in sessionSnapshot.PersistentObjectsToDelete.Where(x => x.Value.Count > 0 && x.Value.TypeInfo.IsNotificationRelevant))
         {
-          // Only the first DocumentLink entry in the snapshot is handled, because the dictionary
-          // is null only once per phase. Later DocumentLink types in the same commit are not
-          // sorted.
-          if (addedDocumentLinks == null && typeof(DocumentLink).IsAssignableFrom(item.Key))
+          // Every DocumentLink entry in the snapshot is grouped by owner type and owner.
+          if (typeof(DocumentLink).IsAssignableFrom(item.Key))
           {
             addedDocumentLinks = new Dictionary<Type, Dictionary<IDocumentsSupported, List<DocumentLink>>>();
             foreach (var link in item.Value.Cast<DocumentLink>())
@@ -299,7 +298,7 @@ public class NotificationManager : INotificationService
             }
           }
 
-          // As with document links, only the first Comment entry per phase is grouped. The
+          // Only the first Comment entry per phase is grouped. The
           // continue after it stops comments from also being treated as deleted records.
           if (removedComments == null && typeof(Comment).IsAssignableFrom(item.Key))
           {
@@ -402,7 +401,7 @@ public class NotificationManager : INotificationService
         #region PersistentObjectsToSave - documents and comments
         foreach (var item in sessionSnapshot.PersistentObjectsToSave.Where(x => x.Value.Count > 0 && x.Value.TypeInfo.IsNotificationRelevant))
         {
-          if (addedDocumentLinks == null && typeof(DocumentLink).IsAssignableFrom(item.Key))
+          if (typeof(DocumentLink).IsAssignableFrom(item.Key))
           {
             addedDocumentLinks = new Dictionary<Type, Dictionary<IDocumentsSupported, List<DocumentLink>>>();
             foreach (var link in item.Value.Cast<DocumentLink>())
