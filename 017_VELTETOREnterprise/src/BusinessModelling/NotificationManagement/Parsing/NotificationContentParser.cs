@@ -78,10 +78,10 @@ namespace VELTETOR.Enterprise.BusinessModelling.NotificationManagement.Parsing
                 var endTagIndex = originalText.IndexOf(endTag, startTagIndex);
                 if (endTagIndex > startTagIndex)
                 {
-                    var exceptInnerText = originalText.IndexOf('>', startTagIndex);
+                    var exceptInnerText = IndexOfTagEnd(originalText, startTagIndex);
                     if (exceptInnerText >= 0 && exceptInnerText < endTagIndex)
                     {
-                        // Inner text lies between the first '>' after the start tag and the
+                        // Inner text lies between the first '>' outside quotes after the start tag and the
                         // closing tag; for "<NotificationLink Action=\"x\">Go</NotificationLink>"
                         // it is "Go".
                         var innerTextLength = endTagIndex - exceptInnerText - 1;
@@ -103,6 +103,23 @@ namespace VELTETOR.Enterprise.BusinessModelling.NotificationManagement.Parsing
             }
 
             return match;
+        }
+
+        private static int IndexOfTagEnd(string text, int startIndex)
+        {
+            var inQuotes = false;
+            for (var i = startIndex; i < text.Length; i++)
+            {
+                if (text[i] == '"')
+                {
+                    inQuotes = !inQuotes;
+                }
+                else if (text[i] == '>' && !inQuotes)
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         private static string GetAttributeValue(string node, NotificationLinkAttribute attribute, int tagStartIndex, int textStartIndex)
