@@ -150,9 +150,9 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         public void RefreshAvailableSubscribers()
         {
-            // Null-conditional: before the first read there is nothing to clear. The loop below
-            // then creates and fills the list through the getter.
-            availableSubscribers?.Clear();
+            // Before the first read the list is created here, so the getter used in the loop below
+            // returns it without starting a refresh of its own.
+            (availableSubscribers ??= []).Clear();
 
             // Items are appended after the clear, so calling this again replaces the list rather
             // than adding duplicates.
