@@ -1248,7 +1248,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 				// database is not queried.
 				foreach (var user in ElrivioSession.FindObjectsInMemory<PermissionPolicyUser>(true))
 				{
-					if (user.IsDeleted)
+					if (user.IsDeleted || (isDeleting && user == this))
 					{
 						// A deleted object that was never saved has no database row, so there is
 						// nothing to exclude for it.
