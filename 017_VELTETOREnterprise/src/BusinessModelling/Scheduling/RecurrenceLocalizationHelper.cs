@@ -180,7 +180,7 @@ public static class RecurrenceLocalizationHelper
                 text = LocalizationResource.TheThirdWorkDay;
                 break;
             case RecurrenceWeekDay.WeekendDay:
-                text = LocalizationResource.TheThirdWeekDay;
+                text = LocalizationResource.TheThirdWeekendDay;
                 break;
             default:
                 throw ElrivioNotSupportedException.Create(weekDay);
