@@ -29,8 +29,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
         ResultType = ValidationResultType.Error, SkipNullOrEmptyValues = false, Name = "CronExpression_Valid", CustomMessageTemplate = "Must be valid Cron expression.", UsedProperties = "CronExpression")]
     [RuleCriteria(@"VR_Script_Script_ObjectType_does_not_exist_in_application", DefaultContexts.Save, "IsValidObjectType=True",
         ResultType = ValidationResultType.Error, SkipNullOrEmptyValues = false, Name = "Script_ObjectType does not exist in application", CustomMessageTemplate = "Script {TargetObject.Name} has invalid ObjectType ({TargetObject.ObjectType})", UsedProperties = "ObjectType")]
-    [AppearanceRule(@"CA_Cron_PRoperties_Visibility", AppearanceItemType.ViewItem, TargetItems = "CronExpression, CronDescription", Context = @"DetailView", Criteria = "ScriptEvent <> 200", Visibility = ViewItemVisibility.Show)]
-    [AppearanceRule(@"ObjectType Visibility", AppearanceItemType.ViewItem, TargetItems = "ObjectType", Context = @"DetailView", Criteria = "IsObjectTypeVisible=False", Visibility = ViewItemVisibility.Show)]
+    [AppearanceRule(@"CA_Cron_PRoperties_Visibility", AppearanceItemType.ViewItem, TargetItems = "CronExpression, CronDescription", Context = @"DetailView", Criteria = "ScriptEvent <> 200", Visibility = ViewItemVisibility.Hide)]
+    [AppearanceRule(@"ObjectType Visibility", AppearanceItemType.ViewItem, TargetItems = "ObjectType", Context = @"DetailView", Criteria = "IsObjectTypeVisible=False", Visibility = ViewItemVisibility.Hide)]
     [DeferredDeletion(true)]
     public sealed class Script: ElrivioBaseObject, IScript, IScriptProvider
     {
