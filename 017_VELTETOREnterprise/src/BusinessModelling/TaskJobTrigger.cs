@@ -429,8 +429,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
         }
 
         public const string CodePropertyName = nameof( Code );
-        public const int CodePropertySize = 50;
-        [Size( 50 ), Persistent( "Code" ), Indexed( nameof( GCRecord ), Unique = true )]
+        public const int CodePropertySize = CronExpressionPropertySize + 4;
+        [Size( CodePropertySize ), Persistent( "Code" ), Indexed( nameof( GCRecord ), Unique = true )]
         private string code = string.Empty;
 
         #endregion [Code]
@@ -591,9 +591,8 @@ namespace VELTETOR.Enterprise.BusinessModelling
                     {
                         case TaskJobTriggerType.Cron:
                             // A cron trigger's code carries only its expression, for example "[C:0
-                            // 0 * * *]"; since Code is limited to 50 characters while
-                            // CronExpression allows 100, a long expression can yield a code longer
-                            // than its column.
+                            // 0 * * *]"; Code is sized to hold the longest allowed
+                            // CronExpression plus its four wrapping characters.
                             return "[C:" + CronExpression + "]";
                         case TaskJobTriggerType.Simple:
                             // The interval is read back from hours, so the code text depends on
