@@ -12,6 +12,9 @@ public static class CronExpressionTemplateManager
 
     public static event EventHandler<CronExpressionTemplateCustomArgs>? CustomizeTemplates;
 
+    // Serializes the swap and restore of the shared localization culture.
+    private static readonly object CultureLock = new();
+
     public static List<CronExpressionTemplate> GetTemplates(IElrivioSession session, string? languageCode = null)
     {
         // A null language code means the local language. In that case GetTemplatesCore keeps the
@@ -58,7 +61,6 @@ public static class CronExpressionTemplateManager
     private static List<CronExpressionTemplate> GetTemplatesCore(IElrivioSession session, string languageCode)
     {
         CultureInfo? cultureInfo = null;
-        var defaultCulture = LocalizationResource.Culture;
         // The localization culture is swapped only when a language other than the local one is
         // asked for. GetCultureInfo throws for an unknown code, and because that happens before
         // the try, the shared culture has not been touched yet.
@@ -69,35 +71,39 @@ public static class CronExpressionTemplateManager
 
         // LocalizationResource.Culture is static, so every reader sees the swapped culture until
         // the finally restores it. Keep this window as short as the list build.
-        try
+        lock (CultureLock)
         {
-            if (cultureInfo != null)
+            var defaultCulture = LocalizationResource.Culture;
+            try
             {
-                LocalizationResource.Culture = cultureInfo;
+                if (cultureInfo != null)
+                {
+                    LocalizationResource.Culture = cultureInfo;
+                }
+
+                List<CronExpressionTemplate> templates = [];
+
+                // The GetTemplatesFor* methods are lazy iterators, and each name is read from
+                // LocalizationResource only when AddRange enumerates it. The lists must be fully
+                // enumerated inside this try. If an iterator were returned or enumerated after the
+                // finally, its names would come out in the default culture instead of the requested
+                // one.
+                templates.AddRange(GetTemplatesForSeconds(session));
+                templates.AddRange(GetTemplatesForMinutes(session));
+                templates.AddRange(GetTemplatesForHours(session));
+                templates.AddRange(GetTemplatesForDays(session));
+                templates.AddRange(GetTemplatesForWeeks(session));
+                templates.AddRange(GetTemplatesForMonths(session));
+
+                return templates;
             }
-
-            List<CronExpressionTemplate> templates = [];
-
-            // The GetTemplatesFor* methods are lazy iterators, and each name is read from
-            // LocalizationResource only when AddRange enumerates it. The lists must be fully
-            // enumerated inside this try. If an iterator were returned or enumerated after the
-            // finally, its names would come out in the default culture instead of the requested
-            // one.
-            templates.AddRange(GetTemplatesForSeconds(session));
-            templates.AddRange(GetTemplatesForMinutes(session));
-            templates.AddRange(GetTemplatesForHours(session));
-            templates.AddRange(GetTemplatesForDays(session));
-            templates.AddRange(GetTemplatesForWeeks(session));
-            templates.AddRange(GetTemplatesForMonths(session));
-
-            return templates;
-        }
-        finally
-        {
-            if (cultureInfo != null)
+            finally
             {
-                // The culture saved before the swap is restored even if building the list throws.
-                LocalizationResource.Culture = defaultCulture;
+                if (cultureInfo != null)
+                {
+                    // The culture saved before the swap is restored even if building the list throws.
+                    LocalizationResource.Culture = defaultCulture;
+                }
             }
         }
     }
