@@ -299,7 +299,7 @@ namespace VELTETOR.Enterprise.BusinessModelling{
         /// <returns> Returns true if property is in the source string.</returns>
         public static Boolean IsPropertyNotified(String source, String propertyName)
         {
-            return (!String.IsNullOrWhiteSpace(source) && source.Contains(propertyName));
+            return (!String.IsNullOrWhiteSpace(source) && source.Split(';').Contains(propertyName));
         }
 
         [DevExpress.Persistent.Base.ImmediatePostData]
