@@ -30,7 +30,7 @@ public class KnownImage {
     public override int GetHashCode() {
         // Hashes on the name alone, which stays consistent with Equals because equal instances
         // share a name.
-        return Name.GetHashCode();
+        return Name?.GetHashCode() ?? 0;
     }
 
     public override bool Equals(object? obj) {
