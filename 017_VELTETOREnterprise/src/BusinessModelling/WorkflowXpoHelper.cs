@@ -80,7 +80,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         // the source is the status before this change.
         if (prevTransition is null)
         {
-          currentTransition = new WorkflowTransitionRecord(obj.Session);
+          currentTransition ??= new WorkflowTransitionRecord(obj.Session);
           currentTransition.From = obj.DateCreated;
           currentTransition.To = now;
           currentTransition.SourceStatus = change.OldValue as WorkflowStatus;
