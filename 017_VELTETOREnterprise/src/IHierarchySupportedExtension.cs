@@ -44,6 +44,7 @@ public static class IHierarchySupportedExtension
                     if (session.IsNestedUnitOfWork(out var nestedUnitOfWork))
                     {
                         RegisterTreeReferenceManager<T, TreeReferenceType>(nestedUnitOfWork.ParentUnitOfWork, parentPropertyName);
+                        session.RemoveMetadataValue(treeReferenceKey);
                     }
                     else if (session.IsUnitOfWork(out var unitOfWork) && session.TryGetMetadataValue<ITreeReferenceManager>(treeReferenceKey, out var treeReferenceManager))
                     {
