@@ -75,11 +75,13 @@ public class ApplicationUriBuilder
     }
 
     /// <summary>
-    /// Passes the whole anchor HTML to Parse, not just the href.
+    /// Passes only the href of the generated anchor to Parse.
     /// </summary>
     public ApplicationUri? BuildUri(string linkText, bool showAsIcon = false)
     {
-        return ApplicationUri.Parse(GenerateUrl(linkText, showAsIcon));
+        string html = GenerateUrl(linkText, showAsIcon);
+        string href = Regex.Match(html, "^<a href=\"([^\"]*)\"").Groups[1].Value;
+        return ApplicationUri.Parse(href);
     }
 
 
