@@ -79,11 +79,11 @@ namespace VELTETOR.Enterprise.Impl.BusinessModelling.Types
                 }
 			}
 
-            // The key map is assigned first, and LoadIfNeeded checks only that map, so another
-            // thread may see it set while the other two maps are still null.
-            _typesByKey = byKey.ToFrozenDictionary();
+            // The key map is assigned last, since LoadIfNeeded checks only that map, so the
+            // other two maps are set before another thread can see it.
             _typesByFullName = byFullName.ToFrozenDictionary();
             _typesByRuntimeHandle = byRuntimeHandle.ToFrozenDictionary();
+            Volatile.Write(ref _typesByKey, byKey.ToFrozenDictionary());
 		}
 
 		public BusinessModelType GetType(Type type, bool throwExceptionIfNotFound = true)
