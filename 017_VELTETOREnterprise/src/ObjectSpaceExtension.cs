@@ -89,9 +89,9 @@ namespace VELTETOR.Enterprise
 
 			if (parentOs != null && ((!parentObjectSpaceWasModified) || commitModifiedParentOjbectSpace))
 			{
-				// The recursive call uses the default flag, so only the first parent honours the
-				// caller's choice.
-				CommitChangesIncludingAllParentObjectSpaces(parentOs);
+				// The recursive call passes the flag on, so every parent honours the caller's
+				// choice.
+				CommitChangesIncludingAllParentObjectSpaces(parentOs, commitModifiedParentOjbectSpace);
 			}
 		}
 
