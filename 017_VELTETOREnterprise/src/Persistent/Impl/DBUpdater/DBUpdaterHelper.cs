@@ -118,6 +118,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.DBUpdater
             var result = false;
             foreach (var error in errors)
             {
+                result = false;
                 foreach (var errorType in errorTypes)
                 {
                     // IsAssignableFrom lets subclasses of a listed error type count as a match.
