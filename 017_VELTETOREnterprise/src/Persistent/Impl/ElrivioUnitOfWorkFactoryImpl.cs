@@ -175,6 +175,10 @@ public class ElrivioUnitOfWorkFactoryImpl : ElrivioUnitOfWorkFactory
         // runs, so it sees the rows created above. The cache is cleared last so that it is
         // reloaded from the updated register.
         unitOfWork.CommitChanges();
+        if (updates.Count > 0)
+        {
+            unitOfWork.Session.DataLayer.ModifyData(updates.ToArray());
+        }
         unitOfWork.UnitOfWork.CreateObjectTypeRecords(classInfoArray);
         XpoCache.BusinessModelTypeRepository.ClearCache();
     }
