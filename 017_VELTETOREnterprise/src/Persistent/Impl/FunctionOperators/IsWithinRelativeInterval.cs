@@ -44,9 +44,8 @@ namespace VELTETOR.Enterprise.Persistent.Impl.FunctionOperators
         double? GetBoundOperand(object operand)
         {
             double? result = null;
-            // A null operand would throw here on ToString, before the "null" text check is
-            // reached.
-            if (!IsNullOperand(operand.ToString()))
+            // A null operand is an open bound, like the "null" text.
+            if (operand != null && !IsNullOperand(operand.ToString()))
             {
                 result = Convert.ToDouble(operand);
             }
