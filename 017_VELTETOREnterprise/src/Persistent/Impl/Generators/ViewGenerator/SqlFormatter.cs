@@ -41,14 +41,20 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Generators.ViewGenerator
             ElseClosers = new Stack<int>();
             var stringBuilder = new StringBuilder();
             int numberOfTabs  = 0;
+            var insideLiteral = false;
 
             for (int i = 0; i < Sql.Length; i++)
             {
                 var charachter = Sql[i];
 
+                if (charachter == '\'')
+                {
+                    insideLiteral = !insideLiteral;
+                }
+
                 // Keyword checks run only at lowercase letters, since every keyword matched is
                 // lowercase.
-                if (charachter >= 'a' && charachter <= 'z')
+                if (!insideLiteral && charachter >= 'a' && charachter <= 'z')
                 {
                     if (IsKeyWord(i, Sql, "case"))
                     {
@@ -152,9 +158,9 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Generators.ViewGenerator
                         }
                         else
                         {
-                            // Throws when a keyword is inside an open case but no select has set
+                            // Uses no tabs when a keyword is inside an open case but no select has set
                             // LastSelectedTabs yet.
-                            numberOfReplacedtabs = LastSelectedTabs.Value;
+                            numberOfReplacedtabs = LastSelectedTabs.GetValueOrDefault();
                         }
 
                         stringBuilder.AppendFormat(
