@@ -12,6 +12,7 @@ using DevExpress.Xpo.Metadata.Helpers;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace VELTETOR.Enterprise.Persistent.Impl.Generators.ViewGenerator;
 
@@ -487,7 +488,7 @@ public class XPViewGenerator : IDisposable, IEnumerable, IFilteredDataSource, IX
         // HH:mm:ss. Any other value is inlined as text in quotes.
         parameterCpy = GetCorrectDateTimeFormat(parameterCpy);
 
-        errorMessage.MessageText = errorMessage.MessageText.Replace("@p" + paramaterIndex, "'" + parameterCpy + "'");
+        errorMessage.MessageText = Regex.Replace(errorMessage.MessageText, "@p" + paramaterIndex + @"(?!\d)", m => "'" + parameterCpy + "'");
         paramaterIndex++;
       }
     }
@@ -750,6 +751,10 @@ public class XPViewGenerator : IDisposable, IEnumerable, IFilteredDataSource, IX
 BEGIN 
 	exec('DROP VIEW {viewName}')
 END";
+    if (ElrivioSession?.DatabaseProvider == DatabaseProviderType.PostgreSqlServer)
+    {
+      copy = $"DROP VIEW IF EXISTS {viewName}";
+    }
     session.ExecuteNonQuery(copy);
   }
 
