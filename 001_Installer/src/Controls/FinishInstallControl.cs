@@ -204,6 +204,8 @@ namespace Installer.Controls
                 {
                     // 3. Pokud se vyskytne chyba, opět jsme na UI threadu
                     OnTaskFailed(ex);
+                    wizardForm.NextButton.Enabled = true;
+                    wizardForm.CloseButton.Enabled = true;
                 }
                 finally
                 {
@@ -232,6 +234,8 @@ namespace Installer.Controls
                     {
                         // 3. Pokud se vyskytne chyba, opět jsme na UI threadu
                         OnTaskFailed(ex);
+                        wizardCahngeForm.NextButton.Enabled = true;
+                        wizardCahngeForm.CloseButton.Enabled = true;
                     }
                     finally
                     {
