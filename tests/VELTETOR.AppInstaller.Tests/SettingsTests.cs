@@ -73,6 +73,45 @@ public class SettingsTests : WizardTest
         Assert.Equal(valid ? typeof(WebApiConfigControl) : typeof(DefaultConfigControl), Page(form).GetType());
     }
 
+    /// <summary>Settings saved into an existing but empty settings file are written.</summary>
+    [Fact]
+    public void SavingIntoAnEmptySettingsFileWritesTheValues()
+    {
+        string yaml = Path.Combine(Temp, "deployment.yaml");
+        File.WriteAllText(yaml, "");
+        YamlParser.SetYamlValue(new Dictionary<string, object> { ["language"] = "cs" }, yaml);
+        Assert.Equal("cs", yaml.GetYamlValue()["language"]);
+    }
+
+    /// <summary>
+    /// A new base folder takes along the folders that sat under the old one; an admin-console
+    /// folder the settings put elsewhere stays where it is.
+    /// </summary>
+    [Fact]
+    public void DefaultConfigPageKeepsAnAdminConsoleFolderOutsideTheBaseFolder()
+    {
+        string app = Path.Combine(Temp, "app"), app2 = Path.Combine(Temp, "app2"), admin = Path.Combine(Temp, "tools", "AdminConsole");
+        WriteYaml(Utils.GetDeploymentYamlFilePath(), $"installer-BaseDir: {app}", $"desktop-outputdir: {app}/Desktop", $"taskserver-outputdir: {app}/TaskServer",
+            $"adminconsole-outputdir: {admin}", "taskserver-service-name: Bomes.TaskServer");
+        var form = Show(new WizardInstalationForm());
+        var page = SwitchTo<DefaultConfigControl>(form);
+        Get<TextBox>(page, "tb_location").Text = app2;
+        Next(form);
+        Assert.IsType<WebApiConfigControl>(Page(form));
+        Dictionary<string, object> saved = YamlParser.GetYamlValue(Utils.GetDeploymentYamlFilePath());
+        Assert.Equal((Path.Combine(app2, "Desktop"), admin), (saved["desktop-outputdir"], saved["adminconsole-outputdir"]));
+    }
+
+    /// <summary>The welcome page shows an application name with braces, a backslash and accents as it is.</summary>
+    [Fact]
+    public void WelcomePageShowsTheApplicationNameAsItIs()
+    {
+        WriteYaml(Utils.GetDeploymentYamlFilePath(), @"installer-AppName: 'Výroba {Plus} \ Žatec'");
+        SettingInstaller.Init(null);
+        var form = Show(new WizardInstalationForm());
+        Assert.Contains(@"Výroba {Plus} \ Žatec", Get<RichTextBox>(Page(form), "lblWelcomeText").Text);
+    }
+
     /// <summary>
     /// The auto-fix opens the server to the network in postgresql.conf and pg_hba.conf (found by
     /// PGDATA); restarting the service needs Windows PowerShell, so here it ends in the fix error.
