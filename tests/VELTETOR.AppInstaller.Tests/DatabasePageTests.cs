@@ -1,3 +1,5 @@
+using System.Data.Common;
+using System.Reflection;
 using Installer.Controls;
 using Installer.Forms;
 using Installer.Framework;
@@ -43,5 +45,22 @@ public class DatabasePageTests : WizardTest
             Assert.Contains("28P01", log);
             Assert.False(form.NextButton.Enabled);
         }
+    }
+
+    /// <summary>
+    /// A saved SQL Server login is saved back with the port its Data Source names and with a
+    /// password holding ';' and '=' kept whole.
+    /// </summary>
+    [Fact]
+    public void SavedSqlServerLoginKeepsItsPortAndPassword()
+    {
+        WriteYaml(Utils.GetDeploymentYamlFilePath(), "global-config: ['ConnectionString.ConnectionString: [XpoProvider=ElrivioMSSqlServer;Data Source=127.0.0.1,1444;Initial Catalog=bomes;User Id=sa;Password=\"p;w=1\";Encrypt=False]', 'ConnectionString.ProviderName: [Microsoft.Data.SqlClient]']");
+        var form = Show(new WizardInstalationForm());
+        var page = SwitchTo<ConnectionDBControl>(form);
+        Assert.Equal(("1444", "p;w=1"), (Get<TextBox>(page, "tb_dbPort").Text, Get<TextBox>(page, "tb_dbPassword").Text));
+
+        page.GetType().GetMethod("SaveProperties", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(page, null);
+        var saved = new DbConnectionStringBuilder { ConnectionString = (string)YamlParser.GetYamlValue(Utils.GetDeploymentYamlFilePath())["ConnectionString"] };
+        Assert.Equal(("127.0.0.1,1444", "p;w=1"), (saved["Data Source"], saved["Password"]));
     }
 }
