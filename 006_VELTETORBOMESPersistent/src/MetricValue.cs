@@ -620,7 +620,7 @@ public sealed class MetricValue : BaseMetricValue, IBaseMetricValue, IMetricsPro
             // Inserts and updates are decided here, when the statement is added, by querying the
             // session. Two additions for the same timestamp inside one unexecuted batch both see
             // the same count, so both can become inserts.
-            var recordsAffected = Session.Query<MetricValue>().Count(x => x.Metric.Id == MetricId && x.Timestamp == signalValue.Timestamp);
+            var recordsAffected = Session.Query<MetricValue>().Count(x => x.Metric.Id == MetricId && x.Timestamp == signalValue.Timestamp.ToUniversalTime());
             ModificationStatement modificationStatement = null;
             if (recordsAffected == 0)
             {
