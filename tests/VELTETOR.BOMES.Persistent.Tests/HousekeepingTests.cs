@@ -34,6 +34,41 @@ public class HousekeepingTests
         }
     }
 
+    /// <summary>The output unit of a digital transformation and the window settings of a function input survive the board's JSON.</summary>
+    [Fact]
+    public void BoardJsonKeepsOutputUnitAndInputWindow()
+    {
+        var factory = BoardRunnerTests.CreateServer();
+        string json;
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = new MonitoringBoard(uow.Session) { Name = "Settings" };
+            var forwarder = new SignalForwarder(uow.Session) { Resource = Resource.GetUndefinedResource(uow) };
+            var transformation = NodeKindsTests.Store(forwarder, "Digital", board).AttachOutputProcessingNode<DigitalSignalTransformation>();
+            transformation.Code = "DST";
+            transformation.MonitoringBoard = board;
+            transformation.OutputDataType = DigitalSignalTransformationOutput.Minutes;
+            var function = transformation.AttachOutputProcessingNode<FunctionNode>();
+            function.Code = "Sum";
+            function.MonitoringBoard = board;
+            function.FunctionNodeMode = FunctionNodeMode.Sum;
+            var input = (FunctionNodeInput)function.GetInputs().Single();
+            input.FloatingWindow = 2;
+            input.ForcePrecedingValue = false;
+            uow.CommitChanges();
+            json = board.ToJsonString();
+        }
+
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var copy = uow.RestoreMonitoringBoardFromJson(json, "Settings copy");
+            uow.CommitChanges();
+            Assert.Equal(DigitalSignalTransformationOutput.Minutes, copy.ProcessingNodes.OfType<DigitalSignalTransformation>().Single().OutputDataType);
+            var input = (FunctionNodeInput)copy.ProcessingNodes.OfType<FunctionNode>().Single().GetInputs().Single();
+            Assert.Equal((2d, false), (input.FloatingWindow, input.ForcePrecedingValue));
+        }
+    }
+
     [Fact]
     public async Task DeletedBoardGoesWithItsNodes()
     {
