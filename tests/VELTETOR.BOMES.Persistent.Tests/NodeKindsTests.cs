@@ -126,6 +126,43 @@ public class NodeKindsTests
         await runner.StopMonitoringBoardAsync(boardId);
     }
 
+    /// <summary>A node script uses the DateIfNotSetByUser local that the script parameter promises.</summary>
+    [Fact]
+    public async Task ScriptUsesDateIfNotSetByUser()
+    {
+        var factory = BoardRunnerTests.CreateServer();
+        AddService(factory);
+        int boardId, metricId;
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = new MonitoringBoard(uow.Session) { Name = "Date" };
+            var root = new FunctionNode(uow.Session) { MonitoringBoard = board, Code = "Script", Resource = Resource.GetUndefinedResource(uow) };
+            root.SetCustomScript("return new[] { new ScriptValue(5, DateIfNotSetByUser) };");
+            root.ExecutionRecurrence = CronExpressionTemplateHelper.FindCronExpression(uow, "0/1 * * ? * * *");
+            var storage = Store(root.AttachOutputProcessingNode<FunctionNode>(), "Sum", board);
+            ((FunctionNode)storage.GetInputs().Single().ProcessingFlow.ProcessingFlowOutput.OutputFromNode).FunctionNodeMode = FunctionNodeMode.Sum;
+            uow.CommitChanges();
+            metricId = storage.Metric.Id;
+            boardId = await StartAsync(board);
+        }
+
+        await RunAsync("Script");
+        Assert.True(Errors(factory).Length == 0, Errors(factory));
+        Assert.Equal([5.0], Stored(factory, metricId));
+        await MonitoringBoardRunner.Instance.StopMonitoringBoardAsync(boardId);
+    }
+
+    /// <summary>In absolute mode a zero reference is compared like any other: a change of 1 is not a change of at least 5.</summary>
+    [Fact]
+    public void FilterKeepsAbsoluteThresholdFromZero()
+    {
+        var factory = BoardRunnerTests.CreateServer();
+        using var uow = factory.CreateUnitOfWork();
+        var filter = new FilterNode(uow.Session) { FilterType = FilterType.ChangeIsGreaterThan, FilterDifferenceMode = FilterDifferenceMode.Absolute, Difference = 5 };
+        Assert.False(filter.HasChangedByPercentage(0, 1));
+        Assert.True(filter.HasChangedByPercentage(0, 6));
+    }
+
     /// <summary>A notification node sends the pushed value through a template set up as a user does: enabled, in-app, with a recipient.</summary>
     [Fact]
     public async Task NotificationNodeGivesApplicationNotification()
