@@ -76,6 +76,22 @@ public class BoardRunnerTests
         return session.GetObjectByKey<MonitoringBoardInstance>(instanceId).MonitoringBoardInstanceInfo.MonitoringBoardStatus;
     }
 
+    /// <summary>Progress made while the previous progress was being written stays pending and is not reset to the written state.</summary>
+    [Fact]
+    public void ProgressChangedWhileBeingWrittenStaysPending()
+    {
+        var factory = CreateServer();
+        using var uow = factory.CreateUnitOfWork();
+        var history = new ProcessingFlowHistory(new ProcessingFlow(uow.Session));
+        var first = new DateTime(2026, 1, 1, 10, 0, 0);
+        history.SetLastHandledDateRecorded(null, first, true);
+        var state = history.GetLastProcessingInfoState(first, TimeSpan.Zero, true);
+        history.SetLastHandledDateRecorded(first, first.AddHours(1), true);
+        history.MarkLastProcessingValueAsWritten(state);
+        Assert.Equal(first.AddHours(1), history.LastProcessingDateTo);
+        Assert.True(history.GetLastProcessingInfoState(first, TimeSpan.Zero, true).IsChanged);
+    }
+
     [Fact]
     public async Task DeployedBoardRunsWritesMetricValuesAndObeysTheNodeLicence()
     {
