@@ -132,4 +132,23 @@ public class BoardRunnerTests
         Assert.Empty(runner.MonitoringBoards);
         Assert.Equal(MonitoringBoardStatus.Stopped, StatusInDatabase(factory, instanceId));
     }
+
+    [Fact]
+    public void EditedBoardGetsOneNewVersionPerRequest()
+    {
+        var factory = CreateServer();
+        using var uow = factory.CreateUnitOfWork();
+        var board = uow.CreateSinusBoard(1);
+        board.Name = "Sine";
+        uow.CommitChanges();
+        var version = board.Version;
+
+        // Changing the diagnostic setting asks for a new version; a later save in the same unit of work does not.
+        board.EnableDiagnosticOnStartup = !board.EnableDiagnosticOnStartup;
+        uow.CommitChanges();
+        Assert.Equal(version + 1, board.Version);
+        board.Name = "Sine renamed";
+        uow.CommitChanges();
+        Assert.Equal(version + 1, board.Version);
+    }
 }
