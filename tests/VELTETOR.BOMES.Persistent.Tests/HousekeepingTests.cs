@@ -124,4 +124,33 @@ public class HousekeepingTests
             Assert.Equal(1L, server.Scalar($"SELECT COUNT(*) FROM \"{table}\""));
         }
     }
+
+    [Fact]
+    public void DeviceAndReaderJsonKeepEndiannessAndUnit()
+    {
+        var factory = BoardRunnerTests.CreateServer();
+        string deviceJson, readerJson;
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var unit = new MeasurementUnit(uow.Session) { Code = "kWh", Name = "kWh" };
+            var device = new ModbusDevice(uow.Session) { Code = "PLC", Name = "PLC", Host = "127.0.0.1", DeviceEndianness = DeviceEndianness.Little };
+            var source = new SqlDataSource(uow.Session) { Code = "DB", Name = "DB", UseCurrentApplicationConnection = true };
+            var reader = new SqlReader(uow.Session)
+            {
+                MonitoringBoard = new MonitoringBoard(uow.Session) { Name = "Readers" }, Code = "Sql", Resource = Resource.GetUndefinedResource(uow),
+                ExecutionRecurrence = CronExpressionTemplateHelper.FindCronExpression(uow, "0/1 * * ? * * *"), SqlDataSource = source, MeasurementUnit = unit, SqlCommand = "SELECT 1",
+            };
+            uow.CommitChanges();
+            deviceJson = device.ToJsonString();
+            readerJson = reader.ToJsonString();
+        }
+
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var device = (ModbusDevice)uow.CreatePersistentObjectFromJsonNode(System.Text.Json.Nodes.JsonNode.Parse(deviceJson)!, typeof(ModbusDevice));
+            Assert.Equal(DeviceEndianness.Little, device.DeviceEndianness);
+            var reader = (SqlReader)uow.CreatePersistentObjectFromJsonNode(System.Text.Json.Nodes.JsonNode.Parse(readerJson)!, typeof(SqlReader));
+            Assert.Equal("kWh", reader.MeasurementUnit?.Code);
+        }
+    }
 }
