@@ -17,8 +17,9 @@ public class EcdacClientTests : IDisposable
 {
     public EcdacClientTests()
     {
-        // LoadEcdacDll loads "Ecdac/libecdac.dll" relative to the working directory.
-        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        // LoadEcdacDll loads Ecdac/libecdac.dll under the application base, whatever the
+        // working directory is.
+        Environment.CurrentDirectory = Path.GetTempPath();
     }
 
     public void Dispose()
@@ -121,6 +122,30 @@ public class EcdacClientTests : IDisposable
 
         connection.StartCommunication();
         await Assert.ThrowsAsync<ArgumentException>(() => connection.EnqueueWriteAsync(device, 1, ValueType.C_SC, 1u, ValueFlag.TIME_FLAG, new DateTime(1999, 12, 31)));
+    }
+
+    /// <summary>
+    /// A file handler that throws is logged; the read loop goes on and still completes writes.
+    /// </summary>
+    [Fact]
+    public async Task ThrowingFileHandler_IsLogged_AndTheReadLoopGoesOn()
+    {
+        var logs = new ConcurrentQueue<EcdacLog>();
+        EcdacClient.SetupLogging(logs.Enqueue);
+        var handled = new ConcurrentQueue<EcdacFile>();
+        var (connection, device) = Connect(2408);
+        connection.RegisterFileToDownload("failing", device, 200, 1, file =>
+        {
+            handled.Enqueue(file);
+            throw new InvalidOperationException("handler failed");
+        });
+        connection.StartCommunication();
+
+        await WaitUntil(() => logs.Any(x => x.Exception is InvalidOperationException));
+
+        Assert.True(handled.First().IsEmpty);
+        Assert.Contains(logs, x => x.Level == LoggingLevel.Error && x.Exception?.Message == "handler failed");
+        Assert.Equal(WriteResult.Confirmed, await connection.EnqueueWriteAsync(device, 9, ValueType.C_SC, 1u, ValueFlag.None, timeout: TimeSpan.FromSeconds(5)));
     }
 
     private static (EcdacConnection Connection, IEC104Device Device) Connect(int port)
