@@ -123,6 +123,16 @@ public class DownloadManagerTests
     }
 
     [Fact]
+    public void Download_after_Stop_runs_to_the_end()
+    {
+        using var server = new LocalHttpServer();
+        using var manager = new DownloadManager();
+        manager.Stop();
+
+        Assert.Equal(server.Body, manager.Download(server.FileUri));
+    }
+
+    [Fact]
     public void Stopped_manager_drops_the_download()
     {
         using var server = new LocalHttpServer();
