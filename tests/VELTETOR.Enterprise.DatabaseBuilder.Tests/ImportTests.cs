@@ -82,6 +82,25 @@ public class ImportTests
     }
 
     /// <summary>
+    /// Column headers name members in any letter case.
+    /// </summary>
+    [Fact]
+    public void ImportDataFromCsvFileMatchesHeadersIgnoringCase()
+    {
+        using var database = new TestDatabase(inMemory: true);
+        var builder = new AppDataBuilder(database.Factory);
+        builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
+        var path = Path.Combine(database.Files, "DocumentType.csv");
+
+        File.WriteAllText(path, "IdOriginal;CODE;name\ndt1;INV;Invoice\n");
+        builder.ImportDataFromCsvFile(path);
+
+        using var unitOfWork = database.Factory.CreateUnitOfWork();
+        var documentType = Assert.Single(unitOfWork.Query<DocumentType>());
+        Assert.Equal(("dt1", "INV", "Invoice"), (documentType.IdOriginal, documentType.Code, documentType.Name));
+    }
+
+    /// <summary>
     /// ImportRolesFromFile reads a roles XML (as PermissionPolicySerializer writes it) and, by default,
     /// creates or updates only the system roles with their type permissions.
     /// </summary>
