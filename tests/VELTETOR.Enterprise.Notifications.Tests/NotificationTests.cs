@@ -119,6 +119,42 @@ public class NotificationTests(AppDatabase database) : IDisposable
         Assert.Equal((1, 1), (result.EmailNotificationCount, result.ApplicationNotificationCount));
     }
 
+    /// <summary>Job 4: a change template whose properties are the wildcard '*' is triggered by a change of any property.</summary>
+    [Fact]
+    public async Task Change_template_with_wildcard_property_is_triggered_by_a_change()
+    {
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            new AppReport(uow.Session) { Name = "Quarterly plan", Code = "QP" };
+            AddTemplate<TriggeredNotificationTemplate>(uow, "ReportChanged", t =>
+            {
+                t.NotificationEvents = NotificationManager.COMMIT_TRIGGER_CHANGE_CODE;
+                t.AllPropertiesNotified = false;
+                t.Properties = "*";
+                t.EmailSubject = "Report {{ targetObject.Name }} changed";
+                t.EmailBody = "{{ targetObject.Name }}";
+                t.NotificationSubject = "{{ targetObject.Name }}";
+                t.NotificationBody = "{{ targetObject.Name }}";
+                t.NotificationAlertBody = "{{ targetObject.Name }}";
+            });
+            uow.CommitChanges();
+        }
+
+        NotificationManager.ClearNotificationCache();
+        NotificationManager.ThrowExceptions = true;
+        factory.EnableNotifications();
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            uow.Query<AppReport>().Single(x => x.Code == "QP").Name = "Quarterly plan 2";
+            uow.CommitChanges();
+        }
+
+        var pattern = Assert.Single(Patterns("ReportChanged"));
+        Assert.Equal("Report Quarterly plan 2 changed", pattern.EmailSubject);
+        var result = await NotificationManager.ProcessPendingNotificationPatternsAsync(factory);
+        Assert.Equal((1, 1), (result.EmailNotificationCount, result.ApplicationNotificationCount));
+    }
+
     public void Dispose()
     {
         factory.DisableNotifications();
