@@ -52,4 +52,17 @@ public class RecurrenceTests
         Assert.Equal(new DateTime(2024, 2, 29), monthly.FindNextOccurrenceTimeAfter(new DateTime(2024, 2, 29)));
         Assert.Null(monthly.FindNextOccurrenceTimeAfter(new DateTime(2024, 4, 30)));
     }
+
+    /// <summary>Job: a yearly schedule on the third weekend day of a month is named after that day.</summary>
+    [Fact]
+    public void YearlyScheduleOnTheThirdWeekendDayIsNamedAfterIt()
+    {
+        var yearly = ElrivioRecurrenceInfo.Create(new RecurrenceOptions
+        {
+            RecurrenceType = ElrivioRecurrenceType.Yearly, Periodicity = 1, WeekDays = ElrivioWeekDays.WeekendDays, WeekOfMonth = ElrivioWeekOfMonth.Third,
+            Month = ElrivioMonth.March, Start = new DateTime(2024, 1, 1, 6, 0, 0),
+        });
+
+        Assert.StartsWith("The third weekend day ", yearly.ToDisplayName());
+    }
 }

@@ -6,6 +6,7 @@ using VELTETOR.Enterprise.BusinessModelling.Auditing;
 using VELTETOR.Enterprise.BusinessModelling.DMS;
 using VELTETOR.Enterprise.BusinessModelling.SystemMaintenance;
 using VELTETOR.Enterprise.BusinessModelling.TaskServer;
+using VELTETOR.Enterprise.IO.UriProtocol;
 using VELTETOR.Enterprise.Persistent.Impl.Logging;
 using VELTETOR.Enterprise.Validation;
 using VELTETOR.Enterprise.Xpo;
@@ -198,5 +199,47 @@ public class ServiceTests
         using var check = Factory.CreateUnitOfWork();
         Assert.Empty(check.Session.GetObjects(check.Session.GetClassInfo<TestRole>(), DevExpress.Data.Filtering.CriteriaOperator.Parse("Code = ?", code), null, 0, true, true).Cast<object>());
         Assert.Contains(check.Query<PurgeResult>().ToArray(), x => x.DatePurgeFinished == status.DatePurgeFinished);
+    }
+
+    /// <summary>Job: a built application link carries its operation and parameters.</summary>
+    [Fact]
+    public void ApplicationUriIsBuiltWithItsOperationAndParameters()
+    {
+        var objectId = Guid.NewGuid().ToString();
+        var builder = new ApplicationUriBuilder(UrlProtocolOperationType.OpenObjectDetail, "elrivio");
+        builder.AddParameter(UriProtocolDefaultParameter.ObjectId, objectId);
+        builder.AddParameter(UriProtocolDefaultParameter.ViewId, "Document_DetailView");
+
+        var uri = builder.BuildUri("Open <b>drawing</b>");
+
+        Assert.NotNull(uri!.Uri);
+        Assert.Equal(UrlProtocolOperationType.OpenObjectDetail, uri.OperationType);
+        Assert.Equal(objectId, uri.GetParameterValue(UriProtocolDefaultParameter.ObjectId));
+        Assert.Equal("Document_DetailView", uri.GetParameterValue(UriProtocolDefaultParameter.ViewId));
+    }
+
+    /// <summary>Job: when a business class was renamed, rebuilding the type register renames its header row, so the class keeps its object type.</summary>
+    [Fact]
+    public void RenamedClassKeepsItsObjectTypeRow()
+    {
+        var type = typeof(TestMachine);
+        string oldName = type.Namespace + ".OldMachine";
+        int oid;
+        using (var uow = Factory.CreateUnitOfWork())
+        {
+            var typeId = XpoCache.FindTypeInfo(type).TypeId;
+            uow.Query<TypeObject>().ToArray().Single(x => x.TypeId == typeId && !x.IsObsolete).FullName = oldName;
+            var header = uow.Query<DevExpress.Xpo.XPObjectType>().ToArray().Single(x => x.TypeName == type.FullName);
+            header.TypeName = oldName;
+            oid = header.Oid;
+            uow.CommitChanges();
+        }
+
+        ((ElrivioUnitOfWorkFactory)Factory).UpdateDatabaseSchema();
+
+        using var check = Factory.CreateUnitOfWork();
+        var headers = check.Query<DevExpress.Xpo.XPObjectType>().ToArray();
+        Assert.DoesNotContain(headers, x => x.TypeName == oldName);
+        Assert.Equal(oid, headers.Single(x => x.TypeName == type.FullName).Oid);
     }
 }
