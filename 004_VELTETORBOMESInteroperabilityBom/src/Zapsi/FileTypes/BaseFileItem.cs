@@ -50,7 +50,7 @@ public abstract class BaseFileItem
         value == NO_CHANGE_STRING ? 0.0 : double.Parse(StringUtils.CorrectNumberDecimalSeparator(value));
 
     protected virtual DateTime GetTimestamp(string dateTimePart, string timePart) => DateTime.ParseExact(
-        dateTimePart + PART_SEPARATOR + timePart, DATETIME_FORMAT_STRING, DateTimeFormatInfo.CurrentInfo,
+        dateTimePart + PART_SEPARATOR + timePart, DATETIME_FORMAT_STRING, CultureInfo.InvariantCulture,
         DateTimeStyles.None);
 
     #endregion
