@@ -81,4 +81,13 @@ public class ConnectionStringEncryptionTests
         var exception = Assert.Throws<InvalidOperationException>(() => ConnectionString.Get(value));
         Assert.Contains(expectedMessage, exception.Message);
     }
+
+    [Fact]
+    public void EmptyPartsAreSkippedAndTheOracleMasterKeepsItsHost()
+    {
+        Assert.Equal("bomes", ConnectionString.Get(";XpoProvider=ElrivioPostgres;;Server=127.0.0.1;Database=bomes").Database);
+
+        ConnectionString master = ConnectionString.Get("XpoProvider=ElrivioOracle;Data Source=db1:1521/orclpdb;User Id=u;Password=p").GetMasterConnectionString();
+        Assert.Equal("db1:1521/CDB$ROOT", master.Database);
+    }
 }

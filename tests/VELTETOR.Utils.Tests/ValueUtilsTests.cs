@@ -1,0 +1,25 @@
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace VELTETOR.Utils.Tests;
+
+public class ValueUtilsTests
+{
+    [Fact]
+    public void FloorAndCeilingLookAtEveryComponentBelowTheSegment()
+    {
+        // -5h 0m 30s floors to -6h; 1m 0s 500ms rounds up to 2m
+        Assert.Equal(TimeSpan.FromHours(-6), TimeSpan.FromSeconds(-(5 * 3600 + 30)).Floor(TimeSpanRoundSegments.Hours));
+        Assert.Equal(TimeSpan.FromMinutes(2), new TimeSpan(0, 0, 1, 0, 500).Ceiling(TimeSpanRoundSegments.Minutes));
+    }
+
+    [Fact]
+    public void JsonPokeSetsAndRemovesThroughAnIndexedArraySegment()
+    {
+        var obj = JsonNode.Parse("""{ "a": [1, 2], "b": [{ "c": 1, "d": 2 }] }""")!.AsObject();
+
+        obj.PokeValueFromString("a[1]: [5]\nb[0].c: --REMOVE");
+
+        Assert.Equal("""{"a":[1,5],"b":[{"d":2}]}""", obj.ToJsonString());
+    }
+}
