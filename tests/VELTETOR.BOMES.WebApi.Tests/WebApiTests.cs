@@ -90,8 +90,8 @@ public class WebApiTests(WebApiHost host) : IClassFixture<WebApiHost>
             Assert.Contains("Workflow status was not found!", await symbol.Content.ReadAsStringAsync());
     }
 
-    /// <summary>Job: the anonymous metrics routes of 005: GetIP, GetResources, GetResourceMetrics and SetMetricValue
-    /// writing through the PostgreSQL metric storage.</summary>
+    /// <summary>Job: the metrics routes of 005: the anonymous GetIP, GetResources and GetResourceMetrics, and
+    /// SetMetricValue writing through the PostgreSQL metric storage for a logged-on user only.</summary>
     [Fact]
     public async Task MetricsRoutesListResourcesAndStoreAValue()
     {
@@ -103,7 +103,9 @@ public class WebApiTests(WebApiHost host) : IClassFixture<WebApiHost>
         using (var resources = await host.Client.GetAsync("odata/Metrics/GetResources?tag=hall"))
             Assert.Equal(resourceId, Assert.Single((await Json(resources)).EnumerateArray()).GetProperty("Id").GetInt32());
 
-        using (var set = await host.Client.PostAsync($"odata/Metrics/SetMetricValue?metricId={metricId}&value=42", null))
+        using (var anonymous = await host.Client.PostAsync($"odata/Metrics/SetMetricValue?metricId={metricId}&value=42", null))
+            Assert.Equal(HttpStatusCode.Unauthorized, anonymous.StatusCode);
+        using (var set = await host.Client.SendAsync(host.Request(HttpMethod.Post, $"odata/Metrics/SetMetricValue?metricId={metricId}&value=42")))
             Assert.True(set.IsSuccessStatusCode, await set.Content.ReadAsStringAsync());
         using var metrics = await host.Client.GetAsync($"odata/Metrics/GetResourceMetrics?resourceId={resourceId}&value=42");
         var metric = Assert.Single((await Json(metrics)).EnumerateArray());
