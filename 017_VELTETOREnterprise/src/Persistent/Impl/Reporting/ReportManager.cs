@@ -133,9 +133,8 @@ public abstract class ReportManager(IUnitOfWorkFactory unitOfWorkFactory)
                 break;
             case ExportFormat.Rtf:
                 meta.Extension = "rtf";
-                // Rtf is tagged with the PDF media type, so anything keyed on MediaType treats it
-                // as PDF.
-                meta.MediaType = "application/pdf";
+                // Rtf is tagged with the rich-text media type.
+                meta.MediaType = "application/rtf";
                 break;
             case ExportFormat.Docx:
                 meta.Extension = "docx";
