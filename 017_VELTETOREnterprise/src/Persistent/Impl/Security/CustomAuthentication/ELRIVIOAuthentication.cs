@@ -474,8 +474,9 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication
 
             try
             {
-                using (var connection = LDAPBrowser.GetLdapConnection(authenticationConfiguration))
+                using (var connection = new LdapConnection(ldapDirectoryIdentifier) { AuthType = authType, Timeout = timeout.Value })
                 {
+                    connection.SessionOptions.ProtocolVersion = 3;
                     connection.Credential = new NetworkCredential(username, password);
                     // Bind throws on failure; reaching the next line means the credentials were
                     // accepted.
