@@ -445,6 +445,8 @@ public class PermissionPolicySerializer
         Dictionary<string, PermissionPolicyRole> persistentRoles = new XPQuery<PermissionPolicyRole>(session.Session).Where(x => !string.IsNullOrEmpty(x.Code)).ToDictionary(x => x.Code);
 
         var serializableRoleFiltered = serializableRoles.Where(x => {
+            if (x.Code == null)
+            { return false; }
             if (serializeType == SecurityModelSerializer.RoleSerializeType.ALL)
             { return true; }
             if (serializeType == SecurityModelSerializer.RoleSerializeType.SYSTEM_OBJECT && x.IsSystemObject)
