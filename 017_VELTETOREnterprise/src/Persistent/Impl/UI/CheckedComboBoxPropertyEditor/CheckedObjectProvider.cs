@@ -245,6 +245,7 @@ public class CheckedObjectProvider : BaseNonPersistentClass
 		}
 		// Marked initialized directly, without CheckAllItemsByAttribute, so a clone copies the
 		// checked state and never applies defaults.
+		newOne.PropertyFromStorage = PropertyFromStorage;
 		newOne.IsInitialized = true;
 		return newOne;
 	}
