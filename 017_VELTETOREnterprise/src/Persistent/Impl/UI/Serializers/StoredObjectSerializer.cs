@@ -139,6 +139,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI.Serializers
 				list["EditorType"] = data.ListView.EditorType;
 				list["PivotSettingsShowChart"] = data.ListView.PivotSettingsShowChart;
 				list["DataAccessMode"] = data.ListView.DataAccessMode.ToString();
+				list["ShowFavoriteColumn"] = data.ListView.ShowFavoriteColumn;
 				// Pivot and chart layouts are stored Base64-encoded and decoded again in
 				// GetListView; null settings stay null in both directions.
 				list["PivotSettings"] = data.ListView.PivotSettings?.EncodeToBase64();
@@ -265,8 +266,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI.Serializers
 				result.PivotSettings = listViewObj.GetStringOrDefault("PivotSettings")?.DecodeFromBase64();
 				result.ChartSettings = listViewObj.GetStringOrDefault("ChartSettings")?.DecodeFromBase64();
 
-				// ShowFavoriteColumn is never written by FillJsonFromData, so on import it is true
-				// unless the JSON carries the key explicitly.
+				// ShowFavoriteColumn is true on import unless the JSON carries the key explicitly.
 				result.ShowFavoriteColumn = listViewObj.GetBooleanOrDefault("ShowFavoriteColumn", true);
 				if (listViewObj["RangeControlSettings"] is JsonObject rangeControlObj)
 				{
