@@ -71,13 +71,14 @@ public static class ScriptingExtensionsImpl
                 if (mode == InvalidScriptMode.DiscardAndLogError)
                 {
                     ElrivioLogger.Get(typeof(ScriptLoader)).LogError(ElrivioLogSections.SCRIPTING, msg);
+                    continue;
                 }
                 else if (mode == InvalidScriptMode.ThrowException)
                 {
                     throw new InvalidOperationException(msg);
                 }
             }
-            // In both the log mode and any other mode, the invalid definition is still yielded.
+            // In any other mode, the invalid definition is still yielded.
             yield return def;
         }
     }
