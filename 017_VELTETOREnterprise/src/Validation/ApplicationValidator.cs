@@ -514,10 +514,10 @@ namespace VELTETOR.Enterprise.Validation
                 }
             }
 
-            if (data.Header != null)
+            if (data.Header != null && typeInfo != null)
             {
-                // Column checks are skipped when chart or pivot settings are present. typeInfo can
-                // still be null here if TargetType was null or invalid.
+                // Column checks are skipped when chart or pivot settings are present, or when
+                // TargetType was null or invalid.
                 if (string.IsNullOrWhiteSpace(data.ListView?.ChartSettings))
                 { // Hint: Cannot used this validation if the StoredView has Chart because the Columns are not used in that case
                     if (string.IsNullOrWhiteSpace(data.ListView?.PivotSettings))
