@@ -39,13 +39,13 @@ internal sealed class DashboardValidationItem {
         #endregion
     }
     /// <summary>
-    /// Depth-first walk that returns the node itself and every descendant that has a non-blank
-    /// DataMember, in document order.
+    /// Depth-first walk that returns the node itself and every descendant that has a
+    /// DataMember attribute, in document order.
     /// </summary>
     private List<XmlNode> GetAllDataMemberAttributes(XmlNode node) {
         var o = new List<XmlNode>();
         if (node is not null) {
-            if (!string.IsNullOrWhiteSpace(node.Attributes?["DataMember"]?.InnerText)) {
+            if (node.Attributes?["DataMember"] is not null) {
                 o.Add(node);
             }
             if (node.HasChildNodes) {
