@@ -29,7 +29,7 @@ public class DashboardXmlError {
         string explanation = null;
 
         switch (this.ErrorType) {
-            case DashboardXmlErrorType.MissingProperty:
+            case DashboardXmlErrorType.MissingNode:
                 explanation = $"Required xml node '{this.PropertyName}' is missing";
                 break;
             case DashboardXmlErrorType.IsNull:

@@ -14,10 +14,6 @@ namespace VELTETOR.Enterprise.Validation.Dashboards
         TypeNotFound,
         PropertyNotFound,
         InvalidCriteria,
-        MissingDataSource,
-        /// <summary>
-        /// Another name of MissingNode: a required node (property) is missing.
-        /// </summary>
-        MissingProperty = MissingNode
+        MissingDataSource
     }
 }
