@@ -191,7 +191,7 @@ internal sealed class XtraReportMappingHelper
                         }
                     }
                 }
-                else if (dataSource is ViewDataSource viewDataSource)
+                else if (dataSource is ViewDataSource { DataType: not null } viewDataSource)
                 {
                     // View properties are collected so sorting can refer to them by name, since
                     // they are not members of the underlying type.
