@@ -17,7 +17,7 @@ namespace VELTETOR.Enterprise.Validation.Results
     {
         internal static readonly string[] separator = new string[] {","};
 
-        public string TargetType { get; }
+        protected override string TargetType { get; }
         protected override string ObjectCaption => "Model Rule";
 
         protected override string ObjectName => null;
