@@ -1,6 +1,7 @@
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.Persistent.Impl.BusinessModelling.UI;
 using VELTETOR.Enterprise.Persistent.Impl.UI.StoredObjectsInMemory;
+using VELTETOR.Enterprise.Validation.Errors;
 using VELTETOR.Utils;
 using System;
 using System.Collections.Generic;
@@ -33,28 +34,31 @@ namespace VELTETOR.Enterprise.Validation.Results
         }
 
         /// <summary>
-        /// When columns exist, this returns only the worst column result and discards the value
-        /// computed from the view's own errors, so its own errors do not raise the result.
+        /// When columns exist, this returns the worse of the view's own result and the worst
+        /// column result.
         /// </summary>
         protected override ValidationResult CalculateValidationResult()
         {
             var result = base.CalculateValidationResult();
             if (this.ColumnResults.Count > 0)
             {
-                result = this.ColumnResults.Max(x => x.Result);
+                var columnResult = this.ColumnResults.Max(x => x.Result);
+                if (columnResult > result)
+                {
+                    result = columnResult;
+                }
             }
             return result;
         }
 
         /// <summary>
-        /// Reports false only when the result is Faulted and an error refers to PreviewColumnName;
-        /// an Invalid result still returns true.
+        /// Reports false when the result is Faulted or Invalid and the preview column was not found.
         /// </summary>
         public bool IsPreviewColumnNameValid()
         {
-            if (this.Result == ValidationResult.Faulted)
+            if (this.Result == ValidationResult.Faulted || this.Result == ValidationResult.Invalid)
             {
-                return !this.Errors.Any(x => x.PropertyName == "PreviewColumnName");
+                return !this.Errors.Any(x => x is PropertyNotFoundError && x.PropertyName == this.Data?.ListView?.PreviewColumnName);
             }
             return true;
         }
