@@ -79,7 +79,7 @@ namespace VELTETOR.Enterprise.TaskServer.Impl.Core {
 
 				var json = (JsonObject)JsonNode.Parse(jsonContent);
 				foreach (var kv in json) {
-					jobDetail.JobDataMap[kv.Key] = kv.Value.GetValue<string>();
+					jobDetail.JobDataMap[kv.Key] = kv.Value?.ToString();
 				}
 			}
 			return jobDetail;
