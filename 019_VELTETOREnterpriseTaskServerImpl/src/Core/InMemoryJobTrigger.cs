@@ -105,7 +105,7 @@ namespace VELTETOR.Enterprise.TaskServer.Impl.Core {
 
 				var json = (JsonObject)JsonNode.Parse(jsonContent);
 				foreach (var kv in json) {
-					elrivioTrigger.JobDataMap[kv.Key] = kv.Value.GetValue<string>();
+					elrivioTrigger.JobDataMap[kv.Key] = kv.Value?.ToString();
 				}
 			}
 			return elrivioTrigger;
