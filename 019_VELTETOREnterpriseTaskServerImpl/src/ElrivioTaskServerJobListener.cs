@@ -230,10 +230,10 @@ namespace VELTETOR.Enterprise.TaskServer.Impl
                         // Only set when the before-run hook found the job in TaskJobStatuses.
                         if (info.TaskJobStatusId is int taskJobStatusId)
                         {
-                            // Modify the state to Error and the next execution date
+                            // Modify the state to Idle or Error and the next execution date
                             var stmt = ElrivioUpdateStatement.Create(_taskJobStatusClassInfo)
                             .WithId(taskJobStatusId, "Id")
-                            .WithProperty("State", (byte)TaskJobState.Error)
+                            .WithProperty("State", (byte)(jobException == null ? TaskJobState.Idle : TaskJobState.Error))
                             .WithProperty("NextExecution", context.NextFireTimeUtc?.UtcDateTime);
 
                             await UnitOfWorkFactory.GetDataLayer().ModifyDataAsync(stmt);
