@@ -54,15 +54,15 @@ namespace VELTETOR.Enterprise.TaskServer.Impl.Scheduling
       Dictionary<string, List<InMemoryCronObject>> cronObjects = await LoadDataAsync(session, cancellationToken);
 
       TriggerKey triggerKey;
-      foreach (KeyValuePair<string, List<InMemoryCronObject>> pair in cronObjects)
+      foreach (TriggerKey staleKey in new List<TriggerKey>(_scheduledTriggers))
       {
-        triggerKey = CreateTriggerKey(pair.Key);
+        triggerKey = staleKey;
 
         try
         {
           // A trigger is unscheduled only if this instance recorded it, and only for expressions
-          // still present in the loaded data.
-          if (_scheduledTriggers.Remove(triggerKey))
+          // no longer present in the loaded data.
+          if (!cronObjects.ContainsKey(triggerKey.Name) && _scheduledTriggers.Remove(triggerKey))
           {
             await scheduler.UnscheduleJob(triggerKey, cancellationToken);
             if (logger.IsEnabled(LogLevel.Debug))
@@ -81,6 +81,7 @@ namespace VELTETOR.Enterprise.TaskServer.Impl.Scheduling
       foreach (KeyValuePair<string, List<InMemoryCronObject>> pair in cronObjects)
       {
         triggerKey = CreateTriggerKey(pair.Key);
+        _scheduledTriggers.Add(triggerKey);
         ElrivioCronTrigger elrivioTrigger = new ElrivioCronTrigger
         {
           CronExpression = pair.Key,
