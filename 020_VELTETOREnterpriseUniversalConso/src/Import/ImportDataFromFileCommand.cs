@@ -36,8 +36,8 @@ public class ImportDataFromFileCommand : DataLayerCommand
     protected override Task ExecuteAsync(CancellationToken cancellationToken = default)
     {
         string? extension = Path.GetExtension(Source);
-        // The comparison is case-sensitive, so a file named ".XLSX" is sent to the CSV importer.
-        bool isExcelFile = extension is ".xlsx" or ".xls";
+        // The comparison ignores case, so a file named ".XLSX" is also sent to the Excel importer.
+        bool isExcelFile = extension?.ToLowerInvariant() is ".xlsx" or ".xls";
 
         DatabaseBuilder.Impl.ElrivioDataBuilder dataBuilder = new(UnitOfWorkFactory, Application);
 
