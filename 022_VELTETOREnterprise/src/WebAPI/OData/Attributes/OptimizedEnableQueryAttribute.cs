@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Primitives;
+using Microsoft.OData;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -107,6 +108,14 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Attributes
         public override void OnActionExecuted(ActionExecutedContext actionExecutedContext)
         {
             base.OnActionExecuted(actionExecutedContext);
+        }
+
+        public override void ValidateQuery(HttpRequest request, ODataQueryOptions queryOptions)
+        {
+            // Zero blocks $expand on this attribute.
+            if (this.MaxExpansionDepth == 0 && !string.IsNullOrEmpty(queryOptions?.SelectExpand?.RawExpand))
+                throw new ODataException("$expand is not allowed on this action.");
+            base.ValidateQuery(request, queryOptions);
         }
 
         public override object ApplyQuery(object entity, ODataQueryOptions queryOptions)
