@@ -279,7 +279,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Builders
                          (xpMemberInfo.IsPersistent && xpMemberInfo.ReferenceType != null) ||
                          (!xpMemberInfo.IsSimpleType() && xpMemberInfo.IsCalculatedProperty()))
                 {
-                    if (!this.PublishedModelMetadata.ContainsKey(xpMemberInfo.ReferenceType!))
+                    if (this.PublishedModelMetadata.ContainsKey(xpMemberInfo.ReferenceType!))
                         this.InitializeClassInfo(xpMemberInfo.ReferenceType);
                     if (PublishedModelMetadata.ContainsKey(xpMemberInfo.ReferenceType!))
                         property = entityType.AddNavigationProperty(propertyInfo, EdmMultiplicity.One);
