@@ -25,9 +25,11 @@ namespace VELTETOR.Enterprise.WebAPI.OData
                 typeInfoOverTypeProperty = typeInfoOverOriginalType;
             }
 
-            if (typeInfoOverTypeProperty == null && _cache.ContainsKey(odataTypeProperty.ToString()))
+            string cacheKey = originalType.AssemblyQualifiedName + "|" + odataTypeProperty.Value.ToString();
+
+            if (typeInfoOverTypeProperty == null && _cache.ContainsKey(cacheKey))
             {
-                typeInfoOverTypeProperty = _cache[odataTypeProperty.ToString()];
+                typeInfoOverTypeProperty = _cache[cacheKey];
             }
 
             if (typeInfoOverTypeProperty == null)
@@ -35,7 +37,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData
                 typeInfoOverTypeProperty = FindElrivioTypeInfoByODataTypeProperty(originalType: originalType, odataTypeProperty: odataTypeProperty);
                 // A null result, when the name equals the declared type's name, is cached as well,
                 // so a later lookup falls through again to the fallback below.
-                _cache[odataTypeProperty.ToString()] = typeInfoOverTypeProperty;
+                _cache[cacheKey] = typeInfoOverTypeProperty;
             }
 
             return typeInfoOverTypeProperty != null ? typeInfoOverTypeProperty : typeInfoOverOriginalType;
