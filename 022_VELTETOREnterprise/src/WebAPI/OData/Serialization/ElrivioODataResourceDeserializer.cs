@@ -64,7 +64,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Serialization
                     ElrivioTypeInfo stTypeInfo = XpoCache.FindTypeInfo(memberType);
                     ElrivioMemberInfo member = stTypeInfo.FindMember(structuralProperty.Name, false);
 
-                    if (!member.Source.MemberTypeInfo.IsNullable && structuralProperty.Value == null)
+                    if (member != null && !member.Source.MemberTypeInfo.IsNullable && structuralProperty.Value == null)
                     {
                         // string is a bit complicated. it is implicitly convertible to null. so any string property is
                         // ignored on value assignment. we have to add addiitonal checks since it is nullable/not nullable with
@@ -75,7 +75,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Serialization
                         }
                     }
 
-                    if (member.Source.MemberType == typeof(DateTime) && (DateTimeOffset)structuralProperty.Value < ModelSetup.ZERO_DATE_TIME)
+                    if (member != null && member.Source.MemberType == typeof(DateTime) && (DateTimeOffset)structuralProperty.Value < ModelSetup.ZERO_DATE_TIME)
                     {
                         throw new ArgumentException($"Sending a DateTime value ({((DateTimeOffset)structuralProperty.Value)}) smaller " +
                                                     $"than minimal value {ModelSetup.ZERO_DATE_TIME} is not allowed.", structuralProperty.Name);
