@@ -67,7 +67,12 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Serialization
                     else if (isArray)
                     {
                         var v = GetArray(jProp.Value, memberInfo.MemberType);
-                        memberInfo.SetValue(source, v);
+                        var array = Array.CreateInstance(memberInfo.MemberType.GetElementType(), v.Count);
+                        for (int i = 0; i < v.Count; i++)
+                        {
+                            array.SetValue(v[i], i);
+                        }
+                        memberInfo.SetValue(source, array);
                     }
                     else if (isCollectionChangesCollection && source is ICollectionChangesProvider collectionChangesProvider)
                     {
