@@ -22,10 +22,22 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Validation
                 actionContext.ModelState.MarkFieldValid(prefix);
                 return;
             }
-            // The results of Validate are discarded and do not reach ModelState.
+            // The results of Validate are added to ModelState as errors.
             if (model is IValidatableObject)
             {
-                ((IValidatableObject)model).Validate(new ValidationContext(model, null, null));
+                foreach (var result in ((IValidatableObject)model).Validate(new ValidationContext(model, null, null)))
+                {
+                    bool added = false;
+                    foreach (var member in result.MemberNames)
+                    {
+                        actionContext.ModelState.AddModelError(string.IsNullOrEmpty(prefix) ? member : prefix + "." + member, result.ErrorMessage ?? string.Empty);
+                        added = true;
+                    }
+                    if (!added)
+                    {
+                        actionContext.ModelState.AddModelError(prefix ?? string.Empty, result.ErrorMessage ?? string.Empty);
+                    }
+                }
             }
         }
     }
