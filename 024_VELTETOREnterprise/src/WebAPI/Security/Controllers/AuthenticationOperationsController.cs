@@ -69,6 +69,7 @@ public class AuthenticationOperationsController : ControllerBase, IDisposable
         // The identifier embeds the user name and the UTC time, so each SSO logon gets its own
         // name.
         string apiToken = GenerateApiToken(unitOfWork, configuration, user.Id, $"SSO-{user.UserName}-{DateTimeUtils.ToSimplifiedIsoString(DateTime.UtcNow)}");
+        unitOfWork.CommitChanges();
         return Ok(new { apiToken });
     }
 
