@@ -64,6 +64,10 @@ public class WebApiBearerAuthenticationService(
                     using IElrivioUnitOfWork uow = uowFactory.CreateUnitOfWork();
 
                     var persistentToken = uow.GetObjectByKey<VELTETOR.Enterprise.BusinessModelling.ApiToken>(token.Id);
+                    // A token deleted since the cache was loaded authenticates no one.
+                    if(persistentToken is null) {
+                        return Task.FromResult<IWebApiUser>(null);
+                    }
                     // Only the persisted row is updated; the cached token keeps its old date, so
                     // later requests this day still compare against the cached value.
                     persistentToken.DateOfLastUse = DateTime.UtcNow.Date;
