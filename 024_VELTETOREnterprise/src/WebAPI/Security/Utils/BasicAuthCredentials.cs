@@ -48,9 +48,8 @@ namespace VELTETOR.Enterprise.WebAPI.Security.Utils
         string CreateBase64CredentialString(string username, string password)
         {
             string credential = username + ":" + password;
-            // Encodes as ASCII while decoding uses Encoding.Default, so non-ASCII characters do
-            // not round-trip.
-            byte[] inArray = Encoding.ASCII.GetBytes(credential);
+            // Encodes with Encoding.Default, the same encoding used when decoding.
+            byte[] inArray = Encoding.Default.GetBytes(credential);
             string base64 = Convert.ToBase64String(inArray);
             return base64;
         }
