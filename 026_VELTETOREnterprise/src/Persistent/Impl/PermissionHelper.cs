@@ -158,10 +158,10 @@ namespace VELTETOR.Enterprise.Persistent.Impl
 					// are re-evaluated later against the object shown at that time.
 					InitializeViewEvents(view, action, type, operations, member);
 				}
-				// The key is built from the type, operations, object presence and member. Repeated
+				// The key is built from the type, operations and member. Repeated
 				// calls with the same inputs replace the same Enabled entry rather than adding
 				// another one.
-				action.Enabled.SetItemValue(ComposeMessage("PermissionHelper.SetEnabledBySecurity: ", type, operations, currentObject ?? default, member), isEnabled);
+				action.Enabled.SetItemValue(ComposeMessage("PermissionHelper.SetEnabledBySecurity: ", type, operations, default, member), isEnabled);
 			}
 		}
 		//-----------------------------------------------------------------------------------------------------------------------------
@@ -550,7 +550,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl
 			// captured at subscription, so record navigation updates Enabled.
 			bool isEnabled = HasPermissionInSecuritySystem(detailView.ObjectSpace, args.Type, args.Operations, detailView.CurrentObject, args.Member);
 			//answers the question "What is granted?"
-			args.Action.Enabled.SetItemValue(ComposeMessage("PermissionHelper detailView_CurrentObjectChanged: ", args.Type, args.Operations, detailView.CurrentObject, args.Member), isEnabled);
+			args.Action.Enabled.SetItemValue(ComposeMessage("PermissionHelper.SetEnabledBySecurity: ", args.Type, args.Operations, default, args.Member), isEnabled);
 		}
 		private static void ListView_Disposing(object sender, CancelEventArgs e)
 		{
@@ -572,7 +572,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl
 			ListView listView = (ListView)sender;
 			// The message is built without a current object because it covers the whole selection.
 			// This gives one stable key no matter which items are selected.
-			string message = ComposeMessage("PermissionHelper listView_SelectionChanged: ", args.Type, args.Operations, default, args.Member);
+			string message = ComposeMessage("PermissionHelper.SetEnabledBySecurity: ", args.Type, args.Operations, default, args.Member);
 
 			foreach (object? item in listView.GetSelectedObjects())
 			{
