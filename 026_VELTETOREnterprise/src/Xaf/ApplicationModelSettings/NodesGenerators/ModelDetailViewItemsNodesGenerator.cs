@@ -2,6 +2,7 @@ using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Model.Core;
 using DevExpress.ExpressApp.Model.NodeGenerators;
 using DevExpress.Persistent.Base;
+using System.Linq;
 using VELTETOR.Enterprise.BusinessModelling;
 
 namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators;
@@ -11,7 +12,7 @@ public class ModelDetailViewItemsNodesGenerator : ModelNodesGeneratorUpdater<Dev
     public override void UpdateNode(ModelNode node)
     {
 
-        foreach (var viewItem in (IModelViewItems)node)
+        foreach (var viewItem in ((IModelViewItems)node).ToList())
         {
 
             if (viewItem is IModelPropertyEditor propertyEditor)
