@@ -5,6 +5,7 @@ using DevExpress.ExpressApp.Model.NodeGenerators;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.Persistent.Base;
 using VELTETOR.Enterprise.BusinessModelling;
+using System.Linq;
 
 namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
 {
@@ -13,7 +14,7 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
         public override void UpdateNode(ModelNode node)
         {
 
-            foreach (var viewItem in (IModelColumns)node)
+            foreach (var viewItem in ((IModelColumns)node).ToList())
             {
 
                 var isVisible = viewItem.ModelMember.MemberInfo.FindAttribute<VisibleInListViewAttribute>();
