@@ -79,7 +79,7 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
             var commentListView = mv["Comment_ListView"];
             var visibilityLinkLookupListView = mv["VisibilityLink_LookupListView"];
 
-            foreach (var view in mv)
+            foreach (var view in mv.ToList())
             {
                 if (view is IModelDetailView detailView)
                 {
