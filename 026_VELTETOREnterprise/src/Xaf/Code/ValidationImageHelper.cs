@@ -12,24 +12,19 @@ public static class ValidationImageHelper
 
 	public static ImageInfo FindImage(ValidationResultType validationResultType)
 	{
-		// Created lazily and outside the lock; the lock below only covers filling the cache.
-		if (CachedValidationImages == null) CachedValidationImages = new Dictionary<ValidationResultType, ImageInfo>();
-
-		if (!CachedValidationImages.TryGetValue(validationResultType, out ImageInfo image))
+		// Created lazily; every read and write of the cache happens under the lock.
+		lock (_lock)
 		{
-			lock (_lock)
+			if (CachedValidationImages == null) CachedValidationImages = new Dictionary<ValidationResultType, ImageInfo>();
+
+			if (!CachedValidationImages.TryGetValue(validationResultType, out ImageInfo image))
 			{
-				// Checked again inside the lock so two threads missing the same key load the image
-				// once.
-				if (!CachedValidationImages.TryGetValue(validationResultType, out image))
-				{
-					string imageName = GetValidationImageName(validationResultType);
-					image = ImageLoader.Instance.GetImageInfo(imageName);
-					CachedValidationImages[validationResultType] = image;
-				}
+				string imageName = GetValidationImageName(validationResultType);
+				image = ImageLoader.Instance.GetImageInfo(imageName);
+				CachedValidationImages[validationResultType] = image;
 			}
+			return image;
 		}
-		return image;
 	}
 
 	private static string GetValidationImageName(ValidationResultType resultType)
