@@ -386,6 +386,8 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
         /// </summary>
         public void ReloadCache()
         {
+            ClearCache();
+
             using IElrivioSession session = Application.ToElrivioXafApplication().CreateSession();
 
             // Only the three needed columns are projected, and inplace reports and reports without
@@ -406,8 +408,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
                 // rather than failing the whole load.
                 if (screw.ReportObjectType?.IsValid == true)
                 {
-                    // Reports are grouped by system type; calling this twice without ClearCache
-                    // adds every report a second time.
+                    // Reports are grouped by system type; the cache is emptied before each load.
                     if (!CachedReports.TryGetValue(screw.ReportObjectType.SystemType, out var list))
                     {
                         list = new List<CachedBaseReport>(10);
