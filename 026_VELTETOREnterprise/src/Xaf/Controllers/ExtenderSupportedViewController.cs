@@ -244,7 +244,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
                     bool hasExtender = memberValue != null;
                     if (memberValue is ElrivioBaseObject elrivioMemberValue)
                         hasExtender = !elrivioMemberValue.IsDeleted;
-                    CreateExtendersActionItem(PromoteExtendersAction, pair.Value.PromoteCaption, memberInfo, !hasExtender);
+                    CreateExtendersActionItem(PromoteExtendersAction, pair.Value.PromoteCaption, memberInfo, hasExtender);
                     CreateExtendersActionItem(DemoteExtendersAction, pair.Value.DemoteCaption, memberInfo, hasExtender);
                 }
                 else
