@@ -163,7 +163,7 @@ public class GeneralViewController : ElrivioViewController
             DeleteObjectsViewController.DeleteAction.ConfirmationMessage = null;
             // Non-persistent views lose the built-in message but get no handler, so their deletes
             // run without any confirmation.
-            if (View.ObjectTypeInfo.IsPersistent) {
+            if (View.ObjectTypeInfo?.IsPersistent == true) {
                 DeleteObjectsViewController.DeleteAction.Executing += DeleteAction_Executing;
             }
         }
