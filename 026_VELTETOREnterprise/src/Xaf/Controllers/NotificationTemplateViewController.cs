@@ -159,15 +159,13 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
 				return;
 			}
 
-			// The send rules and change tracking apply only in detail views. List views keep the
-			// action as it is configured.
-			if (IsDetailView(out DetailView nView))
+			// The send rules apply in every view. Change tracking applies only in detail views.
 			{
 				if (typeof(TriggeredNotificationTemplate).IsAssignableFrom(View.ObjectTypeInfo.Type))
 				{
+					// The action needs a saved object space. The user's person is checked through
+					// the e-mail address below, which is read from the database.
 					SendTestNotificationAction.RegisterSavedObjectSpaceCriteria();
-					// The action needs a saved object space and a current user linked to a person.
-					SendTestNotificationAction.RegisterUserMustHavePersonCriteria(((IElrivioSessionProvider)ObjectSpace).ElrivioSession);
 
 					var ue = ((IElrivioSessionProvider)ObjectSpace).ElrivioSession.GetCurrentUserFromDatabase();
 					// A missing user, or a user with an empty or whitespace e-mail address,
@@ -210,6 +208,11 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
 					throw new NotSupportedException($"Notification type '{View.ObjectTypeInfo.Type}' is not supported!");
 				}
 
+				if (!IsDetailView(out DetailView nView))
+				{
+					return;
+				}
+
 				// Only the current template's Changed event is subscribed.
 				// View_CurrentObjectChanged moves the subscription, so only one object is watched
 				// at a time.
@@ -247,6 +250,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
 				View.ObjectSpace.Committed -= ObjectSpace_DetailViewCommitted;
 				View.CurrentObjectChanged -= View_CurrentObjectChanged;
 			}
+			SendTestNotificationAction.Active.RemoveItem("Active only for TriggeredNotificationTemplate");
 
 			base.OnDeactivated();
 		}
