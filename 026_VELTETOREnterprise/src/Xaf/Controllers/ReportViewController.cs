@@ -66,6 +66,12 @@ public class ReportViewController : ElrivioViewController
             ObjectSpace.ObjectChanged -= ObjectSpace_ObjectChanged;
         }
 
+        var processController = Frame?.GetController<ListViewProcessCurrentObjectController>();
+        if (processController != null)
+        {
+            processController.Active.RemoveItem("Controller is disabled in BaseReport outside lookup");
+        }
+
         base.OnDeactivated();
     }
 
