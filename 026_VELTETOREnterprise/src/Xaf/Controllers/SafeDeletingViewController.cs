@@ -171,7 +171,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
                     PropertyCollectionSource propertyCollectionSource = listView.CollectionSource as PropertyCollectionSource;
                     if (propertyCollectionSource != null && !propertyCollectionSource.MemberInfo.IsAggregated)
                     {
-                        SafeDeleteAction.Active.SetItemValue(GeneralNestedListViewLogic.AGGREAGTED_TYPE_IN_NESTED_VIEW_OR_SYSADMIN_LOGGED, !ObjectSpace.IsNewObject(base.View.CurrentObject));
+                        SafeDeleteAction.Active.SetItemValue(GeneralNestedListViewLogic.AGGREAGTED_TYPE_IN_NESTED_VIEW_OR_SYSADMIN_LOGGED, !ObjectSpace.IsNewObject(propertyCollectionSource.MasterObject));
                     }
                 }
 
