@@ -347,7 +347,7 @@ public partial class SysAdminWindowController : ElrivioWindowController
                             // check requires a name.
                             if (!customHasEnumImageArgs.HasImage && !string.IsNullOrWhiteSpace(customHasEnumImageArgs.ImageName))
                             {
-                                ElementWithMissingImage element = ElementWithMissingImage.Create(objectSpace.ElrivioSession, modelMemberInfo.UnderlyingMemberType, field.Name, imageNameAttribute.ImageName);
+                                ElementWithMissingImage element = ElementWithMissingImage.Create(objectSpace.ElrivioSession, modelMemberInfo.UnderlyingMemberType, field.Name, customHasEnumImageArgs.ImageName);
 
                                 collectionSource.Add(element);
                             }
