@@ -124,6 +124,9 @@ public class VisibilityLinkViewController : ElrivioViewController
 				propertyCollectionSource.MasterObjectChanged -= CollectionSource_MasterObjectChanged;
 			}
 		}
+		Frame.GetController<ListViewProcessCurrentObjectController>()?.Active.RemoveItem("Disabled for VisibilityLink");
+		Frame.GetController<NewObjectViewController>()?.Active.RemoveItem("Disabled for VisibilityLink");
+		Frame.GetController<DeleteObjectsViewController>()?.Active.RemoveItem("Disabled for VisibilityLink");
 		base.OnDeactivated();
 	}
 
