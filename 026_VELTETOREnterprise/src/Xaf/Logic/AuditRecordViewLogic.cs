@@ -28,5 +28,13 @@ namespace VELTETOR.Enterprise.Xaf.Logic
                 Frame.GetController<ListViewProcessCurrentObjectController>()?.ProcessCurrentObjectAction.Active.SetItemValue("Cannot show object in nested list view", false);
             }
         }
+
+        protected override void OnDeactivated()
+        {
+            Frame.GetController<LinkUnlinkController>()?.Active.RemoveItem("Audit record cannot be linked/unlinked");
+            Frame.GetController<DeleteObjectsViewController>()?.Active.RemoveItem("Cannot delete Audit record");
+            Frame.GetController<ListViewProcessCurrentObjectController>()?.ProcessCurrentObjectAction.Active.RemoveItem("Cannot show object in nested list view");
+            base.OnDeactivated();
+        }
     }
 }
