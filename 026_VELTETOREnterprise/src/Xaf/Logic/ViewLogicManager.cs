@@ -105,10 +105,9 @@ namespace VELTETOR.Enterprise.Xaf.Logic
             }
 
             LogicKey key = new LogicKey(viewHolder);
-            // The first lookup runs outside the lock. Entries are only ever added under the lock
-            // and never removed or replaced, so a hit outside the lock always returns a complete
-            // array.
-            if (!_controllersDictionary.TryGetValue(key, out ViewLogicCache[]? controllers))
+            // The first lookup takes the lock only briefly. Entries are only ever added under the
+            // lock and never removed or replaced, so a hit always returns a complete array.
+            if (!TryGetCached(key, out ViewLogicCache[]? controllers))
             {
                 lock (_lock)
                 {
@@ -139,6 +138,14 @@ namespace VELTETOR.Enterprise.Xaf.Logic
             }
 
             return theControllers;
+        }
+
+        private static bool TryGetCached(LogicKey key, out ViewLogicCache[]? controllers)
+        {
+            lock (_lock)
+            {
+                return _controllersDictionary.TryGetValue(key, out controllers);
+            }
         }
 
         /// <summary>
