@@ -69,8 +69,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Actions
             if (item != null)
                 args.Title.Text = item.Caption;
 
-            // SuperToolTip is null unless a default was set, so a default must be set before this
-            // call.
+            // SuperToolTip is null unless a default was set, so it is created here when missing.
+            if (SuperToolTip == null)
+                SuperToolTip = new SuperToolTip();
             SuperToolTip.Setup(args);
         }
     }
