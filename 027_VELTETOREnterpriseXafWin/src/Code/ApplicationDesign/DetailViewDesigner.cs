@@ -257,9 +257,8 @@ public class DetailViewDesigner : XafViewDesigner
             foreach (IModelLayoutViewItem viewItem in tabGroup.GetNodes<IModelLayoutViewItem>())
             {
                 var modelItem = this.ModelDetailView.Items.FirstOrDefault(x => x.Id == viewItem.Id);
-                if (modelItem is not null)
+                if (modelItem is IModelMemberViewItem propertyEditor)
                 {
-                    var propertyEditor = modelItem as IModelMemberViewItem;
                     // A nested list view's own icon wins over the icons from the member types.
                     if (propertyEditor.View is IModelListView itemView && !string.IsNullOrWhiteSpace(itemView.ImageName))
                     {
@@ -1475,6 +1474,11 @@ public class DetailViewDesigner : XafViewDesigner
 
                 foreach (var item in propertyEditorsToRemove)
                 {
+                    foreach (var layoutItem in item.Value.GetNodes<IModelLayoutViewItem>().Where(x => x.ViewItem == item.Key).ToArray())
+                    {
+                        layoutItem.Remove();
+                    }
+
                     item.Key.Remove();
 
                     // Groups emptied by the move are removed, along with a tabbed parent that
@@ -1658,6 +1662,8 @@ public class DetailViewDesigner : XafViewDesigner
             // if element exists -> delete element (if recompute)
             g.ModelItem?.Remove();
             g.ModelText?.Remove();
+            g.ModelItem = null;
+            g.ModelText = null;
 
             // create group and texte element if element not exists
             if (g.ModelGroup is null)
