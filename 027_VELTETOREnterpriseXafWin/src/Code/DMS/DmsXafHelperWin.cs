@@ -122,11 +122,18 @@ public static class DmsXafHelperWin
                     {
                         // The cached file is written read-only, so the attribute is cleared first
                         // or Delete would fail; a file still locked, for example open in another
-                        // program, is left behind silently.
+                        // program, stops the open with an error when the new copy would take its
+                        // path, and the entry is kept for a retry; at another path it is left behind.
                         File.SetAttributes(md.LocalFilePath, FileAttributes.Normal);
                         File.Delete(md.LocalFilePath);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        if (string.Equals(md.LocalFilePath, filePath, StringComparison.OrdinalIgnoreCase))
+                        {
+                            throw new InvalidOperationException($"The cached copy of '{md.FileName}' could not be replaced. Close it in other programs and try again.", ex);
+                        }
+                    }
                 }
 
                 baseWinApplication.DocumentMetadataCache.Delete(md);
