@@ -350,6 +350,10 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.Pivot
                     }
                 }
             }
+            else if (fieldName.Contains('.'))
+            {
+                classModel = GetModelClass(member.LastMember.Owner.Type, listViewModel.Application.BOModel, cache);
+            }
 
             if (member != null && classModel != null)
             { 
@@ -449,10 +453,10 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.Pivot
             }
 
             var splitByUpperCaseLetters = field.FieldName.SplitByUpperCaseLetters().Replace(". ", ".");
-            // A translation is looked up only when no caption was found and the current caption is
+            // A translation is looked up only when no caption was found or the caption is
             // just the field name split at capitals, e.g. "OrderDate" shown as "Order Date"; a
             // caption the user set by hand is kept.
-            if (string.IsNullOrWhiteSpace(caption) && (splitByUpperCaseLetters == field.Caption))
+            if (string.IsNullOrWhiteSpace(caption) || (splitByUpperCaseLetters == caption))
             {
                caption = GridViewLogic.FindTranslationForFullPath(listView.ObjectTypeInfo.Type, field.FieldName, VELTETOR.Enterprise.Xpo.XpoCache.Localization.LocalLanguageCode, true);
             }
