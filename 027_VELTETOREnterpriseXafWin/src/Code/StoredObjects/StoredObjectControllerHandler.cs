@@ -373,14 +373,14 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.StoredObjects
             string listViewId = nameof(StoredFavoriteObject) + "_ListView";
             CollectionSource collectionSource = new CollectionSource(popupObjectSpace, typeof(StoredFavoriteObject));
 
-            // Collects the ids of views visible through the visibility criteria alone. These ids
+            // Collects the ids of views the current user has marked as favorite. These ids
             // decide which rows start out marked as favorite.
             System.Collections.Generic.HashSet<int> reviewIds = new System.Collections.Generic.HashSet<int>();
 
             using (ElrivioXPView elrivioQueryRecordView = new(popupObjectSpace, typeof(StoredView)))
             {
                 elrivioQueryRecordView.AddProperty("Id");
-                elrivioQueryRecordView.Criteria = ElrivioVisibilityHelper.ComposeCriteriaForCurrentUser((ICurrentUserProvider)popupObjectSpace.ElrivioSession);
+                elrivioQueryRecordView.Criteria = FavoriteObjectManager.CreateFavoriteCriteria(typeof(StoredView));
 
                 foreach (ViewRecord viewRecord in elrivioQueryRecordView)
                 {
