@@ -396,9 +396,9 @@ public class StoredViewControllerHandler : StoredObjectControllerHandler
 
             if (e.AcceptActionArgs.SelectedObjects.Count > 0)
             {
-                // The selected objects come from the popup object space and are mapped into the
-                // list view's object space here, before ToStoredView fills the view.
-                var storedListView = ListView.ObjectSpace.EnsureBusinessObjects(e.AcceptActionArgs.SelectedObjects).First() as StoredView;
+                // The selected objects come from the popup object space and are kept in that
+                // object space here, before ToStoredView fills the view.
+                var storedListView = popupObjectSpace.EnsureBusinessObjects(e.AcceptActionArgs.SelectedObjects).First() as StoredView;
 
                 try
                 {
