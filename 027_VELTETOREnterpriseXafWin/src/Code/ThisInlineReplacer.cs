@@ -6,7 +6,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
 {
     public static class ThisInlineReplacer
     {
-        private static readonly Regex ThisPattern = new Regex(@"@This\.(?<name>[A-Za-z_][A-Za-z0-9_\.]*)", RegexOptions.Compiled);
+        private static readonly Regex ThisPattern = new Regex(@"@This\.(?<name>[A-Za-z_][A-Za-z0-9_]*(?:\.[A-Za-z_][A-Za-z0-9_]*)*)", RegexOptions.Compiled);
 
         public static string ReplaceAll(string input, Func<string, string> replacementFactory)
         {
