@@ -27,6 +27,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.Validation
          this.Targets = targets;
          this.Cancel = false;
          this.DefaultContext = defaultContext;
+         this.ValidationContext = defaultContext;
       }
    }
 }
