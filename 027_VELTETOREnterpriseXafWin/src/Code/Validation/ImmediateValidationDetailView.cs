@@ -150,7 +150,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.Validation
                 if (e.Trigger == ValidationRequestTrigger.BeforeTransactionCommit) {
                     if (e.Result != null) {
                         DetailView.HighlightValidationResult(e.Result);
-                        if (!e.VisibleRulesHandled && e.Result.ValidationOutcome == ValidationOutcome.Error && e.Trigger == ValidationRequestTrigger.Manual) {
+                        if (!e.VisibleRulesHandled && e.Result.ValidationOutcome == ValidationOutcome.Error) {
                             var editorErrorFound = false;
                             var editorErrors = new List<ImmediatePropertyEditor>();
                             for (var i = 0; i < e.Result.Results.Count; i++) {
