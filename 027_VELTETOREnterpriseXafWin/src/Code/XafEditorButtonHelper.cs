@@ -18,6 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace VELTETOR.Enterprise.Xaf.Win.Code
@@ -38,6 +39,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
         public const string CREATE_BUTTON_ID = "CREATE_BUTTON";
 
         public static string OPEN_BUTTON_CAPTION => LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Modules_General_Win_Controllers_OpenRelatedObjectViewController_OpenRelatedRecordCaption;
+
+        private static readonly ConditionalWeakTable<EditorButton, EventHandler> clearButtonHandlers = new ConditionalWeakTable<EditorButton, EventHandler>();
 
         public static EditorButton CreateOpenObjectButton()
         {
@@ -89,16 +92,19 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
             // otherwise the handler keeps the editor, button and member info alive.
             if (register)
             {
-                buttonOwner.Properties.PropertiesChanged += OnProperitesChanged;
+                EventHandler newHandler = OnProperitesChanged;
+                clearButtonHandlers.Remove(clearButton);
+                clearButtonHandlers.Add(clearButton, newHandler);
+                buttonOwner.Properties.PropertiesChanged += newHandler;
             }
-            else
+            else if (clearButtonHandlers.TryGetValue(clearButton, out var registeredHandler))
             {
-                buttonOwner.Properties.PropertiesChanged -= OnProperitesChanged;
+                buttonOwner.Properties.PropertiesChanged -= registeredHandler;
+                clearButtonHandlers.Remove(clearButton);
             }
 
-            // The handler is a local function, so each call creates a new delegate; unsubscribing
-            // only removes a handler equal to this new one, which holds for non-capturing methods
-            // but should be kept in mind if captures change.
+            // The handler is a local function, so each call creates a new delegate; the
+            // registered one is kept per clear button so that unsubscribing removes it.
             void OnProperitesChanged(object sender, EventArgs e)
             {
                 // PropertiesChanged can still fire while the editor is being disposed; the state
@@ -369,7 +375,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
 
                 if (selectedTypeInfo != null)
                 {
-                    using var nestedObjectSpace = objectSpace.CreateNestedObjectSpace();
+                    var nestedObjectSpace = objectSpace.CreateNestedObjectSpace();
 
                     // The new object is created and attached to the parent inside the nested
                     // space, so it only reaches the outer space if the shown detail view commits;
@@ -378,8 +384,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code
                     var newXpoObject = nestedObjectSpace.CreateObject(selectedTypeInfo.Type);
                     memberInfo.SetValue(parentXpoObject, newXpoObject);
 
-                    // The nested object space is disposed when this method returns, right after
-                    // ShowView is called.
+                    // The nested object space is owned by the root detail view and is disposed
+                    // when that view closes.
                     var createdView = application.CreateDetailView(nestedObjectSpace, newXpoObject, true);
                     ShowViewParameters showViewParameters = new ShowViewParameters
                     {
