@@ -505,7 +505,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 
                 foreach (var changeListEditorItem in ChangeListEditorManager.Items)
                 {
-                    var item = new ChoiceActionItem(changeListEditorItem.EditorType.FullName, changeListEditorItem.Caption, changeListEditorItem)
+                    var item = new ChoiceActionItem(changeListEditorItem.EditorType?.FullName, changeListEditorItem.Caption, changeListEditorItem)
                     {
                         Data = changeListEditorItem,
                         ImageName = changeListEditorItem.ImageName,
@@ -579,9 +579,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 
                     this.Frame.RecreateFrameView(listView.Id);
 
-                    if (isPivotEditor && skipRestoreFilterArea)
+                    if (isPivotEditor && skipRestoreFilterArea && this.Frame.View is ListView recreatedListView)
                     {
-                        PivotHelper.MoveToFilterArea(listView.Editor.cast<PivotGridListEditor>().PivotGridControl, listView.Model);
+                        PivotHelper.MoveToFilterArea(recreatedListView.Editor.cast<PivotGridListEditor>().PivotGridControl, recreatedListView.Model);
                     }
                 }
 
