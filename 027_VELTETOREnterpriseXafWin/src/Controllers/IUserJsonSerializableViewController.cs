@@ -193,10 +193,12 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
                 return "{ }";
             }
 
+            json = json.Trim();
+
             if (json[0] != '{')
             {
-                // Only the first and last characters are checked, so leading or trailing
-                // whitespace still gets a brace added.
+                // Only the first and last characters are checked, after leading and trailing
+                // whitespace has been trimmed.
                 json = '{' + json;
             }
 
