@@ -74,9 +74,12 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
             // A record without a URL, or with only whitespace, is skipped without any message.
             if (GetCurrentObject() is IObjectUrl objectWithUrl && !string.IsNullOrWhiteSpace(objectWithUrl.Url))
             {
-                // The match must begin at the first character. Otherwise a valid URL buried inside
-                // other text would pass and the whole string would be handed to the shell.
-                if (CreateRegex().Match(objectWithUrl.Url) is { Success: true, Index: 0 })
+                // The match must begin at the first character and cover the whole string, or the
+                // whole string must be a well-formed URL (a port, query or fragment the pattern
+                // does not cover). Otherwise a valid URL followed by other text would pass and the
+                // whole string would be handed to the shell.
+                if (CreateRegex().Match(objectWithUrl.Url) is { Success: true, Index: 0 } urlMatch
+                    && (urlMatch.Length == objectWithUrl.Url.Length || Uri.IsWellFormedUriString(objectWithUrl.Url, UriKind.Absolute)))
                 {
                     // The URL is opened through the operating system shell, which picks the
                     // program registered for its protocol.
