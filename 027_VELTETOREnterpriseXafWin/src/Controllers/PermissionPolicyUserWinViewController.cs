@@ -212,6 +212,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
                         // hidden until the master changed handler turns them on.
                         LinkFavoriteUserAction.Active["Master object is not empty"] = propertyCollectionSource.MasterObject != null;
                         UnlinkFavoriteUserAction.Active["Master object is not empty"] = propertyCollectionSource.MasterObject != null;
+                        PropertyCollectionSource_MasterObjectChanged(propertyCollectionSource, EventArgs.Empty);
                     }
                     else
                     {
