@@ -466,7 +466,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
                 // of the current scale that contains today.
                 return this.GetIntervalToSelectInCurrentView(VELTETOR.Utils.DateTimeUtils.FloorToDay(DateTimeProvider.Now), VELTETOR.Utils.DateTimeUtils.FloorToDay(DateTimeProvider.Now));
             }
-            return this.GetIntervalToSelectInCurrentView(this.RangeControlModel.SelectedStartRangeDate.Value, this.RangeControlModel.SelectedEndRangeDate.Value);
+            return this.GetIntervalToSelectInCurrentView(this.RangeControlModel.SelectedStartRangeDate.Value, this.RangeControlModel.SelectedEndRangeDate.Value.AddTicks(-1));
         }
 
         private void UpdateSelectionDateAction(DevExpress.ExpressApp.DC.IMemberInfo propertyMember)
@@ -650,7 +650,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
                     // anything is reset; for example, a Daily range of 3 to 5 March becomes 1
                     // March to 1 April under Monthly.
                     DevExpress.XtraScheduler.TimeInterval rangeBeforeUpdate = new((DateTime)this.RangeControl!.SelectedRange.Minimum, (DateTime)this.RangeControl.SelectedRange.Maximum);
-                    DevExpress.XtraScheduler.TimeInterval scaledRange = this.GetIntervalToSelectInCurrentView(rangeBeforeUpdate.Start, rangeBeforeUpdate.End);
+                    DevExpress.XtraScheduler.TimeInterval scaledRange = this.GetIntervalToSelectInCurrentView(rangeBeforeUpdate.Start, rangeBeforeUpdate.End > rangeBeforeUpdate.Start ? rangeBeforeUpdate.End.AddTicks(-1) : rangeBeforeUpdate.End);
                     try
                     {
                         // The extra increment covers the first UpdateRange, so the temporary
