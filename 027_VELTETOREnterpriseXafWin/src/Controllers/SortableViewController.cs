@@ -46,6 +46,12 @@ public class SortableViewController : ElrivioWinViewController
         SetDefautDescendingOrderAction.Active.SetItemValue(DISABLED_SETDEFAULTxxxORDERACTION_DESCRIPTION, isSortModelMemberExists);
     }
 
+    protected override void OnViewChanging(View view)
+    {
+        base.OnViewChanging(view);
+        Active.RemoveItem(Name);
+    }
+
     protected override void OnViewControlsCreated()
     {
         base.OnViewControlsCreated();
