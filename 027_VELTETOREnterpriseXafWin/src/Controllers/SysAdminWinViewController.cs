@@ -397,11 +397,16 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 		public static void EnableDesignByObjectType(ViewController viewController, params ActionBase[] actions)
 		{
 			// Only types whose full name contains the Enterprise namespace are affected; for other
-			// types the actions' Enabled state is left untouched.
+			// types only a previous disable entry is cleared.
+			var disabledMessage = "ESENT views can by designed only in the ESENT (Samples) project!";
+
+			foreach (var action in actions)
+			{
+				action.Enabled.RemoveItem(disabledMessage);
+			}
+
 			if (viewController.View?.ObjectTypeInfo?.FullName?.Contains(@"VELTETOR.Enterprise", StringComparison.OrdinalIgnoreCase) ?? false)
 			{
-				var disabledMessage = "ESENT views can by designed only in the ESENT (Samples) project!";
-
 				foreach (var action in actions)
 				{
 					// The old entry is removed first so a view change clears a previous disable
