@@ -125,7 +125,7 @@ public class WorkflowConditionStatusViewController : ElrivioWinViewController
 
     private void CriteriaPropertyEditor_ControlCreated(object sender, EventArgs e)
     {
-        if (sender is DevExpress.ExpressApp.Editors.PropertyEditor propertyEditor && propertyEditor.Control != null)
+        if (sender is DevExpress.ExpressApp.Editors.ListEditorViewItem propertyEditor && propertyEditor.Control != null)
         {
             // One-shot: the handler detaches itself so each control gets its filter once.
             propertyEditor.ControlCreated -= CriteriaPropertyEditor_ControlCreated;
