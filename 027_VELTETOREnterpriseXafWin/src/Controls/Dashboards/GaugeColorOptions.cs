@@ -103,8 +103,8 @@ public class GaugeColorOptions
             .ToList();
 
         // Sorted with the comparer reversed, so the first match wins: range filters are tried
-        // before one-sided ones, and among greater-than or less-than filters the larger Value,
-        // then the higher Priority, is tried first.
+        // before one-sided ones; among greater-than filters the larger Value, among less-than
+        // filters the smaller Value, then the higher Priority, is tried first.
         ranges.Sort(new ColorComparer(true));
 
         foreach (var range in ranges)
@@ -194,7 +194,7 @@ public class GaugeColorOptions
                 {
                     return x.Priority.CompareTo(y.Priority);
                 }
-                return x.Value.CompareTo(y.Value);
+                return y.Value.CompareTo(x.Value);
             }
 
             return x.Priority.CompareTo(y.Priority);
