@@ -125,7 +125,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controls.Dashboards
                     scale.Ranges.Clear();
                     if (options.ColorizeRangeBar)
                     {
-                        if (options.ColorizationSchema == GaugeColorSchema.Ranges)
+                        if (options.ColorizationSchema == GaugeColorSchema.Intervals)
                         {
                             // Each range becomes an arc segment on every scale, spanning the scale
                             // from min to max.
