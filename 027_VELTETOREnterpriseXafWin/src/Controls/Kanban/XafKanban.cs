@@ -246,7 +246,7 @@ public class XafKanbanGridControl : DevExpress.XtraGrid.GridControl
             //fix wrongly aligned tiles when there is filtering after resetting itemsize
             if (dataSource.TileDefinition.Columns.Length > 0 && dataSource.TileDefinition.Rows.Length > 0)
             {
-                KanbanView.OptionsTiles.ItemSize = new Size(dataSource.TileDefinition.Width, dataSource.TileDefinition.Height);
+                KanbanView.OptionsTiles.ItemSize = ScaleDPI.ScaleSize(new Size(dataSource.TileDefinition.Width, dataSource.TileDefinition.Height));
             }
         }
 
