@@ -27,12 +27,23 @@ public class PersistentCheckedListEditor : DXPropertyEditor, IComplexViewItem
     }
 
     /// <summary>
-    /// Left empty on purpose. The control is filled from the provider in OnControlCreated, not
-    /// through the standard read path.
+    /// The control is first filled from the provider in OnControlCreated. Later reads reload it
+    /// from the current provider.
     /// </summary>
     protected override void ReadValueCore()
     {
-
+        if (Control == null || CheckedComboBoxEdit == null || IsOnControlCreated)
+            return;
+        IsOnControlCreated = true;
+        if (CheckedComboBoxEdit.GridEditingProvider != null)
+            CheckedComboBoxEdit.GridEditingProvider.ResetRequested -= CheckedObjectProviderPropertyValue_ResetRequested;
+        CheckedComboBoxEdit.GridEditingProvider = PropertyValue as CheckedObjectProvider;
+        if (CheckedComboBoxEdit.GridEditingProvider != null)
+        {
+            CheckedComboBoxEdit.UpdateItemsFromProvider();
+            CheckedComboBoxEdit.GridEditingProvider.ResetRequested += CheckedObjectProviderPropertyValue_ResetRequested;
+        }
+        IsOnControlCreated = false;
     }
 
     /// <summary>
