@@ -1250,7 +1250,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.DMS.Controls {
                             }
                         }
                         using (var stream = new System.IO.MemoryStream(thumbnail)) {
-                            return System.Drawing.Image.FromStream(stream);
+                            using (var image = System.Drawing.Image.FromStream(stream)) {
+                                return new System.Drawing.Bitmap(image);
+                            }
                         }
                     }
                 }
