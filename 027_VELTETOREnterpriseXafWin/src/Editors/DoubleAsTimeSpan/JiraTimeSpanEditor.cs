@@ -436,19 +436,25 @@ public class DoubleAsJiraTimeSpanPropertyEditor : DXPropertyEditor
     {
         // Text input is parsed to a double; when EditValue is neither text nor a double, a double
         // is formatted back to text.
-        if (DoubleTimeSpanEdit.EditValue is string)
+        var edit = sender as DoubleAsJiraTimeSpanEdit ?? DoubleTimeSpanEdit;
+        if (edit == null)
+        {
+            return;
+        }
+
+        if (edit.EditValue is string)
         {
             if (e.Value is string stringEditValue)
             {
                 stringEditValue = DoubleAsJiraTimeSpanEdit.NormalizeTimeSpanEditorValue(stringEditValue);
                 // Outside a grid row, an invalid minus is reported as an exception; while editing
                 // in a grid it is not.
-                var invalidInputExceptionForMinus = DoubleTimeSpanEdit.GridEditingObject == null;
+                var invalidInputExceptionForMinus = edit.GridEditingObject == null;
                 e.Value = ValueConverter.ConvertFromStringToDouble(stringEditValue, true, invalidInputExceptionForMinus);
                 e.Handled = true;
             }
         }
-        else if (!(DoubleTimeSpanEdit.EditValue is double))
+        else if (!(edit.EditValue is double))
         {
             if (e.Value is double value)
             {
@@ -468,9 +474,12 @@ public class DoubleAsJiraTimeSpanPropertyEditor : DXPropertyEditor
         void Editor_Disposed(object disposedSender, EventArgs e)
         {
             (disposedSender as DoubleAsJiraTimeSpanEdit).Disposed -= Editor_Disposed;
-            // Cleared on dispose so later events do not reach a dead control; handlers that use
-            // DoubleTimeSpanEdit assume it is set.
-            DoubleTimeSpanEdit = null;
+            // Cleared when the current editor is disposed so later events do not reach a dead
+            // control; the parse handler checks that it is set.
+            if (ReferenceEquals(DoubleTimeSpanEdit, disposedSender))
+            {
+                DoubleTimeSpanEdit = null;
+            }
         }
         DoubleTimeSpanEdit = editor;
         editor.TimeSpanSettings = TimeSpanSettings;
