@@ -32,7 +32,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
             EditMaskType = EditMaskType.RegEx;
             // Allows an optional sign, digits with a comma decimal, and unit letters, then any
             // further space-separated parts; an empty input also matches.
-            EditMask = $@"([ ]*{validationPolicy}\d*[,]?d*({postfixAll})*){{0,1}}([ ]\d*[,]?d*({postfixAll})*)*"; //1 Postfix Positiv, 2..n Postfix optional
+            EditMask = $@"([ ]*{validationPolicy}\d*[,]?\d*({postfixAll})*){{0,1}}([ ]\d*[,]?\d*({postfixAll})*)*"; //1 Postfix Positiv, 2..n Postfix optional
             ImmediatePostData = false;
 
             // The binding goes through the long value, so the stored property stays a byte count
@@ -96,7 +96,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
         {
             // Typed text is converted to a byte count; when the control holds neither text nor a
             // long, an incoming long is turned into IEC text such as "1 KiB" for 1024.
-            if (FileSizeEdit.EditValue is string)
+            if (FileSizeEdit?.EditValue is string)
             {
                 if (e.Value is string stringValue)
                 {
@@ -105,7 +105,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
                     e.Handled = true;
                 }
             }
-            else if (FileSizeEdit.EditValue is not long)
+            else if (FileSizeEdit != null && FileSizeEdit.EditValue is not long)
             {
                 if (e.Value is long longValue)
                 {
@@ -136,7 +136,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
             {
                 (disposedSender as FileSizeEdit)!.Disposed -= Editor_Disposed;
                 // Cleared on dispose, so later events never reach a disposed control.
-                FileSizeEdit = null;
+                if (ReferenceEquals(FileSizeEdit, disposedSender))
+                    FileSizeEdit = null;
             }
 
         }
