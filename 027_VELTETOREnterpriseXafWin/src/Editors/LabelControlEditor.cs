@@ -243,9 +243,11 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
                     }
                 }
                 // When no rule gives text, ToString of the value is used.
+                object? formatValue = text;
                 if (text == null)
                 {
                     text = PropertyValue.ToString();
+                    formatValue = PropertyValue;
                 }
                 if (!string.IsNullOrEmpty(Model.DisplayFormat))
                 {
@@ -257,7 +259,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
                         {
                             throw new FormatException(string.Format(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Modules_General_Win_Editors_LabelControlEditor_GetPropertyValueAsString_NoFormatCharacters, Model.DisplayFormat));
                         }
-                        text = string.Format(Model.DisplayFormat, text);
+                        text = string.Format(Model.DisplayFormat, formatValue);
                     }
                     catch (FormatException ex)
                     {
