@@ -218,7 +218,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
     {
       if (XafSpreadsheetControl is null)
         throw new InvalidOperationException($@"{nameof(XafSpreadsheetControl)} zatím není inicializován.");
-      XafSpreadsheetControl.Enabled = SpreadsheetRegionMap is not null && SpreadsheetDataTableSet is not null;
+      XafSpreadsheetControl.Enabled = spreadsheetRegionMap is not null && SpreadsheetDataTableSet is not null;
     }
 
     /// <summary>
