@@ -144,6 +144,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.TimeEditor
             else
             {
                 ElrivioTimeSpanEdit.TimeSpanValue = null;
+                ElrivioTimeSpanEdit.EditValue = null;
             }
         }
 
