@@ -275,6 +275,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Tree
                 selectedNodes.Clear();
                 if (mode == TreeMode.MultiSelect)
                 {
+                    selectedNodes.AddRange(treeEditor.CheckedNodes.Values);
                     dialogController.AcceptAction.Enabled[acceptKey] = treeEditor.CheckedNodes.Count > 0;
                     treeEditor.CheckedNodesChanged += (o, eventArgs) =>
                     {
