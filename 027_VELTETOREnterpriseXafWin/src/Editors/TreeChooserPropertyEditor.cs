@@ -496,7 +496,7 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 			_isLoading = true;
 			HashSet<Guid> checkedGuids = new(CheckedNodes.Count);
 			checkedGuids.AddRange(CheckedNodes.Values.Select(x => x.Guid));
-			if (DataSource.TreeMode == TreeMode.MultiNodeSelect)
+			if (DataSource?.TreeMode == TreeMode.MultiNodeSelect)
 			{
 				TreeList.OptionsSelection.MultiSelect = true;
 				TreeList.OptionsView.CheckBoxStyle = DefaultNodeCheckBoxStyle.Check;
@@ -647,6 +647,10 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 		_visibleNodes.Clear();
 		_rootNode = null;
 		ElrivioInvalidOperationException.ThrowIfNull(_objectSpace, nameof(_objectSpace));
+		if (DataSource == null)
+		{
+			return;
+		}
 
 		if (DataSource.Record != null)
 		{
@@ -678,6 +682,7 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 						node.SetParent(lastNode);
 					}
 					lastNode = node;
+					_dictionary[node.Guid] = node;
 					if (node.Guid == DataSource.Record.Guid)
 					{
 						_currentNode = node;
@@ -702,6 +707,7 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 			{
 				node.IsPathToCurrentNode = false;
 				node.SetParent(lastNode);
+				_dictionary[node.Guid] = node;
 				_visibleNodes.Add(node.Guid);
 			}
 		}
@@ -817,7 +823,7 @@ public class TreeChooserPropertyEditor : PropertyEditor, IComplexViewItem
 			// update temporary root node
 			foreach (var node in _dictionary.Values)
 			{
-				if (node.ParentGuid != node.Parent?.Guid)
+				if (node.ParentGuid != node.Parent?.Guid && !(node.ParentGuid == null && node.Parent?.IsVirtialRoot == true))
 				{
 					if (node.ParentGuid == null)
 					{
