@@ -69,8 +69,9 @@ public class XafActionPropertyEditor : PropertyEditor, IComplexViewItem, IInplac
     /// loaded, so the order matters for the missing-command marker.
     /// </summary>
     protected override void OnCurrentObjectChanged() {
-        base.OnCurrentObjectChanged();
         ReloadDataSource();
+        LookupEdit?.Properties.ChangeRows([.. DataSource]);
+        base.OnCurrentObjectChanged();
         ValidateValue();
         UpdateLookupEditBySecurity();
     }
