@@ -258,7 +258,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.ExceptionHandling
                         break;
                     }
             }
-            xtraTabControl_Main.TabPages.Where(x => x.Name == "xtraTabControl_Diagnostics").ForEach(x => { x.PageVisible = this.ErrorReporterBaseInfo.ShowAdditionalInfo; });
+            xtraTabControl_Main.TabPages.Where(x => x.Name == "xtraTabPage_DiagnosticsInfo").ForEach(x => { x.PageVisible = this.ErrorReporterBaseInfo.ShowAdditionalInfo; });
         }
 
         /// <summary>
