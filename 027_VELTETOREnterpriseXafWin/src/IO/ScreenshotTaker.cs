@@ -58,14 +58,14 @@ public static class ScreenshotTaker
 
     public static string TakeScreenShotAsFile()
     {
-        var bitmap = TakeScreenShot();
+        using var bitmap = TakeScreenShot();
 
         return GetImageAsFile(bitmap);
     }
 
     public static void TakeScreenShotAsFile(string detinationFilePath)
     {
-        var bitmap = TakeScreenShot();
+        using var bitmap = TakeScreenShot();
 
         GetImageAsFile(bitmap, detinationFilePath);
     }
