@@ -42,9 +42,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic;
             if(barContainer?.BarManager != null) {
                 if(this.Frame is NestedFrame nestedFrame) {
                     if(nestedFrame.ViewItem?.View is DetailView detailView) {
-                        // Looks up the model item whose id equals the detail view's own id, so the
+                        // Looks up the model item whose id equals the nested view item's id, so the
                         // item-level setting is read from that entry.
-                        var modelItem = detailView.Model.Items[detailView.Id];
+                        var modelItem = detailView.Model.Items[nestedFrame.ViewItem.Id];
                         if(modelItem != null) {
                             if(modelItem is IModelViewHideViewItemToolBar modelToolBar) {
                                 isHidden = modelToolBar.HideToolBar;
