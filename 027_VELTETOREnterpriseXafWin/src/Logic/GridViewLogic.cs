@@ -1174,9 +1174,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
                 e.Column.DisplayFormat != null &&
                 e.Column.ColumnEdit != null &&
                 e.Column.DisplayFormat.FormatString == "d" &&
-                e.Column.ColumnEdit is not RepositoryItemTimeEdit)
+                e.Column.ColumnEdit is not RepositoryItemDateEdit)
             {
-                e.Column.ColumnEdit = new RepositoryItemTimeEdit();
+                e.RepositoryItem = new RepositoryItemDateEdit();
             }
         }
 
