@@ -112,6 +112,12 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
 
         void OnDeactivatedGrid(IGridListWrapper wrapper)
         {
+            if (wrapper.GridControl != null)
+            {
+                wrapper.GridControl.Disposed -= GridControl_Disposed;
+                if (wrapper.GridControl.ToolTipController != null)
+                    wrapper.GridControl.ToolTipController.GetActiveObjectInfo -= ToolTipController_GetActiveObjectInfoGrid;
+            }
         }
 
         private void ToolTipController_GetActiveObjectInfoGrid(object sender, ToolTipControllerGetActiveObjectInfoEventArgs e)
@@ -170,6 +176,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
             if (_isElrivioToolTipProvider)
             {
                 // Clears any earlier info so that when no tooltip applies, none is shown.
+                ToolTipControlInfo gridInfo = e.Info;
                 e.Info = null;
                 GridControl gridControl = e.SelectedControl as GridControl;
                 if (gridControl != null)
@@ -190,6 +197,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
                                 {
                                     // When a cell shows an error icon, its error text takes
                                     // priority, so no provider tooltip is built.
+                                    if (!string.IsNullOrWhiteSpace(cellInfo?.ViewInfo?.ErrorIconText))
+                                        e.Info = gridInfo;
                                     if (string.IsNullOrWhiteSpace(cellInfo?.ViewInfo?.ErrorIconText))
                                     {
                                         IElrivioToolTipProvider obj = grid.GetRow(hitInfo.RowHandle) as IElrivioToolTipProvider;
