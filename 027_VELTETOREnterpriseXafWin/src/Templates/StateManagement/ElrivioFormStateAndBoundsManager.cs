@@ -82,9 +82,6 @@ namespace VELTETOR.Enterprise.Xaf.Win.Templates.StateManagement
 		{
 			var targetScreen = GetScreenFromCurrentCursorPosition();
 
-			//since we are always setting a size, we need to use manual form start position mode
-			form.StartPosition = FormStartPosition.Manual;
-
 			// A form with an AutoScaleBaseSize but no usable AutoScaleMode is switched to Font
 			// scaling.
 			if(form.AutoScaleBaseSize != Size.Empty)
@@ -106,6 +103,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Templates.StateManagement
 				// through to the default below.
 				return;
 			}
+
+			//since we are always setting a size and location, we need to use manual form start position mode
+			form.StartPosition = FormStartPosition.Manual;
 
 			//if we go from maximised to normal, the position can be 0,0 which is not good at all
 			width = width <= 0 ? 500 : width;
@@ -161,6 +161,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Templates.StateManagement
 			// The size is clamped to the working area before it is applied, so a size saved on a
 			// larger screen still fits.
 			SetFormSize(form, new Size(width, height));
+			form.Location = new Point(targetScreen.WorkingArea.Left + (targetScreen.WorkingArea.Width - form.Width) / 2, targetScreen.WorkingArea.Top + (targetScreen.WorkingArea.Height - form.Height) / 2);
 
 			// The main form is always maximised, so its stored size only matters once it is
 			// restored.
