@@ -1717,7 +1717,7 @@ public class TemplateFactory : DefaultLightStyleFrameTemplateFactory, IElrivioTe
             actionContainerStatusBar.ActionCategory = actionContainer.ActionCategory;
             actionContainerStatusBar.BarContainerItem = barLinkItem;
             actionContainerStatusBar.EndInit();
-           
+            xafRibbon.ActionContainers.Add(actionContainerStatusBar);
             ribbonForm.StatusBar.ItemLinks.Add(barLinkItem);
         }
 
