@@ -206,7 +206,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Update
             if (File.Exists(updater))
             {
                 string applicationToUpdate = AppDomain.CurrentDomain.FriendlyName + ".exe";
-                string path = this.serverPath.TrimEnd(Path.DirectorySeparatorChar);
+                string path = this.serverPath?.TrimEnd(Path.DirectorySeparatorChar);
                 _ = SafeEnvironment.ProcessId;
                 string processName = SafeEnvironment.ProcessName;
                 string updateLanguage = XpoCache.Localization.GlobalLanguage.ToCode();
