@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using DevExpress.Data.Filtering;
+using DevExpress.Data.Filtering.Exceptions;
 using DevExpress.ExpressApp.ConditionalAppearance;
 using DevExpress.ExpressApp.Core;
 using DevExpress.ExpressApp.DC;
@@ -237,7 +238,7 @@ public class AddCustomColumnDialog : BaseNonPersistentClass
     /// Je zadaný výraz.
     /// </summary>
     [Size(SizeAttribute.Unlimited)]
-    [RuleRequiredField("AddCustomColumnDialog_Caption", DefaultContexts.Save, TargetCriteria = "Source = 1")]
+    [RuleRequiredField("AddCustomColumnDialog_Expression", DefaultContexts.Save, TargetCriteria = "Source = 1")]
     [ElementTypeProperty("ExpressionTypeSource")]
     public string Expression
     {
@@ -325,11 +326,18 @@ public class AddCustomColumnDialog : BaseNonPersistentClass
             }
             else
             {
-                // Parse throws on malformed expression text, and this exception is not caught
-                // here.
-                var criteria = CriteriaOperator.Parse(Expression);
-                var type = Resolver.Resolve(criteria);
-                ExpressionResult = GetDataType(type);
+                // Parse throws on malformed expression text; such text leaves no derived result
+                // type.
+                try
+                {
+                    var criteria = CriteriaOperator.Parse(Expression);
+                    var type = Resolver.Resolve(criteria);
+                    ExpressionResult = GetDataType(type);
+                }
+                catch (CriteriaParserException)
+                {
+                    ExpressionResult = null;
+                }
             }
         }
     }
