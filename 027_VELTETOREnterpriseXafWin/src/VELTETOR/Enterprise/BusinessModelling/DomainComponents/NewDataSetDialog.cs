@@ -85,7 +85,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents {
                 if (string.IsNullOrWhiteSpace(CriteriaText))
                     return true;
                 criteria = CriteriaText;
-            } else if (EditorType == NewDataSetEditorType.Criteria) {
+            } else if (EditorType == NewDataSetEditorType.Visual) {
                 if (string.IsNullOrWhiteSpace(CriteriaVisual))
                     return true;
                 criteria = CriteriaVisual;

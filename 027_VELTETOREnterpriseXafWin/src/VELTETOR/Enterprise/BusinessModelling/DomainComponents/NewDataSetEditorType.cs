@@ -10,8 +10,6 @@ namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents
         [ImageName("Enum_NewDataSetEditorType_Visual")]
         Visual = 0,
         [ImageName("Enum_NewDataSetEditorType_Text")]
-        Text = 1,
-        /// <summary>The visual editor edits the criteria; the dialog's validation calls it by this name.</summary>
-        Criteria = Visual
+        Text = 1
     }
 }
