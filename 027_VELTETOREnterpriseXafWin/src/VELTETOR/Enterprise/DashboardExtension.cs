@@ -33,7 +33,7 @@ namespace VELTETOR.Enterprise
                     int start = calculatedField.Expression.Length > 1 && calculatedField.Expression.StartsWith('\'') ? 1 : 0;
                     // Length is the full string minus the leading quote, minus one more when a
                     // trailing quote is present.
-                    int length = start > 0 && calculatedField.Expression.Length > 1 && calculatedField.Expression.EndsWith('\'') ? calculatedField.Expression.Length - 1 - start : calculatedField.Expression.Length;
+                    int length = start > 0 && calculatedField.Expression.Length > 1 && calculatedField.Expression.EndsWith('\'') ? calculatedField.Expression.Length - 1 - start : calculatedField.Expression.Length - start;
 
                     return calculatedField.Expression.Substring(start, length);
                 }
@@ -79,7 +79,8 @@ namespace VELTETOR.Enterprise
                 if (Guid.TryParse(data.GetStringValueFromMeasure("Id"), out Guid id))
                 {
                     // Passing false makes an unresolvable name yield null instead of throwing.
-                    Type type = Type.GetType(data.GetStringValueFromMeasure("DataType"), false);
+                    string typeName = data.GetStringValueFromMeasure("DataType");
+                    Type type = typeName != null ? Type.GetType(typeName, false) : null;
                     if (type != null)
                     {
                         var os = application.CreateElrivioObjectSpace();
