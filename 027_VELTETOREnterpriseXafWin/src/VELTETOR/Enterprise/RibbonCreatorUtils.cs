@@ -292,10 +292,10 @@ namespace VELTETOR.Enterprise
                     LocalizationResource.VELTETOR_ELRIVIO_RibbonExtension_SetActiveByTypeSecurity_ViewNotFound, viewId));
             }
             //view muze existovat, ale nemusí existovat typInfo (ten existuje pouze pokud existuje v xpo souboru, mohou v aplikacich existovat namespacy, ktere nepotrebujeme v xpo souborech)
-            var view = (IModelObjectView)action.Application.Model.Views[viewId];
+            var view = action.Application.Model.Views[viewId] as IModelObjectView;
 
             //pokud je navázané modelclass existující, tak jej napojíme na daný akci
-            if (view.ModelClass != null && view.ModelClass.TypeInfo != null)
+            if (view?.ModelClass != null && view.ModelClass.TypeInfo != null)
             {
                 var type = view.ModelClass.TypeInfo.Type;
                 if (type == null)
