@@ -35,7 +35,7 @@ namespace VELTETOR.Enterprise
         public static void HideEmptyOrShowNonEmptyBar(this Bar bar)
         {
             // Bar muze byt null a delalo to exception. Mysleno zde, aby to fungovalo i obecně
-            if (bar != null && bar.VisibleLinks.Count > 0)
+            if (bar != null)
             {
                 try
                 {
