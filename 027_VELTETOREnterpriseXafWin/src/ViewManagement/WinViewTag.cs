@@ -31,7 +31,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.ViewManagement
                         this.treeDragAndDropHandler = treeDragAndDropHandlerProvider.CraeteDragAndDropHandler();
                     }
 
-                    this.treeDragAndDropHandlerSearched = true;
+                    this.treeDragAndDropHandlerSearched = this.listEditorSearched;
                 }
 
                 return this.treeDragAndDropHandler;
