@@ -71,7 +71,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.Attributes
 
          if (criteriaTemplate.Contains("{Key}"))
          {
-            criteriaTemplate = criteriaTemplate.Replace("{Key}", GetKeyString(val));
+            criteriaTemplate = criteriaTemplate.Replace("{Key}", EscapeIfFormatted(criteriaTemplate, GetKeyString(val)));
          }
 
          if (criteriaTemplate.Contains("{Guid}"))
@@ -83,7 +83,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.Attributes
                throw new InvalidOperationException($"Object '{masterObject}' must implement IGuidIdentifiedObject if {{Guid}} is used in the server criteria!");
             }
 
-            criteriaTemplate = criteriaTemplate.Replace("{Guid}", GetKeyString(obj.Guid));
+            criteriaTemplate = criteriaTemplate.Replace("{Guid}", EscapeIfFormatted(criteriaTemplate, GetKeyString(obj.Guid)));
          }
 
          if (criteriaTemplate.Contains("{0}"))
@@ -113,7 +113,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.Attributes
 
          if (criteriaTemplate.Contains("{Guid}"))
          {
-            criteriaTemplate = criteriaTemplate.Replace("{Guid}", $"{{{Guid.NewGuid()}}}");//without brackets, no criteria command will match CriteriaOperator.Parse
+            criteriaTemplate = criteriaTemplate.Replace("{Guid}", EscapeIfFormatted(criteriaTemplate, $"{{{Guid.NewGuid()}}}"));//without brackets, no criteria command will match CriteriaOperator.Parse
          }
 
          if (criteriaTemplate.Contains("{0}"))
@@ -127,6 +127,14 @@ namespace VELTETOR.Enterprise.BusinessModelling.Attributes
       #endregion Public Methods
 
       #region Private Methods
+
+      /// <summary>
+      /// Doubles braces in an inserted value when the template is later passed to string.Format.
+      /// </summary>
+      private static string EscapeIfFormatted(string criteriaTemplate, string value)
+      {
+         return criteriaTemplate.Contains("{0}") ? value.Replace("{", "{{").Replace("}", "}}") : value;
+      }
 
       /// <summary>
       /// Integer keys are formatted without culture-specific formatting. A Guid is wrapped in
