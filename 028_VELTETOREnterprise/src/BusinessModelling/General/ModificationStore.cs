@@ -283,7 +283,10 @@ namespace VELTETOR.Enterprise.BusinessModelling.General
                         pm.CalculationRequested = false;
                         pm.IsChange = item.IsChange;
                         pm.IsChangeFromCurrentSession = false;
-                        countFormCurrentAndNestedSession++;
+                        if (pm.IsChange)
+                        {
+                            countFormCurrentAndNestedSession++;
+                        }
                     }
                 }
 
@@ -427,7 +430,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.General
                 var calculatedWasChange = false;
                 if (this.IsJsonProperty)
                 {
-                    calculatedWasChange = ModificationStore.IsJsonChange(OldValue as JsonValue, NewValue as JsonValue);
+                    calculatedWasChange = ModificationStore.IsJsonChange(OldValue as JsonNode, NewValue as JsonNode);
                 }
                 else if (this.MemberInfo.IsDecimal)
                 {
