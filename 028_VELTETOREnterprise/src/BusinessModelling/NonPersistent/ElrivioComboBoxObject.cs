@@ -152,9 +152,9 @@ namespace VELTETOR.Enterprise.BusinessModelling.NonPersistent
 
         public void SelectItemByValue(T value)
         {
-            // Compares with Equals on each item's value. An item holding a null value throws here.
+            // Compares with the default equality comparer on each item's value, so null values are allowed.
             // With no match, the selection becomes null.
-            var item = Items.FirstOrDefault(x => x.Value.Equals(value));
+            var item = Items.FirstOrDefault(x => EqualityComparer<T>.Default.Equals(x.Value, value));
 
             this.SelectedItem = item;
         }
