@@ -30,19 +30,19 @@ namespace VELTETOR.Enterprise.BusinessModelling.PersistentPropertyCalculations
 
         public override decimal Add(decimal? a, decimal? b)
         {
-            return a ?? (Zero + b) ?? Zero;
+            return (a + b) ?? a ?? (Zero + b) ?? Zero;
         }
         public override decimal Substract(decimal? a, decimal? b)
         {
-            return a ?? (Zero - b) ?? Zero;
+            return (a - b) ?? a ?? (Zero - b) ?? Zero;
         }
         public override decimal Multiply(decimal? a, decimal? b)
         {
-            return a ?? (Zero * b) ?? Zero;
+            return (a * b) ?? a ?? (Zero * b) ?? Zero;
         }
         public override decimal Divide(decimal? a, decimal? b)
         {
-            return a ?? (Zero / b) ?? Zero;
+            return (a / b) ?? a ?? (Zero / b) ?? Zero;
         }
     }
 }
