@@ -33,19 +33,19 @@ namespace VELTETOR.Enterprise.BusinessModelling.PersistentPropertyCalculations
 
         public override double Add(double? a, double? b)
         {
-            return a ?? (Zero + b) ?? Zero;
+            return (a + b) ?? a ?? (Zero + b) ?? Zero;
         }
         public override double Substract(double? a, double? b)
         {
-            return a ?? (Zero - b) ?? Zero;
+            return (a - b) ?? a ?? (Zero - b) ?? Zero;
         }
         public override double Multiply(double? a, double? b)
         {
-            return a ?? (Zero * b) ?? Zero;
+            return (a * b) ?? a ?? (Zero * b) ?? Zero;
         }
         public override double Divide(double? a, double? b)
         {
-            return a ?? (Zero / b) ?? Zero;
+            return (a / b) ?? a ?? (Zero / b) ?? Zero;
         }
     }
 }
