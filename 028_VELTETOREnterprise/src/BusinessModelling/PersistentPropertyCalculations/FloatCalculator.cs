@@ -33,19 +33,19 @@ namespace VELTETOR.Enterprise.BusinessModelling.PersistentPropertyCalculations
 
         public override float Add(float? a, float? b)
         {
-            return a ?? (Zero + b) ?? Zero;
+            return (a + b) ?? a ?? (Zero + b) ?? Zero;
         }
         public override float Substract(float? a, float? b)
         {
-            return a ?? (Zero - b) ?? Zero;
+            return (a - b) ?? a ?? (Zero - b) ?? Zero;
         }
         public override float Multiply(float? a, float? b)
         {
-            return a ?? (Zero * b) ?? Zero;
+            return (a * b) ?? a ?? (Zero * b) ?? Zero;
         }
         public override float Divide(float? a, float? b)
         {
-            return a ?? (Zero / b) ?? Zero;
+            return (a / b) ?? a ?? (Zero / b) ?? Zero;
         }
     }
 }
