@@ -104,6 +104,8 @@ namespace VELTETOR.Enterprise.BusinessModelling.PersistentPropertyCalculations.V
             {
                var before = new List<string>();
                var after = new List<string>();
+               var afterPrefix = string.Empty;
+               var closing = string.Empty;
 
                //as we have to calculate with something like 'Sum(Source1.Collection1.Collection2.Value)'
                //we have to check for the last occurence of the list... then
@@ -116,18 +118,24 @@ namespace VELTETOR.Enterprise.BusinessModelling.PersistentPropertyCalculations.V
                   if (!endOfFirstCollection)
                   {
                      before.Add(element.Original.Name);
-                     // Only the first collection splits the path; any later collections end up
-                     // inside the Sum argument.
+                     // Only the first collection splits the path; any later collections become
+                     // nested Sum calls inside the Sum argument.
                      endOfFirstCollection = element.IsCollection;
                   }
                   else
                   {
                      after.Add(element.Original.Name);
+                     if (element.IsCollection)
+                     {
+                        afterPrefix += string.Join(".", after) + ".Sum(";
+                        closing += ")";
+                        after.Clear();
+                     }
                   }
                }
 
                // If no element is a collection, after stays empty and the string ends in ".Sum()".
-               var critString = $"{string.Join(".", before)}.Sum({string.Join(".", after)})";
+               var critString = $"{string.Join(".", before)}.Sum({afterPrefix}{string.Join(".", after)}{closing})";
                var critCO = CriteriaOperator.Parse(critString);
 
                if (correctCriteria == null)
@@ -152,7 +160,10 @@ namespace VELTETOR.Enterprise.BusinessModelling.PersistentPropertyCalculations.V
             view.AddProperty("CorrectValue", correctCriteria, false, true, SortDirection.None);
 
             //add the filter where the actaul value differs from the correct value
-            view.Criteria = new BinaryOperator(actualCriteria, correctCriteria, BinaryOperatorType.NotEqual);
+            view.Criteria = new BinaryOperator(
+               new FunctionOperator(FunctionOperatorType.IsNull, actualCriteria, new OperandValue(0)),
+               new FunctionOperator(FunctionOperatorType.IsNull, correctCriteria, new OperandValue(0)),
+               BinaryOperatorType.NotEqual);
             // The view stores the key as "Id", and the cast assumes an int key; a key of another
             // type throws when it is cast.
             foreach (ViewRecord record in view)
