@@ -330,8 +330,8 @@ namespace VELTETOR.Enterprise.BusinessModelling.Scripting
                 foreach (var use in script.References.Split(ScriptingContext.separator, StringSplitOptions.RemoveEmptyEntries))
                 {
                     // A line such as "using System.Text" becomes "System.Text". Blank lines become
-                    // null and are skipped. A trailing semicolon is left in place.
-                    var targetUsing = use.TrimStart("using ").TrimToNull();
+                    // null and are skipped. A trailing semicolon is removed.
+                    var targetUsing = use.TrimStart("using ").TrimToNull()?.TrimEnd(';').TrimToNull();
 
                     if (targetUsing is not null)
                         usings.Add(targetUsing);
@@ -344,7 +344,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.Scripting
                 {
                     foreach (var use in component.References.Split(ScriptingContext.separator, StringSplitOptions.RemoveEmptyEntries))
                     {
-                        var targetUsing = use.TrimStart("using ").TrimToNull();
+                        var targetUsing = use.TrimStart("using ").TrimToNull()?.TrimEnd(';').TrimToNull();
 
                         if (targetUsing is not null)
                             usings.Add(targetUsing);
