@@ -301,7 +301,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.Tags
                 var newTags = value.Split(',', StringSplitOptions.RemoveEmptyEntries);
                 foreach (var newTag in newTags)
                 {
-                    tag = newTag.TrimToNull();
+                    tag = TrimTagToNull(newTag);
                     if (tag != null)
                     {
                         this.ActualItems.Add(tag);
