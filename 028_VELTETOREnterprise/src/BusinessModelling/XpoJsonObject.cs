@@ -227,9 +227,9 @@ public class XpoJsonObject
                 {
                     if (propertyPair.Value != null)
                     {
-                        // Removal notifications use the key prefixed with "'#", unlike SetValue's
-                        // "#", and keys that held a JSON null are not reported.
-                        _triggerOnChangedAction("'#" + propertyPair.Key, propertyPair.Value, null);
+                        // Removal notifications use the key prefixed with "#", like SetValue,
+                        // and keys that held a JSON null are not reported.
+                        _triggerOnChangedAction("#" + propertyPair.Key, propertyPair.Value, null);
                     }
                 }
             }
@@ -384,13 +384,13 @@ public class XpoJsonObject
         {
             switch (c)
             {
-                case '\"': sb.Append("\\\""); break;
+                case '\"': sb.Append('\"'); break;
                 case '\b': sb.Append("\\b"); break;
                 case '\f': sb.Append("\\f"); break;
                 case '\n': sb.Append("\\n"); break;
                 case '\r': sb.Append("\\r"); break;
                 case '\t': sb.Append("\\t"); break;
-                case '\\': sb.Append("\\\\"); break;
+                case '\\': sb.Append('\\'); break;
                 default:
                     if (char.IsControl(c))
                         sb.Append($"\\u{(int)c:X4}");
