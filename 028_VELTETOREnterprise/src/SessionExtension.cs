@@ -750,7 +750,7 @@ namespace VELTETOR.Enterprise {
             ElrivioArgumentException.ThrowIfNull(statements, nameof(statements));
             // batchSize must be positive, which rules out the zero or negative sizes that would
             // break the chunking below.
-            ElrivioArgumentException.ThrowIfGreaterOrEqualThan(batchSize, 0, nameof(batchSize));
+            ElrivioArgumentException.ThrowIfLesserOrEqualThan(batchSize, 0, nameof(batchSize));
             if (statements.Count > 0) {
                 // A collection that fits in one batch is sent in a single call. An array is passed
                 // on as is, without copying.
@@ -783,7 +783,7 @@ namespace VELTETOR.Enterprise {
         /// </summary>
         public static void ModifyData(this IDataLayer dataLayer, Int32 batchSize, ICollection<DevExpress.Xpo.DB.ModificationStatement> statements) {
             ElrivioArgumentException.ThrowIfNull(statements, nameof(statements));
-            ElrivioArgumentException.ThrowIfGreaterOrEqualThan(batchSize, 0, nameof(batchSize));
+            ElrivioArgumentException.ThrowIfLesserOrEqualThan(batchSize, 0, nameof(batchSize));
             if (statements.Count > 0) {
                 if (statements.Count <= batchSize) {
                     dataLayer.ModifyData(statements as DevExpress.Xpo.DB.ModificationStatement[] ?? statements.ToArray());
