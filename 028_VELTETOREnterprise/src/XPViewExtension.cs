@@ -44,7 +44,7 @@ namespace VELTETOR.Enterprise
               Type columnType = null;
               if (null != propertyInfo)
               {
-                  columnType = propertyInfo.MemberType;
+                  columnType = Nullable.GetUnderlyingType(propertyInfo.MemberType) ?? propertyInfo.MemberType;
               }
               else
               {
@@ -198,9 +198,11 @@ namespace VELTETOR.Enterprise
             if (viewProperty == null)
                 view.AddProperty(propertyName);
             
-            // The scalar comes from the first column, so the named column only counts when it is
-            // the first property of the view.
-            return view.GetScalar<T>(defaultValue);
+            // The scalar comes from the named column of the first row.
+            T value = defaultValue;
+            if (view.Count > 0 && view[0][propertyName] != null)
+                value = (T)view[0][propertyName];
+            return value;
       }
 
         /// <summary>
