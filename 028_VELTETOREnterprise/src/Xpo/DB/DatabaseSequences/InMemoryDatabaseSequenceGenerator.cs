@@ -58,7 +58,7 @@ namespace VELTETOR.Enterprise.Xpo.DB.DatabaseSequences
 			lock (_lock)
 			{
 				sequenceName = SequenceHelper.NormalizeSequenceName(sequenceName);
-				Sequences[sequenceName] = value;
+				Sequences[sequenceName] = value - 1;
 			}
 		}
 
