@@ -161,9 +161,9 @@ public class ElrivioInsertStatement : InsertStatement
     public ElrivioInsertStatement WithProperty(string propertyName, Enum value)
     {
         QueryOperand queryOperand = new QueryOperand(propertyName, null, DBColumnType.Int32);
-        // The cast through object to int unboxes, so it throws InvalidCastException for any enum
-        // whose underlying type is not int, such as a long or byte enum.
-        OperandValue operandValue = value != null ? new OperandValue((int)(object)value) : new OperandValue(null);
+        // Convert.ToInt32 accepts any underlying integral type, such as a long or byte enum; values
+        // outside the Int32 range throw OverflowException.
+        OperandValue operandValue = value != null ? new OperandValue(Convert.ToInt32(value)) : new OperandValue(null);
         Operands.Add(queryOperand);
         Parameters.Add(operandValue);
         return this;
