@@ -11,7 +11,7 @@ namespace VELTETOR.Enterprise.Xpo.DB.Sequences {
     /// single statement.
     /// </summary>
     internal class MssqlSequenceGenerator : ISequenceGenerator {
-        private const string INSERT_OR_UPDATE_SQL = @"MERGE [IntegerSequence] AS target
+        private const string INSERT_OR_UPDATE_SQL = @"MERGE [IntegerSequence] WITH (HOLDLOCK) AS target
 USING (SELECT @p1 AS [Identifier]) AS source
 ON target.[Identifier] = source.[Identifier]
 WHEN MATCHED THEN
@@ -26,7 +26,7 @@ WHEN NOT MATCHED THEN
     INSERT ([Identifier], [Value], [Step], [MaxValue], [IsValueRotationEnabled])
     VALUES (source.[Identifier], @p2, @p2, @p3, @p4)
 OUTPUT INSERTED.[Value];";
-        private const string SET_VALUE_SQL = @"MERGE [IntegerSequence] AS target
+        private const string SET_VALUE_SQL = @"MERGE [IntegerSequence] WITH (HOLDLOCK) AS target
 USING (SELECT @p1 AS [Identifier]) AS source
 ON target.[Identifier] = source.[Identifier]
 WHEN MATCHED THEN
