@@ -85,7 +85,9 @@ namespace VELTETOR.Enterprise.Xpo.Data.Filtering.Helpers
                 }
                 sb.Append(Process(op));
             }
-            // An empty operand list still yields "x in ()".
+            // An empty operand list matches nothing, so it yields a condition that is always false.
+            if (theOperator.Operands.Count == 0)
+                return "(1=0)";
             return string.Format(CultureInfo.InvariantCulture, "{0} in ({1})", result, sb.ToString());
         }
         public object Visit(GroupOperator theOperator)
@@ -146,7 +148,7 @@ namespace VELTETOR.Enterprise.Xpo.Data.Filtering.Helpers
                         format = "yyyy/MM/dd:HH:mm:ss";
                         pgFormat = "yyyy/mm/dd:hh24:mi:ss";
                     }
-                    return "TO_DATE('" + date.ToString(format, CultureInfo.InvariantCulture) + "', '" + pgFormat + "')";
+                    return (date.TimeOfDay == TimeSpan.Zero ? "TO_DATE('" : "TO_TIMESTAMP('") + date.ToString(format, CultureInfo.InvariantCulture) + "', '" + pgFormat + "')";
 
                 case TypeCode.String:
                     return AsString(value);
