@@ -1,11 +1,13 @@
 using DevExpress.ExpressApp;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Helpers;
+using System.Runtime.CompilerServices;
 
 namespace VELTETOR.Enterprise.Xpo.Data;
 
 public static class XpoObjectDataSourceHelper
 {
+	private static readonly ConditionalWeakTable<XPObjectSource, Action> detachers = new();
 	/// <summary>
 	/// This hooks session handling into a report data source. It is safe to call repeatedly,
 	/// because the handlers are removed before they are added again.
@@ -82,7 +84,12 @@ public static class XpoObjectDataSourceHelper
 		}
 
 		// Removing first keeps each handler from being attached twice when CustomizeDataSource
-		// runs again on the same source. The local functions are separate per call, though.
+		// runs again on the same source. The local functions are separate per call, so the handlers
+		// of the earlier call are detached through the action stored for this source.
+		if (detachers.TryGetValue(dataSource, out var detach))
+		{
+			detach();
+		}
 		dataSource.ResolveSession -= OnResolveSession;
 		dataSource.DismissSession -= OnDismissSession;
 		dataSource.Disposed -= Dispose;
@@ -98,5 +105,12 @@ public static class XpoObjectDataSourceHelper
 		dataSource.ResolveSession += OnResolveSession;
 		dataSource.DismissSession += OnDismissSession;
 		dataSource.Disposed += Dispose;
+		detachers.Remove(dataSource);
+		detachers.Add(dataSource, () =>
+		{
+			dataSource.ResolveSession -= OnResolveSession;
+			dataSource.DismissSession -= OnDismissSession;
+			dataSource.Disposed -= Dispose;
+		});
 	}
 }
