@@ -139,7 +139,7 @@ namespace VELTETOR.Enterprise.Xpo.DirectQuery
                         // NotSupportedException for it.
                         query = @"
                         SELECT FIRST 1 gc.General_Language, gc.General_RegionalFormat, gc.General_CurrencySymbol
-                        FROM dbo.SystemSetup gc
+                        FROM SystemSetup gc
                         WHERE gc.GCRecord IS NULL
                         ";
                     }
