@@ -134,7 +134,7 @@ public static class ImageThumbnailGenerator
         bool shouldResize = maxWidthHeight.HasValue;
 
         SKEncodedOrigin orientation;
-        using(SKCodec codec = SKCodec.Create(memoryStream))
+        using(SKCodec codec = SKCodec.Create(new MemoryStream(memoryStream.ToArray())))
         {
             if(codec is null && isThumbnail)
                 return null;
