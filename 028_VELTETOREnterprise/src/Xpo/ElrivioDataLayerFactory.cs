@@ -555,6 +555,8 @@ public abstract class ElrivioDataLayerFactory : ICustomFunctionOperatorRegister,
     {
         // Layers are disposed before their disconnect disposables, so connections are released
         // only after nothing uses them.
+        var ownSimpleDataLayer = SimpleDataLayer;
+        var ownThreadSafeDataLayer = ThreadSafeDataLayer;
         SimpleDataLayer?.Dispose();
         SimpleDataLayer = null;
         ThreadSafeDataLayer?.Dispose();
@@ -578,12 +580,16 @@ public abstract class ElrivioDataLayerFactory : ICustomFunctionOperatorRegister,
             DisposeOnDisconnectThreadSafeList.Clear();
         }
 
-        // Also disposes the process-wide XPO default session and data layer, even when the default
-        // layer belongs to another factory.
-        XpoDefault.Session?.Dispose();
-        XpoDefault.Session = null;
-        XpoDefault.DataLayer?.Dispose();
-        XpoDefault.DataLayer = null;
+        // Also disposes the process-wide XPO default session and data layer, but only when the
+        // default layer belongs to this factory.
+        if (XpoDefault.DataLayer != null &&
+            (ReferenceEquals(XpoDefault.DataLayer, ownSimpleDataLayer) || ReferenceEquals(XpoDefault.DataLayer, ownThreadSafeDataLayer)))
+        {
+            XpoDefault.Session?.Dispose();
+            XpoDefault.Session = null;
+            XpoDefault.DataLayer?.Dispose();
+            XpoDefault.DataLayer = null;
+        }
     }
 
     public void Dispose()
