@@ -152,9 +152,10 @@ internal sealed partial class ElrivioNestedUnitOfWork : NestedUnitOfWork, IElriv
 
     protected override NestedUnitOfWork CreateNestedUnitOfWork()
     {
-        // While the object space is itself building a nested space, create the session directly;
-        // otherwise go through the object space so the new session gets a matching object space.
-        if (ObjectSpace.IsCreatingNestedObjectSpace)
+        // With no object space, or while the object space is itself building a nested space, create
+        // the session directly; otherwise go through the object space so the new session gets a
+        // matching object space.
+        if (ObjectSpace == null || ObjectSpace.IsCreatingNestedObjectSpace)
         {
             return new ElrivioNestedUnitOfWork(this);
         }
