@@ -314,12 +314,20 @@ public abstract partial class ElrivioUnitOfWorkFactory : IUnitOfWorkFactory, IEl
 
 	/// <summary>
 	/// The unit of work belongs to a new tracked object space that the caller never receives, so
-	/// disposing the unit of work does not dispose that object space; it stays tracked until the
-	/// factory is disposed.
+	/// disposing the unit of work also disposes that object space, which removes it from tracking.
 	/// </summary>
 	public IElrivioUnitOfWork CreateUnitOfWork()
 	{
-		return CreateObjectSpace().ElrivioUnitOfWork;
+		var objectSpace = CreateObjectSpaceCore();
+		var unitOfWork = objectSpace.UnitOfWork;
+		EventHandler onDisposed = null;
+		onDisposed = (sender, e) =>
+		{
+			unitOfWork.Disposed -= onDisposed;
+			objectSpace.Dispose();
+		};
+		unitOfWork.Disposed += onDisposed;
+		return ((IElrivioObjectSpace)objectSpace).ElrivioUnitOfWork;
 	}
 
 
