@@ -65,6 +65,7 @@ public class ExtendedValidationException : ValidationException, IValidationExcep
 		objectNames = new Dictionary<object, string>();
 		foreach (RuleSetValidationResultItem item in base.Result.Results)
 		{
+			if (item.Target == null) continue;
 			// A failure while reading a name is stored in place of the name, so building the
 			// message never throws because of a name.
 			string name = "NAME NOT DETECTED";
@@ -87,7 +88,7 @@ public class ExtendedValidationException : ValidationException, IValidationExcep
 			}
 
 			// Assigning by indexer lets duplicate targets overwrite each other instead of
-			// throwing; a null target would throw here.
+			// throwing; null targets are skipped above.
 			objectNames[item.Target] = name;
 		}
 	}
