@@ -77,9 +77,14 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
 
          DateTime dt = (DateTime)operands[0];
          TimeSpan timeSpan = TimeSpan.Zero;
-         // In memory the second operand must parse as a TimeSpan, for example "01:00:00" for one
-         // hour.
-         if (!TimeSpan.TryParse(operands[1].ToString(), out timeSpan))
+         // In memory a numeric second operand is a number of seconds, as in SQL; any other operand
+         // must parse as a TimeSpan, for example "01:00:00" for one hour.
+         TypeCode secondCode = Type.GetTypeCode(operands[1].GetType());
+         if (secondCode >= TypeCode.SByte && secondCode <= TypeCode.Decimal)
+         {
+            timeSpan = TimeSpan.FromSeconds(Convert.ToDouble(operands[1]));
+         }
+         else if (!TimeSpan.TryParse(operands[1].ToString(), out timeSpan))
          {
             throw new ArgumentException(string.Format(LocalizationResource.VELTETOR_ELRIVIO_DX_Xpo_FunctionOperators_AddUtcTimeSpan_Evaluate_InvalidSecondOperand, FUNCTION_OPERATOR_NAME, operands[1]));
          }
