@@ -79,9 +79,13 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
             switch (kind)
             {
                 case JsonValueKind.String:
-                    // Unlike the JsonNode path, GetDateTime throws on a string that is not ISO
-                    // 8601 instead of returning null.
-                    return jsonElement.GetDateTime();
+                    // Like the JsonNode path, tries ISO 8601 first, then a culture-invariant parse;
+                    // unparsable strings give null.
+                    if (jsonElement.TryGetDateTime(out var valueDateTime))
+                        return valueDateTime;
+                    if (DateTime.TryParse(jsonElement.GetString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out valueDateTime))
+                        return valueDateTime;
+                    return null;
 
                 default:
                     return null;
@@ -94,14 +98,14 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
         }
 
         /// <summary>
-        /// Both operands are declared as DateTime here, though Evaluate expects JSON and a string
-        /// key.
+        /// Both operands are declared as string here, matching the JSON data and string key that
+        /// Evaluate expects.
         /// </summary>
         public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
         {
-            if (operandIndex == 0 && type == typeof(DateTime))
+            if (operandIndex == 0 && type == typeof(string))
                 return true;
-            else if (operandIndex == 1 && type == typeof(DateTime))
+            else if (operandIndex == 1 && type == typeof(string))
                 return true;
 
             return false;
