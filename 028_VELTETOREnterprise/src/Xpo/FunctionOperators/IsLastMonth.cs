@@ -60,11 +60,11 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
       #region ICustomFunctionOperatorFormattable Members
       public string Format(Type providerType, params string[] operands)
       {
-         // The SQL form compares the month part only, against the month one month before
+         // The SQL form compares the month and year parts against the month one month before
          // getdate().
          if (typeof(MSSqlConnectionProvider).IsAssignableFrom(providerType))
          {
-            return string.Format("datepart(month,DATEADD(month,-1,getdate()))=datepart(month,{0})", operands[0]);
+            return string.Format("(datepart(month,DATEADD(month,-1,getdate()))=datepart(month,{0}) and datepart(year,DATEADD(month,-1,getdate()))=datepart(year,{0}))", operands[0]);
          }
          throw new NotSupportedException(string.Format("This provider is not supported: {0}", providerType.Name));
       }
