@@ -8,7 +8,7 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
     /// <summary>
     /// Converts a date to local time, in memory or as SQL for SQL Server and PostgreSQL.
     /// </summary>
-    public class ToLocalDateTimeCriteriaOperator : ICustomFunctionOperator, ICustomFunctionCategory
+    public class ToLocalDateTimeCriteriaOperator : ICustomFunctionOperator, ICustomFunctionOperatorFormattable, ICustomFunctionCategory
     {
         public const string OperatorName = "ToLocalDateTime";
         static readonly ToLocalDateTimeCriteriaOperator Instance;
