@@ -4,7 +4,7 @@ namespace VELTETOR.Enterprise.Xpo.Globalization
 {
     public class GlobalizationInfo
     {
-        public ElrivioLanguage RegionalFormat { get; }
+        public ElrivioRegionalFormat RegionalFormat { get; }
         public ElrivioLanguage Language { get; }
         public string Currency { get; }
 
@@ -14,7 +14,7 @@ namespace VELTETOR.Enterprise.Xpo.Globalization
         /// </summary>
         public GlobalizationInfo(
             ElrivioLanguage language,
-            ElrivioLanguage regionalFormat,
+            ElrivioRegionalFormat regionalFormat,
             string currency = null)
         {
             RegionalFormat = regionalFormat;

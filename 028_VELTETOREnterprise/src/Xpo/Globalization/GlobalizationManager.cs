@@ -30,9 +30,8 @@ namespace VELTETOR.Enterprise.Xpo.Globalization
             // database choice. Only the local pair is then pushed into the thread culture.
             SetGlobalApplicationLanguage(language, regionFormat, languageMetada?.Currency);
             SetApplicationLanguage(language, regionFormat);
-            // The language is passed for both of the first two arguments, and the regional format
-            // is not passed at all.
-            return new GlobalizationInfo(language, language, languageMetada?.Currency);
+            // The language and the regional format are returned as they were loaded and applied.
+            return new GlobalizationInfo(language, regionFormat, languageMetada?.Currency);
         }
 
 
