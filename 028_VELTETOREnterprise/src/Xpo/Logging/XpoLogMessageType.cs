@@ -12,7 +12,7 @@ namespace VELTETOR.Enterprise.Xpo.Logging
         /// <summary>
         /// Database command.
         /// </summary>
-        DbCommand = 0x00,
+        DbCommand = 0x20,
 
         /// <summary>
         /// Logging event.
