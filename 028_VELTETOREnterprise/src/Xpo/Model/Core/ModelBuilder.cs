@@ -49,7 +49,7 @@ public class ModelBuilder
 
 	public void DomainComponent(Type type)
 	{
-		if (type.IsAssignableFrom(typeof(ElrivioNotifyPropertyChangedObject)))
+		if (!typeof(ElrivioNotifyPropertyChangedObject).IsAssignableFrom(type))
 		{
 			throw new ArgumentException(
 				$"Arguent '{nameof(type)}' must be assignable from {nameof(ElrivioNotifyPropertyChangedObject)}! Value: {type.FullName}");
@@ -328,13 +328,16 @@ public class ModelBuilder
 			
 			// The backing field's change notifications are renamed to the public property, so
 			// listeners see the property name.
-			xafPropInfo = entity.TypeInfo!.FindMember(fieldName, false)!;
-			xafPropInfo.UpdatePropertyChangeName(property.Name);
-			property.MemberInfo!.FieldMember = xafPropInfo;
-
-			if (property.MemberType == ElrivioMemberType.Calculated)
+			xafPropInfo = entity.TypeInfo?.FindMember(fieldName, false);
+			if (xafPropInfo is not null && property.MemberInfo is not null)
 			{
-				property.MemberInfo.CalculatedPropertyInfo = CalculatedPropertyInfo.Create(property);
+				xafPropInfo.UpdatePropertyChangeName(property.Name);
+				property.MemberInfo.FieldMember = xafPropInfo;
+
+				if (property.MemberType == ElrivioMemberType.Calculated)
+				{
+					property.MemberInfo.CalculatedPropertyInfo = CalculatedPropertyInfo.Create(property);
+				}
 			}
 		}
 
@@ -389,9 +392,8 @@ public class ModelBuilder
 		
 		if (property.Size.HasValue)
 		{
-			// Size goes to both XPO and XAF. xafPropInfo must be non-null here, which holds only
-			// when server-role linking found a member.
-			AddAttribute(xpPropInfo, xafPropInfo!.Source, new SizeAttribute(property.Size.Value));
+			// Size goes to XPO, and to XAF only when server-role linking found a member.
+			AddAttribute(xpPropInfo, xafPropInfo?.Source, new SizeAttribute(property.Size.Value));
 		}
 	}
 
