@@ -341,6 +341,16 @@ namespace VELTETOR.Enterprise.Xpo {
               rule.CleanupAfterValidation();
             }
           }
+          foreach (var validatedObjects in infoToValidate.Values) {
+            foreach (ValidationRule rule in validatedObjects.TypeInfo.ValidationRules) {
+              rule.CleanupAfterValidation();
+            }
+          }
+          foreach (var validatedNonPersistentObjects in infoToValidateInDictionary.Values) {
+            foreach (ValidationRule rule in validatedNonPersistentObjects.TypeInfo.ValidationRules) {
+              rule.CleanupAfterValidation();
+            }
+          }
           if (uniqueRuleValidationContextDictionary != null) {
             foreach (ValidationUniqueRule rule in uniqueRuleValidationContextDictionary.Keys) {
               rule.CleanupAfterValidation();
