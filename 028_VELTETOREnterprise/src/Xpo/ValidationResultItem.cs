@@ -15,9 +15,9 @@ public class ValidationResultItem : IValidationResultItem
 	public ValidationResultItem(RuleSetValidationResultItem item)
 	{
 		XPBaseObject persistentTarget = item.Target as XPBaseObject;
-		// Dereferences the target without a null check, so a target that is not an XPBaseObject,
-		// or has no key value, throws here despite the null-conditional operators below.
-		this.Id = persistentTarget.ClassInfo.KeyProperty.GetValue(persistentTarget).ToString();
+		// Reads the key value of the target; Id stays null when the target is not an XPBaseObject
+		// or has no key value, in line with the null-conditional operators below.
+		this.Id = persistentTarget?.ClassInfo.KeyProperty.GetValue(persistentTarget)?.ToString();
 		this.TargetType = item?.Target?.GetType()?.FullName;
 		this.Message = item?.ErrorMessage;
 		this.RuleName = item?.RuleName;
