@@ -33,8 +33,10 @@ public class XpoCache
         // "Customer" give "Ns.Order.Customer". Two members with the same name on different owner
         // types therefore never collide.
         string cacheKey = memberInfo.Owner.FullName + '.' + memberInfo.Name;
-        if (AssociatedMemberInfoCache.TryGetValue(cacheKey, out var memberInfoResult)) {
-            return memberInfoResult;
+        lock (LockObject) {
+            if (AssociatedMemberInfoCache.TryGetValue(cacheKey, out var memberInfoResult)) {
+                return memberInfoResult;
+            }
         }
 
         XPMemberInfo result = null;
@@ -49,7 +51,9 @@ public class XpoCache
         }
         // Null results are cached as well, so a member with no partner is resolved only once and
         // later calls return null straight from the cache.
-        AssociatedMemberInfoCache[cacheKey] = result;
+        lock (LockObject) {
+            AssociatedMemberInfoCache[cacheKey] = result;
+        }
         return result;
     }
 
@@ -262,8 +266,10 @@ public class XpoCache
 
         // typeName must not be null, because ToLowerInvariant is called on it. An unknown name
         // returns null rather than throwing.
-        if(CachedTypeInfoByName.TryGetValue(typeName.ToLowerInvariant(), out var cachedTypeInfos)) {
-            return cachedTypeInfos;
+        lock(LockObject) {
+            if(CachedTypeInfoByName.TryGetValue(typeName.ToLowerInvariant(), out var cachedTypeInfos)) {
+                return cachedTypeInfos;
+            }
         }
         return null;
     }
@@ -272,7 +278,9 @@ public class XpoCache
     internal static Validation.ValidationRule FindOrCreateRule(IRule rule) {
         // Rules are cached per IRule instance, so each framework rule object gets exactly one
         // wrapper that is reused on every validation.
-        if(!CachedRulesDicationary.TryGetValue(rule, out var result)) {
+        Validation.ValidationRule result;
+        lock(LockObject) {
+        if(!CachedRulesDicationary.TryGetValue(rule, out result)) {
             // The switch takes the first matching case. RuleUniqueValue and
             // RuleCombinationOfPropertiesIsUnique both map to ValidationUniqueRule, and any other
             // rule type falls back to the base ValidationRule.
@@ -286,6 +294,7 @@ public class XpoCache
                 _ => new Validation.ValidationRule(rule)
             };
             CachedRulesDicationary[rule] = result;
+        }
         }
         return result;
     }
