@@ -185,7 +185,12 @@ public static class SchedulerExtension
         // job and trigger, which fails if either already exists.
         if (rescheduleIfJobScheduled && await scheduler.IsJobScheduledAsync(quartzJob.Key))
         {
-            await scheduler.RescheduleJob(quartzTrigger.Key, quartzTrigger);
+            var nextFireTime = await scheduler.RescheduleJob(quartzTrigger.Key, quartzTrigger);
+
+            if (nextFireTime is null)
+            {
+                await scheduler.ScheduleJob(quartzTrigger.GetTriggerBuilder().ForJob(quartzJob.Key).Build());
+            }
         }
         else
         {
