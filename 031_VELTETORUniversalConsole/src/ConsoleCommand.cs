@@ -306,9 +306,13 @@ public abstract class ConsoleCommand
     /// </summary>
     protected virtual void CheckRequiredArgumentsInternal()
     {
-        // The built-in options alone already make the count greater than one, so the comparison
-        // counts registered options, not the ones given on the command line.
-        if (PrintAvailableExitCodes && OptionSet.Count > 1) ThrowException(EC_EXIT_CODE_OPTION_ONLY);
+        // The exit-codes flag stands alone: no other option may be given a value, and required
+        // options are not asked for. A flag given without a value keeps Value null.
+        if (PrintAvailableExitCodes)
+        {
+            if (OptionSet.GetOptions().Any(x => x.Value != null && !x.Names.Contains("ec"))) ThrowException(EC_EXIT_CODE_OPTION_ONLY);
+            return;
+        }
 
         var missing = GetMissingParameters().ToArray();
         if (missing.Any())
