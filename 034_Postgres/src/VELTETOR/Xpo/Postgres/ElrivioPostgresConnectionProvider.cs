@@ -52,10 +52,10 @@ namespace VELTETOR.Xpo.Postgres
 		private static MethodInfo _selectDataMethod = null;
 
 		/// <summary>
-		/// The LIKE wildcard characters; a prefix containing either cannot be passed to LIKE as it
-		/// stands.
+		/// The LIKE wildcard and escape characters; a prefix containing any of them cannot be passed
+		/// to LIKE as it stands.
 		/// </summary>
-		private static readonly char[] _achtungChars = ['_', '%'];
+		private static readonly char[] _achtungChars = ['_', '%', '\\'];
 
 		
 		public bool UsePostGis { get; private set; } = false;
