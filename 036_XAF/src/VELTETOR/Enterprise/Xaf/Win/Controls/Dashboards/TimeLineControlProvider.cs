@@ -188,9 +188,15 @@ public class TimeLineControlProvider : CustomControlProviderBase
                     if (val != null && !string.IsNullOrWhiteSpace(val))
                     {
                         // Accepts values such as "#FF8000" or named colours; an unparsable string
-                        // throws here and aborts the whole update.
-                        var dt = ColorTranslator.FromHtml(val);
-                        ap.BackColor = dt;
+                        // leaves BackColor unset.
+                        try
+                        {
+                            var dt = ColorTranslator.FromHtml(val);
+                            ap.BackColor = dt;
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 }
 
@@ -222,9 +228,9 @@ public class TimeLineControlProvider : CustomControlProviderBase
         }
 
         // Add appointments:
-        foreach (var ap in this.DataSource.Where(x => x.Start != null))
+        foreach (var ap in this.DataSource.Where(x => x.Start != null && x.End != null))
         {
-            // Only Start is filtered on, so a row with a start but no end date throws here.
+            // Rows without both a start and an end date are skipped.
             var app = this.SchedulerDataStorage.CreateAppointment(AppointmentType.Normal, ap.Start!.Value, ap.End!.Value, ap.Name);
             // A null resource id leaves the appointment without a resource.
             app.ResourceId = ap.ResourceID;
