@@ -113,10 +113,12 @@ public class MonitoringBoardProviderViewController : ElrivioWinViewController
 
     private void ShowBoardDesignerActionOnExecute(SimpleExecuteContext context)
     {
-        // FirstOrDefault gives null when no board resolves, and CreateFilterKey is then called on
-        // that null.
+        // FirstOrDefault gives null when no board resolves, and then no filter key is stored.
         var monitorBoard = GetAllSelectedBoardsFromProviders().FirstOrDefault();
-        context.SetMetadataValue("DiagramFilterKey", monitorBoard.CreateFilterKey());
+        if (monitorBoard != null)
+        {
+            context.SetMetadataValue("DiagramFilterKey", monitorBoard.CreateFilterKey());
+        }
     }
 
     private void ShowBoardDesignerActionOnExecuteCompleted(SimpleExecuteCompletedContext context)
