@@ -125,6 +125,10 @@ public abstract class BaseDiagramViewController : ElrivioViewController
             diagramControl.BomesDoubleClick -= DiagramControl_BomesDoubleClick;
         }
 
+        var dashboardAction = (Application?.MainWindow as Frame)?.GetController<GeneralWinMainWindowController>()
+            ?.Actions.FirstOrDefault(x => x.Id == "DashboardAction");
+        dashboardAction?.Active.RemoveItem("disabled in diagram");
+
         base.OnDeactivated();
     }
 
