@@ -59,6 +59,9 @@ namespace XAF.Module.Win.Controllers.MonitoringDesigner
                 ListViewProcessCurrentObjectController.CustomizeShowViewParameters -=
                     ListViewProcessCurrentObjectController_ReadOnlyCustomizeShowViewParameters;
 
+            if (Frame.GetController<WinModificationsController>() is { } boardModificationsController)
+                boardModificationsController.Active["BoardInstance is editable"] = true;
+
             base.OnDeactivated();
         }
 
