@@ -42,6 +42,7 @@ namespace XAF.Module.Win.Messaging
         /// node count message clears it.
         /// </summary>
         private static Boolean LastWrittenMessageIsError { get; set; } = false;
+        private static Boolean LastWrittenMessageIsUnavailable { get; set; } = false;
         /// <summary>
         /// Guards the ping and the flag, which are written from broker callbacks and read from UI
         /// code.
@@ -173,8 +174,8 @@ namespace XAF.Module.Win.Messaging
         }
 
         /// <summary>
-        /// Same flow as StartStopPauseAsync, but for enable and disable diagnostic replies. The
-        /// payload's Error is not checked, so this always reports success.
+        /// Same flow as StartStopPauseAsync, but for enable and disable diagnostic replies. If the
+        /// reply holds an error, its text is shown instead of the success text.
         /// </summary>
         private static Task DiagnosticAsync(Mqtt4Xaf mqtt4Xaf, MqttApplicationMessage message)
         {
@@ -192,7 +193,14 @@ namespace XAF.Module.Win.Messaging
 
                 var operationText = isEnabled ? LocalizationResource.BoardDiagnostic_Enabled : LocalizationResource.BoardDiagnostic_Disabled;
                 var message2 = $"{LocalizationResource.BoardDiagnostic_DiagnosticForBoard} [{parsedMessage.Detail?.BoardName}] {LocalizationResource.BoardDiagnostic_HasBeenSuccessfully} {operationText}.";
-                mqtt4Xaf.Application.ShowAlert(message2, "Monitoring Board", ElrivioAlertLevel.Done, true);
+                if (parsedMessage.Error != null)
+                {
+                    var alert = new ElrivioAlertInfo("Monitoring Board", parsedMessage.Error.Message);
+                    alert.ImageName = "ErrorReporter_Error";
+                    mqtt4Xaf.Application.ShowAlert(alert, true);
+                }
+                else
+                    mqtt4Xaf.Application.ShowAlert(message2, "Monitoring Board", ElrivioAlertLevel.Done, true);
 
                 // Refresh active document (when xaf view is monitoringBoard)
                 var activeDocuments = DockingDocumentHandler.GetActiveDocuments();
@@ -251,7 +259,14 @@ namespace XAF.Module.Win.Messaging
                 var parsedMessage = JsonSerializer.Deserialize<MonitoringBoardTransitionResponse>(payload);
 
                 var message2 = "Board [" + parsedMessage.Detail?.BoardName + "] " + LocalizationResource.Board_HasBeenSuccessfullyDeployed;
-                mqtt4Xaf.Application.ShowAlert(message2, "Monitoring Board", ElrivioAlertLevel.Done, true);
+                if (parsedMessage.Error != null)
+                {
+                    var alert = new ElrivioAlertInfo("Monitoring Board", parsedMessage.Error.Message);
+                    alert.ImageName = "ErrorReporter_Error";
+                    mqtt4Xaf.Application.ShowAlert(alert, true);
+                }
+                else
+                    mqtt4Xaf.Application.ShowAlert(message2, "Monitoring Board", ElrivioAlertLevel.Done, true);
             }
             catch (Exception ex)
             {
@@ -295,11 +310,12 @@ namespace XAF.Module.Win.Messaging
             {
                 // The unavailable text is written only once, until a ping or a node count resets
                 // the flag.
-                if (LastWrittenMessageIsError == false)
+                if (LastWrittenMessageIsError == false || LastWrittenMessageIsUnavailable == false)
                 {
                     var message = $"<b>TaskServer: <color=#d40708>{LocalizationResource.TaskServer_Unavailable}</color></b>";
                     UpdateTaskServerStatusBarMessage(template, message);
                     LastWrittenMessageIsError = true;
+                    LastWrittenMessageIsUnavailable = true;
                 }
             }
             else
@@ -322,6 +338,7 @@ namespace XAF.Module.Win.Messaging
         private static void UpdateRibbonStatusMessageByRunningNodeCount(IRibbonFormTemplate template, Int32 runningNodeCount)
         {
             LastWrittenMessageIsError = false;
+            LastWrittenMessageIsUnavailable = false;
             LastRunningNodesCount = runningNodeCount;
 
             // The division is done in double, so the fraction is kept. A MaxNodeCount of 0 gives
