@@ -142,7 +142,14 @@ namespace XAF.Module.Win.MonitoringDesigner.DiagramItems {
                     _ = sourceShape.ProcessingNode.AttachExistingProcessingNode(targetShape.ProcessingNode, ProcessingFlowDirection.New, out var processingFlow, flowType, false);
                     // The cast yields null if the attach call returns another flow type; later
                     // code reads ProcessingFlow with null-conditional access.
+                    if (ProcessingFlow != null) {
+                        ProcessingFlow.Changed -= ProcessingFlow_Changed;
+                    }
                     ProcessingFlow = processingFlow as ProcessingFlow;
+                    if (ProcessingFlow != null) {
+                        ProcessingFlow.Changed += ProcessingFlow_Changed;
+                    }
+                    UpdateFlowTypeAppearance();
 
                     BeginItemPointIndex = 1;
                     EndItemPointIndex = 0;
