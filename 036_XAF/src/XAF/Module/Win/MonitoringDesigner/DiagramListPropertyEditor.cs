@@ -64,6 +64,8 @@ namespace XAF.Module.Win.MonitoringDesigner
 
         public bool ReadOnly { get; private set; } = false;
 
+        private bool requestedReadOnly;
+
         public void Setup(CollectionSourceBase collectionSource, XafApplication application)
         {
             // Setup can be called more than once; unhooking from the previous object space first
@@ -136,6 +138,7 @@ namespace XAF.Module.Win.MonitoringDesigner
             // The stored flag is true when it is requested, when no board is set, or when the user
             // lacks write permission on the board, while the diagram control is only given the
             // requested value.
+            this.requestedReadOnly = value;
             this.ReadOnly = value || this.MonitoringBoard is null ||
                             !PermissionHelper.HasWritePermission(
                                 this.MonitoringBoard.ElrivioUnitOfWork.ObjectSpace, this.MonitoringBoard);
@@ -152,7 +155,7 @@ namespace XAF.Module.Win.MonitoringDesigner
             }
             // Re-evaluates the permission for the new board, keeping the previously requested
             // read-only state.
-            this.SetReadOnly(this.ReadOnly);
+            this.SetReadOnly(this.requestedReadOnly);
         }
 
         public override IList GetSelectedObjects()
