@@ -560,7 +560,7 @@ namespace XAF.Module.Win.MonitoringDesigner
                         if (currentShape is not null)
                         {
                             shape = currentShape;
-                            if (currentShape.ProcessingNodeDetail.CanSourcePushToThisNode || currentShape.ProcessingNodeDetail.CanTargetPullFromThisNode)
+                            if (currentShape.ProcessingNodeDetail.CanSourcePushToThisNode || currentShape.ProcessingNodeDetail.CanPullFromSourceNode)
                             {
                                 actionCursor = DiagramCursors.DrawConnectedConnector;
                                 target = currentShape;
@@ -1667,11 +1667,11 @@ namespace XAF.Module.Win.MonitoringDesigner
 
                         ApplyTreeLayoutForSubordinates(shape.ToEnumerable(), new DevExpress.Diagram.Core.Layout.TreeLayoutSettings(horizontalSpacing, layoutSpacing, DevExpress.Diagram.Core.Layout.LayoutDirection.LeftToRight, true, alignment));
                         var (tminx, tmaxx, tminy, tmaxy, _, th) = FindMinMaxPositions(shape);
-                        // With FlipToFit a tree may grow above its root; if its top is below the
-                        // current row the root is moved down by the gap and laid out again.
-                        if (!first && alignment == DevExpress.Diagram.Core.Alignment.FlipToFit && y < tminy)
+                        // With FlipToFit a tree may grow above its root; if its top is above the
+                        // current row the root is moved down by the overlap and laid out again.
+                        if (!first && alignment == DevExpress.Diagram.Core.Alignment.FlipToFit && y > tminy)
                         {
-                            y = y + (tminy - y);
+                            y = y + (y - tminy);
                             shape.Y = y;
                             ApplyTreeLayoutForSubordinates(shape.ToEnumerable(), new DevExpress.Diagram.Core.Layout.TreeLayoutSettings(horizontalSpacing, layoutSpacing, DevExpress.Diagram.Core.Layout.LayoutDirection.LeftToRight, true, alignment));
                             (tminx, tmaxx, tminy, tmaxy, _, th) = FindMinMaxPositions(shape);
