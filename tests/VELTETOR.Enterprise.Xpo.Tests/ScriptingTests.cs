@@ -7,8 +7,9 @@ namespace VELTETOR.Enterprise.Xpo.Tests;
 public class ScriptingTests
 {
     /// <summary>
-    /// Job 5: enabling scripting compiles the loaded scripts with Roslyn; an after-construction
-    /// script then runs for every new object of its type, until scripting is disabled.
+    /// Job 5: enabling scripting compiles the loaded scripts with Roslyn (a reference line written
+    /// with its semicolon included); an after-construction script then runs for every new object
+    /// of its type, until scripting is disabled.
     /// </summary>
     [Fact]
     public void AfterConstructionScriptRunsWhileEnabled()
@@ -21,7 +22,8 @@ public class ScriptingTests
             Name = "Set amount",
             ScriptEvent = ScriptEvent.ObjectAfterConstruction,
             ObjectType = BusinessModelType.CreateNew(1, XpoCache.FindTypeInfo(typeof(TestItem))),
-            SourceCode = "((VELTETOR.Enterprise.Xpo.Tests.TestItem)targetObject).Amount = 42m;",
+            References = "using System.Globalization;",
+            SourceCode = "((VELTETOR.Enterprise.Xpo.Tests.TestItem)targetObject).Amount = decimal.Parse(\"42\", CultureInfo.InvariantCulture);",
         });
         try
         {
