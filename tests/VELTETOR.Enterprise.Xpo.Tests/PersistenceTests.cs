@@ -1,5 +1,7 @@
+using System.Text.Json.Nodes;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
+using VELTETOR.Enterprise.BusinessModelling;
 using Xunit;
 
 namespace VELTETOR.Enterprise.Xpo.Tests;
@@ -82,5 +84,25 @@ public class PersistenceTests
         {
             Assert.Equal(new[] { 2m, 3m }, other.Query<TestItem>().Where(x => x.Name.StartsWith(name)).Select(x => x.Amount).OrderBy(x => x).ToArray());
         }
+    }
+
+    /// <summary>
+    /// A JSON bag over a record's Json text, wired to the record as a business class wires one:
+    /// an array value counts as a change of its key, and replacing the values reports each removed
+    /// key as "#key" and keeps the escaped quotes of the new strings as they are.
+    /// </summary>
+    [Fact]
+    public void JsonBagReportsItsKeysToTheRecord()
+    {
+        using var unitOfWork = Factory.CreateUnitOfWork();
+        var item = new TestItem(unitOfWork.Session) { Name = TestSetup.Unique("json"), Json = "{\"list\":[1],\"old\":1}" };
+        var bag = new XpoJsonObject(item.Json, (key, oldValue, newValue) => item.TriggerJsonOnChangedEvent(key, oldValue as JsonNode, newValue as JsonNode), json => item.Json = json);
+
+        bag.SetValue("list", new[] { 1, 2 });
+        Assert.True(item.IsPropertyChanged("#list"));
+
+        bag.ReplaceValues("{\"say\":\"a \\\"b\\\"\"}");
+        Assert.True(item.IsPropertyChanged("#old"));
+        Assert.Equal("a \"b\"", bag.GetValueString("say"));
     }
 }
