@@ -34,8 +34,6 @@ public class DataLayerTests
     [Fact]
     public void DataSourceFileIsReadByTheNextDataLayer()
     {
-        // The extra data layers are not disposed: disposing one also disposes the process-wide
-        // XpoDefault layer, which the shared data layer of the other tests owns.
         _ = TestSetup.DataLayer;
         string name = TestSetup.Unique("file");
         var first = ElrivioDataLayerFactory.Create<TestDataLayerFactory>();
@@ -54,5 +52,28 @@ public class DataLayerTests
         var stored = reading.Session.FindObject<TestItem>(new BinaryOperator(nameof(TestItem.Name), name));
         Assert.NotNull(stored);
         Assert.Equal(12.5m, stored.Amount);
+    }
+
+    /// <summary>
+    /// Job 1: disposing another data layer leaves the process-wide XpoDefault layer, which the
+    /// shared data layer owns, and its units of work keep working.
+    /// </summary>
+    [Fact]
+    public void DisposingAnotherDataLayerKeepsTheDefaultLayer()
+    {
+        _ = TestSetup.DataLayer.GetDataLayer();
+        var defaultLayer = XpoDefault.DataLayer;
+        Assert.NotNull(defaultLayer);
+
+        using (var other = ElrivioDataLayerFactory.Create<TestDataLayerFactory>())
+        {
+            _ = other.GetDataLayer();
+        }
+
+        Assert.Same(defaultLayer, XpoDefault.DataLayer);
+        string name = TestSetup.Unique("keep");
+        using var unitOfWork = TestSetup.UnitOfWorkFactory.CreateUnitOfWork();
+        new TestItem(unitOfWork.Session) { Name = name, Code = name };
+        unitOfWork.CommitChanges();
     }
 }
