@@ -57,6 +57,7 @@ public class FunctionOperatorTests
 
     [Theory]
     [InlineData("AddUtcTimeSpan(Moment, '02:00:00') = ?", 2 * 3600)]
+    [InlineData("AddUtcTimeSpan(Moment, 3600) = ?", 3600)]
     [InlineData("SubstractSecondsFromDate(Moment, 90) = ?", -90)]
     [InlineData("DateTimeDiffInTimeSpan(Moment, AddUtcTimeSpan(Moment, '00:30:00')) = ?", 0)]
     [InlineData("ToLocalDateTime(Moment) = ?", 0)]
@@ -89,6 +90,7 @@ public class FunctionOperatorTests
     [InlineData("ExtractNumberFromJson(Json, 'count') = 3.0")]
     [InlineData("ExtractStringFromJson(Json, 'text') = 'hi'")]
     [InlineData("ExtractDateTimeFromJson(Json, 'when') = #2024-01-02 03:04:05#")]
+    [InlineData("ExtractDateTimeFromJson(Json, 'text') Is Null")]
     [InlineData("ExtractStringFromJson(Json, 'missing') Is Null")]
     public void JsonExtraction(string criteria) => Assert.True(Fits(criteria));
 
