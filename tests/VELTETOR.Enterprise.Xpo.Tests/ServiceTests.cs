@@ -3,7 +3,10 @@ using System.Globalization;
 using DevExpress.Xpo;
 using VELTETOR.Enterprise.Xpo.DirectQuery;
 using VELTETOR.Enterprise.Xpo.Export;
+using DevExpress.XtraReports.Parameters;
+using DevExpress.XtraReports.UI;
 using VELTETOR.Enterprise.Xpo.Logging;
+using VELTETOR.Enterprise.Xpo.Reporting;
 using VELTETOR.Utils.IO;
 using Xunit;
 
@@ -113,6 +116,33 @@ public class ServiceTests
         {
             XpoLogger.Enabled = false;
         }
+    }
+
+    /// <summary>
+    /// A report whose data source also feeds a parameter's lookup is hooked up twice; reading the
+    /// source still opens one session.
+    /// </summary>
+    [Fact]
+    public void ReportDataSourceHookedTwiceOpensOneSession()
+    {
+        var source = new XPObjectSource { EntityType = typeof(TestItem) };
+        var report = new XtraReport { DataSource = source };
+        report.Parameters.Add(new Parameter { Name = "item", ValueSourceSettings = new DynamicListLookUpSettings { DataSource = source } });
+        DefaultReportProvider.UpdateReportDataSources(report, factory: Factory);
+
+        int sessions = 0;
+        EventHandler<CustomizeSessionEventArgs> count = (_, _) => sessions++;
+        Factory.CustomizeSession += count;
+        try
+        {
+            _ = source.GetList();
+        }
+        finally
+        {
+            Factory.CustomizeSession -= count;
+        }
+
+        Assert.Equal(1, sessions);
     }
 
     private sealed class CollectingOutput : IStandardOutput
