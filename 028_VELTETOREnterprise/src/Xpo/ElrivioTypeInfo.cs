@@ -659,11 +659,7 @@ public class ElrivioTypeInfo : ITypeInfo
                 ElrivioMemberInfo elrivioMemberInfo;
                 // ElrivioMemberInfo instances are shared through XpoCache per source member, so a type
                 // and its descendants reuse one instance for the same IMemberInfo.
-                if (!XpoCache.CachedMemberInfoDictionary.TryGetValue(sourceMember, out elrivioMemberInfo))
-                {
-                    elrivioMemberInfo = new ElrivioMemberInfo(this, sourceMember, isPath: false);
-                    XpoCache.CachedMemberInfoDictionary[sourceMember] = elrivioMemberInfo;
-                }
+                elrivioMemberInfo = XpoCache.CachedMemberInfoDictionary.GetOrAdd(sourceMember, member => new ElrivioMemberInfo(this, member, isPath: false));
 
                 // The indexer is used instead of Add, so a duplicate name overwrites the earlier
                 // entry and does not throw.

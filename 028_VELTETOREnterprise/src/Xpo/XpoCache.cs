@@ -425,7 +425,7 @@ public class XpoCache
         { "Tags", new Enterprise.BusinessModelling.Globalization.ResourceImplicitMemberTranslation("Tags", "Tags (string)") }
     }.ToFrozenDictionary();
 
-    internal static readonly Dictionary<IMemberInfo, ElrivioMemberInfo> CachedMemberInfoDictionary = new(1000);
+    internal static readonly System.Collections.Concurrent.ConcurrentDictionary<IMemberInfo, ElrivioMemberInfo> CachedMemberInfoDictionary = new();
     /// <summary>
     /// Entries are keyed by the CLR type together with the exact property name, so names that
     /// differ only in case get separate entries.
