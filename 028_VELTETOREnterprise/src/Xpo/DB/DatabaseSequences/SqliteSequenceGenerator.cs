@@ -63,13 +63,13 @@ namespace VELTETOR.Enterprise.Xpo.DB.DatabaseSequences
 
 			try
 			{
-				UpdateSequenceCore(wrapper, sequenceName, value);
+				UpdateSequenceCore(wrapper, sequenceName, value - 1);
 			}
 			catch (DbException)//Pokud Sequnce*tabulka* neexistuje, dostanece do catche.
 			{
 				//Vytvořím tabulku a zkusím znovu.
 				CreateSequenceCore(wrapper, sequenceName);
-				UpdateSequenceCore(wrapper, sequenceName, value);
+				UpdateSequenceCore(wrapper, sequenceName, value - 1);
 			}
 		}
 
