@@ -35,4 +35,11 @@ public class ElrivioPrintingController : PrintingController, IElrivioController
             this.Active["Disabled in detail view (ElrivioPrintingController.cs)"] = false;
         }
     }
+
+    protected override void OnViewChanging(DevExpress.ExpressApp.View view)
+    {
+        base.OnViewChanging(view);
+        // A frame that showed a detail view can show a list view next, where printing is allowed.
+        this.Active.RemoveItem("Disabled in detail view (ElrivioPrintingController.cs)");
+    }
 }
