@@ -185,6 +185,12 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
             }
         }
 
+        protected override void OnDeactivated()
+        {
+            deleteObjectsViewController?.Active.RemoveItem(IS_REPLACED_BY_SAFE_DELETING_VIEW_CONTROLLER);
+            base.OnDeactivated();
+        }
+
         protected override void UpdateActionAvailability(ChangeActionAvailabilityInvoker changeInvoker)
         {
             try
