@@ -17,7 +17,7 @@ public sealed partial class WinApplicationTests
     {
         RecreateDatabase();
         string? dashboards = null, feedback = null, user = null;
-        bool? diagnosticInfo = null, diagnosticInfoAfter = null;
+        bool? diagnosticInfo = null, diagnosticInfoAfter = null, diagnosticsTab = null;
         System.Drawing.Size? size = null;
         var tabItems = new List<string>();
         RunAsAdmin(app =>
@@ -39,8 +39,12 @@ public sealed partial class WinApplicationTests
             controller.DashboardAction.DoExecute(controller.DashboardAction.Items[0]);
             dashboards = app.ShowViewStrategy.Windows.Last().View?.Id;
 
-            // the feedback form (modal) opens with its title; the user closes it
-            using (CloseWhenShown<VELTETOR.Enterprise.Xaf.Win.ExceptionHandling.ExceptionReporter>(form => feedback = form.Text))
+            // the feedback form (modal) opens with its title, and its diagnostics tab only for a System account; the user closes it
+            using (CloseWhenShown<VELTETOR.Enterprise.Xaf.Win.ExceptionHandling.ExceptionReporter>(form =>
+            {
+                feedback = form.Text;
+                diagnosticsTab = ControlsOf(form).OfType<TabPage>().Any(page => page.Name == "xtraTabPage_DiagnosticsInfo");
+            }))
                 ((SimpleAction)controller.Actions["FeedbackFormAction"]).DoExecute();
 
             // the desktop settings: the popup shows the model's options, accepting it writes the changed one back
@@ -62,6 +66,7 @@ public sealed partial class WinApplicationTests
         Assert.Equal(new System.Drawing.Size(800, 600), size);
         Assert.Equal("DashboardData_ListView", dashboards);
         Assert.False(string.IsNullOrEmpty(feedback));
+        Assert.False(diagnosticsTab);
         Assert.Equal(!diagnosticInfo, diagnosticInfoAfter);
     }
 }
