@@ -8,7 +8,10 @@ using VELTETOR.Enterprise.BusinessModelling.SystemMaintenance;
 using VELTETOR.Enterprise.BusinessModelling.TaskServer;
 using VELTETOR.Enterprise.IO.UriProtocol;
 using VELTETOR.Enterprise.Persistent.Impl.Logging;
+using VELTETOR.Enterprise.Persistent.Impl.UI;
+using VELTETOR.Enterprise.Persistent.Impl.UI.StoredObjectsInMemory;
 using VELTETOR.Enterprise.Validation;
+using VELTETOR.Enterprise.Validation.Results;
 using VELTETOR.Enterprise.Xpo;
 using VELTETOR.Utils;
 using VELTETOR.Utils.Configuration;
@@ -174,6 +177,41 @@ public class ServiceTests
 
         var badProperty = validator.ValidateNotificationTemplate(Template("Role {{ TargetObject.no_such_member }}"));
         Assert.Contains("TargetObject.NoSuchMember", badProperty.ToPlainText());
+    }
+
+    /// <summary>
+    /// Job: the application validator counts a stored view's own errors beside its valid columns, names a
+    /// preview column that the target type lacks, and reports a view without target type instead of failing.
+    /// </summary>
+    [Fact]
+    public void ValidatorReportsStoredViewErrorsBesideItsColumns()
+    {
+        using var uow = Factory.CreateUnitOfWork();
+        var validator = ApplicationValidator.CreateValidator();
+        StoredViewValidationResult Validate(Type? targetType, string? editorType, string? previewColumn)
+        {
+            var data = new StoredViewData
+            {
+                Name = TestSetup.Unique("view"), TargetType = targetType?.ToBusinessModelType()!, Header = new StoredHeaderData(),
+                ListView = new StoredListViewData { EditorType = editorType, PreviewColumnName = previewColumn },
+            };
+            data.Header.Columns.Add(new StoredColumnData { Id = "Name", PropertyName = "Name", PropertyEditorType = "DevExpress.ExpressApp.Win.Editors.StringPropertyEditor" });
+            var view = new StoredView(uow.Session);
+            view.UpdateProperties(data);
+            return validator.ValidateStoredView(view);
+        }
+        const string grid = "VELTETOR.Enterprise.Xaf.Win.Editors.ElrivioGridListEditor";
+
+        var good = Validate(typeof(Document), grid, "Name");
+        Assert.Equal(ValidationResult.Valid, good.Result);
+        Assert.True(good.IsPreviewColumnNameValid());
+
+        Assert.Equal(ValidationResult.Invalid, Validate(typeof(Document), null, null).Result);
+        Assert.False(Validate(typeof(Document), grid, "NoSuchMember").IsPreviewColumnNameValid());
+
+        var noType = Validate(null, grid, null);
+        Assert.Equal(ValidationResult.Invalid, noType.Result);
+        Assert.Empty(noType.ColumnResults);
     }
 
     /// <summary>Job: purging physically removes objects deleted with deferred deletion and stores the purge result.</summary>
