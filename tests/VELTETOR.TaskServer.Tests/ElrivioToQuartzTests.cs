@@ -81,6 +81,31 @@ public class ElrivioToQuartzTests
         }
     }
 
+    [Fact]
+    public async Task Rescheduling_a_scheduled_job_adds_a_new_trigger_and_replaces_a_stored_one()
+    {
+        var scheduler = await new StdSchedulerFactory(new NameValueCollection
+        {
+            ["quartz.scheduler.instanceName"] = "Reschedules",
+        }).GetScheduler();
+        try
+        {
+            var job = new ElrivioJobDetail(typeof(RecordingJob)) { JobName = "job" };
+            await scheduler.ScheduleJobByElrivioTriggerAsync(new ElrivioCronTrigger(job) { TriggerName = "first", CronExpression = "0 0 * * * ?" }, true);
+            await scheduler.ScheduleJobByElrivioTriggerAsync(new ElrivioCronTrigger(job) { TriggerName = "second", CronExpression = "0 0 * * * ?" }, true);
+            await scheduler.ScheduleJobByElrivioTriggerAsync(new ElrivioCronTrigger(job) { TriggerName = "first", CronExpression = "0 30 * * * ?" }, true);
+
+            var triggers = await scheduler.GetTriggersOfJob(new JobKey("job"));
+
+            Assert.Equal(new[] { "first", "second" }, triggers.Select(t => t.Key.Name).OrderBy(name => name));
+            Assert.Equal("0 30 * * * ?", ((ICronTrigger)triggers.Single(t => t.Key.Name == "first")).CronExpressionString);
+        }
+        finally
+        {
+            await scheduler.Shutdown();
+        }
+    }
+
     public static TheoryData<object, object> StoredValues => new()
     {
         { "42", 42 },
