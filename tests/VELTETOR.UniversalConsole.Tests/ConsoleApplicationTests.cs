@@ -113,6 +113,18 @@ public class ConsoleApplicationTests
     }
 
     [Fact]
+    public async Task ExitCodesFlagRunsAloneAndRefusesOtherOptions()
+    {
+        var alone = await RunAsync("Greet", "-ec");
+        Assert.Equal(0, alone.ExitCode);
+        Assert.DoesNotContain("Hello", alone.Output);
+
+        var combined = await RunAsync("Greet", "-ec", "--name=World");
+        Assert.Equal(-1, combined.ExitCode);
+        Assert.Contains("can not be combined with other options", combined.Output);
+    }
+
+    [Fact]
     public void RegisteringACommandNameTwiceIsRejected()
     {
         ConsoleApplication application = BuildApplication();
