@@ -102,12 +102,15 @@ public class PostgresDatabaseTests
             Insert(provider, "Item", 3, "a_b", 30);
             Insert(provider, "Item", 4, "axb", 40);
             Insert(provider, "Item", 5, null, 50);
+            Insert(provider, "Item", 8, @"C:\x\y", 80);
+            Insert(provider, "Item", 9, "C:xy", 90);
             Assert.Throws<SqlExecutionErrorException>(() => Insert(provider, "Item", 6, "ZLUTOUCKY KUN", 60));
             Assert.Throws<SqlExecutionErrorException>(() => Insert(provider, "Item", 7, null, 70));
 
             Assert.Equal(new[] { 1 }, Ids(provider, table, new BinaryOperator(Column(Name), new OperandValue("zlutoucky KUN"), BinaryOperatorType.Equal)));
             Assert.Equal(new[] { 1 }, Ids(provider, table, new FunctionOperator(FunctionOperatorType.StartsWith, Column(Name), new OperandValue("ZLU"))));
             Assert.Equal(new[] { 3 }, Ids(provider, table, new FunctionOperator(FunctionOperatorType.StartsWith, Column(Name), new OperandValue("A_B"))));
+            Assert.Equal(new[] { 8 }, Ids(provider, table, new FunctionOperator(FunctionOperatorType.StartsWith, Column(Name), new OperandValue(@"C:\X"))));
             Assert.Equal(new[] { 2 }, Ids(provider, table, new InOperator(Column(Name), new OperandValue("x"), new OperandValue("ZLATA"))));
             Assert.Equal(new[] { 2 }, Ids(provider, table, new BinaryOperator(Column(TypeKey), new OperandValue(new TestModelType(20)), BinaryOperatorType.Equal)));
             Assert.Equal(new[] { 2, 1 }, Ids(provider, table, new InOperator(Column(Oid), new OperandValue(1), new OperandValue(2)), sortByName: true));
