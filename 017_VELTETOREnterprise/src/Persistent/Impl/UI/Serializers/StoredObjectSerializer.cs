@@ -478,7 +478,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI.Serializers
 		public static JsonSerializerOptions Options { get; } = new JsonSerializerOptions { WriteIndented = true };
 
 		/// <summary>
-		/// Only checks the first and last character and adds a missing brace. For example,
+		/// Only checks the first and last character, after trimming, and adds a missing brace. For example,
 		/// "\"a\":1" becomes "{\"a\":1}", and null, empty or whitespace input becomes "{ }". No
 		/// other validation is done.
 		/// </summary>
@@ -489,6 +489,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.UI.Serializers
 				return "{ }";
 			}
 
+			json = json.Trim();
 			if (json[0] != '{')
 			{
 				json = "{" + json;
