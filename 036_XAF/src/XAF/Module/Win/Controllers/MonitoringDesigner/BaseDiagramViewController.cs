@@ -128,6 +128,12 @@ public abstract class BaseDiagramViewController : ElrivioViewController
         var dashboardAction = (Application?.MainWindow as Frame)?.GetController<GeneralWinMainWindowController>()
             ?.Actions.FirstOrDefault(x => x.Id == "DashboardAction");
         dashboardAction?.Active.RemoveItem("disabled in diagram");
+        if (Frame?.GetController<GeneralListViewController>() is { } generalController)
+        {
+            generalController.StoredViewAction.Active.RemoveItem("disabled in diagram");
+            generalController.MultiEditAction.Active.RemoveItem("disabled in diagram");
+        }
+        Frame?.GetController<FilterController>()?.Active.RemoveItem("disabled in diagram");
 
         base.OnDeactivated();
     }
