@@ -145,4 +145,32 @@ public class WebApiSecurityTests : IAsyncLifetime
         Assert.Equal("The username or password is invalid.", problem.RootElement.GetProperty("title").GetString());
         Assert.Equal(401, problem.RootElement.GetProperty("status").GetInt32());
     }
+
+    /// <summary>Job: a Bearer token deleted after the token cache was loaded is refused with 401.</summary>
+    [Fact]
+    public async Task ABearerTokenDeletedAfterItWasCachedAnswers401()
+    {
+        var factory = _app.Services.GetRequiredService<IElrivioDataLayerFactory>().CreateUnitOfWorkFactory();
+        string token;
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            uow.Query<SystemSetup>().Single().Authentication_JwtIssuer = SystemSetup.Authentication_JwtIssuerDefaultValue;
+            var configuration = await SystemSetup.GetAuthenticationConfigurationAsync(uow);
+            (var apiToken, token) = ApiToken.GenerateApiToken(uow, configuration, uow.Query<TestUser>().Single(x => x.UserName == _userName).Id, "client");
+            // last used yesterday, so its next use is written back to the database
+            apiToken.DateOfLastUse = DateTime.UtcNow.Date.AddDays(-1);
+            uow.CommitChanges();
+        }
+        HttpRequestMessage Request() => new(HttpMethod.Get, "security/GetCurrentUser") { Headers = { Authorization = new AuthenticationHeaderValue("Bearer", token) } };
+
+        using (var ok = await _client.SendAsync(Request()))
+            Assert.Equal(HttpStatusCode.OK, ok.StatusCode);
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            uow.Delete(uow.Query<ApiToken>().Single());
+            uow.CommitChanges();
+        }
+        using var refused = await _client.SendAsync(Request());
+        Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
+    }
 }
