@@ -176,6 +176,11 @@ public class MonitoringBoardLifecycleViewController : ElrivioWinViewController
 
         var monitoringService = MonitoringService.GetDefaultMonitoringService(ObjectSpace.ElrivioSession);
         var monitoringBoard = GetSelectedBoards().FirstOrDefault();
+        // FirstOrDefault gives null when no board resolves, and then nothing is deployed.
+        if (monitoringBoard is null)
+        {
+            return;
+        }
         MonitoringBoardInstance instance = null;
 
         using (var deployObjectSpace = Application.CreateElrivioObjectSpace())
