@@ -1,7 +1,7 @@
 /*
  * Stand-in for the native Ecdac device library (libecdac.dll, an IEC 60870-5-104 client/server
  * library that no package registry serves), written from this project's P/Invoke declarations in
- * 013_VELTETOREcdac/src/NativeMethods.cs and EcdacJS.cs only.
+ * VELTETOR.Ecdac/src/NativeMethods.cs and EcdacJS.cs only.
  *
  * It opens no sockets. Local endpoints (connections), IEC 104 links and devices are held in
  * memory; each device keeps a process image (IO address -> value). What a device sends reaches the

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Web.Administration (the IIS configuration API, not served by NuGet).
-// Written from this project's callers only (001_Installer IISTools): a plain in-process IIS
+// Written from this project's callers only (VELTETOR.AppInstaller IISTools): a plain in-process IIS
 // configuration holding sites, applications and application pools; nothing is served.
 using System.Collections;
 using System.Net;

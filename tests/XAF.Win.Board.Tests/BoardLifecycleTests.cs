@@ -43,7 +43,7 @@ public sealed partial class WinApplicationTests
     private Process StartTaskServer()
     {
         var output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-        var folder = Path.Combine(output.Parent!.Parent!.Parent!.Parent!.Parent!.FullName, "007_VELTETORBOMESTaskServer", "bin", output.Parent.Name, "net10.0");
+        var folder = Path.Combine(output.Parent!.Parent!.Parent!.Parent!.Parent!.FullName, "VELTETOR.BOMES.TaskServer", "bin", output.Parent.Name, "net10.0");
         var configuration = Path.Combine(folder, "Config", Path.GetFileName(localConfiguration));
         File.Copy(localConfiguration, configuration, true);
         var taskServer = Process.Start(new ProcessStartInfo("dotnet", "VELTETOR.BOMES.TaskServer.dll") { WorkingDirectory = folder, UseShellExecute = false })!;
