@@ -8,7 +8,7 @@ namespace VELTETOR.Data.Tests;
 public class PostgresAdoWrapperTests
 {
     /// <summary>
-    /// Job 1: from a connection string the repository gives the PostgreSQL wrapper, which creates
+    /// From a connection string the repository gives the PostgreSQL wrapper, which creates
     /// the database with its extensions, queries it, runs a transaction and drops it.
     /// </summary>
     [Theory]

@@ -15,7 +15,7 @@ public class DocumentMetadataCacheTests
     });
 
     /// <summary>
-    /// Job 2: the LiteDB cache in the local app data folder keeps metadata and finds it again.
+    /// The LiteDB cache in the local app data folder keeps metadata and finds it again.
     /// </summary>
     [Fact]
     public void KeepsAndFindsMetadata()

@@ -26,7 +26,7 @@ public class DocumentStorageTests
     };
 
     /// <summary>
-    /// Job 2: the store set up for a connection string keeps, reads, lists and deletes a
+    /// The store set up for a connection string keeps, reads, lists and deletes a
     /// document's content and thumbnail.
     /// </summary>
     [Theory]

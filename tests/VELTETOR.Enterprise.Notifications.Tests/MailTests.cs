@@ -15,7 +15,7 @@ public class MailTests(AppDatabase database)
     private readonly IUnitOfWorkFactory factory = database.Factory;
 
     /// <summary>
-    /// Job 4: the queued e-mails are sent, as the task server's mail job sends them, to the SMTP server of the
+    /// The queued e-mails are sent, as the task server's mail job sends them, to the SMTP server of the
     /// configuration; a sent one is marked sent, one the server refuses is marked failed and rescheduled.
     /// </summary>
     [Fact]

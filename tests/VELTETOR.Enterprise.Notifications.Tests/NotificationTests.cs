@@ -35,7 +35,7 @@ public class NotificationTests(AppDatabase database) : IDisposable
     }
 
     /// <summary>
-    /// Job 4: a template triggered on commit renders its texts with DotLiquid into a pattern; processing the pattern
+    /// A template triggered on commit renders its texts with DotLiquid into a pattern; processing the pattern
     /// gives the e-mail and the application notification of the recipient.
     /// </summary>
     [Fact]
@@ -82,7 +82,7 @@ public class NotificationTests(AppDatabase database) : IDisposable
         Assert.NotNull(Read(uow => uow.Query<NotificationPattern>().Single(x => x.Id == pattern.Id).DateProcessed));
     }
 
-    /// <summary>Job 4: a scheduled template, when run, renders all objects of its criteria into one pattern.</summary>
+    /// <summary>A scheduled template, when run, renders all objects of its criteria into one pattern.</summary>
     [Fact]
     public async Task Scheduled_template_run_gives_one_pattern_for_its_objects()
     {
@@ -119,7 +119,7 @@ public class NotificationTests(AppDatabase database) : IDisposable
         Assert.Equal((1, 1), (result.EmailNotificationCount, result.ApplicationNotificationCount));
     }
 
-    /// <summary>Job 4: a change template whose properties are the wildcard '*' is triggered by a change of any property.</summary>
+    /// <summary>A change template whose properties are the wildcard '*' is triggered by a change of any property.</summary>
     [Fact]
     public async Task Change_template_with_wildcard_property_is_triggered_by_a_change()
     {

@@ -47,7 +47,7 @@ public class ReportTests(AppDatabase database)
         return delivery.Id;
     }
 
-    /// <summary>Job 5: a stored report is loaded with its layout and written as files named by the delivery's masks.</summary>
+    /// <summary>A stored report is loaded with its layout and written as files named by the delivery's masks.</summary>
     [Fact]
     public void Report_is_stored_loaded_and_delivered_as_files_by_mask()
     {
@@ -86,7 +86,7 @@ public class ReportTests(AppDatabase database)
     }
 
     /// <summary>
-    /// Job 5: a delivery by e-mail gives each recipient a waiting message with the rendered body and the report
+    /// A delivery by e-mail gives each recipient a waiting message with the rendered body and the report
     /// attached as a document; a recipient without an address stops it.
     /// </summary>
     [Fact]

@@ -11,7 +11,7 @@ using static VELTETOR.Enterprise.Xaf.Tests.XafModuleTests;
 
 namespace VELTETOR.Enterprise.Xaf.Tests;
 
-/// <summary>Job 4: collaboration and data actions run on a detail view, as the Win application runs them.</summary>
+/// <summary>Collaboration and data actions run on a detail view, as the Win application runs them.</summary>
 public class CollaborationActionTests
 {
     private static int Save<T>(IUnitOfWorkFactory factory, Func<DevExpress.Xpo.Session, T> create) where T : ElrivioBaseObject
@@ -96,7 +96,7 @@ public class CollaborationActionTests
     }
 }
 
-/// <summary>Job 2: security and users.</summary>
+/// <summary>Security and users.</summary>
 public class SecurityActionTests
 {
     [Fact]

@@ -9,7 +9,7 @@ using static VELTETOR.Enterprise.Xaf.Tests.XafModuleTests;
 
 namespace VELTETOR.Enterprise.Xaf.Tests;
 
-/// <summary>Job 4: linked objects and visibility links.</summary>
+/// <summary>Linked objects and visibility links.</summary>
 public class CollaborationLinksTests
 {
     [Fact]

@@ -13,7 +13,7 @@ using static VELTETOR.Enterprise.Xaf.Tests.XafModuleTests;
 
 namespace VELTETOR.Enterprise.Xaf.Tests;
 
-/// <summary>Job 5: e-mail messages, report deliveries, the evaluation of an expression on objects and conditional appearance rules.</summary>
+/// <summary>E-mail messages, report deliveries, the evaluation of an expression on objects and conditional appearance rules.</summary>
 public class NotificationsAndReportsTests
 {
     [Fact]

@@ -15,7 +15,7 @@ using static VELTETOR.Enterprise.Xaf.Tests.XafModuleTests;
 
 namespace VELTETOR.Enterprise.Xaf.Tests;
 
-/// <summary>Job 3: the system administrator's window and view actions.</summary>
+/// <summary>The system administrator's window and view actions.</summary>
 public class SysAdminTests
 {
     [Fact]

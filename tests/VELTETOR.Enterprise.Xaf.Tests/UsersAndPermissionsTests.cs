@@ -13,7 +13,7 @@ using static VELTETOR.Enterprise.Xaf.Tests.XafModuleTests;
 
 namespace VELTETOR.Enterprise.Xaf.Tests;
 
-/// <summary>Job 2: the type permission matrix of a role, the password change at logon and the import of directory users.</summary>
+/// <summary>The type permission matrix of a role, the password change at logon and the import of directory users.</summary>
 public class UsersAndPermissionsTests
 {
     [Fact]

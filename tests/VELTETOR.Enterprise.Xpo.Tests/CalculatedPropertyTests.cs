@@ -5,7 +5,7 @@ namespace VELTETOR.Enterprise.Xpo.Tests;
 public class CalculatedPropertyTests
 {
     /// <summary>
-    /// Job 5: a change of Price or Quantity registers the calculated Total, which the commit
+    /// A change of Price or Quantity registers the calculated Total, which the commit
     /// recalculates and stores; a later change in another unit of work recalculates it again.
     /// </summary>
     [Fact]

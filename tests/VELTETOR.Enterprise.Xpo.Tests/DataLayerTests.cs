@@ -8,7 +8,7 @@ namespace VELTETOR.Enterprise.Xpo.Tests;
 public class DataLayerTests
 {
     /// <summary>
-    /// Job 1: Create builds the dictionary through ModelBuilder from the configured in-memory
+    /// Create builds the dictionary through ModelBuilder from the configured in-memory
     /// connection string and gives units of work over it.
     /// </summary>
     [Fact]
@@ -29,7 +29,7 @@ public class DataLayerTests
     }
 
     /// <summary>
-    /// Job 1: with "Data Source=" the in-memory store is written to and read from that XML file.
+    /// With "Data Source=" the in-memory store is written to and read from that XML file.
     /// </summary>
     [Fact]
     public void DataSourceFileIsReadByTheNextDataLayer()
@@ -55,7 +55,7 @@ public class DataLayerTests
     }
 
     /// <summary>
-    /// Job 1: disposing another data layer leaves the process-wide XpoDefault layer, which the
+    /// Disposing another data layer leaves the process-wide XpoDefault layer, which the
     /// shared data layer owns, and its units of work keep working.
     /// </summary>
     [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 namespace VELTETOR.Enterprise.Xpo.Tests;
 
 /// <summary>
-/// Job 4: the criteria functions that the data layer registers, each evaluated in a criteria over a
+/// The criteria functions that the data layer registers, each evaluated in a criteria over a
 /// stored object. The row says whether the stored object fits.
 /// </summary>
 public class FunctionOperatorTests

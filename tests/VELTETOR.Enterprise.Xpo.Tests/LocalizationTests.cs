@@ -6,7 +6,7 @@ namespace VELTETOR.Enterprise.Xpo.Tests;
 public class LocalizationTests
 {
     /// <summary>
-    /// Job 5: the data localizer writes the texts of a data set to an xlsx dictionary and reads the
+    /// The data localizer writes the texts of a data set to an xlsx dictionary and reads the
     /// translations back from that file into an empty data set.
     /// </summary>
     [Fact]

@@ -11,7 +11,7 @@ public class PersistenceTests
     private static IUnitOfWorkFactory Factory => TestSetup.UnitOfWorkFactory;
 
     /// <summary>
-    /// Job 2: an object is created and committed, found by key and by criteria from a second unit
+    /// An object is created and committed, found by key and by criteria from a second unit
     /// of work, changed there, and deleted.
     /// </summary>
     [Fact]
@@ -54,7 +54,7 @@ public class PersistenceTests
     }
 
     /// <summary>
-    /// Job 2: a nested unit of work sees the parent's objects and commits its changes into the
+    /// A nested unit of work sees the parent's objects and commits its changes into the
     /// parent, which alone writes them to the store.
     /// </summary>
     [Fact]

@@ -149,7 +149,7 @@ public class PostgresStoreTests
     }
 
     /// <summary>
-    /// Job 1: the schema of the model is created; an object saved in one unit of work is found by key and by
+    /// The schema of the model is created; an object saved in one unit of work is found by key and by
     /// criteria through a second data layer (a second program), where a custom function without SQL form is
     /// evaluated on the loaded objects and an empty In list matches nothing; it is changed there and deleted, which marks its record (GCRecord).
     /// </summary>
@@ -206,7 +206,7 @@ public class PostgresStoreTests
     }
 
     /// <summary>
-    /// Job 2: objects of a class hierarchy (own tables) and links of a many-to-many association come back
+    /// Objects of a class hierarchy (own tables) and links of a many-to-many association come back
     /// through another data layer; an XPView sums and counts per group in one grouped select.
     /// </summary>
     [Fact]
@@ -248,7 +248,7 @@ public class PostgresStoreTests
     }
 
     /// <summary>
-    /// Job 3: direct SQL of the session reads the rows the session wrote, and what it writes is read back by the
+    /// Direct SQL of the session reads the rows the session wrote, and what it writes is read back by the
     /// objects.
     /// </summary>
     [Fact]
@@ -269,7 +269,7 @@ public class PostgresStoreTests
     }
 
     /// <summary>
-    /// Job 4: updating the schema of a database that lacks a column of the model adds the column and keeps the
+    /// Updating the schema of a database that lacks a column of the model adds the column and keeps the
     /// rows.
     /// </summary>
     [Fact]

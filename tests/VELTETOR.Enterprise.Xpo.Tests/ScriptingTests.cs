@@ -7,7 +7,7 @@ namespace VELTETOR.Enterprise.Xpo.Tests;
 public class ScriptingTests
 {
     /// <summary>
-    /// Job 5: enabling scripting compiles the loaded scripts with Roslyn (a reference line written
+    /// Enabling scripting compiles the loaded scripts with Roslyn (a reference line written
     /// with its semicolon included); an after-construction script then runs for every new object
     /// of its type, until scripting is disabled.
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace VELTETOR.Enterprise.Xpo.Tests;
 
 /// <summary>
-/// Job 5: the services the data layer offers beside persistence.
+/// The services the data layer offers beside persistence.
 /// </summary>
 public class ServiceTests
 {

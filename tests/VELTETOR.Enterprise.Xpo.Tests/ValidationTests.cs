@@ -7,7 +7,7 @@ public class ValidationTests
     private static IUnitOfWorkFactory Factory => TestSetup.UnitOfWorkFactory;
 
     /// <summary>
-    /// Job 3: the required-field rule of the class stops the commit with the extended validation
+    /// The required-field rule of the class stops the commit with the extended validation
     /// exception; once the field is filled the same object commits.
     /// </summary>
     [Fact]

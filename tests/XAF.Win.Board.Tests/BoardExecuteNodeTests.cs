@@ -11,7 +11,7 @@ using ListView = DevExpress.ExpressApp.ListView;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// Execute node of 036 (issue 17 job 3): on a deployed board's instance diagram, the action asks the TaskServer (007)
+/// Execute node of 036: on a deployed board's instance diagram, the action asks the TaskServer (007)
 /// over MQTT to run the selected node; the TaskServer runs it and the node's value reaches the board's storage.
 /// </summary>
 public sealed partial class WinApplicationTests

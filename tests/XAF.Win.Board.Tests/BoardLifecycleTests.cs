@@ -17,7 +17,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// The board lifecycle of 036 (issue 17 job 2): the deploy action of a board's detail view (its Advanced dialog) and the
+/// The board lifecycle of 036: the deploy action of a board's detail view (its Advanced dialog) and the
 /// actions of its instance's detail view send their requests over MQTT to the TaskServer (007, its net10.0 build run as
 /// a process from its output folder on the test's database and a free port), and the board's status follows its
 /// responses; without a TaskServer the action fails with the code's error.

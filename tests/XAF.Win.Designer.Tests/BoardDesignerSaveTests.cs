@@ -11,7 +11,7 @@ using ListView = DevExpress.ExpressApp.ListView;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// The board designer of 036 (issue 17 job 1): its Save stores the board with the nodes added in it and their layout.
+/// The board designer of 036: its Save stores the board with the nodes added in it and their layout.
 /// </summary>
 public sealed partial class WinApplicationTests
 {

@@ -13,7 +13,7 @@ using ListView = DevExpress.ExpressApp.ListView;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// The board designer of 036 (issue 17 job 1) in the Win application: a new board from the boards' list, nodes and
+/// The board designer of 036 in the Win application: a new board from the boards' list, nodes and
 /// connectors added in its designer and laid out, its details pane shown and hidden; replicate board, its JSON transformed.
 /// </summary>
 public sealed partial class WinApplicationTests

@@ -14,7 +14,7 @@ using ListView = DevExpress.ExpressApp.ListView;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// The boards of 036 (issue 17 job 1) in JSON files: exported from the boards' list and imported from the main
+/// The boards of 036 in JSON files: exported from the boards' list and imported from the main
 /// window; and the outputs of an SQL reader generated from its query's result in the board's designer.
 /// </summary>
 public sealed partial class WinApplicationTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// Issue 16 job 4, DMS: a document stored before is linked to an object from its documents' nested list, its detail view
+/// DMS: a document stored before is linked to an object from its documents' nested list, its detail view
 /// opened from the link's row and the link removed again.
 /// </summary>
 public sealed partial class WinApplicationTests

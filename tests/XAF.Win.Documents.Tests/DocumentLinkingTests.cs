@@ -8,7 +8,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// Issue 16 job 4, DMS: the document type question when a file is added.
+/// DMS: the document type question when a file is added.
 /// </summary>
 public sealed partial class WinApplicationTests
 {

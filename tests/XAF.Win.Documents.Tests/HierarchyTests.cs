@@ -11,7 +11,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// Issue 16 job 4, hierarchy: an organization unit is moved under another parent, shown in its tree, and linked from
+/// Hierarchy: an organization unit is moved under another parent, shown in its tree, and linked from
 /// the tree, each from its action.
 /// </summary>
 public sealed partial class WinApplicationTests

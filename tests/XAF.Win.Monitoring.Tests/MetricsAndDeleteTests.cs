@@ -8,7 +8,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// The BOMES Win module's metrics view (issue 17 job 3): a metric's values modified in its modal modify view, saved when
+/// The BOMES Win module's metrics view: a metric's values modified in its modal modify view, saved when
 /// the dialog is accepted; a data source's availability metric opened from the data sources' list.
 /// </summary>
 public sealed partial class WinApplicationTests

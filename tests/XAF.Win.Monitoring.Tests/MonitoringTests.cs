@@ -9,7 +9,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// The BOMES Win module's tools on the seeded Sine board's objects (issue 17 job 3), each from its action in a list
+/// The BOMES Win module's tools on the seeded Sine board's objects, each from its action in a list
 /// opened in the running application: script test, processing-flow I/O, Grafana link (its
 /// configuration and the dashboard URL it opens), custom delete.
 /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// The BOMES Win module's TimeLine dashboard item (issue 17 job 3): a stored dashboard with a TimeLine item bound to the
+/// The BOMES Win module's TimeLine dashboard item: a stored dashboard with a TimeLine item bound to the
 /// stored functions, opened from the Dashboards list, shows the item's scheduler with an appointment per function.
 /// </summary>
 public sealed partial class WinApplicationTests

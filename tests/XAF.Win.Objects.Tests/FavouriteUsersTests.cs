@@ -7,7 +7,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// Issue 16 job 4, favourites of other users: a stored view is made a favourite of another user and taken from it from
+/// Favourites of other users: a stored view is made a favourite of another user and taken from it from
 /// the stored views' list, the list's favourite column is shown and hidden and its favourites' management view switched
 /// on and off, in which users are linked to the stored view shown beside the list and unlinked from it, each from its action.
 /// </summary>

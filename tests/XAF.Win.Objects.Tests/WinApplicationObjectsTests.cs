@@ -12,7 +12,7 @@ using Xunit;
 namespace XAF.Win.Tests;
 
 /// <summary>
-/// Issue 16 job 4 (favourites, JSON export/import, the startup wizard): each from its action in the running application,
+/// Favourites, JSON export/import, the startup wizard: each from its action in the running application,
 /// the file dialogs answered as the user does (Mono's WinForms file dialog: the file name typed, its button pressed).
 /// </summary>
 public sealed partial class WinApplicationTests
