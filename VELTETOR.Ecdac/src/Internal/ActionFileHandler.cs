@@ -1,18 +1,19 @@
 namespace VELTETOR.Ecdac.Internal;
 
-internal partial class ActionFileHandler : IEcdacFileHandler
+/// <summary>
+/// Adapts a delegate to the file handler interface.
+/// </summary>
+internal sealed class ActionFileHandler : IEcdacFileHandler
 {
-    /// <summary>
-    /// Null is rejected here so HandleFile never invokes a missing delegate.
-    /// </summary>
-    public ActionFileHandler(Action<EcdacFile> fileHandler)
+    public Action<EcdacFile> Action { get; }
+
+    public ActionFileHandler(Action<EcdacFile> action)
     {
-        ElrivioArgumentException.ThrowIfNull(fileHandler);
-        _fileHandler = fileHandler;
+        Action = action;
     }
 
     public void HandleFile(EcdacFile file)
     {
-        _fileHandler.Invoke(file);
+        Action?.Invoke(file);
     }
 }

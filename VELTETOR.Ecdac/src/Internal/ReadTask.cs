@@ -1,14 +1,10 @@
-using System.Threading.Tasks;
+namespace VELTETOR.Ecdac.Internal;
 
-namespace VELTETOR.Ecdac.Internal
+/// <summary>
+/// Pairs a running read loop with the token source used to cancel it.
+/// </summary>
+internal sealed class ReadTask
 {
-    /// <summary>
-    /// Pairs the read loop's task with the token source that cancels it.
-    /// </summary>
-    internal class ReadTask
-    {
-        public CancellationTokenSource CancellationTokenSource { get; } = new();
-
-        public Task? Task { get; set; }
-    }
+    public Task? Task { get; set; }
+    public CancellationTokenSource CancellationTokenSource { get; } = new();
 }
