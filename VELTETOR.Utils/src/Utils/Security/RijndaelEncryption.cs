@@ -17,31 +17,31 @@ namespace VELTETOR.Utils.Security
         {
             // The IV and salt are read as ASCII, so any non-ASCII character becomes '?' and still
             // yields a valid but different key or IV.
-            byte[] bytes = Encoding.ASCII.GetBytes(initVector);
-            byte[] bytes2 = Encoding.ASCII.GetBytes(saltValue);
-            byte[] bytes3 = Encoding.UTF8.GetBytes(plainText);
-            using (PasswordDeriveBytes passwordDeriveBytes = new PasswordDeriveBytes(passPhrase, bytes2, hashAlgorithm, passwordIterations))
+            byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVector);
+            byte[] saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
+            byte[] plainTextBytes = Encoding.UTF8.GetBytes(plainText);
+            using (PasswordDeriveBytes passwordDeriveBytes = new PasswordDeriveBytes(passPhrase, saltValueBytes, hashAlgorithm, passwordIterations))
             {
                 using (RijndaelManaged rijndaelManaged = new RijndaelManaged())
                 {
                     // keySize is in bits; 256 gives a 32-byte key. Encrypt and Decrypt must use
                     // the same passphrase, salt, hash, iteration count and size, or the derived
                     // key differs.
-                    byte[] bytes4 = passwordDeriveBytes.GetBytes(keySize / 8);
+                    byte[] keyBytes = passwordDeriveBytes.GetBytes(keySize / 8);
                     rijndaelManaged.Mode = CipherMode.CBC;
 #pragma warning disable SYSLIB0021 // Type or member is obsolete
                     // The IV length must match the block size, which defaults to 16 bytes, so
                     // initVector needs exactly 16 ASCII characters.
-                    ICryptoTransform transform = rijndaelManaged.CreateEncryptor(bytes4, bytes);
+                    ICryptoTransform transform = rijndaelManaged.CreateEncryptor(keyBytes, initVectorBytes);
 #pragma warning restore SYSLIB0021 // Type or member is obsolete
                     using (MemoryStream memoryStream = new MemoryStream())
                     {
                         // The writer and crypto stream must be disposed before ToArray, because
                         // disposal writes the final padded block; reading the buffer earlier
                         // returns truncated ciphertext.
-                        using (CryptoStream stream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write))
+                        using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write))
                         {
-                            using (StreamWriter streamWriter = new StreamWriter(stream))
+                            using (StreamWriter streamWriter = new StreamWriter(cryptoStream))
                             {
                                 // StreamWriter encodes as UTF-8, so the byte array computed above
                                 // from plainText is not what gets encrypted.
@@ -62,24 +62,24 @@ namespace VELTETOR.Utils.Security
         {
             // A cipher text that decodes to zero bytes produces an empty result.
             string result = string.Empty;
-            byte[] bytes = Encoding.ASCII.GetBytes(initVector);
-            byte[] bytes2 = Encoding.ASCII.GetBytes(saltValue);
+            byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVector);
+            byte[] saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
             // Input that is not valid Base64 throws FormatException before any key is derived.
-            byte[] array = Convert.FromBase64String(cipherText);
-            using (PasswordDeriveBytes passwordDeriveBytes = new PasswordDeriveBytes(passPhrase, bytes2, hashAlgorithm, passwordIterations))
+            byte[] cipherTextBytes = Convert.FromBase64String(cipherText);
+            using (PasswordDeriveBytes passwordDeriveBytes = new PasswordDeriveBytes(passPhrase, saltValueBytes, hashAlgorithm, passwordIterations))
             {
                 using (RijndaelManaged rijndaelManaged = new RijndaelManaged())
                 {
-                    byte[] bytes3 = passwordDeriveBytes.GetBytes(keySize / 8);
+                    byte[] keyBytes = passwordDeriveBytes.GetBytes(keySize / 8);
                     rijndaelManaged.Mode = CipherMode.CBC;
 #pragma warning disable SYSLIB0021 // Type or member is obsolete
-                    ICryptoTransform transform = rijndaelManaged.CreateDecryptor(bytes3, bytes);
+                    ICryptoTransform transform = rijndaelManaged.CreateDecryptor(keyBytes, initVectorBytes);
 #pragma warning restore SYSLIB0021 // Type or member is obsolete
-                    using (MemoryStream stream = new MemoryStream(array))
+                    using (MemoryStream memoryStream = new MemoryStream(cipherTextBytes))
                     {
-                        using (CryptoStream stream2 = new CryptoStream(stream, transform, CryptoStreamMode.Read))
+                        using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Read))
                         {
-                            using (StreamReader streamReader = new StreamReader(stream2))
+                            using (StreamReader streamReader = new StreamReader(cryptoStream))
                             {
                                 // A wrong key or IV usually surfaces here as a
                                 // CryptographicException on the padding, not as garbled text.
