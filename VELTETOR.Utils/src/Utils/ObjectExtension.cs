@@ -84,7 +84,7 @@ public static class ObjectExtension
 			throw new ArgumentException("Maximum size must be greater then 0!", nameof(batchSize));
 		}
 
-		var bd = new Batch<T>();
+		var batch = new Batch<T>();
 		bool handled = false;
 		switch (enumerable)
 		{
@@ -96,8 +96,8 @@ public static class ObjectExtension
 					if (array.Length <= batchSize)
 					{
 						handled = true;
-						FillBatch(bd, enumerable, array.Length, true, 0);
-						yield return bd;
+						FillBatch(batch, enumerable, array.Length, true, 0);
+						yield return batch;
 						break;
 					}
 
@@ -116,8 +116,8 @@ public static class ObjectExtension
 
 						var arraySegment = new ArraySegment<T>(array, offset, count);
 						offset += batchSize;
-						FillBatch(bd, arraySegment, count, offset >= array.Length, batchIndex++);
-						yield return bd;
+						FillBatch(batch, arraySegment, count, offset >= array.Length, batchIndex++);
+						yield return batch;
 					} while (offset < array.Length);
 					handled = true;
 					break;
@@ -126,8 +126,8 @@ public static class ObjectExtension
 				{
 					if (list.Count <= batchSize)
 					{
-						FillBatch(bd, enumerable, list.Count, true, 0);
-						yield return bd;
+						FillBatch(batch, enumerable, list.Count, true, 0);
+						yield return batch;
 						handled = true;
 						break;
 					}
@@ -142,8 +142,8 @@ public static class ObjectExtension
 						localBatchSize = Math.Min(batchSize, list.Count - i);
 						list.CopyTo(i, array, 0, localBatchSize);
 						var arraySegment = new ArraySegment<T>(array, 0, localBatchSize);
-						FillBatch(bd, arraySegment, localBatchSize, i + batchSize >= list.Count, batchIndex++);
-						yield return bd;
+						FillBatch(batch, arraySegment, localBatchSize, i + batchSize >= list.Count, batchIndex++);
+						yield return batch;
 					}
 					handled = true;
 					break;
@@ -156,8 +156,8 @@ public static class ObjectExtension
 					}
 
 					handled = true;
-					FillBatch(bd, enumerable, col.Count, true, 0);
-					yield return bd;
+					FillBatch(batch, enumerable, col.Count, true, 0);
+					yield return batch;
 					break;
 				}
 			case System.Collections.ICollection col:
@@ -168,8 +168,8 @@ public static class ObjectExtension
 					}
 
 					handled = true;
-					FillBatch(bd, enumerable, col.Count, true, 0);
-					yield return bd;
+					FillBatch(batch, enumerable, col.Count, true, 0);
+					yield return batch;
 					break;
 				}
 			// A larger read-only collection leaves handled false and falls through to the
@@ -179,8 +179,8 @@ public static class ObjectExtension
 					if (col.Count <= batchSize)
 					{
 						handled = true;
-						FillBatch(bd, enumerable, col.Count, true, 0);
-						yield return bd;
+						FillBatch(batch, enumerable, col.Count, true, 0);
+						yield return batch;
 					}
 					break;
 				}
@@ -201,8 +201,8 @@ public static class ObjectExtension
 			{
 				if (list.Count == batchSize)
 				{
-					FillBatch(bd, list, list.Count, false, batchIndex);
-					yield return bd;
+					FillBatch(batch, list, list.Count, false, batchIndex);
+					yield return batch;
 					list.Clear();
 					batchIndex++;
 				}
@@ -210,8 +210,8 @@ public static class ObjectExtension
 			}
 			if (list.Count > 0)
 			{
-				FillBatch(bd, list, list.Count, true, batchIndex);
-				yield return bd;
+				FillBatch(batch, list, list.Count, true, batchIndex);
+				yield return batch;
 			}
 		}
 	}

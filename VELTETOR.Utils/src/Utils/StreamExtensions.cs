@@ -12,8 +12,8 @@ public static class StreamExtensions
 
         // MemoryStream.ToArray returns the whole content regardless of Position. CopyTo reads only
         // from the current position onward.
-        if (stream is MemoryStream ms0)
-            return ms0.ToArray();
+        if (stream is MemoryStream memoryStream)
+            return memoryStream.ToArray();
 
         using (var ms = new MemoryStream())
         {

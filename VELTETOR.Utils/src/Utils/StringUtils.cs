@@ -520,8 +520,8 @@ public static partial class StringUtils
         // Accepts a drive letter or a \\server\share root, then folders made of word chars only,
         // and a name of at least two chars. "C:\dir\file.txt" matches, while a name containing a
         // space does not.
-        var qwe = new Regex(@"^(?:[a-zA-Z]\:|\\\\[\w\.]+\\[\w.$]+)\\(?:[\w]+\\)*\w([\w.])+$");
-        if (qwe.IsMatch(path))
+        var pathRegex = new Regex(@"^(?:[a-zA-Z]\:|\\\\[\w\.]+\\[\w.$]+)\\(?:[\w]+\\)*\w([\w.])+$");
+        if (pathRegex.IsMatch(path))
             isValid = true;
 
         return isValid;
@@ -536,8 +536,8 @@ public static partial class StringUtils
 
         // The pattern is unanchored, so a match anywhere inside the text passes. Only upper-case
         // drive letters match.
-        var qwe = new Regex(@"([A-Z]:\\[^/:\*;\/\:\?<>\|]+)|(\\{2}[^/:\*;\/\:\?<>\|]+)");
-        if (qwe.IsMatch(path))
+        var pathRegex = new Regex(@"([A-Z]:\\[^/:\*;\/\:\?<>\|]+)|(\\{2}[^/:\*;\/\:\?<>\|]+)");
+        if (pathRegex.IsMatch(path))
             isValid = true;
 
         return isValid;

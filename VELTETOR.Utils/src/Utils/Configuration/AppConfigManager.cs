@@ -18,7 +18,7 @@ public static class AppConfigManager
     private const string CON_PROVIDER = "ProviderName";
 
     private static ConnectionStringEncryptionMode _connectionStringEncryptionMode;
-    private static bool _conectionStringSecurityLoaded = false;
+    private static bool _connectionStringSecurityLoaded = false;
 
     /// <summary>
     /// Connection string encryption mode
@@ -34,10 +34,10 @@ public static class AppConfigManager
 
     private static void InitConnectionStringSecurityIfNeeded()
     {
-        if (_conectionStringSecurityLoaded == false)
+        if (_connectionStringSecurityLoaded == false)
         {
             _connectionStringEncryptionMode = GetConnectionEncryptionMode(GetConfiguration());
-            _conectionStringSecurityLoaded = true;
+            _connectionStringSecurityLoaded = true;
         }
     }
 
