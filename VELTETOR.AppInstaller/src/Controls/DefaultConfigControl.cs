@@ -147,9 +147,9 @@ namespace Installer.Controls
                     tb_taskServer.Text = Path.Combine(tb_location.Text, "TaskServer");
                 }
 
-                if (PropertiesYaml.TryGetValue("taskserver-service-exe", out var outValue)) //optional
+                if (PropertiesYaml.TryGetValue("taskserver-service-exe", out var serviceExe)) //optional
                 {
-                    taskServerExeName = outValue.ToString() ?? string.Empty;
+                    taskServerExeName = serviceExe.ToString() ?? string.Empty;
                 }
 
                 if (PropertiesYaml.TryGetValue("taskserver-service-name", out var taskServerServiceName)) //optional
@@ -157,19 +157,19 @@ namespace Installer.Controls
                     tb_taskServerServiceName.Text = taskServerServiceName.ToString();
                 }
 
-                if (PropertiesYaml.TryGetValue("taskserver-machine-name", out var output)) //optional
+                if (PropertiesYaml.TryGetValue("taskserver-machine-name", out var machineName)) //optional
                 {
-                    taskServerMachineName = output.ToString() ?? string.Empty;
+                    taskServerMachineName = machineName.ToString() ?? string.Empty;
                 }
 
-                if (PropertiesYaml.TryGetValue("taskserver-remote-server", out var dbhost)) //optional
+                if (PropertiesYaml.TryGetValue("taskserver-remote-server", out var remoteServer)) //optional
                 {
-                    taskServerRemoteServerName = dbhost.ToString() ?? string.Empty;
+                    taskServerRemoteServerName = remoteServer.ToString() ?? string.Empty;
                 }
 
-                if (PropertiesYaml.TryGetValue("taskserver-start-on-end", out var outValue2)) //optional
+                if (PropertiesYaml.TryGetValue("taskserver-start-on-end", out var startOnEnd)) //optional
                 {
-                    taskServerStartOnEnd = outValue2.ToString() ?? string.Empty;
+                    taskServerStartOnEnd = startOnEnd.ToString() ?? string.Empty;
                 }
 
                 // This is only a first value. TaskServiceSetting in PageInit replaces it.

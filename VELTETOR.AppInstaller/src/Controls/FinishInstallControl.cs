@@ -44,13 +44,13 @@ namespace Installer.Controls
             }
             else
             {
-                if (ParentForm is WizardSharedInstalationForm frm2)
+                if (ParentForm is WizardSharedInstalationForm sharedForm)
                 {
-                    frm2.PreviousButton.Enabled = false;
-                    frm2.NextButton.Enabled = true;
-                    frm2.NextButton.Text = LocalizationResource.FinishInstallControl_FinishButton;
-                    frm2.ProgressBar.Visible = false;
-                    frm2.CloseButton.Enabled = false;
+                    sharedForm.PreviousButton.Enabled = false;
+                    sharedForm.NextButton.Enabled = true;
+                    sharedForm.NextButton.Text = LocalizationResource.FinishInstallControl_FinishButton;
+                    sharedForm.ProgressBar.Visible = false;
+                    sharedForm.CloseButton.Enabled = false;
 
                     // The shared install never loads the YAML, so PropertiesYaml stays empty. That
                     // makes CanEnableShowWebAPI and CanEnableShowPortal return false, and these

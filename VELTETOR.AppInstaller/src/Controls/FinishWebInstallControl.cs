@@ -115,12 +115,12 @@ namespace Installer.Controls
                     portalEnabled = Convert.ToBoolean(portal);
                 }
 
-                if (PropertiesYaml.TryGetValue("portal-url", out var purl))
+                if (PropertiesYaml.TryGetValue("portal-url", out var portalUrl))
                 {
                     // Only string values are taken; any other YAML type leaves the URL null, which
                     // later skips that link.
-                    if (purl is string purlStr)
-                        UrlPortal = purlStr;
+                    if (portalUrl is string portalUrlText)
+                        UrlPortal = portalUrlText;
                 }
                 if (PropertiesYaml.TryGetValue("portal-odata", out var odata))
                 {

@@ -103,10 +103,10 @@ namespace Installer.Controls
             lblWelcomeText.Rtf = rtfText.Replace("{0}", SettingInstaller.AppName ?? "");
 
             // consultar si el cliente esta installado
-            var registrart = RegistryManager.IsClientApplicationInstalled();
+            var clientInstallation = RegistryManager.IsClientApplicationInstalled();
             var installerVersion = Utils.GetInstallerVersion();
 
-            if (registrart.isInstall)
+            if (clientInstallation.isInstall)
             {
                 // obtenemos la ruta de instalacion 
                 var branchPath = RegistryManager.GetDesktopApplicationPath();
@@ -115,11 +115,11 @@ namespace Installer.Controls
                 {
                     // When the registry gives no application path, the exe is looked for first in
                     // the install directory and then in its Desktop subfolder.
-                    if (File.Exists(Path.Combine(registrart.installDirectory, SettingInstaller.AppDesktopName+".exe")))                                          
-                        branchPath = registrart.installDirectory;
+                    if (File.Exists(Path.Combine(clientInstallation.installDirectory, SettingInstaller.AppDesktopName+".exe")))                                          
+                        branchPath = clientInstallation.installDirectory;
                     
-                    else if (File.Exists(Path.Combine(registrart.installDirectory,"Desktop" ,SettingInstaller.AppDesktopName + ".exe")))
-                        branchPath = Path.Combine(registrart.installDirectory, "Desktop");
+                    else if (File.Exists(Path.Combine(clientInstallation.installDirectory,"Desktop" ,SettingInstaller.AppDesktopName + ".exe")))
+                        branchPath = Path.Combine(clientInstallation.installDirectory, "Desktop");
                 }       
 
                 if (!string.IsNullOrEmpty(branchPath))
@@ -135,13 +135,13 @@ namespace Installer.Controls
                         // Comparing the installer version with the installed one decides the
                         // action. A newer installer offers Update, an equal one offers Repair, and
                         // an older one disables Install.
-                        if (installerVersion > registrart.programVersion)
+                        if (installerVersion > clientInstallation.programVersion)
                         {
                             btnInstall.Text = LocalizationResource.InstalationDesktopControl_UpdateApplicationButton;
                             btnInstall.Enabled = !string.IsNullOrEmpty(sourcePath) && Path.Exists(sourcePath);
                         }
 
-                        else if (installerVersion == registrart.programVersion)
+                        else if (installerVersion == clientInstallation.programVersion)
                         {
                             btnInstall.Text = LocalizationResource.InstalationDesktopControl_RepairApplicationButton;
                             btnInstall.Enabled = !string.IsNullOrEmpty(sourcePath) && Path.Exists(sourcePath);
@@ -155,8 +155,8 @@ namespace Installer.Controls
                     // -------------- esta instalado pero el programado no existe, no se debe instalar en la misma ruta para evitar sobre escribir otra aplicacion
                     else
                     {
-                        var programFiles86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-                        txtInstalPath.Text = Path.Combine(programFiles86, "VELTETOR SOLUTIONS", SettingInstaller.AppFolderName, "Desktop");
+                        var programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                        txtInstalPath.Text = Path.Combine(programFiles, "VELTETOR SOLUTIONS", SettingInstaller.AppFolderName, "Desktop");
                         txtInstalPath.ReadOnly = false;
                         btn_selectIISSitePath.Enabled = true;
                         IsCorrectInstall = false;
@@ -169,8 +169,8 @@ namespace Installer.Controls
                 // -------------- esta instalado pero la ruta no existe
                 else
                 {
-                    var programFiles864 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-                    txtInstalPath.Text = Path.Combine(programFiles864, "VELTETOR SOLUTIONS", SettingInstaller.AppFolderName, "Desktop");
+                    var programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                    txtInstalPath.Text = Path.Combine(programFiles, "VELTETOR SOLUTIONS", SettingInstaller.AppFolderName, "Desktop");
                     IsCorrectInstall = false;
                     btnUninstall.Enabled = false;
                     btnInstall.Enabled = !string.IsNullOrEmpty(sourcePath) && Path.Exists(sourcePath);
@@ -180,8 +180,8 @@ namespace Installer.Controls
 
             else
             {
-                var programFiles86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-                txtInstalPath.Text = Path.Combine(programFiles86, "VELTETOR SOLUTIONS", SettingInstaller.AppFolderName, "Desktop");
+                var programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                txtInstalPath.Text = Path.Combine(programFiles, "VELTETOR SOLUTIONS", SettingInstaller.AppFolderName, "Desktop");
                 txtInstalPath.ReadOnly = false;
                 btn_selectIISSitePath.Enabled = true;
                 IsCorrectInstall = false;

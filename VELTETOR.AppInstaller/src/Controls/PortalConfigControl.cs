@@ -59,11 +59,11 @@ namespace Installer.Controls
         wizardForm.ProgressBar.Visible = false;
         LoadYaml(Utils.GetDeploymentYamlFilePath());
       }
-      else if (ParentForm is WizardSharedInstalationForm form2)
+      else if (ParentForm is WizardSharedInstalationForm sharedForm)
       {
-        form2.PreviousButton.Enabled = true;
-        form2.NextButton.Enabled = true;
-        form2.ProgressBar.Visible = false;
+        sharedForm.PreviousButton.Enabled = true;
+        sharedForm.NextButton.Enabled = true;
+        sharedForm.ProgressBar.Visible = false;
         LoadYaml(Utils.GetShareDeploymentYamlFilePath());
       }
       UpdateUI();
@@ -258,7 +258,7 @@ namespace Installer.Controls
           return new PagNextResult(true, typeof(WebApiConfigControl));
         }
       }
-      else if (ParentForm is WizardSharedInstalationForm form2)
+      else if (ParentForm is WizardSharedInstalationForm sharedForm)
       {
         if (isNext)
         {

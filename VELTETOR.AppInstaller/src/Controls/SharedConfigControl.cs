@@ -21,7 +21,7 @@ namespace Installer.Controls
         private Dictionary<string, object> PropertiesYaml = new();
 
         private bool portalEnabled;
-        private bool webAPIEenabled;
+        private bool webApiEnabled;
 
         private string connectionString;
         private string providerName;
@@ -85,9 +85,9 @@ namespace Installer.Controls
                     ch_PrepareWebApiPortal.Checked = false;
                 }
 
-                if (PropertiesYaml.TryGetValue("installer-prepare-desktop-package", out var prapareDesktop))
+                if (PropertiesYaml.TryGetValue("installer-prepare-desktop-package", out var prepareDesktop))
                 {
-                    ch_PrepareDesktop.Checked = Convert.ToBoolean(prapareDesktop);
+                    ch_PrepareDesktop.Checked = Convert.ToBoolean(prepareDesktop);
                 }
                 else
                 {
@@ -95,7 +95,7 @@ namespace Installer.Controls
                 }
 
                 // An absent key leaves the field as it was, which is false on first load.
-                if (PropertiesYaml.TryGetValue("installer-webapi-enabled", out var webApi)) webAPIEenabled = Convert.ToBoolean(webApi);
+                if (PropertiesYaml.TryGetValue("installer-webapi-enabled", out var webApi)) webApiEnabled = Convert.ToBoolean(webApi);
                 if (PropertiesYaml.TryGetValue("installer-portal-enabled", out var portal)) portalEnabled = Convert.ToBoolean(portal);
 
                 // Localhost-only mode ignores any stored share and uses the loopback address. This
@@ -139,7 +139,7 @@ namespace Installer.Controls
                     {
                         this.richTextBoxLog.UpdateLog(LocalizationResource.SharedConfigControl_PrepareWebApiPortalNotAvailable_LocalhostOnly, LogMessageType.Warning);
                     }
-                    if (webAPIEenabled)
+                    if (webApiEnabled)
                     {
                         this.richTextBoxLog.UpdateLog(LocalizationResource.SharedConfigControl_PrepareWebApiPortalNotAvailable_WebApiEnabled, LogMessageType.Warning);
                     }
@@ -178,9 +178,9 @@ namespace Installer.Controls
             {
                 tb_DestopPath.Text = Properties.Resources.WillNotBeCreated;
             }
-            // Web API and portal paths share one gate on webAPIEenabled. A portal path is never
+            // Web API and portal paths share one gate on webApiEnabled. A portal path is never
             // shown while the Web API is already enabled.
-            if (ch_PrepareWebApiPortal.Checked && !webAPIEenabled && !String.IsNullOrEmpty(tb_SharedDir.Text))
+            if (ch_PrepareWebApiPortal.Checked && !webApiEnabled && !String.IsNullOrEmpty(tb_SharedDir.Text))
             {
                 tb_WebAPIPath.Text = Path.Combine(tb_SharedDir.Text, "WebApi");
             }
@@ -188,7 +188,7 @@ namespace Installer.Controls
             {
                 tb_WebAPIPath.Text = Properties.Resources.WillNotBeCreated;
             }
-            if (ch_PrepareWebApiPortal.Checked && !webAPIEenabled && !String.IsNullOrEmpty(tb_SharedDir.Text))
+            if (ch_PrepareWebApiPortal.Checked && !webApiEnabled && !String.IsNullOrEmpty(tb_SharedDir.Text))
             {
                 tb_PortalPath.Text = Path.Combine(tb_SharedDir.Text, "Portal");
             }
@@ -209,7 +209,7 @@ namespace Installer.Controls
             else
             {
                 ch_PrepareDesktop.ForeColor = SystemColors.ControlText;
-                if (webAPIEenabled)
+                if (webApiEnabled)
                 {
                     ch_PrepareWebApiPortal.Checked = false;
                     ch_PrepareWebApiPortal.ForeColor = Color.Gray;
@@ -293,14 +293,14 @@ namespace Installer.Controls
             }
 
             // The flags are stored as the strings "True" or "False", not as YAML booleans.
-            PropertiesYaml["webapi-enabled"] = this.webAPIEenabled.ToString();
+            PropertiesYaml["webapi-enabled"] = this.webApiEnabled.ToString();
             PropertiesYaml["portal-enabled"] = this.portalEnabled.ToString();
 
             // Output directories are set only for components not already enabled. Existing entries
             // for enabled ones are kept.
             if (ch_PrepareWebApiPortal.Checked)
             {
-                if (!webAPIEenabled)
+                if (!webApiEnabled)
                 {
                     PropertiesYaml["webapi-outputdir"] = tb_WebAPIPath.Text;
                     PropertiesYaml["webapi-enabled"] = true.ToString();
@@ -372,39 +372,39 @@ namespace Installer.Controls
                 {
                     // This map is written beside the installer copy in the share, separate from
                     // the local deployment file. It holds only what the shared installer reads.
-                    var tempMApOfValues = new Dictionary<string, object> { ["installer-baseShareDir"] = tb_SharedDir.Text };
+                    var tempMapOfValues = new Dictionary<string, object> { ["installer-baseShareDir"] = tb_SharedDir.Text };
                     // The trailing backslash makes the share count as a directory, so
                     // MakeRelativeUri gives a path relative to it. For example, "\\srv\App_Instal"
                     // becomes "\\srv\App_Instal\", and "\\srv\App_Instal\Desktop" becomes
                     // "Desktop", which is stored as ".\Desktop". UnescapeDataString turns
                     // percent-escapes such as "%20" back into characters.
-                    var uri1 = new Uri(this.tb_SharedDir.Text.TrimEnd('\\') + @"\");
+                    var sharedDirUri = new Uri(this.tb_SharedDir.Text.TrimEnd('\\') + @"\");
 
                     if (ch_PrepareDesktop.Checked)
-                        tempMApOfValues["desktop-inputdir"] = @".\" + Uri.UnescapeDataString(uri1.MakeRelativeUri(new Uri(this.tb_DestopPath.Text)).ToString());
+                        tempMapOfValues["desktop-inputdir"] = @".\" + Uri.UnescapeDataString(sharedDirUri.MakeRelativeUri(new Uri(this.tb_DestopPath.Text)).ToString());
 
                     if (ch_PrepareWebApiPortal.Checked)
                     {
-                        if (!webAPIEenabled) tempMApOfValues["webapi-inputdir"] = @".\" + Uri.UnescapeDataString(uri1.MakeRelativeUri(new Uri(this.tb_WebAPIPath.Text)).ToString());
+                        if (!webApiEnabled) tempMapOfValues["webapi-inputdir"] = @".\" + Uri.UnescapeDataString(sharedDirUri.MakeRelativeUri(new Uri(this.tb_WebAPIPath.Text)).ToString());
                     }
                     if (ch_PrepareWebApiPortal.Checked)
                     {
-                        if (!portalEnabled) tempMApOfValues["portal-inputdir"] = @".\" + Uri.UnescapeDataString(uri1.MakeRelativeUri(new Uri(this.tb_PortalPath.Text)).ToString());
+                        if (!portalEnabled) tempMapOfValues["portal-inputdir"] = @".\" + Uri.UnescapeDataString(sharedDirUri.MakeRelativeUri(new Uri(this.tb_PortalPath.Text)).ToString());
                     }
 
                     var installerVersion = Utils.GetInstallerVersion();
-                    tempMApOfValues["installer-version"] = installerVersion.ToString();
-                    tempMApOfValues["installer-AppName"] = SettingInstaller.AppName;
-                    tempMApOfValues["installer-AppFolderName"] = SettingInstaller.AppFolderName;
-                    tempMApOfValues["installer-AppDesktopName"] = SettingInstaller.AppDesktopName;
-                    tempMApOfValues["installer-AppWebSite"] = SettingInstaller.AppWebSite;
-                    tempMApOfValues["installer-AppWebSiteSupport"] = SettingInstaller.AppWebSiteSupport;
-                    tempMApOfValues["installer-AppEmailSupport"] = SettingInstaller.AppEmailSupport;
+                    tempMapOfValues["installer-version"] = installerVersion.ToString();
+                    tempMapOfValues["installer-AppName"] = SettingInstaller.AppName;
+                    tempMapOfValues["installer-AppFolderName"] = SettingInstaller.AppFolderName;
+                    tempMapOfValues["installer-AppDesktopName"] = SettingInstaller.AppDesktopName;
+                    tempMapOfValues["installer-AppWebSite"] = SettingInstaller.AppWebSite;
+                    tempMapOfValues["installer-AppWebSiteSupport"] = SettingInstaller.AppWebSiteSupport;
+                    tempMapOfValues["installer-AppEmailSupport"] = SettingInstaller.AppEmailSupport;
 
                     // These come from LoadYaml and are set only when both keys held strings.
                     // Otherwise they are written as they stand, which may be null.
-                    tempMApOfValues["installer-ConnectionString"] = this.connectionString;
-                    tempMApOfValues["installer-ProviderName"] = this.providerName;
+                    tempMapOfValues["installer-ConnectionString"] = this.connectionString;
+                    tempMapOfValues["installer-ProviderName"] = this.providerName;
 
                     UpdateProgressBar(20);
 
@@ -413,14 +413,14 @@ namespace Installer.Controls
                     using (var ms = new MemoryStream())
                     {
                         SettingInstaller.AppLogo.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                        tempMApOfValues["installer-AppLogo"] = Convert.ToBase64String(ms.ToArray());
+                        tempMapOfValues["installer-AppLogo"] = Convert.ToBase64String(ms.ToArray());
                     }
 
                     UpdateProgressBar(50);
 
                     // The configuration is written before the executable is copied, so a failed
                     // copy leaves the YAML in place.
-                    YamlParser.SetYamlValue(tempMApOfValues, newDeploymentFile);
+                    YamlParser.SetYamlValue(tempMapOfValues, newDeploymentFile);
                     UpdateLog(String.Format(LocalizationResource.SharedConfigControl_Log_SavingConfiguration, newDeploymentFile), LogMessageType.Info);
 
                     UpdateProgressBar(70);
@@ -506,7 +506,7 @@ namespace Installer.Controls
 
         private bool CanEnablePrepareWebApiPortal()
         {
-            return !isLocalhostOnly && !webAPIEenabled;
+            return !isLocalhostOnly && !webApiEnabled;
         }
 
         private void Tb_SharedDir_TextChanged(object sender, EventArgs e)

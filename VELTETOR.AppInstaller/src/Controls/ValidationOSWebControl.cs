@@ -438,12 +438,12 @@ namespace Installer.Controls
         {
             // Properties cannot be passed by ref, so the values are copied to locals and written
             // back after the helper has updated them.
-            bool tmp = IsCorrectWinRM;
-            bool tmp2 = hasWinRMWarnings;
-            bool r = ValidationHelper.CheckAndStartWinRM(UpdateLog, ref tmp, ref tmp2);
-            IsCorrectWinRM = tmp;
-            hasWinRMWarnings = tmp2;
-            return r;
+            bool isCorrectWinRM = IsCorrectWinRM;
+            bool hasWarnings = hasWinRMWarnings;
+            bool result = ValidationHelper.CheckAndStartWinRM(UpdateLog, ref isCorrectWinRM, ref hasWarnings);
+            IsCorrectWinRM = isCorrectWinRM;
+            hasWinRMWarnings = hasWarnings;
+            return result;
         }
 
         /// <summary>

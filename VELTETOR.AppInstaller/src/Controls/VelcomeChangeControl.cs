@@ -32,7 +32,7 @@ namespace Installer.Controls
         /// Set true only at the end of Load. The radio button Click handlers act only once this is
         /// true, so activity before the page has finished loading does not advance the wizard.
         /// </summary>
-        bool isLoadFOrm = false;
+        bool isFormLoaded = false;
 
         #endregion
 
@@ -67,7 +67,7 @@ namespace Installer.Controls
                 changeForm.PreviousButton.Visible = false;
             }
 
-            Updatecontrols();
+            UpdateControls();
         }
 
 
@@ -82,7 +82,7 @@ namespace Installer.Controls
                 CheckAndDisplayContentByVersion();
             }
 
-            isLoadFOrm = true;
+            isFormLoaded = true;
         }
 
         /// <summary>
@@ -108,11 +108,11 @@ namespace Installer.Controls
                 lblTitle.Text = LocalizationResource.ActualVersionInstalled;
                 lblDescription.Text = string.Format(LocalizationResource.ActualVersionInstalledDesc, version, SettingInstaller.AppName);
                 // When the installed version is equal to or newer than the installer's, update is
-                // disabled and uninstall is preselected. Updatecontrols then enables Next for that
+                // disabled and uninstall is preselected. UpdateControls then enables Next for that
                 // choice.
                 rbUpdate.Enabled = false;
                 rbUninstall.Checked = true;
-                Updatecontrols();
+                UpdateControls();
             }
         }
 
@@ -172,7 +172,7 @@ namespace Installer.Controls
         /// <summary>
         /// updates the controls
         /// </summary>
-        private void Updatecontrols()
+        private void UpdateControls()
         {
             // Despite its name, this is true when either option is selected, uninstall included.
             // It decides whether Next is enabled.
@@ -185,12 +185,12 @@ namespace Installer.Controls
 
         private void RbUpdate_CheckedChanged(object sender, EventArgs e)
         {
-            Updatecontrols();
+            UpdateControls();
         }
 
         private void RbUninstall_CheckedChanged(object sender, EventArgs e)
         {
-            Updatecontrols();
+            UpdateControls();
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace Installer.Controls
         /// </summary>
         private void RbUninstall_Click(object sender, EventArgs e)
         {
-            if (isLoadFOrm)
+            if (isFormLoaded)
             {
                 if (ParentForm is WizardChangeForm changeForm)
                 {
@@ -210,7 +210,7 @@ namespace Installer.Controls
 
         private void RbUpdate_Click(object sender, EventArgs e)
         {
-            if (isLoadFOrm)
+            if (isFormLoaded)
             {
                 if (ParentForm is WizardChangeForm changeForm)
                 {

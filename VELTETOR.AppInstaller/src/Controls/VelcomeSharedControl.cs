@@ -13,7 +13,7 @@ namespace Installer.Controls;
 /// </summary>
 internal class VelcomeSharedControl : UserControl, IWizardControl
 {
-    private bool isLoadFOrm;
+    private bool isFormLoaded;
     private Dictionary<string, object> PropertiesYaml = new();
     private string instalPortalPath = string.Empty;
     private bool wasLanguageSelectedInDecompress = false;
@@ -25,7 +25,7 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
     public bool IsSelectedTypeInstall { get; private set; }
 
     private string desktopShareDir;
-    private string webapihareDir;
+    private string webApiShareDir;
 
     private IContainer components;
     private ToolTip toolTip1;
@@ -49,10 +49,10 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
     {
         // for lag lang generation
         ResourceHelper.ApplyCurrentLanguageResources(this);
-        // Only the first call, before Load sets isLoadFOrm, reads the global flag; later calls
+        // Only the first call, before Load sets isFormLoaded, reads the global flag; later calls
         // keep the value captured then. After ChangeLanguage sets the global flag, the picker
         // still stays visible unless it was hidden on that first call.
-        if (!isLoadFOrm)
+        if (!isFormLoaded)
         {
             wasLanguageSelectedInDecompress = SettingInstaller.LanguageSelectionDisplayedInDecompress;
         }
@@ -71,7 +71,7 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
         }
         LoadYaml();
         SetDefaultSettingControl();
-        Updatecontrols();
+        UpdateControls();
 
         // The designer cannot resolve the localized text and settings used here.
         if (!DesignMode)
@@ -90,7 +90,7 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
             CheckAndDisplayContentByVersion();
           
         }
-        isLoadFOrm = true;
+        isFormLoaded = true;
     }
     /// <summary>
     /// Nahraje Yaml
@@ -121,7 +121,7 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
             {
                 if (webApiInputdir is string SwebApiInputdir)
                 {
-                    webapihareDir = Path.GetFullPath(SwebApiInputdir);
+                    webApiShareDir = Path.GetFullPath(SwebApiInputdir);
                 }
             }
             if (PropertiesYaml.TryGetValue("portal-outputdir", out var webApiOutputdir) && (webApiOutputdir != null))
@@ -148,7 +148,7 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
         // An option is offered only when its YAML input directory resolved and exists on disk; a
         // missing key or missing folder disables it.
         btnDesctop.Enabled = !string.IsNullOrEmpty(desktopShareDir) && Path.Exists(desktopShareDir);
-        btnWebApi.Enabled = !string.IsNullOrEmpty(webapihareDir) && Path.Exists(webapihareDir);
+        btnWebApi.Enabled = !string.IsNullOrEmpty(webApiShareDir) && Path.Exists(webApiShareDir);
         // reinstalce
         if (!btnDesctop.Enabled && !btnWebApi.Enabled)
         {
@@ -207,7 +207,7 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
     /// <summary>
     /// Upravy Ui podle stavu vyberu typu instalace
     /// </summary>
-    private void Updatecontrols()
+    private void UpdateControls()
     {
         // The Next button is enabled only while one of the two install types is checked.
         IsSelectedTypeInstall = btnDesctop.Checked || btnWebApi.Checked;
@@ -223,11 +223,11 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
     {
 
 
-        Updatecontrols();
+        UpdateControls();
         // Before Load completes, setting Checked (designer or defaults) must not auto-advance.
         // Afterwards, picking the desktop option immediately presses Next, so the radio button
         // acts as a one-click choice.
-        if (isLoadFOrm)
+        if (isFormLoaded)
         {
             if (ParentForm is WizardSharedInstalationForm wizzardFrm)
             {
@@ -242,11 +242,11 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
 
     private void BtnWebApi_CheckedChanged(object sender, EventArgs e)
     {
-        Updatecontrols();
+        UpdateControls();
 
         // Same rule as the desktop handler: once loaded, choosing web API advances the wizard at
         // once.
-        if (isLoadFOrm)
+        if (isFormLoaded)
         {
             if (ParentForm is WizardSharedInstalationForm wizzardFrm)
             {

@@ -338,8 +338,8 @@ namespace Installer.Controls
                 iisInstallSuccess = iisInstallSuccess && resultIIS.IsSuccess;
                 if (!string.IsNullOrEmpty(resultIIS.ServiceUrl))
                 {
-                    var kraceUrl = NetworkHelper.NormalizeUrlHost(resultIIS.ServiceUrl, this.isLocalhostOnly);
-                    PropertiesYaml["portal-odata"] = $"{kraceUrl.TrimEnd('/')}/odata/"; //<<< PŘEDÁNÍ WEB URL
+                    var normalizedUrl = NetworkHelper.NormalizeUrlHost(resultIIS.ServiceUrl, this.isLocalhostOnly);
+                    PropertiesYaml["portal-odata"] = $"{normalizedUrl.TrimEnd('/')}/odata/"; //<<< PŘEDÁNÍ WEB URL
                 }
 
                 if (!iisInstallSuccess)

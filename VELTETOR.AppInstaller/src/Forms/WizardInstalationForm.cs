@@ -216,9 +216,9 @@ namespace Installer.Forms
         /// </summary>
         public void ApplyResourcesToAllTabPages()
         {
-            foreach (object pagina in tabControlWizard.TabPages)
+            foreach (object tabPage in tabControlWizard.TabPages)
             {                
-                foreach (Control control in ((TabPage)pagina).Controls)
+                foreach (Control control in ((TabPage)tabPage).Controls)
                 {
                     if (control != null)
                     {
