@@ -53,10 +53,9 @@ namespace Installer.Controls
       richTextBoxLog.Clear();
       if (ParentForm is WizardInstalationForm form)
       {
-        WizardInstalationForm wizardForm = (WizardInstalationForm)form;
-        wizardForm.PreviousButton.Enabled = true;
-        wizardForm.NextButton.Enabled = true;
-        wizardForm.ProgressBar.Visible = false;
+        form.PreviousButton.Enabled = true;
+        form.NextButton.Enabled = true;
+        form.ProgressBar.Visible = false;
         LoadYaml(Utils.GetDeploymentYamlFilePath());
       }
       else if (ParentForm is WizardSharedInstalationForm sharedForm)

@@ -564,8 +564,7 @@ public class ValidationOSControl : UserControl, IWizardControl
     private bool AreAllChecksPassed()
     {
         // Základní kontroly: .NET Core Runtime a .NET Desktop Runtime
-        bool basicChecksPassed = IsCorrectNETCoreApp && IsCorrectNETWindowsDesktopApp;
-        return basicChecksPassed;
+        return IsCorrectNETCoreApp && IsCorrectNETWindowsDesktopApp;
     }
 
     private void OnUpdateUI()

@@ -23,9 +23,7 @@ namespace Installer.Framework
 
             // Use YamlDotNet to deserialize YAML to ExpandoObject
             var deserializer = new DeserializerBuilder().WithNamingConvention(CamelCaseNamingConvention.Instance).Build();
-            var expandoObject = deserializer.Deserialize<ExpandoObject>(yamlContent);
-
-           return expandoObject;
+            return deserializer.Deserialize<ExpandoObject>(yamlContent);
         }
 
         public static void SerializeYaml(dynamic yamlObject, string yamlFilePath)

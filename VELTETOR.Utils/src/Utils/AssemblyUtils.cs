@@ -42,8 +42,7 @@ namespace VELTETOR.Utils
         /// <returns>version string.</returns>
         public static string GetAssemblyInformationalVersion(Assembly assembly)
         {
-            string strVersion = GetVersion(assembly, typeof(AssemblyInformationalVersionAttribute));
-            return strVersion;
+            return GetVersion(assembly, typeof(AssemblyInformationalVersionAttribute));
         }
 
         /// <summary>
