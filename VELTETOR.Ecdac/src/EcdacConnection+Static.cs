@@ -20,10 +20,10 @@ public partial class EcdacConnection
         var month = bytes[5] % 16;
         var year = bytes[6] % 128;
 
-        var z = new DateTime(2000 + year, month, day, hour, min, 0, DateTimeKind.Unspecified)
+        var localTime = new DateTime(2000 + year, month, day, hour, min, 0, DateTimeKind.Unspecified)
             .AddMilliseconds(ms);
 
         // The value is read as wall-clock time in timeZone before conversion to UTC.
-        return TimeZoneInfo.ConvertTimeToUtc(z, timeZone);
+        return TimeZoneInfo.ConvertTimeToUtc(localTime, timeZone);
     }
 }

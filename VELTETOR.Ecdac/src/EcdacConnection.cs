@@ -116,7 +116,7 @@ public partial class EcdacConnection : IDisposable
             // pointer from GetFunctionPointerForDelegate.
             if (FileCallbackFunc == null)
             {
-                FileCallbackFunc = DownloaFileEvent;
+                FileCallbackFunc = DownloadFileEvent;
                 FileCallbackFuncPtr = Marshal.GetFunctionPointerForDelegate(FileCallbackFunc);
             }
         }
@@ -140,7 +140,7 @@ public partial class EcdacConnection : IDisposable
     /// Native file callback. It finds the device by unit handle, copies the payload into a managed
     /// array and passes it to every handler registered for that device, file name and IO address.
     /// </summary>
-    private void DownloaFileEvent(IntPtr globalContext, IntPtr fileContext, uint unitHandle, ushort filename, uint ioAddress, bool ok, IntPtr fileData, uint fileSize)
+    private void DownloadFileEvent(IntPtr globalContext, IntPtr fileContext, uint unitHandle, ushort filename, uint ioAddress, bool ok, IntPtr fileData, uint fileSize)
     {
         if (EcdacClient.Logger != null)
         {
@@ -279,15 +279,15 @@ public partial class EcdacConnection : IDisposable
                 {
                     var forceRebuildIec104Frames = true;
 
-                    var h = NativeMethods.Add104Link(ConnectionHandle, remoteAddress.FullName, remoteAddress2?.FullName, forceRebuildIec104Frames, options.T1, options.T2, options.T3, options.K, options.W);
+                    var linkHandle = NativeMethods.Add104Link(ConnectionHandle, remoteAddress.FullName, remoteAddress2?.FullName, forceRebuildIec104Frames, options.T1, options.T2, options.T3, options.K, options.W);
                     // A zero handle means the native driver refused the link, and nothing is
                     // registered.
-                    if (h == 0)
+                    if (linkHandle == 0)
                     {
                         throw new InvalidOperationException($"IEC104Link could not be added! LocalAddress: {LocalAddress}, RemoteAddress: {remoteAddress}");
                     }
 
-                    link = new IEC104Link(this, h, options, remoteAddress, remoteAddress2);
+                    link = new IEC104Link(this, linkHandle, options, remoteAddress, remoteAddress2);
                     // Registered only after the native link exists, so FindLink never returns a
                     // link without a handle.
                     RegisteredLinks[remoteAddress] = link;
@@ -707,9 +707,9 @@ public partial class EcdacConnection : IDisposable
                                 var isChannelReady = file.Device.ChannelState == ChannelState.Open;
                                 if (isChannelReady)
                                 {
-                                    var elapedLastDownload = file.LastDownloadAttempt == null || DateTime.Now.Subtract(file.LastDownloadAttempt.Value) > FileReadInterval;
+                                    var downloadIntervalElapsed = file.LastDownloadAttempt == null || DateTime.Now.Subtract(file.LastDownloadAttempt.Value) > FileReadInterval;
                                     // stahni soubor, pokud to neni prave neco stahovane anebo pokud to nebylo prave nedavno stahovane
-                                    if (elapedLastDownload)
+                                    if (downloadIntervalElapsed)
                                     {
                                         // A failed request still records the attempt, so the retry
                                         // waits FileReadInterval.
