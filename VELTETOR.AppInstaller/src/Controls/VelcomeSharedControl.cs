@@ -64,10 +64,10 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
 
 
         // prvni prechod nebude probihat (disable BtnPrevious)
-        if (ParentForm is WizardSharedInstalationForm wizzardFrm)
+        if (ParentForm is WizardSharedInstalationForm wizardForm)
         {
-            wizzardFrm.PreviousButton.Enabled = false;
-            wizzardFrm.PreviousButton.Visible = false;
+            wizardForm.PreviousButton.Enabled = false;
+            wizardForm.PreviousButton.Visible = false;
         }
         LoadYaml();
         SetDefaultSettingControl();
@@ -158,9 +158,9 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
             var appDesktopExist = RegistryManager.IsClientApplicationInstalled();
             if (appDesktopExist.isInstall && appDesktopExist.installDirectory == currentAppPath)
             {
-                if (ParentForm is WizardSharedInstalationForm wizzardFrm)
+                if (ParentForm is WizardSharedInstalationForm wizardForm)
                 {
-                    wizzardFrm.SwitchToPage(typeof(InstalationDesktopControl));
+                    wizardForm.SwitchToPage(typeof(InstalationDesktopControl));
                 }
 
             }
@@ -211,9 +211,9 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
     {
         // The Next button is enabled only while one of the two install types is checked.
         IsSelectedTypeInstall = btnDesctop.Checked || btnWebApi.Checked;
-        if (ParentForm is WizardSharedInstalationForm wizzardFrm)
+        if (ParentForm is WizardSharedInstalationForm wizardForm)
         {
-            wizzardFrm.NextButton.Enabled = IsSelectedTypeInstall; // jestli je vybraný typ instalace povolit tlacitko dalsi 
+            wizardForm.NextButton.Enabled = IsSelectedTypeInstall; // jestli je vybraný typ instalace povolit tlacitko dalsi 
         }
     }
 
@@ -229,11 +229,11 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
         // acts as a one-click choice.
         if (isFormLoaded)
         {
-            if (ParentForm is WizardSharedInstalationForm wizzardFrm)
+            if (ParentForm is WizardSharedInstalationForm wizardForm)
             {
                 if (btnDesctop.Checked)
                 {
-                    wizzardFrm.NextButton.PerformClick();
+                    wizardForm.NextButton.PerformClick();
 
                 }
             }
@@ -248,11 +248,11 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
         // once.
         if (isFormLoaded)
         {
-            if (ParentForm is WizardSharedInstalationForm wizzardFrm)
+            if (ParentForm is WizardSharedInstalationForm wizardForm)
             {
                 if (btnWebApi.Checked)
                 {
-                    wizzardFrm.NextButton.PerformClick();
+                    wizardForm.NextButton.PerformClick();
 
                 }
             }

@@ -255,7 +255,7 @@ namespace VELTETOR.Enterprise.DMS.Storage.Ado {
 					deleteDataList.Clear();
 				}
 			}
-			async Task ProcesssClearRetentionAsync(bool force = false) {
+			async Task ProcessClearRetentionAsync(bool force = false) {
 				// SQL Server has a limit of 2100 parameters per query, so we split the hash list in chunks
 				const int chunkSize = 1500;
 				// The same flush rule as the delete list applies. The two lists are independent,
@@ -279,12 +279,12 @@ namespace VELTETOR.Enterprise.DMS.Storage.Ado {
 				}
 				else {
 					clearRetentionList.Add(kv.Key);
-					await ProcesssClearRetentionAsync();
+					await ProcessClearRetentionAsync();
 				}
 			}
 			// Process the remaining lists
 			await ProcesssDeleteDataAsync(true);
-			await ProcesssClearRetentionAsync(true);
+			await ProcessClearRetentionAsync(true);
 		}
 
 		public byte[]? GetContent(string contentHash) {
