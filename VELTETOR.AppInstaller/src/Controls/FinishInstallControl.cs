@@ -369,11 +369,11 @@ namespace Installer.Controls
         /// </summary>
         private bool CanEnableShowWebAPI()
         {
-            if (PropertiesYaml.TryGetValue("installer-webapi-enabled", out var peObj))
+            if (PropertiesYaml.TryGetValue("installer-webapi-enabled", out var webApiEnabledObj))
             {
-                if (peObj != null && bool.TryParse(peObj.ToString(), out var peEnabled))
+                if (webApiEnabledObj != null && bool.TryParse(webApiEnabledObj.ToString(), out var webApiEnabled))
                 {
-                    return peEnabled;
+                    return webApiEnabled;
                 }
             }
 

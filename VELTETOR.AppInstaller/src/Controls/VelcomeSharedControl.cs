@@ -124,11 +124,11 @@ internal class VelcomeSharedControl : UserControl, IWizardControl
                     webApiShareDir = Path.GetFullPath(SwebApiInputdir);
                 }
             }
-            if (PropertiesYaml.TryGetValue("portal-outputdir", out var webApiOutputdir) && (webApiOutputdir != null))
+            if (PropertiesYaml.TryGetValue("portal-outputdir", out var portalOutputdir) && (portalOutputdir != null))
             {
-                if (webApiOutputdir is string SwebApiOutputdir)
+                if (portalOutputdir is string SportalOutputdir)
                 {
-                    instalPortalPath = SwebApiOutputdir;
+                    instalPortalPath = SportalOutputdir;
                 }
             }
 

@@ -153,9 +153,9 @@ namespace Installer.Framework
                 }
 
                 // MinPostgreVersion
-                if (settings.TryGetValue("installer-MinPostgreVersion", out var pgvName) && pgvName != null)
+                if (settings.TryGetValue("installer-MinPostgreVersion", out var minPostgreVersion) && minPostgreVersion != null)
                 {
-                    MinPostgreVersion = pgvName.ToString()!;
+                    MinPostgreVersion = minPostgreVersion.ToString()!;
                 }
                 else
                 {
@@ -173,9 +173,9 @@ namespace Installer.Framework
                 }
 
                 // AppManualPdfName
-                if (settings.TryGetValue("installer-AppManualPdfName", out var htmlName) && htmlName != null)
+                if (settings.TryGetValue("installer-AppManualPdfName", out var pdfName) && pdfName != null)
                 {
-                    AppManualPdfName = htmlName.ToString()!;
+                    AppManualPdfName = pdfName.ToString()!;
                 }
                 else
                 {
