@@ -60,7 +60,7 @@ public static class TimeSpanUtils
         double currentNumber = 0;
         bool? signSpecified = null;
         var action = TimeSpanAction.SearchingForNumber;
-        bool atLeastOneTimeUnitSpecified = false;
+        bool atLeastOneDigitSpecified = false;
 
         try
         {
@@ -98,9 +98,8 @@ public static class TimeSpanUtils
                             signSpecified = true;
                         }
 
-                        // Despite its name, this flag records that some digit was seen, not that a
-                        // unit was seen.
-                        atLeastOneTimeUnitSpecified = true;
+                        // This flag records that some digit was seen, not that a unit was seen.
+                        atLeastOneDigitSpecified = true;
 
                         action = TimeSpanAction.SearchingForTimeUnit;
                         break;
@@ -231,7 +230,7 @@ public static class TimeSpanUtils
             if (signSpecified is not null)
             {
                 // A sign with no digits after it, such as "-" alone, is rejected.
-                if (!atLeastOneTimeUnitSpecified)
+                if (!atLeastOneDigitSpecified)
                 {
                     throw new ArgumentException($"Wrong format '{timeSpanExpression}'!");
                 }
