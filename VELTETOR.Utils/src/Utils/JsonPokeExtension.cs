@@ -193,7 +193,7 @@ public static class JsonPokeExtension
             {
                 // Only the bare word null, without brackets, stores a JSON null. "[null]" is
                 // stored as the string "null".
-                return JsonPokeValue.Create(JsonValue.Create(null as string) as JsonValue);
+                return JsonPokeValue.Create(JsonValue.Create(null as string));
             }
             else if (value == "--REMOVE")
             {

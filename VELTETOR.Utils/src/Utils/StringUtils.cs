@@ -259,7 +259,7 @@ public static partial class StringUtils
         // The rate is converted to words per millisecond and divided into the word count. For
         // example 400 words at 200 wpm: 200/60000 ≈ 0.00333 words per ms, and 400 / 0.00333 =
         // 120000 ms, which is 2 minutes.
-        return TimeSpan.FromMilliseconds(Math.Round((double)inputString.WordCount() / (readingRateInWordsPerMinute / 60000.0)));
+        return TimeSpan.FromMilliseconds(Math.Round(inputString.WordCount() / (readingRateInWordsPerMinute / 60000.0)));
     }
 
     public static string ComposeAcronym(this string inputString)

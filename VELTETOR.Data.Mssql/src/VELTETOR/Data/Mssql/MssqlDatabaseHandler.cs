@@ -87,7 +87,7 @@ namespace VELTETOR.Data.Mssql
                     if (item.MoveNext()) {
                         // Key is the logical name and Value is the physical path. When nothing is
                         // found, both are null.
-                        return (KeyValuePair<object, object>)item.Current;
+                        return item.Current;
                     }
                 }
                 return new KeyValuePair<object, object>();
@@ -104,7 +104,7 @@ namespace VELTETOR.Data.Mssql
                 if (dict.Count > 0) {
                     var item = dict.GetEnumerator();
                     if (item.MoveNext()) {
-                        return (KeyValuePair<object, object>)item.Current;
+                        return item.Current;
                     }
                 }
                 return new KeyValuePair<object, object>();
