@@ -222,7 +222,6 @@ namespace Installer.Forms
                 {
                     if (control != null)
                     {
-                        ComponentResourceManager resources = new ComponentResourceManager(control.GetType());
                         ApplyResourcesToControl(control);
                     }
                 }
