@@ -213,8 +213,8 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snmp
                 await _semaphore.WaitAsync();
                 foreach (string oid in oids)
                 {
-                    var tmpDict = await GetNextAsync(0, snmpCommunity, oid);
-                    resultDict.AddRange(tmpDict);
+                    var subtreeValues = await GetNextAsync(0, snmpCommunity, oid);
+                    resultDict.AddRange(subtreeValues);
                 }
             }
             finally
@@ -279,13 +279,13 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snmp
             // accepts sibling OIDs such as "1.3.6.1.10" under root "1.3.6.1.1".
             if (response.Variables.Count == 1 && response.Variables[0].Id.ToString().StartsWith(RootOid))
             {
-                var tmpDict = ReadValuesFromPdu(response);
-                resultDict.AddRange(tmpDict);
+                var pduValues = ReadValuesFromPdu(response);
+                resultDict.AddRange(pduValues);
 
                 // The returned OID is the start of the next request, so the walk moves forward one
                 // entry at a time.
-                var tmpDict2 = await GetNextAsync(requestId + 1, snmpCommunity, response.Variables[0].Id.ToString());
-                resultDict.AddRange(tmpDict2);
+                var nextValues = await GetNextAsync(requestId + 1, snmpCommunity, response.Variables[0].Id.ToString());
+                resultDict.AddRange(nextValues);
             }
 
             return resultDict;
