@@ -143,11 +143,11 @@ public class Mqtt4TaskServer
 
                 case MqttTopicFilterCompareResult.TopicInvalid:
                 {
-                    var message2 = $"{nameof(Mqtt4TaskServer)} could not process message, because of invalid " +
+                    var warningMessage = $"{nameof(Mqtt4TaskServer)} could not process message, because of invalid " +
                         $"topic: [{message.Topic}]. Unprocessed message " +
                         $"body: [{message.ConvertPayloadToString()}]";
                     
-                    Logger.LogWarning(message2);
+                    Logger.LogWarning(warningMessage);
 
                     break;
                 }
