@@ -825,13 +825,13 @@ public abstract class BaseDataTableImporter : IDisposable
 
                         propertyValue = propertyValue.ToLowerInvariant();
                         context.CurrentColumnType = member.MemberTypeInfo.Type;
-                        ElrivioBaseObject prop2 = GetObject(dataRow, propertyValue, context);
-                        if (prop2 == null)
+                        ElrivioBaseObject referencedObject = GetObject(dataRow, propertyValue, context);
+                        if (referencedObject == null)
                         {
                             break;
                         }
 
-                        SetValue(member, currentObj, prop2, col, context, dataRow);
+                        SetValue(member, currentObj, referencedObject, col, context, dataRow);
 
                         break;
 
