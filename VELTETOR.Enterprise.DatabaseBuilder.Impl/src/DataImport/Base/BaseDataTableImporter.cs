@@ -1092,19 +1092,19 @@ public abstract class BaseDataTableImporter : IDisposable
                         }
 
 
-                        string messageError1 =
+                        string messageError =
                             $"MemberType '{member.MemberType}' is not supported with the TimeSpanOptionsAttribute!";
 
 
-                        messageError1 =
-                            ComposeCurrentContextExceptionMessage(context, messageError1, null);
-                        ImportLogger.LogError(messageError1);
+                        messageError =
+                            ComposeCurrentContextExceptionMessage(context, messageError, null);
+                        ImportLogger.LogError(messageError);
                         if (OnlyAnalysis)
                         {
                             break;
                         }
 
-                        context.AddError(messageError1);
+                        context.AddError(messageError);
                         break;
                     }
                     case ColumnType.Documents:
