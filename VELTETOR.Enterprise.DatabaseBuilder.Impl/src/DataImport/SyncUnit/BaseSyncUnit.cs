@@ -617,16 +617,16 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.SyncUnit
             DataTable dataTableData = GetDataTableInWorkbook();
 
             List<DataTable> batchTables = new List<DataTable>();
-            int caRowProcessing = 0;
+            int rowsProcessed = 0;
             do
             {
                 if (dataTableData.Rows.Count == 0)
                     break;
 
-                DataTable dtCopySheet = dataTableData.Rows.Cast<DataRow>().Skip(caRowProcessing).Take(batchSize).CopyToDataTable();
+                DataTable dtCopySheet = dataTableData.Rows.Cast<DataRow>().Skip(rowsProcessed).Take(batchSize).CopyToDataTable();
                 batchTables.Add(dtCopySheet);
-                caRowProcessing += batchSize;
-            } while (caRowProcessing < dataTableData.Rows.Count);
+                rowsProcessed += batchSize;
+            } while (rowsProcessed < dataTableData.Rows.Count);
 
             return batchTables;
         }
@@ -640,27 +640,27 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.SyncUnit
             DataTable dataTableData = GetDataTableInWorkbook();
 
             bool isStopped = false;
-            int caRowProcessing = 0;
-            int caRowInBatch = 0;
+            int rowsProcessed = 0;
+            int batchIndex = 0;
             do
             {
                 if (dataTableData.Rows.Count == 0)
                     break;
 
-                DataTable dtCopySheet = dataTableData.Rows.Cast<DataRow>().Skip(caRowProcessing).Take(batchSize).CopyToDataTable();
+                DataTable dtCopySheet = dataTableData.Rows.Cast<DataRow>().Skip(rowsProcessed).Take(batchSize).CopyToDataTable();
 
-                caRowInBatch++;
-                if (caRowInBatch > indexBatchSyncUnitInfoInit && syncPostLoadTable != null)
+                batchIndex++;
+                if (batchIndex > indexBatchSyncUnitInfoInit && syncPostLoadTable != null)
                 {
-                    if (!syncPostLoadTable(dtCopySheet, caRowInBatch))
+                    if (!syncPostLoadTable(dtCopySheet, batchIndex))
                     {
                         isStopped = true;
                         break;
                     }
                 }
 
-                caRowProcessing += batchSize;
-            } while (caRowProcessing < dataTableData.Rows.Count);
+                rowsProcessed += batchSize;
+            } while (rowsProcessed < dataTableData.Rows.Count);
 
             return isStopped;
         }
