@@ -53,9 +53,9 @@ internal static class DatabaseJobScheduler
             {
                 try
                 {
-                    if (_scheduledJobs.TryGetValue(databaseJob.GetJobKey(), out InMemoryDatabaseJobDetail? scheduledJob2))
+                    if (_scheduledJobs.TryGetValue(databaseJob.GetJobKey(), out InMemoryDatabaseJobDetail? scheduledJob))
                     {
-                        await UnScheduleJobAsync(scheduler, scheduledJob2, logger, cancellationToken);
+                        await UnScheduleJobAsync(scheduler, scheduledJob, logger, cancellationToken);
                     }
 
                     continue;
@@ -124,10 +124,10 @@ internal static class DatabaseJobScheduler
                     InMemoryJobTrigger trigger = triggerPair.Value;
                     // A trigger is sent to the scheduler only when it is new or differs from the
                     // tracked copy, so triggers that did not change keep their scheduler state.
-                    if (!scheduledJob.Triggers.TryGetValue(triggerPair.Key, out InMemoryJobTrigger? elrivioTrigger) || elrivioTrigger.NeedToReschedule(trigger))
+                    if (!scheduledJob.Triggers.TryGetValue(triggerPair.Key, out InMemoryJobTrigger? trackedTrigger) || trackedTrigger.NeedToReschedule(trigger))
                     {
-                        var elrivioTrigger2 = trigger.ToElrivioTrigger(scheduledJob.GetJobKey());
-                        await scheduler.RescheduleElrivioTriggerAsync(elrivioTrigger2, jobDetail, jobDataMapInfo, cancellationToken);
+                        var elrivioTrigger = trigger.ToElrivioTrigger(scheduledJob.GetJobKey());
+                        await scheduler.RescheduleElrivioTriggerAsync(elrivioTrigger, jobDetail, jobDataMapInfo, cancellationToken);
                         // The tracked copy is updated only after the reschedule succeeds. If the
                         // call throws, the next pass sees the trigger as changed and tries it
                         // again.
