@@ -289,11 +289,11 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Controllers
                 // handling below is skipped for it.
                 if (!HandlePropertyCollectionChanges(owner, property.Key, changes))
                 {
-                    XPMemberInfo property1 = ownerXpoClassInfo.FindMember(property.Key);
-                    if (property1 == null)
+                    XPMemberInfo member = ownerXpoClassInfo.FindMember(property.Key);
+                    if (member == null)
                         throw new MissingMemberException(owner.GetType().Name, property.Key);
 
-                    if (property1.Name == nameof(ITaggingSupported.Tags))
+                    if (member.Name == nameof(ITaggingSupported.Tags))
                     {
                         // The "Tags" name is reserved. On an owner without tag support it is an
                         // error rather than a plain collection.
@@ -302,13 +302,13 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Controllers
 
                         HandleTagCollectionChanges(taggingSupportedOwner, changes);
                     }
-                    else if ((property1.Name == nameof(IDocumentsSupported.DocumentLinks) || property1.Name == "DocumentSet") && owner is IDocumentsSupported documentsSupportedOwner)
+                    else if ((member.Name == nameof(IDocumentsSupported.DocumentLinks) || member.Name == "DocumentSet") && owner is IDocumentsSupported documentsSupportedOwner)
                     {
                         HandleDocumentCollectionChanges(documentsSupportedOwner, changes);
                     }
                     else
                     {
-                        HandleCollectionChanges(owner, property1, changes);
+                        HandleCollectionChanges(owner, member, changes);
                     }
 
                 }
