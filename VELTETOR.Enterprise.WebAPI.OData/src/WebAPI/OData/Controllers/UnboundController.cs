@@ -263,9 +263,9 @@ public class UnboundController : AspNetOData::ODataController
                 break;
 
             case CustomPropertyDataType.Boolean:
-                if (TryGetBoolean(jsonValue, valueKind, out bool bAsboolVal))
+                if (TryGetBoolean(jsonValue, valueKind, out bool asBool))
                 {
-                    value = bAsboolVal;
+                    value = asBool;
                     return true;   
                 }
                 break;
