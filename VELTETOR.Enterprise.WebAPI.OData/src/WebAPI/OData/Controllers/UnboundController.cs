@@ -112,7 +112,7 @@ public class UnboundController : AspNetOData::ODataController
                     schema = unitOfWork.GetObjectByIdentifier<CustomPropertySchema>(schemaGuid.Value);
                 }
 
-                var temp = new Dictionary<string, Model.CustomPropertyWebApi>(20);
+                var propertiesByCode = new Dictionary<string, Model.CustomPropertyWebApi>(20);
 
                 JsonObject jsonObject = xpoJsonObject.GetJsonObject();
 
@@ -132,7 +132,7 @@ public class UnboundController : AspNetOData::ODataController
                         string? groupCaption = CustomPropertiesLocalization.GetGroupCaption(schemaProperty);
                         // Keyed by code, so a later definition with the same code replaces an
                         // earlier one.
-                        temp[schemaProperty.Code] = new Model.CustomPropertyWebApi
+                        propertiesByCode[schemaProperty.Code] = new Model.CustomPropertyWebApi
                         {
                             Key = schemaProperty.Name,
                             Code = schemaProperty.Code,
@@ -157,7 +157,7 @@ public class UnboundController : AspNetOData::ODataController
 
                     // Lookup is by the JSON key, which must equal the schema code for the
                     // definition's type and format to apply.
-                    if (!temp.TryGetValue(item.Key, out CustomPropertyWebApi? result))
+                    if (!propertiesByCode.TryGetValue(item.Key, out CustomPropertyWebApi? result))
                     {   // value was serialized but definition is not in schema => maybe deleted
                         result = new Model.CustomPropertyWebApi
                         {
@@ -165,7 +165,7 @@ public class UnboundController : AspNetOData::ODataController
                             Category = CustomPropertiesLocalization.NO_SCHEMA,
                             Code = item.Key,
                         };
-                        temp[item.Key] = result;
+                        propertiesByCode[item.Key] = result;
                     }
 
                     // A JSON null gives a null RawValue instead of the text of the JSON null
@@ -220,7 +220,7 @@ public class UnboundController : AspNetOData::ODataController
                 }
 
                 // Keys are names or JSON keys, so the order ignores case and culture.
-                var orderedDefinitions = temp.Values
+                var orderedDefinitions = propertiesByCode.Values
                     .OrderBy(x => x.Key, StringComparer.InvariantCultureIgnoreCase)
                     .ToArray();
 
