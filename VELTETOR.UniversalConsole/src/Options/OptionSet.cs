@@ -57,7 +57,7 @@ public class OptionSet
         description = description.TrimToNull() ?? "Description is not provided";
         if (executor is null) { throw new InvalidOperationException("Argument 'executor' cannot be null!"); }
 
-        var npar = new StringBuilder();
+        var fullIdBuilder = new StringBuilder();
         var arr = parameter.Split('|');
         // Allows one short and one long name at most: "p|param" is accepted, "a|b|c" is not.
         if (arr.Length > 2)
@@ -73,12 +73,12 @@ public class OptionSet
             // Empty halves such as "p|" or "|param" are rejected.
             if (parm is null) { throw new ConsoleException(Command.Application!, Command, "Invalid parameter '" + parameter + "'"); }
 
-            if (npar.Length > 0)
+            if (fullIdBuilder.Length > 0)
             {
-                npar.Append('|');
+                fullIdBuilder.Append('|');
             }
 
-            npar.Append(parm);
+            fullIdBuilder.Append(parm);
 
             // A name already taken by another option is rejected, so lookups by name stay
             // unambiguous.
@@ -93,7 +93,7 @@ public class OptionSet
         }
 
         // Full id is the trimmed names joined by '|', for example " p | param " becomes "p|param".
-        var fullId = npar.ToString();
+        var fullId = fullIdBuilder.ToString();
 
         var opt = new ConsoleOption(Command, executor.Type)
         {
