@@ -126,18 +126,18 @@ public class OptionSet
 
         foreach (var par in arguments)
         {
-            var parV = par.TrimToNull();
-            if (parV is null) { throw new ConsoleException(Command.Application!, Command, "Argument cannot be empty or white space!"); }
+            var argument = par.TrimToNull();
+            if (argument is null) { throw new ConsoleException(Command.Application!, Command, "Argument cannot be empty or white space!"); }
 
             // All leading dashes are removed, so "-p", "--p" and "p" look up the same name.
-            parV = parV.TrimStart('-');
+            argument = argument.TrimStart('-');
 
-            var valIndex = parV.IndexOf('=');
+            var valIndex = argument.IndexOf('=');
 
-            var key = parV;
+            var key = argument;
             // Only the text before the first '=' is the key; a leading '=' (index 0) makes the
             // whole text the key.
-            if (valIndex > 0) { key = parV[..valIndex]; }
+            if (valIndex > 0) { key = argument[..valIndex]; }
 
             if (!OptionsInternal.TryGetValue(key, out var opt))
             {
@@ -159,7 +159,7 @@ public class OptionSet
             {
                 // The text after '=' is trimmed; an empty or blank value still makes an
                 // OptionValue, holding null.
-                val = new OptionValue(((string?)parV[(valIndex + 1)..].TrimToNull())!);
+                val = new OptionValue(((string?)argument[(valIndex + 1)..].TrimToNull())!);
             }
 
             if (val is null)
