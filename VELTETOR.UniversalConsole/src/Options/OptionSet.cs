@@ -159,7 +159,7 @@ public class OptionSet
             {
                 // The text after '=' is trimmed; an empty or blank value still makes an
                 // OptionValue, holding null.
-                val = new OptionValue(((string?)argument[(valIndex + 1)..].TrimToNull())!);
+                val = new OptionValue(argument[(valIndex + 1)..].TrimToNull());
             }
 
             if (val is null)
