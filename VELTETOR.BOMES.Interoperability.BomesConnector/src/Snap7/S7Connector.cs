@@ -347,7 +347,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snap7
 
                 case Snap7FieldType.LReal:
                     {
-                        rawValue = (double)S7.GetLRealAt(buffer, offset);
+                        rawValue = S7.GetLRealAt(buffer, offset);
                         break;
                     }
 
