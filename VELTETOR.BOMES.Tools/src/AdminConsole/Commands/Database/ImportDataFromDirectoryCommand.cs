@@ -14,7 +14,6 @@ public class ImportDataFromDirectoryCommand : BaseImportDataFromDirectoryCommand
     /// </summary>
     protected override ElrivioDataBuilder GetDataBuilder()
     {
-        var builder = new DataBuilder(UnitOfWorkFactory, Application);
-        return builder;
+        return new DataBuilder(UnitOfWorkFactory, Application);
     }
 }
