@@ -47,8 +47,7 @@ public class ReportFileSourceHandler : IReportSourceHandler
 
     public WorkbookImporter GetImporter()
     {
-        var importer = new WorkbookImporter(UnitOfWorkFactory, Source.DataSource, (IStandardOutput)null!);
-        return importer;
+        return new WorkbookImporter(UnitOfWorkFactory, Source.DataSource, (IStandardOutput)null!);
     }
 
     public void LoadLayout(DevExpress.XtraReports.UI.XtraReport xtraReport, ReportInfo info, bool isXmlReportStorage)
