@@ -168,8 +168,7 @@ public class UpgradeManager
             }
         }
 
-        var result = dictionary.Values.OrderBy(x => x.Version).ToArray();
-        return result;
+        return dictionary.Values.OrderBy(x => x.Version).ToArray();
     }
 
     private bool IsBiggerThanMinimumVersion(Version minimumVersion, Version currentVersion)
