@@ -179,8 +179,7 @@ public static class DataImportSourceExtension
 
     public static Stream GetResourceStream(this IDataImportAssemblySource source, string resourceName)
     {
-        var stream = source.Assembly.GetManifestResourceStream(resourceName);
-        return stream;
+        return source.Assembly.GetManifestResourceStream(resourceName);
     }
 
     /// <summary>
