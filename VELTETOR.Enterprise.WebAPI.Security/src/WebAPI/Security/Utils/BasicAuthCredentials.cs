@@ -50,8 +50,7 @@ namespace VELTETOR.Enterprise.WebAPI.Security.Utils
             string credential = username + ":" + password;
             // Encodes with Encoding.Default, the same encoding used when decoding.
             byte[] inArray = Encoding.Default.GetBytes(credential);
-            string base64 = Convert.ToBase64String(inArray);
-            return base64;
+            return Convert.ToBase64String(inArray);
         }
 
         /// <summary>
