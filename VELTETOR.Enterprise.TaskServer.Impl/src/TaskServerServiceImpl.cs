@@ -174,7 +174,7 @@ namespace VELTETOR.Enterprise.TaskServer.Impl
     }
 
     /// <summary>
-    /// #2276 : Add mechanism to guard time difference between server with database and with TaskServer
+    /// Add mechanism to guard time difference between server with database and with TaskServer
     ///  
     /// Special mechanism to test client and database time <br/>
     /// It will throw an exception in case client and database time are different. <br/>
