@@ -76,7 +76,7 @@ public class ConsoleApplication : IConsoleCommandRegister, IDataLayerConsole, IS
 		if (arguments == null || arguments.Length == 0 || (arguments?.Length == 1 && arguments[0]?.ToLowerInvariant().TrimToNull()?.TrimStart('-').TrimToNull() == "help"))
 		{
 			ShowSummaryOfCommands();
-			return 0;
+			return ConsoleCommand.SUCCESSFULL_EXIT_CODE;
 		}
 
 		var commandName = arguments[0];
@@ -93,7 +93,7 @@ public class ConsoleApplication : IConsoleCommandRegister, IDataLayerConsole, IS
 			if (commandArguments.Length == 1 && commandArguments[0]?.ToLowerInvariant().TrimToNull()?.TrimStart('-').TrimToNull() == "help")
 			{
 				ShowCommandHelp(command);
-				return 0;
+				return ConsoleCommand.SUCCESSFULL_EXIT_CODE;
 			}
 
 			// Options are parsed and applied before required arguments are checked, so the check
