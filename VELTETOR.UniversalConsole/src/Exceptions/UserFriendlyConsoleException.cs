@@ -9,7 +9,7 @@ public class UserFriendlyConsoleException(string message) : Exception(message)
     /// <summary>
     ///     Exit code for the process
     /// </summary>
-    public int ExitCode { get; } = -1;
+    public int ExitCode { get; } = ConsoleException.DefaultExitErrorCode;
 
     /// <inheritdoc />
     public UserFriendlyConsoleException(int exitCode, string message) : this(message)
