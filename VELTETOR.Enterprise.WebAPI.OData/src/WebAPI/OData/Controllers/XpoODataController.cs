@@ -18,7 +18,7 @@ public abstract class XpoOdataController : ODataController
     {
         get
         {
-            if (_unitOfWork == null && _unitOfWork == null)
+            if (_unitOfWork == null)
             {
                 // Created lazily, so requests that never touch UnitOfWork open no unit of work.
                 _unitOfWork = _unitOfWorkFactory.CreateUnitOfWork();                
