@@ -107,7 +107,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Zapsi
             }
 
             // Conversion -------------------------------------------------------
-            var isignalsValue = new SortedList<DateTime, ISignalValue>();
+            var signalValues = new SortedList<DateTime, ISignalValue>();
             // An empty download gives an empty list. One item lacking the pin fails the whole
             // read, after the device file was already removed.
             foreach (var analogElement in analogData)
@@ -119,10 +119,10 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Zapsi
 
                 // The indexer makes a duplicate timestamp overwrite the earlier value instead of
                 // throwing as Add would.
-                isignalsValue[analogElement.Timestamp] = new SignalValue(analogElement.Timestamp, value);
+                signalValues[analogElement.Timestamp] = new SignalValue(analogElement.Timestamp, value);
             }
 
-            return isignalsValue;
+            return signalValues;
         }
 
         public async Task<SortedList<DateTime, ISignalValue>> ReadDigitalAsync(int pinNumber, DataSourceAvailabilityManager manager, CancellationToken cancellationToken = default)
@@ -147,7 +147,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Zapsi
             }
 
             // Conversion -------------------------------------------------------
-            var isignalsValue = new SortedList<DateTime, ISignalValue>();
+            var signalValues = new SortedList<DateTime, ISignalValue>();
             foreach (var digitalElement in digitalData)
             {
                 if (digitalElement.DigitalValues.TryGetValue(pinNumber, out var value) == false)
@@ -159,11 +159,11 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Zapsi
                 // had items.
                 if (value != null)
                 {
-                    isignalsValue[digitalElement.Timestamp] = new SignalValue(digitalElement.Timestamp, value!.Value);
+                    signalValues[digitalElement.Timestamp] = new SignalValue(digitalElement.Timestamp, value!.Value);
                 }
             }
 
-            return isignalsValue;
+            return signalValues;
         }
 
         #region IDisposable
