@@ -41,10 +41,10 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.Metadata
             Init(name, memberInfo, underlyingType, columnType);
             if (columnType==ColumnType.JsonCustomProperty)
             {
-                string tmp = Name;
+                string columnName = Name;
                 // Drops the first character of the column name; for example "#Color" gives
                 // "Color". A name of length zero would throw here.
-                JsonCustomPropertyName= tmp.Substring(1, tmp.Length - 1);
+                JsonCustomPropertyName= columnName.Substring(1, columnName.Length - 1);
             }
         }
 
