@@ -22,9 +22,9 @@ namespace VELTETOR.Enterprise.DatabaseBuilder.Impl.DataImport.Reporting
         
         private IUnitOfWorkFactory UnitOfWorkFactory { get; }
 
-        public ReportImporter(IUnitOfWorkFactory unitOfWorkfactoryS)
+        public ReportImporter(IUnitOfWorkFactory unitOfWorkFactory)
         {
-            UnitOfWorkFactory = unitOfWorkfactoryS;
+            UnitOfWorkFactory = unitOfWorkFactory;
         }
 
         /// <summary>
