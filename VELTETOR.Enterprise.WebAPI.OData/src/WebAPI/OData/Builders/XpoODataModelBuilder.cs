@@ -56,14 +56,14 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Builders
         /// </summary>
         protected virtual Dictionary<XPClassInfo, Dictionary<XPMemberInfo, PropertyInfo>> GetXpoModelMetadata()
         {
-            var d = new Dictionary<XPClassInfo, Dictionary<XPMemberInfo, PropertyInfo>>();
+            var membersByClass = new Dictionary<XPClassInfo, Dictionary<XPMemberInfo, PropertyInfo>>();
             var typesInfo = this.Dictionary.Classes.OfType<XPClassInfo>()
                                 .Where(i => this.IsClassPublished(i))
                                 .OrderBy(i => XPClassInfoExtension.GetAllPersistentClassesInHierarchy(i).Count())
                                 .ToArray();
             foreach (var i in typesInfo)
             {
-                var dMemberInfo = new Dictionary<XPMemberInfo, PropertyInfo>();
+                var ownMembers = new Dictionary<XPMemberInfo, PropertyInfo>();
                 var members = ((IEnumerable)i.Members).OfType<XPMemberInfo>();
                 foreach (var member in members)
                 {
@@ -82,7 +82,7 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Builders
                         // base entity type.
                         while (baseClass != null)
                         {
-                            if (d.TryGetValue(baseClass, out var dBaseMemberInfo) && dBaseMemberInfo.ContainsKey(member))
+                            if (membersByClass.TryGetValue(baseClass, out var baseMembers) && baseMembers.ContainsKey(member))
                             {
                                 memberIsOwned = false;
                                 baseClass = null;
@@ -97,16 +97,16 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Builders
                             // property.
                             if (property != null && property.GetIndexParameters().Length <= 0)
                             {
-                                dMemberInfo[member] = property;
+                                ownMembers[member] = property;
                             }
                         }
                     }
                 }
                 // Every published class gets an entry, even when it has no own members, so that
                 // ContainsKey checks elsewhere treat it as published.
-                d[i] = dMemberInfo;
+                membersByClass[i] = ownMembers;
             }
-            return d;
+            return membersByClass;
         }
 
         private bool IsClassPublished(XPClassInfo classInfo)
