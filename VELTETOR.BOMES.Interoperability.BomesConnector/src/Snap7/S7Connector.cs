@@ -73,14 +73,14 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snap7
         /// </summary>
         public Task<bool> PingAsync()
         {
-            bool doDisconnecgt = true;
+            bool doDisconnect = true;
             lock (_lock)
             {
                 try
                 {
                     if (Client != null && Client.Connected)
                     {
-                        doDisconnecgt = false;
+                        doDisconnect = false;
                         return Task.FromResult(true);
                     }
                     else
@@ -102,7 +102,7 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Snap7
                 }
                 finally
                 {
-                    if (doDisconnecgt)
+                    if (doDisconnect)
                     {
                         Client.Disconnect();
                         Client = null;
