@@ -27,9 +27,9 @@ public class MetricsController : ControllerBase
     {
         var ip = HttpContext.Connection.RemoteIpAddress.ToString();
 
-        var anonymouseOrg = new { ip };
+        var ipResponse = new { ip };
 
-        return Ok(anonymouseOrg);
+        return Ok(ipResponse);
     }
 
     [HttpGet("GetResources")]
