@@ -122,7 +122,7 @@ public class OptionSet
     public string[] ParseAndExecute(IEnumerable<string> arguments)
     {
         // Stays empty; every unregistered name throws instead of being collected.
-        var dic = new List<string>();
+        var unknownParameters = new List<string>();
 
         foreach (var par in arguments)
         {
@@ -199,7 +199,7 @@ public class OptionSet
             opt.Executor.Execute(val?.Value);
         }
 
-        return [.. dic];
+        return [.. unknownParameters];
     }
 
     /// <summary>
