@@ -201,12 +201,12 @@ public class ConsoleApplication : IConsoleCommandRegister, IDataLayerConsole, IS
 	[RequiresUnreferencedCode("This member requires dynamic access to the unreferenced code, which is not supported by AOT compilation.")]
 	public void RegisterCommands(Assembly assembly)
 	{
-		var ccommands = assembly.GetTypes()
+		var commandTypes = assembly.GetTypes()
 			.Where(t => t.IsSubclassOf(typeof(ConsoleCommand)))
 			.Where(t => !t.IsAbstract)
 			.OrderBy(x => x.FullName);
 
-		foreach (var commandType in ccommands)
+		foreach (var commandType in commandTypes)
 		{
 			// Each type needs a public parameterless constructor; the created object is checked to
 			// be a ConsoleCommand.
