@@ -167,7 +167,7 @@ internal static class DatabaseJobScheduler
         // There is one row per enabled link whose job and trigger are both enabled. A job with
         // several triggers appears in several rows, and the loop below folds them into one detail
         // per job.
-        var jobJobLinks = await session.Query<BusinessModelling.TaskJobToTriggerLink>()
+        var jobTriggerLinks = await session.Query<BusinessModelling.TaskJobToTriggerLink>()
             .Where(x => x.IsEnabled && x.Job.IsEnabled && x.Trigger.IsEnabled)
             .Select(x => new
             {
@@ -193,14 +193,14 @@ internal static class DatabaseJobScheduler
                 }
             }).ToArrayAsync(cancellationToken);
 
-        var databaseJobs = new Dictionary<JobKey, InMemoryDatabaseJobDetail>(jobJobLinks.Length);
+        var databaseJobs = new Dictionary<JobKey, InMemoryDatabaseJobDetail>(jobTriggerLinks.Length);
         // An empty result makes the caller unschedule every tracked job.
-        if (jobJobLinks.Length == 0)
+        if (jobTriggerLinks.Length == 0)
         {
             return databaseJobs;
         }
 
-        foreach (var link in jobJobLinks)
+        foreach (var link in jobTriggerLinks)
         {
             try
             {
