@@ -240,8 +240,8 @@ namespace VELTETOR.Enterprise.WebAPI.OData.Builders
             var entitySet = this.AddEntitySet(entitySetName, @case);
             // Each entity set gets a fixed edit link, because the real link does not depend on the
             // entity.
-            var selfLinkBank = new SelfLinkBuilder<Uri>(_ => new Uri("http://localhost"), followsConventions: true);
-            entitySet.HasEditLink(selfLinkBank);
+            var selfLinkBuilder = new SelfLinkBuilder<Uri>(_ => new Uri("http://localhost"), followsConventions: true);
+            entitySet.HasEditLink(selfLinkBuilder);
             return @case;
         }
 
