@@ -37,9 +37,7 @@ public class MetricsController : ControllerBase
     public List<ResourceDTO> GetResources(string tag)
     {
         using var session = UnitOfWorkFactory.CreateSession();
-        var resources = WebApiHelper.GetResources(session, tag);
-
-        return resources;
+        return WebApiHelper.GetResources(session, tag);
     }
 
     [HttpGet("GetResourceMetrics")]
@@ -49,9 +47,7 @@ public class MetricsController : ControllerBase
         using var session = UnitOfWorkFactory.CreateSession();
         var resource = session.GetObjectByKey<Resource>(resourceId);
 
-        var metrics = WebApiHelper.GetResourceMetrics(session, resource, tag, value);
-
-        return metrics;
+        return WebApiHelper.GetResourceMetrics(session, resource, tag, value);
     }
 
     [HttpPost("SetMetricValue")]
