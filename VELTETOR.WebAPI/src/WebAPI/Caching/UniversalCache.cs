@@ -52,9 +52,7 @@ public sealed class UniversalCache
     {
         lock (lockGetObject)
         {
-            var valueObject = this.GetCacheItemInternal(key);
-
-            return valueObject;
+            return this.GetCacheItemInternal(key);
         }
     }
 
