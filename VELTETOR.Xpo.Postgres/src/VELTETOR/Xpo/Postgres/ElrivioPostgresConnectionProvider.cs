@@ -110,7 +110,7 @@ namespace VELTETOR.Xpo.Postgres
 				// then indexed without normalization.
 				var column = table.Columns.FirstOrDefault(x => x.Name == columnName);
 
-				var formatted = FormatColumnSafe((string)index.Columns[i]);
+				var formatted = FormatColumnSafe(index.Columns[i]);
                 if (column != null && column.ColumnType == DBColumnType.String)
                 {
                     items.Add("public.normalize_ci_ai(" + formatted + ")");
