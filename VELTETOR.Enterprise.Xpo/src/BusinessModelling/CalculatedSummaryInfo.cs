@@ -73,11 +73,11 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 			var initialValue = valueCalculator.Zero;
 			var propertyDiff = valueCalculator.Zero;
 			var persistentCalculator = property.Calculator;
-			var uow = ((IElrivioUnitOfWorkProvider)persistentCalculator.Owner).ElrivioUnitOfWork;
-			var storage = ((IChangedProperties)persistentCalculator.Owner).Changes;
+			var uow = persistentCalculator.Owner.ElrivioUnitOfWork;
+			var storage = persistentCalculator.Owner.Changes;
 			// Despite the name, this holds IsNewObject, so "!isPersisted" means the owner already
 			// exists in the database.
-			var isPersisted = ((IPersistentObjectBase)persistentCalculator.Owner).IsNewObject;
+			var isPersisted = persistentCalculator.Owner.IsNewObject;
 			// Commit mode only applies to existing owners when prefetched metadata is present;
 			// otherwise deltas are taken from in-memory change stores.
 			var isCalculationOnCommit = !isPersisted && uow.OptimizedCalculationsMetadata != null;
@@ -87,7 +87,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 				// Sources whose owner criteria the owner doesn't fit contribute nothing, not even
 				// to the starting value.
 				if (!Object.Equals(attribute.OwnerCriteriaOperator, null)) {
-					fit = ((IXpoPersistentObject)persistentCalculator.Owner).Fit(attribute.OwnerCriteriaOperator);
+					fit = persistentCalculator.Owner.Fit(attribute.OwnerCriteriaOperator);
 				}
 				if (!fit) { continue; }
 				var sourcePath = attribute.Source.GetPropertyMemberInfo();
@@ -200,7 +200,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 					// intermediate table objects are one-way associated
 					// to check if change has effect on firstObject, we must be sure that object in intermediate table has opposite reference to firstObject
 					Type intermediateType = firstOneToManyAssociatedMemberPathItem.OriginalManyToManyMember.IntermediateReferenceMember.Owner.Type;
-					IEnumerable<ElrivioBaseObject> intermediateObjects = this.GetObjectsFromSession(((IElrivioUnitOfWorkProvider)persistentCalculator.Owner).ElrivioUnitOfWork, intermediateType);
+					IEnumerable<ElrivioBaseObject> intermediateObjects = this.GetObjectsFromSession(persistentCalculator.Owner.ElrivioUnitOfWork, intermediateType);
 					bool isInMemoryNew = false;
 					bool isInMemoryDeleted = false;
 					bool isOtherConnected = false;
@@ -272,7 +272,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 		private IEnumerable<ElrivioBaseObject> GetObjectsFromSession(IElrivioUnitOfWork uow, Type objectType, bool getDeletedObjects = true) {
 			// Nested units of work read through to the parent so objects not yet committed there
 			// are still seen.
-			if (((IElrivioSession)uow).IsNestedUnitOfWork(out IElrivioNestedUnitOfWork nestedUow)) {
+			if (uow.IsNestedUnitOfWork(out IElrivioNestedUnitOfWork nestedUow)) {
 				// use parent transaction, because underlying sql transaction doesn't exist because calculation is done inside context that knows it
 				return nestedUow.GetObjectsFromSessionIncludingParent(objectType, getDeletedObjects);
 			}
@@ -339,7 +339,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 		private T GetChangedPropertyDiffInMemory<T>(NumberCalculator<T> valueCalculator, PersistentPropertyCalculator calculator, ElrivioBaseObject obj, 
 				ModificationStore changesStore, string propertyName, T? actualValue) where T : struct {
 			T diff = valueCalculator.Zero;
-			if (((Session)calculator.Owner.ElrivioUnitOfWork.UnitOfWork).IsObjectMarkedDeleted(obj)) {
+			if (calculator.Owner.ElrivioUnitOfWork.UnitOfWork.IsObjectMarkedDeleted(obj)) {
 				diff = this.GetPropertyDiffForReferenceDisconnect(valueCalculator, changesStore, obj, propertyName, actualValue);
 			} else {
 				if (changesStore != null && changesStore.IsPropertyChangedIncludingNestedSessions(propertyName, out IPropertyChange change)) {
@@ -359,7 +359,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 		private T GetPropertyDiffForReferenceConnect<T>(NumberCalculator<T> valueCalculator, PersistentPropertyCalculator calculator, object obj, 
 				string propertyName, T? actualValue) where T : struct {
 			// A connected item that is marked deleted adds nothing.
-			if (actualValue != null && !((Session)calculator.Owner.ElrivioUnitOfWork.UnitOfWork).IsObjectMarkedDeleted(obj)) {
+			if (actualValue != null && !calculator.Owner.ElrivioUnitOfWork.UnitOfWork.IsObjectMarkedDeleted(obj)) {
 				return actualValue.Value;
 			}
 			return valueCalculator.Zero;
@@ -369,7 +369,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 				string propertyName, T? actualValue) where T : struct {
 			T diff = valueCalculator.Zero;
 			if (obj.Changes.IsPropertyChangedIncludingNestedSessions(propertyName, out IPropertyChange change) && 
-				!((Session)calculator.Owner.ElrivioUnitOfWork.UnitOfWork).IsObjectMarkedDeleted(obj)) {
+				!calculator.Owner.ElrivioUnitOfWork.UnitOfWork.IsObjectMarkedDeleted(obj)) {
 				T newValue = change.NewValue == null ? valueCalculator.Zero : (T)change.NewValue;
 				T oldValue = change.OldValue == null ? valueCalculator.Zero : (T)change.OldValue;
 				diff = valueCalculator.Substract(newValue, oldValue);

@@ -597,7 +597,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                     // Page i starts at batchSize * i, e.g. with 2000 the third page covers rows
                     // 4000 to 5999.
                     var collection = uow.GetObjects(typeInfo.XPClassInfo, criteria, new SortingCollection(new[] { sortById }), batchSize * i, batchSize, false, false);
-                    IPersistentPropertyCalculatorOwner[] calculatorOwners = ((System.Collections.IEnumerable)collection).OfType<IPersistentPropertyCalculatorOwner>().ToArray();
+                    IPersistentPropertyCalculatorOwner[] calculatorOwners = collection.OfType<IPersistentPropertyCalculatorOwner>().ToArray();
                     count = calculatorOwners.Length;
                     if(calculatorOwners.Length > 0)
                     {

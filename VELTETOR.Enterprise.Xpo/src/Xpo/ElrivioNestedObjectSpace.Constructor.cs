@@ -11,7 +11,7 @@ internal sealed partial class ElrivioNestedObjectSpace
 	/// space of that parent and shares its types info.
 	/// </summary>
 	public ElrivioNestedObjectSpace(IElrivioUnitOfWork parentUnitOfWork, XpoTypeInfoSource xpoTypeInfoSource)
-		: base(((IObjectSpace)parentUnitOfWork.ObjectSpace).TypesInfo, xpoTypeInfoSource, 0, new ElrivioNestedUnitOfWork(parentUnitOfWork))
+		: base(parentUnitOfWork.ObjectSpace.TypesInfo, xpoTypeInfoSource, 0, new ElrivioNestedUnitOfWork(parentUnitOfWork))
 	{
 		ParentElrivioObjectSpace = parentUnitOfWork.ObjectSpace;
 		IsCreatedFromTheXafApplication = parentUnitOfWork.IsCreatedFromTheXafApplication;

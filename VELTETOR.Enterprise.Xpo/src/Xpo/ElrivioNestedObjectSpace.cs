@@ -323,11 +323,11 @@ internal sealed partial class ElrivioNestedObjectSpace : XPObjectSpace, IElrivio
 		{
 			// Objects saved here are looked up in the parent and marked modified there, so the
 			// parent knows it must save them too.
-			object parentObject = ((IObjectSpace)ParentElrivioObjectSpace).GetObject(updatedObject);
+			object parentObject = ParentElrivioObjectSpace.GetObject(updatedObject);
 
 			if (parentObject != null)
 			{
-				((IObjectSpace)ParentElrivioObjectSpace).SetModified(parentObject);
+				ParentElrivioObjectSpace.SetModified(parentObject);
 			}
 		}
 
@@ -335,7 +335,7 @@ internal sealed partial class ElrivioNestedObjectSpace : XPObjectSpace, IElrivio
 		// place and no object can be named.
 		if (updatedObjects.Count > 0 || deletedObjectsCount > 0)
 		{
-			((IObjectSpace)ParentElrivioObjectSpace).SetModified(null);
+			ParentElrivioObjectSpace.SetModified(null);
 		}
 	}
 
@@ -371,7 +371,7 @@ internal sealed partial class ElrivioNestedObjectSpace : XPObjectSpace, IElrivio
 	private object GetObjectInCurrentSessionFromParentSession(object obj)
 	{
 		object result = null;
-		object parentSessionObject = ((IObjectSpace)ParentElrivioObjectSpace).GetObject(obj);
+		object parentSessionObject = ParentElrivioObjectSpace.GetObject(obj);
 
 		if (parentSessionObject != null)
 		{

@@ -30,7 +30,7 @@ public class ElrivioNonPersistentObjectSpace : NonPersistentObjectSpace
 				throw new InvalidOperationException("NonPersistentObjectSpace cannot create BaseNonPersistent class, because there is no persistent ObjectSpace set in the PersistentObjectSpace property!");
 			}
 
-			result = TypeHelper.CreateInstance(objectType, ((IElrivioSession)PersistentObjectSpace.ElrivioUnitOfWork).Session);
+			result = TypeHelper.CreateInstance(objectType, PersistentObjectSpace.ElrivioUnitOfWork.Session);
 		}
 		else
 		{

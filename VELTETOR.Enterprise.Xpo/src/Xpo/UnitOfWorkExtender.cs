@@ -73,7 +73,7 @@ namespace VELTETOR.Enterprise.Xpo {
                 if (obj is ICodeExtendedValidation cev) {
                   // In a nested session, code-extended validation runs only for objects that
                   // enable nested validation.
-                  if (!sessionSnapshot.IsNested || ((INestedValidation)cev).IsNestedValidationEnabled()) {
+                  if (!sessionSnapshot.IsNested || cev.IsNestedValidationEnabled()) {
                     codeExtendedList.Add(cev);
                   }
                 }
@@ -96,7 +96,7 @@ namespace VELTETOR.Enterprise.Xpo {
                       XPClassInfo localXPClassInfo = poc.TypeInfo.XPClassInfo;
                       // The list member is prefetched for the whole collection so reading each
                       // owner's list does not load them one by one.
-                      SessionExtension.PreFetch((IElrivioSession)sessionSnapshot.ElrivioUnitOfWork, localXPClassInfo, poc, new[] { attribute.Source.Name });
+                      SessionExtension.PreFetch(sessionSnapshot.ElrivioUnitOfWork, localXPClassInfo, poc, new[] { attribute.Source.Name });
                       foreach (ElrivioBaseObject obj in poc) {
                         IEnumerable<ElrivioBaseObject> list = attribute.GetValue(obj) as IEnumerable<ElrivioBaseObject>;
                         if (list != null) {
@@ -186,7 +186,7 @@ namespace VELTETOR.Enterprise.Xpo {
               ElrivioTypeInfo modelObjectType = ncoc.TypeInfo;
               foreach (object obj in ncoc) {
                 if (obj is ICodeExtendedValidation cev) {
-                  if (!sessionSnapshot.IsNested || ((INestedValidation)cev).IsNestedValidationEnabled()) {
+                  if (!sessionSnapshot.IsNested || cev.IsNestedValidationEnabled()) {
                     codeExtendedList.Add(cev);
                   }
                 }
@@ -632,7 +632,7 @@ namespace VELTETOR.Enterprise.Xpo {
       HashSet<string> deletedObjectsSet = deletedObjects != null ? new HashSet<string>(deletedObjects.Select(x => x.ClassInfo.KeyProperty.GetValue(x).ToString())) : new HashSet<string>();
       CriteriaOperator staticFilter = rule.GetTargetCriteria();
       foreach (var operatorBatch in operatorBatchList) {
-        using (XPView view = new XPView((Session)ElrivioUnitOfWork.UnitOfWork, targetType)) {
+        using (XPView view = new XPView(ElrivioUnitOfWork.UnitOfWork, targetType)) {
           CriteriaOperator complexFilter = null;
           // A single-member rule queries with one IN list, plus an IS NULL branch when a null was
           // seen. Multi-member rules OR together one AND group per object.

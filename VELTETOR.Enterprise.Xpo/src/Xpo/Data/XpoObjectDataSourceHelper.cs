@@ -61,7 +61,7 @@ public static class XpoObjectDataSourceHelper
 					try
 					{
 						// Expressions that cannot be parsed or patched are left as they were.
-						var criteria = ((IElrivioDataAccessor)session).ParseCriteria(expr.ExpressionString);
+						var criteria = session.ParseCriteria(expr.ExpressionString);
 						var patchedCriteria = patcher.Patch(criteria);
 						expr.ExpressionString = patchedCriteria.ToString();
 					}
