@@ -137,8 +137,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 				}
 				isFirstAttribute = false;
 			}
-			var result = valueCalculator.Add(initialValue, propertyDiff);
-			return result;
+			return valueCalculator.Add(initialValue, propertyDiff);
 		}
 		
 		private Dictionary<ElrivioBaseObject, ObjectConnectionType> GetObjects(IElrivioUnitOfWork uow, 

@@ -293,8 +293,7 @@ public abstract class ElrivioDataLayerFactory : ICustomFunctionOperatorRegister,
         SetupModelBuilder(builder);
 
         var xpoTypesInfo = XpoTypesInfoHelper.GetXpoTypeInfoSource();
-        var dictionary = builder.BuildDictionary(xpoTypesInfo.XPDictionary, this, role);
-        return dictionary;
+        return builder.BuildDictionary(xpoTypesInfo.XPDictionary, this, role);
     }
 
     protected virtual IDataStore CreateDataStore(out System.IDisposable[] disposeOnDisconnect)

@@ -94,9 +94,7 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
         /// </summary>
         private static string NormalizeKeyForSqlite(string key)
         {
-            var normalizedKey = key?.Trim('\'');
-
-            return normalizedKey;
+            return key?.Trim('\'');
         }
 
         /// <summary>
@@ -104,10 +102,8 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
         /// </summary>
         private static string NormalizeKeyForMssql(string key)
         {
-            var normalizedKey = key.TrimStart("N'")
+            return key.TrimStart("N'")
                                    .TrimEnd("'");
-
-            return normalizedKey;
         }
 
         public Type ResultType(params Type[] operands)

@@ -106,8 +106,7 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
             }
 
             // Lower bound inclusive, upper bound exclusive, matching the >= and < in the SQL form.
-            bool res = ((operandDateTime >= minDateTime) && (operandDateTime < maxDateTime));
-            return res;
+            return ((operandDateTime >= minDateTime) && (operandDateTime < maxDateTime));
         }
 
         public string Name
