@@ -75,12 +75,11 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 			var persistentCalculator = property.Calculator;
 			var uow = persistentCalculator.Owner.ElrivioUnitOfWork;
 			var storage = persistentCalculator.Owner.Changes;
-			// Despite the name, this holds IsNewObject, so "!isPersisted" means the owner already
-			// exists in the database.
-			var isPersisted = persistentCalculator.Owner.IsNewObject;
+			// "!isNewObject" means the owner already exists in the database.
+			var isNewObject = persistentCalculator.Owner.IsNewObject;
 			// Commit mode only applies to existing owners when prefetched metadata is present;
 			// otherwise deltas are taken from in-memory change stores.
-			var isCalculationOnCommit = !isPersisted && uow.OptimizedCalculationsMetadata != null;
+			var isCalculationOnCommit = !isNewObject && uow.OptimizedCalculationsMetadata != null;
 			var isFirstAttribute = true;
 			foreach (CalculatedSummarySource attribute in this.SourceAttributes) {
 				var fit = true;
@@ -95,7 +94,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
 				// optimize - get initial value from db only when summary property is not new
 				// existing items will be included in propDiff
 				// so we can initial diff set to 0 for new objects
-				if (!isPersisted & isFirstAttribute) {
+				if (!isNewObject & isFirstAttribute) {
 					if (uow.OptimizedCalculationsMetadata != null) {
 						initialValue = this.GetInitialValueFromExistingObjectsInFinalCalculation(uow, valueCalculator, property);
 					}
