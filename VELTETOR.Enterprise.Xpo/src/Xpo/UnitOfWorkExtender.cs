@@ -660,8 +660,8 @@ namespace VELTETOR.Enterprise.Xpo {
             // Reference members are read through the referenced key, so the view returns key
             // values comparable to the identifiers built for unsaved objects.
             if (targetMember.Source.MemberTypeInfo != null && targetMember.Source.MemberTypeInfo.KeyMember != null) {
-              string gestperrtKey = targetMember.Source.Name + "." + targetMember.Source.MemberTypeInfo.KeyMember.Name;
-              view.AddProperty(targetMember.Source.Name, gestperrtKey, true, true, SortDirection.None);
+              string referenceKeyPath = targetMember.Source.Name + "." + targetMember.Source.MemberTypeInfo.KeyMember.Name;
+              view.AddProperty(targetMember.Source.Name, referenceKeyPath, true, true, SortDirection.None);
             } else {
               view.AddProperty(targetMember.Source.Name, targetMember.Source.Name, true, true, SortDirection.None);
             }
