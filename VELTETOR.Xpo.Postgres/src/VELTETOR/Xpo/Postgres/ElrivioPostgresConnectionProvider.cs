@@ -55,7 +55,7 @@ namespace VELTETOR.Xpo.Postgres
 		/// The LIKE wildcard and escape characters; a prefix containing any of them cannot be passed
 		/// to LIKE as it stands.
 		/// </summary>
-		private static readonly char[] _achtungChars = ['_', '%', '\\'];
+		private static readonly char[] _likePatternChars = ['_', '%', '\\'];
 
 		
 		public bool UsePostGis { get; private set; } = false;
@@ -378,9 +378,9 @@ namespace VELTETOR.Xpo.Postgres
                 {
                     // Only the first wildcard character matters; characters after it are not
                     // examined.
-                    var badaIndex = v1.IndexOfAny(_achtungChars);
+                    var patternCharIndex = v1.IndexOfAny(_likePatternChars);
 
-                    if(badaIndex < 0)
+                    if(patternCharIndex < 0)
                     {
                         // Without wildcards the prefix becomes a LIKE pattern: "abc" gives "abc%".
                         prm1 = new ConstantValue(v1 + '%');
@@ -389,11 +389,11 @@ namespace VELTETOR.Xpo.Postgres
 
                         return $"({processed0} likE {processed1})";
                     }
-                    else if(badaIndex > 0)
+                    else if(patternCharIndex > 0)
                     {
                         processed1 = processParameter(prm1);
                         processed1 = HandleCriteriaOperator(prm1 as CriteriaOperator, processed1);
-                        var newCst = new ConstantValue(v1.Substring(0, badaIndex) + "%");
+                        var newCst = new ConstantValue(v1.Substring(0, patternCharIndex) + "%");
                         var processed1b = processParameter(newCst);
                         processed1b = HandleCriteriaOperator(newCst, processed1b);
                         return $"(({processed0} likE {processed1b}) And (SubstR({processed0}, 1, Length({processed1})) = ({processed1})))";
