@@ -356,7 +356,7 @@ public class ModelBuilder
 				else if (factory.ConnectionString.DatabaseProvider is DatabaseProviderType.MsSql)
 				{
 					string sizeText = 
-						  property.Size == -1 
+						  property.Size == SizeAttribute.Unlimited 
 						? "max" 
 						: property.Size.HasValue 
 							? property.Size.Value.ToString()
