@@ -170,7 +170,7 @@ internal sealed partial class ElrivioNestedObjectSpace : XPObjectSpace, IElrivio
 
 		if (newSession != null)
 		{
-			((Session)newSession).LockingOption = LockingOption.None; //nested object space uou uz je 'lockovany' z rodicovskeho objektu
+			newSession.LockingOption = LockingOption.None; //nested object space uou uz je 'lockovany' z rodicovskeho objektu
 			// Sessions given to this space are expected to be ElrivioNestedUnitOfWork; any other type
 			// makes nestedUow null and the next line throws.
 			ElrivioNestedUnitOfWork nestedUow = newSession as ElrivioNestedUnitOfWork;
