@@ -609,7 +609,7 @@ namespace VELTETOR.Enterprise.Xpo {
       int maximumNumberOfParametersInQuery = 1800;
       // The cap is 1800 parameters unless the session options set a lower limit; a higher
       // configured limit never raises it above 1800.
-      if (SessionOptions.MaximumNumberOfParametersInQuery < 1800) {
+      if (SessionOptions.MaximumNumberOfParametersInQuery < maximumNumberOfParametersInQuery) {
         maximumNumberOfParametersInQuery = SessionOptions.MaximumNumberOfParametersInQuery;
       }
       // Each object contributes one parameter per target member, so the batch holds that many
