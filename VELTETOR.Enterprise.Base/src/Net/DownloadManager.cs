@@ -275,7 +275,7 @@ namespace VELTETOR.Enterprise.Net
                                         {
                                             // Math.Round on decimal rounds to even by default, so
                                             // 12.5% reports 12.
-                                            OnDownloadProgressChanged(uri, (int)Math.Round(((decimal)cur * 100) / (decimal)lenRespStrm, 0));
+                                            OnDownloadProgressChanged(uri, (int)Math.Round(((decimal)cur * 100) / lenRespStrm, 0));
                                         }
                                     }
                                     // Reached only after end of stream, never after a stop or
@@ -372,7 +372,7 @@ namespace VELTETOR.Enterprise.Net
                             memStrm.Flush();
                             if (lenRespStrm > 0)
                             {
-                                OnDownloadProgressChanged(uri, (int)Math.Round(((decimal)cur * 100) / (decimal)lenRespStrm, 0));
+                                OnDownloadProgressChanged(uri, (int)Math.Round(((decimal)cur * 100) / lenRespStrm, 0));
                             }
                         }
                         // Stays null when the length handler declines the download.
