@@ -245,7 +245,7 @@ public class ElrivioMemberInfo : IMemberInfo
                                           (MemberTypeInfo != null || (Source.IsList && ListElementTypeInfo != null));
         }
 
-        foreach (var attr in ((IBaseInfo)Source).Attributes)
+        foreach (var attr in Source.Attributes)
         {
             switch (attr)
             {
