@@ -35,10 +35,10 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid.Unbound
         {
             // Only the extended list view model carries calculated columns; any other model leaves
             // the grid unchanged.
-            if (Model is not IElrivioModelListViewWin modelGartaLin)
+            if (Model is not IElrivioModelListViewWin modelListViewWin)
                 return;
 
-            if (modelGartaLin.UnboundColumns is not { Count: > 0 })
+            if (modelListViewWin.UnboundColumns is not { Count: > 0 })
                 return;
 
             var gridView = ListEditor.ElrivioGridView;
@@ -55,16 +55,16 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid.Unbound
             //6	GridControl
             //7	BtnRefreshProgress
             //co 3 cot column DateVisvavProofBase tuong ung viTricot 0,1,2 -->tong so cot loi =3
-            var struyenXuong = new HashSet<int>(modelGartaLin.UnboundColumns.Count);
+            var claimedIndexes = new HashSet<int>(modelListViewWin.UnboundColumns.Count);
             // The set holds the positions the calculated columns claim, so no ordinary column is
             // placed on them. Entries with a null or negative Index are skipped.
-            foreach (var unboundColumn in modelGartaLin.UnboundColumns.Where(x => x.Index >= 0))
+            foreach (var unboundColumn in modelListViewWin.UnboundColumns.Where(x => x.Index >= 0))
             {
-                struyenXuong.Add(unboundColumn.Index!.Value); //dem tong so cot loi
+                claimedIndexes.Add(unboundColumn.Index!.Value); //dem tong so cot loi
             }
 
             var columnWrappers = ListEditor.Columns;
-            var mapVisibIndex_GridColumn = new Dictionary<int, GridColumn>(modelGartaLin.UnboundColumns.Count + columnWrappers.Count);
+            var mapVisibIndex_GridColumn = new Dictionary<int, GridColumn>(modelListViewWin.UnboundColumns.Count + columnWrappers.Count);
 
             //canh lech visibIndex khi co cot loi
             //VD: 
@@ -96,7 +96,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid.Unbound
             foreach (var gridColumn in visibleColumnBases.Where(x => x.VisibleIndex >= 0).OrderBy(x => x.VisibleIndex))
             {
                 var visibleIndex = gridColumn.VisibleIndex + lechVisibleIndex; //Cot bien thien
-                while (struyenXuong.Contains(visibleIndex))
+                while (claimedIndexes.Contains(visibleIndex))
                 {
                     lechVisibleIndex++;
                     visibleIndex = gridColumn.VisibleIndex + lechVisibleIndex;
@@ -112,7 +112,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid.Unbound
                 mapVisibIndex_GridColumn[visibleIndex] = gridColumn;
             }
 
-            foreach (var unboundColumn in modelGartaLin.UnboundColumns.Where(x => x.Index >= 0))
+            foreach (var unboundColumn in modelListViewWin.UnboundColumns.Where(x => x.Index >= 0))
             {
                 // The grid field name is the prefix plus the model Id. SynchronizeModel looks
                 // columns up by the same name, so both sides must build it the same way.
@@ -224,7 +224,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid.Unbound
         public void SynchronizeModel()
         {
             // A null or empty list of calculated columns means there is nothing to write back.
-            if (Model is not IElrivioModelListViewWin modelGartaLin || !(modelGartaLin.UnboundColumns?.Count > 0))
+            if (Model is not IElrivioModelListViewWin modelListViewWin || !(modelListViewWin.UnboundColumns?.Count > 0))
                 return;
 
             var gridView = ListEditor.ElrivioGridView;
@@ -237,7 +237,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid.Unbound
 
             // The list is copied with ToArray because Remove changes the collection while it is
             // being walked.
-            foreach (var unboundColumn in modelGartaLin.UnboundColumns.ToArray())
+            foreach (var unboundColumn in modelListViewWin.UnboundColumns.ToArray())
             {
                 //Co bi xoa cot o desing thi xoa o model
                 if (!visibleColumnLookup.TryGetValue(UNBOUND_PREFIX + unboundColumn.Id, out var itemColumnGrid) ||
