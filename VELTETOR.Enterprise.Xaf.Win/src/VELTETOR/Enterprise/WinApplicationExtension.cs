@@ -58,9 +58,9 @@ public static class WinApplicationExtension
 
     static void SetupReportStorageWin(this WinApplication winApplication)
     {
-        var rsextionwin = new CustomReportStorageExtension(winApplication, false);
-        rsextionwin.SetOpenReportDialogType<OpenReportDialog>();
-        ReportStorageExtension.RegisterExtensionGlobal(rsextionwin);
+        var reportStorageExtension = new CustomReportStorageExtension(winApplication, false);
+        reportStorageExtension.SetOpenReportDialogType<OpenReportDialog>();
+        ReportStorageExtension.RegisterExtensionGlobal(reportStorageExtension);
     }
 
     private static void WinApplication_ViewShowing(object sender, ViewShowingEventArgs e)
