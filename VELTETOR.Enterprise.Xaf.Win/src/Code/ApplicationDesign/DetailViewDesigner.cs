@@ -872,9 +872,9 @@ public class DetailViewDesigner : XafViewDesigner
         // Editors are ordered by GetOrderIndexForPropertyEditor and then by member name, so items
         // with equal index keep a stable alphabetical order. The queue is then split across
         // columns in that order, so a changed index moves a field into another column.
-        foreach (var propertyEditorFashionWrapper in this.CreateAllPropertyEditorsForCurrentDetailView().OrderBy(GetOrderIndexForPropertyEditor).ThenBy(x => x.Item2.Name))
+        foreach (var editorAndMember in this.CreateAllPropertyEditorsForCurrentDetailView().OrderBy(GetOrderIndexForPropertyEditor).ThenBy(x => x.Item2.Name))
         {
-            propertyEditorQueue.Enqueue(propertyEditorFashionWrapper);
+            propertyEditorQueue.Enqueue(editorAndMember);
         }
 
         var separatorCount = 0;
@@ -895,38 +895,38 @@ public class DetailViewDesigner : XafViewDesigner
                 // each give 64, so a fifteenth editor still lands in the first column.
                 while (columnFillValue < columnTotalFreeSpaceToFill && propertyEditorQueue.Count > 0)
                 {
-                    var viewWrapperNative = propertyEditorQueue.Dequeue();
-                    var memberInfoNative = viewWrapperNative.Item2;
+                    var editorAndMember = propertyEditorQueue.Dequeue();
+                    var memberInfo = editorAndMember.Item2;
 
                     bool createSeparator = false;
 
                     // Indexes step by 10 so that separators can sit between editors at the next
                     // free value without renumbering the items already placed.
-                    CreateDefaultLayoutViewItem(memberInfoNative, rowGroup, this.ModelDetailView).Index = nodeIndex;
+                    CreateDefaultLayoutViewItem(memberInfo, rowGroup, this.ModelDetailView).Index = nodeIndex;
                     nodeIndex += 10;
 
                     // first two columns only
                     if (columnIndex < 2)
                     {
-                        var fillness = this.GetFillValue(viewWrapperNative.Item1, viewWrapperNative.Item2);
+                        var fillness = this.GetFillValue(editorAndMember.Item1, editorAndMember.Item2);
                         columnFillValue += fillness;
                     }
 
                     // after inserting first item, fill value is +, we need try insert separator
                     if (propertyEditorQueue.Count > 0 && columnFillValue < columnTotalFreeSpaceToFill)
                     {
-                        var currentMemberUnderlyingType = memberInfoNative.MemberType.GetUnderlyingType();
+                        var currentMemberUnderlyingType = memberInfo.MemberType.GetUnderlyingType();
                         var nextMemberInfo = propertyEditorQueue.Peek().Item2;
                         var nextMemberUnderlyingType = nextMemberInfo.UnderlyingMemberType;
 
                         // A separator marks each change between path members and plain members,
                         // then the start of a run of object references, then the start of a
                         // string, bool or DateTime run when the type changes.
-                        if (!memberInfoNative.IsPathMember && nextMemberInfo.IsPathMember)
+                        if (!memberInfo.IsPathMember && nextMemberInfo.IsPathMember)
                         {
                             createSeparator = true;
                         }
-                        else if (memberInfoNative.IsPathMember && !nextMemberInfo.IsPathMember)
+                        else if (memberInfo.IsPathMember && !nextMemberInfo.IsPathMember)
                         {
                             createSeparator = true;
                         }
@@ -1868,7 +1868,7 @@ public class DetailViewDesigner : XafViewDesigner
 
         var modelWrapper = FindOrCreateModelPropertyEditor(member, modelDetailView);
         var modelEditor = modelWrapper.Item1;
-        var memberInfoNative = modelWrapper.Item2;
+        var memberInfo = modelWrapper.Item2;
 
         // An existing layout item with the member id is reused, so the same member is never added
         // to a group twice.
@@ -1930,7 +1930,7 @@ public class DetailViewDesigner : XafViewDesigner
         // raised with a null sender.
         if (CustomizePropertyLayoutItem is not null)
         {
-            var args = new CustomizeModelPropertyLayoutItemArgs(output, memberInfoNative, modelEditor);
+            var args = new CustomizeModelPropertyLayoutItemArgs(output, memberInfo, modelEditor);
             CustomizePropertyLayoutItem(null, args);
         }
 
