@@ -1510,11 +1510,11 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 								                              var infoSeparatorKey   = propertyName + "_InfoSeparator";
 
 
-								                              var transmitter = dialog.Item.Item.Model.Parent;
+								                              var parentNode = dialog.Item.Item.Model.Parent;
 
-								                              ((IModelLayoutGroup)transmitter.GetNode(infoGroupLayoutKey))?.Remove();
+								                              ((IModelLayoutGroup)parentNode.GetNode(infoGroupLayoutKey))?.Remove();
 
-								                              if (transmitter is IModelLayoutGroup layoutGroup)
+								                              if (parentNode is IModelLayoutGroup layoutGroup)
 								                              {
 									                              // Renumbers the siblings and leaves a gap of five
 									                              // indexes after the edited property, so the info
@@ -1535,7 +1535,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 									                              }
 								                              }
 
-								                              var infoGroupLayoutItem = transmitter.AddNode<IModelLayoutGroup>(infoGroupLayoutKey);
+								                              var infoGroupLayoutItem = parentNode.AddNode<IModelLayoutGroup>(infoGroupLayoutKey);
 								                              infoGroupLayoutItem.Direction              = FlowDirection.Vertical;
 								                              infoGroupLayoutItem.IsCollapsibleGroup     = false;
 								                              infoGroupLayoutItem.ShowCaption            = false;
@@ -1543,10 +1543,10 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 								                              infoGroupLayoutItem.Index                  = dialog.Item.Item.Model.Index.GetValueOrDefault() + 1;
 								                              ((IModelWinLayoutGroup)infoGroupLayoutItem).TextAlignMode = TextAlignModeGroup.AutoSize;
 
-								                              ((IModelSeparator)transmitter.GetNode(infoSeparatorKey))?.Remove();
+								                              ((IModelSeparator)parentNode.GetNode(infoSeparatorKey))?.Remove();
 								                              var separatorIndex = dialog.Item.Item.Model.Index.GetValueOrDefault() + 2;
 
-								                              if (transmitter is IModelLayoutGroup group)
+								                              if (parentNode is IModelLayoutGroup group)
 								                              {
 									                              // A separator is added only when the first element
 									                              // at or after the separator index is not already a
@@ -1554,12 +1554,12 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 									                              // separators.
 									                              if (group.GetNodes<IModelViewLayoutElement>().Where(x => x.Index >= separatorIndex).OrderBy(x => x.Index).FirstOrDefault() is not IModelSeparator)
 									                              {
-										                              transmitter.AddNode<IModelSeparator>(infoSeparatorKey).Index = separatorIndex;
+										                              parentNode.AddNode<IModelSeparator>(infoSeparatorKey).Index = separatorIndex;
 									                              }
 								                              }
 								                              else
 								                              {
-									                              transmitter.AddNode<IModelSeparator>(infoSeparatorKey).Index = separatorIndex;
+									                              parentNode.AddNode<IModelSeparator>(infoSeparatorKey).Index = separatorIndex;
 								                              }
 
 
