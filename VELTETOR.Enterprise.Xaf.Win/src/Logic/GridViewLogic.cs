@@ -1650,9 +1650,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
                     {
                         string currentFormat = column.DisplayFormat.FormatString;
 
-                        IElrivioObjectSpace objectSpacei = this.Application.CreateElrivioObjectSpace();
-                        objectSpacei.AddNonPersistentObjectSpace();
-                        DisplayFormatDialog formatDialog = objectSpacei.CreateObject<DisplayFormatDialog>();
+                        IElrivioObjectSpace objectSpace = this.Application.CreateElrivioObjectSpace();
+                        objectSpace.AddNonPersistentObjectSpace();
+                        DisplayFormatDialog formatDialog = objectSpace.CreateObject<DisplayFormatDialog>();
 
                         foreach (VELTETOR.Enterprise.UI.Formatting.StringFormat format in StringFormatManager.GetFormatStrings(columnType))
                         {
@@ -1669,7 +1669,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
                         DialogController dc = this.Application.CreateController<DialogController>();
                         dc.Accepting += this.DialogController_ChangeDisplayFormatAccepting;
                         dc.Cancelling += this.DialogController_Cancelling;
-                        showViewParameters.CreatedView = this.Application.CreateDetailView(objectSpacei, formatDialog, true);
+                        showViewParameters.CreatedView = this.Application.CreateDetailView(objectSpace, formatDialog, true);
                         showViewParameters.CreateAllControllers = true;
                         showViewParameters.TargetWindow = TargetWindow.NewModalWindow;
                         showViewParameters.Context = TemplateContext.PopupWindow;
