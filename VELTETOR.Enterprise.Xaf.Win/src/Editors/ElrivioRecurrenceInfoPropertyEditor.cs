@@ -45,7 +45,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
       base.OnControlCreated();
       if (this.Control is ButtonEdit control)
       {
-        ((RepositoryItemTextEdit) control.Properties).ContextImageOptions.AssignSmallImage("Editor_ElrivioRecurrenceInfo");
+        control.Properties.ContextImageOptions.AssignSmallImage("Editor_ElrivioRecurrenceInfo");
         // Typing is disabled so the displayed text can only change through the dialog result.
         control.Properties.TextEditStyle = TextEditStyles.DisableTextEditor;
       }
@@ -57,8 +57,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
       this.OpenButton = new EditorButton(ButtonPredefines.Combo)
       {
         Caption = "Open",
-        ToolTip = (string) null,
-        Tag = (object) "Recurrence_Open"
+        ToolTip = null,
+        Tag = "Recurrence_Open"
       };
       // The tag must match the string tested in ProcessEditorButtonClick, which also equals
       // OPEN_BUTTON_ID.
@@ -89,13 +89,13 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
       // A null or foreign value starts the dialog from the default weekly pattern, so the user
       // never edits an empty pattern.
       if (!(this.PropertyValue is ElrivioRecurrenceInfo recurrenceInfo))
-        recurrenceInfo = (ElrivioRecurrenceInfo) ElrivioWeeklyRecurrenceInfo.GetDefaultWeeklyRecurrenceInfo();
+        recurrenceInfo = ElrivioWeeklyRecurrenceInfo.GetDefaultWeeklyRecurrenceInfo();
       ElrivioRecurrenceInfo elrivioRecurrenceInfo = this.AskForRecurrence(this.ObjectSpace, this.Application, recurrenceInfo);
       // Null means the dialog was cancelled or closed without accepting; the current value is then
       // left untouched.
       if (elrivioRecurrenceInfo == null)
         return;
-      this.PropertyValue = (object) elrivioRecurrenceInfo;
+      this.PropertyValue = elrivioRecurrenceInfo;
       // WriteValue pushes the new value to the business object; Refresh updates the button text to
       // the new pattern.
       this.WriteValue();
@@ -109,7 +109,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
     {
       // Stays null unless the Accepting handler runs, which is how a cancelled dialog is reported
       // to the caller.
-      ElrivioRecurrenceInfo elrivioRecurrenceInfo = (ElrivioRecurrenceInfo) null;
+      ElrivioRecurrenceInfo elrivioRecurrenceInfo = null;
       // A nested object space isolates the dialog's edits; disposing it at the end of the block
       // discards whatever the dialog did not hand back.
       using (IElrivioNestedObjectSpace nestedObjectSpace = objectSpace.CreateNestedObjectSpace())
@@ -119,34 +119,34 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
         {
           SaveOnAccept = true
         };
-        ElrivioRecurrenceInfoDialog dialog = new ElrivioRecurrenceInfoDialog(recurrenceInfo, ((IElrivioSessionProvider) nestedObjectSpace).ElrivioSession);
-        application.CustomizeRecurrenceInfoDialog(dialog, (object) this.CurrentObject, this.ElrivioMemberInfo);
-        View view = (View) application.CreateDetailView((IObjectSpace) nestedObjectSpace, (object) dialog);
-        view.ControlsCreated += (EventHandler) ((sender, e) =>
+        ElrivioRecurrenceInfoDialog dialog = new ElrivioRecurrenceInfoDialog(recurrenceInfo, nestedObjectSpace.ElrivioSession);
+        application.CustomizeRecurrenceInfoDialog(dialog, this.CurrentObject, this.ElrivioMemberInfo);
+        View view = application.CreateDetailView(nestedObjectSpace, dialog);
+        view.ControlsCreated += (sender, e) =>
         {
           // The frame exists only once the view is shown, so captions are updated from
           // ControlsCreated rather than before ShowView.
-          GeneralViewController controller = ((Controller) dialogController).Frame.GetController<GeneralViewController>();
+          GeneralViewController controller = dialogController.Frame.GetController<GeneralViewController>();
           if (controller == null)
             return;
           controller.GetViewLogic<ElrivioRecurrenceInfoDialogViewLogic>()?.UpdateCaptions();
-        });
+        };
         ShowViewParameters showViewParameters = new ShowViewParameters(view)
         {
           CreateAllControllers = true,
           TargetWindow = TargetWindow.NewModalWindow
         };
-        showViewParameters.Controllers.Add((Controller) dialogController);
+        showViewParameters.Controllers.Add(dialogController);
         // Validation runs before the result is taken; if it throws, the result stays null and the
         // accept does not go through.
-        dialogController.Accepting += (EventHandler<DialogControllerAcceptingEventArgs>) ((sender, e) =>
+        dialogController.Accepting += (sender, e) =>
         {
-          ((IElrivioObjectSpace) nestedObjectSpace).ElrivioUnitOfWork.ValidateTargetObjects(dialog.ToEnumerable<ElrivioRecurrenceInfoDialog>().AsEnumerable<object>(), "Save");
+          nestedObjectSpace.ElrivioUnitOfWork.ValidateTargetObjects(dialog.ToEnumerable<ElrivioRecurrenceInfoDialog>().AsEnumerable<object>(), "Save");
           elrivioRecurrenceInfo = dialog.ToElrivioRecurrenceInfo();
-        });
+        };
         // In a new modal window this call returns only after the dialog closes, so the result can
         // be read straight afterwards.
-        application.ShowViewStrategy.ShowView(showViewParameters, new ShowViewSource((Frame) null, (ActionBase) null));
+        application.ShowViewStrategy.ShowView(showViewParameters, new ShowViewSource(null, null));
       }
       return elrivioRecurrenceInfo;
     }
