@@ -179,7 +179,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Update
                 if (isEsent)
                 {
                     string updateLanguage = XpoCache.Localization.GlobalLanguage.ToCode();
-                    string commandParams = $"\"system-update\" \"{path}\" \"{applicationToUpdate}\" \"{processName}\" \"{(int)processId}\" \"{updateLanguage}\"";
+                    string commandParams = $"\"system-update\" \"{path}\" \"{applicationToUpdate}\" \"{processName}\" \"{processId}\" \"{updateLanguage}\"";
                     _ = SafeProcess.Start(updater, commandParams);
                 }
                 else
