@@ -288,7 +288,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
             IModelListViewPreviewLineCount previewModel = wrapper.ListView.Model as IModelListViewPreviewLineCount;
             if (previewModel != null)
             {
-                wrapper.GridView.PreviewLineCount = (int)previewModel.PreviewLineCount;
+                wrapper.GridView.PreviewLineCount = previewModel.PreviewLineCount;
                 wrapper.GridView.OptionsView.AutoCalcPreviewLineCount = previewModel.AutoCalcPreviewLineCount;
             }
 
