@@ -465,7 +465,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Wrappers
             if (model != null)
             {
                 listModel.PreviewColumnName = model;
-                var gridView = (GridView) GridView;
+                var gridView = GridView;
                 if (gridView != null)
                 {
                     gridView.PreviewFieldName = columnInfo.FieldName;
@@ -486,7 +486,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Wrappers
         public void HideColumnFromPreview()
         {
             ((IModelListViewPreviewColumn) ListView.Model).PreviewColumnName = null;
-            var gridView = (GridView) GridView;
+            var gridView = GridView;
             if (gridView != null)
             {
                 gridView.OptionsView.ShowPreview = false;
