@@ -92,7 +92,7 @@ public class OutlookDataObject {
                     names[i] = fd.cFileName;
                     pFD = (IntPtr)((long)pFD + (long)Marshal.SizeOf(fd));
                 }
-                return (string[])names;
+                return names;
             }
             finally {
                 Marshal.FreeHGlobal(pFGD);
