@@ -155,7 +155,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
             IGridListWrapper iGridListWrapper;
             if (this.IsGridListEditor(out iGridListWrapper))
             {
-                this.gridView = (GridView)iGridListWrapper.GridView;
+                this.gridView = iGridListWrapper.GridView;
                 ICustomizeFilterColumns iCustomizeFilterColumns = this.gridView as ICustomizeFilterColumns;
                 if (iCustomizeFilterColumns != null)
                 {
@@ -336,7 +336,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
         {
             // Refreshes unless the filter editor is open while the object space has unsaved
             // changes, so those edits are not thrown away.
-            if (!this.IsFilterEditorShown || !((DevExpress.ExpressApp.IObjectSpace)base.View.ObjectSpace).IsModified)
+            if (!this.IsFilterEditorShown || !base.View.ObjectSpace.IsModified)
             {
                 base.ObjectSpace.Refresh();
                 base.View.Refresh();
