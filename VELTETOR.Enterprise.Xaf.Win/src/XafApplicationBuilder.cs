@@ -110,7 +110,7 @@ public class XafApplicationBuilder : GeneralApplicationBuilder<BaseWinApplicatio
     {
         // The app setting is read when the prebuild step runs, not when this method is called, and
         // the caller's delegate may override it.
-        return (XafApplicationBuilder)this.AddPrebuildStep((Action)delegate
+        return this.AddPrebuildStep((Action)delegate
                                                                    {
                                                                        ApplicationUriOptions options2 = new ApplicationUriOptions
                                                                        {
@@ -125,7 +125,7 @@ public class XafApplicationBuilder : GeneralApplicationBuilder<BaseWinApplicatio
     {
         // The options are changed in a build step, so they are only in force once BuildApplication
         // has run.
-        return (XafApplicationBuilder)this.AddBuildStep((Action<BaseWinApplication>)delegate
+        return this.AddBuildStep((Action<BaseWinApplication>)delegate
                                                                                           {
                                                                                               options(AppLauncher.XafSetupOptions);
                                                                                           });
