@@ -656,7 +656,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
             // off are ignored. The query is deferred and runs again on each enumeration, including
             // when the info button is pressed.
             IEnumerable<SimultaneousChange> simlutaneousChanges = e.Exception.SimultaneousChanges
-                .Where(x => x.ModifiedObject is ElrivioBaseObject && (!((XPClassInfo)((ElrivioBaseObject)x.ModifiedObject).ClassInfo).HasAttribute(typeof(OptimisticLockingAttribute)) || ((OptimisticLockingAttribute)((XPClassInfo)((ElrivioBaseObject)x.ModifiedObject).ClassInfo).GetAttributeInfo(typeof(OptimisticLockingAttribute))).Enabled));
+                .Where(x => x.ModifiedObject is ElrivioBaseObject && (!((ElrivioBaseObject)x.ModifiedObject).ClassInfo.HasAttribute(typeof(OptimisticLockingAttribute)) || ((OptimisticLockingAttribute)((ElrivioBaseObject)x.ModifiedObject).ClassInfo.GetAttributeInfo(typeof(OptimisticLockingAttribute))).Enabled));
 
             if (simlutaneousChanges.Any())
             {
