@@ -1560,9 +1560,7 @@ public class DetailViewDesigner : XafViewDesigner
 
         // When no numbered column exists, the first group of the main tab is used, which may be
         // null.
-        var lastColumn = mainGroup.GetNodes<IModelLayoutGroup>().FirstOrDefault();
-
-        return lastColumn;
+        return mainGroup.GetNodes<IModelLayoutGroup>().FirstOrDefault();
     }
 
     /// <summary>

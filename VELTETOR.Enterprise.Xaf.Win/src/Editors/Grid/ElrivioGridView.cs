@@ -977,8 +977,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid
             {
                 if (StoredFilterButton.Visible)
                     {
-                        var rightBorder = StoredFilterButton.ObjectInfo.Bounds.X + StoredFilterButton.ObjectInfo.Bounds.Width;
-                        return rightBorder;
+                        return StoredFilterButton.ObjectInfo.Bounds.X + StoredFilterButton.ObjectInfo.Bounds.Width;
                     }
             }
             return 0;
