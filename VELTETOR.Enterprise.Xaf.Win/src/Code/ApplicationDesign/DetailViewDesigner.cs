@@ -1704,7 +1704,7 @@ public class DetailViewDesigner : XafViewDesigner
             this.SetCaptionForAllAspects(g.ModelGroup, caption);
 
             // text...
-            var model = (IModelDetailView)detailView.Model;
+            var model = detailView.Model;
 
             // Any old text item was removed above, so a new static text item is added to the view
             // items each time.
