@@ -2040,18 +2040,18 @@ namespace VELTETOR.Enterprise.Xaf.Win.Controllers
 
                 if (View.Model is IModelObjectView modelObjectView)
                 {
-	                var semiESENTIModelObjectView = XafLocalizationManager.CanHandleCurrentView(Application,modelObjectView);
+	                var canHandleView = XafLocalizationManager.CanHandleCurrentView(Application,modelObjectView);
                     LockBusinessModelTranslationAction.Active[modelIsNotTypeOfIModelObjectView] = true;
                     UnlockBusinessModelTranslationAction.Active[modelIsNotTypeOfIModelObjectView] = true;
                     TranslateViewAction.Active[modelIsNotTypeOfIModelObjectView] = true;
                     LockLayoutTranslationAction.Active[modelIsNotTypeOfIModelObjectView] = true;
                     UnlockLayoutTranslationAction.Active[modelIsNotTypeOfIModelObjectView] = true;
 
-                    LockBusinessModelTranslationAction.Enabled[notESENTIModelObjectView] = semiESENTIModelObjectView;
-                    UnlockBusinessModelTranslationAction.Enabled[notESENTIModelObjectView] = semiESENTIModelObjectView;
-                    TranslateViewAction.Enabled[notESENTIModelObjectView] = semiESENTIModelObjectView;
-                    LockLayoutTranslationAction.Enabled[notESENTIModelObjectView] = semiESENTIModelObjectView;
-                    UnlockLayoutTranslationAction.Enabled[notESENTIModelObjectView] = semiESENTIModelObjectView;
+                    LockBusinessModelTranslationAction.Enabled[notESENTIModelObjectView] = canHandleView;
+                    UnlockBusinessModelTranslationAction.Enabled[notESENTIModelObjectView] = canHandleView;
+                    TranslateViewAction.Enabled[notESENTIModelObjectView] = canHandleView;
+                    LockLayoutTranslationAction.Enabled[notESENTIModelObjectView] = canHandleView;
+                    UnlockLayoutTranslationAction.Enabled[notESENTIModelObjectView] = canHandleView;
 
                     // Lock and unlock of the class are enabled opposite to each other by the
                     // class's current lock state.
