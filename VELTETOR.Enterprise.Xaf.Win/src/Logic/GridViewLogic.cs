@@ -428,11 +428,11 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
                 var critieriaString = e.FilterCriteria?.ToString();
                 HashSet<string> tags = GetTagsFromFilter(critieriaString);
 
-                if (tags.Count > 0 && this.IsListView(out var viewX))
+                if (tags.Count > 0 && this.IsListView(out var listView))
                 {
                     var operand = new OperandProperty(e.Path);
 
-                    if (viewX.Model.DataAccessMode == CollectionSourceDataAccessMode.Client)
+                    if (listView.Model.DataAccessMode == CollectionSourceDataAccessMode.Client)
                     {
                         // In client mode the tag value splits on '|' and exactly three parts are
                         // needed; the middle part is the bare tag. Example: "|A|" splits into "",
@@ -1308,9 +1308,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
 
         private void gridView_PopupMenuShowing(object sender, PopupMenuShowingEventArgs e)
         {
-            if (this.IsListView(out var viewX))
+            if (this.IsListView(out var listView))
             {
-                HandlePopupMenuShowing(viewX.Model, e);
+                HandlePopupMenuShowing(listView.Model, e);
             }
         }
 
