@@ -42,9 +42,9 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
                 VGridHitInfo hitInfo = editor.CalcHitInfo(e.ControlMousePosition);
                 if (hitInfo.HitInfoType == HitInfoTypeEnum.RecordCellButton)
                 {
-                    if (hitInfo.Row is PGridEditorRow row && TryGetUnboundRow(row.Properties.FieldName, out var dao) && !string.IsNullOrWhiteSpace(dao.ErrorMessage))
+                    if (hitInfo.Row is PGridEditorRow row && TryGetUnboundRow(row.Properties.FieldName, out var unboundRow) && !string.IsNullOrWhiteSpace(unboundRow.ErrorMessage))
                     {
-                        e.Info = new ToolTipControlInfo(dao.Name, dao.ErrorMessage,
+                        e.Info = new ToolTipControlInfo(unboundRow.Name, unboundRow.ErrorMessage,
                             "Nevalidní hodnota", ToolTipIconType.Error);
                     }
                 }
