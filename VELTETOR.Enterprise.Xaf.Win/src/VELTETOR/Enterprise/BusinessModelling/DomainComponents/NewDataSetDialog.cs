@@ -57,14 +57,14 @@ namespace VELTETOR.Enterprise.BusinessModelling.DomainComponents {
         /// Criteria are built against SystemType, so SystemType must be set before the dialog is
         /// shown.
         /// </summary>
-        [DevExpress.ExpressApp.Editors.CriteriaOptions(nameof(SystemType)), Size(-1), EditorAlias("CriteriaPropertyEditor"), ImmediatePostData]
+        [DevExpress.ExpressApp.Editors.CriteriaOptions(nameof(SystemType)), Size(SizeAttribute.Unlimited), EditorAlias("CriteriaPropertyEditor"), ImmediatePostData]
         [RuleRequiredField("NewDataSetDialog_FilterEditor_Required", DefaultContexts.Save, TargetCriteria = "EditorType = 0")]
         public string CriteriaVisual {
             get => criteriaVisual;
             set => SetPropertyValue(nameof(CriteriaVisual), ref criteriaVisual, value);
         }
 
-        [Size(-1)]
+        [Size(SizeAttribute.Unlimited)]
         [RuleRequiredField("NewDataSetDialog_FilterText_Required", DefaultContexts.Save, TargetCriteria = "EditorType = 1")]
         public string CriteriaText {
             get => criteriaText;
