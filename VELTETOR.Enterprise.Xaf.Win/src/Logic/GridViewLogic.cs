@@ -437,14 +437,14 @@ namespace VELTETOR.Enterprise.Xaf.Win.Logic
                         // In client mode the tag value splits on '|' and exactly three parts are
                         // needed; the middle part is the bare tag. Example: "|A|" splits into "",
                         // "A", "" and gives "A". Other shapes are dropped.
-                        var pom = tags.ToArray();
+                        var rawTags = tags.ToArray();
                         tags.Clear();
-                        foreach (var item in pom)
+                        foreach (var item in rawTags)
                         {
-                            var tk = item.Split('|');
-                            if (tk.Length == 3)
+                            var parts = item.Split('|');
+                            if (parts.Length == 3)
                             {
-                                tags.Add(tk[1]);
+                                tags.Add(parts[1]);
                             }
                         }
                     }
