@@ -469,8 +469,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid
             {
                 if (string.IsNullOrWhiteSpace(elrivioModelListView.StoredDataSetIdOriginal) == false)
                 {
-                    var osm = ListEditor.GetCurrentObjectSpace();
-                    _activeStoredFilter = LoadStoredObject(osm.ElrivioSession, elrivioModelListView.StoredDataSetIdOriginal);
+                    var objectSpace = ListEditor.GetCurrentObjectSpace();
+                    _activeStoredFilter = LoadStoredObject(objectSpace.ElrivioSession, elrivioModelListView.StoredDataSetIdOriginal);
                 }
                 else if (string.IsNullOrWhiteSpace(elrivioModelListView.StoredDataSetName) == false && string.IsNullOrWhiteSpace(elrivioModelListView.StoredDataSetFilter) == false)
                 {
