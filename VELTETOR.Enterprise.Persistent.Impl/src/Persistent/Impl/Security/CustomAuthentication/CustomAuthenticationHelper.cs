@@ -14,15 +14,15 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication
             string str = identityName;
             // Split is on every backslash, so "A\B\C" gives three parts and is rejected; "A\"
             // yields an empty account name.
-            string[] array = str.Split('\\');
-            if (array.Length != 2)
+            string[] parts = str.Split('\\');
+            if (parts.Length != 2)
             {
                 throw new ArgumentException("User name \"" + str + "\" is not in correct format DOMAIN\\SAMACCOUNTNAME", "identityName");
             }
 
-            string item = array[0];
-            string item2 = array[1];
-            return (item, item2);
+            string domain = parts[0];
+            string sAMAccountName = parts[1];
+            return (domain, sAMAccountName);
         }
 
         public static (string domain, string sAMAccountName) ExtractDomainAndsAMAccountName(this IIdentity identity)
