@@ -11,13 +11,12 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication
         /// </summary>
         public static (string domain, string sAMAccountName) ExtractDomainAndsAMAccountName(string identityName)
         {
-            string str = identityName;
             // Split is on every backslash, so "A\B\C" gives three parts and is rejected; "A\"
             // yields an empty account name.
-            string[] parts = str.Split('\\');
+            string[] parts = identityName.Split('\\');
             if (parts.Length != 2)
             {
-                throw new ArgumentException("User name \"" + str + "\" is not in correct format DOMAIN\\SAMACCOUNTNAME", "identityName");
+                throw new ArgumentException("User name \"" + identityName + "\" is not in correct format DOMAIN\\SAMACCOUNTNAME", "identityName");
             }
 
             string domain = parts[0];
