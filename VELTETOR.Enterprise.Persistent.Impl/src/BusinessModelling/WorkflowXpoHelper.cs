@@ -35,12 +35,12 @@ namespace VELTETOR.Enterprise.BusinessModelling
       {
         // The status {0} from workflow {1} is defined for type {2} and cannot be used for record {3} ({4}).
         var fmt = LocalizationResource.State0FromWorkflow1IsDesignedForType2AndCannotBeUsedForRecord3OfType4;
-        string a1 = obj.CurrentWorkflowStatus.ToString();
-        string a2 = obj.CurrentWorkflowStatus.Workflow.ToString();
-        string a3 = obj.CurrentWorkflowStatus.Workflow.TargetType.GetName();
-        object a4 = obj.ToString();
-        string a5 = obj.ClassInfo.ClassType.Name;
-        throw ResponsibleActorException.User(string.Format(fmt, a1, a2, a3, a4, a5));
+        string statusName = obj.CurrentWorkflowStatus.ToString();
+        string workflowName = obj.CurrentWorkflowStatus.Workflow.ToString();
+        string targetTypeName = obj.CurrentWorkflowStatus.Workflow.TargetType.GetName();
+        object recordName = obj.ToString();
+        string recordTypeName = obj.ClassInfo.ClassType.Name;
+        throw ResponsibleActorException.User(string.Format(fmt, statusName, workflowName, targetTypeName, recordName, recordTypeName));
       }
     }
 
