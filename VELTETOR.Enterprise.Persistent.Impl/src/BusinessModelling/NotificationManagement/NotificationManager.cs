@@ -214,8 +214,8 @@ public class NotificationManager : INotificationService
 
       var notificationSnapshot = new NotificationSnapshot();
 
-      Dictionary<Type, Dictionary<IDocumentsSupported, List<DocumentLink>>>? addedDocumentLinks = null;
-      Dictionary<Type, Dictionary<ICommentsSupported, List<Comment>>>? removedComments = null;
+      Dictionary<Type, Dictionary<IDocumentsSupported, List<DocumentLink>>>? documentLinksByOwnerType = null;
+      Dictionary<Type, Dictionary<ICommentsSupported, List<Comment>>>? commentsByOwnerType = null;
 
       #region Sort documents and comments per type and owner
 
@@ -227,7 +227,7 @@ public class NotificationManager : INotificationService
           // Every DocumentLink entry in the snapshot is grouped by owner type and owner.
           if (typeof(DocumentLink).IsAssignableFrom(item.Key))
           {
-            addedDocumentLinks = new Dictionary<Type, Dictionary<IDocumentsSupported, List<DocumentLink>>>();
+            documentLinksByOwnerType = new Dictionary<Type, Dictionary<IDocumentsSupported, List<DocumentLink>>>();
             foreach (var link in item.Value.Cast<DocumentLink>())
             {
               IDocumentsSupported? owner = null;
@@ -248,10 +248,10 @@ public class NotificationManager : INotificationService
               }
               if (owner != null)
               {
-                if (!addedDocumentLinks.TryGetValue(owner.ClassInfo.ClassType, out var ownerTypeDictionary))
+                if (!documentLinksByOwnerType.TryGetValue(owner.ClassInfo.ClassType, out var ownerTypeDictionary))
                 {
                   ownerTypeDictionary = new Dictionary<IDocumentsSupported, List<DocumentLink>>();
-                  addedDocumentLinks[owner.ClassInfo.ClassType] = ownerTypeDictionary;
+                  documentLinksByOwnerType[owner.ClassInfo.ClassType] = ownerTypeDictionary;
                 }
                 if (!ownerTypeDictionary.TryGetValue(owner, out var linksForOwner))
                 {
@@ -262,7 +262,7 @@ public class NotificationManager : INotificationService
               }
             }
             // processing documents
-            foreach (var r in addedDocumentLinks)
+            foreach (var r in documentLinksByOwnerType)
             {
               var ownerType = XpoCache.FindTypeInfo(r.Key);
               if (ownerType.IsNotificationRelevant)
@@ -300,9 +300,9 @@ public class NotificationManager : INotificationService
 
           // Only the first Comment entry per phase is grouped. The
           // continue after it stops comments from also being treated as deleted records.
-          if (removedComments == null && typeof(Comment).IsAssignableFrom(item.Key))
+          if (commentsByOwnerType == null && typeof(Comment).IsAssignableFrom(item.Key))
           {
-            removedComments = new Dictionary<Type, Dictionary<ICommentsSupported, List<Comment>>>();
+            commentsByOwnerType = new Dictionary<Type, Dictionary<ICommentsSupported, List<Comment>>>();
             foreach (var comment in item.Value.Cast<Comment>())
             {
               ICommentsSupported? owner = comment.GetOwner();
@@ -312,10 +312,10 @@ public class NotificationManager : INotificationService
               }
               if (owner != null)
               {
-                if (!removedComments.TryGetValue(owner.ClassInfo.ClassType, out var ownerTypeDictionary))
+                if (!commentsByOwnerType.TryGetValue(owner.ClassInfo.ClassType, out var ownerTypeDictionary))
                 {
                   ownerTypeDictionary = new Dictionary<ICommentsSupported, List<Comment>>(2);
-                  removedComments[owner.ClassInfo.ClassType] = ownerTypeDictionary;
+                  commentsByOwnerType[owner.ClassInfo.ClassType] = ownerTypeDictionary;
                 }
                 if (!ownerTypeDictionary.TryGetValue(owner, out var comments))
                 {
@@ -326,7 +326,7 @@ public class NotificationManager : INotificationService
               }
             }
             // processing comments
-            foreach (var r in removedComments)
+            foreach (var r in commentsByOwnerType)
             {
               var ownerType = XpoCache.FindTypeInfo(r.Key);
               if (ownerType.IsNotificationRelevant)
@@ -389,13 +389,13 @@ public class NotificationManager : INotificationService
         #endregion
 
         // Reset so the save phase can group its own links and comments.
-        addedDocumentLinks = null;
-        removedComments = null;
+        documentLinksByOwnerType = null;
+        commentsByOwnerType = null;
       }
       if (sessionSnapshot.PersistentObjectsToSave.Count > 0)
       {
-        addedDocumentLinks = null;
-        removedComments = null;
+        documentLinksByOwnerType = null;
+        commentsByOwnerType = null;
         var modifiedObjectsForNotifications = new Dictionary<Type, PersistentObjectCollection>();
 
         #region PersistentObjectsToSave - documents and comments
@@ -403,7 +403,7 @@ public class NotificationManager : INotificationService
         {
           if (typeof(DocumentLink).IsAssignableFrom(item.Key))
           {
-            addedDocumentLinks = new Dictionary<Type, Dictionary<IDocumentsSupported, List<DocumentLink>>>();
+            documentLinksByOwnerType = new Dictionary<Type, Dictionary<IDocumentsSupported, List<DocumentLink>>>();
             foreach (var link in item.Value.Cast<DocumentLink>())
             {
               IDocumentsSupported? owner = null;
@@ -421,10 +421,10 @@ public class NotificationManager : INotificationService
               }
               if (owner != null)
               {
-                if (!addedDocumentLinks.TryGetValue(owner.ClassInfo.ClassType, out var ownerTypeDictionary))
+                if (!documentLinksByOwnerType.TryGetValue(owner.ClassInfo.ClassType, out var ownerTypeDictionary))
                 {
                   ownerTypeDictionary = new Dictionary<IDocumentsSupported, List<DocumentLink>>();
-                  addedDocumentLinks[owner.ClassInfo.ClassType] = ownerTypeDictionary;
+                  documentLinksByOwnerType[owner.ClassInfo.ClassType] = ownerTypeDictionary;
                 }
                 if (!ownerTypeDictionary.TryGetValue(owner, out var linksForOwner))
                 {
@@ -435,7 +435,7 @@ public class NotificationManager : INotificationService
               }
             }
             // processing documents
-            foreach (var r in addedDocumentLinks)
+            foreach (var r in documentLinksByOwnerType)
             {
               var ownerType = XpoCache.FindTypeInfo(r.Key);
               if (ownerType.IsNotificationRelevant)
@@ -471,9 +471,9 @@ public class NotificationManager : INotificationService
 
           // The variable is reused from the delete phase. In the save phase it holds saved
           // comments, which are then split into added and changed.
-          if (removedComments == null && typeof(Comment).IsAssignableFrom(item.Key))
+          if (commentsByOwnerType == null && typeof(Comment).IsAssignableFrom(item.Key))
           {
-            removedComments = new Dictionary<Type, Dictionary<ICommentsSupported, List<Comment>>>();
+            commentsByOwnerType = new Dictionary<Type, Dictionary<ICommentsSupported, List<Comment>>>();
             foreach (var comment in item.Value.Cast<Comment>())
             {
               ICommentsSupported? owner = comment.GetOwner();
@@ -483,10 +483,10 @@ public class NotificationManager : INotificationService
               }
               if (owner != null)
               {
-                if (!removedComments.TryGetValue(owner.ClassInfo.ClassType, out var ownerTypeDictionary))
+                if (!commentsByOwnerType.TryGetValue(owner.ClassInfo.ClassType, out var ownerTypeDictionary))
                 {
                   ownerTypeDictionary = new Dictionary<ICommentsSupported, List<Comment>>(2);
-                  removedComments[owner.ClassInfo.ClassType] = ownerTypeDictionary;
+                  commentsByOwnerType[owner.ClassInfo.ClassType] = ownerTypeDictionary;
                 }
                 if (!ownerTypeDictionary.TryGetValue(owner, out var comments))
                 {
@@ -497,7 +497,7 @@ public class NotificationManager : INotificationService
               }
             }
             // processing comments
-            foreach (var r in removedComments)
+            foreach (var r in commentsByOwnerType)
             {
               var ownerType = XpoCache.FindTypeInfo(r.Key);
               if (ownerType.IsNotificationRelevant)
@@ -514,17 +514,17 @@ public class NotificationManager : INotificationService
                       // handle news
                       List<Comment> newComments = new List<Comment>();
                       List<Comment> changedComments = new List<Comment>();
-                      foreach (var myitem in myItem.Value)
+                      foreach (var comment in myItem.Value)
                       {
                         // A new comment raises the add event. A saved comment that already existed
                         // raises the change event.
-                        if (myitem.IsNewObject)
+                        if (comment.IsNewObject)
                         {
-                          newComments.Add(myitem);
+                          newComments.Add(comment);
                         }
                         else
                         {
-                          changedComments.Add(myitem);
+                          changedComments.Add(comment);
                         }
                       }
 
@@ -733,8 +733,8 @@ public class NotificationManager : INotificationService
     renderer.SetTargetObject(notificationSupported);
     // The true argument appears to produce a cached template even when the template is disabled,
     // so a disabled template can still be tested.
-    var tmplate = template.ConvertToCachedObjectIfEnabled(true);
-    var notificationPattern = renderer.CreateNotificationPattern(tmplate, "SendTestNotification_Action", true);
+    var cachedTemplate = template.ConvertToCachedObjectIfEnabled(true);
+    var notificationPattern = renderer.CreateNotificationPattern(cachedTemplate, "SendTestNotification_Action", true);
     notificationPattern.DateProcessed = DateTime.Now;
     ApplicationNotification? not = null;
     if (template.IsApplicationNotification)
@@ -862,14 +862,14 @@ public class NotificationManager : INotificationService
     {
       try
       {
-        var tempalteRenderer = new PersistentTemplateRenderer(session);
+        var templateRenderer = new PersistentTemplateRenderer(session);
         if (recipientsToNotify != null)
         {
-          tempalteRenderer.AdditionalRecipients.AddRange(recipientsToNotify);
+          templateRenderer.AdditionalRecipients.AddRange(recipientsToNotify);
         }
-        tempalteRenderer.SetTargetObject(supported);
-        var tmplate = template.ConvertToCachedObjectIfEnabled(true);
-        tempalteRenderer.CreateNotificationPattern(tmplate, notificationEventCode);
+        templateRenderer.SetTargetObject(supported);
+        var cachedTemplate = template.ConvertToCachedObjectIfEnabled(true);
+        templateRenderer.CreateNotificationPattern(cachedTemplate, notificationEventCode);
       }
       catch (Exception ex)
       {
@@ -964,13 +964,13 @@ public class NotificationManager : INotificationService
     // A scheduled template with empty criteria does nothing and returns an empty message.
     if (!string.IsNullOrWhiteSpace(template.Criteria))
     {
-      var tempalteRenderer = new PersistentTemplateRenderer(uow);
+      var templateRenderer = new PersistentTemplateRenderer(uow);
       var parsedCriteria = XpoObjectInCriteriaProcessingHelper.ParseCriteria(uow.Session, template.Criteria);
 
       // The collection is evaluated InTransaction, so uncommitted changes in this session are
       // included.
       var objects = new XPCollection(PersistentCriteriaEvaluationBehavior.InTransaction, uow.Session, template.NotificationObjectType.SystemTypeInfo.Type, parsedCriteria);
-      var tmplate = template.ConvertToCachedObjectIfEnabled(true);
+      var cachedTemplate = template.ConvertToCachedObjectIfEnabled(true);
       // In separate mode a failure for one object is logged and the loop continues. The result
       // becomes a warning after the loop.
       if (objects.Count > 0 && template.EveryObjectInSeparateNotification)
@@ -983,8 +983,8 @@ public class NotificationManager : INotificationService
           {
             if (myItem is INotificationSupported target)
             {
-              tempalteRenderer.SetTargetObject(target);
-              tempalteRenderer.CreateNotificationPattern(tmplate, template.CronExpression);
+              templateRenderer.SetTargetObject(target);
+              templateRenderer.CreateNotificationPattern(cachedTemplate, template.CronExpression);
             }
           }
           catch (Exception ex)
@@ -1013,9 +1013,9 @@ public class NotificationManager : INotificationService
         // all objects in one notification
         try
         {
-          ManyTemplateRenderer tempalteManyRenderer = new ManyTemplateRenderer(uow);
-          tempalteManyRenderer.SetTargetObjects(objects.OfType<object>());
-          var pattern = tempalteManyRenderer.CreateNotificationPattern(tmplate, template.CronExpression);
+          ManyTemplateRenderer manyTemplateRenderer = new ManyTemplateRenderer(uow);
+          manyTemplateRenderer.SetTargetObjects(objects.OfType<object>());
+          var pattern = manyTemplateRenderer.CreateNotificationPattern(cachedTemplate, template.CronExpression);
           // A null pattern is treated as having no recipients, so the result is a warning.
           if (pattern != null)
           {
@@ -1067,12 +1067,12 @@ public class NotificationManager : INotificationService
       }
       else
       {
-        var tmplate = template.ConvertToCachedObjectIfEnabled();
-        if (tmplate != null)
+        var cachedTemplate = template.ConvertToCachedObjectIfEnabled();
+        if (cachedTemplate != null)
         {
           var manyTemplateRenderer = new ManyTemplateRenderer(session);
           manyTemplateRenderer.SetTargetObjects(targetObjects);
-          manyTemplateRenderer.CreateNotificationPattern(tmplate, notificationEventCode);
+          manyTemplateRenderer.CreateNotificationPattern(cachedTemplate, notificationEventCode);
         }
       }
     }
@@ -1120,16 +1120,16 @@ public class NotificationManager : INotificationService
   {
     try
     {
-      var tmplate = template.ConvertToCachedObjectIfEnabled();
-      if (tmplate != null)
+      var cachedTemplate = template.ConvertToCachedObjectIfEnabled();
+      if (cachedTemplate != null)
       {
-        var manyTemplateRenderer = new AnonymousTemplateRenderer(session);
+        var anonymousRenderer = new AnonymousTemplateRenderer(session);
         if (recipientsToNotify != null)
         {
-          manyTemplateRenderer.AdditionalRecipients.AddRange(recipientsToNotify);
+          anonymousRenderer.AdditionalRecipients.AddRange(recipientsToNotify);
         }
-        manyTemplateRenderer.SetTargetObject(anonymousObject);
-        manyTemplateRenderer.CreateNotificationPattern(tmplate, notificationEventCode);
+        anonymousRenderer.SetTargetObject(anonymousObject);
+        anonymousRenderer.CreateNotificationPattern(cachedTemplate, notificationEventCode);
       }
     }
     catch (Exception ex)
@@ -1248,7 +1248,7 @@ public class NotificationManager : INotificationService
 
     async Task LoadSubRecipients()
     {
-      var querys = await uow.Query<NotificationRecipientToGroupLink>()
+      var groupLinks = await uow.Query<NotificationRecipientToGroupLink>()
         .Where(x => x.NotificationRecipientEntity != null && x.NotificationRecipientGroup != null && recipientGroups.Contains(x.NotificationRecipientGroup.Guid))
         .Select(x => new
         {
@@ -1260,16 +1260,16 @@ public class NotificationManager : INotificationService
         })
         .ToArrayAsync(cancellationToken);
 
-      foreach (var query in querys)
+      foreach (var groupLink in groupLinks)
       {
-        if (!recipients.Recipients.TryGetValue(query.EntityId, out var cm))
+        if (!recipients.Recipients.TryGetValue(groupLink.EntityId, out var cm))
         {
-          cm = new CachedRecipient(query.EntityId, query.Email, query.Name, query.GenerateApplicationNotifications, NotificationRecipientType.Entity);
-          recipients.Recipients[query.EntityId] = cm;
+          cm = new CachedRecipient(groupLink.EntityId, groupLink.Email, groupLink.Name, groupLink.GenerateApplicationNotifications, NotificationRecipientType.Entity);
+          recipients.Recipients[groupLink.EntityId] = cm;
         }
         // Attaches the member to its group's cached entry. The null-conditional skips a group that
         // is not in the dictionary.
-        recipients.Recipients.GetValue(query.GroupId, default!)?.AddRecipient(cm);
+        recipients.Recipients.GetValue(groupLink.GroupId, default!)?.AddRecipient(cm);
       }
       recipientGroups.Clear();
     }
@@ -1297,11 +1297,11 @@ public class NotificationManager : INotificationService
           {
             if (recipient.Recipients?.Count > 0)
             {
-              foreach (var item1 in recipient.Recipients.Values)
+              foreach (var memberRecipient in recipient.Recipients.Values)
               {
-                if (handled.Add(item1.Guid))
+                if (handled.Add(memberRecipient.Guid))
                 {
-                  yield return item1;
+                  yield return memberRecipient;
                 }
               }
             }
@@ -1751,16 +1751,16 @@ public class NotificationManager : INotificationService
 
         if (recipientGuid != null)
         {
-          var notications = await uow.Query<ApplicationNotification>()
+          var notifications = await uow.Query<ApplicationNotification>()
               .Where(x => x.RecipientGuid == recipientGuid && x.DateDisplayed == null)
               .OrderBy(x => x.Id)
               .Take(batchSize)
               .ToArrayAsync();
-          handledRows = notications.Length;
+          handledRows = notifications.Length;
 
           if (handledRows > 0)
           {
-            foreach (var item in notications)
+            foreach (var item in notifications)
             {
               item.DateDisplayed = now;
               item.IsShownBySystem = true;
