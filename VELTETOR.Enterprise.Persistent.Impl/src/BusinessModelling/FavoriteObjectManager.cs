@@ -229,12 +229,12 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
                 // Records each guid that already has a surviving link. Any later link for the same
                 // guid is a duplicate and is deleted whether marking or unmarking.
-                var dic = new HashSet<Guid>(objects.Length);
+                var linkedGuids = new HashSet<Guid>(objects.Length);
                 foreach (var obj in objects)
                 {
                     // The first link seen for a guid is kept only when marking. When unmarking, it
                     // is deleted together with every duplicate.
-                    if (dic.Add(obj.ObjectGuid))
+                    if (linkedGuids.Add(obj.ObjectGuid))
                     {
                         if (!isFavorite)
                         {
@@ -253,7 +253,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 {
                     foreach (var id in pair.Value)
                     {
-                        if (dic.Add(id))
+                        if (linkedGuids.Add(id))
                         {
                             var link = new UserToFavoriteObjectLink(session.Session)
                             {
