@@ -461,12 +461,12 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 // value, which falls through here without a second OnChanged.
                 if (!ReferenceEquals(user, value))
                 {
-                    var __old = user; user = value;
+                    var oldUser = user; user = value;
                     // The old user is unlinked only while it still points at this record, so a
                     // user already moved to another ModelDifference keeps that new link.
-                    if (ReferenceEquals(__old?.ModelDifference, this)) { __old.ModelDifference = null; }
+                    if (ReferenceEquals(oldUser?.ModelDifference, this)) { oldUser.ModelDifference = null; }
                     if (user != null) { user.ModelDifference = this; }
-                    this.OnChanged(nameof(User), __old, user);
+                    this.OnChanged(nameof(User), oldUser, user);
                 }
             }
         }
