@@ -129,14 +129,14 @@ public class ElrivioOccurrenceCalculator
 
         bool canContinue = true;
         // Moved back one millisecond so an occurrence exactly at startDate is included.
-        var date2 = startDate.AddMilliseconds(-1);
+        var searchAfter = startDate.AddMilliseconds(-1);
         do {
-            var occuranceDate = this.Calculator.FindNextOccurrenceTimeAfter(date2, appointment);
+            var occuranceDate = this.Calculator.FindNextOccurrenceTimeAfter(searchAfter, appointment);
             if (occuranceDate != DateTime.MaxValue && occuranceDate <= endDate) {
                 yield return occuranceDate;
                 // Moving on from the occurrence just returned is safe because the calculator's
                 // result is strictly after its argument, so each date is yielded once.
-                date2 = occuranceDate;
+                searchAfter = occuranceDate;
             } else {
                 canContinue = false;
             }
