@@ -21,8 +21,8 @@ public static class DashboardDataSourceHelper
             {
                 if (ds is XPObjectSource obj) XpoObjectDataSourceHelper.CustomizeDataSource(obj, provider, factory);
                 else if (ds is IEnumerable<XPObjectSource> objs)
-                    foreach (var obj1 in objs.OfType<XPObjectSource>())
-                        XpoObjectDataSourceHelper.CustomizeDataSource(obj1, provider, factory);
+                    foreach (var listedSource in objs.OfType<XPObjectSource>())
+                        XpoObjectDataSourceHelper.CustomizeDataSource(listedSource, provider, factory);
 
                 // This sits inside the data source loop, so parameter sources are customised once
                 // per data source; with no data sources they are never customised.
