@@ -1790,7 +1790,7 @@ namespace VELTETOR.Enterprise.Validation
         /// </summary>
         public string? ValidateXpoModel(IUnitOfWorkFactory uowFactory, string modelNamespace = "VELTETOR.")
         {
-            var sb5000 = new StringBuilder(5000);
+            var errorReport = new StringBuilder(5000);
             var errNames = new Dictionary<string, string>(100);
             int foundErrorsCount = 0;
 
@@ -1827,29 +1827,29 @@ namespace VELTETOR.Enterprise.Validation
                     if (errNames.Count > 0)
                     {
                         foundErrorsCount += errNames.Count;
-                        sb5000.AppendLine();
+                        errorReport.AppendLine();
                         string typeLine = $"┋ {classInfo.ClassType.Name} ┋";
-                        sb5000.AppendLine(new string('-', typeLine.Length));
-                        sb5000.AppendLine(typeLine);
-                        sb5000.AppendLine(new string('-', typeLine.Length));
+                        errorReport.AppendLine(new string('-', typeLine.Length));
+                        errorReport.AppendLine(typeLine);
+                        errorReport.AppendLine(new string('-', typeLine.Length));
                         int i = 0;
                         foreach (var item in errNames)
                         {
-                            sb5000.AppendLine($"[{++i}] {item.Key}");
-                            sb5000.AppendLine($"detail: {item.Value}");
+                            errorReport.AppendLine($"[{++i}] {item.Key}");
+                            errorReport.AppendLine($"detail: {item.Value}");
                         }
                     }
                 }
                 #endregion
             }
 
-            if (sb5000.Length == 0)
+            if (errorReport.Length == 0)
             {
                 return null;
             }
             else
             {
-                var messages = sb5000.ToString();
+                var messages = errorReport.ToString();
                 return $"{Environment.NewLine}ERRORS IN XPO MODEL (Count: {foundErrorsCount}){Environment.NewLine}{messages}";
             }
         }
