@@ -175,9 +175,9 @@ namespace VELTETOR.Enterprise.Validation.Results
             {
                 var results = new List<ValidationResult>();
                 results.Add(originalResult);
-                foreach (var results2 in resultsParams)
+                foreach (var resultCollection in resultsParams)
                 {
-                    results.AddRange(results2.Select(x => x.Result));
+                    results.AddRange(resultCollection.Select(x => x.Result));
                 }
                 result = results.Max();
 
