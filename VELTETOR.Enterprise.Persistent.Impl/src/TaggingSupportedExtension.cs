@@ -7,7 +7,7 @@ namespace VELTETOR.Enterprise;
 
 /// <summary>
 /// The tagging members that need this library's TagService; the tag collection members are in
-/// 028's TaggingSupportedExtension.
+/// VELTETOR.Enterprise.Xpo's TaggingSupportedExtension.
 /// </summary>
 public static class TaggingSupportedImplExtension
 {

@@ -23,7 +23,7 @@ public static class DateTimeExtension
 
     /// <summary>
     /// Up to the next whole unit. With <paramref name="isCeilingIfOver"/> a value already on a
-    /// whole unit moves to the next one too (as 002's CeilingToWeek/Month/Year); without it, it stays.
+    /// whole unit moves to the next one too (as DateTimeUtils.CeilingToWeek/Month/Year in VELTETOR.Utils); without it, it stays.
     /// </summary>
     private static DateTime Ceiling(DateTime value, long unitTicks, bool isCeilingIfOver)
     {
