@@ -400,7 +400,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .MemberType(ElrivioMemberType.Normal)
                 .Getter(x => x.HashedValue)
                 .Setter((obj, value) => obj.HashedValue = value)
-                .Size(1000)
+                .Size(HashedValuePropertySize)
                 .IsAuditable(false)
                 .IsNotifiable(false);
 
@@ -416,7 +416,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .MemberType(ElrivioMemberType.Normal)
                 .Getter(x => x.Issuer)
                 .Setter((obj, value) => obj.Issuer = value)
-                .Size(255)
+                .Size(IssuerPropertySize)
                 .IsAuditable(false)
                 .IsNotifiable(false);
 
@@ -424,7 +424,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .MemberType(ElrivioMemberType.Normal)
                 .Getter(x => x.Name)
                 .Setter((obj, value) => obj.Name = value)
-                .Size(255)
+                .Size(NamePropertySize)
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
