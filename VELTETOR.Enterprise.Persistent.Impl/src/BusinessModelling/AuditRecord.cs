@@ -350,7 +350,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// values renders as blank instead of null.
         /// </summary>
         string applicationName = string.Empty;
-        [Size(50)]
+        [Size(ApplicationNamePropertySize)]
         public string ApplicationName
         {
             get { return applicationName; }
@@ -410,7 +410,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const string NamePropertyName = "Name";
         public const int NamePropertySize = 2000;
         string name = string.Empty;
-        [Size(2000)]
+        [Size(NamePropertySize)]
         public string Name
         {
             get { return name; }
@@ -420,7 +420,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const int NewValuePropertySize = 2000;
         string newValue = string.Empty;
         [MemberDesignTimeVisibility(false)]
-        [Size(2000)]
+        [Size(NewValuePropertySize)]
         public string NewValue
         {
             get { return newValue; }
@@ -430,7 +430,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const int OldValuePropertySize = 2000;
         string oldValue = string.Empty;
         [MemberDesignTimeVisibility(false)]
-        [Size(2000)]
+        [Size(OldValuePropertySize)]
         public string OldValue
         {
             get { return oldValue; }
@@ -449,7 +449,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const int OwnerNamePropertySize = 500;
         string ownerName = string.Empty;
         [ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
-        [Size(500)]
+        [Size(OwnerNamePropertySize)]
         public string OwnerName
         {
             get { return ownerName; }
@@ -467,7 +467,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const string PropertyNamePropertyName = "PropertyName";
         public const int PropertyNamePropertySize = 255;
         string propertyName = string.Empty;
-        [Size(255)]
+        [Size(PropertyNamePropertySize)]
         [MemberDesignTimeVisibility(false)]
         public string PropertyName
         {
@@ -505,7 +505,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const int UserNamePropertySize = 100;
         string userName = string.Empty;
         [ModelDefault("AllowEdit", "False")]
-        [Size(100)]
+        [Size(UserNamePropertySize)]
         public string UserName
         {
             get { return userName; }
@@ -673,35 +673,31 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 ;
         
         
-            // This uses a literal 2000 rather than NamePropertySize; the two must be kept equal by
-            // hand.
             entityBuilder.Property<String>(NamePropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.Name)
                 .Setter((obj, value) => obj.Name = (String)value)
-                .Size(2000)
+                .Size(NamePropertySize)
                 .IsAuditable(false)
                 .IsNotifiable(false)
                 ;
         
         
-            // This uses a literal 2000 rather than NewValuePropertySize.
             entityBuilder.Property<String>(NewValuePropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.NewValue)
                 .Setter((obj, value) => obj.NewValue = (String)value)
-                .Size(2000)
+                .Size(NewValuePropertySize)
                 .IsAuditable(false)
                 .IsNotifiable(false)
                 ;
         
         
-            // This uses a literal 2000 rather than OldValuePropertySize.
             entityBuilder.Property<String>(OldValuePropertyName)
                 .MemberType(ElrivioMemberType.Persistent)
                 .Getter(x => x.OldValue)
                 .Setter((obj, value) => obj.OldValue = (String)value)
-                .Size(2000)
+                .Size(OldValuePropertySize)
                 .IsAuditable(false)
                 .IsNotifiable(false)
                 ;
