@@ -148,7 +148,7 @@ public sealed class CleanTypeSetting : ElrivioBaseObject, ICleanTypeSetting, IEn
     /// The name of the DateTime property that should be used when searching for old data.
     /// </summary>
     [RuleRequiredField("VR_CleanTypeSetting_DrivingDateTimePropertyName_RequiredField", DefaultContexts.Save)]
-    [Size(255)]
+    [Size(DrivingDateTimePropertyNamePropertySize)]
     public string DrivingDateTimePropertyName
     {
         get => drivingDateTimePropertyName;
@@ -204,7 +204,7 @@ public sealed class CleanTypeSetting : ElrivioBaseObject, ICleanTypeSetting, IEn
     [ElrivioVisibleInDetailView(false)]
     [ElrivioVisibleInListView(false)]
     [ElrivioVisibleInLookupListView(false)]
-    [Size(255)]
+    [Size(IdOriginalPropertySize)]
     [ModelDefault("AllowEdit", "False")]
     public string IdOriginal
     {
@@ -297,7 +297,7 @@ public sealed class CleanTypeSetting : ElrivioBaseObject, ICleanTypeSetting, IEn
     /// ObjectOwnerName
     /// </summary>
     [NonCloneable]
-    [SizeAttribute(100)]
+    [SizeAttribute(ObjectOwnerNamePropertySize)]
     [ModelDefault("AllowEdit", "False")]
     [ElrivioVisibleInDetailView(false)]
     [ElrivioVisibleInListView(false)]
@@ -489,13 +489,13 @@ public sealed class CleanTypeSetting : ElrivioBaseObject, ICleanTypeSetting, IEn
             .Property<String>(nameof(DrivingDateTimePropertyName)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.DrivingDateTimePropertyName).Setter((obj, value) => obj.DrivingDateTimePropertyName = value).Size(255).IsAuditable(true).IsNotifiable(true)
             .Property<Guid>(nameof(Guid)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.Guid).Setter((obj, value) => obj.Guid = value).NonCloneable(true).IsAuditable(true).IsNotifiable(false)
             .Property<Int32>(nameof(Id)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.Id).Setter((obj, value) => obj.Id = value).Key(true).IsAuditable(false).IsNotifiable(false)
-            .Property<String>(nameof(IdOriginal)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.IdOriginal).Setter((obj, value) => obj.IdOriginal = value).Size(255).NonCloneable(true).IsAuditable(true).IsNotifiable(false)
+            .Property<String>(nameof(IdOriginal)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.IdOriginal).Setter((obj, value) => obj.IdOriginal = value).Size(IdOriginalPropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(false)
             .Property<Boolean>(nameof(IsDataArchivingEnabled)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.IsDataArchivingEnabled).Setter((obj, value) => obj.IsDataArchivingEnabled = value).IsAuditable(true).IsNotifiable(true)
             .Property<Boolean>(nameof(IsEnabled)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.IsEnabled).Setter((obj, value) => obj.IsEnabled = value).IsAuditable(true).IsNotifiable(true)
             .Property<Int32?>(nameof(MaxRecordCount)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.MaxRecordCount).Setter((obj, value) => obj.MaxRecordCount = value).IsAuditable(true).IsNotifiable(true)
-            .Property<String>(nameof(ObjectLastUpdateAuthorName)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.ObjectLastUpdateAuthorName).Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value).Size(100).NonCloneable(true).IsAuditable(false).IsNotifiable(false)
+            .Property<String>(nameof(ObjectLastUpdateAuthorName)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.ObjectLastUpdateAuthorName).Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value).Size(ObjectLastUpdateAuthorNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false)
             .Property<Int32?>(nameof(ObjectOwnerId)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.ObjectOwnerId).Setter((obj, value) => obj.ObjectOwnerId = value).NonCloneable(true).IsAuditable(false).IsNotifiable(false)
-            .Property<String>(nameof(ObjectOwnerName)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.ObjectOwnerName).Setter((obj, value) => obj.ObjectOwnerName = value).Size(100).NonCloneable(true).IsAuditable(false).IsNotifiable(false)
+            .Property<String>(nameof(ObjectOwnerName)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.ObjectOwnerName).Setter((obj, value) => obj.ObjectOwnerName = value).Size(ObjectOwnerNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false)
             .Property<Double?>(nameof(OlderThanInterval)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.OlderThanInterval).Setter((obj, value) => obj.OlderThanInterval = value).IsAuditable(true).IsNotifiable(true)
             .Property<VELTETOR.Enterprise.Xpo.BusinessModelType>(nameof(PersistentType)).MemberType(Xpo.Model.ElrivioMemberType.Regular).Getter(x => x.PersistentType).Setter((obj, value) => obj.PersistentType = value).ValueConverter(typeof(VELTETOR.Enterprise.Xpo.ValueConverters.BusinessModelTypeValueConverter)).IsAuditable(true).IsNotifiable(true)
             .Property<String>(nameof(PersistentTypeFullName)).MemberType(Xpo.Model.ElrivioMemberType.PersistentAlias).Getter(x => x.PersistentTypeFullName).PersistentAlias("[<TypeObject>][Id = [^.PersistentType]].Single([FullName])", "[<TypeObject>][Id = [^.PersistentType]].Single([FullName])").IsAuditable(false).IsNotifiable(false)
