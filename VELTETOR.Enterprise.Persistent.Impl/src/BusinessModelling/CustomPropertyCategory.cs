@@ -165,7 +165,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             }
         }
 
-        [DevExpress.Xpo.Size(2000)]
+        [DevExpress.Xpo.Size(DescriptionPropertySize)]
         public string Description
         {
             get
@@ -206,7 +206,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [DevExpress.Persistent.Validation.RuleUniqueValue("VR_CustomPropertyCategory_Name_Unique", DefaultContexts.Save, ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "Unique", CustomMessageTemplate = "")]
         [DevExpress.Persistent.Base.NonCloneable]
         [DevExpress.Xpo.Indexed("GCRecord", Unique = true)]
-        [DevExpress.Xpo.Size(255)]
+        [DevExpress.Xpo.Size(NamePropertySize)]
         public string Name
         {
             get
@@ -282,7 +282,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         [DevExpress.Persistent.Base.NonCloneable]
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
-        [DevExpress.Xpo.Size(100)]
+        [DevExpress.Xpo.Size(ObjectOwnerNamePropertySize)]
         [ElrivioVisibleInDetailView(false)]
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
