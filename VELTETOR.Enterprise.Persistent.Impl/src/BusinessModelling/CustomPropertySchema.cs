@@ -188,7 +188,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         private string objectLastUpdateAuthorName = string.Empty;
         private string objectOwnerName = string.Empty;
         [PersistentAttribute("DataTemplateJson")]
-        [Size(-1)]
+        [Size(DataTemplateJsonPropertySize)]
         private string dataTemplateJson = string.Empty;
         private string tags = string.Empty;
         private TagCollection tagCollection;
