@@ -162,7 +162,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         private VELTETOR.Enterprise.BusinessModelling.Tags.TagCollection tagCollection;
 
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
-        [DevExpress.Xpo.Size(88)]
+        [DevExpress.Xpo.Size(ContentHashPropertySize)]
         [LocalizableData(false)]
         public string ContentHash {
             get {
@@ -219,7 +219,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             }
         }
 
-        [DevExpress.Xpo.Size(2000)]
+        [DevExpress.Xpo.Size(DescriptionPropertySize)]
         public string Description {
             get {
                 return this.description;
@@ -230,7 +230,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         }
 
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
-        [DevExpress.Xpo.Size(50)]
+        [DevExpress.Xpo.Size(FileExtensionPropertySize)]
         [LocalizableData(false)]
         public string FileExtension {
             get {
@@ -312,7 +312,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ElrivioVisibleInLookupListView(false)]
         [DevExpress.Persistent.Base.NonCloneable]
         [DevExpress.Xpo.Indexed("GCRecord", Unique = true)]
-        [DevExpress.Xpo.Size(255)]
+        [DevExpress.Xpo.Size(IdOriginalPropertySize)]
         [LocalizableData(false)]
         public string IdOriginal {
             get {
@@ -346,7 +346,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         }
 
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
-        [DevExpress.Xpo.Size(255)]
+        [DevExpress.Xpo.Size(MimeTypePropertySize)]
         [LocalizableData(false)]
         public string MimeType {
             get {
@@ -358,7 +358,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         }
 
         [DevExpress.Persistent.Validation.RuleRequiredField("VR_Document_Name_RequiredField", DefaultContexts.Save, ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-        [DevExpress.Xpo.Size(255)]
+        [DevExpress.Xpo.Size(NamePropertySize)]
         [LocalizableData(false)]
         public string Name {
             get {
@@ -376,7 +376,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [IgnoreSystemObjectValidation]
         [LockingDisabled]
         [DevExpress.Persistent.Base.NonCloneable]
-        [DevExpress.Xpo.Size(100)]
+        [DevExpress.Xpo.Size(ObjectLastUpdateAuthorNamePropertySize)]
         public string ObjectLastUpdateAuthorName {
             get {
                 return this.objectLastUpdateAuthorName;
@@ -388,7 +388,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         [DevExpress.Persistent.Validation.RuleRequiredField("VR_Document_OriginalName_RequiredField", DefaultContexts.Save, ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
-        [DevExpress.Xpo.Size(255)]
+        [DevExpress.Xpo.Size(OriginalNamePropertySize)]
         [LocalizableData(false)]
         public string OriginalName {
             get {
@@ -412,7 +412,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         }
 
         [DevExpress.Persistent.Base.EditorAlias("ELRIVIO UriPropertyEditor")]
-        [DevExpress.Xpo.Size(4000)]
+        [DevExpress.Xpo.Size(UrlPropertySize)]
         [LocalizableData(false)]
         public string Url {
             get {
@@ -487,7 +487,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
         [DevExpress.Xpo.PersistentAlias(ObjectOwnerNameAliasExpression)]
-        [DevExpress.Xpo.Size(100)]
+        [DevExpress.Xpo.Size(ObjectOwnerNamePropertySize)]
         public string ObjectOwnerName {
             get {
                 return (string)this.Evaluate(ObjectOwnerNameAliasExpressionInMemory);
@@ -606,7 +606,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         private string url = string.Empty;
         
         [DevExpress.Xpo.PersistentAttribute("FileName")]
-        [DevExpress.Xpo.SizeAttribute(305)]
+        [DevExpress.Xpo.SizeAttribute(FileNamePropertySize)]
         private string fileName = string.Empty;
 
         private string tags = string.Empty;
