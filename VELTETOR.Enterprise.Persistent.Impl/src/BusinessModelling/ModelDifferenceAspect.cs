@@ -236,7 +236,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         [ModelDefault("AllowEdit", "False")]
         [NonCloneable()]
         [Indexed(@"GCRecord", Unique = true)]
-        [Size(255)]
+        [Size(IdOriginalPropertySize)]
         [LocalizableData(false)]
         public string IdOriginal {
             get { return this.idOriginal; }
@@ -250,7 +250,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         /// </summary>
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
-        [Size(255)]
+        [Size(NamePropertySize)]
         public string Name {
             get { return this.name; }
             // An empty result makes DisplayName show the default-language caption instead.
@@ -267,7 +267,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         [IgnoreSystemObjectValidation()]
         [LockingDisabled()]
         [NonCloneable()]
-        [Size(100)]
+        [Size(ObjectLastUpdateAuthorNamePropertySize)]
         public string ObjectLastUpdateAuthorName {
             get { return this.objectLastUpdateAuthorName; }
             // Written on each save from the current security user. The 100-character limit applies
@@ -299,7 +299,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         [ElrivioVisibleInLookupListView(false)]
         [ModelDefault("AllowEdit", "False")]
         [NonCloneable()]
-        [Size(100)]
+        [Size(ObjectOwnerNamePropertySize)]
         public string ObjectOwnerName {
             get { return this.objectOwnerName; }
             set { SetPropertyValue(ObjectOwnerNamePropertyName, ref this.objectOwnerName, StringUtils.TrimToEmptyString(value)); }
@@ -308,7 +308,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         /// <summary>
         /// Gets or sets the xpo property Xml.
         /// </summary>
-        [Size(-1)]
+        [Size(XmlPropertySize)]
         public string Xml {
             get { return this.xml; }
             // Trimming also strips leading and trailing whitespace from the XML text. Size -1 maps
@@ -471,12 +471,12 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             entity.Property<DateTime>(DateUpdatePropertyName).MemberType(ElrivioMemberType.Property).Getter(x => x.DateUpdate).ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             entity.Property<Guid>(GuidPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Guid).Setter((o, value) => o.Guid = value).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
             entity.Property<int>(IdPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Id).Setter((o, value) => o.Id = value).Key(true).IsAuditable(false).IsNotifiable(false);
-            entity.Property<string>(IdOriginalPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.IdOriginal).Setter((o, value) => o.IdOriginal = value).Size(255).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
-            entity.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Name).Setter((o, value) => o.Name = value).Size(255).IsAuditable(true).IsNotifiable(true);
-            entity.Property<string>(ObjectLastUpdateAuthorNamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.ObjectLastUpdateAuthorName).Setter((o, value) => o.ObjectLastUpdateAuthorName = value).Size(100).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+            entity.Property<string>(IdOriginalPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.IdOriginal).Setter((o, value) => o.IdOriginal = value).Size(IdOriginalPropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
+            entity.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Name).Setter((o, value) => o.Name = value).Size(NamePropertySize).IsAuditable(true).IsNotifiable(true);
+            entity.Property<string>(ObjectLastUpdateAuthorNamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.ObjectLastUpdateAuthorName).Setter((o, value) => o.ObjectLastUpdateAuthorName = value).Size(ObjectLastUpdateAuthorNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             entity.Property<Nullable<int>>(ObjectOwnerIdPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.ObjectOwnerId).Setter((o, value) => o.ObjectOwnerId = value).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
-            entity.Property<string>(ObjectOwnerNamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.ObjectOwnerName).Setter((o, value) => o.ObjectOwnerName = value).Size(100).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
-            entity.Property<string>(XmlPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Xml).Setter((o, value) => o.Xml = value).Size(-1).IsAuditable(true).IsNotifiable(true);
+            entity.Property<string>(ObjectOwnerNamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.ObjectOwnerName).Setter((o, value) => o.ObjectOwnerName = value).Size(ObjectOwnerNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+            entity.Property<string>(XmlPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Xml).Setter((o, value) => o.Xml = value).Size(XmlPropertySize).IsAuditable(true).IsNotifiable(true);
             // The association name must match the one on the Owner property and on the
             // ModelDifference side of Aspects-Owner.
             entity.Property<ModelDifference>(OwnerPropertyName).MemberType(ElrivioMemberType.Field).Association(@"Aspects-Owner", AssociationType.UnOrdered).Getter(x => x.Owner).Setter((o, value) => o.Owner = value).IsAuditable(true).IsNotifiable(true);
