@@ -82,7 +82,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         /// <summary>
         /// Gets or sets the xpo property AssemblyFileName.
         /// </summary>
-        [Size(255)]
+        [Size(AssemblyFileNamePropertySize)]
         public String AssemblyFileName {
             get { return this.assemblyFileName; }
             // The value is trimmed, and null becomes an empty string. The 255-character limit
@@ -116,7 +116,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         /// <summary>
         /// Gets or sets the xpo property Name.
         /// </summary>
-        [Size(255)]
+        [Size(NamePropertySize)]
         public String Name {
             get { return this.name; }
             // An empty name makes ToString fall back to the base implementation.
@@ -126,7 +126,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
         /// <summary>
         /// Gets or sets the xpo property Version.
         /// </summary>
-        [Size(255)]
+        [Size(VersionPropertySize)]
         public String Version {
             get { return this.version; }
             // The version is kept as trimmed free text. Nothing here parses or validates its
@@ -207,11 +207,11 @@ namespace VELTETOR.Enterprise.BusinessModelling {
                 .TypeId(new Guid(@"09af4439-0b9f-4a74-8ffb-237d769cdb4c"));
             entity.Constructor(x => new ModuleInfo(x.Session));
             entity.ModelSource(XpoModelSource.Database);
-            entity.Property<string>(AssemblyFileNamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.AssemblyFileName).Setter((o, value) => o.AssemblyFileName = value).Size(255).IsAuditable(false).IsNotifiable(false);
+            entity.Property<string>(AssemblyFileNamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.AssemblyFileName).Setter((o, value) => o.AssemblyFileName = value).Size(AssemblyFileNamePropertySize).IsAuditable(false).IsNotifiable(false);
             entity.Property<int>(IDPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.ID).Setter((o, value) => o.ID = value).Key(true).IsAuditable(false).IsNotifiable(false);
             entity.Property<bool>(IsMainPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.IsMain).Setter((o, value) => o.IsMain = value).IsAuditable(false).IsNotifiable(false);
-            entity.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Name).Setter((o, value) => o.Name = value).Size(255).IsAuditable(false).IsNotifiable(false);
-            entity.Property<string>(VersionPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Version).Setter((o, value) => o.Version = value).Size(255).IsAuditable(false).IsNotifiable(false);
+            entity.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Name).Setter((o, value) => o.Name = value).Size(NamePropertySize).IsAuditable(false).IsNotifiable(false);
+            entity.Property<string>(VersionPropertyName).MemberType(ElrivioMemberType.Field).Getter(x => x.Version).Setter((o, value) => o.Version = value).Size(VersionPropertySize).IsAuditable(false).IsNotifiable(false);
         }
         #endregion
     }
