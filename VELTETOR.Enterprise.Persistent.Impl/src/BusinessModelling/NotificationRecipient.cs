@@ -271,8 +271,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             entity1.Property<DateTime>(DateUpdatePropertyName).MemberType(ElrivioMemberType.ReadOnlyPersistentProperty).Getter(x => x.DateUpdate)
                 .ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
 
-            // Size 255 repeats EmailPropertySize; change both together.
-            entity1.Property<string>(EmailPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Email).Setter((obj, value) => { obj.Email = value; }).Size(255)
+            entity1.Property<string>(EmailPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Email).Setter((obj, value) => { obj.Email = value; }).Size(EmailPropertySize)
                 .IsAuditable(false).IsNotifiable(false);
 
             entity1.Property<Guid>(GuidPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Guid).Setter((obj, value) => { obj.Guid = value; }).NonCloneable(true)
@@ -281,7 +280,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             entity1.Property<int>(IdPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Id).Setter((obj, value) => { obj.Id = value; })
                 .Key(true).IsAuditable(false).IsNotifiable(false);
 
-            entity1.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Name).Setter((obj, value) => { obj.Name = value; }).Size(255)
+            entity1.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Name).Setter((obj, value) => { obj.Name = value; }).Size(NamePropertySize)
                 .IsAuditable(false).IsNotifiable(false);
 
             entity1.Property<BusinessModelType>(TargetTypePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.TargetType).Setter((obj, value) => { obj.TargetType = value; })
