@@ -43,8 +43,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public const string DateUpdatePropertyName = "DateUpdate";
         public const string DescriptionPropertyName = "Description";
         /// <summary>
-        /// The sizes here must match the Size attributes on the properties; RegisterEntity reads
-        /// these constants while the attributes carry literals.
+        /// The Size attributes on the properties and RegisterEntity both read the sizes here.
         /// </summary>
         public const int DescriptionPropertySize = 2000;
         public const string FooterPropertyName = "Footer";
@@ -140,7 +139,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ValueConverter(typeof(GeneralDateTimeConverter))]
         private DateTime dateUpdate;
 
-        [Size(2000)]
+        [Size(DescriptionPropertySize)]
         public string Description
         {
             get { return description; }
@@ -202,7 +201,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ElrivioVisibleInLookupListView(false)]
         [NonCloneable]
         [Indexed("GCRecord", Unique = true)]
-        [Size(255)]
+        [Size(IdOriginalPropertySize)]
         [LocalizableData(false)]
         public string IdOriginal
         {
@@ -218,7 +217,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false,
             Name = "RequiredField", CustomMessageTemplate = "")]
         [NonCloneable]
-        [Size(255)]
+        [Size(NamePropertySize)]
         public string Name
         {
             get { return name; }
@@ -232,7 +231,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [IgnoreSystemObjectValidation]
         [LockingDisabled]
         [NonCloneable]
-        [Size(100)]
+        [Size(ObjectLastUpdateAuthorNamePropertySize)]
         public string ObjectLastUpdateAuthorName
         {
             get { return objectLastUpdateAuthorName; }
@@ -263,7 +262,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
         [NonCloneable]
-        [Size(100)]
+        [Size(ObjectOwnerNamePropertySize)]
         public string ObjectOwnerName
         {
             get { return objectOwnerName; }
