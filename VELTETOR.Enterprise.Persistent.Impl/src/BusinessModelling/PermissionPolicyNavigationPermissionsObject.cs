@@ -146,7 +146,7 @@ public sealed class PermissionPolicyNavigationPermissionsObject : PermissionObje
 	
 	[RuleRequiredField("VR_PermissionPolicyNavigationPermissionsObject_ItemPath_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
 	[ImmediatePostData]
-	[Size(512)]
+	[Size(ItemPathPropertySize)]
 	public string ItemPath {
 		get => itemPath;
 		// Null becomes an empty string after trimming, so the required-field rule also rejects
