@@ -369,7 +369,7 @@ public abstract class PermissionPolicyRole :
     /// </summary>
     [RuleRequiredField("VR_PermissionPolicyRole_Name_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
     [NonCloneable]
-    [Size(255)]
+    [Size(NamePropertySize)]
     public string Name
     {
         get
@@ -683,8 +683,7 @@ public abstract class PermissionPolicyRole :
 
         eb.Property<bool>(nameof(IsSystemObject)).MemberType(ElrivioMemberType.Persistent).Getter(x => x.IsSystemObject).Setter((obj, value) => obj.IsSystemObject = value).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
 
-        // Size 255 here duplicates NamePropertySize and must stay equal to it.
-        eb.Property<string>(nameof(Name)).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Name).Setter((obj, value) => obj.Name = value).Size(255).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
+        eb.Property<string>(nameof(Name)).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Name).Setter((obj, value) => obj.Name = value).Size(NamePropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
 
         eb.Property<string>(nameof(ObjectLastUpdateAuthorName)).MemberType(ElrivioMemberType.Persistent).Getter(x => x.ObjectLastUpdateAuthorName).Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value).Size(ObjectLastUpdateAuthorNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
 
