@@ -293,7 +293,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [Indexed("GCRecord", Unique = true)]
         [LocalizableData(false)]
         [NonCloneable()]
-        [Size(255)]
+        [Size(IdOriginalPropertySize)]
         [ElrivioVisibleInLookupListView(false)]
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInDetailView(false)]
@@ -388,7 +388,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// </remarks>
         [ModelDefault("AllowEdit", "False")]
         [NonCloneable()]
-        [Size(100)]
+        [Size(ObjectOwnerNamePropertySize)]
         [ElrivioVisibleInLookupListView(false)]
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInDetailView(false)]
