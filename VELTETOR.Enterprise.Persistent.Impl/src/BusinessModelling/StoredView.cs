@@ -627,7 +627,7 @@ public sealed class StoredView : ElrivioBaseObject, IAuditingSupported, IGuidIde
    entity.Constructor( x => new StoredView(x.Session) );
    entity.ModelSource( XpoModelSource.Attributes );
    // Size -1 matches DataPropertySize and means unlimited text.
-   entity.Property<string>( DataPropertyName ).MemberType(ElrivioMemberType.Persistent).Getter( x => x.Data ).Setter((obj, value) => obj.Data = value).Size(-1).IsAuditable( true ).IsNotifiable( false );
+   entity.Property<string>( DataPropertyName ).MemberType(ElrivioMemberType.Persistent).Getter( x => x.Data ).Setter((obj, value) => obj.Data = value).Size(DataPropertySize).IsAuditable( true ).IsNotifiable( false );
    entity.Property<bool>( DataSetCanBeAppliedAsFilterPropertyName ).MemberType(ElrivioMemberType.Persistent).Getter( x => x.DataSetCanBeAppliedAsFilter ).Setter((obj, value) => obj.DataSetCanBeAppliedAsFilter = value).IsAuditable( true ).IsNotifiable( false );
    // Insert and update dates are not audited, so the timestamp writes in OnSavingInternal add no
    // audit entries.
