@@ -90,7 +90,7 @@ public sealed class SyncUnitInfo : ElrivioBaseObject, IDateInsertUpdate, IGuidId
     [ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false)]
     [Indexed(Unique = true)]
     [ModelDefault("AllowEdit", "False")]
-    [Size(255)]
+    [Size(IdOriginalPropertySize)]
     [LocalizableData(false)]
     [NonCloneable]
     public string IdOriginal
@@ -148,7 +148,7 @@ public sealed class SyncUnitInfo : ElrivioBaseObject, IDateInsertUpdate, IGuidId
     }
     #endregion
     #region 
-    [Size(1024)]
+    [Size(SyncUnitTypePropertySize)]
     public string SyncUnitType
     {
         get
@@ -386,7 +386,7 @@ public sealed class SyncUnitInfo : ElrivioBaseObject, IDateInsertUpdate, IGuidId
             .Getter(x => x.IdOriginal)
             .Setter((obj, value) => obj.IdOriginal = value)
             .MemberType(ElrivioMemberType.Attribute)
-            .Size(255)
+            .Size(IdOriginalPropertySize)
             .NonCloneable(true)
             .IsAuditable(false)
             .IsNotifiable(false)
@@ -453,7 +453,7 @@ public sealed class SyncUnitInfo : ElrivioBaseObject, IDateInsertUpdate, IGuidId
             .Getter(x => x.SyncUnitType)
             .Setter((obj, value) => obj.SyncUnitType = value)
             .MemberType(ElrivioMemberType.Attribute)
-            .Size(1024)
+            .Size(SyncUnitTypePropertySize)
             .IsAuditable(false)
             .IsNotifiable(false)
         ;
