@@ -427,7 +427,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     [RuleRequiredField("VR_SystemSetup_Authentication_JwtAutomaticKeyDeletionCriteria_RequiredField", "Save", TargetCriteria = "Authentication_IsLDAPAuthenticationEnabled = True", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
     [RuleValidCriteria("VR_SystemSetup_RuleValidCriteria", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RuleValidCriteria", CustomMessageTemplate = "", TypeSource = RuleValidCriteriaSource.CriteriaOptions)]
     [EditorAlias("CriteriaPropertyEditor")]
-    [Size(1000)]
+    [Size(Authentication_JwtAutomaticKeyDeletionCriteriaPropertySize)]
     [CriteriaOptions("ApiTokenCriteriaType")]
     public string? Authentication_JwtAutomaticKeyDeletionCriteria
     {
@@ -443,7 +443,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     }
 
     [RuleRequiredField("VR_SystemSetup_Authentication_JwtIssuer_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-    [Size(255)]
+    [Size(Authentication_JwtIssuerPropertySize)]
     public string Authentication_JwtIssuer
     {
         get => authentication_JwtIssuer;
@@ -452,7 +452,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
 
     [RuleRequiredField("VR_SystemSetup_Authentication_JwtKey_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
     [ValueConverter(typeof(Enterprise.Xpo.ValueConverters.SecurityValueConverter))]
-    [Size(1000)]
+    [Size(Authentication_JwtKeyPropertySize)]
     public string Authentication_JwtKey
     {
         // The backing field holds the Base64 form of the key. The getter always returns the
@@ -473,7 +473,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     // A missing base DN only raises a warning and does not block saving. The other LDAP fields use
     // error rules.
     [RuleRequiredField("VR_SystemSetup_Authentication_LDAPBaseDN_LDAPBaseDN_should_not_be_empty", "Save", TargetCriteria = "Authentication_IsLDAPAuthenticationEnabled = True", ResultType = ValidationResultType.Warning, InvertResult = false, SkipNullOrEmptyValues = false, Name = "LDAPBaseDN_should_not_be_empty", CustomMessageTemplate = "")]
-    [Size(-1)]
+    [Size(Authentication_LDAPBaseDNPropertySize)]
     public string Authentication_LDAPBaseDN
     {
         get => authentication_LDAPBaseDN;
@@ -483,14 +483,14 @@ public abstract class SystemSetup : ElrivioBaseObject,
     // Domain, host, login user and password are required only while LDAP sign-in is enabled. When
     // it is off, they may be empty.
     [RuleRequiredField("VR_SystemSetup_Authentication_LDAPDomainName_RequiredField", "Save", TargetCriteria = "Authentication_IsLDAPAuthenticationEnabled = True", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-    [Size(255)]
+    [Size(Authentication_LDAPDomainNamePropertySize)]
     public string Authentication_LDAPDomainName
     {
         get => authentication_LDAPDomainName;
         set => SetPropertyValue(Authentication_LDAPDomainNamePropertyName, ref authentication_LDAPDomainName, StringUtils.TrimToEmptyString(value));
     }
 
-    [Size(-1)]
+    [Size(Authentication_LDAPFilterPropertySize)]
     public string? Authentication_LDAPFilter
     {
         get => authentication_LDAPFilter;
@@ -498,7 +498,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     }
 
     [RuleRequiredField("VR_SystemSetup_Authentication_LDAPHost_RequiredField", "Save", TargetCriteria = "Authentication_IsLDAPAuthenticationEnabled = True", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-    [Size(255)]
+    [Size(Authentication_LDAPHostPropertySize)]
     public string Authentication_LDAPHost
     {
         get => authentication_LDAPHost;
@@ -507,7 +507,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
 
     [RuleRequiredField("VR_SystemSetup_Authentication_LDAPLoginPassword_RequiredField", "Save", TargetCriteria = "Authentication_IsLDAPAuthenticationEnabled = True", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
     [ValueConverter(typeof(Enterprise.Xpo.ValueConverters.SecurityValueConverter))]
-    [Size(255)]
+    [Size(Authentication_LDAPLoginPasswordPropertySize)]
     public string? Authentication_LDAPLoginPassword
     {
         get => authentication_LDAPLoginPassword;
@@ -515,7 +515,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     }
 
     [RuleRequiredField("VR_SystemSetup_Authentication_LDAPLoginUser_RequiredField", "Save", TargetCriteria = "Authentication_IsLDAPAuthenticationEnabled = True", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-    [Size(255)]
+    [Size(Authentication_LDAPLoginUserPropertySize)]
     public string Authentication_LDAPLoginUser
     {
         get => authentication_LDAPLoginUser;
@@ -583,7 +583,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
         set => SetPropertyValue(Dms_ShowDocumentTypeSelectionPropertyName, ref dms_ShowDocumentTypeSelection, value);
     }
 
-    [Size(-1)]
+    [Size(General_AiTranslatorInstructionsPropertySize)]
     public string? General_AiTranslatorInstructions
     {
         get => general_AiTranslatorInstructions;
@@ -604,7 +604,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     public void SetGeneral_ClientAndDatabaseTimeAllowedRangeInterval(TimeSpan value) => General_ClientAndDatabaseTimeAllowedRangeInterval = value.TotalHours;
 
     [RuleRequiredField("VR_SystemSetup_General_CurrencySymbol_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-    [Size(10)]
+    [Size(General_CurrencySymbolPropertySize)]
     public string General_CurrencySymbol
     {
         get => general_CurrencySymbol;
@@ -667,7 +667,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
         set => SetPropertyValue(General_NewTabPositionPropertyName, ref general_NewTabPosition, value);
     }
 
-    [Size(255)]
+    [Size(General_NewVersionServerPropertySize)]
     public string General_NewVersionServer
     {
         get => general_NewVersionServer;
@@ -746,7 +746,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     [ElrivioVisibleInLookupListView(false)]
     [NonCloneable]
     [Indexed("GCRecord", Unique = true)]
-    [Size(255)]
+    [Size(IdOriginalPropertySize)]
     [LocalizableData(false)]
     public string IdOriginal
     {
@@ -756,7 +756,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
 
     // The host and sender address are required only while mail is enabled.
     [RuleRequiredField("VR_SystemSetup_Mail_HostName_RequiredField", "Save", TargetCriteria = "Mail_IsEnabled = True", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-    [Size(255)]
+    [Size(Mail_HostNamePropertySize)]
     public string Mail_HostName
     {
         get => mail_HostName;
@@ -796,7 +796,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     }
 
     [RuleRequiredField("VR_SystemSetup_Mail_OutgoingMailAddress_RequiredField", "Save", TargetCriteria = "Mail_IsEnabled = True", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-    [Size(255)]
+    [Size(Mail_OutgoingMailAddressPropertySize)]
     public string Mail_OutgoingMailAddress
     {
         get => mail_OutgoingMailAddress;
@@ -804,7 +804,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
     }
 
     [ValueConverter(typeof(Enterprise.Xpo.ValueConverters.SecurityValueConverter))]
-    [Size(255)]
+    [Size(Mail_PasswordPropertySize)]
     public string? Mail_Password
     {
         get => mail_Password;
@@ -847,14 +847,14 @@ public abstract class SystemSetup : ElrivioBaseObject,
         set => SetPropertyValue(Mail_UseAuthenticationPropertyName, ref mail_UseAuthentication, value);
     }
 
-    [Size(255)]
+    [Size(Mail_UserNamePropertySize)]
     public string Mail_UserName
     {
         get => mail_UserName;
         set => SetPropertyValue(Mail_UserNamePropertyName, ref mail_UserName, StringUtils.TrimToEmptyString(value));
     }
 
-    [Size(1000)]
+    [Size(Maintenance_DataArchivingDirectoryPathPropertySize)]
     public string? Maintenance_DataArchivingDirectoryPath
     {
         get => maintenance_DataArchivingDirectoryPath;
@@ -1589,7 +1589,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_JwtAutomaticKeyDeletionCriteria)
             .Setter((obj, value) => obj.Authentication_JwtAutomaticKeyDeletionCriteria = value)
-            .Size(1000)
+            .Size(Authentication_JwtAutomaticKeyDeletionCriteriaPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1604,7 +1604,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_JwtIssuer)
             .Setter((obj, value) => obj.Authentication_JwtIssuer = value)
-            .Size(255)
+            .Size(Authentication_JwtIssuerPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1614,7 +1614,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_JwtKey)
             .Setter((obj, value) => obj.Authentication_JwtKey = value)
-            .Size(1000)
+            .Size(Authentication_JwtKeyPropertySize)
             .ValueConverter(typeof(Enterprise.Xpo.ValueConverters.SecurityValueConverter))
             .IsAuditable(true)
             .IsNotifiable(true);
@@ -1623,7 +1623,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_LDAPBaseDN)
             .Setter((obj, value) => obj.Authentication_LDAPBaseDN = value)
-            .Size(-1)
+            .Size(Authentication_LDAPBaseDNPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1631,7 +1631,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_LDAPDomainName)
             .Setter((obj, value) => obj.Authentication_LDAPDomainName = value)
-            .Size(255)
+            .Size(Authentication_LDAPDomainNamePropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1639,7 +1639,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_LDAPFilter)
             .Setter((obj, value) => obj.Authentication_LDAPFilter = value)
-            .Size(-1)
+            .Size(Authentication_LDAPFilterPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1647,7 +1647,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_LDAPHost)
             .Setter((obj, value) => obj.Authentication_LDAPHost = value)
-            .Size(255)
+            .Size(Authentication_LDAPHostPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1655,7 +1655,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_LDAPLoginPassword)
             .Setter((obj, value) => obj.Authentication_LDAPLoginPassword = value)
-            .Size(255)
+            .Size(Authentication_LDAPLoginPasswordPropertySize)
             .ValueConverter(typeof(Enterprise.Xpo.ValueConverters.SecurityValueConverter))
             .IsAuditable(true)
             .IsNotifiable(true);
@@ -1664,7 +1664,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Authentication_LDAPLoginUser)
             .Setter((obj, value) => obj.Authentication_LDAPLoginUser = value)
-            .Size(255)
+            .Size(Authentication_LDAPLoginUserPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1718,7 +1718,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.General_AiTranslatorInstructions)
             .Setter((obj, value) => obj.General_AiTranslatorInstructions = value)
-            .Size(-1)
+            .Size(General_AiTranslatorInstructionsPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1733,7 +1733,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.General_CurrencySymbol)
             .Setter((obj, value) => obj.General_CurrencySymbol = value)
-            .Size(10)
+            .Size(General_CurrencySymbolPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1763,7 +1763,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.General_NewVersionServer)
             .Setter((obj, value) => obj.General_NewVersionServer = value)
-            .Size(255)
+            .Size(General_NewVersionServerPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1800,7 +1800,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.IdOriginal)
             .Setter((obj, value) => obj.IdOriginal = value)
-            .Size(255)
+            .Size(IdOriginalPropertySize)
             .NonCloneable(true)
             .IsAuditable(true)
             .IsNotifiable(false);
@@ -1809,7 +1809,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Mail_HostName)
             .Setter((obj, value) => obj.Mail_HostName = value)
-            .Size(255)
+            .Size(Mail_HostNamePropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1853,7 +1853,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Mail_OutgoingMailAddress)
             .Setter((obj, value) => obj.Mail_OutgoingMailAddress = value)
-            .Size(255)
+            .Size(Mail_OutgoingMailAddressPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1861,7 +1861,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Mail_Password)
             .Setter((obj, value) => obj.Mail_Password = value)
-            .Size(255)
+            .Size(Mail_PasswordPropertySize)
             .ValueConverter(typeof(Enterprise.Xpo.ValueConverters.SecurityValueConverter))
             .IsAuditable(true)
             .IsNotifiable(true);
@@ -1891,7 +1891,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Mail_UserName)
             .Setter((obj, value) => obj.Mail_UserName = value)
-            .Size(255)
+            .Size(Mail_UserNamePropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -1899,7 +1899,7 @@ public abstract class SystemSetup : ElrivioBaseObject,
             .MemberType(Enterprise.Xpo.Model.ElrivioMemberType.Regular)
             .Getter(x => x.Maintenance_DataArchivingDirectoryPath)
             .Setter((obj, value) => obj.Maintenance_DataArchivingDirectoryPath = value)
-            .Size(1000)
+            .Size(Maintenance_DataArchivingDirectoryPathPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
