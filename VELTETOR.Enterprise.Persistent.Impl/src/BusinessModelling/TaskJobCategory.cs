@@ -85,7 +85,7 @@ public sealed class TaskJobCategory : ElrivioBaseObject, IInt16ApplicationObject
         get { return dateUpdate; }
     }
 
-    [Size(2000)]
+    [Size(DescriptionPropertySize)]
     public string Description
     {
         get { return description; }
@@ -123,7 +123,7 @@ public sealed class TaskJobCategory : ElrivioBaseObject, IInt16ApplicationObject
     [ElrivioVisibleInLookupListView(false)]
     [NonCloneable]
     [Indexed("GCRecord", Unique = true)]
-    [Size(255)]
+    [Size(IdOriginalPropertySize)]
     [LocalizableData(false)]
     public string IdOriginal
     {
@@ -146,7 +146,7 @@ public sealed class TaskJobCategory : ElrivioBaseObject, IInt16ApplicationObject
     [RuleRequiredField("VR_TaskJobCategory_Name_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
     [RuleUniqueValue("VR_TaskJobCategory_Name_unique", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "unique", CustomMessageTemplate = "")]
     [IgnoreSystemObjectValidation]
-    [Size(100)]
+    [Size(NamePropertySize)]
     public string Name
     {
         get { return name; }
@@ -160,7 +160,7 @@ public sealed class TaskJobCategory : ElrivioBaseObject, IInt16ApplicationObject
     [IgnoreSystemObjectValidation]
     [LockingDisabled]
     [NonCloneable]
-    [Size(100)]
+    [Size(ObjectLastUpdateAuthorNamePropertySize)]
     public string ObjectLastUpdateAuthorName
     {
         get { return objectLastUpdateAuthorName; }
@@ -185,7 +185,7 @@ public sealed class TaskJobCategory : ElrivioBaseObject, IInt16ApplicationObject
     [ElrivioVisibleInListView(false)]
     [ElrivioVisibleInLookupListView(false)]
     [NonCloneable]
-    [Size(100)]
+    [Size(ObjectOwnerNamePropertySize)]
     public string ObjectOwnerName
     {
         get { return objectOwnerName; }
@@ -336,7 +336,7 @@ public sealed class TaskJobCategory : ElrivioBaseObject, IInt16ApplicationObject
             .IsAuditable(false)
             .IsNotifiable(false);
         // Size here uses the same constants as the Size attributes on the properties (2000, 255
-        // and 100), so a change to one should be made to both.
+        // and 100).
         eb.Property<string>(DescriptionPropertyName)
             .MemberType(ElrivioMemberType.Regular)
             .Getter(x => x.Description)
