@@ -136,7 +136,7 @@ public sealed class TaskJobExecution : ElrivioBaseObject, IInt64IdentifiedObject
     public const string MessagePropertyName = "Message";
     public const int MessagePropertySize = 512;
     private string message = string.Empty;
-    [DevExpress.Xpo.Size(512)]
+    [DevExpress.Xpo.Size(MessagePropertySize)]
     public string Message
     {
         get => message;
@@ -226,7 +226,7 @@ public sealed class TaskJobExecution : ElrivioBaseObject, IInt64IdentifiedObject
     public const int TriggerPropertySize = 50;
     private string trigger = string.Empty;
     [DevExpress.Xpo.Indexed(Unique = false)]
-    [DevExpress.Xpo.Size(50)]
+    [DevExpress.Xpo.Size(TriggerPropertySize)]
     [VELTETOR.Enterprise.BusinessModelling.Attributes.LocalizableData(false)]
     public string Trigger
     {
