@@ -91,7 +91,7 @@ public sealed class TaskJobStatus : ElrivioBaseObject, IInt32IdentifiedObject
     [DevExpress.Persistent.Validation.RuleRequiredField("VR_TaskJobStatus_JobType_RequiredField", "Save")]
     [DevExpress.Persistent.Validation.RuleUniqueValue("VR_TaskJobStatus_JobType_Unique", "Save")]
     [DevExpress.Xpo.Indexed("GCRecord", Unique = true)]
-    [DevExpress.Xpo.Size(255)]
+    [DevExpress.Xpo.Size(JobTypePropertySize)]
     [VELTETOR.Enterprise.BusinessModelling.Attributes.LocalizableData(false)]
     public string JobType
     {
@@ -130,7 +130,7 @@ public sealed class TaskJobStatus : ElrivioBaseObject, IInt32IdentifiedObject
     public const string StateDescriptionPropertyName = "StateDescription";
     public const int StateDescriptionPropertySize = 255;
     private string stateDescription = string.Empty;
-    [DevExpress.Xpo.Size(255)]
+    [DevExpress.Xpo.Size(StateDescriptionPropertySize)]
     public string StateDescription
     {
         get => stateDescription;
