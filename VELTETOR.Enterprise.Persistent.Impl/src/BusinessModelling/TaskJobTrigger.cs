@@ -66,7 +66,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                           CustomMessageTemplate = "The Cron expression {TargetObject.CronExpression} is already in use by another trigger.",
                           Name = "Unique_Cron_Description")]
         [EditorAlias( "ELRIVIO CronExpressionTemplatePropertyEditor" )]
-        [Size( 100 ), LocalizableData( false )]
+        [Size( CronExpressionPropertySize ), LocalizableData( false )]
         public string CronExpression
         {
             get
@@ -114,7 +114,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region [Description]
         [IgnoreSystemObjectValidation]
-        [Size( 2000 )]
+        [Size( DescriptionPropertySize )]
         public string Description
         {
             get
@@ -183,7 +183,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [NonCloneable]
         [Indexed( nameof( GCRecord ), Unique = true )]
         [ElrivioVisibleInListView( false ), ElrivioVisibleInDetailView( false ), ElrivioVisibleInLookupListView( false )]
-        [Size( 255 )]
+        [Size( IdOriginalPropertySize )]
         [ModelDefault( "AllowEdit", "False" ), LocalizableData( false )]
         public string IdOriginal
         {
@@ -248,7 +248,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         [RuleUniqueValue( "VR_TaskJobTrigger_Name_unique", DefaultContexts.Save )]
         [IgnoreSystemObjectValidation]
         [Indexed( nameof( GCRecord ), Unique = true )]
-        [Size( 100 )]
+        [Size( NamePropertySize )]
         public string Name
         {
             get
@@ -314,7 +314,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region [ObjectOwnerName]
 
-        [Size( 100 )]
+        [Size( ObjectOwnerNamePropertySize )]
         [ModelDefault( "AllowEdit", "False" )]
         [NonCloneable]
         [ElrivioVisibleInListView( false ), ElrivioVisibleInDetailView( false ), ElrivioVisibleInLookupListView( false )]
