@@ -49,7 +49,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 	[ReadOnlyPersistentProperty]
 	public DateTime DateUpdate { get { return dateUpdate; } }
 	
-	[Size(2000)]
+	[Size(DescriptionPropertySize)]
 	public string Description
 	{
 		get
@@ -65,7 +65,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 	}
 	
 	[EditorAlias("ELRIVIO XafActionPropertyEditor")]
-	[Size(255)]
+	[Size(ExecutedActionIdPropertySize)]
 	public string ExecutedActionId
 	{
 		get
@@ -113,7 +113,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 	[Indexed("GCRecord", Unique = true)]
 	[LocalizableData(false)]
 	[NonCloneable]
-	[Size(255)]
+	[Size(IdOriginalPropertySize)]
 	public string IdOriginal
 	{
 		get
@@ -132,7 +132,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 	/// </summary>
 	[RuleRequiredField("VR_WorkflowTransition_Name_RequiredField", DefaultContexts.Save, ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
 	[NonCloneable]
-	[Size(255)]
+	[Size(NamePropertySize)]
 	public string Name
 	{
 		get
@@ -152,7 +152,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 	[IgnoreSystemObjectValidation]
 	[LockingDisabled]
 	[NonCloneable]
-	[Size(100)]
+	[Size(ObjectLastUpdateAuthorNamePropertySize)]
 	public string ObjectLastUpdateAuthorName
 	{
 		get
@@ -186,7 +186,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 	[ElrivioVisibleInListView(false)]
 	[ElrivioVisibleInLookupListView(false)]
 	[NonCloneable]
-	[Size(100)]
+	[Size(ObjectOwnerNamePropertySize)]
 	public string ObjectOwnerName
 	{
 		get
@@ -619,15 +619,15 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 	#region ElrivioSecuredData
 	
 	[Persistent(nameof(ApprovalsOverview))]
-	[Size(255)]
+	[Size(ApprovalsOverviewPropertySize)]
 	private string approvalsOverview = string.Empty;
 
 	[Persistent(nameof(ConditionsOverview))]
-	[Size(255)]
+	[Size(ConditionsOverviewPropertySize)]
 	private string conditionsOverview = string.Empty;
 
 	[Persistent(nameof(SourceStatusesOverview))]
-	[Size(255)]
+	[Size(SourceStatusesOverviewPropertySize)]
 	private string sourceStatusesOverview = string.Empty;
 
 	[VisibleInDashboards(false)]
@@ -655,8 +655,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 	public static void RegisterEntity(ModelBuilder modelBuilder)
 	{
 		// The property sizes, auditing and notification flags below must match the attributes on
-		// the properties and fields above; Size values of 255, 2000 and 100 repeat the constants
-		// in this class.
+		// the properties and fields above; the Size values are the constants in this class.
 		var entity = modelBuilder.Entity<WorkflowTransition>()
 			.MapInheritance(MapInheritanceType.OwnTable)
 			.DeferredDeletion(true)
@@ -667,11 +666,11 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 		entity.Constructor(x => new WorkflowTransition(x.Session));
 		entity.ModelSource(XpoModelSource.Both);
 		entity.Property<string>(ApprovalsOverviewPropertyName).MemberType(ElrivioMemberType.Calculated)
-			.Getter(x => x.ApprovalsOverview).Size(255)
+			.Getter(x => x.ApprovalsOverview).Size(ApprovalsOverviewPropertySize)
 			.IsAuditable()
 			.IsNotifiable();
 		entity.Property<string>(ConditionsOverviewPropertyName).MemberType(ElrivioMemberType.Calculated)
-			.Getter(x => x.ConditionsOverview).Size(255)
+			.Getter(x => x.ConditionsOverview).Size(ConditionsOverviewPropertySize)
 			.IsAuditable()
 			.IsNotifiable();
 		// Both dates are registered as database-calculated and kept out of auditing and
@@ -697,7 +696,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 		entity.Property<string>(ExecutedActionIdPropertyName).MemberType(ElrivioMemberType.Simple)
 			.Getter(x => x.ExecutedActionId)
 			.Setter((obj, value) => obj.ExecutedActionId = value)
-			.Size(255)
+			.Size(ExecutedActionIdPropertySize)
 			.IsAuditable()
 			.IsNotifiable();
 		entity.Property<Guid>(GuidPropertyName).MemberType(ElrivioMemberType.Simple)
@@ -715,21 +714,21 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 		entity.Property<string>(IdOriginalPropertyName).MemberType(ElrivioMemberType.Simple)
 			.Getter(x => x.IdOriginal)
 			.Setter((obj, value) => obj.IdOriginal = value)
-			.Size(255)
+			.Size(IdOriginalPropertySize)
 			.NonCloneable()
 			.IsAuditable()
 			.IsNotifiable(false);
 		entity.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Simple)
 			.Getter(x => x.Name)
 			.Setter((obj, value) => obj.Name = value)
-			.Size(255)
+			.Size(NamePropertySize)
 			.NonCloneable()
 			.IsAuditable()
 			.IsNotifiable();
 		entity.Property<string>(ObjectLastUpdateAuthorNamePropertyName).MemberType(ElrivioMemberType.Simple)
 			.Getter(x => x.ObjectLastUpdateAuthorName)
 			.Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value)
-			.Size(100)
+			.Size(ObjectLastUpdateAuthorNamePropertySize)
 			.NonCloneable()
 			.IsAuditable(false)
 			.IsNotifiable(false);
@@ -742,7 +741,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 		entity.Property<string>(ObjectOwnerNamePropertyName).MemberType(ElrivioMemberType.Simple)
 			.Getter(x => x.ObjectOwnerName)
 			.Setter((obj, value) => obj.ObjectOwnerName = value)
-			.Size(100)
+			.Size(ObjectOwnerNamePropertySize)
 			.NonCloneable()
 			.IsAuditable(false)
 			.IsNotifiable(false);
@@ -752,7 +751,7 @@ public sealed class WorkflowTransition : ElrivioBaseObject, IInt32ApplicationObj
 			.IsAuditable()
 			.IsNotifiable();
 		entity.Property<string>(SourceStatusesOverviewPropertyName).MemberType(ElrivioMemberType.Calculated)
-			.Getter(x => x.SourceStatusesOverview).Size(255)
+			.Getter(x => x.SourceStatusesOverview).Size(SourceStatusesOverviewPropertySize)
 			.IsAuditable()
 			.IsNotifiable();
 		// Approved roles are exposed through the WorkflowTransitionRoleApprovals link objects,
