@@ -596,7 +596,7 @@ public sealed class XafActionAccessRule : ElrivioBaseObject, IEnableDisable, IIn
             .MemberType(ElrivioMemberType.Persistent)
             .Getter(x => x.Actions)
             .Setter((obj, value) => obj.Actions = value)
-            .Size(-1)
+            .Size(ActionsPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -611,7 +611,7 @@ public sealed class XafActionAccessRule : ElrivioBaseObject, IEnableDisable, IIn
             .MemberType(ElrivioMemberType.Persistent)
             .Getter(x => x.Criteria)
             .Setter((obj, value) => obj.Criteria = value)
-            .Size(-1)
+            .Size(CriteriaPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
