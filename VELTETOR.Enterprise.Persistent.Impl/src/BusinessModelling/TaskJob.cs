@@ -632,7 +632,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<String>(DescriptionPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.Description)
-                .Setter((obj, value) => { ((TaskJob)obj).Description = value; })
+                .Setter((obj, value) => { obj.Description = value; })
                 .Size(2000)
                 .IsAuditable(true)
                 .IsNotifiable(true);
@@ -640,14 +640,14 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<Boolean>(ExecuteOnStartupPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.ExecuteOnStartup)
-                .Setter((obj, value) => { ((TaskJob)obj).ExecuteOnStartup = value; })
+                .Setter((obj, value) => { obj.ExecuteOnStartup = value; })
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
             typeBuilder.Property<System.Guid>(GuidPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.Guid)
-                .Setter((obj, value) => { ((TaskJob)obj).Guid = value; })
+                .Setter((obj, value) => { obj.Guid = value; })
                 .NonCloneable(true)
                 .IsAuditable(true)
                 .IsNotifiable(false);
@@ -656,7 +656,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<Int32>(IdPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.Id)
-                .Setter((obj, value) => { ((TaskJob)obj).Id = value; })
+                .Setter((obj, value) => { obj.Id = value; })
                 .Key(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
@@ -664,7 +664,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<String>(IdOriginalPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.IdOriginal)
-                .Setter((obj, value) => { ((TaskJob)obj).IdOriginal = value; })
+                .Setter((obj, value) => { obj.IdOriginal = value; })
                 .Size(255)
                 .NonCloneable(true)
                 .IsAuditable(true)
@@ -673,21 +673,21 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<Boolean>(IsEnabledPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.IsEnabled)
-                .Setter((obj, value) => { ((TaskJob)obj).IsEnabled = value; })
+                .Setter((obj, value) => { obj.IsEnabled = value; })
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
             typeBuilder.Property<Boolean>(IsScheduledBySystemPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.IsScheduledBySystem)
-                .Setter((obj, value) => { ((TaskJob)obj).IsScheduledBySystem = value; })
+                .Setter((obj, value) => { obj.IsScheduledBySystem = value; })
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
             typeBuilder.Property<Boolean>(IsSystemObjectPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.IsSystemObject)
-                .Setter((obj, value) => { ((TaskJob)obj).IsSystemObject = value; })
+                .Setter((obj, value) => { obj.IsSystemObject = value; })
                 .NonCloneable(true)
                 .IsAuditable(true)
                 .IsNotifiable(true);
@@ -695,7 +695,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<String>(JobTypePropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.JobType)
-                .Setter((obj, value) => { ((TaskJob)obj).JobType = value; })
+                .Setter((obj, value) => { obj.JobType = value; })
                 .Size(255)
                 .IsAuditable(true)
                 .IsNotifiable(true);
@@ -703,7 +703,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<String>(NamePropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.Name)
-                .Setter((obj, value) => { ((TaskJob)obj).Name = value; })
+                .Setter((obj, value) => { obj.Name = value; })
                 .Size(255)
                 .IsAuditable(true)
                 .IsNotifiable(true);
@@ -713,7 +713,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<String>(ObjectLastUpdateAuthorNamePropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.ObjectLastUpdateAuthorName)
-                .Setter((obj, value) => { ((TaskJob)obj).ObjectLastUpdateAuthorName = value; })
+                .Setter((obj, value) => { obj.ObjectLastUpdateAuthorName = value; })
                 .Size(100)
                 .NonCloneable(true)
                 .IsAuditable(false)
@@ -722,7 +722,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<Nullable<Int32>>(ObjectOwnerIdPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.ObjectOwnerId)
-                .Setter((obj, value) => { ((TaskJob)obj).ObjectOwnerId = value; })
+                .Setter((obj, value) => { obj.ObjectOwnerId = value; })
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
@@ -730,7 +730,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<String>(ObjectOwnerNamePropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.ObjectOwnerName)
-                .Setter((obj, value) => { ((TaskJob)obj).ObjectOwnerName = value; })
+                .Setter((obj, value) => { obj.ObjectOwnerName = value; })
                 .Size(100)
                 .NonCloneable(true)
                 .IsAuditable(false)
@@ -739,7 +739,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<String>(ParametersPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.Parameters)
-                .Setter((obj, value) => { ((TaskJob)obj).Parameters = value; })
+                .Setter((obj, value) => { obj.Parameters = value; })
                 .Size(2000)
                 .IsAuditable(true)
                 .IsNotifiable(true);
@@ -747,7 +747,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
             typeBuilder.Property<Boolean>(StatisticsEnabledPropertyName)
                 .MemberType(ElrivioMemberType.Default)
                 .Getter(t => t.StatisticsEnabled)
-                .Setter((obj, value) => { ((TaskJob)obj).StatisticsEnabled = value; })
+                .Setter((obj, value) => { obj.StatisticsEnabled = value; })
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
@@ -755,7 +755,7 @@ namespace VELTETOR.Enterprise.BusinessModelling {
                 .MemberType(ElrivioMemberType.Default)
                 .Association("TaskJobs-Category", AssociationType.ManyToOne)
                 .Getter(t => t.Category)
-                .Setter((obj, value) => { ((TaskJob)obj).Category = value; })
+                .Setter((obj, value) => { obj.Category = value; })
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
