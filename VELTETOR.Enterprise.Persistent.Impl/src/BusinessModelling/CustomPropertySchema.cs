@@ -863,7 +863,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<string>(CodePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).Code);
+                propertyBuilder.Getter((x) => x.Code);
                 propertyBuilder.Setter((obj, value) => obj.Code = value);
                 propertyBuilder.Size(CodePropertySize);
                 propertyBuilder.NonCloneable(true);
@@ -875,7 +875,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 // Registered as persistent calculated, so it has a getter but no setter. Its value
                 // comes only from CalculateDataJson.
                 propertyBuilder.MemberType(ElrivioMemberType.PersistentCalculated);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).DataTemplateJson);
+                propertyBuilder.Getter((x) => x.DataTemplateJson);
                 // Size -1 means unlimited length, matching Size(-1) on the field.
                 propertyBuilder.Size(DataTemplateJsonPropertySize);
                 propertyBuilder.IsAuditable(true);
@@ -884,7 +884,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<DateTime>(DateInsertPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Persistent);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).DateInsert);
+                propertyBuilder.Getter((x) => x.DateInsert);
                 propertyBuilder.ValueConverter(typeof(GeneralDateTimeConverter));
                 propertyBuilder.NonCloneable(true);
                 propertyBuilder.IsAuditable(false);
@@ -893,7 +893,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<DateTime>(DateUpdatePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Persistent);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).DateUpdate);
+                propertyBuilder.Getter((x) => x.DateUpdate);
                 propertyBuilder.ValueConverter(typeof(GeneralDateTimeConverter));
                 propertyBuilder.NonCloneable(true);
                 propertyBuilder.IsAuditable(false);
@@ -902,7 +902,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<string>(DescriptionPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).Description);
+                propertyBuilder.Getter((x) => x.Description);
                 propertyBuilder.Setter((obj, value) => obj.Description = value);
                 propertyBuilder.Size(DescriptionPropertySize);
                 propertyBuilder.IsAuditable(true);
@@ -911,7 +911,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<Guid?>(ExclusiveOwnerGuidPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).ExclusiveOwnerGuid);
+                propertyBuilder.Getter((x) => x.ExclusiveOwnerGuid);
                 propertyBuilder.Setter((obj, value) => obj.ExclusiveOwnerGuid = value);
                 propertyBuilder.IsAuditable(true);
                 propertyBuilder.IsNotifiable(true);
@@ -919,7 +919,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<BusinessModelType>(ExclusiveOwnerTypePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).ExclusiveOwnerType);
+                propertyBuilder.Getter((x) => x.ExclusiveOwnerType);
                 propertyBuilder.Setter((obj, value) => obj.ExclusiveOwnerType = value);
                 propertyBuilder.ValueConverter(typeof(BusinessModelTypeValueConverter));
                 propertyBuilder.IsAuditable(true);
@@ -928,7 +928,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<string>(ExclusiveOwnerTypeFullNamePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Calculated);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).ExclusiveOwnerTypeFullName);
+                propertyBuilder.Getter((x) => x.ExclusiveOwnerTypeFullName);
                 propertyBuilder.PersistentAlias(ExclusiveOwnerTypeFullNameAliasExpression, ExclusiveOwnerTypeFullNameAliasExpressionInMemory);
                 propertyBuilder.IsAuditable(false);
                 propertyBuilder.IsNotifiable(false);
@@ -936,7 +936,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<Guid>(GuidPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).Guid);
+                propertyBuilder.Getter((x) => x.Guid);
                 propertyBuilder.Setter((obj, value) => obj.Guid = value);
                 propertyBuilder.NonCloneable(true);
                 propertyBuilder.IsAuditable(true);
@@ -945,7 +945,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<bool>(HasExclusiveOwnerPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Calculated);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).HasExclusiveOwner);
+                propertyBuilder.Getter((x) => x.HasExclusiveOwner);
                 propertyBuilder.PersistentAlias(HasExclusiveOwnerAliasExpression, HasExclusiveOwnerAliasExpressionInMemory);
                 propertyBuilder.IsAuditable(false);
                 propertyBuilder.IsNotifiable(false);
@@ -953,7 +953,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<int>(IdPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).Id);
+                propertyBuilder.Getter((x) => x.Id);
                 propertyBuilder.Setter((obj, value) => obj.Id = value);
                 propertyBuilder.Key(true);
                 propertyBuilder.IsAuditable(false);
@@ -962,7 +962,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<string>(IdOriginalPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).IdOriginal);
+                propertyBuilder.Getter((x) => x.IdOriginal);
                 propertyBuilder.Setter((obj, value) => obj.IdOriginal = value);
                 propertyBuilder.Size(IdOriginalPropertySize);
                 propertyBuilder.NonCloneable(true);
@@ -972,7 +972,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<bool>(JsonPropertiesEnabledPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).JsonPropertiesEnabled);
+                propertyBuilder.Getter((x) => x.JsonPropertiesEnabled);
                 propertyBuilder.Setter((obj, value) => obj.JsonPropertiesEnabled = value);
                 propertyBuilder.IsAuditable(true);
                 propertyBuilder.IsNotifiable(true);
@@ -980,7 +980,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<string>(NamePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).Name);
+                propertyBuilder.Getter((x) => x.Name);
                 propertyBuilder.Setter((obj, value) => obj.Name = value);
                 propertyBuilder.Size(NamePropertySize);
                 propertyBuilder.NonCloneable(true);
@@ -990,7 +990,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<string>(ObjectLastUpdateAuthorNamePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).ObjectLastUpdateAuthorName);
+                propertyBuilder.Getter((x) => x.ObjectLastUpdateAuthorName);
                 propertyBuilder.Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value);
                 propertyBuilder.Size(ObjectLastUpdateAuthorNamePropertySize);
                 propertyBuilder.NonCloneable(true);
@@ -1000,7 +1000,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<int?>(ObjectOwnerIdPropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).ObjectOwnerId);
+                propertyBuilder.Getter((x) => x.ObjectOwnerId);
                 propertyBuilder.Setter((obj, value) => obj.ObjectOwnerId = value);
                 propertyBuilder.NonCloneable(true);
                 propertyBuilder.IsAuditable(false);
@@ -1009,7 +1009,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<string>(ObjectOwnerNamePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).ObjectOwnerName);
+                propertyBuilder.Getter((x) => x.ObjectOwnerName);
                 propertyBuilder.Setter((obj, value) => obj.ObjectOwnerName = value);
                 propertyBuilder.Size(ObjectOwnerNamePropertySize);
                 propertyBuilder.NonCloneable(true);
@@ -1019,7 +1019,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<BusinessModelType>(SupportedObjectTypePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).SupportedObjectType);
+                propertyBuilder.Getter((x) => x.SupportedObjectType);
                 propertyBuilder.Setter((obj, value) => obj.SupportedObjectType = value);
                 propertyBuilder.ValueConverter(typeof(BusinessModelTypeValueConverter));
                 propertyBuilder.IsAuditable(true);
@@ -1028,7 +1028,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             {
                 var propertyBuilder = entityBuilder.Property<string>(SupportedObjectTypeFullNamePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Calculated);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).SupportedObjectTypeFullName);
+                propertyBuilder.Getter((x) => x.SupportedObjectTypeFullName);
                 propertyBuilder.PersistentAlias(SupportedObjectTypeFullNameAliasExpression, SupportedObjectTypeFullNameAliasExpressionInMemory);
                 propertyBuilder.IsAuditable(false);
                 propertyBuilder.IsNotifiable(false);
@@ -1041,14 +1041,14 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 // in line with Aggregated on the collection.
                 propertyBuilder.Association("CustomProperties-CustomPropertySchema", AssociationType.Composite);
                 propertyBuilder.Aggregated(true);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).CustomProperties);
+                propertyBuilder.Getter((x) => x.CustomProperties);
             }
             #endregion Collections
             #region Component properties
             {
                 var propertyBuilder = entityBuilder.Property<CustomPropertySchemaScope>(ScopePropertyName);
                 propertyBuilder.MemberType(ElrivioMemberType.Regular);
-                propertyBuilder.Getter((x) => ((CustomPropertySchema)x).Scope);
+                propertyBuilder.Getter((x) => x.Scope);
                 propertyBuilder.Setter((obj, value) => obj.Scope = value);
                 propertyBuilder.IsAuditable(true);
                 propertyBuilder.IsNotifiable(true);
