@@ -14,7 +14,7 @@ public static class TaggingSupportedImplExtension
     /// <summary>
     /// Platí pro typy tagů, které se budou vytvářet automaticky
     /// </summary>
-    public static bool CreateAtomatically(this TagCreationStrategy strategy) => ((byte)strategy) < 2;
+    public static bool CreateAtomatically(this TagCreationStrategy strategy) => strategy < TagCreationStrategy.Manual;
 
     /// <summary>
     /// Does nothing unless the tags changed and the unit of work is not nested, so registration
