@@ -44,8 +44,7 @@ public sealed class StoredViewToVisibilityLink : VisibilityLink
         {
             // Derived from the linked StoredView, so it is null whenever no view is assigned and
             // always agrees with the association.
-            var result = StoredView?.Id;
-            return result;
+            return StoredView?.Id;
         }
         set
         {
@@ -140,8 +139,7 @@ public sealed class StoredViewToVisibilityLink : VisibilityLink
     /// </summary>
     public override IVisibilitySupported GetSourceObject()
     {
-        var result = StoredView;
-        return result;
+        return StoredView;
     }
     #endregion
     #region RegisterEntity
