@@ -98,8 +98,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.AccountManagement.LDAP
             // ldapFilter goes inside the AND as given, so it must consist of complete
             // parenthesised clauses. Null adds nothing.
             var filter = "(&(objectClass=user)(objectCategory=person)" + ldapFilter + ")";
-            var result = FindUsersCore(session, ldapBaseDN, filter);
-            return result;
+            return FindUsersCore(session, ldapBaseDN, filter);
         }
 
         /// <summary>
