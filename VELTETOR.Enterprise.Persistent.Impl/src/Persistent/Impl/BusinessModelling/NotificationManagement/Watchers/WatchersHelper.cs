@@ -13,8 +13,7 @@ internal static class WatchersHelper
     {
         var watchers = ShortGuidHashSetValueConverter.ConvertStringToHashSet(watcherRecipients);
         watchers.Add(watcherGuid);
-        var result = ShortGuidHashSetValueConverter.ConvertHashSetToString(watchers);
-        return result;
+        return ShortGuidHashSetValueConverter.ConvertHashSetToString(watchers);
     }
 
     /// <summary>
@@ -32,8 +31,7 @@ internal static class WatchersHelper
 
     internal static HashSet<Guid> GetWatchers(string watcherRecipients)
     {
-        var watchers = ShortGuidHashSetValueConverter.ConvertStringToHashSet(watcherRecipients);
-        return watchers;
+        return ShortGuidHashSetValueConverter.ConvertStringToHashSet(watcherRecipients);
     }
 
     internal static string RemoveWatcher(string watcherRecipients, Guid watcherGuid)
