@@ -36,11 +36,9 @@ public abstract class TagPersistence
     {
         if (dateTime.Kind != DateTimeKind.Utc)
         {
-            string message = $"{dateTime.ToUniversalTime():yyyy-MM-dd HH:mm:ss.fff}";
-            return message;
+            return $"{dateTime.ToUniversalTime():yyyy-MM-dd HH:mm:ss.fff}";
         }
-        string message2 = $"{dateTime:yyyy-MM-dd HH:mm:ss.fff}";
-        return message2;
+        return $"{dateTime:yyyy-MM-dd HH:mm:ss.fff}";
     }
 
     /// <summary>
