@@ -185,8 +185,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication {
                 roles.Add(dummyRole.Guid, dummyRole);
             }
             currentUser.FlagCurrentUserInSecuritySystem(roles.Values);
-            var cache = new ElrivioSecurityCache(roles.Values, hiddenTypesInApplication, excludedFromSecuritySystem, isSysAdmin);
-            return cache;
+            return new ElrivioSecurityCache(roles.Values, hiddenTypesInApplication, excludedFromSecuritySystem, isSysAdmin);
         }
 
         private static void PrefetchRolePermissions(Xpo.IElrivioSession session, Dictionary<Guid, BusinessModelling.Security.Dummy.DummyPermissionPolicyRole> roles) {
@@ -377,8 +376,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Security.CustomAuthentication {
         /// from one.
         /// </summary>
         public static ElrivioSecurityStrategy Create(ITypesInfo typesInfo) {
-            var result = new ElrivioSecurityStrategy(typesInfo);
-            return result;
+            return new ElrivioSecurityStrategy(typesInfo);
         }
     }
 }
