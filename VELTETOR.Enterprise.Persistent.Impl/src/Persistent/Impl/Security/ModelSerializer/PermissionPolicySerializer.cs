@@ -67,16 +67,14 @@ public class PermissionPolicySerializer
 
     public string SerializeToJson(IEnumerable<SerializableRole> roles)
     {
-        var json = JsonSerializer.Serialize(roles.ToList(), JsonSerializerOptions);
-        return json;
+        return JsonSerializer.Serialize(roles.ToList(), JsonSerializerOptions);
 
     }
 
     public List<SerializableRole> DeserializeFromJson(string serializedString)
     {
         JsonDocument document = JsonDocument.Parse(serializedString);
-        List<SerializableRole> ret = JsonSerializer.Deserialize<List<SerializableRole>>(document);
-        return ret;
+        return JsonSerializer.Deserialize<List<SerializableRole>>(document);
     }
 
 
