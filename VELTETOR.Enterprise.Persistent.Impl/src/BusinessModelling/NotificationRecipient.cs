@@ -256,7 +256,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         {
             // OptimisticLocking(false) here agrees with the class attribute; the two subclasses
             // register with OptimisticLocking(true).
-            EntityBuilder<NotificationRecipient> entity1 = modelBuilder.Entity<NotificationRecipient>()
+            EntityBuilder<NotificationRecipient> entity = modelBuilder.Entity<NotificationRecipient>()
             .MapInheritance(MapInheritanceType.OwnTable)
             .DeferredDeletion(true)
             .OptimisticLocking(false)
@@ -265,55 +265,55 @@ namespace VELTETOR.Enterprise.BusinessModelling
             .TypeId(new Guid("05429b01-e033-4dad-91ab-873586d6a57e"));
             // Abstract in the model as well, so only the two subclasses are instantiated; there is
             // no Constructor registration here.
-            entity1.IsAbstract(true);
-            entity1.ModelSource(XpoModelSource.DXPersistentAttributes);
+            entity.IsAbstract(true);
+            entity.ModelSource(XpoModelSource.DXPersistentAttributes);
 
-            entity1.Property<DateTime>(DateUpdatePropertyName).MemberType(ElrivioMemberType.ReadOnlyPersistentProperty).Getter(x => x.DateUpdate)
+            entity.Property<DateTime>(DateUpdatePropertyName).MemberType(ElrivioMemberType.ReadOnlyPersistentProperty).Getter(x => x.DateUpdate)
                 .ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
 
-            entity1.Property<string>(EmailPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Email).Setter((obj, value) => { obj.Email = value; }).Size(EmailPropertySize)
+            entity.Property<string>(EmailPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Email).Setter((obj, value) => { obj.Email = value; }).Size(EmailPropertySize)
                 .IsAuditable(false).IsNotifiable(false);
 
-            entity1.Property<Guid>(GuidPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Guid).Setter((obj, value) => { obj.Guid = value; }).NonCloneable(true)
+            entity.Property<Guid>(GuidPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Guid).Setter((obj, value) => { obj.Guid = value; }).NonCloneable(true)
                 .IsAuditable(false).IsNotifiable(false);
 
-            entity1.Property<int>(IdPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Id).Setter((obj, value) => { obj.Id = value; })
+            entity.Property<int>(IdPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Id).Setter((obj, value) => { obj.Id = value; })
                 .Key(true).IsAuditable(false).IsNotifiable(false);
 
-            entity1.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Name).Setter((obj, value) => { obj.Name = value; }).Size(NamePropertySize)
+            entity.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Name).Setter((obj, value) => { obj.Name = value; }).Size(NamePropertySize)
                 .IsAuditable(false).IsNotifiable(false);
 
-            entity1.Property<BusinessModelType>(TargetTypePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.TargetType).Setter((obj, value) => { obj.TargetType = value; })
+            entity.Property<BusinessModelType>(TargetTypePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.TargetType).Setter((obj, value) => { obj.TargetType = value; })
                 .ValueConverter(typeof(BusinessModelTypeValueConverter))
                 .IsAuditable(false).IsNotifiable(false);
 
             // Registers both the database and the in-memory alias expressions for
             // TargetTypeFullName.
-            entity1.Property<string>(TargetTypeFullNamePropertyName).MemberType(ElrivioMemberType.PersistentAlias).Getter(x => x.TargetTypeFullName)
+            entity.Property<string>(TargetTypeFullNamePropertyName).MemberType(ElrivioMemberType.PersistentAlias).Getter(x => x.TargetTypeFullName)
                 .PersistentAlias(TargetTypeFullNameAliasExpression, TargetTypeFullNameAliasExpressionInMemory)
                 .IsAuditable(false).IsNotifiable(false);
 
             // Registered as a persistent calculated property: stored in a column but written only
             // by the calculation, never by a setter.
-            entity1.Property<NotificationRecipientType>(NotificationRecipientTypePropertyName).MemberType(ElrivioMemberType.PersistentCalculatedProperty).Getter(x => x.NotificationRecipientType)
+            entity.Property<NotificationRecipientType>(NotificationRecipientTypePropertyName).MemberType(ElrivioMemberType.PersistentCalculatedProperty).Getter(x => x.NotificationRecipientType)
                 .IsAuditable(false).IsNotifiable(false);
 
-            entity1.Property<IList<NotificationTemplate>>(NotificationTemplatesPropertyName)
+            entity.Property<IList<NotificationTemplate>>(NotificationTemplatesPropertyName)
                 .Aggregated(true)
                 .ManyToManyAlias(NotificationTemplateToRecipientLinksPropertyName, nameof(NotificationTemplateToRecipientLink.NotificationTemplate))
                 .Getter(x => x.NotificationTemplates);
 
-            entity1.Property<XPCollection<NotificationTemplateToRecipientLink>>(NotificationTemplateToRecipientLinksPropertyName)
+            entity.Property<XPCollection<NotificationTemplateToRecipientLink>>(NotificationTemplateToRecipientLinksPropertyName)
                 .Association("NotificationTemplateToRecipientLinks-NotificationRecipient", AssociationType.Aggregation)
                 .Aggregated(true)
                 .Getter(x => x.NotificationTemplateToRecipientLinks);
 
-            entity1.Property<IList<ReportDelivery>>(ReportDeliveriesPropertyName)
+            entity.Property<IList<ReportDelivery>>(ReportDeliveriesPropertyName)
                 .Aggregated(true)
                 .ManyToManyAlias(ReportDeliveryToRecipientLinksPropertyName, nameof(ReportDeliveryToRecipientLink.ReportDelivery))
                 .Getter(x => x.ReportDeliveries);
 
-            entity1.Property<XPCollection<ReportDeliveryToRecipientLink>>(ReportDeliveryToRecipientLinksPropertyName)
+            entity.Property<XPCollection<ReportDeliveryToRecipientLink>>(ReportDeliveryToRecipientLinksPropertyName)
                 .Association("ReportDeliveryToRecipientLinks-NotificationRecipient", AssociationType.Aggregation)
                 .Getter(x => x.ReportDeliveryToRecipientLinks);
         }

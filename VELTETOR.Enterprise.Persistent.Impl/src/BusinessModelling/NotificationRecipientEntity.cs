@@ -107,7 +107,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         public static void RegisterEntity(ModelBuilder modelBuilder)
         {
-            EntityBuilder<NotificationRecipientEntity> entity1 = modelBuilder.Entity<NotificationRecipientEntity>()
+            EntityBuilder<NotificationRecipientEntity> entity = modelBuilder.Entity<NotificationRecipientEntity>()
                 .Parent(modelBuilder.Entity<NotificationRecipient>())
                 .MapInheritance(MapInheritanceType.ParentTable)
                 .DeferredDeletion(true)
@@ -117,17 +117,17 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .TypeId(new Guid("e699b350-4acc-431b-a34f-4ac12993500b"));
             // The model builder needs this factory because the class is sealed and instantiated
             // from the registered model, not by reflection on the abstract base.
-            entity1.Constructor(x => new NotificationRecipientEntity(x.Session));
-            entity1.ModelSource(XpoModelSource.DXPersistentAttributes);
-            entity1.Property<bool>(GenerateApplicationNotificationsPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.GenerateApplicationNotifications).Setter((obj, value) => { obj.GenerateApplicationNotifications = value; })
+            entity.Constructor(x => new NotificationRecipientEntity(x.Session));
+            entity.ModelSource(XpoModelSource.DXPersistentAttributes);
+            entity.Property<bool>(GenerateApplicationNotificationsPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.GenerateApplicationNotifications).Setter((obj, value) => { obj.GenerateApplicationNotifications = value; })
                 .IsAuditable(false).IsNotifiable(false);
 
-            entity1.Property<XPCollection<NotificationRecipientToGroupLink>>(NotificationRecipientToGroupLinksPropertyName)
+            entity.Property<XPCollection<NotificationRecipientToGroupLink>>(NotificationRecipientToGroupLinksPropertyName)
                 .Association("NotificationRecipientToGroupLinks-NotificationRecipientEntity", AssociationType.Aggregation)
                 .Getter(x => x.NotificationRecipientToGroupLinks);
 
             // The string interpolation yields just the member name, the same as nameof alone.
-            entity1.Property<IList<NotificationRecipientGroup>>(RecipientGroupsPropertyName)
+            entity.Property<IList<NotificationRecipientGroup>>(RecipientGroupsPropertyName)
                 .Aggregated(true)
                 .ManyToManyAlias(NotificationRecipientToGroupLinksPropertyName, $"{nameof(NotificationRecipientToGroupLink.NotificationRecipientGroup)}")
                 .Getter(x => x.RecipientGroups);

@@ -93,7 +93,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         public static void RegisterEntity(ModelBuilder modelBuilder)
         {
-            EntityBuilder<NotificationRecipientGroup> entity1 = modelBuilder.Entity<NotificationRecipientGroup>()
+            EntityBuilder<NotificationRecipientGroup> entity = modelBuilder.Entity<NotificationRecipientGroup>()
                 .Parent(modelBuilder.Entity<NotificationRecipient>())
                 .MapInheritance(MapInheritanceType.ParentTable)
                 .DeferredDeletion(true)
@@ -103,14 +103,14 @@ namespace VELTETOR.Enterprise.BusinessModelling
                 .TypeId(new Guid("0e49f5e1-a2c7-4d7b-9e67-e1563a113b42"));
             // Constructor registered for the same reason as in NotificationRecipientEntity: the
             // model builder creates instances from this factory.
-            entity1.Constructor(x => new NotificationRecipientGroup(x.Session));
-            entity1.ModelSource(XpoModelSource.DXPersistentAttributes);
+            entity.Constructor(x => new NotificationRecipientGroup(x.Session));
+            entity.ModelSource(XpoModelSource.DXPersistentAttributes);
 
-            entity1.Property<XPCollection<NotificationRecipientToGroupLink>>(NotificationRecipientToGroupLinksPropertyName)
+            entity.Property<XPCollection<NotificationRecipientToGroupLink>>(NotificationRecipientToGroupLinksPropertyName)
                 .Association("NotificationRecipientToGroupLinks-NotificationRecipientGroup", AssociationType.Aggregation)
                 .Getter(x => x.NotificationRecipientToGroupLinks);
 
-            entity1.Property<IList<NotificationRecipientEntity>>(RecipientsPropertyName)
+            entity.Property<IList<NotificationRecipientEntity>>(RecipientsPropertyName)
                 .Aggregated(true)
                 .ManyToManyAlias(NotificationRecipientToGroupLinksPropertyName, $"{nameof(NotificationRecipientToGroupLink.NotificationRecipientEntity)}")
                 .Getter(x => x.Recipients);
