@@ -315,7 +315,7 @@ public static class IHierarchySupportedExtension
 
     public static CriteriaOperator CreateCriteriaToLoadAllChildren(string hierarchicalGuid)
     {
-        // We have to use the parameterized method, because the generic method injection (with a GUID) like this .StartWith(\"{objectGuid}/\") will cause problems (see bug #0113199), because of the {...}, these characters force DevExpress to treat the text in the braces as a GUID literal, which results in incorrect SQL statements.
+        // We have to use the parameterized method, because the generic method injection (with a GUID) like this .StartWith(\"{objectGuid}/\") will cause problems, because of the {...}, these characters force DevExpress to treat the text in the braces as a GUID literal, which results in incorrect SQL statements.
         return CriteriaOperator.Parse("StartsWith([HierarchicalGuid], ?)", hierarchicalGuid ?? string.Empty);
     }
 
