@@ -1935,7 +1935,7 @@ namespace VELTETOR.Enterprise.Validation
                     {
                         xpview.AddProperty(memberInfo.Name);
                         xpview.TopReturnedRecords = 1;
-                        var num = xpview.Count;
+                        _ = xpview.Count;
                     }
                 }
                 catch (Exception ex)
@@ -1960,7 +1960,7 @@ namespace VELTETOR.Enterprise.Validation
                         {
                             xpview.AddProperty("test", criteria, false);
                             xpview.TopReturnedRecords = 1;
-                            var num = xpview.Count;
+                            _ = xpview.Count;
                         }
                     }
                     catch (Exception ex)
@@ -2044,7 +2044,7 @@ namespace VELTETOR.Enterprise.Validation
                     {
                         xpview.AddProperty("test", criteria, false);
                         xpview.TopReturnedRecords = 1;
-                        var num = xpview.Count;
+                        _ = xpview.Count;
                     }
                 }
                 catch (Exception ex)
@@ -2065,7 +2065,7 @@ namespace VELTETOR.Enterprise.Validation
                         {
                             xpview.AddProperty("test", criteria, false);
                             xpview.TopReturnedRecords = 1;
-                            var num = xpview.Count;
+                            _ = xpview.Count;
                         }
 
                     }
@@ -2111,7 +2111,7 @@ namespace VELTETOR.Enterprise.Validation
                     {
                         xpview.AddProperty("test", criteria, false);
                         xpview.TopReturnedRecords = 1;
-                        var num = xpview.Count;
+                        _ = xpview.Count;
                     }
                 }
                 catch (Exception ex)
@@ -2133,7 +2133,7 @@ namespace VELTETOR.Enterprise.Validation
                     {
                         xpview.AddProperty("test", criteria, false);
                         xpview.TopReturnedRecords = 1;
-                        var num = xpview.Count;
+                        _ = xpview.Count;
                     }
                 }
                 catch (Exception ex)
@@ -2158,7 +2158,7 @@ namespace VELTETOR.Enterprise.Validation
                     {
                         xpview.AddProperty(nameof(CustomPropertySchema), criteria, false);
                         xpview.TopReturnedRecords = 1;
-                        var num = xpview.Count;
+                        _ = xpview.Count;
                     }
                 }
                 catch (Exception ex)
