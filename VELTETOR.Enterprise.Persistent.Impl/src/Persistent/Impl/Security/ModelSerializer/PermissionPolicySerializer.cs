@@ -758,22 +758,22 @@ public class PermissionPolicySerializer
                 .SelectMany(x => x.Value).Distinct().ToArray();
             Dictionary<Guid, PermissionPolicyUser> users = new Dictionary<Guid, PermissionPolicyUser>();
             session.GetClassInfo(typeof(PermissionPolicyUser));
-            List<Guid> tempUserIds = new List<Guid>();
+            List<Guid> batchUserIds = new List<Guid>();
             // An empty mapping runs no query at all, so the user dictionary stays empty and no
             // users are assigned.
             for (int i = 0; i < allUserIds.Length; i++)
             {
-                tempUserIds.Add(allUserIds[i]);
+                batchUserIds.Add(allUserIds[i]);
                 // Looks users up in batches of 1500 ids so a single query never carries an
                 // unbounded IN list. For example, 3200 ids give queries of 1500, 1500 and 200 ids,
                 // the last one triggered by reaching the final index.
-                if (tempUserIds.Count - 1500 == 0 || i  == allUserIds.Length - 1)
+                if (batchUserIds.Count - 1500 == 0 || i  == allUserIds.Length - 1)
                 {
-                    foreach (PermissionPolicyUser permissionPolicyUser in new XPQuery<PermissionPolicyUser>(session.Session).Where(x => tempUserIds.Contains(x.Guid)).ToArray()) 
+                    foreach (PermissionPolicyUser permissionPolicyUser in new XPQuery<PermissionPolicyUser>(session.Session).Where(x => batchUserIds.Contains(x.Guid)).ToArray()) 
                     {
                         users[permissionPolicyUser.Guid] = permissionPolicyUser;
                     }
-                    tempUserIds.Clear();
+                    batchUserIds.Clear();
                 }
             }
 
