@@ -54,9 +54,9 @@ public static partial class XafApplicationExtension
 
         // Only hits are cached: a type with no model class, no image name or no image data is
         // looked up in the model again on every call.
-        if (TypeIconCache.TryGetValue(type, out byte[]? tempResult))
+        if (TypeIconCache.TryGetValue(type, out byte[]? cachedIcon))
         {
-            result = tempResult;
+            result = cachedIcon;
         }
         else
         {
