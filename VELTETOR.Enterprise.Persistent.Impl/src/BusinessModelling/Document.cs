@@ -169,12 +169,12 @@ namespace VELTETOR.Enterprise.BusinessModelling
         public Task<byte[]> GetContentAsync(CancellationToken cancellationToken = default)
             => DocumentManager.GetContentAsync(this, cancellationToken);
 
-        // The default batch size of 2097152 bytes is 2 MiB.
-        public IEnumerable<ReadOnlyMemory<byte>> GetContentBatch(int batchSize = 2097152)
+        // The default batch size is DocumentManager.BATCH_SIZE, 2 MiB.
+        public IEnumerable<ReadOnlyMemory<byte>> GetContentBatch(int batchSize = DocumentManager.BATCH_SIZE)
             => DocumentManager.GetContentBatch(this, batchSize);
 
         public IAsyncEnumerable<ReadOnlyMemory<byte>> GetContentBatchAsync(
-            int batchSize = 2097152,
+            int batchSize = DocumentManager.BATCH_SIZE,
             CancellationToken cancellationToken = default)
             => DocumentManager.GetContentBatchAsync(this, batchSize, cancellationToken);
         #endregion
