@@ -258,7 +258,7 @@ public sealed class CleanTypeSetting : ElrivioBaseObject, ICleanTypeSetting, IEn
     /// <summary>
     /// ObjectLastUpdateAuthorName
     /// </summary>
-    [SizeAttribute(100)]
+    [SizeAttribute(ObjectLastUpdateAuthorNamePropertySize)]
     [NonCloneable]
     [LockingDisabled()]
     [ModelDefault("AllowEdit", "False")]
