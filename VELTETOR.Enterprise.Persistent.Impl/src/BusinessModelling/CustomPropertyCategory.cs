@@ -221,7 +221,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
             }
         }
 
-        [DevExpress.Xpo.Size(255)]
+        [DevExpress.Xpo.Size(IdOriginalPropertySize)]
         [DevExpress.Persistent.Base.NonCloneable]
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
         [ElrivioVisibleInDetailView(false)]
@@ -243,7 +243,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         [DevExpress.Persistent.Base.NonCloneable]
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
-        [DevExpress.Xpo.Size(100)]
+        [DevExpress.Xpo.Size(ObjectLastUpdateAuthorNamePropertySize)]
         [IgnoreSystemObjectValidation]
         [LockingDisabled]
         [ElrivioVisibleInDetailView(false)]
