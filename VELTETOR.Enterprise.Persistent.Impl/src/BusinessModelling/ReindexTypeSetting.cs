@@ -337,7 +337,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         /// </remarks>
         [ModelDefault("AllowEdit", "False")]
         [NonCloneable()]
-        [Size(100)]
+        [Size(ObjectLastUpdateAuthorNamePropertySize)]
         [LockingDisabled()]
         [IgnoreSystemObjectValidation()]
         [ElrivioVisibleInLookupListView(false)]
