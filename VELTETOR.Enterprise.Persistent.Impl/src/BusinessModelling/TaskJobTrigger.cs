@@ -268,7 +268,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
 
         #region [ObjectLastUpdateAuthorName]
 
-        [Size( 100 )]
+        [Size( ObjectLastUpdateAuthorNamePropertySize )]
         [ModelDefault( "AllowEdit", "False" )]
         [NonCloneable]
         [LockingDisabled]
