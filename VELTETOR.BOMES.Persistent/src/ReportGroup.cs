@@ -9,8 +9,8 @@ namespace VELTETOR.BOMES.Persistent {
     using VELTETOR.Enterprise.BusinessModelling.Attributes;
     using VELTETOR.Enterprise.BusinessModelling.Security;
     using VELTETOR.Enterprise.Scripting;
-   	using those = VELTETOR.Enterprise.Xpo;
-   	using thos = VELTETOR.Enterprise.BusinessModelling;
+   	using EnterpriseXpo = VELTETOR.Enterprise.Xpo;
+   	using BM = VELTETOR.Enterprise.BusinessModelling;
 #region ElrivioCheckModel     
     using DevExpress.Xpo.Metadata;
     using DevExpress.Data.Linq;
