@@ -544,7 +544,7 @@ namespace VELTETOR.BOMES.Persistent {
             // Marked abstract so only concrete board types are created.
             instance.IsAbstract();
             {
-                var instance_x002E_DateInsert = instance.Property<System.DateTime>(DateInsertPropertyName).
+                instance.Property<System.DateTime>(DateInsertPropertyName).
                     MemberType(ElrivioMemberType.PersistentAlias).
                     Getter(x => x.DateInsert).
                     ValueConverter(typeof(Enterprise.Xpo.ValueConverters.GeneralDateTimeConverter)).
@@ -553,7 +553,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                var instance_x002E_DateUpdate = instance.Property<System.DateTime>(DateUpdatePropertyName).
+                instance.Property<System.DateTime>(DateUpdatePropertyName).
                     MemberType(ElrivioMemberType.PersistentAlias).
                     Getter(x => x.DateUpdate).
                     ValueConverter(typeof(Enterprise.Xpo.ValueConverters.GeneralDateTimeConverter)).
@@ -562,7 +562,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                var instance_x002E_DiagnosticDataCleanInterval = instance.Property<System.Nullable<System.Double>>(DiagnosticDataCleanIntervalPropertyName).
+                instance.Property<System.Nullable<System.Double>>(DiagnosticDataCleanIntervalPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.DiagnosticDataCleanInterval).
                     Setter((obj, value) => obj.DiagnosticDataCleanInterval = value).
@@ -570,7 +570,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(true);
             }
             {
-                var instance_x002E_EnableDiagnosticOnStartup = instance.Property<System.Boolean>(EnableDiagnosticOnStartupPropertyName).
+                instance.Property<System.Boolean>(EnableDiagnosticOnStartupPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.EnableDiagnosticOnStartup).
                     Setter((obj, value) => obj.EnableDiagnosticOnStartup = value).
@@ -578,7 +578,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(true);
             }
             {
-                var instance_x002E_Guid = instance.Property<System.Guid>(GuidPropertyName).
+                instance.Property<System.Guid>(GuidPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.Guid).
                     Setter((obj, value) => obj.Guid = value).NonCloneable().
@@ -586,7 +586,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                var instance_x002E_Id = instance.Property<System.Int32>(IdPropertyName).
+                instance.Property<System.Int32>(IdPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.Id).
                     Setter((obj, value) => obj.Id = value).
@@ -595,7 +595,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                var instance_x002E_IdOriginal = instance.Property<System.String>(IdOriginalPropertyName).
+                instance.Property<System.String>(IdOriginalPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.IdOriginal).
                     Setter((obj, value) => obj.IdOriginal = value).
@@ -604,7 +604,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                var instance_x002E_ObjectLastUpdateAuthorName = instance.Property<System.String>(ObjectLastUpdateAuthorNamePropertyName).
+                instance.Property<System.String>(ObjectLastUpdateAuthorNamePropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.ObjectLastUpdateAuthorName).
                     Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value).
@@ -613,7 +613,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                var instance_x002E_ObjectOwnerId = instance.Property<System.Nullable<System.Int32>>(ObjectOwnerIdPropertyName).
+                instance.Property<System.Nullable<System.Int32>>(ObjectOwnerIdPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.ObjectOwnerId).
                     Setter((obj, value) => obj.ObjectOwnerId = value).NonCloneable().
@@ -621,7 +621,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                var instance_x002E_ObjectOwnerName = instance.Property<System.String>(ObjectOwnerNamePropertyName).
+                instance.Property<System.String>(ObjectOwnerNamePropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.ObjectOwnerName).
                     Setter((obj, value) => obj.ObjectOwnerName = value).
@@ -630,7 +630,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(false);
             }
             {
-                var instance_x002E_Version = instance.Property<System.Int32>(VersionPropertyName).
+                instance.Property<System.Int32>(VersionPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.Version).
                     Setter((obj, value) => obj.Version = value).
@@ -640,7 +640,7 @@ namespace VELTETOR.BOMES.Persistent {
             {
                 // The info record is an extender of this board and loads explicitly one level
                 // deep, matching the attribute on the property.
-                var instance_x002E_BaseMonitoringBoardInfo = instance.Property<BaseMonitoringBoardInfo>(BaseMonitoringBoardInfoPropertyName).
+                instance.Property<BaseMonitoringBoardInfo>(BaseMonitoringBoardInfoPropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Association("BaseMonitoringBoard-BaseMonitoringBoardInfo", AssociationType.OneToOne).
                     Getter(x => x.BaseMonitoringBoardInfo).
@@ -651,7 +651,7 @@ namespace VELTETOR.BOMES.Persistent {
                     ExplicitLoading(1);
             }
             {
-                var instance_x002E_MonitoringBoardStartupType = instance.Property<MonitoringBoardStartupType>(MonitoringBoardStartupTypePropertyName).
+                instance.Property<MonitoringBoardStartupType>(MonitoringBoardStartupTypePropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.MonitoringBoardStartupType).
                     Setter((obj, value) => obj.MonitoringBoardStartupType = value).
@@ -659,7 +659,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(true);
             }
             {
-                var instance_x002E_MonitoringBoardType = instance.Property<MonitoringBoardType>(MonitoringBoardTypePropertyName).
+                instance.Property<MonitoringBoardType>(MonitoringBoardTypePropertyName).
                     MemberType(ElrivioMemberType.Persistent).
                     Getter(x => x.MonitoringBoardType).
                     Setter((obj, value) => obj.MonitoringBoardType = value).NonCloneable().
@@ -667,7 +667,7 @@ namespace VELTETOR.BOMES.Persistent {
                     IsNotifiable(true);
             }
             {
-                var instance_x002E_ProcessingNodes = instance.Property<DevExpress.Xpo.XPCollection<ProcessingNode>>(ProcessingNodesPropertyName).
+                instance.Property<DevExpress.Xpo.XPCollection<ProcessingNode>>(ProcessingNodesPropertyName).
                     Association("ProcessingNodes-MonitoringBoard", AssociationType.OneToMany).
                     Aggregated().NonCloneable().
                     Getter(x => x.ProcessingNodes);
