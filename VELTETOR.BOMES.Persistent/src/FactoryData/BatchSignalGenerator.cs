@@ -87,23 +87,23 @@ public class BatchSignalGenerator : SignalGenerator
 				// The count is taken first so that the delete statement can be given the expected
 				// number of affected rows.
 				recordsToExecute = await uow.Query<MetricValue>().Where(i => i.Metric.Id == this.SignalSetup.MetricId && i.Timestamp >= from && i.Timestamp <= to).CountAsync();
-				var opSignalStorageId = new QueryOperand(nameof(MetricValue.Metric), null, DBColumnType.Int32);
-				var opSignalStorageIdValue = new OperandValue(this.SignalSetup.MetricId);
-				var boTimestampGE = new BinaryOperator(opSignalStorageId, opSignalStorageIdValue, BinaryOperatorType.Equal);
+				var opMetricId = new QueryOperand(nameof(MetricValue.Metric), null, DBColumnType.Int32);
+				var opMetricIdValue = new OperandValue(this.SignalSetup.MetricId);
+				var boMetricEquals = new BinaryOperator(opMetricId, opMetricIdValue, BinaryOperatorType.Equal);
 
 				var opTimestampFrom = new QueryOperand(nameof(MetricValue.Timestamp), null, DBColumnType.DateTime);
 				// Bounds are converted to UTC for the raw statement, while the count query above
 				// uses them unconverted.
 				var opTimestampFromValue = new OperandValue(from.ToUniversalTime());
-				var boTimestampLE = new BinaryOperator(opTimestampFrom, opTimestampFromValue, BinaryOperatorType.GreaterOrEqual);
+				var boTimestampGE = new BinaryOperator(opTimestampFrom, opTimestampFromValue, BinaryOperatorType.GreaterOrEqual);
 
 				var opTimestampTo = new QueryOperand(nameof(MetricValue.Timestamp), null, DBColumnType.DateTime);
 				var opTimestampToValue = new OperandValue(to.ToUniversalTime());
-				var boTimestampGELE = new BinaryOperator(opTimestampTo, opTimestampToValue, BinaryOperatorType.LessOrEqual);
+				var boTimestampLE = new BinaryOperator(opTimestampTo, opTimestampToValue, BinaryOperatorType.LessOrEqual);
 				var runCommand = new DeleteStatement(uow.GetClassInfo<MetricValue>().Table, uow.GetClassInfo<MetricValue>().TableName)
 				{
 					RecordsAffected = recordsToExecute,
-					Condition = CriteriaOperator.And(boTimestampGE, boTimestampLE, boTimestampGELE)
+					Condition = CriteriaOperator.And(boMetricEquals, boTimestampGE, boTimestampLE)
 				};
 
 				await uow.DataLayer.ModifyDataAsync(runCommand);
