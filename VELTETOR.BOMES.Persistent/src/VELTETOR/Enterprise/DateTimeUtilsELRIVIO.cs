@@ -41,8 +41,8 @@ namespace VELTETOR.Enterprise {
             // Fixed-date rules clamp the day to the month length. Example: day 31 in April gives
             // April 30.
             if (transitionTime.IsFixedDateRule) {
-                int num2 = DateTime.DaysInMonth(year, transitionTime.Month);
-                return new DateTime(year, transitionTime.Month, (num2 < transitionTime.Day) ? num2 : transitionTime.Day, timeOfDay.Hour, timeOfDay.Minute, timeOfDay.Second, timeOfDay.Millisecond);
+                int daysInMonth = DateTime.DaysInMonth(year, transitionTime.Month);
+                return new DateTime(year, transitionTime.Month, (daysInMonth < transitionTime.Day) ? daysInMonth : transitionTime.Day, timeOfDay.Hour, timeOfDay.Minute, timeOfDay.Second, timeOfDay.Millisecond);
             }
 
             // copied from TimeZoneInfo.FindDayInWeek
@@ -53,28 +53,28 @@ namespace VELTETOR.Enterprise {
                 // Days from the 1st to the wanted weekday. Example: the 1st is a Wednesday (3) and
                 // Sunday (0) is wanted, so -3 + 7 = 4, which gives the 5th; week 2 adds 7 more and
                 // gives the 12th.
-                int num = ((int)transitionTime.DayOfWeek) - dayOfWeek;
+                int daysToAdd = ((int)transitionTime.DayOfWeek) - dayOfWeek;
 
-                if (num < 0) {
-                    num += 7;
+                if (daysToAdd < 0) {
+                    daysToAdd += 7;
                 }
 
-                num += 7 * (transitionTime.Week - 1);
-                if (num > 0) {
-                    value = value.AddDays((double)num);
+                daysToAdd += 7 * (transitionTime.Week - 1);
+                if (daysToAdd > 0) {
+                    value = value.AddDays((double)daysToAdd);
                 }
             } else {
-                int num2 = DateTime.DaysInMonth(year, transitionTime.Month);
-                value = new DateTime(year, transitionTime.Month, num2, timeOfDay.Hour, timeOfDay.Minute, timeOfDay.Second, timeOfDay.Millisecond);
+                int daysInMonth = DateTime.DaysInMonth(year, transitionTime.Month);
+                value = new DateTime(year, transitionTime.Month, daysInMonth, timeOfDay.Hour, timeOfDay.Minute, timeOfDay.Second, timeOfDay.Millisecond);
                 int dayOfWeek = (int)value.DayOfWeek;
                 // Steps back from the last day of the month to the nearest earlier matching
                 // weekday.
-                int num = dayOfWeek - ((int)transitionTime.DayOfWeek);
-                if (num < 0) {
-                    num += 7;
+                int daysToSubtract = dayOfWeek - ((int)transitionTime.DayOfWeek);
+                if (daysToSubtract < 0) {
+                    daysToSubtract += 7;
                 }
-                if (num > 0) {
-                    value = value.AddDays((double)(-num));
+                if (daysToSubtract > 0) {
+                    value = value.AddDays((double)(-daysToSubtract));
                 }
             }
             return value;
