@@ -61,7 +61,7 @@ namespace VELTETOR.Enterprise {
 
                 daysToAdd += 7 * (transitionTime.Week - 1);
                 if (daysToAdd > 0) {
-                    value = value.AddDays((double)daysToAdd);
+                    value = value.AddDays(daysToAdd);
                 }
             } else {
                 int daysInMonth = DateTime.DaysInMonth(year, transitionTime.Month);
@@ -74,7 +74,7 @@ namespace VELTETOR.Enterprise {
                     daysToSubtract += 7;
                 }
                 if (daysToSubtract > 0) {
-                    value = value.AddDays((double)(-daysToSubtract));
+                    value = value.AddDays(-daysToSubtract);
                 }
             }
             return value;
