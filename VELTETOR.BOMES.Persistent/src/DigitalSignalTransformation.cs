@@ -131,7 +131,7 @@ namespace VELTETOR.BOMES.Persistent
             // Inverted on purpose. The loop adds the time for every stretch whose value differs
             // from this one, which means it counts the stretches that hold the chosen value. For
             // example, with TransformedValue One this yields 0, so time spent at 1 is summed.
-            var transformedValue1 = this.TransformedValueToDouble(true);
+            var invertedTransformedValue = this.TransformedValueToDouble(true);
             var outputValues = new Dictionary<DateTime, double>();
             foreach(var item in boundaryInfo.Values) {
                 DetectCancellationToken(cancellationToken);
@@ -140,7 +140,7 @@ namespace VELTETOR.BOMES.Persistent
                 if(lastInput != null) {
                     var oldValue = lastInput.Value;
                     var oldTimestamp = lastInput.Timestamp;
-                    if(oldValue != transformedValue1) {
+                    if(oldValue != invertedTransformedValue) {
                         sum = sum.Add(item.Key - lastInput.Timestamp);
                     }
                     // An interval is closed when the current key falls in a different aggregation
@@ -165,9 +165,9 @@ namespace VELTETOR.BOMES.Persistent
                 lastInput = item.Value;
                 count++;
             }
-            var request2 = PushRequest.Create(output, outputValues, dateExecuted);
-            diagnostics.WriteResult(request2.Values.Values, true);
-            var response = await output.PushAsync(request2, cancellationToken);
+            var request = PushRequest.Create(output, outputValues, dateExecuted);
+            diagnostics.WriteResult(request.Values.Values, true);
+            var response = await output.PushAsync(request, cancellationToken);
             diagnostics.LogPushResponse(new[] { response });
             return response;
         }
