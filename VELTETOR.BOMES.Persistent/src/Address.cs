@@ -433,7 +433,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.PersistentNonCollection)
                 .Getter(x => x.City)
                 .Setter((obj, value) => obj.City = value)
-                .Size(255)
+                .Size(CityPropertySize)
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
@@ -457,7 +457,7 @@ namespace VELTETOR.BOMES.Persistent
             entity.Property<String>(FullAddressPropertyName)
                 .MemberType(ElrivioMemberType.CalculatedPersistentProperty)
                 .Getter(x => x.FullAddress)
-                .Size(255)
+                .Size(FullAddressPropertySize)
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
@@ -481,7 +481,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.PersistentNonCollection)
                 .Getter(x => x.IdOriginal)
                 .Setter((obj, value) => obj.IdOriginal = value)
-                .Size(255)
+                .Size(IdOriginalPropertySize)
                 .NonCloneable(true)
                 .IsAuditable(true)
                 .IsNotifiable(false);
@@ -490,7 +490,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.PersistentNonCollection)
                 .Getter(x => x.ObjectLastUpdateAuthorName)
                 .Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value)
-		        .Size(100)
+		        .Size(ObjectLastUpdateAuthorNamePropertySize)
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
@@ -507,7 +507,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.PersistentNonCollection)
                 .Getter(x => x.ObjectOwnerName)
                 .Setter((obj, value) => obj.ObjectOwnerName = value)
-		        .Size(100)
+		        .Size(ObjectOwnerNamePropertySize)
                 .NonCloneable(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
@@ -516,7 +516,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.PersistentNonCollection)
                 .Getter(x => x.Postcode)
                 .Setter((obj, value) => obj.Postcode = value)
-                .Size(255)
+                .Size(PostcodePropertySize)
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
@@ -524,7 +524,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.PersistentNonCollection)
                 .Getter(x => x.StateProvince)
                 .Setter((obj, value) => obj.StateProvince = value)
-                .Size(255)
+                .Size(StateProvincePropertySize)
                 .IsAuditable(true)
                 .IsNotifiable(true);
 
@@ -532,7 +532,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.PersistentNonCollection)
                 .Getter(x => x.Street)
                 .Setter((obj, value) => obj.Street = value)
-                .Size(255)
+                .Size(StreetPropertySize)
                 .IsAuditable(true)
                 .IsNotifiable(true);
 

@@ -545,13 +545,13 @@ namespace VELTETOR.BOMES.Persistent
 			eb.Constructor(x => new HttpReader(x.Session));
 			// These sizes and converters repeat the attributes and constants on the properties.
 			// Both places must be kept in step.
-			eb.Property<string>(ApiTokenPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.ApiToken).Setter((obj, value) => obj.ApiToken = value).Size(500).ValueConverter(typeof(SecurityValueConverter)).IsAuditable(true).IsNotifiable(true);
-			eb.Property<string>(FilterPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Filter).Setter((obj, value) => obj.Filter = value).Size(2000).IsAuditable(true).IsNotifiable(true);
-			eb.Property<string>(PasswordPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Password).Setter((obj, value) => obj.Password = value).Size(255).ValueConverter(typeof(SecurityValueConverter)).IsAuditable(true).IsNotifiable(true);
-			eb.Property<string>(TimestampPathPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.TimestampPath).Setter((obj, value) => obj.TimestampPath = value).Size(255).IsAuditable(true).IsNotifiable(true);
-			eb.Property<string>(UrlPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Url).Setter((obj, value) => obj.Url = value).Size(500).IsAuditable(true).IsNotifiable(true);
-			eb.Property<string>(UsernamePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Username).Setter((obj, value) => obj.Username = value).Size(255).IsAuditable(true).IsNotifiable(true);
-			eb.Property<string>(ValuePathPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.ValuePath).Setter((obj, value) => obj.ValuePath = value).Size(255).IsAuditable(true).IsNotifiable(true);
+			eb.Property<string>(ApiTokenPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.ApiToken).Setter((obj, value) => obj.ApiToken = value).Size(ApiTokenPropertySize).ValueConverter(typeof(SecurityValueConverter)).IsAuditable(true).IsNotifiable(true);
+			eb.Property<string>(FilterPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Filter).Setter((obj, value) => obj.Filter = value).Size(FilterPropertySize).IsAuditable(true).IsNotifiable(true);
+			eb.Property<string>(PasswordPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Password).Setter((obj, value) => obj.Password = value).Size(PasswordPropertySize).ValueConverter(typeof(SecurityValueConverter)).IsAuditable(true).IsNotifiable(true);
+			eb.Property<string>(TimestampPathPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.TimestampPath).Setter((obj, value) => obj.TimestampPath = value).Size(TimestampPathPropertySize).IsAuditable(true).IsNotifiable(true);
+			eb.Property<string>(UrlPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Url).Setter((obj, value) => obj.Url = value).Size(UrlPropertySize).IsAuditable(true).IsNotifiable(true);
+			eb.Property<string>(UsernamePropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Username).Setter((obj, value) => obj.Username = value).Size(UsernamePropertySize).IsAuditable(true).IsNotifiable(true);
+			eb.Property<string>(ValuePathPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.ValuePath).Setter((obj, value) => obj.ValuePath = value).Size(ValuePathPropertySize).IsAuditable(true).IsNotifiable(true);
 			eb.Property<HttpAuthenticationType>(AuthenticationPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Authentication).Setter((obj, value) => obj.Authentication = value).IsAuditable(true).IsNotifiable(true);
 		}
 	}

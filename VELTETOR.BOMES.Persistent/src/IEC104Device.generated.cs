@@ -57,7 +57,7 @@ public partial class IEC104Device
             .MemberType(ElrivioMemberType.Property)
             .Getter(x => x.Host)
             .Setter((obj, value) => obj.Host = value)
-            .Size(255)
+            .Size(HostPropertySize)
             .NonCloneable(true)
             .IsAuditable(true)
             .IsNotifiable(true);

@@ -721,7 +721,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.Regular)
                 .Getter(x => x.Code)
                 .Setter((obj, value) => obj.Code = value)
-                .Size(255).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
+                .Size(CodePropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
             entity.Property<DateTime>(DateInsertPropertyName)
                 .MemberType(ElrivioMemberType.ReadOnly)
                 .Getter(x => x.DateInsert)
@@ -754,17 +754,17 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.Regular)
                 .Getter(x => x.IdOriginal)
                 .Setter((obj, value) => obj.IdOriginal = value)
-                .Size(255).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
+                .Size(IdOriginalPropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(false);
             entity.Property<string>(NamePropertyName)
                 .MemberType(ElrivioMemberType.Regular)
                 .Getter(x => x.Name)
                 .Setter((obj, value) => obj.Name = value)
-                .Size(255).IsAuditable(true).IsNotifiable(true);
+                .Size(NamePropertySize).IsAuditable(true).IsNotifiable(true);
             entity.Property<string>(ObjectLastUpdateAuthorNamePropertyName)
                 .MemberType(ElrivioMemberType.Regular)
                 .Getter(x => x.ObjectLastUpdateAuthorName)
                 .Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value)
-                .Size(100).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+                .Size(ObjectLastUpdateAuthorNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             entity.Property<int?>(ObjectOwnerIdPropertyName)
                 .MemberType(ElrivioMemberType.Regular)
                 .Getter(x => x.ObjectOwnerId)
@@ -774,7 +774,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.Regular)
                 .Getter(x => x.ObjectOwnerName)
                 .Setter((obj, value) => obj.ObjectOwnerName = value)
-                .Size(100).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
+                .Size(ObjectOwnerNamePropertySize).NonCloneable(true).IsAuditable(false).IsNotifiable(false);
             entity.Property<string>(SystemIdentificatorPropertyName)
                 .MemberType(ElrivioMemberType.Regular)
                 .Getter(x => x.SystemIdentificator)
@@ -783,7 +783,7 @@ namespace VELTETOR.BOMES.Persistent
             entity.Property<string>(TitlePropertyName)
                 .MemberType(ElrivioMemberType.Calculated)
                 .Getter(x => x.Title)
-                .Size(255).IsAuditable(true).IsNotifiable(true);
+                .Size(TitlePropertySize).IsAuditable(true).IsNotifiable(true);
             //relations
             entity.Property<LastMetricValue>(LastMetricValuePropertyName)
                 .MemberType(ElrivioMemberType.Regular)

@@ -192,7 +192,7 @@ public sealed class ModbusDevice : DataSource
     {
         EntityBuilder<ModbusDevice> entity = modelBuilder.Entity<ModbusDevice>().Parent(modelBuilder.Entity<DataSource>()).MapInheritance(MapInheritanceType.OwnTable).DeferredDeletion(true).OptimisticLocking(true).IsAuditable(true).IsNotifiable(true).TypeId(new Guid("2a516cab-4404-4dd0-a42b-9444c2c7ec22"));
         entity.Constructor(x => new ModbusDevice(x.Session!));
-        entity.Property<string>(HostPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Host).Setter((obj, value) => obj.Host = value).Size(255).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
+        entity.Property<string>(HostPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Host).Setter((obj, value) => obj.Host = value).Size(HostPropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
         entity.Property<bool>(KeepConnectionPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.KeepConnection).Setter((obj, value) => obj.KeepConnection = value).IsAuditable(true).IsNotifiable(true);
         entity.Property<int>(PortPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.Port).Setter((obj, value) => obj.Port = value).IsAuditable(true).IsNotifiable(true);
         entity.Property<DeviceEndianness>(DeviceEndiannessPropertyName).MemberType(ElrivioMemberType.Regular).Getter(x => x.DeviceEndianness).Setter((obj, value) => obj.DeviceEndianness = value).IsAuditable(true).IsNotifiable(true);

@@ -558,7 +558,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(VELTETOR.Enterprise.Xpo.Model.ElrivioMemberType.Persistent)
                 .Getter(x => x.Topic)
                 .Setter((obj,value) => obj.Topic = value)
-                .Size(255)
+                .Size(TopicPropertySize)
                 .IsAuditable(true)
                 .IsNotifiable(true);
 

@@ -429,7 +429,7 @@ public sealed class OpcUaDevice
             .MemberType(ElrivioMemberType.RegularMember)
             .Getter(x => x.ClientCertificateFilePath)
             .Setter((obj, value) => obj.ClientCertificateFilePath = value)
-            .Size(2000)
+            .Size(ClientCertificateFilePathPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -437,7 +437,7 @@ public sealed class OpcUaDevice
             .MemberType(ElrivioMemberType.RegularMember)
             .Getter(x => x.ClientPrivateKeyFilePath)
             .Setter((obj, value) => obj.ClientPrivateKeyFilePath = value)
-            .Size(2000)
+            .Size(ClientPrivateKeyFilePathPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -461,7 +461,7 @@ public sealed class OpcUaDevice
             .MemberType(ElrivioMemberType.RegularMember)
             .Getter(x => x.Password)
             .Setter((obj, value) => obj.Password = value)
-            .Size(255)
+            .Size(PasswordPropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 
@@ -476,7 +476,7 @@ public sealed class OpcUaDevice
             .MemberType(ElrivioMemberType.RegularMember)
             .Getter(x => x.Username)
             .Setter((obj, value) => obj.Username = value)
-            .Size(255)
+            .Size(UsernamePropertySize)
             .IsAuditable(true)
             .IsNotifiable(true);
 

@@ -77,7 +77,7 @@ namespace VELTETOR.BOMES.Persistent
 				.MemberType(ElrivioMemberType.Persistent)
 				.Getter(x => x.IdOriginal)
 				.Setter((obj, value) => obj.IdOriginal = value)
-				.Size(255)
+				.Size(IdOriginalPropertySize)
 				.NonCloneable(true)
 				.IsAuditable(true)
 				.IsNotifiable(false);
@@ -85,7 +85,7 @@ namespace VELTETOR.BOMES.Persistent
 				.MemberType(ElrivioMemberType.Persistent)
 				.Getter(x => x.Name)
 				.Setter((obj, value) => obj.Name = value)
-				.Size(255)
+				.Size(NamePropertySize)
 				.NonCloneable(true)
 				.IsAuditable(true)
 				.IsNotifiable(true);
@@ -95,7 +95,7 @@ namespace VELTETOR.BOMES.Persistent
 				.MemberType(ElrivioMemberType.Persistent)
 				.Getter(x => x.ObjectLastUpdateAuthorName)
 				.Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value)
-				.Size(100)
+				.Size(ObjectLastUpdateAuthorNamePropertySize)
 				.NonCloneable(true)
 				.IsAuditable(false)
 				.IsNotifiable(false);
@@ -110,7 +110,7 @@ namespace VELTETOR.BOMES.Persistent
 				.MemberType(ElrivioMemberType.Persistent)
 				.Getter(x => x.ObjectOwnerName)
 				.Setter((obj, value) => obj.ObjectOwnerName = value)
-				.Size(100)
+				.Size(ObjectOwnerNamePropertySize)
 				.NonCloneable(true)
 				.IsAuditable(false)
 				.IsNotifiable(false);

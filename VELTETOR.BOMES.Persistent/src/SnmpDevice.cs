@@ -254,11 +254,11 @@ public sealed class SnmpDevice : DataSource, IDeviceDetail, IIdOriginalSupported
         entity.Property<string>(CommunityStringPropertyName).MemberType(ElrivioMemberType.None)
             .Getter(x => x.CommunityString)
             .Setter((obj, value) => obj.CommunityString = value)
-            .Size(255).IsAuditable(true).IsNotifiable(true);
+            .Size(CommunityStringPropertySize).IsAuditable(true).IsNotifiable(true);
         entity.Property<string>(HostPropertyName).MemberType(ElrivioMemberType.None)
             .Getter(x => x.Host)
             .Setter((obj, value) => obj.Host = value)
-            .Size(255).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
+            .Size(HostPropertySize).NonCloneable(true).IsAuditable(true).IsNotifiable(true);
         entity.Property<int>(PortPropertyName).MemberType(ElrivioMemberType.None)
             .Getter(x => x.Port)
             .Setter((obj, value) => obj.Port = value)

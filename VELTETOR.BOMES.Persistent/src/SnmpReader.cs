@@ -351,7 +351,7 @@ public sealed class SnmpReader : ExecutableNode, ICommunicationProtocolSetup, II
         entity.Property<string>(IdentifierPropertyName).MemberType(ElrivioMemberType.None)
             .Getter(x => x.Identifier)
             .Setter((obj, value) => obj.Identifier = value)
-            .Size(255).IsAuditable(true).IsNotifiable(true);
+            .Size(IdentifierPropertySize).IsAuditable(true).IsNotifiable(true);
         entity.Property<int>(IndexPropertyName).MemberType(ElrivioMemberType.None)
             .Getter(x => x.Index)
             .Setter((obj, value) => obj.Index = value)

@@ -244,7 +244,7 @@ namespace VELTETOR.BOMES.Persistent
                 .MemberType(ElrivioMemberType.RegularProperty)
                 .Getter(x => x.ConnectionString)
                 .Setter((obj, value) => obj.ConnectionString = value)
-                .Size(255)
+                .Size(ConnectionStringPropertySize)
                 .IsAuditable(true)
                 .IsNotifiable(true);
 

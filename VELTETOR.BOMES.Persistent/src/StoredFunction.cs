@@ -479,20 +479,19 @@ namespace VELTETOR.BOMES.Persistent
             // this entity type to the registry.
             EntityBuilder<StoredFunction> builder = modelBuilder.Entity<StoredFunction>().MapInheritance(MapInheritanceType.OwnTable).DeferredDeletion(true).OptimisticLocking(true).IsAuditable().IsNotifiable().TypeId(new Guid("4ce30fd7-87bc-432c-a641-0ffabfc6baaa"));
             builder.Constructor((x => { return new StoredFunction(x.Session); }));
-            // The 255 here must agree with CodePropertySize.
-            builder.Property<string>(CodePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Code).Setter((obj, value) => { obj.Code = value; }).Size(255).NonCloneable().IsAuditable().IsNotifiable();
+            builder.Property<string>(CodePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Code).Setter((obj, value) => { obj.Code = value; }).Size(CodePropertySize).NonCloneable().IsAuditable().IsNotifiable();
             builder.Property<DateTime>(DateInsertPropertyName).MemberType(ElrivioMemberType.PersistentAlias).Getter(x => x.DateInsert).ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable().IsAuditable(false).IsNotifiable(false);
             builder.Property<DateTime>(DateUpdatePropertyName).MemberType(ElrivioMemberType.PersistentAlias).Getter(x => x.DateUpdate).ValueConverter(typeof(GeneralDateTimeConverter)).NonCloneable().IsAuditable(false).IsNotifiable(false);
-            builder.Property<string>(DescriptionPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Description).Setter((obj, value) => { obj.Description = value; }).Size(2000).IsAuditable().IsNotifiable();
+            builder.Property<string>(DescriptionPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Description).Setter((obj, value) => { obj.Description = value; }).Size(DescriptionPropertySize).IsAuditable().IsNotifiable();
             builder.Property<Guid>(GuidPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Guid).Setter((obj, value) => { obj.Guid = value; }).NonCloneable().IsAuditable().IsNotifiable(false);
             builder.Property<int>(IdPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Id).Setter((obj, value) => { obj.Id = value; }).Key(true).IsAuditable(false).IsNotifiable(false);
-            builder.Property<string>(IdOriginalPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.IdOriginal).Setter((obj, value) => { obj.IdOriginal = value; }).Size(255).NonCloneable().IsAuditable().IsNotifiable(false);
-            builder.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Name).Setter((obj, value) => { obj.Name = value; }).Size(255).NonCloneable().IsAuditable().IsNotifiable();
-            builder.Property<string>(ObjectLastUpdateAuthorNamePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.ObjectLastUpdateAuthorName).Setter((obj, value) => { obj.ObjectLastUpdateAuthorName = value; }).Size(100).NonCloneable().IsAuditable(false).IsNotifiable(false);
+            builder.Property<string>(IdOriginalPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.IdOriginal).Setter((obj, value) => { obj.IdOriginal = value; }).Size(IdOriginalPropertySize).NonCloneable().IsAuditable().IsNotifiable(false);
+            builder.Property<string>(NamePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Name).Setter((obj, value) => { obj.Name = value; }).Size(NamePropertySize).NonCloneable().IsAuditable().IsNotifiable();
+            builder.Property<string>(ObjectLastUpdateAuthorNamePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.ObjectLastUpdateAuthorName).Setter((obj, value) => { obj.ObjectLastUpdateAuthorName = value; }).Size(ObjectLastUpdateAuthorNamePropertySize).NonCloneable().IsAuditable(false).IsNotifiable(false);
             builder.Property<int?>(ObjectOwnerIdPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.ObjectOwnerId).Setter((obj, value) => { obj.ObjectOwnerId = value; }).NonCloneable().IsAuditable(false).IsNotifiable(false);
-            builder.Property<string>(ObjectOwnerNamePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.ObjectOwnerName).Setter((obj, value) => { obj.ObjectOwnerName = value; }).Size(100).NonCloneable().IsAuditable(false).IsNotifiable(false);
-            // -1 here matches ScriptPropertySize, meaning unlimited.
-            builder.Property<string>(ScriptPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Script).Setter((obj, value) => { obj.Script = value; }).Size(-1).IsAuditable().IsNotifiable();
+            builder.Property<string>(ObjectOwnerNamePropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.ObjectOwnerName).Setter((obj, value) => { obj.ObjectOwnerName = value; }).Size(ObjectOwnerNamePropertySize).NonCloneable().IsAuditable(false).IsNotifiable(false);
+            // ScriptPropertySize is -1, meaning unlimited.
+            builder.Property<string>(ScriptPropertyName).MemberType(ElrivioMemberType.Persistent).Getter(x => x.Script).Setter((obj, value) => { obj.Script = value; }).Size(ScriptPropertySize).IsAuditable().IsNotifiable();
             // The association name built here equals "FunctionNodes-StoredFunction", the same as
             // in the attribute.
             builder.Property<XPCollection<FunctionNode>>(FunctionNodesPropertyName).Association(nameof(FunctionNodes) + "-" + nameof(StoredFunction), AssociationType.ListOfObjects).Getter(x => x.FunctionNodes);

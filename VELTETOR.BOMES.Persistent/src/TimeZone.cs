@@ -528,7 +528,7 @@ namespace VELTETOR.BOMES.Persistent
         .MemberType(ElrivioMemberType.Simple)
         .Getter(x => x.DaylightName)
         .Setter((obj, value) => obj.DaylightName = value)
-        .Size(255)
+        .Size(DaylightNamePropertySize)
         .IsAuditable(true)
         .IsNotifiable(true);
 
@@ -564,7 +564,7 @@ namespace VELTETOR.BOMES.Persistent
         .MemberType(ElrivioMemberType.Simple)
         .Getter(x => x.IdOriginal)
         .Setter((obj, value) => obj.IdOriginal = value)
-        .Size(255)
+        .Size(IdOriginalPropertySize)
         .NonCloneable(true)
         .IsAuditable(true)
         .IsNotifiable(false);
@@ -574,7 +574,7 @@ namespace VELTETOR.BOMES.Persistent
         .MemberType(ElrivioMemberType.Simple)
         .Getter(x => x.Name)
         .Setter((obj, value) => obj.Name = value)
-        .Size(255)
+        .Size(NamePropertySize)
         .NonCloneable(true)
         .IsAuditable(true)
         .IsNotifiable(true);
@@ -584,7 +584,7 @@ namespace VELTETOR.BOMES.Persistent
         .MemberType(ElrivioMemberType.Simple)
         .Getter(x => x.ObjectLastUpdateAuthorName)
         .Setter((obj, value) => obj.ObjectLastUpdateAuthorName = value)
-        .Size(100)
+        .Size(ObjectLastUpdateAuthorNamePropertySize)
         .NonCloneable(true)
         .IsAuditable(false)
         .IsNotifiable(false);
@@ -603,7 +603,7 @@ namespace VELTETOR.BOMES.Persistent
         .MemberType(ElrivioMemberType.Simple)
         .Getter(x => x.ObjectOwnerName)
         .Setter((obj, value) => obj.ObjectOwnerName = value)
-        .Size(100)
+        .Size(ObjectOwnerNamePropertySize)
         .NonCloneable(true)
         .IsAuditable(false)
         .IsNotifiable(false);
@@ -613,7 +613,7 @@ namespace VELTETOR.BOMES.Persistent
         .MemberType(ElrivioMemberType.Simple)
         .Getter(x => x.StandardName)
         .Setter((obj, value) => obj.StandardName = value)
-        .Size(255)
+        .Size(StandardNamePropertySize)
         .IsAuditable(true)
         .IsNotifiable(true);
 
@@ -630,7 +630,7 @@ namespace VELTETOR.BOMES.Persistent
         .MemberType(ElrivioMemberType.Simple)
         .Getter(x => x.TimeZoneId)
         .Setter((obj, value) => obj.TimeZoneId = value)
-        .Size(255)
+        .Size(TimeZoneIdPropertySize)
         .IsAuditable(true)
         .IsNotifiable(true);
 
