@@ -47,7 +47,7 @@ namespace VELTETOR.BOMES.Persistent
         /// blocks the save.
         /// </summary>
         [RuleRequiredField("VR_Address_City_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-        [Size(255)]
+        [Size(CityPropertySize)]
         public string City
         {
             get { return city; }
@@ -132,7 +132,7 @@ namespace VELTETOR.BOMES.Persistent
         [Indexed("GCRecord", Unique = true)]
         [NonCloneable]
         [LocalizableData(false)]
-        [Size(255)]
+        [Size(IdOriginalPropertySize)]
         [ElrivioVisibleInDetailView(false)]
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
@@ -150,7 +150,7 @@ namespace VELTETOR.BOMES.Persistent
         [NonCloneable]
         [LockingDisabled]
         [IgnoreSystemObjectValidation]
-        [Size(100)]
+        [Size(ObjectLastUpdateAuthorNamePropertySize)]
         [ElrivioVisibleInDetailView(false)]
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
@@ -181,7 +181,7 @@ namespace VELTETOR.BOMES.Persistent
         private string objectOwnerName = string.Empty;
         [ModelDefault("AllowEdit", "False")]
         [NonCloneable]
-        [Size(100)]
+        [Size(ObjectOwnerNamePropertySize)]
         [ElrivioVisibleInDetailView(false)]
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
@@ -194,7 +194,7 @@ namespace VELTETOR.BOMES.Persistent
         public const string PostcodePropertyName = "Postcode";
         public const int PostcodePropertySize = 255;
         private string postcode = string.Empty;
-        [Size(255)]
+        [Size(PostcodePropertySize)]
         public string Postcode
         {
             get { return postcode; }
@@ -204,7 +204,7 @@ namespace VELTETOR.BOMES.Persistent
         public const string StateProvincePropertyName = "StateProvince";
         public const int StateProvincePropertySize = 255;
         private string stateProvince = string.Empty;
-        [Size(255)]
+        [Size(StateProvincePropertySize)]
         public string StateProvince
         {
             get { return stateProvince; }
@@ -215,7 +215,7 @@ namespace VELTETOR.BOMES.Persistent
         public const int StreetPropertySize = 255;
         private string street = string.Empty;
         [RuleRequiredField("VR_Address_Street_RequiredField", "Save", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-        [Size(255)]
+        [Size(StreetPropertySize)]
         public string Street
         {
             get { return street; }
@@ -224,7 +224,7 @@ namespace VELTETOR.BOMES.Persistent
 
         public const string FullAddressPropertyName = "FullAddress";
         public const int FullAddressPropertySize = 255;
-        [PersistentAttribute("FullAddress"), Size(255)]
+        [PersistentAttribute("FullAddress"), Size(FullAddressPropertySize)]
         private string fullAddress = string.Empty;
         /// <summary>
         /// Read-only calculated value kept in its own column; it is recomputed through

@@ -204,7 +204,7 @@ namespace VELTETOR.BOMES.Persistent
         [ElrivioVisibleInLookupListView(false)]
         [NonCloneable]
         [Indexed("GCRecord", Unique = true)]
-        [Size(255)]
+        [Size(IdOriginalPropertySize)]
         [LocalizableData(false)]
         public string IdOriginal
         {

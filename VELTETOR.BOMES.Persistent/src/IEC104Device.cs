@@ -80,7 +80,7 @@ public sealed partial class IEC104Device : DataSource
     /// Gets or sets the hostname or IP address of the peer the IEC 60870-5-104 Controlling Station connects to.
     /// </summary>
     [RuleRequiredField("VR_IEC104Device_Host_RequiredField", DefaultContexts.Save)]
-    [Size(255), NonCloneable]
+    [Size(HostPropertySize), NonCloneable]
     public string Host
     {
         get { return host; }

@@ -14,7 +14,7 @@ public partial class IEC104Device
     public const string AddressPropertyName = "Address";
     public const string HostPropertyName = "Host";
     /// <summary>
-    /// Must match the Size(255) on Host, otherwise the column width and the model disagree.
+    /// Used by both the Size attribute on Host and the model, so the column width and the model agree.
     /// </summary>
     public const int HostPropertySize = 255;
     public const string KPropertyName = "K";

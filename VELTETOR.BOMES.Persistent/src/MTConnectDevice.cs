@@ -137,7 +137,7 @@ namespace VELTETOR.BOMES.Persistent
         #region Designer
 
         [DevExpress.Persistent.Validation.RuleRequiredField("VR_MTConnectDevice_DeviceCode_RequiredField", DevExpress.Persistent.Validation.DefaultContexts.Save, ResultType = DevExpress.Persistent.Validation.ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
-        [DevExpress.Xpo.Size(255)]
+        [DevExpress.Xpo.Size(DeviceCodePropertySize)]
         public string DeviceCode
         {
             get
@@ -158,7 +158,7 @@ namespace VELTETOR.BOMES.Persistent
         /// </summary>
         [DevExpress.Persistent.Validation.RuleRequiredField("VR_MTConnectDevice_DeviceUrl_RequiredField", DevExpress.Persistent.Validation.DefaultContexts.Save, ResultType = DevExpress.Persistent.Validation.ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
         [DevExpress.Persistent.Base.NonCloneable()]
-        [DevExpress.Xpo.Size(1024)]
+        [DevExpress.Xpo.Size(DeviceUrlPropertySize)]
         public string DeviceUrl
         {
             get

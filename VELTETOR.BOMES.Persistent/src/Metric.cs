@@ -345,7 +345,7 @@ namespace VELTETOR.BOMES.Persistent
         [RuleUniqueValue("VR_Metric_Code_Unique", "Save", TargetCriteria = "DateSafelyDeleted IS NULL", ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "Unique", CustomMessageTemplate = "")]
         [NonCloneable]
         [Indexed("DateSafelyDeleted", "GCRecord", Unique = true)]
-        [Size(255)]
+        [Size(CodePropertySize)]
         public string Code
         {
             get => code;
@@ -389,7 +389,7 @@ namespace VELTETOR.BOMES.Persistent
         [ReadOnlyPersistentProperty]
         public DateTime DateUpdate => dateUpdate;
 
-        [Size(2000)]
+        [Size(DescriptionPropertySize)]
         public string Description
         {
             get => description;
@@ -426,7 +426,7 @@ namespace VELTETOR.BOMES.Persistent
         [ElrivioVisibleInLookupListView(false)]
         [NonCloneable]
         [Indexed("GCRecord", Unique = true)]
-        [Size(255)]
+        [Size(IdOriginalPropertySize)]
         [LocalizableData(false)]
         public string IdOriginal
         {
@@ -446,7 +446,7 @@ namespace VELTETOR.BOMES.Persistent
             set => SetPropertyValue(MetricTypePropertyName, ref metricType, value);
         }
 
-        [Size(255)]
+        [Size(NamePropertySize)]
         public string Name
         {
             get => name;
@@ -460,7 +460,7 @@ namespace VELTETOR.BOMES.Persistent
         [IgnoreSystemObjectValidation]
         [LockingDisabled]
         [NonCloneable]
-        [Size(100)]
+        [Size(ObjectLastUpdateAuthorNamePropertySize)]
         public string ObjectLastUpdateAuthorName
         {
             get => objectLastUpdateAuthorName;
@@ -485,7 +485,7 @@ namespace VELTETOR.BOMES.Persistent
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
         [NonCloneable]
-        [Size(100)]
+        [Size(ObjectOwnerNamePropertySize)]
         public string ObjectOwnerName
         {
             get => objectOwnerName;
@@ -496,7 +496,7 @@ namespace VELTETOR.BOMES.Persistent
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]
         [Indexed(Unique = false)]
-        [Size(1000)]
+        [Size(SystemIdentificatorPropertySize)]
         public string SystemIdentificator
         {
             get => systemIdentificator;

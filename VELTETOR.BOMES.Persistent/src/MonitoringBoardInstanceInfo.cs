@@ -139,7 +139,7 @@ public sealed partial class MonitoringBoardInstanceInfo
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInLookupListView(false)]
   [DevExpress.Persistent.Base.NonCloneable]
   [DevExpress.Xpo.Indexed("GCRecord", Unique = true)]
-  [DevExpress.Xpo.Size(255)]
+  [DevExpress.Xpo.Size(IdOriginalPropertySize)]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.LocalizableData(false)]
   public string IdOriginal {
     get {
@@ -246,7 +246,7 @@ public sealed partial class MonitoringBoardInstanceInfo
   [VELTETOR.Enterprise.BusinessModelling.Attributes.IgnoreSystemObjectValidation]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.LockingDisabled]
   [DevExpress.Persistent.Base.NonCloneable]
-  [DevExpress.Xpo.Size(100)]
+  [DevExpress.Xpo.Size(ObjectLastUpdateAuthorNamePropertySize)]
   public string ObjectLastUpdateAuthorName {
     get {
       return objectLastUpdateAuthorName;
@@ -281,7 +281,7 @@ public sealed partial class MonitoringBoardInstanceInfo
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInListView(false)]
   [VELTETOR.Enterprise.BusinessModelling.Attributes.ElrivioVisibleInLookupListView(false)]
   [DevExpress.Persistent.Base.NonCloneable]
-  [DevExpress.Xpo.Size(100)]
+  [DevExpress.Xpo.Size(ObjectOwnerNamePropertySize)]
   public string ObjectOwnerName {
     get {
       return objectOwnerName;

@@ -198,7 +198,7 @@ namespace VELTETOR.BOMES.Persistent
         public const string IdPropertyName = "Id";
 
 
-        [Size(1000)]
+        [Size(MessagePropertySize)]
         public string Message
         {
             get { return message; }

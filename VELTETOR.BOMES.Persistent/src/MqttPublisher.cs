@@ -367,7 +367,7 @@ namespace VELTETOR.BOMES.Persistent
             }
         }
 
-        [DevExpress.Xpo.Size(10000)]
+        [DevExpress.Xpo.Size(MessageTemplatePropertySize)]
         public string MessageTemplate
         {
             get
@@ -443,7 +443,7 @@ namespace VELTETOR.BOMES.Persistent
             }
         }
 
-        [DevExpress.Xpo.Size(255)]
+        [DevExpress.Xpo.Size(TopicPropertySize)]
         public string Topic
         {
             get

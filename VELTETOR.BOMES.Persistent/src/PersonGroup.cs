@@ -78,7 +78,7 @@ namespace VELTETOR.BOMES.Persistent
         /// </summary>
         public const int DescriptionPropertySize = 2000;
         private string description = string.Empty;
-        [Size(2000)]
+        [Size(DescriptionPropertySize)]
         public string Description
         {
             get { return description; }
@@ -133,7 +133,7 @@ namespace VELTETOR.BOMES.Persistent
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
         [LocalizableData(false)]
         [Indexed("GCRecord", Unique = true)]
-        [Size(255)]
+        [Size(IdOriginalPropertySize)]
         public string IdOriginal
         {
             get { return idOriginal; }
@@ -153,7 +153,7 @@ namespace VELTETOR.BOMES.Persistent
         /// fails this rule.
         /// </summary>
         [NonCloneable]
-        [Size(255)]
+        [Size(NamePropertySize)]
         [DevExpress.Persistent.Validation.RuleRequiredField("VR_PersonGroup_Name_RequiredField", "Save", ResultType = DevExpress.Persistent.Validation.ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
         public string Name
         {
@@ -178,7 +178,7 @@ namespace VELTETOR.BOMES.Persistent
         [ElrivioVisibleInDetailView(false)]
         [NonCloneable]
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
-        [Size(100)]
+        [Size(ObjectLastUpdateAuthorNamePropertySize)]
         [LockingDisabled]
         [IgnoreSystemObjectValidation]
         public string ObjectLastUpdateAuthorName
@@ -216,7 +216,7 @@ namespace VELTETOR.BOMES.Persistent
         [ElrivioVisibleInLookupListView(false)]
         [ElrivioVisibleInDetailView(false)]
         [NonCloneable]
-        [Size(100)]
+        [Size(ObjectOwnerNamePropertySize)]
         [DevExpress.ExpressApp.Model.ModelDefault("AllowEdit", "False")]
         public string ObjectOwnerName
         {

@@ -85,7 +85,7 @@ public int Id
                 // setters.
                 id = value;
             }
-        }        [ModelDefault("AllowEdit", "False"), ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false), Indexed(Unique = true), Size(255), NonCloneable, LocalizableData(false)]
+        }        [ModelDefault("AllowEdit", "False"), ElrivioVisibleInDetailView(false), ElrivioVisibleInListView(false), ElrivioVisibleInLookupListView(false), Indexed(Unique = true), Size(IdOriginalPropertySize), NonCloneable, LocalizableData(false)]
 public string IdOriginal
         {
             get
@@ -303,7 +303,7 @@ public int? PersonGroupRefId
 .Key(true)
                 .IsAuditable(false)
                 .IsNotifiable(false);
-            // The size comes from IdOriginalPropertySize and must stay equal to the Size(255)
+            // The size comes from IdOriginalPropertySize, the same constant as the Size
             // attribute on the property.
             entity.Property<string>(IdOriginalPropertyName)
                 .MemberType(ElrivioMemberType.Simple)

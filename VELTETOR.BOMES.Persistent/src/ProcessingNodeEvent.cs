@@ -169,7 +169,7 @@ namespace VELTETOR.BOMES.Persistent
         /// <summary>
         /// Must stay equal to MessagePropertySize, which RegisterEntity uses for the same column.
         /// </summary>
-        [Size(6000)]
+        [Size(MessagePropertySize)]
         public string Message
         {
             get { return message; }

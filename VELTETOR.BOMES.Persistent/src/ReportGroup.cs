@@ -85,7 +85,7 @@ namespace VELTETOR.BOMES.Persistent {
         public const string DescriptionPropertyName = "Description";
         public const int DescriptionPropertySize = 2000;
 
-        [Size(2000)]
+        [Size(DescriptionPropertySize)]
         public string Description
         {
             get
@@ -155,7 +155,7 @@ namespace VELTETOR.BOMES.Persistent {
         [ElrivioVisibleInLookupListView(false)]        
         [NonCloneable]
         [Indexed("GCRecord", Unique = true)]
-        [Size(255)]
+        [Size(IdOriginalPropertySize)]
         [LocalizableData(false)]
         public string IdOriginal
         {
@@ -177,7 +177,7 @@ namespace VELTETOR.BOMES.Persistent {
         [RuleRequiredField("VR_ReportGroup_Name_RequiredField", DefaultContexts.Save, ResultType = ValidationResultType.Error, InvertResult = false, SkipNullOrEmptyValues = false, Name = "RequiredField", CustomMessageTemplate = "")]
 #endif
         [NonCloneable]
-        [Size(255)]
+        [Size(NamePropertySize)]
         public string Name
         {
             get
@@ -203,7 +203,7 @@ namespace VELTETOR.BOMES.Persistent {
         [IgnoreSystemObjectValidation]
         [LockingDisabled]
         [NonCloneable]
-        [Size(100)]
+        [Size(ObjectLastUpdateAuthorNamePropertySize)]
         public string ObjectLastUpdateAuthorName
         {
             get
@@ -252,7 +252,7 @@ namespace VELTETOR.BOMES.Persistent {
         [ElrivioVisibleInListView(false)]
         [ElrivioVisibleInLookupListView(false)]        
         [NonCloneable]
-        [Size(100)]
+        [Size(ObjectOwnerNamePropertySize)]
         public string ObjectOwnerName
         {
             get

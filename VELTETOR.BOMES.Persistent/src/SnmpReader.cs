@@ -216,7 +216,7 @@ public sealed class SnmpReader : ExecutableNode, ICommunicationProtocolSetup, II
     byte IProcessingNodeRuleSet.MinOutputCount => 1;
     byte IProcessingNodeRuleSet.MaxOutputCount => 10;
 
-    [Size(255)]
+    [Size(IdentifierPropertySize)]
     public string Identifier
     {
         get => identifier;

@@ -175,7 +175,7 @@ namespace VELTETOR.BOMES.Persistent
         /// Required only while the application connection is not reused.
         /// </summary>
         [RuleRequiredField("VR_SqlDataSource_ConnectionString_RequiredField", DefaultContexts.Save, TargetCriteria = "UseCurrentApplicationConnection = False")]
-        [Size(255)]
+        [Size(ConnectionStringPropertySize)]
         public string ConnectionString
         {
             get { return this.connectionString; }

@@ -113,7 +113,7 @@ namespace VELTETOR.BOMES.Persistent
     public const string DateUpdatePropertyName = "DateUpdate";
 
     private string daylightName = String.Empty;
-    [Size(255)]
+    [Size(DaylightNamePropertySize)]
     public string DaylightName
     {
       get
@@ -131,7 +131,7 @@ namespace VELTETOR.BOMES.Persistent
     public const int DaylightNamePropertySize = 255;
 
     private string description = String.Empty;
-    [Size(2000)]
+    [Size(DescriptionPropertySize)]
     public string Description
     {
       get
@@ -224,7 +224,7 @@ namespace VELTETOR.BOMES.Persistent
     [NonCloneable]
     [RuleRequiredField("VR_TimeZone_Name_RequiredField",
     DefaultContexts.Save)]
-    [Size(255)]
+    [Size(NamePropertySize)]
     public string Name
     {
       get
@@ -284,7 +284,7 @@ namespace VELTETOR.BOMES.Persistent
     public const string ObjectOwnerIdPropertyName = "ObjectOwnerId";
 
     private string objectOwnerName = String.Empty;
-    [Size(100)]
+    [Size(ObjectOwnerNamePropertySize)]
     [ElrivioVisibleInListView(false)]
     [ElrivioVisibleInLookupListView(false)]
     [ElrivioVisibleInDetailView(false)]
@@ -305,7 +305,7 @@ namespace VELTETOR.BOMES.Persistent
     public const int ObjectOwnerNamePropertySize = 100;
 
     private string standardName = String.Empty;
-    [Size(255)]
+    [Size(StandardNamePropertySize)]
     public string StandardName
     {
       get
@@ -340,7 +340,7 @@ namespace VELTETOR.BOMES.Persistent
     public const string SupportsDaylightSavingTimePropertyName = "SupportsDaylightSavingTime";
 
     private string timeZoneId = String.Empty;
-    [Size(255)]
+    [Size(TimeZoneIdPropertySize)]
     public string TimeZoneId
     {
       get
