@@ -44,7 +44,7 @@ public class MonitoringLogger : IMonitoringLogger
                 .WithProperty(nameof(MonitoringLog.MonitoringLogType), type)
                 .WithProperty(nameof(MonitoringLog.ProcessingNode), processingNodeId)
                 .WithProperty(nameof(MonitoringLog.ProcessingNodeEventType), EventType)
-                .WithProperty(nameof(MonitoringLog.Message), message.Truncate(1000));
+                .WithProperty(nameof(MonitoringLog.Message), message.Truncate(MonitoringLog.MessagePropertySize));
 
             await DataLayer.ModifyDataAsync(insertStatement);
         }
