@@ -302,19 +302,19 @@ public sealed class MTConnectReader : ExecutableNode, IProcessingNodeRuleSet, ID
         // a missing manager throws.
         var availabilityManager = NodeRunner.GetAvailabilityManager(true);
 
-        var sids = await connector.ReadAsync(category: DataItemCategory,
-                                             property: DataItemProperty,
-                                             propertyValue: DataItemPropertyValue,
-                                             availabilityManager: availabilityManager,
-                                             cancellationToken);
+        var signalValues = await connector.ReadAsync(category: DataItemCategory,
+                                                     property: DataItemProperty,
+                                                     propertyValue: DataItemPropertyValue,
+                                                     availabilityManager: availabilityManager,
+                                                     cancellationToken);
 
         // Values are written to the diagnostics before the push, so they show up in the log even
         // if pushing to an output fails later.
-        context.Diagnostics.WriteResult(sids.Values,
+        context.Diagnostics.WriteResult(signalValues.Values,
                                         true);
         // ConfigureAwait(false) lets the push continue without returning to the captured
         // synchronization context.
-        await NodeRunner.PushValuesToAllOutputsAsync(sids,
+        await NodeRunner.PushValuesToAllOutputsAsync(signalValues,
                                                      context.Diagnostics,
                                                      cancellationToken)
                         .ConfigureAwait(continueOnCapturedContext: false);

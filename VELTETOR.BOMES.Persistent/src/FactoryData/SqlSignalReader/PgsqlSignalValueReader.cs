@@ -40,8 +40,8 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.SqlSignalReader
 
                     // The connect timeout is enforced by a token linked to the caller's token, so
                     // either one can cancel the open.
-                    var cts1 = new CancellationTokenSource(ConnectionTimeout);
-                    var cts = CancellationTokenSource.CreateLinkedTokenSource(cts1.Token, cancellationToken);
+                    var timeoutCts = new CancellationTokenSource(ConnectionTimeout);
+                    var cts = CancellationTokenSource.CreateLinkedTokenSource(timeoutCts.Token, cancellationToken);
                     await connection.OpenAsync(cts.Token);
 
                     // Availability is reported true only after the open has succeeded.

@@ -423,9 +423,9 @@ public class MetricStorageMssql : MetricStorage
 
 		using var command = new SqlCommand("UpsertMetricValues", _connection);
 		command.CommandType = CommandType.StoredProcedure;
-		var param1 = command.Parameters.AddWithValue("@MetricsTable", _dataTable);
-		param1.SqlDbType = SqlDbType.Structured;
-		param1.TypeName = "UpsertMetricValueTableType";
+		var metricsTableParameter = command.Parameters.AddWithValue("@MetricsTable", _dataTable);
+		metricsTableParameter.SqlDbType = SqlDbType.Structured;
+		metricsTableParameter.TypeName = "UpsertMetricValueTableType";
 		await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
 	}
 	

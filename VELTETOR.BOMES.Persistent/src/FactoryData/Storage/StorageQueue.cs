@@ -77,15 +77,15 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Storage
         {
             if (_queue.Count > 0)
             {
-                var lb = _queue.Dequeue();
+                var batch = _queue.Dequeue();
                 // When the newest batch is taken off the queue, the next Add has to start a fresh
                 // batch instead of writing into one that is being saved.
-                if (lb == _lastBatch)
+                if (batch == _lastBatch)
                 {
                     _lastBatch = null;
                 }
 
-                return lb;
+                return batch;
             }
             else
             {
