@@ -184,10 +184,10 @@ namespace VELTETOR.BOMES.Persistent
                 }
 
                 // The board being left is refreshed as well, since it has just lost a node.
-                if (oldValue is BaseMonitoringBoard monitoringBoard2)
+                if (oldValue is BaseMonitoringBoard oldMonitoringBoard)
                 {
-                    (monitoringBoard2 as MonitoringBoard)?.RegisterMonitoringBoardVersioning();
-                    monitoringBoard2.BaseMonitoringBoardInfo.RegisterPropertyUpdateRequest(nameof(BaseMonitoringBoardInfo.IsValid));
+                    (oldMonitoringBoard as MonitoringBoard)?.RegisterMonitoringBoardVersioning();
+                    oldMonitoringBoard.BaseMonitoringBoardInfo.RegisterPropertyUpdateRequest(nameof(BaseMonitoringBoardInfo.IsValid));
                 }
             }
 
