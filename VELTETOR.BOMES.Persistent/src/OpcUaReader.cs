@@ -119,8 +119,8 @@ namespace VELTETOR.BOMES.Persistent
                 }
                 else
                 {
-                    string part1 = NodeId.Substring(0, semicolon);
-                    if (!part1.StartsWith("ns=", StringComparison.InvariantCultureIgnoreCase))
+                    string namespacePart = NodeId.Substring(0, semicolon);
+                    if (!namespacePart.StartsWith("ns=", StringComparison.InvariantCultureIgnoreCase))
                     {
                         errorMessage = string.Format(LocalizationResource.OpcUaReader_NodeIdMustStartWithNs, caption);
                     }
@@ -128,27 +128,27 @@ namespace VELTETOR.BOMES.Persistent
                     {
                         // The namespace index must fit a ushort, so "ns=65536" or "ns=-1" fails
                         // here; the prefix match above is case-insensitive, so "NS=2" passes.
-                        if (!ushort.TryParse(part1.AsSpan(3), out _))
+                        if (!ushort.TryParse(namespacePart.AsSpan(3), out _))
                         {
                             errorMessage = string.Format(LocalizationResource.OpcUaReader_NodeIdNamespaceMustBeNumber, caption
-                                , part1.Substring(3));
+                                , namespacePart.Substring(3));
                         }
                         else
                         {
                             // Only the identifier type is lowered for the prefix check; the stored
                             // NodeId keeps its case, and anything after "s=" is accepted without
                             // further checks.
-                            string part2 = NodeId.Substring(semicolon + 1).ToLowerInvariant();
-                            if (part2.StartsWith("i="))
+                            string identifierPart = NodeId.Substring(semicolon + 1).ToLowerInvariant();
+                            if (identifierPart.StartsWith("i="))
                             {
                                 // Numeric identifiers must fit a uint, so "ns=2;i=4294967296" is
                                 // reported while "ns=2;i=85" is accepted.
-                                if (!uint.TryParse(part2.AsSpan(2), out _))
+                                if (!uint.TryParse(identifierPart.AsSpan(2), out _))
                                 {
-                                    errorMessage = string.Format(LocalizationResource.OpcUaReader_NodeIdAfterIMustBeNumber, caption, part2.Substring(2));
+                                    errorMessage = string.Format(LocalizationResource.OpcUaReader_NodeIdAfterIMustBeNumber, caption, identifierPart.Substring(2));
                                 }
                             }
-                            else if (!part2.StartsWith("s="))
+                            else if (!identifierPart.StartsWith("s="))
                             {
                                 errorMessage = string.Format(LocalizationResource.OpcUaReader_NodeIdAfterSemicolonMustStartWithSOrI, caption);
                             }
