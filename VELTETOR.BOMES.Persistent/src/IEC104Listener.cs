@@ -174,7 +174,7 @@ namespace VELTETOR.BOMES.Persistent
         DateTime? LastTimestamp { get; set; }
 
         /// <summary>
-        /// Called in T104Connector.PushValueAsync. If all conditions are met, IEC104Listener is processed.
+        /// Called in IEC104Connector.HandleChangesForConnectionAsync. If all conditions are met, IEC104Listener is processed.
         /// </summary>
         /// <param name="timestamp">The timestamp.</param>
         /// <param name="ioAddress">The IO address.</param>
