@@ -198,8 +198,7 @@ namespace VELTETOR.BOMES.Persistent
         {
             var diagnostics = CreateDiagnostics(ProcessingNodeEventType.Execute);
             var monitoringLogger = CreateMonitoringLogger(ProcessingNodeEventType.Execute);
-            var context = new NodeExecutionContext(diagnostics, monitoringLogger);
-            return context;
+            return new NodeExecutionContext(diagnostics, monitoringLogger);
         }
 
        

@@ -230,8 +230,7 @@ public sealed partial class FilterNode :
 	{
 		if (this.FilterType is FilterType.Any)
 		{
-			var resultIfAnyFilter = firstValue != secondValue;
-			return resultIfAnyFilter;
+			return firstValue != secondValue;
 		}
 
 		// A zero first value skips the division in percentage mode. The result then depends only
@@ -274,8 +273,7 @@ public sealed partial class FilterNode :
 			return false;
 		}
 
-		var result = this.Compare(Math.Abs(percentageChanged), this.Difference);
-		return result;
+		return this.Compare(Math.Abs(percentageChanged), this.Difference);
 	}
 
 	/// <summary>

@@ -442,8 +442,7 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
         else
         {
             var mainInput = parameter.MainInput.Values[^1];
-            var data = new ScriptValue[] { new(mainInput.Value, parameter.DateIfNotSetByUser) };
-            return data;
+            return new ScriptValue[] { new(mainInput.Value, parameter.DateIfNotSetByUser) };
         }
     }
 
@@ -456,8 +455,7 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
         else
         {
             var average = parameter.MainInput.Values.Average(i => i.Value);
-            var data = new ScriptValue[] { new(average, parameter.DateIfNotSetByUser) };
-            return data;
+            return new ScriptValue[] { new(average, parameter.DateIfNotSetByUser) };
         }
     }
 
@@ -470,8 +468,7 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
         else
         {
             var mainInput = parameter.MainInput.Values[0];
-            var data = new ScriptValue[] { new(mainInput.Value, parameter.DateIfNotSetByUser) };
-            return data;
+            return new ScriptValue[] { new(mainInput.Value, parameter.DateIfNotSetByUser) };
         }
     }
 
@@ -492,8 +489,7 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
         else
         {
             var count = parameter.MainInput.Values.Count;
-            var data = new ScriptValue[] { new(count, parameter.DateIfNotSetByUser) };
-            return data;
+            return new ScriptValue[] { new(count, parameter.DateIfNotSetByUser) };
         }
     }
 
@@ -508,8 +504,7 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
             // Only the extreme value is output. The timestamp of the value it came from is not
             // kept.
             var minValue = parameter.MainInput.Values.MinBy(x => x.Value).Value;
-            var data = new ScriptValue[] { new(minValue, parameter.DateIfNotSetByUser) };
-            return data;
+            return new ScriptValue[] { new(minValue, parameter.DateIfNotSetByUser) };
         }
     }
 
@@ -522,8 +517,7 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
         else
         {
             var maxValue = parameter.MainInput.Values.MaxBy(x => x.Value).Value;
-            var data = new ScriptValue[] { new(maxValue, parameter.DateIfNotSetByUser) };
-            return data;
+            return new ScriptValue[] { new(maxValue, parameter.DateIfNotSetByUser) };
         }
     }
 
@@ -536,8 +530,7 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
         else
         {
             var sum = parameter.MainInput.Values.Sum(x => x.Value);
-            var data = new ScriptValue[] { new(sum, parameter.DateIfNotSetByUser) };
-            return data;
+            return new ScriptValue[] { new(sum, parameter.DateIfNotSetByUser) };
         }
     }
 
@@ -545,8 +538,7 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
         CancellationToken cancellationToken)
     {
         var result = await this.MonitoringBoard.ScriptExecutorInRunner.ExecuteFunctionNodeScriptAsync(parameter, cancellationToken);
-        var resultPackets = result.ConvertScriptResultToPacketCollection(parameter.DateIfNotSetByUser);
-        return resultPackets;
+        return result.ConvertScriptResultToPacketCollection(parameter.DateIfNotSetByUser);
     }
 
     private FunctionNodeScriptParameter CreateParameterWithoutAggregation(FunctionNodeInput invokedInput, ISignalValue value, int mainValueIndex,

@@ -222,8 +222,7 @@ namespace VELTETOR.BOMES.Persistent
       /// </summary>
       public Snap7Parameters ToDeviceParameters()
       {
-         Snap7Parameters param = new Snap7Parameters(Id, Host, Port, Rack, Slot, KeepConnection);
-         return param;
+         return new Snap7Parameters(Id, Host, Port, Rack, Slot, KeepConnection);
       }
 
       /// <summary>

@@ -291,12 +291,10 @@ public sealed class SqlReader : ExecutableNode, IProcessingNodeWithPrioritizedOu
 			case DatabaseEngine.MSSQL:
 				// The query timeout goes through ToPositive before the reader is built, so a zero
 				// or negative Timeout is not passed on as it stands.
-				var mssqlSignalValueReader = new SqlSignalReader.MssqlSignalValueReader(SqlDataSource.GetConnectionString(), SqlDataSource.ConnectionTimeoutAsTimeSpan(), TimeoutAsTimeSpan().ToPositive());
-				return mssqlSignalValueReader;
+				return new SqlSignalReader.MssqlSignalValueReader(SqlDataSource.GetConnectionString(), SqlDataSource.ConnectionTimeoutAsTimeSpan(), TimeoutAsTimeSpan().ToPositive());
 
 			case DatabaseEngine.PostgreSql:
-				var pgsqlSignalValueReader = new SqlSignalReader.PgsqlSignalValueReader(SqlDataSource.GetConnectionString(), SqlDataSource.ConnectionTimeoutAsTimeSpan(), TimeoutAsTimeSpan().ToPositive());
-				return pgsqlSignalValueReader;
+				return new SqlSignalReader.PgsqlSignalValueReader(SqlDataSource.GetConnectionString(), SqlDataSource.ConnectionTimeoutAsTimeSpan(), TimeoutAsTimeSpan().ToPositive());
 
 			default:
 				throw ElrivioNotSupportedException.Create(databaseEngineKind);

@@ -73,8 +73,7 @@ namespace VELTETOR.BOMES.Persistent.FactoryData
                 sbMetricCodes.Append($"&var-metric_code={metricCode}");
             }
             var fromToSegment = CreateFromToSegment(minTimestamp, maxTimestamp);
-            var url = $"{BaseUrl}{TargetDashboard}{sbMetricCodes}{fromToSegment}";
-            return url;
+            return $"{BaseUrl}{TargetDashboard}{sbMetricCodes}{fromToSegment}";
         }
 
         private string CreateFromToSegment(DateTime? minTimestamp, DateTime? maxTimestamp)

@@ -46,8 +46,7 @@ namespace VELTETOR.BOMES.Persistent.Interoperability.DataView
 
         public IEnumerable<XPViewGenerator> GetGenerators(IElrivioUnitOfWork uow)
         {
-            var generators = EnsureGenerators(uow, ViewPrefix);
-            return generators;
+            return EnsureGenerators(uow, ViewPrefix);
         }
 
         /// <summary>
