@@ -314,11 +314,11 @@ namespace VELTETOR.BOMES.Persistent
 
         public string ComposeName()
         {
-            var arr = FlowType == FlowType.Pull ? "→" : "";
-            var dep = FlowType == FlowType.Push ? "→" : "";
+            var pullArrow = FlowType == FlowType.Pull ? "→" : "";
+            var pushArrow = FlowType == FlowType.Push ? "→" : "";
             var from = StringUtils.Coalesce(ProcessingFlowOutput?.OutputFromNode?.Code, "?") + " ";
             var to = " " + StringUtils.Coalesce(ProcessingFlowInput?.InputToNode?.Code, "?");
-            var type = $"[{dep}{FlowType.ToString()}{arr}]";
+            var type = $"[{pushArrow}{FlowType.ToString()}{pullArrow}]";
             return $"{from}{type}{to}";
         }
 

@@ -144,11 +144,11 @@ namespace VELTETOR.BOMES.Persistent.FactoryData.Diagnostics
 
                 // Managed exceptions contribute only their message. Any other exception is written
                 // in full via ToFullString.
-                var boms = (ex as IBomesManagedException);
-                if (boms is not null)
+                var managedException = (ex as IBomesManagedException);
+                if (managedException is not null)
                 {
                     Builder.AppendLine();
-                    Builder.AppendLine(boms.Message);
+                    Builder.AppendLine(managedException.Message);
                 }
                 else
                 {
