@@ -48,14 +48,14 @@ namespace VELTETOR.BOMES.Persistent
         {
             // LDAP-synchronized users must always get the GUEST role; without it the sync fails
             // instead of creating a user with no role.
-            var r = ElrivioSession.FindObjectInTransaction<Role>(x => x.Code == "GUEST", "GUEST");
+            var guestRole = ElrivioSession.FindObjectInTransaction<Role>(x => x.Code == "GUEST", "GUEST");
 
-            if (r == null)
+            if (guestRole == null)
             {
                 throw new InvalidOperationException("Default LDAP role was not found!");
             }
 
-            Roles.Add(r);
+            Roles.Add(guestRole);
         }
 
         #endregion
@@ -173,13 +173,13 @@ namespace VELTETOR.BOMES.Persistent
             // construction are kept.
             if (!Roles.Any())
             {
-                var r = ElrivioSession.FindObjectInTransaction<Role>(x => x.Code == "GUEST", "GUEST");
+                var guestRole = ElrivioSession.FindObjectInTransaction<Role>(x => x.Code == "GUEST", "GUEST");
 
                 // A missing or deleted GUEST role is skipped quietly here, unlike the LDAP path,
                 // which throws.
-                if (r?.IsNullOrDeleted() == false)
+                if (guestRole?.IsNullOrDeleted() == false)
                 {
-                    Roles.Add(r);
+                    Roles.Add(guestRole);
                 }
             }
         }
