@@ -26,7 +26,7 @@ namespace VELTETOR.BOMES.Persistent
     /// </summary>
     /// <seealso cref="BOMES.Persistent.ProcessingNode" />
     /// <seealso cref="BOMES.Persistent.Connectors.IListener" />
-    /// <seealso cref="BOMES.Persistent.ProcessingNodes.IProcessingNodeRuleSet" />
+    /// <seealso cref="BOMES.Persistent.FactoryData.IProcessingNodeRuleSet" />
     [ModelDefault(name: "IsVisibleInDashboards", value: "True")]
     [MapInheritance(MapInheritanceType.ParentTable)][DeferredDeletion(true)]
     public sealed class IEC104Listener : ProcessingNode, IListener, IProcessingNodeRuleSet, IDataSourceProvider {
