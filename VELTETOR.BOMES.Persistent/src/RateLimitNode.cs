@@ -41,7 +41,7 @@ public sealed class RateLimitNode : ProcessingNode, IProcessingNodeRuleSet
     /// <summary>
     /// 10,000,000 ticks of 100 ns each is one second.
     /// </summary>
-    public static TimeSpan IntervalDefaultValue => TimeSpan.FromTicks(10000000);
+    public static TimeSpan IntervalDefaultValue => TimeSpan.FromTicks(TimeSpan.TicksPerSecond);
 
     #endregion
 
@@ -129,7 +129,7 @@ public sealed class RateLimitNode : ProcessingNode, IProcessingNodeRuleSet
         Mode = RateLimitMode.Value;
         BatchOverflowStrategy = BatchOverflowStrategy.Drop;
         SetInterval(TimeSpan.FromSeconds(1));
-        Rate = 1;
+        Rate = RateDefaultValue;
     }
 
     #endregion //Constructors
