@@ -56,12 +56,10 @@ namespace VELTETOR.Enterprise.Xaf.Code.Navigation {
             }
         }
         internal void AddIfNotExist(ChoiceActionItem item) {
-            var xx = new ElrivioNavigationItem(item, item.Model as IModelNavigationItem);
-            AddCore(xx);
+            AddCore(new ElrivioNavigationItem(item, item.Model as IModelNavigationItem));
         }
         internal void AddIfNotExist(IModelNavigationItem model) {
-            var xx = new ElrivioNavigationItem(model);
-            AddCore(xx);
+            AddCore(new ElrivioNavigationItem(model));
         }
         private void AddCore(ElrivioNavigationItem item) {
             // When the key already exists, the first item is kept and the new one is ignored.
