@@ -392,7 +392,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
 
             // Only the three needed columns are projected, and inplace reports and reports without
             // an object type are excluded.
-            var screwedDataGuidTypePairs = ElrivioReportStorage.GetReportLoader().CreateReportQuery(session)
+            var reportRows = ElrivioReportStorage.GetReportLoader().CreateReportQuery(session)
                 .Where(x => x.IsInplaceReport == false && x.ReportObjectType != null)
                 .Select(x => new
                 {
@@ -402,24 +402,24 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
                 })
                 .ToArray();
 
-            foreach (var screw in screwedDataGuidTypePairs)
+            foreach (var reportRow in reportRows)
             {
                 // Reports whose object type cannot be resolved in this application are skipped
                 // rather than failing the whole load.
-                if (screw.ReportObjectType?.IsValid == true)
+                if (reportRow.ReportObjectType?.IsValid == true)
                 {
                     // Reports are grouped by system type; the cache is emptied before each load.
-                    if (!CachedReports.TryGetValue(screw.ReportObjectType.SystemType, out var list))
+                    if (!CachedReports.TryGetValue(reportRow.ReportObjectType.SystemType, out var list))
                     {
                         list = new List<CachedBaseReport>(10);
-                        CachedReports[screw.ReportObjectType.SystemType] = list;
+                        CachedReports[reportRow.ReportObjectType.SystemType] = list;
                     }
 
                     list.Add(new CachedBaseReport
                     {
-                        Id = screw.Guid,
-                        Name = screw.Name,
-                        DataType = screw.ReportObjectType.SystemType
+                        Id = reportRow.Guid,
+                        Name = reportRow.Name,
+                        DataType = reportRow.ReportObjectType.SystemType
                     });
                 }
             }
