@@ -182,14 +182,14 @@ namespace VELTETOR.Enterprise
                     // Searches the referenced type for a member that points back at this member's
                     // owner and has the same one-to-one association name. More than one match is
                     // ambiguous and throws.
-                    IMemberInfo[] array = memberInfo.MemberTypeInfo.Members.Where((IMemberInfo i) => i.MemberTypeInfo == memberInfo.LastMember.Owner && i != memberInfo && i.HasOneToOneAssociationAttribute(oneToOneAssociationAttribute.AssociationName)).ToArray();
-                    if (array.Length > 1)
+                    IMemberInfo[] matchingMembers = memberInfo.MemberTypeInfo.Members.Where((IMemberInfo i) => i.MemberTypeInfo == memberInfo.LastMember.Owner && i != memberInfo && i.HasOneToOneAssociationAttribute(oneToOneAssociationAttribute.AssociationName)).ToArray();
+                    if (matchingMembers.Length > 1)
                     {
                         throw new InvalidOperationException(string.Format(LocalizationResource.VELTETOR_ELRIVIO_DX_Xaf_Module_General_ModelStructureExtension_GetAssociatedMemberInfo_CountException, memberInfo.MemberTypeInfo.FullName, oneToOneAssociationAttribute.AssociationName));
                     }
-                    if (array.Length != 0)
+                    if (matchingMembers.Length != 0)
                     {
-                        result = array[0];
+                        result = matchingMembers[0];
                     }
                 }
             }
