@@ -297,13 +297,13 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
             ITypeInfo typeInfo = modelClass.TypeInfo;
 
             // Collects every AppearanceRuleAttribute found on the type through its type info.
-            AppearanceRuleAttribute[] array = typeInfo.FindAttributes<AppearanceRuleAttribute>().ToArray();
-            if (array.Length != 0)
+            AppearanceRuleAttribute[] attributes = typeInfo.FindAttributes<AppearanceRuleAttribute>().ToArray();
+            if (attributes.Length != 0)
             {
                 // The rules are sorted by Id so they are added in the same order on every model
                 // build.
-                AppearanceRuleAttribute[] array2 = array.OrderBy((AppearanceRuleAttribute x) => x.Id).ToArray();
-                foreach (AppearanceRuleAttribute attribute in array2)
+                AppearanceRuleAttribute[] sortedAttributes = attributes.OrderBy((AppearanceRuleAttribute x) => x.Id).ToArray();
+                foreach (AppearanceRuleAttribute attribute in sortedAttributes)
                 {
                     this.CreateAppearanceFromAttribute(appearanceModel, attribute, typeInfo);
                 }
