@@ -89,12 +89,12 @@ public class CommentViewController : ElrivioViewController
 		// The master may be null or not support comments; that case is reported through the
 		// "Master object is empty!" key below.
 		ICommentsSupported commentsSupported = ViewExtensions.FindMasterObjectFromNestedListView(base.View, null) as ICommentsSupported;
-		bool? flag = default(bool?);
+		bool? isMasterSafelyDeleted = default(bool?);
 		// The flag stays null for masters without safe deletion, leaving the Enabled keys below
 		// untouched.
 		if (commentsSupported is IBaseSafeDeleting baseSafeDeleting)
 		{
-			flag = baseSafeDeleting.DateSafelyDeleted.HasValue;
+			isMasterSafelyDeleted = baseSafeDeleting.DateSafelyDeleted.HasValue;
 		}
 		this.GetSelectedObjects<Comment>().ToArray();
 		string insufficientPermissions = ActionManager.INSUFFICIENT_PERMISSIONS;
@@ -107,14 +107,14 @@ public class CommentViewController : ElrivioViewController
 			((ActionBase)CreateNewCommentAction).BeginUpdate();
 			((ActionBase)CreateNewCommentAction).Active[insufficientPermissions] = active;
 			((ActionBase)CreateNewCommentAction).Active[masterObjectExists] = commentsSupported != null;
-			if (flag.HasValue)
+			if (isMasterSafelyDeleted.HasValue)
 			{
-				((ActionBase)CreateNewCommentAction).Enabled[MASTER_OBJECT_IS_SAFELY_DELETED] = !flag.Value;
+				((ActionBase)CreateNewCommentAction).Enabled[MASTER_OBJECT_IS_SAFELY_DELETED] = !isMasterSafelyDeleted.Value;
 				// The delete controller may be absent from the frame, so the delete action is only
 				// blocked when it exists.
 				if (_deleteObjectsViewController != null)
 				{
-					((ActionBase)_deleteObjectsViewController.DeleteAction).Enabled[MASTER_OBJECT_IS_SAFELY_DELETED] = !flag.Value;
+					((ActionBase)_deleteObjectsViewController.DeleteAction).Enabled[MASTER_OBJECT_IS_SAFELY_DELETED] = !isMasterSafelyDeleted.Value;
 				}
 			}
 		}
