@@ -18,13 +18,13 @@ public class ElrivioMyDetailsController : MyDetailsController, IElrivioControlle
 	protected override View ProcessShortcut(ViewShortcut viewShortcut)
 	{
 		int? id = ((ICurrentUserProvider)base.Application.ToElrivioXafApplication()).GetCurrentUserFromSecurity()?.Id;
-		int num;
+		int currentUserId;
 		if (id.HasValue)
 		{
-			num = id.GetValueOrDefault();
-			if (viewShortcut.ObjectKey != num.ToString())
+			currentUserId = id.GetValueOrDefault();
+			if (viewShortcut.ObjectKey != currentUserId.ToString())
 			{
-				viewShortcut.ObjectKey = num.ToString();
+				viewShortcut.ObjectKey = currentUserId.ToString();
 			}
 		}
 		return base.ProcessShortcut(viewShortcut);
