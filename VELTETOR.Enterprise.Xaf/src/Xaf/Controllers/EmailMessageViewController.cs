@@ -71,13 +71,13 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
         {
             // Changes are made in a nested object space so the state updates commit together
             // before the parent is saved.
-            using (var useos = ObjectSpace.CreateNestedObjectSpace())
+            using (var nestedObjectSpace = ObjectSpace.CreateNestedObjectSpace())
             {
-                foreach (var emailMessage in GetSelectedObjects<EmailMessage>(useos).ToArray())
+                foreach (var emailMessage in GetSelectedObjects<EmailMessage>(nestedObjectSpace).ToArray())
                 {
                     emailMessage.MailMessageState = MailMessageState.Cancel;
                 }
-                useos.CommitChanges();
+                nestedObjectSpace.CommitChanges();
             }
             // The nested commit only reaches the parent object space; this commit persists the
             // cancelled state.
