@@ -133,9 +133,9 @@ public class GeneralWindowController : ElrivioWindowController
                 if (!string.IsNullOrEmpty(saveFileDialog.FileName))
                 {
                     using var unitOfWork = UnitOfWorkFactory.CreateUnitOfWork();
-                    var ss = new PermissionPolicySerializer();
+                    var serializer = new PermissionPolicySerializer();
                     // Both the standard and the anonymous role kinds are written to the one file.
-                    ss.Serialize(unitOfWork, saveFileDialog.FileName, RoleSerializeType.Standard |
+                    serializer.Serialize(unitOfWork, saveFileDialog.FileName, RoleSerializeType.Standard |
                                                                     RoleSerializeType.Anonymous);
                 }
             }
@@ -271,10 +271,10 @@ public class GeneralWindowController : ElrivioWindowController
         }
 
         // System accounts get a separate list view layout for the search dialog.
-        var s = os.HasCurrentUserSystemAccount()
+        var listViewId = os.HasCurrentUserSystemAccount()
             ? @"ViewSearch_ListView_SysAdmin"
             : @"ViewSearch_ListView";
-        var lv = (ListView)Application.CreateListView(s, viewSearchCollection, true);
+        var lv = (ListView)Application.CreateListView(listViewId, viewSearchCollection, true);
         var svp = new ShowViewParameters();
 
         var dc = Application.CreateController<DialogController>();
