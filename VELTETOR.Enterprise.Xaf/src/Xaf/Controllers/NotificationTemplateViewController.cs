@@ -74,12 +74,12 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
 					try
 					{
 						Application.ShowWaitForm();
-						var ue = selectedTargetObject.ElrivioSession.GetCurrentUserFromDatabase();
+						var currentUser = selectedTargetObject.ElrivioSession.GetCurrentUserFromDatabase();
 
 						info = NotificationManager.SendTestNotification(
 							selectedTargetObject,
 							test,
-							ue.GetNotificationEmailAddress(),
+							currentUser.GetNotificationEmailAddress(),
 							(notificationEmail) =>
 							{
 								using (var manager = new PersistentEmailManager(mailConfiguration))
@@ -167,10 +167,10 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
 					// the e-mail address below, which is read from the database.
 					SendTestNotificationAction.RegisterSavedObjectSpaceCriteria();
 
-					var ue = ((IElrivioSessionProvider)ObjectSpace).ElrivioSession.GetCurrentUserFromDatabase();
+					var currentUser = ((IElrivioSessionProvider)ObjectSpace).ElrivioSession.GetCurrentUserFromDatabase();
 					// A missing user, or a user with an empty or whitespace e-mail address,
 					// disables the action under this key.
-					SendTestNotificationAction.Enabled[CURRENT_USER_MUST_HAVE_EMAIL] = !string.IsNullOrWhiteSpace(ue?.GetNotificationEmailAddress());
+					SendTestNotificationAction.Enabled[CURRENT_USER_MUST_HAVE_EMAIL] = !string.IsNullOrWhiteSpace(currentUser?.GetNotificationEmailAddress());
 
 					// At least one channel, e-mail or in-app, must be switched on.
 					SendTestNotificationAction.RegisterCriteria(
