@@ -361,11 +361,11 @@ public partial class SysAdminWindowController : ElrivioWindowController
         // attached. Adding and deleting are turned off because the rows are a computed report, not
         // stored data.
         CollectionSourceBase collectionSourceBase = collectionSource;
-        ListView element1 = Application.CreateListView(Application.FindListViewId(typeof(ElementWithMissingImage)), collectionSourceBase, false);
-        element1.AllowNew["NothingToAdd"] = false;
-        element1.AllowDelete["NothingToDelete"] = false;
+        ListView listView = Application.CreateListView(Application.FindListViewId(typeof(ElementWithMissingImage)), collectionSourceBase, false);
+        listView.AllowNew["NothingToAdd"] = false;
+        listView.AllowDelete["NothingToDelete"] = false;
 
-        e.View = element1;
+        e.View = listView;
 
         // SaveOnAccept is false so that accepting the dialog commits nothing from these report
         // objects. Hiding Cancel leaves a single button to close the popup.
