@@ -108,10 +108,10 @@ public partial class TypePermissionMatrixItemViewController : ElrivioViewControl
             typePermissionMatrixItem.Changed -= Obj_Changed;
         }
         _lastSelection.Clear();
-        foreach (TypePermissionMatrixItem typePermissionMatrixItem2 in listView.GetSelectedObjects().OfType<TypePermissionMatrixItem>())
+        foreach (TypePermissionMatrixItem typePermissionMatrixItem in listView.GetSelectedObjects().OfType<TypePermissionMatrixItem>())
         {
-            typePermissionMatrixItem2.Changed += Obj_Changed;
-            _lastSelection.Add(typePermissionMatrixItem2);
+            typePermissionMatrixItem.Changed += Obj_Changed;
+            _lastSelection.Add(typePermissionMatrixItem);
         }
     }
 
