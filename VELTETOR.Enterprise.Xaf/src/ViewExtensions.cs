@@ -139,20 +139,20 @@ namespace VELTETOR.Enterprise
             var path = collectionSource.MemberInfo.GetPath();
             if (path != null && path.Count > 1)
             {
-                var temp = collectionSource.MasterObject;
+                var current = collectionSource.MasterObject;
                 for (int i = 0; i < path.Count - 1; i++)
                 {
                     // A null intermediate value ends the walk early, and the result is null.
-                    if (temp == null)
+                    if (current == null)
                     {
                         i = path.Count;
                     }
                     else
                     {
-                        temp = path[i].GetValue(temp);
+                        current = path[i].GetValue(current);
                     }
                 }
-                master = temp;
+                master = current;
             }
             else
             {
