@@ -94,10 +94,10 @@ namespace VELTETOR.Enterprise.Xaf.Code.StoredObjects {
                 if (session.GetCurrentUserId().HasValue) {
                     var currentUserCriteria = ElrivioVisibilityHelper.ComposeCriteriaForCurrentUser(session);
                     var favCriteria = FavoriteObjectManager.CreateFavoriteCriteria(typeof(DashboardData), session);
-                    var temp = session.GetClassInfo<DashboardData>();
+                    var classInfo = session.GetClassInfo<DashboardData>();
                     // Only the listed columns are fetched; the row indexers below must use these
                     // same names.
-                    using var view = new ElrivioXPView(session, temp);
+                    using var view = new ElrivioXPView(session, classInfo);
                     view.AddProperty(nameof(DashboardData.Name));
                     view.AddProperty(nameof(DashboardData.Guid));
                     view.AddProperty(nameof(DashboardData.OrderIndex));
@@ -128,11 +128,11 @@ namespace VELTETOR.Enterprise.Xaf.Code.StoredObjects {
             try {
                 if (session.GetCurrentUserId().HasValue) {
                     var currentUserCriteria = ElrivioVisibilityHelper.ComposeCriteriaForCurrentUser(session);
-                    var temp = session.GetClassInfo<StoredView>();
+                    var classInfo = session.GetClassInfo<StoredView>();
                     // Unlike the dashboard query, the favourite criteria here are built without
                     // the session.
                     var favCriteria = FavoriteObjectManager.CreateFavoriteCriteria(typeof(StoredView));
-                    using var view = new ElrivioXPView(session, temp);
+                    using var view = new ElrivioXPView(session, classInfo);
                     view.AddProperty(nameof(StoredView.Name));
                     view.AddProperty(nameof(StoredView.Guid));
                     view.AddProperty(nameof(StoredView.TargetType), nameof(StoredView.TargetType));
