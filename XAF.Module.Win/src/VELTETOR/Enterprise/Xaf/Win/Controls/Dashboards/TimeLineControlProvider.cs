@@ -38,36 +38,36 @@ public class TimeLineControlProvider : CustomControlProviderBase
         this.SchedulerDataStorage = new SchedulerDataStorage();
         this.SchedulerControl = new SchedulerControl() { DataStorage = this.SchedulerDataStorage };
         this.DataSource = new List<TimeLineAppointment>();
-        var ss = this.SchedulerControl;
-        var resourceMappings = ss.DataStorage.Resources.Mappings;
+        var scheduler = this.SchedulerControl;
+        var resourceMappings = scheduler.DataStorage.Resources.Mappings;
         // Empty mappings leave the storage unbound, so resources and appointments are added by
         // hand in UpdateControl.
         resourceMappings.Id = string.Empty;
-        var appointmentMappings = ss.DataStorage.Appointments.Mappings;
+        var appointmentMappings = scheduler.DataStorage.Appointments.Mappings;
         appointmentMappings.AppointmentId = appointmentMappings.ResourceId = string.Empty;
-        ss.ActiveViewType = SchedulerViewType.Timeline;
+        scheduler.ActiveViewType = SchedulerViewType.Timeline;
 
         // -1 lets the resource row height follow its contents instead of a fixed pixel height.
-        ss.TimelineView.ResourceHeight = -1; // set "Auto" string to resource mode
-        ss.TimelineView.CellsAutoHeightOptions.AutoHeightMode = SchedulerCellAutoHeightMode.FitResourceContents; // best way to fit all appointments
-        ss.TimelineView.AppointmentDisplayOptions.SnapToCellsMode = AppointmentSnapToCellsMode.Never;
-        ss.TimelineView.SelectionBar.Visible = false;
-        ss.OptionsView.ShowOnlyResourceAppointments = false;
-        ss.UseDirectXPaint = DefaultBoolean.True;
-          ss.OptionsView.ResourceHeaders.RotateCaption = false;
-        ss.OptionsView.ColorizeResources = false;
-        ss.Appearance.ResourceHeaderCaption.TextOptions.HAlignment = HorzAlignment.Near;
-        ss.GroupType = SchedulerGroupType.Resource;
-        ss.DateNavigationBar.ShowTodayButton = true;
-        ss.DateNavigationBar.ShowViewSelectorButton = false;
-        ss.AgendaView.Enabled = false;
-        ss.DayView.Enabled = false;
-        ss.FullWeekView.Enabled = false;
-        ss.GanttView.Enabled = false;
-        ss.MonthView.Enabled = false;
-        ss.WeekView.Enabled = false;
-        ss.WorkWeekView.Enabled = false;
-        ss.YearView.Enabled = false;
+        scheduler.TimelineView.ResourceHeight = -1; // set "Auto" string to resource mode
+        scheduler.TimelineView.CellsAutoHeightOptions.AutoHeightMode = SchedulerCellAutoHeightMode.FitResourceContents; // best way to fit all appointments
+        scheduler.TimelineView.AppointmentDisplayOptions.SnapToCellsMode = AppointmentSnapToCellsMode.Never;
+        scheduler.TimelineView.SelectionBar.Visible = false;
+        scheduler.OptionsView.ShowOnlyResourceAppointments = false;
+        scheduler.UseDirectXPaint = DefaultBoolean.True;
+          scheduler.OptionsView.ResourceHeaders.RotateCaption = false;
+        scheduler.OptionsView.ColorizeResources = false;
+        scheduler.Appearance.ResourceHeaderCaption.TextOptions.HAlignment = HorzAlignment.Near;
+        scheduler.GroupType = SchedulerGroupType.Resource;
+        scheduler.DateNavigationBar.ShowTodayButton = true;
+        scheduler.DateNavigationBar.ShowViewSelectorButton = false;
+        scheduler.AgendaView.Enabled = false;
+        scheduler.DayView.Enabled = false;
+        scheduler.FullWeekView.Enabled = false;
+        scheduler.GanttView.Enabled = false;
+        scheduler.MonthView.Enabled = false;
+        scheduler.WeekView.Enabled = false;
+        scheduler.WorkWeekView.Enabled = false;
+        scheduler.YearView.Enabled = false;
         // Must run after the scheduler exists so the wheel service it replaces is already
         // registered.
         SchedulerMouseService.Register(this.SchedulerControl);
