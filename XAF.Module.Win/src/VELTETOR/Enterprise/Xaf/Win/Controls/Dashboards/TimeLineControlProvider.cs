@@ -167,8 +167,7 @@ public class TimeLineControlProvider : CustomControlProviderBase
                     // Values of any other type, including null, leave Start or End unset.
                     if (val is DateTime)
                     {
-                        var dt = (DateTime)val;
-                        ap.Start = dt;
+                        ap.Start = (DateTime)val;
                     }
                 }
 
@@ -177,8 +176,7 @@ public class TimeLineControlProvider : CustomControlProviderBase
                     var val = this.DashboardDataSource.GetValue(item.EndDateColumn.UniqueId, row);
                     if (val is DateTime)
                     {
-                        var dt = (DateTime)val;
-                        ap.End = dt;
+                        ap.End = (DateTime)val;
                     }
                 }
 
@@ -191,8 +189,7 @@ public class TimeLineControlProvider : CustomControlProviderBase
                         // leaves BackColor unset.
                         try
                         {
-                            var dt = ColorTranslator.FromHtml(val);
-                            ap.BackColor = dt;
+                            ap.BackColor = ColorTranslator.FromHtml(val);
                         }
                         catch (Exception)
                         {
