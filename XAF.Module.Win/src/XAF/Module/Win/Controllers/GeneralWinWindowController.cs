@@ -167,12 +167,12 @@ namespace XAF.Module.Win.Controllers
                 // swallowed so showing the window never fails over the status request.
                 string monitoringServiceCode = MonitoringService.GetCurrentMonitoringServiceCode("DEFAULT");
 
-                IMqttApplication tmp = (IMqttApplication)Application;
+                IMqttApplication mqttApplication = (IMqttApplication)Application;
                 string requestTopic = "BOMES/MonitoringService/" + monitoringServiceCode + "/RunningNodesCount/Request";
                 MqttApplicationMessage msg = new MqttApplicationMessageBuilder()
                     .WithTopic(requestTopic)
                     .Build();
-                tmp.MqttClient.Enqueue(msg);
+                mqttApplication.MqttClient.Enqueue(msg);
             }
             catch
             {
