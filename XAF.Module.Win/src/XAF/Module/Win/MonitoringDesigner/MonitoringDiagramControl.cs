@@ -834,7 +834,7 @@ namespace XAF.Module.Win.MonitoringDesigner
 
                     var pen = e.GraphicsCache.GetPen(nd.Appearance.BorderColor, nd.Appearance.BorderSize);
                     e.GraphicsCache.DrawRectangle(pen, new System.Drawing.RectangleF(0, 0, e.Size.Width, e.Size.Height));
-                    pen = e.GraphicsCache.GetPen(nd.Appearance.BorderColor, (int)1);
+                    pen = e.GraphicsCache.GetPen(nd.Appearance.BorderColor, 1);
 
                     if (!String.IsNullOrWhiteSpace(nd.Content))
                     {
