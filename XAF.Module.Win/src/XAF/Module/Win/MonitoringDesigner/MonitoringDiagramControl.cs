@@ -768,7 +768,7 @@ namespace XAF.Module.Win.MonitoringDesigner
                     var rect = e.GraphicsCache.GetSolidBrush(nd.Appearance.BackColor);
                     e.GraphicsCache.FillRectangle(rect, new System.Drawing.RectangleF(0, 0, e.Item.Width, e.Item.Height));
 
-                    PointF? mousePosition = null;
+                    PointF? pushHandleStart = null;
 
                     Image picture = null;
                     if (!ReadOnly)
@@ -787,15 +787,15 @@ namespace XAF.Module.Win.MonitoringDesigner
                             var wd = e.Item.Width;
                             var ht = e.Item.Height;
 
-                            var backS = e.GraphicsCache.GetSolidBrush(nd.PictogramBackgroundColor);
+                            var backgroundBrush = e.GraphicsCache.GetSolidBrush(nd.PictogramBackgroundColor);
                             // Marks where the push handle starts, a square of side equal to the
                             // item height at the right edge; the caption width is reduced by it
                             // below.
-                            mousePosition = new PointF(wd - ht, 0.2f);
+                            pushHandleStart = new PointF(wd - ht, 0.2f);
                             _ = new PointF(wd - ht, ht - 0.2f);
 
                             System.Drawing.RectangleF fillRect = new System.Drawing.RectangleF(wd - ht, 0, ht + 1, ht);
-                            e.GraphicsCache.FillRectangle(backS, fillRect);
+                            e.GraphicsCache.FillRectangle(backgroundBrush, fillRect);
 
                             // Centres a 14x14 icon in the handle square. Example: height 30 puts
                             // the icon at height/2 - 7 = 8 from the square's top-left on both
@@ -823,9 +823,9 @@ namespace XAF.Module.Win.MonitoringDesigner
                     {
                         var ht = e.Item.Height;
 
-                        var backS = e.GraphicsCache.GetSolidBrush(nd.PictogramBackgroundColor);
+                        var backgroundBrush = e.GraphicsCache.GetSolidBrush(nd.PictogramBackgroundColor);
                         System.Drawing.RectangleF fillRect = new System.Drawing.RectangleF(0, 0, ht, ht);
-                        e.GraphicsCache.FillRectangle(backS, fillRect);
+                        e.GraphicsCache.FillRectangle(backgroundBrush, fillRect);
 
                         fillRect = new System.Drawing.RectangleF(ht / 2 - 7, ht / 2 - 7, 14, 14);
                         e.GraphicsCache.DrawImage(picture, fillRect);
@@ -845,13 +845,13 @@ namespace XAF.Module.Win.MonitoringDesigner
                         // right handle. Example: width 200, height 30 with a handle gives 200 - 30
                         // - 30 = 140.
                         var wd = e.Item.Width - e.Item.Height;
-                        if (mousePosition != null)
+                        if (pushHandleStart != null)
                         {
-                            wd -= e.Item.Width - mousePosition.Value.X;
+                            wd -= e.Item.Width - pushHandleStart.Value.X;
                         }
 
-                        System.Drawing.RectangleF rect3 = new System.Drawing.RectangleF(e.Item.Height, 0, wd, e.Item.Height);
-                        e.GraphicsCache.DrawString(nd.Content, nd.Appearance.Font, nd.Appearance.ForeColor, rect3, format);
+                        System.Drawing.RectangleF captionRect = new System.Drawing.RectangleF(e.Item.Height, 0, wd, e.Item.Height);
+                        e.GraphicsCache.DrawString(nd.Content, nd.Appearance.Font, nd.Appearance.ForeColor, captionRect, format);
                     }
 
                     // Marks drawing as done so the diagram does not paint its default look over
