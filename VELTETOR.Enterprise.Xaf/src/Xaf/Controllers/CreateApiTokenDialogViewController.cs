@@ -36,7 +36,7 @@ public class CreateApiTokenDialogViewController : ElrivioViewController
 				// retry.
 				if (!string.IsNullOrWhiteSpace(createApiTokenDialog.GeneratedApiToken))
 				{
-					((ActionBase)GenerateApiTokenAction).Enabled[CREATE_API_TOKEN_DISABLE_ACTION_REASON_TOKEN_ALREADY_GENERATED] = false;
+					GenerateApiTokenAction.Enabled[CREATE_API_TOKEN_DISABLE_ACTION_REASON_TOKEN_ALREADY_GENERATED] = false;
 				}
 			}
 		})
@@ -49,6 +49,6 @@ public class CreateApiTokenDialogViewController : ElrivioViewController
 	protected override void OnActivated()
 	{
 		base.OnActivated();
-		((ActionBase)GenerateApiTokenAction).Enabled[CREATE_API_TOKEN_DISABLE_ACTION_REASON_TOKEN_ALREADY_GENERATED] = true;
+		GenerateApiTokenAction.Enabled[CREATE_API_TOKEN_DISABLE_ACTION_REASON_TOKEN_ALREADY_GENERATED] = true;
 	}
 }

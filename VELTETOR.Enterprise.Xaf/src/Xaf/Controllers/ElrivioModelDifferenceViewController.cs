@@ -14,12 +14,12 @@ public class ElrivioModelDifferenceViewController : ModelDifferenceViewControlle
 	protected override void OnActivated()
 	{
 		base.OnActivated();
-		((ActionBase)base.CreateModelDifferencesAction).ExecuteCompleted += CreateModelDifferencesAction_ExecuteCompleted;
+		base.CreateModelDifferencesAction.ExecuteCompleted += CreateModelDifferencesAction_ExecuteCompleted;
 	}
 
 	protected override void OnDeactivated()
 	{
-		((ActionBase)base.CreateModelDifferencesAction).ExecuteCompleted -= CreateModelDifferencesAction_ExecuteCompleted;
+		base.CreateModelDifferencesAction.ExecuteCompleted -= CreateModelDifferencesAction_ExecuteCompleted;
 		base.OnDeactivated();
 	}
 
