@@ -53,7 +53,7 @@ public class CommentViewController : ElrivioViewController
 			{
 				// Captured before any commit so the outer object space is only committed when it
 				// had no pending edits of its own.
-				bool isModified = ((IObjectSpace)base.ObjectSpace).IsModified;
+				bool isModified = base.ObjectSpace.IsModified;
 				if (IsListView(out var view))
 				{
 					Comment newComment = context.GetPopupWindowCurrentObject() as Comment;
@@ -61,15 +61,15 @@ public class CommentViewController : ElrivioViewController
 					{
 						// Only a property collection source is handled; other collection sources
 						// get no commit and no added item.
-						if (((CollectionSourceBase)view.CollectionSource) is PropertyCollectionSource propertyCollectionSource)
+						if (view.CollectionSource is PropertyCollectionSource propertyCollectionSource)
 						{
-							((IObjectSpace)context.ObjectSpace).CommitChanges();
-							((CollectionSourceBase)propertyCollectionSource).Add((object)((CollectionSourceBase)propertyCollectionSource).ObjectSpace.GetObject(newComment));
+							context.ObjectSpace.CommitChanges();
+							propertyCollectionSource.Add(propertyCollectionSource.ObjectSpace.GetObject(newComment));
 							// Committing the outer space when it was already modified would also
 							// save the user's unrelated pending edits.
 							if (!isModified)
 							{
-								((IObjectSpace)base.ObjectSpace).CommitChanges();
+								base.ObjectSpace.CommitChanges();
 							}
 						}
 					}
@@ -101,26 +101,26 @@ public class CommentViewController : ElrivioViewController
 		string masterObjectExists = "Master object is empty!";
 		// With no master the permission check passes, so only the master-exists key deactivates
 		// the action.
-		bool active = commentsSupported == null || (PermissionHelper.HasWritePermission((IObjectSpace)base.ObjectSpace, commentsSupported) && PermissionHelper.HasReadPermission((IObjectSpace)base.ObjectSpace, (IElrivioObject)(object)commentsSupported));
+		bool active = commentsSupported == null || (PermissionHelper.HasWritePermission(base.ObjectSpace, commentsSupported) && PermissionHelper.HasReadPermission(base.ObjectSpace, (IElrivioObject)commentsSupported));
 		try
 		{
-			((ActionBase)CreateNewCommentAction).BeginUpdate();
-			((ActionBase)CreateNewCommentAction).Active[insufficientPermissions] = active;
-			((ActionBase)CreateNewCommentAction).Active[masterObjectExists] = commentsSupported != null;
+			CreateNewCommentAction.BeginUpdate();
+			CreateNewCommentAction.Active[insufficientPermissions] = active;
+			CreateNewCommentAction.Active[masterObjectExists] = commentsSupported != null;
 			if (isMasterSafelyDeleted.HasValue)
 			{
-				((ActionBase)CreateNewCommentAction).Enabled[MASTER_OBJECT_IS_SAFELY_DELETED] = !isMasterSafelyDeleted.Value;
+				CreateNewCommentAction.Enabled[MASTER_OBJECT_IS_SAFELY_DELETED] = !isMasterSafelyDeleted.Value;
 				// The delete controller may be absent from the frame, so the delete action is only
 				// blocked when it exists.
 				if (_deleteObjectsViewController != null)
 				{
-					((ActionBase)_deleteObjectsViewController.DeleteAction).Enabled[MASTER_OBJECT_IS_SAFELY_DELETED] = !isMasterSafelyDeleted.Value;
+					_deleteObjectsViewController.DeleteAction.Enabled[MASTER_OBJECT_IS_SAFELY_DELETED] = !isMasterSafelyDeleted.Value;
 				}
 			}
 		}
 		finally
 		{
-			((ActionBase)CreateNewCommentAction).EndUpdate();
+			CreateNewCommentAction.EndUpdate();
 		}
 	}
 }
