@@ -274,9 +274,9 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
                     // ListView (Type_ListView) is treated as the type's default list, here called
                     // a lookup view. A type or member name that contains an underscore changes the
                     // part count and falls into neither case.
-                    var view_Lang_typeName = view.Id.Split('_');
-                    bool isListView = view_Lang_typeName.Length == 3 && view_Lang_typeName[2] == nameof(ListView);
-                    bool isLookupView = view_Lang_typeName.Length == 2 && view_Lang_typeName[1] == nameof(ListView);
+                    var viewIdParts = view.Id.Split('_');
+                    bool isListView = viewIdParts.Length == 3 && viewIdParts[2] == nameof(ListView);
+                    bool isLookupView = viewIdParts.Length == 2 && viewIdParts[1] == nameof(ListView);
                     if (isLookupView)
                     {
                         if (mlist is IModelListViewShowAutoFilterRow showAutoAdd)
@@ -334,9 +334,9 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
                     // A nested list whose owning member carries
                     // XPServerCollectionSourceCriteriaAttribute becomes read-only: no edit, new,
                     // delete, link or unlink.
-                    if (view_Lang_typeName.Length == 3 && view_Lang_typeName[2] == nameof(ListView) && CachedTypes.TryGetValue(view_Lang_typeName[0], out var parentTi))
+                    if (viewIdParts.Length == 3 && viewIdParts[2] == nameof(ListView) && CachedTypes.TryGetValue(viewIdParts[0], out var parentTi))
                     {
-                        var memberInfo = parentTi.FindMember(view_Lang_typeName[1]);
+                        var memberInfo = parentTi.FindMember(viewIdParts[1]);
                         if (memberInfo?.FindAttribute<XPServerCollectionSourceCriteriaAttribute>() != null)
                         {
                             mlist.AllowDelete = false;
