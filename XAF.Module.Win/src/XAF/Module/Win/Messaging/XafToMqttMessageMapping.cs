@@ -114,11 +114,11 @@ namespace XAF.Module.Win.Messaging
 
                 // A null Detail leaves the brackets empty ("Board [] ..."). If the reply holds an
                 // error, its text replaces the success text.
-                var message2 = $"Board [{parsedMessage.Detail?.BoardName}] {LocalizationResource.Board_HasBeenSuccessfully} {operationText}.";
+                var alertText = $"Board [{parsedMessage.Detail?.BoardName}] {LocalizationResource.Board_HasBeenSuccessfully} {operationText}.";
                 if (parsedMessage.Error != null)
-                    message2 = parsedMessage.Error.Message;
+                    alertText = parsedMessage.Error.Message;
 
-                var alert = new ElrivioAlertInfo("Monitoring Board", message2);
+                var alert = new ElrivioAlertInfo("Monitoring Board", alertText);
                 if (parsedMessage.Error != null)
                     alert.ImageName = "ErrorReporter_Error";
 
@@ -162,8 +162,8 @@ namespace XAF.Module.Win.Messaging
             }
             catch (Exception ex)
             {
-                var message2 = LocalizationResource.TaskServer_ErrorOccuredInTheMQTTMessaging + " (./MonitoringBoard/+/+/Response)";
-                mqtt4Xaf.Logger.LogError(LogSections.MQTT, ex, message2);
+                var logMessage = LocalizationResource.TaskServer_ErrorOccuredInTheMQTTMessaging + " (./MonitoringBoard/+/+/Response)";
+                mqtt4Xaf.Logger.LogError(LogSections.MQTT, ex, logMessage);
 
                 var alert = new ElrivioAlertInfo(LocalizationResource.TaskServer_ErrorInMessaging, LocalizationResource.TaskServer_ErrorInMessagingText);
                 alert.ImageName = "ErrorReporter_Warning";
@@ -192,7 +192,7 @@ namespace XAF.Module.Win.Messaging
                 var parsedMessage = JsonSerializer.Deserialize<MonitoringBoardTransitionResponse>(payload);
 
                 var operationText = isEnabled ? LocalizationResource.BoardDiagnostic_Enabled : LocalizationResource.BoardDiagnostic_Disabled;
-                var message2 = $"{LocalizationResource.BoardDiagnostic_DiagnosticForBoard} [{parsedMessage.Detail?.BoardName}] {LocalizationResource.BoardDiagnostic_HasBeenSuccessfully} {operationText}.";
+                var alertText = $"{LocalizationResource.BoardDiagnostic_DiagnosticForBoard} [{parsedMessage.Detail?.BoardName}] {LocalizationResource.BoardDiagnostic_HasBeenSuccessfully} {operationText}.";
                 if (parsedMessage.Error != null)
                 {
                     var alert = new ElrivioAlertInfo("Monitoring Board", parsedMessage.Error.Message);
@@ -200,7 +200,7 @@ namespace XAF.Module.Win.Messaging
                     mqtt4Xaf.Application.ShowAlert(alert, true);
                 }
                 else
-                    mqtt4Xaf.Application.ShowAlert(message2, "Monitoring Board", ElrivioAlertLevel.Done, true);
+                    mqtt4Xaf.Application.ShowAlert(alertText, "Monitoring Board", ElrivioAlertLevel.Done, true);
 
                 // Refresh active document (when xaf view is monitoringBoard)
                 var activeDocuments = DockingDocumentHandler.GetActiveDocuments();
@@ -233,8 +233,8 @@ namespace XAF.Module.Win.Messaging
             }
             catch (Exception ex)
             {
-                var message2 = LocalizationResource.TaskServer_ErrorOccuredInTheMQTTMessaging + " (./MonitoringBoard/+/Diagnostic/Response)";
-                mqtt4Xaf.Logger.LogError(LogSections.MQTT, ex, message2);
+                var logMessage = LocalizationResource.TaskServer_ErrorOccuredInTheMQTTMessaging + " (./MonitoringBoard/+/Diagnostic/Response)";
+                mqtt4Xaf.Logger.LogError(LogSections.MQTT, ex, logMessage);
 
                 var alert = new ElrivioAlertInfo(LocalizationResource.TaskServer_ErrorInMessaging, LocalizationResource.TaskServer_ErrorInMessagingText);
                 alert.ImageName = "ErrorReporter_Warning";
@@ -258,7 +258,7 @@ namespace XAF.Module.Win.Messaging
                 var payload = message.ConvertPayloadToString();
                 var parsedMessage = JsonSerializer.Deserialize<MonitoringBoardTransitionResponse>(payload);
 
-                var message2 = "Board [" + parsedMessage.Detail?.BoardName + "] " + LocalizationResource.Board_HasBeenSuccessfullyDeployed;
+                var alertText = "Board [" + parsedMessage.Detail?.BoardName + "] " + LocalizationResource.Board_HasBeenSuccessfullyDeployed;
                 if (parsedMessage.Error != null)
                 {
                     var alert = new ElrivioAlertInfo("Monitoring Board", parsedMessage.Error.Message);
@@ -266,12 +266,12 @@ namespace XAF.Module.Win.Messaging
                     mqtt4Xaf.Application.ShowAlert(alert, true);
                 }
                 else
-                    mqtt4Xaf.Application.ShowAlert(message2, "Monitoring Board", ElrivioAlertLevel.Done, true);
+                    mqtt4Xaf.Application.ShowAlert(alertText, "Monitoring Board", ElrivioAlertLevel.Done, true);
             }
             catch (Exception ex)
             {
-                var message2 = LocalizationResource.TaskServer_ErrorOccuredInTheMQTTMessaging + " (./MonitoringBoard/+/Deploy/Response)";
-                mqtt4Xaf.Logger.LogError(LogSections.MQTT, ex, message2);
+                var logMessage = LocalizationResource.TaskServer_ErrorOccuredInTheMQTTMessaging + " (./MonitoringBoard/+/Deploy/Response)";
+                mqtt4Xaf.Logger.LogError(LogSections.MQTT, ex, logMessage);
 
                 var alert = new ElrivioAlertInfo(LocalizationResource.TaskServer_ErrorInMessaging, LocalizationResource.TaskServer_ErrorInMessagingText);
                 alert.ImageName = "ErrorReporter_Warning";
