@@ -454,27 +454,27 @@ public static class XafLocalizationManager
                             // captions when those keys exist.
                             if (memberModel.Name == "HasComments")
                             {
-                                if (XpoCache.ImplicitLocalization.TryGetValue("HasComments.TRUE", out var translation))
+                                if (XpoCache.ImplicitLocalization.TryGetValue("HasComments.TRUE", out var trueTranslation))
                                 {
-                                    memberModel.CaptionForTrue = translation.GetTranslation(culture);
+                                    memberModel.CaptionForTrue = trueTranslation.GetTranslation(culture);
                                 }
 
-                                if (XpoCache.ImplicitLocalization.TryGetValue("HasComments.FALSE", out var translation2))
+                                if (XpoCache.ImplicitLocalization.TryGetValue("HasComments.FALSE", out var falseTranslation))
                                 {
-                                    memberModel.CaptionForFalse = translation2.GetTranslation(culture);
+                                    memberModel.CaptionForFalse = falseTranslation.GetTranslation(culture);
                                 }
                             }
 
                             if (memberModel.Name == "HasDocuments")
                             {
-                                if (XpoCache.ImplicitLocalization.TryGetValue("HasDocuments.TRUE", out var translation))
+                                if (XpoCache.ImplicitLocalization.TryGetValue("HasDocuments.TRUE", out var trueTranslation))
                                 {
-                                    memberModel.CaptionForTrue = translation.GetTranslation(culture);
+                                    memberModel.CaptionForTrue = trueTranslation.GetTranslation(culture);
                                 }
 
-                                if (XpoCache.ImplicitLocalization.TryGetValue("HasDocuments.FALSE", out var translation2))
+                                if (XpoCache.ImplicitLocalization.TryGetValue("HasDocuments.FALSE", out var falseTranslation))
                                 {
-                                    memberModel.CaptionForFalse = translation2.GetTranslation(culture);
+                                    memberModel.CaptionForFalse = falseTranslation.GetTranslation(culture);
                                 }
                             }
                         }
