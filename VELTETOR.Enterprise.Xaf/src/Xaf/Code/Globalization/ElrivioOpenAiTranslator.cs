@@ -270,8 +270,7 @@ namespace VELTETOR.Enterprise.Xaf.Code.Globalization
             }
             var responseContent = await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
             var dataResult = JsonSerializer.Deserialize<JsonElement>(responseContent);
-            var threadId = dataResult.GetProperty("id").GetString();
-            return threadId;
+            return dataResult.GetProperty("id").GetString();
         }
 
         private async Task DeleteThreadAsync(string threadId, CancellationToken cancellationToken = default)
@@ -324,8 +323,7 @@ namespace VELTETOR.Enterprise.Xaf.Code.Globalization
             }
             var responseContent = await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
             var dataResult = JsonSerializer.Deserialize<JsonElement>(responseContent);
-            var runId = dataResult.GetProperty("id").GetString();
-            return runId;
+            return dataResult.GetProperty("id").GetString();
         }
 
         private async Task<string> WaitForRunCompletionAsync(string threadId, string runId, CancellationToken cancellationToken = default)
