@@ -117,8 +117,7 @@ public sealed class GeneralModule : ModuleBase, IViewLogicProvider {
 	/// versions change.
 	/// </summary>
 	public override IEnumerable<ModuleUpdater> GetModuleUpdaters(IObjectSpace objectSpace, Version versionFromDB) {
-		ModuleUpdater[] updaters = [];
-		return updaters;
+		return [];
 	}
 
 	protected override ModuleTypeList GetRequiredModuleTypesCore() {
