@@ -38,8 +38,7 @@ namespace XAF.Module.Win
 
 		public override ICollection<System.Type> GetXafResourceLocalizerTypes()
 		{
-			var types = new List<System.Type>();
-			return types;
+			return new List<System.Type>();
 		}
 
 		/// <summary>
