@@ -262,7 +262,7 @@ namespace VELTETOR.Enterprise
         public static void RegisterUserMustHavePersonCriteria(this ActionBase action, IElrivioSession session)
         {
             string message = LocalizationResource.VELTETOR_ELRIVIO_ActionExtension_RegisterUserMustHavePersonCriteria_CurrentUserHasNoPerson;
-            action.Enabled[message] = ((ICurrentUserProvider)session).HasCurrentUserPerson();
+            action.Enabled[message] = session.HasCurrentUserPerson();
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace VELTETOR.Enterprise
         public static void RegisterUserMustHavePersonCriteria(this ChoiceActionBase action, int itemIndex, IElrivioSession session)
         {
             string message = LocalizationResource.VELTETOR_ELRIVIO_ActionExtension_RegisterUserMustHavePersonCriteria_CurrentUserHasNoPerson;
-            action.Items[itemIndex].Enabled[message] = ((ICurrentUserProvider)session).HasCurrentUserPerson();
+            action.Items[itemIndex].Enabled[message] = session.HasCurrentUserPerson();
         }
 
         #endregion RegisterUserMustHavePersonCriteria
