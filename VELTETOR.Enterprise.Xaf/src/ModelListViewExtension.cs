@@ -32,7 +32,7 @@ namespace VELTETOR.Enterprise
             // their own list view are kept. A list view used by several editors is returned once
             // per editor.
             return application.Model.Views.GetNodes<IModelDetailView>()
-                                          .SelectMany(i => ((IModelCompositeView)i).Items)
+                                          .SelectMany(i => i.Items)
                                           .OfType<IModelPropertyEditor>()
                                           .Where(i => i.View != null)
                                           .Select(i => i.View)
