@@ -158,7 +158,7 @@ public class PopupWindowExecuteContext : ActionContext<ElrivioPopupWindowAction>
 		{
 			return [];
 		}
-		return (List<object>)Args.PopupWindowView!.GetSelectedObjects();
+		return Args.PopupWindowView!.GetSelectedObjects();
 	}
 
 	/// <summary>
@@ -170,6 +170,6 @@ public class PopupWindowExecuteContext : ActionContext<ElrivioPopupWindowAction>
 		{
 			return [];
 		}
-		return ((List<object>)Args.PopupWindowView.GetSelectedObjects()).OfType<T>().ToList();
+		return Args.PopupWindowView.GetSelectedObjects().OfType<T>().ToList();
 	}
 }
