@@ -44,7 +44,7 @@ public class ElrivioSimpleAction : SimpleAction, IElrivioXafAction, IBuildXafAct
         // cancelled.
         if (Options.Events.Executing != null && !e.Cancel)
         {
-            var context = new SimpleExecutingContext(this, (CancelEventArgs)e, _customMetadata);
+            var context = new SimpleExecutingContext(this, e, _customMetadata);
             Options.Events.Executing(context);
         }
     }
