@@ -107,7 +107,7 @@ public class WorkflowExecuteContext : ActionContext<ElrivioWorkflowAction>
 		{
 			return [];
 		}
-		return (List<object>)PopupWindow.GetSelectedObjects();
+		return PopupWindow.GetSelectedObjects();
 	}
 
 	/// <summary>
@@ -119,7 +119,7 @@ public class WorkflowExecuteContext : ActionContext<ElrivioWorkflowAction>
 		{
 			return [];
 		}
-		return ((List<object>)PopupWindow.GetSelectedObjects()).OfType<T>().ToList();
+		return PopupWindow.GetSelectedObjects().OfType<T>().ToList();
 	}
 }
 
