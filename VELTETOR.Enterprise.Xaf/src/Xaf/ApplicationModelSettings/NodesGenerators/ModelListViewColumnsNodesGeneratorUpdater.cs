@@ -22,7 +22,7 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
                 // A column stays only if it is grouped, sorted or has an index and
                 // VisibleInListView does not say false, or if it is the preview column, which
                 // stays regardless.
-                if (((viewItem.GroupIndex >= 0 || viewItem.SortIndex >= 0 || viewItem.Index is >= 0) && (isVisible is null || (bool)isVisible.Value)) || isPreview)
+                if (((viewItem.GroupIndex >= 0 || viewItem.SortIndex >= 0 || viewItem.Index is >= 0) && (isVisible is null || isVisible.Value)) || isPreview)
                 {
 
                 }
