@@ -101,7 +101,7 @@ public class CommentViewController : ElrivioViewController
 		string masterObjectExists = "Master object is empty!";
 		// With no master the permission check passes, so only the master-exists key deactivates
 		// the action.
-		bool active = commentsSupported == null || (PermissionHelper.HasWritePermission(base.ObjectSpace, commentsSupported) && PermissionHelper.HasReadPermission(base.ObjectSpace, (IElrivioObject)commentsSupported));
+		bool active = commentsSupported == null || (PermissionHelper.HasWritePermission(base.ObjectSpace, commentsSupported) && PermissionHelper.HasReadPermission(base.ObjectSpace, commentsSupported));
 		try
 		{
 			CreateNewCommentAction.BeginUpdate();
