@@ -17,7 +17,7 @@ public class ElrivioMyDetailsController : MyDetailsController, IElrivioControlle
 	/// </summary>
 	protected override View ProcessShortcut(ViewShortcut viewShortcut)
 	{
-		int? id = ((ICurrentUserProvider)base.Application.ToElrivioXafApplication()).GetCurrentUserFromSecurity()?.Id;
+		int? id = base.Application.ToElrivioXafApplication().GetCurrentUserFromSecurity()?.Id;
 		int currentUserId;
 		if (id.HasValue)
 		{
@@ -49,7 +49,7 @@ public class ElrivioMyDetailsController : MyDetailsController, IElrivioControlle
 	/// </summary>
 	private void InitializeCurrentUserKeyRecursive(ChoiceActionItemCollection items)
 	{
-		if (items == null || ((ICurrentUserProvider)base.Application.ToElrivioXafApplication()).GetAuditableCurrentUserFromSecurity() == null)
+		if (items == null || base.Application.ToElrivioXafApplication().GetAuditableCurrentUserFromSecurity() == null)
 		{
 			return;
 		}
@@ -69,7 +69,7 @@ public class ElrivioMyDetailsController : MyDetailsController, IElrivioControlle
 		// is case-sensitive.
 		if (!(viewShortcut == null) && string.Equals(viewShortcut.ObjectKey, "@CurrentUserID", StringComparison.InvariantCulture))
 		{
-			int? id = ((ICurrentUserProvider)base.Application.ToElrivioXafApplication()).GetCurrentUserFromSecurity()?.Id;
+			int? id = base.Application.ToElrivioXafApplication().GetCurrentUserFromSecurity()?.Id;
 			if (id.HasValue)
 			{
 				viewShortcut.ObjectKey = id.Value.ToString();
