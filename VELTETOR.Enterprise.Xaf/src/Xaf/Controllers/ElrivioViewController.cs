@@ -255,7 +255,7 @@ public abstract class ElrivioViewController : ViewController, IElrivioController
                 // action is disabled.
                 if (typeof(IElrivioUserWithPerson).IsAssignableFrom(ObjectSpace.ElrivioUnitOfWork.UnitOfWorkFactory.UserType))
                 {
-                    var user = ElrivioSecuritySystemImpl.GetCurrentUserFromDatabase((IElrivioDataAccessor)ObjectSpace, false);
+                    var user = ElrivioSecuritySystemImpl.GetCurrentUserFromDatabase(ObjectSpace, false);
 
                     var userWithPerson = user as IElrivioUserWithPerson;
 
