@@ -274,7 +274,7 @@ public class GeneralWindowController : ElrivioWindowController
         var listViewId = os.HasCurrentUserSystemAccount()
             ? @"ViewSearch_ListView_SysAdmin"
             : @"ViewSearch_ListView";
-        var lv = (ListView)Application.CreateListView(listViewId, viewSearchCollection, true);
+        var lv = Application.CreateListView(listViewId, viewSearchCollection, true);
         var svp = new ShowViewParameters();
 
         var dc = Application.CreateController<DialogController>();
