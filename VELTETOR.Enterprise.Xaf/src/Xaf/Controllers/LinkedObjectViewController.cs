@@ -191,7 +191,7 @@ public class LinkedObjectViewController : ElrivioViewController
         // The lookup uses a separate object space from this view's, and the found object's detail
         // view is shown in it. Only one of the three id values is set, so the null-coalescing
         // chain gives the one that is.
-        ElrivioBaseObject linkedDataObject = objectSpace.FindObject(linkedObjectType, new BinaryOperator(criteriaKey, linkedObjectInteger ?? (object)linkedObjectGuid ?? (object)linkedObjectLong)) as ElrivioBaseObject;
+        ElrivioBaseObject linkedDataObject = objectSpace.FindObject(linkedObjectType, new BinaryOperator(criteriaKey, linkedObjectInteger ?? (object)linkedObjectGuid ?? linkedObjectLong)) as ElrivioBaseObject;
         
         if (linkedDataObject != null)
         {
