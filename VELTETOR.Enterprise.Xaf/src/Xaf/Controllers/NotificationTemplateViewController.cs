@@ -167,7 +167,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
 					// the e-mail address below, which is read from the database.
 					SendTestNotificationAction.RegisterSavedObjectSpaceCriteria();
 
-					var currentUser = ((IElrivioSessionProvider)ObjectSpace).ElrivioSession.GetCurrentUserFromDatabase();
+					var currentUser = ObjectSpace.ElrivioSession.GetCurrentUserFromDatabase();
 					// A missing user, or a user with an empty or whitespace e-mail address,
 					// disables the action under this key.
 					SendTestNotificationAction.Enabled[CURRENT_USER_MUST_HAVE_EMAIL] = !string.IsNullOrWhiteSpace(currentUser?.GetNotificationEmailAddress());
@@ -232,7 +232,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
 			base.OnViewControlsCreated();
 			// The mail check runs every time view controls are created, so a change to the mail
 			// setup is picked up when the view is reopened.
-			SendTestNotificationAction.Enabled[SMTP_NOT_CONFIGURED] = SystemSetup.GetMailConfiguration(((IElrivioSessionProvider)ObjectSpace).ElrivioSession).IsEnabled;
+			SendTestNotificationAction.Enabled[SMTP_NOT_CONFIGURED] = SystemSetup.GetMailConfiguration(ObjectSpace.ElrivioSession).IsEnabled;
 		}
 
 		protected override void OnDeactivated()
