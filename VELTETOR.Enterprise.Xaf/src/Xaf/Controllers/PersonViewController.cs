@@ -60,7 +60,7 @@ public class PersonViewController : ElrivioViewController
     private void EditNameAction_CustomizePopupWindowParams(object sender, CustomizePopupWindowParamsEventArgs e)
     {
         var currentPerson = (IPerson)View.CurrentObject;
-        var nestedObjectSpace = (IElrivioNestedObjectSpace)ObjectSpace.CreateNestedObjectSpace();
+        var nestedObjectSpace = ObjectSpace.CreateNestedObjectSpace();
         var nameToEdit = nestedObjectSpace.CreateObject<PersonFullNameBuilder>();
         nameToEdit.SetProperties(currentPerson);
 
