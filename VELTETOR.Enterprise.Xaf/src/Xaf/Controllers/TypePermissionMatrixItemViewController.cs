@@ -146,7 +146,7 @@ public partial class TypePermissionMatrixItemViewController : ElrivioViewControl
                     // state. Editing a row back to all-empty never creates one.
                     if (typePermissions is null && (matrixItem.CreateState.HasValue || matrixItem.DeleteState.HasValue || matrixItem.NavigateState.HasValue || matrixItem.ReadState.HasValue || matrixItem.WriteState.HasValue))
                     {
-                        typePermissions = new PermissionPolicyTypePermissionsObject(((IElrivioSessionProvider)ObjectSpace).ElrivioSession.Session)
+                        typePermissions = new PermissionPolicyTypePermissionsObject(ObjectSpace.ElrivioSession.Session)
                         {
                             Role = _ownerRole
                         };
