@@ -143,7 +143,7 @@ namespace VELTETOR.Enterprise.Xaf.Logic
                 string reportHandle = info.ReportContainerHandle;
                 // The report is looked up by the item's Guid; the handle appears only in the error
                 // message.
-                var report = ((IElrivioDataAccessor)ObjectSpace).GetObjectByIdentifier<ElrivioReport>(info.Guid);
+                var report = ObjectSpace.GetObjectByIdentifier<ElrivioReport>(info.Guid);
                 
                 if (report != null)
                 {
@@ -173,7 +173,7 @@ namespace VELTETOR.Enterprise.Xaf.Logic
                     e.Cancel = true;
                     // The cast assumes GetSelectedObjects returns a List<object>; any other
                     // collection type makes it throw InvalidCastException.
-                    PrintWithoutPreview(Application, ObjectSpace, reportHandle, args.PrinterNameForPrintWithoutPreview, (List<object>)View.GetSelectedObjects());
+                    PrintWithoutPreview(Application, ObjectSpace, reportHandle, args.PrinterNameForPrintWithoutPreview, View.GetSelectedObjects());
                 }
             }
             else
