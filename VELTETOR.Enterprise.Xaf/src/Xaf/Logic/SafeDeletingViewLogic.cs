@@ -62,7 +62,7 @@ namespace VELTETOR.Enterprise.Xaf.Logic
             var objectSpace = ObjectSpace;
             if (objectSpace != null)
             {
-                ((IObjectSpace)objectSpace).Committed += ObjectSpace_Committed;
+                objectSpace.Committed += ObjectSpace_Committed;
             }
         }
         protected override void OnDeactivated()
@@ -71,7 +71,7 @@ namespace VELTETOR.Enterprise.Xaf.Logic
             var objectSpace = ObjectSpace;
             if (objectSpace != null)
             {
-                ((IObjectSpace)objectSpace).Committed -= ObjectSpace_Committed;
+                objectSpace.Committed -= ObjectSpace_Committed;
             }
         }
         /// <summary>
