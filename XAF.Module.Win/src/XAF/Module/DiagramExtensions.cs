@@ -95,7 +95,7 @@ namespace XAF.Module
 
 		public static bool IsPrimarySelection(this IPersistentDiagramItem persistentDiagramItem)
 		{
-			return ((IDiagramItem)persistentDiagramItem).GetRootDiagram().PrimarySelection == persistentDiagramItem;
+			return persistentDiagramItem.GetRootDiagram().PrimarySelection == persistentDiagramItem;
 		}
 
 		public static ViewFilterKey FindFilterKey(ViewShortcut shortcut)
