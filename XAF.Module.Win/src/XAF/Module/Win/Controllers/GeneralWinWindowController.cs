@@ -69,7 +69,7 @@ namespace XAF.Module.Win.Controllers
                 ElrivioShowNavigationItemController.CustomUpdateSelectedItem += ElrivioShowNavigationItemController_CustomUpdateSelectedItem;
             }
 
-            (Window as Frame).TemplateChanged += Window_TemplateChanged;
+            Window.TemplateChanged += Window_TemplateChanged;
         }
 
         protected override void OnDeactivated()
@@ -79,7 +79,7 @@ namespace XAF.Module.Win.Controllers
             if (ElrivioShowNavigationItemController != null)
                 ElrivioShowNavigationItemController.CustomUpdateSelectedItem -= this.ElrivioShowNavigationItemController_CustomUpdateSelectedItem;
 
-            (Window as Frame).TemplateChanged -= Window_TemplateChanged;
+            Window.TemplateChanged -= Window_TemplateChanged;
             this.Frame.TemplateChanged -= this.Frame_TemplateChanged;
             // The document manager and tabbed view are captured lazily on template changes, so
             // either may still be null here.
