@@ -128,13 +128,13 @@ namespace XAF.Module.Win.Controllers.MonitoringDesigner
             {
                 // Assumes every ExecutableNode is a ProcessingNode on a MonitoringBoardInstance.
                 // The enabled checks only test this for a single selection.
-                var board = (MonitoringBoardInstance)((ProcessingNode)executableNode).MonitoringBoard;
+                var board = (MonitoringBoardInstance)executableNode.MonitoringBoard;
 
                 // Topic layout: monitoring service code, then board id, then node id. For example
                 // service "S1", board 7 and node 42 give
                 // BOMES/MonitoringService/S1/7/Execute/42/Request.
                 var topic
-                    = $"BOMES/MonitoringService/{board.MonitoringService.Code}/{board.Id}/Execute/{((ProcessingNode)executableNode).Id}/Request";
+                    = $"BOMES/MonitoringService/{board.MonitoringService.Code}/{board.Id}/Execute/{executableNode.Id}/Request";
 
                 // The request carries no payload; the topic alone names the node to run.
                 var request = new MqttApplicationMessageBuilder()
