@@ -139,7 +139,7 @@ namespace XAF.Module.Win.Messaging
                 }
 
                 // Refresh active window (when BaseMonitoringBoard is a detailview)
-                var activeWindow = ((MdiShowViewStrategy)((WinApplication)mqtt4Xaf.Application).ShowViewStrategy).GetActiveInspector();
+                var activeWindow = ((MdiShowViewStrategy)mqtt4Xaf.Application.ShowViewStrategy).GetActiveInspector();
                 if (activeWindow != null)
                 {
                     var ribbonFormTemplate = activeWindow.Template as IRibbonFormTemplate;
@@ -214,7 +214,7 @@ namespace XAF.Module.Win.Messaging
                 }
 
                 // Refresh active window (when BaseMonitoringBoard is a detailview)
-                var activeWindow = ((MdiShowViewStrategy)((WinApplication)mqtt4Xaf.Application).ShowViewStrategy).GetActiveInspector();
+                var activeWindow = ((MdiShowViewStrategy)mqtt4Xaf.Application.ShowViewStrategy).GetActiveInspector();
                 if (activeWindow != null)
                 {
                     var ribbonFormTemplate = activeWindow.Template as IRibbonFormTemplate;
