@@ -83,12 +83,12 @@ namespace XAF.Module.Win.MonitoringDesigner
 
         private void ObjectSpace_NestedObjectSpaceCreated(object sender, NestedObjectSpaceArgs e)
         {
-            ((IObjectSpace)e.NestedObjectSpace).Committed += this.NestedObjectSpace_Committed;
-            ((IElrivioObjectSpace)e.NestedObjectSpace).Disposed += this.NestedObjectSpace_Disposed;
+            e.NestedObjectSpace.Committed += this.NestedObjectSpace_Committed;
+            e.NestedObjectSpace.Disposed += this.NestedObjectSpace_Disposed;
         }
         private void NestedObjectSpace_Disposed(object sender, EventArgs e)
         {
-            ((IElrivioObjectSpace)((IElrivioNestedObjectSpace)sender)).Disposed -= this.NestedObjectSpace_Disposed;
+            ((IElrivioNestedObjectSpace)sender).Disposed -= this.NestedObjectSpace_Disposed;
         }
 
         private void NestedObjectSpace_Committed(object sender, EventArgs e)
@@ -111,7 +111,7 @@ namespace XAF.Module.Win.MonitoringDesigner
                         // The node must be re-fetched into the editor's object space so the list
                         // only holds objects owned by that space; the nested space's instances
                         // must not be added directly.
-                        ProcessingNode obj = ((IObjectSpace)this.ObjectSpace).GetObject(newObject);
+                        ProcessingNode obj = this.ObjectSpace.GetObject(newObject);
                         // Only nodes that are new in this object space and not deleted are added,
                         // so committing an edit of an existing node adds nothing.
                         if (!obj.IsDeleted && obj.IsNewObject)
