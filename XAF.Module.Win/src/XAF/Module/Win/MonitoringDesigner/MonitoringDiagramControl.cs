@@ -331,7 +331,7 @@ namespace XAF.Module.Win.MonitoringDesigner
         /// <returns></returns>
         private BaseMonitoringBoard GetMonitoringBoard()
         {
-            return ((ProcessingNodeShape)Page?.Items?.OfType<ProcessingNodeShape>()?.FirstOrDefault())?.ProcessingNode?.MonitoringBoard;
+            return (Page?.Items?.OfType<ProcessingNodeShape>()?.FirstOrDefault())?.ProcessingNode?.MonitoringBoard;
         }
 
         #region Read-Only
