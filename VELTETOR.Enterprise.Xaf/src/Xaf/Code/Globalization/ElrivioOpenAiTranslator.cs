@@ -155,10 +155,10 @@ namespace VELTETOR.Enterprise.Xaf.Code.Globalization
                 {
                     // Remove drops keys the response invents and counts a repeated key only once.
                     // Whatever stays in allObjects is untranslated and is returned for resending.
-                    if (allObjects.Remove(item.Key, out var mmObj))
+                    if (allObjects.Remove(item.Key, out var translatedRow))
                     {
                         // Results are stored under the row's InMemoryKey, not the per-batch key.
-                        result.Translations[mmObj.InMemoryKey] = item.Value;
+                        result.Translations[translatedRow.InMemoryKey] = item.Value;
                     }
                 }
                 var notTranslatedCount = allObjects.Count;
