@@ -59,7 +59,7 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
             // PersonFullNameBuilder Titles
             if (application != null && typeof(IPersonFullNameBuilder).IsAssignableFrom(type) && !typeof(IPersonFullNameBuilder).IsAssignableFrom(type.BaseType))
             {
-                var _currentAspect = application?.CurrentAspect;
+                var currentAspect = application?.CurrentAspect;
                 var supportedLanguages = application.GetAspectNames()?.ToArray();
 
                 // With no aspects, no title choices are written at all.
@@ -93,7 +93,7 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
                         // Restores the aspect that was active before the loop, even when a title
                         // lookup throws. Without this, every later model change would land in the
                         // last language layer instead of the current one.
-                        application.SetCurrentAspect(_currentAspect);
+                        application.SetCurrentAspect(currentAspect);
                     }
                 }
             }
