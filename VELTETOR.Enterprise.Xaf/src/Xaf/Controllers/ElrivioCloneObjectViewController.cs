@@ -170,7 +170,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
         {
             // A nested detail view (detail but not root) hides the command through the
             // IsRootDetailView key set below.
-            var isRootDetailView = IsDetailView() && !View.IsRoot;
+            var isNestedDetailView = IsDetailView() && !View.IsRoot;
 
             // In a list view there may be no current object, so the first selected object is used
             // instead; with no selection the command is hidden.
@@ -191,7 +191,7 @@ namespace VELTETOR.Enterprise.Xaf.Controllers
             // With unsaved changes the command stays disabled unless AllowCloneWhenModified is
             // set, because the copy would be made from the stored state in another space.
             CloneObjectAction.Enabled[IsNotModifiedEnabledKey] = AllowCloneWhenModified || !View.ObjectSpace.IsModified;
-            CloneObjectAction.Active["IsRootDetailView"] = !isRootDetailView;
+            CloneObjectAction.Active["IsRootDetailView"] = !isNestedDetailView;
             CloneObjectAction.Active["PopupWindowContext"] = Frame.Context != TemplateContext.PopupWindow;
 
             // Reuses the New command's many-to-many and create-permission rules so cloning is
