@@ -95,19 +95,19 @@ namespace VELTETOR.Enterprise.Xaf.Logic
         {
             // Deletion is blocked when any selected object has deleting disabled; with nothing
             // selected Any is false and this key leaves delete enabled.
-            var isLocked = GetSelectedObjects<IBaseObjectDeleteDisabled>().Any(x => x.IsDeleteDisabled);
+            var isDeleteDisabled = GetSelectedObjects<IBaseObjectDeleteDisabled>().Any(x => x.IsDeleteDisabled);
             if (DeleteObjectsViewController != null && DeleteObjectsViewController.DeleteAction != null)
             {
                 // Only this key is set, so delete stays disabled while any other key in the
                 // Enabled list is false.
-                DeleteObjectsViewController.DeleteAction.Enabled[DeleteDisabledMessage] = !isLocked;
+                DeleteObjectsViewController.DeleteAction.Enabled[DeleteDisabledMessage] = !isDeleteDisabled;
             }
 
             if (SafeDeletingViewController != null && SafeDeletingViewController.SafeDeleteAction != null)
             {
                 // The safe delete action is gated by the same key and value, so both delete paths
                 // agree.
-                SafeDeletingViewController.SafeDeleteAction.Enabled[DeleteDisabledMessage] = !isLocked;
+                SafeDeletingViewController.SafeDeleteAction.Enabled[DeleteDisabledMessage] = !isDeleteDisabled;
             }
         }
     }
