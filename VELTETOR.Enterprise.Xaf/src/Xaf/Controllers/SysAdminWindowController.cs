@@ -360,8 +360,7 @@ public partial class SysAdminWindowController : ElrivioWindowController
         // The list is created over an object space that also has a non-persistent object space
         // attached. Adding and deleting are turned off because the rows are a computed report, not
         // stored data.
-        CollectionSourceBase collectionSourceBase = collectionSource;
-        ListView listView = Application.CreateListView(Application.FindListViewId(typeof(ElementWithMissingImage)), collectionSourceBase, false);
+        ListView listView = Application.CreateListView(Application.FindListViewId(typeof(ElementWithMissingImage)), collectionSource, false);
         listView.AllowNew["NothingToAdd"] = false;
         listView.AllowDelete["NothingToDelete"] = false;
 
