@@ -413,11 +413,10 @@ namespace VELTETOR.Enterprise.Xaf.ApplicationModelSettings.NodesGenerators
                 // The rule type is the attribute class name without the "Attribute" suffix, so
                 // RuleRequiredFieldAttribute becomes "RuleRequiredField".
                 modelRule.Type = ruleBaseAttribute.GetType().Name.TrimEnd("Attribute");
-                IModelValidationRule modelValidationRule = modelRule;
                 string customMessageTemplate = ruleBaseProperties.CustomMessageTemplate;
                 // A null custom template clears MessageTemplate, so a reused node does not keep
                 // the message from an earlier rule with the same Id.
-                modelValidationRule.MessageTemplate = ((customMessageTemplate != null) ? customMessageTemplate : null);
+                modelRule.MessageTemplate = ((customMessageTemplate != null) ? customMessageTemplate : null);
             }
         }
     }
