@@ -98,7 +98,6 @@ public static class TimeSpanUtils
                             signSpecified = true;
                         }
 
-                        // This flag records that some digit was seen, not that a unit was seen.
                         atLeastOneDigitSpecified = true;
 
                         action = TimeSpanAction.SearchingForTimeUnit;
