@@ -22,4 +22,10 @@ public class ValueUtilsTests
 
         Assert.Equal("""{"a":[1,5],"b":[{"d":2}]}""", obj.ToJsonString());
     }
+
+    [Fact]
+    public void TruncateFromTheLeftKeepsTheEndOfTheText()
+    {
+        Assert.Equal(" ...ij", "abcdefghij".Truncate(6, " ...", true));
+    }
 }

@@ -778,12 +778,13 @@ public static partial class StringUtils
             {
                 int maxIterations = text.Length + suffixIndicatingTruncation.Length;
                 // maxIterations is always at least text.Length, which here exceeds
-                // maxResultlength, so the kept length is maxResultlength minus the suffix length.
-                // For example "abcdefghij", 6, " ..." gives " ...ab". If the suffix is longer than
+                // maxResultlength, so the kept length is maxResultlength minus the suffix length,
+                // taken from the end of the text.
+                // For example "abcdefghij", 6, " ..." gives " ...ij". If the suffix is longer than
                 // maxResultlength, the range is negative and slicing throws
                 // ArgumentOutOfRangeException.
                 int lengthOfOriginalTextPartToBeTruncatedFrom = (maxIterations >= maxResultlength ? maxResultlength : maxIterations) - suffixIndicatingTruncation.Length;
-                return suffixIndicatingTruncation + text[..lengthOfOriginalTextPartToBeTruncatedFrom];
+                return suffixIndicatingTruncation + text[^lengthOfOriginalTextPartToBeTruncatedFrom..];
             }
             else
             {
