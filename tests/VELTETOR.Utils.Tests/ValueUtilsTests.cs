@@ -1,4 +1,5 @@
 using System.Text.Json.Nodes;
+using VELTETOR.Utils.Intervals;
 using Xunit;
 
 namespace VELTETOR.Utils.Tests;
@@ -27,5 +28,17 @@ public class ValueUtilsTests
     public void TruncateFromTheLeftKeepsTheEndOfTheText()
     {
         Assert.Equal(" ...ij", "abcdefghij".Truncate(6, " ...", true));
+    }
+
+    [Fact]
+    public void ExtendCoversTheOtherIntervalAndRefusesAGapWhenAsked()
+    {
+        var day = new DateTime(2026, 1, 1);
+        var interval = new DateTimeInterval(day.AddHours(2), day.AddHours(4));
+
+        interval.Extend(new DateTimeInterval(day.AddHours(1), day.AddHours(5)));
+
+        Assert.Equal((day.AddHours(1), day.AddHours(5)), (interval.From, interval.To));
+        Assert.Throws<ArgumentOutOfRangeException>(() => interval.Extend(new DateTimeInterval(day.AddHours(6), day.AddHours(7)), false));
     }
 }

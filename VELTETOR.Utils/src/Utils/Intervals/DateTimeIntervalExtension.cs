@@ -36,41 +36,41 @@ namespace VELTETOR.Utils.Intervals
       return interval.Contains(thisInterval);
     }
 
-    public static void Extend(this IDateTimeInterval interval)
+    public static void Extend(this IDateTimeInterval interval, IDateTimeInterval other)
     {
-      Extend(interval, true);
+      Extend(interval, other, true);
     }
 
-    public static void Extend(this IDateTimeInterval interval, bool includeGap)
+    public static void Extend(this IDateTimeInterval interval, IDateTimeInterval other, bool includeGap)
     {
       if (includeGap == false)
       {
-        if (interval.From > interval.To || interval.To < interval.From)
+        if (interval.From > other.To || interval.To < other.From)
         {
           throw new ArgumentOutOfRangeException(paramName: nameof(interval), "Cannot extend interval. Intervals have a time interval between them. Use the includeGap = true parameter.");
         }
       }
 
-      if (interval.From < interval.From)
+      if (interval.From < other.From)
       {
-        if (interval.To < interval.To)
+        if (interval.To < other.To)
         {
-          interval.To = interval.To;
+          interval.To = other.To;
         }
       }
-      else if (interval.From > interval.From)
+      else if (interval.From > other.From)
       {
-        interval.From = interval.From;
+        interval.From = other.From;
 
-        if (interval.To < interval.To)
+        if (interval.To < other.To)
         {
-          interval.To = interval.To;
+          interval.To = other.To;
         }
 
       }
-      else if (interval.To < interval.To)
+      else if (interval.To < other.To)
       {
-        interval.To = interval.To;
+        interval.To = other.To;
       }
     }
   }
