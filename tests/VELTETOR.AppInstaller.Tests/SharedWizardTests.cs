@@ -53,4 +53,16 @@ public class SharedWizardTests : WizardTest
             Assert.False(Directory.Exists(Path.Combine(Temp, "web", "api")));
         }
     }
+
+    [Fact]
+    public void ReappliedResourcesRestoreTheTextsOfAPagesStandardControls()
+    {
+        var form = Show(new WizardSharedInstalationForm());
+        Label label = Get<Label>(Get<InstalationDesktopControl>(form, "instalationDesktopControl1"), "lblInstalPath");
+        label.Text = "changed";
+
+        form.ApplyResourcesToAllTabPages();
+
+        Assert.Equal(new System.ComponentModel.ComponentResourceManager(typeof(InstalationDesktopControl)).GetString("lblInstalPath.Text"), label.Text);
+    }
 }

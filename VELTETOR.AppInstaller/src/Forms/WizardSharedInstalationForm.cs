@@ -86,27 +86,30 @@ namespace Installer.Forms
             }
         }
 
-        private void ApplyResourcesToControl(Control control)
+        private void ApplyResourcesToControl(Control control, ComponentResourceManager ownerResources = null)
         {
             if (control == null)
                 return;
 
             Type controlType = control.GetType();
 
-            // Plain framework containers have no resource set of their own, so they are only
-            // walked for children; types whose full name starts with "Installer." still get
-            // resources applied.
+            // Plain framework controls have no resource set of their own: they take their
+            // localized values from the resources of the page control that holds them, keyed by
+            // control.Name, and are walked for children; types whose full name starts with
+            // "Installer." get resources of their own type applied.
             if (controlType != null && controlType.Namespace == "System.Windows.Forms"
             && !controlType.FullName.StartsWith("Installer."))
             {
+                ownerResources?.ApplyResources(control, control.Name);
                 // Рекурсией проходим дочерние элементы управления для типов из пространства имен System.Windows.Forms
                 foreach (Control child in control.Controls)
                 {
-                    ApplyResourcesToControl(child);
+                    ApplyResourcesToControl(child, ownerResources);
                 }
                 return;
             }
 
+            ComponentResourceManager resources = null;
             // Пытаемся применить ресурсы
             try
             {
@@ -114,19 +117,20 @@ namespace Installer.Forms
                 {
                     // Resources are looked up per control type and keyed by control.Name, so a
                     // renamed control stops receiving its localized values.
-                    var resources = new ComponentResourceManager(controlType);
+                    resources = new ComponentResourceManager(controlType);
                     resources.ApplyResources(control, control.Name);
                 }
             }
             catch (MissingManifestResourceException)
             {
                 // Если ресурсов нет, просто игнорируем исключение
+                resources = null;
             }
 
             // Рекурсия для дочерних элементов
             foreach (Control child in control.Controls)
             {
-                ApplyResourcesToControl(child);
+                ApplyResourcesToControl(child, resources);
             }
         }
 
