@@ -106,6 +106,26 @@ public class ConnectorTests
         Assert.False(await ConnectorRepository.GetZapsiConnectorRepository().PingAsync(new ZapsiParameters(8, $"http://127.0.0.1:{closedPort}", "a.txt", "d.txt")));
     }
 
+    [Fact]
+    public async Task ModbusReadCancelledWhileWaitingLeavesTheOtherHolderTheSemaphore()
+    {
+        using var connector = new VELTETOR.BOMES.Interoperability.BomesConnector.Modbus.ModbusConnector(new ModbusParameters(9, "127.0.0.1", FreePort(), DeviceEndianness.Big, false));
+        var semaphore = HeldSemaphore(connector);
+        using var cancel = new CancellationTokenSource();
+        var read = connector.ReadAsync(Now, ModbusIOType.HoldingRegister, ModbusDataType.UInt16, 1, 10, new DataSourceAvailabilityManager("test", 0, null), cancel.Token);
+        cancel.Cancel();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => read);
+        Assert.Equal(0, semaphore.CurrentCount);
+    }
+
+    /// <summary>Takes the connector's semaphore as another running operation would.</summary>
+    private static SemaphoreSlim HeldSemaphore(object connector)
+    {
+        var semaphore = (SemaphoreSlim)connector.GetType().GetField("_semaphore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(connector)!;
+        semaphore.Wait();
+        return semaphore;
+    }
+
     private static double Single(SortedList<DateTime, ISignalValue> values) => Assert.Single(values).Value.Value;
 
     internal static int FreePort()

@@ -129,10 +129,9 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Modbus
         {
             double readValueAsDouble = 0;
 
+            await _semaphore.WaitAsync(cancellationToken);
             try
             {
-                await _semaphore.WaitAsync(cancellationToken);
-
                 try
                 {
                     Connect();
