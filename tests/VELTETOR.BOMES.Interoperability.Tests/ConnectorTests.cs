@@ -118,6 +118,19 @@ public class ConnectorTests
         Assert.Equal(0, semaphore.CurrentCount);
     }
 
+    [Fact]
+    public async Task ZapsiReadCancelledWhileWaitingLeavesTheOtherHolderTheSemaphore()
+    {
+        using var connector = new VELTETOR.BOMES.Interoperability.BomesConnector.Zapsi.ZapsiConnector(new ZapsiParameters(10, $"http://127.0.0.1:{FreePort()}", "analog.txt", "digital.txt"));
+        var semaphore = HeldSemaphore(connector);
+        using var cancel = new CancellationTokenSource();
+        var read = connector.ReadAnalogAsync(2, new DataSourceAvailabilityManager("test", 0, null), cancel.Token);
+        cancel.Cancel();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => read);
+        Assert.Equal(0, semaphore.CurrentCount);
+        semaphore.Release();
+    }
+
     /// <summary>Takes the connector's semaphore as another running operation would.</summary>
     private static SemaphoreSlim HeldSemaphore(object connector)
     {

@@ -85,9 +85,9 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Zapsi
         {
             IReadOnlyList<AnalogFileItem> analogData = null;
 
+            await _semaphore.WaitAsync(cancellationToken);
             try
             {
-                await _semaphore.WaitAsync(cancellationToken);
                 analogData = await ZapsiClient.DownloadAnalogFileContentAsync(Parameters.AnalogFileName, cancellationToken);
                 // The device file is removed only after its content has been downloaded. A failure
                 // in either step skips conversion, so nothing downloaded is returned.
@@ -129,9 +129,9 @@ namespace VELTETOR.BOMES.Interoperability.BomesConnector.Zapsi
         {
             IReadOnlyList<DigitalFileItem> digitalData = null;
 
+            await _semaphore.WaitAsync(cancellationToken);
             try
             {
-                await _semaphore.WaitAsync(cancellationToken);
                 digitalData = await ZapsiClient.DownloadDigitalFileContentAsync(Parameters.DigitalFileName, cancellationToken);
                 await ZapsiClient.RemoveFileAsync(Parameters.DigitalFileName, cancellationToken);
             }
