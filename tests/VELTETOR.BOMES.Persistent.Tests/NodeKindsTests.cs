@@ -163,6 +163,16 @@ public class NodeKindsTests
         Assert.True(filter.HasChangedByPercentage(0, 6));
     }
 
+    [Fact]
+    public void GeneratedSignalValueRendersInATemplateAsASignalValueDoes()
+    {
+        var timestamp = new DateTime(2024, 3, 5, 7, 4, 9);
+        var generated = new GeneratedSignalValue { DateStart = timestamp, Timestamp = timestamp, Value = 7.5 };
+        var template = DotLiquid.Template.Parse("{{ v }}");
+        Assert.Equal(template.Render(DotLiquid.Hash.FromAnonymousObject(new { v = new VELTETOR.BOMES.Persistent.FactoryData.Interactions.SignalValue(timestamp, 7.5) })),
+            template.Render(DotLiquid.Hash.FromAnonymousObject(new { v = generated })));
+    }
+
     /// <summary>A notification node sends the pushed value through a template set up as a user does: enabled, in-app, with a recipient.</summary>
     [Fact]
     public async Task NotificationNodeGivesApplicationNotification()

@@ -9,6 +9,13 @@ namespace VELTETOR.BOMES.Persistent.FactoryData
         public DateTime DateStart { get; set; }
         public DateTime Timestamp { get; set; }
         public double Value { get; set; }
+
+        public override string ToString()
+        {
+            // The same text as SignalValue: the value and its timestamp.
+            return $"{Value} ({Timestamp:G})";
+        }
+
         /// <summary>
         /// DotLiquid templates render this value as the ToString result; no property is exposed to
         /// templates.
