@@ -96,6 +96,28 @@ public class AsyncTcpTests
     }
 
     [Fact]
+    public async Task Client_that_closed_its_side_is_closed_after_the_connection_timeout()
+    {
+        using var server = new EchoServer(TimeSpan.FromMilliseconds(200), TimeSpan.FromMilliseconds(100));
+        server.Start();
+
+        using var tcp = new TcpClient();
+        tcp.Connect(IPAddress.Loopback, server.BoundPort);
+        tcp.ReceiveTimeout = 10000;
+        tcp.GetStream().Write(Encoding.UTF8.GetBytes("bye"), 0, 3);
+        // The reply shows that the server has accepted the client and read its message.
+        Assert.True(tcp.GetStream().Read(new byte[16], 0, 16) > 0);
+        tcp.Client.Shutdown(SocketShutdown.Send);
+
+        for (int i = 0; i < 100 && server.ConnectedClients.Count > 0; i++)
+        {
+            await Task.Delay(30);
+        }
+        Assert.Empty(server.ConnectedClients);
+        server.Stop();
+    }
+
+    [Fact]
     public async Task Disposed_server_accepts_no_more_clients()
     {
         var server = new EchoServer(TimeSpan.FromMinutes(1), TimeSpan.FromSeconds(1));

@@ -753,11 +753,12 @@ namespace VELTETOR.Enterprise.Net.AsyncTcp.Server
 							{
 								CloseClientConnection(client);
 							}
-							else
+							else if (receivedLenght > 0)
 							{
 								// The next read is issued only after this one's data was handled.
 								// Each client therefore has at most one read outstanding, and its
-								// data is handled in order.
+								// data is handled in order. After an empty read (the client closed
+								// its side) no read is issued; the timeout check closes the client.
 								client.NetworkStream.BeginRead(client.ReceivedBuffer, 0, client.ReceivedBuffer.Length, new AsyncCallback(ReadCallback), client);
 							}
 						}
