@@ -87,6 +87,27 @@ public class PersistenceTests
     }
 
     /// <summary>
+    /// Tags edited only on the nested copy reach the parent's tags when the nested unit of work
+    /// commits.
+    /// </summary>
+    [Fact]
+    public void NestedTagEditsReachTheParent()
+    {
+        using var parent = Factory.CreateUnitOfWork();
+        var item = new TestTagged(parent.Session);
+        ITaggingSupported tagged = item;
+        Assert.Equal(0, tagged.Tags.Count);
+
+        using (var nested = parent.BeginNestedUnitOfWork())
+        {
+            ((ITaggingSupported)nested.GetNestedObject(item)).Tags.Add("red");
+            nested.CommitChanges();
+        }
+
+        Assert.True(tagged.Tags.HasTag("red"));
+    }
+
+    /// <summary>
     /// A JSON bag over a record's Json text, wired to the record as a business class wires one:
     /// an array value counts as a change of its key, and replacing the values reports each removed
     /// key as "#key" and keeps the escaped quotes of the new strings as they are.

@@ -3,6 +3,7 @@ using DevExpress.Xpo;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.BusinessModelling.Security;
+using VELTETOR.Enterprise.BusinessModelling.Tags;
 using VELTETOR.Enterprise.Scripting.Compiler;
 using VELTETOR.Enterprise.Xpo.BusinessModelling.Scripting;
 using VELTETOR.Enterprise.Xpo;
@@ -59,6 +60,33 @@ public sealed class TestItem : ElrivioBaseObject
         entity.Property<DateTime>(nameof(Moment)).MemberType(ElrivioMemberType.Normal).Getter(x => x.Moment).Setter((x, v) => x.Moment = v);
         entity.Property<string>(nameof(Json)).MemberType(ElrivioMemberType.Normal).Getter(x => x.Json).Setter((x, v) => x.Json = v);
         entity.Property<TimeSpan>(nameof(Duration)).MemberType(ElrivioMemberType.Normal).Getter(x => x.Duration).Setter((x, v) => x.Duration = v);
+    }
+}
+
+/// <summary>
+/// A record that carries tags, stored in its Tags text as a business class stores them.
+/// </summary>
+public sealed class TestTagged : ElrivioBaseObject, ITaggingSupported
+{
+    public TestTagged(Session session) : base(session) { }
+
+    private int id;
+    [Key(true)]
+    public int Id { get => id; set => SetPropertyValue(nameof(Id), ref id, value); }
+
+    private string tags;
+    [Size(2000)]
+    public string Tags { get => tags; set => SetPropertyValue(nameof(Tags), ref tags, value); }
+
+    private TagCollection tagCollection;
+    TagCollection ITaggingSupported.Tags => tagCollection ??= new TagCollection(Tags, value => Tags = value);
+
+    public static void RegisterEntity(ModelBuilder builder)
+    {
+        var entity = builder.Entity<TestTagged>().TypeId(new Guid("3e8b2c71-9a4d-4f06-b5c2-7d1e0a6f4c93"));
+        entity.Constructor(x => new TestTagged(x.Session));
+        entity.Property<int>(nameof(Id)).MemberType(ElrivioMemberType.Normal).Getter(x => x.Id).Setter((x, v) => x.Id = v).Key(true);
+        entity.Property<string>(nameof(Tags)).MemberType(ElrivioMemberType.Normal).Getter(x => x.Tags).Setter((x, v) => x.Tags = v).Size(2000);
     }
 }
 
@@ -137,6 +165,7 @@ public sealed class TestDataLayerFactory : ElrivioDataLayerFactory
     protected override void SetupModelBuilder(ModelBuilder builder)
     {
         TestItem.RegisterEntity(builder);
+        TestTagged.RegisterEntity(builder);
     }
 }
 

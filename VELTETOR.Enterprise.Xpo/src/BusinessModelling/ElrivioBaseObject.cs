@@ -413,7 +413,7 @@ public abstract class ElrivioBaseObject :
                 if (this.TypeInfo.HasTaggingSupportedInterface && 
                     this is ITaggingSupported myself && 
                     parent is ITaggingSupported parentWithTags &&
-                    parentWithTags.Tags.IsChanged)
+                    myself.Tags.IsChanged)
                 {
                     // merge modified tags to parent
                     myself.Tags.SaveTo(parentWithTags.Tags, clear: true);
