@@ -1,6 +1,8 @@
 using System.IO.Compression;
 using System.Globalization;
 using DevExpress.Xpo;
+using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.BusinessModelling.SystemMaintenance;
 using VELTETOR.Enterprise.Xpo.DirectQuery;
 using VELTETOR.Enterprise.Xpo.Export;
 using DevExpress.XtraReports.Parameters;
@@ -143,6 +145,60 @@ public class ServiceTests
         }
 
         Assert.Equal(1, sessions);
+    }
+
+    /// <summary>
+    /// A record cap that fewer records exceed than a batch holds removes only the oldest records
+    /// over it.
+    /// </summary>
+    [Fact]
+    public async Task MaxRecordCountRemovesOnlyTheRecordsOverIt()
+    {
+        string code = TestSetup.Unique("cap");
+        using (var unitOfWork = Factory.CreateUnitOfWork())
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                new TestItem(unitOfWork.Session) { Name = code, Code = code + i, Moment = DateTime.Now.AddMinutes(i - 10) };
+            }
+            unitOfWork.CommitChanges();
+        }
+
+        using var settings = Factory.CreateUnitOfWork();
+        var setting = new TestCleanSetting(settings.Session)
+        {
+            IsEnabled = true, PersistentType = typeof(TestItem), CriteriaString = $"Name = '{code}'", OlderThanInterval = TimeSpan.FromDays(1),
+            DrivingDateTimePropertyName = nameof(TestItem.Moment), RemoveBatchItemCount = 100, MaxRecordCount = 3,
+        };
+        using (var manager = new CleanTypeMaintenanceManager(Factory, new TestCleanMaintenance()))
+        {
+            await manager.ExecuteAsync(new ICleanTypeSetting[] { setting });
+        }
+
+        using var reading = Factory.CreateUnitOfWork();
+        Assert.Equal(new[] { code + "2", code + "3", code + "4" }, reading.Query<TestItem>().Where(x => x.Name == code).Select(x => x.Code).OrderBy(x => x).ToArray());
+    }
+
+    [NonPersistent]
+    private sealed class TestCleanSetting : ElrivioBaseObject, ICleanTypeSetting
+    {
+        public TestCleanSetting(Session session) : base(session) { }
+        public bool IsEnabled { get; set; }
+        public string CriteriaString { get; set; }
+        public Type PersistentType { get; set; }
+        public TimeSpan? OlderThanInterval { get; set; }
+        public bool IsDataArchivingEnabled { get; set; }
+        public int RemoveBatchItemCount { get; set; }
+        public string DrivingDateTimePropertyName { get; set; }
+        public bool UseDeleteByDirectSql { get; set; }
+        public int? MaxRecordCount { get; set; }
+    }
+
+    private sealed class TestCleanMaintenance : ICleanTypeMaintenance
+    {
+        public Task<ICleanTypeSetting[]> GetCleanTypeSettingsAsync(CancellationToken cancellationToken = default) => Task.FromResult(Array.Empty<ICleanTypeSetting>());
+        public TimeSpan TypeCleanOperationSleepInterval { get; set; }
+        public string DataArchivingDirectoryPath { get; set; }
     }
 
     private sealed class CollectingOutput : IStandardOutput

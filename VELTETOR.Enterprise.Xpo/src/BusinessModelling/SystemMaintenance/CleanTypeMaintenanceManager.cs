@@ -210,7 +210,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.SystemMaintenance
                             while (toRemove > 0 && toRemove > removedCount)
                             {
                                 cancellationToken.ThrowIfCancellationRequested();
-                                var removeCount = await RemoveDatebaseRecordByMaxRecordCountAsync(cleanTypeSetting, classInfo, criteria, cancellationToken);
+                                var removeCount = await RemoveDatebaseRecordByMaxRecordCountAsync(cleanTypeSetting, Math.Min(cleanTypeSetting.RemoveBatchItemCount, toRemove.Value - removedCount), classInfo, criteria, cancellationToken);
                                 removedCount += removeCount;
                                 totalRemoveCount += removeCount;
                                 // A short or empty batch ends the pass even if fewer than toRemove
@@ -248,7 +248,7 @@ namespace VELTETOR.Enterprise.BusinessModelling.SystemMaintenance
         /// Deletes one batch of the oldest records for the count limit and returns how many were
         /// removed.
         /// </summary>
-        private async Task<Int32> RemoveDatebaseRecordByMaxRecordCountAsync(ICleanTypeSetting cleanTypeSetting, XPClassInfo classInfo, CriteriaOperator criteria, CancellationToken cancellationToken = default)
+        private async Task<Int32> RemoveDatebaseRecordByMaxRecordCountAsync(ICleanTypeSetting cleanTypeSetting, Int32 batchItemCount, XPClassInfo classInfo, CriteriaOperator criteria, CancellationToken cancellationToken = default)
         {
             Int32 removedRecords = 0;
             using (var uow = UnitOfWorkFactory.CreateUnitOfWork())
@@ -262,14 +262,14 @@ namespace VELTETOR.Enterprise.BusinessModelling.SystemMaintenance
                     switch (this.UnitOfWorkFactory.DatabaseProvider)
                     {
                         case DatabaseProviderType.SQLSERVER:
-                            // The Id subquery picks the RemoveBatchItemCount oldest rows by the
+                            // The Id subquery picks the batchItemCount oldest rows by the
                             // driving property. CriteriaString is rejected above, so the whole
                             // table is the scope.
                             removedRecords = await uow.ExecuteNonQueryAsync(
                                 $@"
 DELETE FROM ""{classInfo.TableName}""
 WHERE ""Id"" IN (
-	SELECT TOP  {cleanTypeSetting.RemoveBatchItemCount} ""Id""
+	SELECT TOP  {batchItemCount} ""Id""
     FROM ""{classInfo.TableName}""	
     ORDER BY ""{cleanTypeSetting.DrivingDateTimePropertyName}"" ASC    
     )
@@ -283,7 +283,7 @@ WHERE ""Id"" IN (
 	SELECT ""Id""
     FROM ""{classInfo.TableName}""	
     ORDER BY ""{cleanTypeSetting.DrivingDateTimePropertyName}"" ASC
-    LIMIT {cleanTypeSetting.RemoveBatchItemCount}
+    LIMIT {batchItemCount}
     )
 ", cancellationToken).ConfigureAwait(false);
                             break;
@@ -296,7 +296,7 @@ WHERE ""Id"" IN (
                     // Loads the oldest batch that matches CriteriaString, sorted ascending by the
                     // driving property.
                     var collection = (await uow.GetObjectsAsync(classInfo, criteria, sortingCollection,
-                                                                      0, cleanTypeSetting.RemoveBatchItemCount,
+                                                                      0, batchItemCount,
                                                                       false, true, cancellationToken))
                                                                      .OfType<ElrivioBaseObject>().ToList();
                     RemoveCollection(uow, collection, cleanTypeSetting.IsDataArchivingEnabled, cancellationToken);
