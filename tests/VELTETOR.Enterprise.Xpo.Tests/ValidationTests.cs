@@ -78,4 +78,23 @@ public class ValidationTests
             unitOfWork.CommitChanges();
         }
     }
+
+    /// <summary>
+    /// A public aggregated reference of a class outside the model is validated with its owner on
+    /// commit.
+    /// </summary>
+    [Fact]
+    public void AggregatedReferenceIsValidatedOnCommit()
+    {
+        _ = TestSetup.DataLayer;
+        var member = XpoCache.FindTypeInfo(typeof(AggregateHolder)).FindMember(nameof(AggregateHolder.Item), true);
+
+        Assert.True(member.IsExtraValidationOnCommit);
+    }
+
+    private sealed class AggregateHolder
+    {
+        [DevExpress.Xpo.Aggregated]
+        public TestItem Item { get; set; }
+    }
 }

@@ -235,16 +235,6 @@ public class ElrivioMemberInfo : IMemberInfo
         var browsable = false;
         var xafBrowsable = false;
 
-        // While the model is being built, the commit-validation flag is left untouched here. It
-        // can still be set later by UpdateByXpoProperty.
-        if (!ModelBuilder.Building)
-        {
-            IsExtraValidationOnCommit = !IsPathMember &&
-                                          Source.IsPublic &&
-                                          IsAggregated &&
-                                          (MemberTypeInfo != null || (Source.IsList && ListElementTypeInfo != null));
-        }
-
         foreach (var attr in Source.Attributes)
         {
             switch (attr)
@@ -350,6 +340,16 @@ public class ElrivioMemberInfo : IMemberInfo
         }
 
         #endregion
+
+        // While the model is being built, the commit-validation flag is left untouched here. It
+        // can still be set later by UpdateByXpoProperty.
+        if (!ModelBuilder.Building)
+        {
+            IsExtraValidationOnCommit = !IsPathMember &&
+                                          Source.IsPublic &&
+                                          IsAggregated &&
+                                          (MemberTypeInfo != null || (Source.IsList && ListElementTypeInfo != null));
+        }
 
         // The member is visible unless at least one of the two attributes hides it.
         IsVisibleInApplication = !browsable && !xafBrowsable;
