@@ -131,16 +131,16 @@ namespace VELTETOR.Enterprise.Persistent.Impl.FunctionOperators
                 string result = string.Empty;
                 if (!IsNullOperand(operands[1]))
                 {
-                    // The SQL side measures hours from GETUTCDATE, while Evaluate uses
-                    // DateTime.Now.
-                    result = string.Format("{0} >= DATEADD(HOUR, {1}, GETUTCDATE())", operands[0], operands[1]);
+                    // The SQL side measures hours from the server's local GETDATE, as Evaluate
+                    // uses DateTime.Now.
+                    result = string.Format("{0} >= DATEADD(HOUR, {1}, GETDATE())", operands[0], operands[1]);
                 }
                 if (!IsNullOperand(operands[2]))
                 {
                     // " AND " is added only when a lower clause was written. With both bounds
                     // null, the result is an empty string.
                     result += IsNullOperand(operands[1]) ? string.Empty : " AND ";
-                    result += string.Format("{0} < DATEADD(HOUR, {1}, GETUTCDATE())", operands[0], operands[2]);
+                    result += string.Format("{0} < DATEADD(HOUR, {1}, GETDATE())", operands[0], operands[2]);
                 }
                 return result;
             }
