@@ -1,4 +1,5 @@
 using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.BusinessModelling.Tags;
 using VELTETOR.Enterprise.Xpo;
 using Xunit;
 
@@ -28,6 +29,38 @@ public class ModelServiceTests
         using var check = Factory.CreateUnitOfWork();
         var tags = check.Query<Tag>().ToArray().Where(x => x.Name.StartsWith(tag)).Select(x => x.Name).OrderBy(x => x);
         Assert.Equal(new[] { tag, tag + "_a", tag + "_b" }, tags);
+    }
+
+    /// <summary>Job: while one unit of work reloads the shared tag cache, another reads whole tag lists and adds to them.</summary>
+    [Fact]
+    public void TagCacheStaysWholeWhileAnotherUnitOfWorkReloadsIt()
+    {
+        string tag = TestSetup.Unique("tag").ToLowerInvariant();
+        using (var uow = Factory.CreateUnitOfWork())
+        {
+            _ = new Tag(uow.Session) { Name = tag, Group = "" };
+            uow.CommitChanges();
+        }
+
+        var reload = Task.Run(() =>
+        {
+            using var uow = Factory.CreateUnitOfWork();
+            for (int i = 0; i < 200; i++)
+            {
+                TagCache.RequestCacheRefresh();
+                TagCache.GetCache(uow);
+            }
+        });
+        using var reader = Factory.CreateUnitOfWork();
+        while (!reload.IsCompleted)
+        {
+            var cache = TagCache.GetCache(reader);
+            Assert.True(cache.HasTag(tag, ""));
+            Assert.Contains(tag, cache.GetTags());
+            cache.AddNewTag(TestSetup.Unique("added"), "");
+        }
+
+        reload.Wait();
     }
 
     /// <summary>Job: marking an object as the current user's favourite stores a link; unmarking removes it.</summary>

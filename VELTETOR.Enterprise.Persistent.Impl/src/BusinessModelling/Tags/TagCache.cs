@@ -34,7 +34,10 @@ namespace VELTETOR.Enterprise.BusinessModelling.Tags
 				group = string.Empty;
 			}
 
-			return this.Tags.TryGetValue(group, out HashSet<string> tags) && tags.Contains(tag);
+			lock (this.Tags)
+			{
+				return this.Tags.TryGetValue(group, out HashSet<string> tags) && tags.Contains(tag);
+			}
 		}
 
 		public IReadOnlyCollection<string> GetTags(string group = "")
@@ -43,25 +46,28 @@ namespace VELTETOR.Enterprise.BusinessModelling.Tags
 			// reads the empty group.
 			group = group.TrimToEmptyString().ToLowerInvariant();
 
-			this.Tags.TryGetValue(group, out HashSet<string> internalTags);
-			if (internalTags == null)
+			lock (this.Tags)
 			{
-				internalTags = new HashSet<string>();
+				this.Tags.TryGetValue(group, out HashSet<string> internalTags);
+				if (internalTags == null)
+				{
+					internalTags = new HashSet<string>();
+				}
+
+				// For a named group the ungrouped tags are merged in, so callers see both; the empty
+				// group gets only its own set.
+				if (!string.IsNullOrWhiteSpace(group) && this.Tags.TryGetValue(string.Empty, out HashSet<string> parentTags) && parentTags.Count > 0)
+				{
+					HashSet<string> result = new HashSet<string>(parentTags.Count + internalTags.Count);
+					result.AddRange(internalTags);
+					result.AddRange(parentTags);
+
+					return result;
+				}
+
+				// A copy, so later AddNewTag calls and reloads do not change what the caller reads.
+				return new HashSet<string>(internalTags);
 			}
-
-			// For a named group the ungrouped tags are merged in, so callers see both; the empty
-			// group gets only its own set.
-			if (!string.IsNullOrWhiteSpace(group) && this.Tags.TryGetValue(string.Empty, out HashSet<string> parentTags) && parentTags.Count > 0)
-			{
-				HashSet<string> result = new HashSet<string>(parentTags.Count + internalTags.Count);
-				result.AddRange(internalTags);
-				result.AddRange(parentTags);
-
-				return result;
-			}
-
-			// May be the live internal set, which later AddNewTag calls will change.
-			return internalTags;
 		}
 
 		/// <summary>
@@ -76,13 +82,16 @@ namespace VELTETOR.Enterprise.BusinessModelling.Tags
 				group = string.Empty;
 			}
 
-			if (!this.Tags.TryGetValue(group, out HashSet<string> entries))
+			lock (this.Tags)
 			{
-				entries = new HashSet<string>();
-				this.Tags[group] = entries;
-			}
+				if (!this.Tags.TryGetValue(group, out HashSet<string> entries))
+				{
+					entries = new HashSet<string>();
+					this.Tags[group] = entries;
+				}
 
-			entries.Add(tag);
+				entries.Add(tag);
+			}
 		}
 
 		#region Static members
@@ -98,24 +107,27 @@ namespace VELTETOR.Enterprise.BusinessModelling.Tags
 		{
 			// Reloads from the database when never loaded, after RequestCacheRefresh, or when
 			// older than 8 minutes.
-			if (!LastLoadingTime.HasValue || (DateTimeProvider.Now - LastLoadingTime.Value).TotalMinutes > 8)
+			lock (Cache.Tags)
 			{
-				// The shared instance is cleared and refilled in place, so references held by
-				// callers see the new contents.
-				Cache.Tags.Clear();
-				foreach (var tagGroup in session.Query<Tag>().Select(x => new { x.Name, x.Group }))
+				if (!LastLoadingTime.HasValue || (DateTimeProvider.Now - LastLoadingTime.Value).TotalMinutes > 8)
 				{
-					string group = tagGroup.Group ?? string.Empty;
-					if (!Cache.Tags.TryGetValue(group, out HashSet<string> entries))
+					// The shared instance is cleared and refilled in place, so references held by
+					// callers see the new contents.
+					Cache.Tags.Clear();
+					foreach (var tagGroup in session.Query<Tag>().Select(x => new { x.Name, x.Group }))
 					{
-						entries = new HashSet<string>(10);
-						Cache.Tags[group] = entries;
+						string group = tagGroup.Group ?? string.Empty;
+						if (!Cache.Tags.TryGetValue(group, out HashSet<string> entries))
+						{
+							entries = new HashSet<string>(10);
+							Cache.Tags[group] = entries;
+						}
+
+						entries.Add(tagGroup.Name);
 					}
 
-					entries.Add(tagGroup.Name);
+					LastLoadingTime = DateTimeProvider.Now;
 				}
-
-				LastLoadingTime = DateTimeProvider.Now;
 			}
 
 			return Cache;
@@ -126,7 +138,10 @@ namespace VELTETOR.Enterprise.BusinessModelling.Tags
 		/// </summary>
 		public static void RequestCacheRefresh()
 		{
-			LastLoadingTime = null;
+			lock (Cache.Tags)
+			{
+				LastLoadingTime = null;
+			}
 		}
 
 		#endregion
