@@ -84,7 +84,7 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
         {
             this.ValidateOperands(operands);
 
-            // In memory the window is based on local now, while the SQL form uses GETUTCDATE().
+            // The window is based on local now, in memory and in the SQL form (GETDATE()).
             DateTime norDateTime = DateTime.Now;
             DateTime operandDateTime = (DateTime)operands[0];
             double? minBound = this.GetBoundOperand(operands[1]);
@@ -130,14 +130,14 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
                 string operandSql = string.Empty;
                 if (!this.IsNullOperand(operands[1]))
                 {
-                    operandSql = string.Format("{0} >= DATEADD(HOUR, {1}, GETUTCDATE())", operands[0], operands[1]);
+                    operandSql = string.Format("{0} >= DATEADD(HOUR, {1}, GETDATE())", operands[0], operands[1]);
                 }
 
                 if (!this.IsNullOperand(operands[2]))
                 {
                     // " AND " is only needed when a lower-bound clause was already written.
                     operandSql += (this.IsNullOperand(operands[1]) ? string.Empty : " AND ");
-                    operandSql += string.Format("{0} < DATEADD(HOUR, {1}, GETUTCDATE())", operands[0], operands[2]);
+                    operandSql += string.Format("{0} < DATEADD(HOUR, {1}, GETDATE())", operands[0], operands[2]);
                 }
 
                 return operandSql;
