@@ -790,8 +790,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Grid
             {
                 try
                 {
-                    var filterCriteria = ListEditor.GetCurrentObjectSpace().ElrivioSession.ParseCriteria(_activeStoredFilter.DataSet?.Filter);
                     collectionSource = ListEditor?.GetCollectionSource();
+                    var filterCriteria = ListEditor.GetCurrentObjectSpace().ElrivioSession.ParseCriteria(_activeStoredFilter.DataSet?.Filter);
                     if (collectionSource != null)
                     {
                         if (filterCriteria == null)
