@@ -375,41 +375,42 @@ namespace VELTETOR.Enterprise.Xaf.Win.Templates.Forms {
     }
 
     /// <summary>
-    /// Double-checked: the cheap test outside the lock skips the lock in the common case, and the
-    /// test inside stops two threads from both showing the form. The flag is set only after
+    /// Double-checked: the cheap test outside skips the call to the UI thread in the common case, and
+    /// the test inside stops two threads from both showing the form. The lock is taken on the UI
+    /// thread, so no thread holds it while it waits for the UI thread. The flag is set only after
     /// ShowForm returns without throwing.
     /// </summary>
     public void ShowWaitForm() {
       if(!IsWaitFormVisible && !this.IsDisposed == true) {
-        lock(waitFormLock) {
-          if(!IsWaitFormVisible && !this.IsDisposed == true) {
-            SendToUIContext(() => {
+        SendToUIContext(() => {
+          lock(waitFormLock) {
+            if(!IsWaitFormVisible && !this.IsDisposed == true) {
               try {
 
                 _ = SplashScreenManager.ShowForm(this, typeof(WaitForm), true, true, false);
                 IsWaitFormVisible = true;
               }
               catch(ObjectDisposedException) { }
-            });
+            }
           }
-        }
+        });
 
       }
     }
     public void ShowWaitForm(int delay) {
       if(!IsWaitFormVisible && !this.IsDisposed == true) {
-        lock(waitFormLock) {
-          if(!IsWaitFormVisible && !this.IsDisposed == true) {
-            SendToUIContext(() => {
+        SendToUIContext(() => {
+          lock(waitFormLock) {
+            if(!IsWaitFormVisible && !this.IsDisposed == true) {
               try {
 
                 _ = SplashScreenManager.ShowForm(this, typeof(WaitForm), true, true, false, delay);
                 IsWaitFormVisible = true;
               }
               catch(ObjectDisposedException) { }
-            });
+            }
           }
-        }
+        });
       }
     }
     /// <summary>
@@ -420,14 +421,14 @@ namespace VELTETOR.Enterprise.Xaf.Win.Templates.Forms {
 
       try {
         if(!IsWaitFormVisible && !this.IsDisposed == true) {
-          lock(waitFormLock) {
-            if(!IsWaitFormVisible && !this.IsDisposed == true) {
-              SendToUIContext(() => {
+          SendToUIContext(() => {
+            lock(waitFormLock) {
+              if(!IsWaitFormVisible && !this.IsDisposed == true) {
                 _ = SplashScreenManager.ShowForm(this, typeof(WaitForm), true, true, false);
                 IsWaitFormVisible = true;
-              });
+              }
             }
-          }
+          });
         }
         UpdateWaitForm(caption, description);
       }
@@ -436,14 +437,14 @@ namespace VELTETOR.Enterprise.Xaf.Win.Templates.Forms {
     public void ShowWaitForm(string caption, string description, int delay) {
       try {
         if(!IsWaitFormVisible && !this.IsDisposed == true) {
-          lock(waitFormLock) {
-            if(!IsWaitFormVisible && !this.IsDisposed == true) {
-              SendToUIContext(() => {
+          SendToUIContext(() => {
+            lock(waitFormLock) {
+              if(!IsWaitFormVisible && !this.IsDisposed == true) {
                 _ = SplashScreenManager.ShowForm(this, typeof(WaitForm), true, true, false, delay);
                 IsWaitFormVisible = true;
-              });
+              }
             }
-          }
+          });
         }
         UpdateWaitForm(caption, description);
       }
@@ -455,16 +456,16 @@ namespace VELTETOR.Enterprise.Xaf.Win.Templates.Forms {
     /// </summary>
     public void UpdateWaitForm(string caption, string description) {
       if(IsWaitFormVisible && !IsDisposed) {
-        lock(waitFormLock) {
-          SendToUIContext(() => {
+        SendToUIContext(() => {
+          lock(waitFormLock) {
             if(!string.IsNullOrWhiteSpace(caption)) {
               SplashScreenManager.Default.SetWaitFormCaption(caption);
             }
             if(!string.IsNullOrWhiteSpace(description)) {
               SplashScreenManager.Default.SetWaitFormDescription(description);
             }
-          });
-        }
+          }
+        });
       }
     }
 
@@ -475,14 +476,14 @@ namespace VELTETOR.Enterprise.Xaf.Win.Templates.Forms {
     public void HideWaitForm() {
       try {
         if(IsWaitFormVisible && !IsDisposed) {
-          lock(waitFormLock) {
-            if(IsWaitFormVisible && !IsDisposed) {
-              SendToUIContext(() => {
+          SendToUIContext(() => {
+            lock(waitFormLock) {
+              if(IsWaitFormVisible && !IsDisposed) {
                 SplashScreenManager.CloseForm(false);
                 IsWaitFormVisible = false;
-              });
+              }
             }
-          }
+          });
         }
       }
       catch(Exception ex) {
