@@ -210,11 +210,11 @@ namespace VELTETOR.Enterprise
                 throw new InvalidOperationException($"Method {nameof(RegisterSavedObjectSpaceCriteria)} can not be executed, since action {action} belongs to controller (type: {action.Controller.GetType().FullName}) of different type than {nameof(ViewController)}. ");
             }
 
-            action.SetEnabledByObjectSpaceIsModifiedStatus();
-
             View view = viewController.View;
             if (view != null && view.ObjectSpace != null)
             {
+                action.SetEnabledByObjectSpaceIsModifiedStatus();
+
                 EventHandler modifiedChangedHandler = delegate (object sender, EventArgs e)
                                                       {
                                                           action.SetEnabledByObjectSpaceIsModifiedStatus();

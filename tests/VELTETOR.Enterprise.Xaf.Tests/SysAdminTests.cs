@@ -107,4 +107,12 @@ public class SysAdminTests
         action.DoExecute();
         Assert.Contains(application.Messages, m => m.StartsWith("Všechny skripty"));
     }
+
+    [Fact]
+    public void UpdateScriptCacheActionRegisteredBeforeTheControllerHasAViewStaysEnabled()
+    {
+        var action = (SimpleAction)new ScriptProviderSysAdminViewController().Actions["UpdateScriptCacheAction"];
+        action.RegisterSavedObjectSpaceCriteria();
+        Assert.True(action.Enabled);
+    }
 }
