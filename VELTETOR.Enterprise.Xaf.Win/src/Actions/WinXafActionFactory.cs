@@ -34,15 +34,15 @@ namespace VELTETOR.Enterprise.Xaf.Win.Actions
                         }
                         else if (action.GeneralOptions.ImageSize == XafActionImageSize.Small)
                         {
-                            // With small images, image-only commands still get their text next to
-                            // the icon, while other paint styles get the icon alone.
+                            // With small images, image-only commands get the icon alone, while
+                            // other paint styles keep their text next to the icon.
                             if (action.PaintStyle == ActionItemPaintStyle.Image)
                             {
-                                barItem.RibbonStyle = RibbonItemStyles.SmallWithText;
+                                barItem.RibbonStyle = RibbonItemStyles.SmallWithoutText;
                             }
                             else
                             {
-                                barItem.RibbonStyle = RibbonItemStyles.SmallWithoutText;
+                                barItem.RibbonStyle = RibbonItemStyles.SmallWithText;
                             }
                         }
                     }
