@@ -103,4 +103,26 @@ public sealed partial class WinApplicationTests
         Assert.Equal(new[] { "sysadmin" }, offeredForRemoval);
         Assert.Equal(DBNull.Value, removed);
     }
+
+    [Fact]
+    public void Favourite_column_keeps_its_values_when_the_stored_views_list_is_set_again_in_its_window()
+    {
+        RecreateDatabase();
+        List<int> handlers = new();
+        RunAsAdmin(app =>
+        {
+            app.ShowViewStrategy.ShowView(new ShowViewParameters(app.CreateListView(typeof(StoredView), true)) { TargetWindow = TargetWindow.NewWindow }, new ShowViewSource(app.MainWindow, null));
+            var frame = app.ShowViewStrategy.Windows.Last();
+            var favorites = frame.GetController<IFavoriteObjectViewController>();
+            var grid = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)frame.View!.Control!).MainView;
+            // the controller's handlers that compute the favourite column's values
+            var field = typeof(DevExpress.XtraGrid.Views.Grid.GridView).GetField(nameof(grid.CustomUnboundColumnData), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!;
+            int Handlers() => ((Delegate?)field.GetValue(grid))?.GetInvocationList().Count(d => d.Target == favorites) ?? 0;
+            handlers.Add(Handlers());
+            frame.RecreateFrameView();
+            handlers.Add(Handlers());
+        });
+
+        Assert.Equal(new[] { 1, 1 }, handlers);
+    }
 }

@@ -202,12 +202,11 @@ public class IFavoriteObjectViewController : ElrivioWinViewController
                         RepositoryItemBooleanEdit repositoryItemCheckEdit = new();
                         repositoryItemCheckEdit.CheckBoxOptions.Style = DevExpress.XtraEditors.Controls.CheckBoxStyle.Standard;
                         unboundColumn.ColumnEdit = repositoryItemCheckEdit;
-
-                        // Only subscribed when the column is created here; UnregisterWrapperEvents
-                        // removes it, and removing a handler that was never added does nothing.
-                        wrapper.GridView.CustomUnboundColumnData += GridView_CustomUnboundColumnData;
                     }
 
+                    // Subscribed also when the column was kept, since UnregisterWrapperEvents removed
+                    // the handler from the same grid.
+                    wrapper.GridView.CustomUnboundColumnData += GridView_CustomUnboundColumnData;
                     wrapper.GridView.MouseMove += GridView_MouseMove;
                     wrapper.GridView.RowCellClick += GridView_RowCellClick;
 
