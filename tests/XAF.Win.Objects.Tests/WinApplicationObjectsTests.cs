@@ -90,6 +90,29 @@ public sealed partial class WinApplicationTests
         Assert.Equal(0L, linksAfter);
         Assert.DoesNotContain("Active users", shownAfter!);
     }
+
+    [Fact]
+    public void Export_of_the_stored_views_list_grouped_by_name_counts_the_rows_of_each_group()
+    {
+        RecreateDatabase();
+        List<string> expected = new(), counted = new();
+        RunAsAdmin(app =>
+        {
+            SaveStoredView(app, "Active users");
+            SaveStoredView(app, "Blocked users");
+            ((BaseWinApplication)app).OpenView("StoredView_ListView", Guid.Empty);
+            var editor = (DevExpress.ExpressApp.Win.Editors.GridListEditor)((DevExpress.ExpressApp.ListView)app.ShowViewStrategy.Windows.Last().View!).Editor!;
+            var settings = new VELTETOR.Enterprise.Xpo.Export.OptimizedExportSettings(typeof(StoredView), System.Globalization.CultureInfo.InvariantCulture);
+            settings.AddColumn(new VELTETOR.Enterprise.Xpo.Export.ExportGroupColumn("Name", nameof(StoredView.Name), typeof(string)));
+            var rows = Enumerable.Range(0, editor.GridView.RowCount).Select(i => ((StoredView)editor.GridView.GetRow(i)).Name.ToLowerInvariant()).ToList();
+            expected.AddRange(rows.Distinct().OrderBy(n => n).Select(n => $"{n} {rows.Count(r => r == n)}"));
+            var groups = new VELTETOR.Enterprise.Xaf.Win.Code.Export.GridControlClientExporterLoader(editor).LoadRootGroups(settings);
+            counted.AddRange(groups.OrderBy(g => g.IdentificationValue).Select(g => $"{g.IdentificationValue} {g.RowCount}"));
+        });
+
+        Assert.Contains("active users 1", expected);
+        Assert.Equal(expected, counted);
+    }
 }
 
 public sealed partial class WinApplicationTests

@@ -48,7 +48,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.Export
 
                     // A new run starts when the root group's identification value or parent
                     // changes; the finished run's count is stored on the previous group.
-                    if (previousGroupRow != null && (previousGroupRow.Parent != null &&  previousGroupRow.IdentificationValue != groupRootRow.IdentificationValue
+                    if (previousGroupRow != null && (previousGroupRow.IdentificationValue != groupRootRow.IdentificationValue
                         || previousGroupRow.Parent != groupRootRow.Parent))
                     {
                         previousGroupRow.SetRowCount(groupRowsCount, true);
@@ -63,6 +63,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Code.Export
                 }
 
             }
+            // The last run ends with the rows, so its count is stored here.
+            previousGroupRow?.SetRowCount(groupRowsCount, true);
             return rootGroups.Values;
         }
 
