@@ -239,13 +239,13 @@ public sealed partial class FunctionNode : ExecutableNode, IScriptHolder, IProce
 
     /// <summary>
     /// This lists the codes referenced by the script that have no connected input with that Code.
-    /// Nothing is reported when there are no inputs or no script. ToDictionary throws if two
-    /// connected inputs share a Code.
+    /// Nothing is reported when there are no inputs or no script. Connected inputs that share a
+    /// Code count once.
     /// </summary>
     private HashSet<string> GetMissingCodes()
     {
         HashSet<string> missingCodes = new();
-        var connectedInputs = this.GetInputs().Cast<FunctionNodeInput>().ToDictionary(i => i.Code);
+        var connectedInputs = this.GetInputs().Cast<FunctionNodeInput>().GroupBy(i => i.Code).ToDictionary(g => g.Key);
 
         var usedScript = this.GetUsedScript();
         if (connectedInputs.Count < 1 || string.IsNullOrWhiteSpace(usedScript))

@@ -163,6 +163,20 @@ public class NodeKindsTests
         Assert.True(filter.HasChangedByPercentage(0, 6));
     }
 
+    /// <summary>Two inputs given the same code before the save: the script check still lists the code the script misses.</summary>
+    [Fact]
+    public void FunctionNodeWithInputsOfOneCodeListsMissingCodes()
+    {
+        var factory = BoardRunnerTests.CreateServer();
+        using var uow = factory.CreateUnitOfWork();
+        var function = new FunctionNode(uow.Session);
+        function.AttachNewProcessingNode<SignalForwarder>(ProcessingFlowDirection.Input);
+        function.AttachNewProcessingNode<SignalForwarder>(ProcessingFlowDirection.Input);
+        foreach (FunctionNodeInput input in function.GetInputs()) input.Code = "A";
+        function.SetCustomScript("return Input[\"A\"] + Input[\"B\"];");
+        Assert.Contains("Codes: B.", function.ScriptWarning);
+    }
+
     [Fact]
     public void GeneratedSignalValueRendersInATemplateAsASignalValueDoes()
     {
