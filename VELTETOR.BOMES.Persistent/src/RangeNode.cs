@@ -29,10 +29,10 @@ namespace VELTETOR.BOMES.Persistent;
 [DeferredDeletion(true)]
 [MapInheritance(MapInheritanceType.ParentTable)]
 [ModelDefault("IsVisibleInDashboards", "True")]
-[AppearanceRule("CA: custom value mode", AppearanceItemType.ViewItem, Criteria = "RangeFilter != 8", TargetItems = "CustomFirstValue, CustomSecondValue, CustomOperator, CustomFirstFilter, CustomSecondFilter", Visibility = ViewItemVisibility.Show, Context = "Any")]
+[AppearanceRule("CA: custom value mode", AppearanceItemType.ViewItem, Criteria = "RangeFilter != 8", TargetItems = "CustomFirstValue, CustomSecondValue, CustomOperator, CustomFirstFilter, CustomSecondFilter", Visibility = ViewItemVisibility.Hide, Context = "Any")]
 [AppearanceRule("CA: hide on multiple values enabled", AppearanceItemType.ViewItem, Criteria = "AllowMultipleValues = True", TargetItems = "ForwardMode, Transformation", Visibility = ViewItemVisibility.Hide, Context = "Any")]
-[AppearanceRule("CA: range value mode", AppearanceItemType.ViewItem, Criteria = "RangeFilter != 2 AND RangeFilter != 3", TargetItems = "From, To", Visibility = ViewItemVisibility.Show, Context = "Any")]
-[AppearanceRule("CA: single value mode", AppearanceItemType.ViewItem, Criteria = "RangeFilter != 0 AND RangeFilter != 1 AND RangeFilter != 4 AND RangeFilter != 5 AND RangeFilter != 6 AND RangeFilter != 7", TargetItems = "Value", Visibility = ViewItemVisibility.Show, Context = "Any")]
+[AppearanceRule("CA: range value mode", AppearanceItemType.ViewItem, Criteria = "RangeFilter != 2 AND RangeFilter != 3", TargetItems = "From, To", Visibility = ViewItemVisibility.Hide, Context = "Any")]
+[AppearanceRule("CA: single value mode", AppearanceItemType.ViewItem, Criteria = "RangeFilter != 0 AND RangeFilter != 1 AND RangeFilter != 4 AND RangeFilter != 5 AND RangeFilter != 6 AND RangeFilter != 7", TargetItems = "Value", Visibility = ViewItemVisibility.Hide, Context = "Any")]
 public sealed partial class RangeNode : ProcessingNode, IProcessingNodeRuleSet, IRangeNode
 {
     /// <summary>
