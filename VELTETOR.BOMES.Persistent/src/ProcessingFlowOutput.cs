@@ -608,7 +608,7 @@ namespace VELTETOR.BOMES.Persistent
 				;
 			entityDef.Property<ProcessingFlow>(ProcessingFlowPropertyName)
 				.MemberType(ElrivioMemberType.StoredProperty)
-				.Association("ProcessingFlowOutput-ProcessingFlow", AssociationType.OneToMany)
+				.Association("ProcessingFlowOutput-ProcessingFlow", AssociationType.OneToOne)
 				.Getter(x => x.ProcessingFlow)
 				.Setter((obj, value) => obj.ProcessingFlow = value)
 				.IsAuditable(true)
