@@ -908,7 +908,7 @@ public abstract class Party : ElrivioBaseObject, ICommentsSupported, IDocumentsS
         // on it through Currency.Id.
         entityBuilder.Property<Currency>(PreferredCurrencyPropertyName)
             .MemberType(ElrivioMemberType.DataMember)
-            .Association("Parties-PreferredCurrency", AssociationType.OneToOne)
+            .Association("Parties-PreferredCurrency", AssociationType.ManyToOne)
             .Getter(x => x.PreferredCurrency)
             .Setter((obj, value) => obj.PreferredCurrency = value)
             .IsAuditable(true)
