@@ -131,10 +131,10 @@ namespace VELTETOR.Enterprise.TaskServer.Impl
                         // Update the status of the current job in the database
                         try
                         {
-                            // Modify the state to Idle and the next execution date
+                            // Modify the state to Running and the next execution date
                             var stmt = ElrivioUpdateStatement.Create(_taskJobStatusClassInfo)
                             .WithId(taskJobStatusId, "Id")
-                            .WithProperty("State", (byte)TaskJobState.Idle)
+                            .WithProperty("State", (byte)TaskJobState.Running)
                             .WithProperty("NextExecution", context.NextFireTimeUtc?.UtcDateTime);
 
                             // LastExecution is only pointed at the new row when the insert

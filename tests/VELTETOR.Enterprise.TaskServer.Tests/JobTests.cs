@@ -187,6 +187,28 @@ public class JobTests : TaskServerTestBase
         }
     }
 
+    [Fact]
+    public async Task Job_is_shown_as_running_while_it_runs()
+    {
+        Prepare(uow => new Script(uow.Session)
+        {
+            Name = "State", Code = "STATE", ScriptEvent = ScriptEvent.Job, IsEnabled = true, CronExpression = "* * * * * ?",
+            SourceCode = """
+                using (var uow = factory.CreateUnitOfWork())
+                {
+                    var status = uow.Session.FindObject<TaskJobStatus>(new DevExpress.Data.Filtering.BinaryOperator("JobType", "ScriptJob"));
+                    new Tag(uow.Session) { Name = status.State.ToString() };
+                    uow.CommitChanges();
+                }
+                """,
+        });
+
+        await StartAsync();
+
+        await WaitUntilAsync(() => Read(uow => uow.Query<Tag>().Any()));
+        Assert.Equal("running", Read(uow => uow.Query<Tag>().First().Name));
+    }
+
     /// <summary>Answers the SMTP sessions of 127.0.0.1 and records the commands and data of the first message.</summary>
     private sealed class SmtpListener : IDisposable
     {
