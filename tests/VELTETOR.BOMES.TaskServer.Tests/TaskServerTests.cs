@@ -205,6 +205,17 @@ public sealed class TaskServerTests : IDisposable
             Assert.Equal(2, Status(sine));
             Assert.Equal(0, Tools(Command("StopBoard", sine)));
             Assert.Equal(0, Status(sine));
+            // a request that names its own response topic is answered there on success too
+            var reply = new TaskCompletionSource<string>();
+            client.ApplicationMessageReceivedAsync += e =>
+            {
+                if (e.ApplicationMessage.Topic == "own/reply")
+                    reply.TrySetResult(e.ApplicationMessage.ConvertPayloadToString());
+                return Task.CompletedTask;
+            };
+            await client.SubscribeAsync("own/reply");
+            await client.PublishAsync(new MqttApplicationMessageBuilder().WithTopic($"BOMES/MonitoringService/DEFAULT/{sine}/Start/Request").WithResponseTopic("own/reply").Build());
+            Assert.Contains("\"TransitionResult\":0", await reply.Task.WaitAsync(TimeSpan.FromSeconds(30)));
             Assert.Equal(0, Tools(Command("StartBoard", 999999)));
         }
         finally

@@ -91,9 +91,8 @@ namespace VELTETOR.BOMES.TaskServer.MQTT
                 }
 
 
-                // Start/stop/pause replies always go to the derived topic
-                // (CreateResponseTopic(true)), even when the request names a ResponseTopic, while
-                // the error path below uses the request's ResponseTopic when present.
+                // Start/stop/pause replies go to the request's ResponseTopic when present, else to
+                // the derived topic, as the error path below does.
                 var response = new MonitoringBoardTransitionResponse
                 {
                     Detail = result!.Detail,
@@ -101,7 +100,7 @@ namespace VELTETOR.BOMES.TaskServer.MQTT
                 };
 
                 var builder = new MqttApplicationMessageBuilder()
-                    .WithTopic(args.Message.CreateResponseTopic(true))
+                    .WithTopic(args.Message.CreateResponseTopic())
                     .WithPayload(JsonSerializer.Serialize(response));
 
                 await args.Server.InjectResponseAsync(builder);
