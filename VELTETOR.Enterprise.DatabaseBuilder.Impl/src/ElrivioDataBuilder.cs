@@ -508,6 +508,7 @@ public class ElrivioDataBuilder
 			options.CustomDateTimeFormats = customDateTimeFormats;
 			
 			var importer = new CsvImporter(";", 10000, true, Output);
+			importer.Options = options;
 			importer.ImportFile(UnitOfWorkFactory, filePath);
 		}
 

@@ -101,6 +101,24 @@ public class ImportTests
     }
 
     /// <summary>
+    /// The caller's options reach the CSV import: with forceSystemObjects the rows become system objects.
+    /// </summary>
+    [Fact]
+    public void ImportDataFromCsvFilePassesTheOptionsOn()
+    {
+        using var database = new TestDatabase(inMemory: true);
+        var builder = new AppDataBuilder(database.Factory);
+        builder.RecreateDatabase(RecreateDatabaseMode.DropDatabase);
+        var path = Path.Combine(database.Files, "AppReport.csv");
+
+        File.WriteAllText(path, "IdOriginal;Code;Name\nr1;R1;Report\n");
+        builder.ImportDataFromCsvFile(path, forceSystemObjects: true);
+
+        using var unitOfWork = database.Factory.CreateUnitOfWork();
+        Assert.True(Assert.Single(unitOfWork.Query<AppReport>()).IsSystemObject);
+    }
+
+    /// <summary>
     /// ImportRolesFromFile reads a roles XML (as PermissionPolicySerializer writes it) and, by default,
     /// creates or updates only the system roles with their type permissions.
     /// </summary>
