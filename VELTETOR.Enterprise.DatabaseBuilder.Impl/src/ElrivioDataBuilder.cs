@@ -1074,7 +1074,7 @@ public class ElrivioDataBuilder
 		
 	#region ImportRolesFromFile
 
-		public void ImportRolesFromFile(string filePath)
+		public void ImportRolesFromFile(string filePath, SystemObjectImportMode mode = SystemObjectImportMode.SystemObjects)
 		{
 			ElrivioArgumentException.ThrowIfNullOrWhiteSpace(filePath, nameof(filePath));
 			
@@ -1086,7 +1086,7 @@ public class ElrivioDataBuilder
 
 			FileDataSource externalSource = CreateFileImportSource(filePath);
 
-			ImportRoles(externalSource);
+			ImportRoles(externalSource, mode);
 		}
 
 	#endregion ImportRolesFromFile

@@ -152,6 +152,16 @@ public class ConsoleCommandTests : IDisposable
     }
 
     [Fact]
+    public async Task ImportRolesFromFile_in_user_mode_takes_the_user_roles()
+    {
+        await RunOkAsync("RecreateDatabase", "-nsa");
+        // the file is the whole set of user roles: the seeded administrator role stays by being in it
+        await RunOkAsync("ImportRolesFromFile", "-som=u", "-fp=" + WriteFile("Roles.xml", "<ArrayOfSerializableRole>"
+            + string.Concat(new[] { "ADMINISTRATOR", "LOCAL" }.Select(c => $"<SerializableRole><Name>{c}</Name><Code>{c}</Code><IdOriginal>{c}</IdOriginal></SerializableRole>")) + "</ArrayOfSerializableRole>"));
+        Assert.Equal(["ADMINISTRATOR", "LOCAL"], Read(uow => uow.Query<PermissionPolicyRole>().Select(x => x.Code).OrderBy(x => x).ToArray()));
+    }
+
+    [Fact]
     public async Task Commands_answer_a_missing_file_or_a_bad_option_with_their_message_and_exit_code()
     {
         await RunOkAsync("RecreateDatabase", "-nsa");

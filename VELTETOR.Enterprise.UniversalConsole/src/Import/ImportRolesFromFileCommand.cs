@@ -34,9 +34,7 @@ public class ImportRolesFromFileCommand : DataLayerCommand
     protected override Task ExecuteAsync(CancellationToken cancellationToken = default)
     {
         DatabaseBuilder.Impl.ElrivioDataBuilder dataBuilder = new(UnitOfWorkFactory, Application);
-        // Only the file path reaches the builder; SystemObjectMode is parsed and stored but not
-        // passed on here.
-        dataBuilder.ImportRolesFromFile(FilePath);
+        dataBuilder.ImportRolesFromFile(FilePath, SystemObjectMode);
 
         return Task.CompletedTask;
     }
