@@ -59,6 +59,7 @@ public class DocumentStorageTests
             await storage.MarkDataForRetentionCheckAsync(["h1", "h2"]);
             await Task.Delay(1100); // the PostgreSQL column keeps whole seconds
             Assert.Equal(["h1", "h2"], (await storage.GetDataRetentionCheckAsync(TimeSpan.Zero)).OrderBy(x => x));
+            Assert.Single(await storage.GetDataRetentionCheckAsync(TimeSpan.Zero, 1));
             await storage.HandleDataRetentionCheckAsync(new() { ["h1"] = false, ["h2"] = true });
 
             Assert.Null(storage.GetContent("h2"));

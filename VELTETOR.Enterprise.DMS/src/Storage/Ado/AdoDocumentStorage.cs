@@ -233,7 +233,7 @@ namespace VELTETOR.Enterprise.DMS.Storage.Ado {
 				parameter.ParameterName = CreateParameterName(1);
 				parameter.Value = date.ToUniversalTime();
 				command.Parameters.Add(parameter);
-				return await command.GetCollectionAsync<string>(cancellationToken);
+				return (await command.GetCollectionAsync<string>(cancellationToken)).Take(maxCount).ToList();
 			}
 		}
 

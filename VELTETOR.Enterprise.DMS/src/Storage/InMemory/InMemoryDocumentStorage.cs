@@ -154,6 +154,7 @@ public class InMemoryDocumentStorage : IDocumentStorage
             .Values
             .Where(x => x.RetentionCheckRequested is { } time && time <= retentionCheck)
             .Select(x => x.ContentHash)
+            .Take(maxCount)
             .ToList());
     }
     
