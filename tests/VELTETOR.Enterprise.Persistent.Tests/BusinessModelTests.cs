@@ -1,6 +1,8 @@
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using VELTETOR.Enterprise.BusinessModelling;
+using VELTETOR.Enterprise.BusinessModelling.Attributes;
 using VELTETOR.Enterprise.BusinessModelling.DMS;
 using VELTETOR.Enterprise.Xpo;
 using Xunit;
@@ -59,5 +61,18 @@ public class BusinessModelTests
         };
 
         Assert.Null(template.NotificationBodyTemplateErrors);
+    }
+
+    /// <summary>Job: an interval typed into the trigger's editor, stored in the editor's unit, reads back as typed.</summary>
+    [Fact]
+    public void TriggerIntervalTypedInItsEditorReadsBackAsTyped()
+    {
+        var options = typeof(TaskJobTrigger).GetProperty(nameof(TaskJobTrigger.RepeatInterval))!.GetCustomAttribute<TimeSpanEditorOptionsAttribute>()!;
+        using var uow = Factory.CreateUnitOfWork();
+        var trigger = new TaskJobTrigger(uow.Session);
+
+        trigger.RepeatInterval = options.CreateTimeSpanConverter(false).ConvertFromStringToDouble("90m")!.Value;
+
+        Assert.Equal(TimeSpan.FromMinutes(90), trigger.RepeatIntervalAsTimeSpan());
     }
 }

@@ -361,7 +361,7 @@ namespace VELTETOR.Enterprise.BusinessModelling
         #region [RepeatInterval]
 
         [EditorAlias( "ELRIVIO DoubleAsJiraTimeSpanPropertyEditor" )]
-        [TimeSpanEditorOptions( numberOfHoursInOneDay: 24, inputFormat: "d|h|m", timeSpanUnit: TimeSpanUnit.Ticks, maxValue: @"10000000d", minValue:@"0h" )]
+        [TimeSpanEditorOptions( numberOfHoursInOneDay: 24, inputFormat: "d|h|m", timeSpanUnit: TimeSpanUnit.Hours, maxValue: @"10000000d", minValue:@"0h" )]
         public double RepeatInterval
         {
             get
