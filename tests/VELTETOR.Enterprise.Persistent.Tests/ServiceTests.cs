@@ -280,4 +280,15 @@ public class ServiceTests
         Assert.DoesNotContain(headers, x => x.TypeName == oldName);
         Assert.Equal(oid, headers.Single(x => x.TypeName == type.FullName).Oid);
     }
+
+    /// <summary>Job: the generated view SQL gets its line breaks before whole keywords only, never inside a column name.</summary>
+    [Fact]
+    public void ViewSqlFormatterKeepsColumnNamesWhole()
+    {
+        var formatter = typeof(VELTETOR.Enterprise.Persistent.Impl.Generators.ViewGenerator.XPViewGenerator).Assembly
+            .GetType("VELTETOR.Enterprise.Persistent.Impl.Generators.ViewGenerator.SqlFormatter")!;
+        var sql = (string)formatter.GetMethod("Format")!.Invoke(Activator.CreateInstance(formatter, "select N0.\"shift_end\", N0.\"ending\" from \"Shift\" N0"), null)!;
+
+        Assert.Equal($"{Environment.NewLine}select N0.\"shift_end\", N0.\"ending\" {Environment.NewLine}from \"Shift\" N0", sql);
+    }
 }

@@ -192,8 +192,8 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Generators.ViewGenerator
         }
 
         /// <summary>
-        /// True when keyWord occurs at index and the character before it is not an ASCII letter.
-        /// The character after is not checked, so "ending" matches "end".
+        /// True when keyWord occurs at index and neither the character before nor the one after it
+        /// is a letter, digit or underscore, so "ending" and "shift_end" do not match "end".
         /// </summary>
         public static bool IsKeyWord(int index, string text, string keyWord)
         {
@@ -202,8 +202,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Generators.ViewGenerator
 
             var previousCharcterIndex = index - 1;
 
-            if (index != 0 && ((text[previousCharcterIndex] >= 'a' && text[previousCharcterIndex] <= 'z') ||
-                               (text[previousCharcterIndex] >= 'A' && text[previousCharcterIndex] <= 'Z')))
+            if (index != 0 && (char.IsLetterOrDigit(text[previousCharcterIndex]) || text[previousCharcterIndex] == '_'))
             {
                 return false;
             }
@@ -219,7 +218,7 @@ namespace VELTETOR.Enterprise.Persistent.Impl.Generators.ViewGenerator
                 keyWordIndex++;
             }
 
-            return true;
+            return closure == text.Length || !(char.IsLetterOrDigit(text[closure]) || text[closure] == '_');
         }
     }
 }
