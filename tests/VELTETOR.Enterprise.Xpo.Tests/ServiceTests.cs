@@ -179,6 +179,41 @@ public class ServiceTests
         Assert.Equal(new[] { code + "2", code + "3", code + "4" }, reading.Query<TestItem>().Where(x => x.Name == code).Select(x => x.Code).OrderBy(x => x).ToArray());
     }
 
+    /// <summary>
+    /// With archiving, the record cap goes on batch after batch until only the cap is left, each
+    /// removed record written to its own archive file.
+    /// </summary>
+    [Fact]
+    public async Task MaxRecordCountWithArchivingRemovesEveryBatch()
+    {
+        string code = TestSetup.Unique("arc");
+        using (var unitOfWork = Factory.CreateUnitOfWork())
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                new TestItem(unitOfWork.Session) { Name = code, Code = code + i, Moment = DateTime.Now.AddMinutes(i - 10) };
+            }
+            unitOfWork.CommitChanges();
+        }
+
+        using var settings = Factory.CreateUnitOfWork();
+        var setting = new TestCleanSetting(settings.Session)
+        {
+            IsEnabled = true, PersistentType = typeof(TestItem), CriteriaString = $"Name = '{code}'", OlderThanInterval = TimeSpan.FromDays(1),
+            DrivingDateTimePropertyName = nameof(TestItem.Moment), RemoveBatchItemCount = 2, MaxRecordCount = 1, IsDataArchivingEnabled = true,
+        };
+        string archive = Path.Combine(Path.GetTempPath(), code);
+        using (var manager = new CleanTypeMaintenanceManager(Factory, new TestCleanMaintenance { DataArchivingDirectoryPath = archive }))
+        {
+            await manager.ExecuteAsync(new ICleanTypeSetting[] { setting });
+        }
+
+        using var reading = Factory.CreateUnitOfWork();
+        Assert.Equal(new[] { code + "4" }, reading.Query<TestItem>().Where(x => x.Name == code).Select(x => x.Code).ToArray());
+        Assert.Equal(4, Directory.GetFiles(archive, "*", SearchOption.AllDirectories).Length);
+        Directory.Delete(archive, true);
+    }
+
     [NonPersistent]
     private sealed class TestCleanSetting : ElrivioBaseObject, ICleanTypeSetting
     {

@@ -17,9 +17,11 @@ namespace VELTETOR.Enterprise.Xpo.Tests;
 /// A business record of the tests: a name that the model requires, a code that must be unique,
 /// an amount and a moment.
 /// </summary>
-public sealed class TestItem : ElrivioBaseObject
+public sealed class TestItem : ElrivioBaseObject, IGuidIdentifiedObject
 {
     public TestItem(Session session) : base(session) { }
+
+    Guid IGuidIdentifiedObject.Guid => new Guid(Id, 0, 0, new byte[8]);
 
     private int id;
     [Key(true)]

@@ -299,9 +299,10 @@ WHERE ""Id"" IN (
                                                                       0, batchItemCount,
                                                                       false, true, cancellationToken))
                                                                      .OfType<ElrivioBaseObject>().ToList();
+                    // Taken before RemoveCollection, which empties the list when archiving.
+                    removedRecords = collection.Count;
                     RemoveCollection(uow, collection, cleanTypeSetting.IsDataArchivingEnabled, cancellationToken);
                     uow.CommitChanges();
-                    removedRecords = collection.Count;
                 }
             }
             return removedRecords;
