@@ -1,5 +1,7 @@
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
+using DevExpress.Xpo.DB;
+using VELTETOR.Enterprise.Xpo.DB.ConnectionProviders;
 using VELTETOR.Utils;
 using Xunit;
 
@@ -52,6 +54,22 @@ public class DataLayerTests
         var stored = reading.Session.FindObject<TestItem>(new BinaryOperator(nameof(TestItem.Name), name));
         Assert.NotNull(stored);
         Assert.Equal(12.5m, stored.Amount);
+    }
+
+    /// <summary>
+    /// The file name ends at the semicolon after it, so parameters that follow Data Source are no
+    /// part of it.
+    /// </summary>
+    [Fact]
+    public void DataSourceFileNameEndsAtItsSemicolon()
+    {
+        string file = Path.Combine(Path.GetTempPath(), TestSetup.Unique("ds") + ".xml");
+        new InMemoryDataStore(AutoCreateOption.DatabaseAndSchema, false).WriteXml(file);
+
+        var store = ElrivioInMemoryDataStoreProvider.CreateProvider($"{ElrivioInMemoryDataStoreProvider.XpoConnectionString};Data Source={file};CaseSensitive=False;", AutoCreateOption.DatabaseAndSchema, out _);
+
+        Assert.NotNull(store);
+        File.Delete(file);
     }
 
     /// <summary>

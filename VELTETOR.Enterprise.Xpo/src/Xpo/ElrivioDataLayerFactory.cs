@@ -663,9 +663,9 @@ public abstract class ElrivioDataLayerFactory : ICustomFunctionOperatorRegister,
         get
         {
             string connectionString = null;
-            // The greedy pattern captures up to the last semicolon; for "Data Source=a.xml;" the
+            // The pattern captures up to the first semicolon after it; for "Data Source=a.xml;" the
             // path is "a.xml". It returns null when there is no match.
-            var expression = new Regex(@"Data Source=(?<fileName>.*);", RegexOptions.IgnoreCase);
+            var expression = new Regex(@"Data Source=(?<fileName>[^;]*);", RegexOptions.IgnoreCase);
             var match = expression.Match(AppConfigManager.GetMainDatabaseConnectionString().Value);
             if (match.Success)
             {

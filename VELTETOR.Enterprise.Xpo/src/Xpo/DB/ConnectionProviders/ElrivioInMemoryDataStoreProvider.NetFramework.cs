@@ -7,7 +7,7 @@ namespace VELTETOR.Enterprise.Xpo.DB.ConnectionProviders;
 // ElrivioInMemoryDataStoreProvider is implemented here with the same pattern.
 public partial class ElrivioInMemoryDataStoreProvider
 {
-	private static readonly Regex _dataSourceRegex = new("Data Source=(?<fileName>.*);", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+	private static readonly Regex _dataSourceRegex = new("Data Source=(?<fileName>[^;]*);", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
 	private static partial Regex GetDataSourceRegex() => _dataSourceRegex;
 }

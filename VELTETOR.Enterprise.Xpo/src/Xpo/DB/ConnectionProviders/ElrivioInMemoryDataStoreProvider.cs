@@ -35,10 +35,10 @@ public partial class ElrivioInMemoryDataStoreProvider
 	}
 
 	/// <summary>
-	/// The greedy group captures up to the last semicolon in the string.
+	/// The group captures up to the first semicolon after Data Source.
 	/// </summary>
 #if !NETFRAMEWORK
-	[GeneratedRegex("Data Source=(?<fileName>.*);", RegexOptions.IgnoreCase, "cs-CZ")]
+	[GeneratedRegex("Data Source=(?<fileName>[^;]*);", RegexOptions.IgnoreCase, "cs-CZ")]
 #endif
 	private static partial Regex GetDataSourceRegex();
 }
