@@ -1,5 +1,6 @@
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
+using DevExpress.Xpo.DB;
 using DevExpress.Xpo.DB.Exceptions;
 using DevExpress.Xpo.Logger;
 using VELTETOR.Enterprise.BusinessModelling;
@@ -265,6 +266,28 @@ public class PostgresStoreTests
             Assert.Equal(1, unitOfWork.Session.ExecuteNonQuery("update \"TestItem\" set \"Amount\" = @p0 where \"Id\" = @p1", new object[] { 4.5m, item.Id }));
             unitOfWork.Session.Reload(item);
             Assert.Equal((4.5m, TimeSpan.FromMinutes(2)), (item.Amount, item.Duration));
+        });
+    }
+
+    /// <summary>
+    /// DateTimeDiffInTimeSpan runs in the database as a number of seconds, as time spans are stored, and
+    /// compares with them.
+    /// </summary>
+    [Fact]
+    public void DateTimeDiffInTimeSpanComparesWithAStoredTimeSpan()
+    {
+        WithDatabase(factory =>
+        {
+            using var unitOfWork = factory.CreateUnitOfWork();
+            var moment = new DateTime(2024, 1, 10, 12, 0, 0);
+            var item = new TestItem(unitOfWork.Session) { Name = "Timer", Code = "T1", Moment = moment, Duration = TimeSpan.FromMinutes(90) };
+            new TestItem(unitOfWork.Session) { Name = "Timer", Code = "T2", Moment = moment, Duration = TimeSpan.FromMinutes(91) };
+            unitOfWork.CommitChanges();
+
+            var select = new SelectStatement(unitOfWork.Session.GetClassInfo<TestItem>().Table, "N0");
+            select.Operands.Add(new QueryOperand("Id", "N0"));
+            select.Condition = new BinaryOperator(new FunctionOperator("DateTimeDiffInTimeSpan", new QueryOperand("Moment", "N0"), new OperandValue(moment.AddMinutes(90))), new QueryOperand("Duration", "N0"), BinaryOperatorType.GreaterOrEqual);
+            Assert.Equal(new object[] { item.Id }, unitOfWork.DataLayer.SelectData(select).ResultSet[0].Rows.Single().Values);
         });
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using DevExpress.Data.Filtering;
+using DevExpress.Xpo.DB;
 using VELTETOR.Enterprise.Xpo.Localization;
 
 namespace VELTETOR.Enterprise.Xpo.FunctionOperators
@@ -23,8 +24,9 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
 
       #region ICustomFunctionOperator Members
       /// <summary>
-      /// Emits the operands in reverse order joined by " - ". For example, (A, B) becomes "B - A",
-      /// matching Evaluate.
+      /// Gives B - A for the operands (A, B), matching Evaluate, as a number of seconds: time spans
+      /// are stored as seconds, while a plain date subtraction gives a date on SQL Server and an
+      /// interval on PostgreSQL.
       /// </summary>
       string ICustomFunctionOperatorFormattable.Format(Type providerType, params string[] operands)
       {
@@ -42,6 +44,14 @@ namespace VELTETOR.Enterprise.Xpo.FunctionOperators
             minus = " - ";
          }
 
+         if (typeof(MSSqlConnectionProvider).IsAssignableFrom(providerType))
+         {
+            return $"CAST(DATEDIFF_BIG(millisecond, {operands[0]}, {operands[1]}) AS float) / 1000";
+         }
+         if (typeof(PostgreSqlConnectionProvider).IsAssignableFrom(providerType))
+         {
+            return $"CAST(EXTRACT(EPOCH FROM ({result})) AS double precision)";
+         }
          return result.ToString();
       }
 
