@@ -25,6 +25,14 @@ public class ValueUtilsTests
     }
 
     [Fact]
+    public void JaggedArrayOfNumbersGivesOneRowPerInnerArray()
+    {
+        var table = DataTableUtils.ConvertToDataTable(new[] { new[] { 1, 2 }, new[] { 3 } });
+
+        Assert.Equal((2, 2, (object)3, (object)DBNull.Value), (table.Rows.Count, table.Columns.Count, table.Rows[1][0], table.Rows[1][1]));
+    }
+
+    [Fact]
     public void TruncateFromTheLeftKeepsTheEndOfTheText()
     {
         Assert.Equal(" ...ij", "abcdefghij".Truncate(6, " ...", true));

@@ -145,7 +145,7 @@ namespace VELTETOR.Utils
             {
                 // Only exact array types listed here take this path. Elements are copied into an
                 // Object[], so arrays of value types are boxed.
-                if (value is Array[]
+                if (value.GetType() == typeof(Array[])
                     || value.GetType() == typeof(Boolean[])
                     || value.GetType() == typeof(Object[])
                     || value.GetType() == typeof(SByte[])
@@ -181,7 +181,8 @@ namespace VELTETOR.Utils
                     || value.GetType() == typeof(Char[][])
                     || value.GetType() == typeof(String[][]))
                 {
-                    dataTable = ConvertTwoDimensionalArrayToDataTable((Object[][])value);
+                    // Each inner array is copied into an Object[] likewise: an Int32[][] is no Object[][].
+                    dataTable = ConvertTwoDimensionalArrayToDataTable(((Array)value).Cast<Array>().Select(x => x?.Cast<Object>().ToArray()).ToArray());
                 }
                 else
                 {
