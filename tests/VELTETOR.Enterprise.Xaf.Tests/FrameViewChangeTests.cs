@@ -36,4 +36,16 @@ public class FrameViewChangeTests
             Assert.All(new Controller[] { process, newObject, delete, link }, c => Assert.True(c.Active, $"{c.GetType().Name} after the {type.Name} list"));
         }
     }
+
+    [Fact]
+    public void NewMetricSavesInAFrameWithoutAWindowTemplateController()
+    {
+        using var application = CreateApplication(CreateDatabase());
+        var objectSpace = application.CreateObjectSpace(typeof(Metric));
+        var metric = objectSpace.CreateObject<Metric>();
+        (metric.Code, metric.Name) = ("M1", "Metric 1");
+        Open<GeneralViewController>(application, objectSpace, metric);
+        objectSpace.CommitChanges();
+        Assert.False(objectSpace.IsNewObject(metric));
+    }
 }

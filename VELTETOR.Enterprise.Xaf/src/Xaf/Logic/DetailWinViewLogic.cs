@@ -29,16 +29,15 @@ namespace VELTETOR.Enterprise.Xaf.Logic
                 if (controller != null)
                 {
                     controller.CustomizeWindowCaption += Controller_CustomizeWindowCaption;
+                    // After the first commit the object is no longer new, so the caption is
+                    // recalculated and the suffix is taken off.
+                    ObjectSpace.Committed += ObjectSpace_Committed;
                 }
-                // After the first commit the object is no longer new, so the caption is
-                // recalculated and the suffix is taken off.
-                ObjectSpace.Committed += ObjectSpace_Committed;
             }
         }
         private void ObjectSpace_Committed(object sender, EventArgs e)
         {
-            // Non-null here, because this handler is only attached in the same branch that looked
-            // up the controller; a frame without that controller would hit null at this point.
+            // Non-null here, because this handler is only attached once the controller was found.
             controller.UpdateWindowCaption();
         }
 
