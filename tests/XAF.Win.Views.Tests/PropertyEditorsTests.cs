@@ -110,4 +110,14 @@ public sealed partial class WinApplicationTests
         Assert.Contains("TaskJob_ListView", listed);
         Assert.DoesNotContain("CustomPropertySchema_ListView", listed);
     }
+
+    [Fact]
+    public void The_image_selection_form_shows_the_view_style_picked_from_its_combo()
+    {
+        using var form = new VELTETOR.Enterprise.Xaf.Win.Editors.Image.Controls.SelectImageForm();
+        var combo = ControlsOf(form).OfType<ComboBoxEdit>().Single(c => c.GetType() == typeof(ComboBoxEdit));
+        combo.SelectedItem = combo.Properties.Items[3];
+        var view = (DevExpress.XtraGrid.Views.WinExplorer.WinExplorerView)ControlsOf(form).OfType<DevExpress.XtraGrid.GridControl>().Single().MainView;
+        Assert.Equal(DevExpress.XtraGrid.Views.WinExplorer.WinExplorerViewStyle.ExtraLarge, view.OptionsView.Style);
+    }
 }

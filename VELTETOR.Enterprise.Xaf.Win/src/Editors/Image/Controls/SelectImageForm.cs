@@ -230,36 +230,36 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Image.Controls
         }
 
         /// <summary>
-        /// Only the literal names "Small", "Medium", "Large", "Extra Large" and "Tiles" are
-        /// matched. Any other value leaves the current style unchanged.
+        /// Only the localized names the combo lists (Small, Medium, Large, ExtraLarge and Tiles)
+        /// are matched. Any other value leaves the current style unchanged.
         /// </summary>
         private void SetStyle()
         {
-            if (this.ViewStyle == "Small")
+            if (this.ViewStyle == LocalizationResource.Small)
             {
                 this.winExplorerView1.OptionsView.Style = WinExplorerViewStyle.Small;
                 return;
             }
 
-            if (this.ViewStyle == "Medium")
+            if (this.ViewStyle == LocalizationResource.Medium)
             {
                 this.winExplorerView1.OptionsView.Style = WinExplorerViewStyle.Medium;
                 return;
             }
 
-            if (this.ViewStyle == "Large")
+            if (this.ViewStyle == LocalizationResource.Large)
             {
                 this.winExplorerView1.OptionsView.Style = WinExplorerViewStyle.Large;
                 return;
             }
 
-            if (this.ViewStyle == "Extra Large")
+            if (this.ViewStyle == LocalizationResource.ExtraLarge)
             {
                 this.winExplorerView1.OptionsView.Style = WinExplorerViewStyle.ExtraLarge;
                 return;
             }
 
-            if (this.ViewStyle == "Tiles")
+            if (this.ViewStyle == LocalizationResource.Tiles)
             {
                 this.winExplorerView1.OptionsView.Style = WinExplorerViewStyle.Tiles;
                 return;
