@@ -5,6 +5,7 @@ using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Win.Editors;
 using DevExpress.XtraEditors;
+using VELTETOR.BOMES.Persistent;
 using VELTETOR.Enterprise.BusinessModelling;
 using VELTETOR.Enterprise.BusinessModelling.DomainComponents;
 using VELTETOR.Enterprise.Xaf.Win.Editors;
@@ -120,4 +121,25 @@ public sealed partial class WinApplicationTests
         var view = (DevExpress.XtraGrid.Views.WinExplorer.WinExplorerView)ControlsOf(form).OfType<DevExpress.XtraGrid.GridControl>().Single().MainView;
         Assert.Equal(DevExpress.XtraGrid.Views.WinExplorer.WinExplorerViewStyle.ExtraLarge, view.OptionsView.Style);
     }
+
+    [Fact]
+    public void A_letters_only_name_refuses_a_typed_digit()
+    {
+        RecreateDatabase();
+        bool refused = false;
+        RunAsAdmin(app =>
+        {
+            ((VELTETOR.Enterprise.Xaf.ApplicationModelSettings.MemberSettings.IModelStringMember)app.Model.BOModel.GetClass(typeof(OrganizationUnit)).FindMember("Name")).StringEditorMode = VELTETOR.Enterprise.Xaf.Editors.StringPropertyEditorMode.LettersOnly;
+            var objectSpace = app.CreateObjectSpace(typeof(OrganizationUnit));
+            var editor = app.CreateDetailView(objectSpace, objectSpace.CreateObject<OrganizationUnit>()).GetItems<PropertyEditor>().Single(i => i.Id == "Name");
+            editor.CreateControl();
+            // the user types '1' into the name
+            var key = new KeyPressEventArgs('1');
+            typeof(Control).GetMethod("OnKeyPress", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.Invoke(editor.Control, new object[] { key });
+            refused = key.Handled;
+        });
+
+        Assert.True(refused);
+    }
+
 }

@@ -139,6 +139,12 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
           e.Handled = e.KeyChar != '-' && e.KeyChar != '_';
         }
       }
+
+      if (Mode == StringPropertyEditorMode.LettersOnly && !filled && !char.IsControl(e.KeyChar))
+      {
+        // In the letters-only mode only letters and control keys pass.
+        e.Handled = true;
+      }
     }
 
     private void Control_Disposed(object sender, EventArgs e)
@@ -176,7 +182,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors
         string newValue = value;
         if (Mode == StringPropertyEditorMode.LettersOnly)
         {
-          newValue = StringUtils.StripDiacritics(value);
+          newValue = StringUtils.StripDiacritics(new string(value.Where(char.IsLetter).ToArray()));
         }
         else if (Mode == StringPropertyEditorMode.LettersAndNumsOnly)
         {
