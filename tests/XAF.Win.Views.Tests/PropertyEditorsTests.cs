@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp.Editors;
+using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Win.Editors;
 using DevExpress.XtraEditors;
@@ -142,4 +143,23 @@ public sealed partial class WinApplicationTests
         Assert.True(refused);
     }
 
+    [Fact]
+    public void The_time_editor_shows_24_seconds_as_24_seconds_not_as_a_full_day()
+    {
+        RecreateDatabase();
+        object? shown = null;
+        RunAsAdmin(app =>
+        {
+            var item = (IModelPropertyEditor)((IModelDetailView)app.Model.Views["SqlReader_DetailView"]).Items["Timeout"];
+            item.PropertyEditorType = typeof(VELTETOR.Enterprise.Xaf.Win.Editors.TimeEditor.TimeEditPropertyEditor);
+            var objectSpace = app.CreateObjectSpace(typeof(SqlReader));
+            var reader = objectSpace.CreateObject<SqlReader>();
+            reader.Timeout = 24;
+            var editor = app.CreateDetailView(objectSpace, reader).GetItems<PropertyEditor>().Single(i => i.Id == "Timeout");
+            editor.CreateControl();
+            shown = editor.ControlValue;
+        });
+
+        Assert.Equal(TimeSpan.FromSeconds(24), ((DateTime)shown!).TimeOfDay);
+    }
 }

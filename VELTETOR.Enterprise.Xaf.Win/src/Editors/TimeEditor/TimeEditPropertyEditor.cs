@@ -151,7 +151,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.TimeEditor
         private TimeSpan ConvertDoubleToTimeSpan(double value)
         {
             // 24 hours and 0 hours are both shown as 00:00.
-            if (value == 24 || value == 0)
+            if (TimeSpanConverter.ConvertDoubleToTimeSpan(value) == TimeSpan.FromHours(24) || value == 0)
             {
                 return TimeSpan.Zero;
             }
