@@ -4,13 +4,13 @@ using DevExpress.ExpressApp;
 namespace VELTETOR.Enterprise.Xaf.Code.Tags;
 
 /// <summary>
-/// CreateTag also stores the tag on the view, so call it once per view.
+/// CreateTag only creates the tag; ViewTagManager stores it on the view and disposes it with the view.
 /// </summary>
 public interface IViewTagFactory
 {
     /// <summary>
     /// Generates a tag for the specified view.
-    /// The tag is immediately stored on the view and returned.
+    /// The tag is returned, not stored on the view.
     /// </summary>
     /// <param name="view"></param>
     /// <returns></returns>
