@@ -155,14 +155,7 @@ public class ServiceTests
     public async Task MaxRecordCountRemovesOnlyTheRecordsOverIt()
     {
         string code = TestSetup.Unique("cap");
-        using (var unitOfWork = Factory.CreateUnitOfWork())
-        {
-            for (int i = 0; i < 5; i++)
-            {
-                new TestItem(unitOfWork.Session) { Name = code, Code = code + i, Moment = DateTime.Now.AddMinutes(i - 10) };
-            }
-            unitOfWork.CommitChanges();
-        }
+        AddFiveItems(code);
 
         using var settings = Factory.CreateUnitOfWork();
         var setting = new TestCleanSetting(settings.Session)
@@ -187,14 +180,7 @@ public class ServiceTests
     public async Task MaxRecordCountWithArchivingRemovesEveryBatch()
     {
         string code = TestSetup.Unique("arc");
-        using (var unitOfWork = Factory.CreateUnitOfWork())
-        {
-            for (int i = 0; i < 5; i++)
-            {
-                new TestItem(unitOfWork.Session) { Name = code, Code = code + i, Moment = DateTime.Now.AddMinutes(i - 10) };
-            }
-            unitOfWork.CommitChanges();
-        }
+        AddFiveItems(code);
 
         using var settings = Factory.CreateUnitOfWork();
         var setting = new TestCleanSetting(settings.Session)
@@ -212,6 +198,19 @@ public class ServiceTests
         Assert.Equal(new[] { code + "4" }, reading.Query<TestItem>().Where(x => x.Name == code).Select(x => x.Code).ToArray());
         Assert.Equal(4, Directory.GetFiles(archive, "*", SearchOption.AllDirectories).Length);
         Directory.Delete(archive, true);
+    }
+
+    /// <summary>Stores five records named code, coded code0 to code4, the oldest first.</summary>
+    private static void AddFiveItems(string code)
+    {
+        using (var unitOfWork = Factory.CreateUnitOfWork())
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                new TestItem(unitOfWork.Session) { Name = code, Code = code + i, Moment = DateTime.Now.AddMinutes(i - 10) };
+            }
+            unitOfWork.CommitChanges();
+        }
     }
 
     [NonPersistent]
