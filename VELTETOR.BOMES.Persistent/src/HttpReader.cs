@@ -315,10 +315,11 @@ namespace VELTETOR.BOMES.Persistent
 				{
 					var stringValue = value.ToString();
 					// Numbers are tried before dates, so a numeric string such as "2024" becomes a
-					// double and is never read as a date. NumberStyles.Any with the invariant
-					// culture accepts "1,234.5" as 1234.5 and also accepts currency symbols and a
-					// leading sign.
-					if (double.TryParse(stringValue, NumberStyles.Any, CultureInfo.InvariantCulture, out double numValue))
+					// double and is never read as a date. With the invariant culture the point is
+					// the only separator: a comma is not read as a thousands separator, so "1,5"
+					// stays text rather than becoming 15. Currency symbols and a leading sign are
+					// accepted.
+					if (double.TryParse(stringValue, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double numValue))
 					{
 						property.Value = numValue;
 					}
@@ -355,7 +356,7 @@ namespace VELTETOR.BOMES.Persistent
 				else if (item.Type == JTokenType.String)
 				{
 					var stringValue = item.ToString();
-					if (double.TryParse(stringValue, NumberStyles.Any, CultureInfo.InvariantCulture, out double numValue))
+					if (double.TryParse(stringValue, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double numValue))
 					{
 						jsonArray[i] = numValue;
 					}

@@ -223,6 +223,43 @@ public class NodeKindsTests
         await MonitoringBoardRunner.Instance.StopMonitoringBoardAsync(boardId);
     }
 
+    /// <summary>An XML reply's "1,5" is no number in the invariant form the reader reads: the run fails, it stores no 15.</summary>
+    [Fact]
+    public async Task HttpReaderStoresNoThousandsReadingOfAnXmlDecimalComma()
+    {
+        var factory = BoardRunnerTests.CreateServer();
+        AddService(factory);
+        var tcp = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        tcp.Start();
+        var port = ((System.Net.IPEndPoint)tcp.LocalEndpoint).Port;
+        tcp.Stop();
+        using var http = new System.Net.HttpListener();
+        http.Prefixes.Add($"http://127.0.0.1:{port}/");
+        http.Start();
+        _ = Task.Run(async () =>
+        {
+            var context = await http.GetContextAsync();
+            var body = System.Text.Encoding.UTF8.GetBytes("<data><value>1,5</value></data>");
+            await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
+            context.Response.Close();
+        });
+        int boardId, metricId;
+        using (var uow = factory.CreateUnitOfWork())
+        {
+            var board = new MonitoringBoard(uow.Session) { Name = "Xml" };
+            var reader = new HttpReader(uow.Session) { Url = $"http://127.0.0.1:{port}/", ValuePath = "data.value", Resource = Resource.GetUndefinedResource(uow), ExecutionRecurrence = CronExpressionTemplateHelper.FindCronExpression(uow, "0/1 * * ? * * *") };
+            var storage = Store(reader, "Http", board);
+            uow.CommitChanges();
+            metricId = storage.Metric.Id;
+            boardId = await StartAsync(board);
+        }
+
+        await RunAsync("Http");
+        Assert.Empty(Stored(factory, metricId));
+        Assert.Contains("invalid value", Errors(factory));
+        await MonitoringBoardRunner.Instance.StopMonitoringBoardAsync(boardId);
+    }
+
     private static SignalStorage StoreAs(ProcessingNode node, string code, MonitoringBoard board)
     {
         var storage = node.AttachOutputProcessingNode<SignalStorage>();
