@@ -41,4 +41,27 @@ public sealed partial class WinApplicationTests
             Assert.Equal("two edited", Execute(database, $"select \"Description\" from \"TaskJob\" where \"Name\" = '{name.Replace("'", "''")}'"));
         }
     }
+
+    [Fact]
+    public void Cell_copy_with_header_copies_the_column_captions_and_plain_cell_copy_does_not()
+    {
+        RecreateDatabase();
+        string withHeader = "", plain = "";
+        RunAsAdmin(app =>
+        {
+            var view = (DevExpress.ExpressApp.ListView)ShowListView(app, "TaskJob_ListView").View!;
+            var wrapper = (VELTETOR.Enterprise.Xaf.Win.Editors.Wrappers.BaseGridLikeWrapper)VELTETOR.Enterprise.Xaf.Win.Editors.ElrivioEditorManagerWin.GetListEditorWrapper(view)!;
+            var gridView = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)view.Editor.Control).MainView;
+            ClickRow(view, 0);
+            wrapper.EnableCellCopyWithHeader();
+            gridView.CopyToClipboard();
+            withHeader = System.Windows.Forms.Clipboard.GetText();
+            wrapper.EnableCellCopy();
+            gridView.CopyToClipboard();
+            plain = System.Windows.Forms.Clipboard.GetText();
+        });
+
+        Assert.Contains("Name", withHeader.Split(new[] { Environment.NewLine }, StringSplitOptions.None)[0].Split('\t'));
+        Assert.Single(plain.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+    }
 }

@@ -548,16 +548,15 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Wrappers
         }
 
         /// <summary>
-        /// Cell mode copies individual cells. Despite the method names, this method and
-        /// DisableCellCopy set CopyColumnHeaders to True, and EnableCellCopyWithHeader sets it to
-        /// False.
+        /// Cell mode copies individual cells without the column headers; EnableCellCopyWithHeader
+        /// copies them with the headers.
         /// </summary>
         public override void EnableCellCopy()
         {
             if (GridView != null)
             {
                 GridView.OptionsSelection.MultiSelectMode = GridMultiSelectMode.CellSelect;
-                GridView.OptionsClipboard.CopyColumnHeaders = DefaultBoolean.True;
+                GridView.OptionsClipboard.CopyColumnHeaders = DefaultBoolean.False;
             }
         }
 
@@ -575,7 +574,7 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Wrappers
             if (GridView != null)
             {
                 GridView.OptionsSelection.MultiSelectMode = GridMultiSelectMode.CellSelect;
-                GridView.OptionsClipboard.CopyColumnHeaders = DefaultBoolean.False;
+                GridView.OptionsClipboard.CopyColumnHeaders = DefaultBoolean.True;
             }
         }
 
