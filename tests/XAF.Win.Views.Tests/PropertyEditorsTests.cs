@@ -162,4 +162,27 @@ public sealed partial class WinApplicationTests
 
         Assert.Equal(TimeSpan.FromSeconds(24), ((DateTime)shown!).TimeOfDay);
     }
+
+    [Fact]
+    public void A_copied_file_that_is_no_image_is_not_pasted_and_an_upper_case_svg_file_is()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "vt_paste_" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        var notImage = Path.Combine(folder, "note.png");
+        File.WriteAllText(notImage, "no image");
+        var svg = Path.Combine(folder, "LOGO.SVG");
+        File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"4\" height=\"4\"/>");
+        using var edit = new VELTETOR.Enterprise.Xaf.Win.Editors.Image.ElrivioPictureEdit();
+        // the user presses Ctrl+V with each file copied
+        void Paste(string file)
+        {
+            Clipboard.SetFileDropList(new System.Collections.Specialized.StringCollection { file });
+            typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.Invoke(edit, new object[] { new KeyEventArgs(Keys.Control | Keys.V) });
+        }
+
+        Paste(notImage);
+        Assert.Null(edit.EditValue);
+        Paste(svg);
+        Assert.IsType<DevExpress.Utils.Svg.SvgImage>(edit.EditValue);
+    }
 }

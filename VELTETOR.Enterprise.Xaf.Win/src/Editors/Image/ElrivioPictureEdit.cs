@@ -197,8 +197,8 @@ public class ElrivioPictureEdit : PictureEdit {
             bool value = commandProvider.GetClipBoardImage() != null ||
                 commandProvider.GetClipBoardSvgImage() != null;
 
-            // A single existing file with a .png, .jpg, .jpeg or .svg ending also counts; the
-            // ending check is case-sensitive, so ".PNG" does not match.
+            // A single existing file with a .png, .jpg, .jpeg or .svg ending, in any case, also
+            // counts.
             if(!value && Clipboard.ContainsFileDropList()) {
                 var sc = Clipboard.GetFileDropList();
 
@@ -206,8 +206,8 @@ public class ElrivioPictureEdit : PictureEdit {
                     var path = sc[0];
 
                     if(path != null && System.IO.Path.Exists(path)) {
-                        value = path.EndsWith(".png") || path.EndsWith(".jpg")
-                            || path.EndsWith(".jpeg") || path.EndsWith(".svg");
+                        value = path.EndsWith(".png", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase)
+                            || path.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".svg", StringComparison.OrdinalIgnoreCase);
                     }
                 }
             }

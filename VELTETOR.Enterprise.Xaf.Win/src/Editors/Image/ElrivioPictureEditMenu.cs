@@ -434,9 +434,8 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Image
                         string fileName = list[0];
                         if (fileName != null)
                         {
-                            // Case-sensitive check, so ".SVG" is loaded as raster. FromFile keeps
-                            // the file locked while the image is alive.
-                            if (fileName.EndsWith(".svg"))
+                            // The ending is matched in any case, so ".SVG" is loaded as SVG too.
+                            if (fileName.EndsWith(".svg", StringComparison.OrdinalIgnoreCase))
                             {
                                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(fileName)))
                                 {
@@ -445,8 +444,15 @@ namespace VELTETOR.Enterprise.Xaf.Win.Editors.Image
                             }
                             else
                             {
-
-                                OwnerEdit.EditValue = System.Drawing.Image.FromFile(fileName);
+                                // Read from a copy of the file's bytes, so the file is not kept
+                                // locked; a file that is no image is not pasted.
+                                try
+                                {
+                                    OwnerEdit.EditValue = LoadDrawingImage(fileName);
+                                }
+                                catch (ArgumentException)
+                                {
+                                }
                             }
                         }
                     }
