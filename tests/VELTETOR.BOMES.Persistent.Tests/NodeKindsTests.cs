@@ -54,6 +54,27 @@ public class NodeKindsTests
         uow.CommitChanges();
     }
 
+    /// <summary>Serves the body to one request on a free local port, until the listener is disposed.</summary>
+    internal static System.Net.HttpListener ServeOnce(string text, string? contentType, out int port)
+    {
+        var tcp = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        tcp.Start();
+        port = ((System.Net.IPEndPoint)tcp.LocalEndpoint).Port;
+        tcp.Stop();
+        var http = new System.Net.HttpListener();
+        http.Prefixes.Add($"http://127.0.0.1:{port}/");
+        http.Start();
+        _ = Task.Run(async () =>
+        {
+            var context = await http.GetContextAsync();
+            var body = System.Text.Encoding.UTF8.GetBytes(text);
+            if (contentType != null) context.Response.ContentType = contentType;
+            await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
+            context.Response.Close();
+        });
+        return http;
+    }
+
     [Fact]
     public async Task ScriptAggregationFilterRangeRateLimitAndForwarder()
     {
@@ -229,20 +250,7 @@ public class NodeKindsTests
     {
         var factory = BoardRunnerTests.CreateServer();
         AddService(factory);
-        var tcp = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        tcp.Start();
-        var port = ((System.Net.IPEndPoint)tcp.LocalEndpoint).Port;
-        tcp.Stop();
-        using var http = new System.Net.HttpListener();
-        http.Prefixes.Add($"http://127.0.0.1:{port}/");
-        http.Start();
-        _ = Task.Run(async () =>
-        {
-            var context = await http.GetContextAsync();
-            var body = System.Text.Encoding.UTF8.GetBytes("<data><value>1,5</value></data>");
-            await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
-            context.Response.Close();
-        });
+        using var http = ServeOnce("<data><value>1,5</value></data>", null, out var port);
         int boardId, metricId;
         using (var uow = factory.CreateUnitOfWork())
         {
@@ -280,21 +288,7 @@ public class NodeKindsTests
         int boardId;
 
         // A JSON document served on a local port for the HTTP reader.
-        var tcp = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        tcp.Start();
-        var port = ((System.Net.IPEndPoint)tcp.LocalEndpoint).Port;
-        tcp.Stop();
-        using var http = new System.Net.HttpListener();
-        http.Prefixes.Add($"http://127.0.0.1:{port}/");
-        http.Start();
-        _ = Task.Run(async () =>
-        {
-            var context = await http.GetContextAsync();
-            var body = System.Text.Encoding.UTF8.GetBytes("{\"data\": {\"value\": 42.5}}");
-            context.Response.ContentType = "application/json";
-            await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
-            context.Response.Close();
-        });
+        using var http = ServeOnce("{\"data\": {\"value\": 42.5}}", "application/json", out var port);
 
         // Board 1: rows of a query on this database routed by code, the HTTP reader and the day length at the equator.
         using (var uow = factory.CreateUnitOfWork())
